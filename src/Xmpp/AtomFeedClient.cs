@@ -1,0 +1,554 @@
+using System;
+
+namespace Xmpp {
+	internal sealed class AtomFeedClient : WebDavBase {
+		private ObjectList namespaces = new ObjectList();
+		private FeedModel feed = new FeedModel();
+		private EntryList entries = null;
+		private EntryNode entry = new EntryNode();
+		private byte[] content = IEngineAccess.X;
+		protected internal XmlDoc ReadDocument = null;
+		protected internal XmlDoc WriteDocument = null;
+		private String filePath = "";
+		private String slug = "";
+		private String baseUri = "";
+		private String contentType = "";
+		private int maxEntries = -1;
+		private IHttpRequestEvents events = null;
+
+		public AtomFeedClient(Object owner, Object context) : base(owner, context) {
+			if (owner is IHttpRequestEvents)
+				events = (IHttpRequestEvents) owner;
+
+			KC(0);
+
+			ReadDocument = new XmlDoc(this, context);
+			WriteDocument = new XmlDoc(this, context);
+
+			CharsetInfo.x("UTF-8");
+			try {
+				ResetState();
+			}
+			catch (EngineException) {
+			}
+		}
+		
+		public override void ReleaseDocuments(bool disposing) {
+			if(ReadDocument != null) {
+				ReadDocument.Dispose();
+			}
+			if(ReadDocument != null) {
+				WriteDocument.Dispose();
+			}
+			base.ReleaseDocuments(disposing);
+		}
+
+		public void ResetState() {
+			feed = new FeedModel();
+			entries = new EntryList(feed.GetRoot());
+			entry = new EntryNode();
+			content = IEngineAccess.X;
+			namespaces.Clear();
+			ReadDocument.J();
+			ReadDocument.uM(true);
+			WriteDocument.J();
+			WriteDocument.uM(true);
+			ReadDocument.M("http://www.w3.org/2005/Atom");
+			WriteDocument.M("http://www.w3.org/2005/Atom");
+		}
+
+		public void ParseBytes(byte[] data) {
+			ParseContent(BufferUtil.J(data));
+		}
+
+		public byte[] GetContent() {
+			// returns the data stream
+
+			if (NeedsRebuild()) {
+			    try {
+				    BuildContent();
+			    }
+			    catch(EngineException e1) {
+				    content = CharsetInfo.e(e1.f());
+			    }
+			}
+
+			return content;
+		}
+
+		private bool NeedsRebuild() {
+			// determines if the stream needs to be redone
+
+			if (feed.IsDirty)
+				return true;
+
+			for (int i = 0; i < entries.Size(); i++){
+				if (((EntryNode) entries.GetItem(i)).u)
+					return true;
+			}
+
+			return false;
+		}
+
+		private void SetDirty(bool mustRedo) {
+			// Sets redo flag in streams; used after writing stream
+			feed.IsDirty = mustRedo;
+			for (int i = 0; i < entries.Size(); i++)
+				((EntryNode) entries.GetItem(i)).u = mustRedo;
+		}
+
+		public ObjectList GetNamespaces() {
+			return namespaces;
+		}
+
+		public FeedModel GetFeed() {
+			return feed;
+		}
+
+		public void SetFeed(FeedModel value) {
+			feed = value;
+			feed.IsDirty = true;
+		}
+
+		public void SetContentType(String value) {
+			this.contentType = value;
+		}
+
+		public String GetContentType() {
+			return this.contentType;
+		}
+
+		public ObjectList GetEntryList() {
+			return this.entries;
+		}
+
+		public void SetBaseUri(String value) {
+			baseUri = BufferUtil.M(value);
+		}
+
+		public String GetBaseUri() {
+			return baseUri;
+		}
+
+		public String GetSlug() {
+			return slug;
+		}
+
+		public void SetSlug(String value) {
+			slug = value;
+		}
+
+		public EntryNode GetEntry() {
+			return entry;
+		}
+
+		public void SetEntry(EntryNode value) {
+			entry = value;
+		}
+
+		public String GetFilePath() {
+			return filePath;
+		}
+
+		public void SetFilePath(String value) {
+			filePath = value;
+		}
+		
+		protected internal override String ResolveQueryOption(ClientOptions option) {
+			if(option.Q("MaxEntries")) {
+				if(option.R())
+					return "" + maxEntries;
+				else
+					maxEntries = option.D();
+			}
+			else {
+				return base.ResolveQueryOption(option);
+			}
+			
+			return "";
+		}
+
+		public void AddNamespace(String prefix, String uri) {
+			namespaces.Add(new NamespaceBinding(uri, prefix));
+		}
+
+		public void PublishEntry(String url) {
+			ApplyHeaders();
+			yN(this.contentType);
+			yW(IEngineAccess.X);
+			J(url);
+		}
+
+		private void ApplyHeaders() {
+			TextBuilder headers = new TextBuilder(baseUri);
+			if (slug.Length > 0) {
+				headers.Kr("Slug: " + slug + "\r\n");
+			}
+			KM(headers.h());
+		}
+
+		public String GetPropertyValue(String path) {
+			if(ReadDocument.avq == null)
+				ReadDocument.avq = feed.GetRoot();
+			
+			if(path.StartsWith("/")) {
+				if(!(path.StartsWith("/feed/") || path.StartsWith("/entry/"))) {
+					throw new EngineException(501, "Invalid property name");
+				}
+			}
+			
+			String attributeName = "";
+			if(path.IndexOf('@') > 0) {
+				int i = path.IndexOf('@');
+				if(BufferUtil.D(path, i-1, i).Equals("[")) {
+					if(path.IndexOf('@', i+1) > i) {
+						i = path.IndexOf('@', i+1);
+						attributeName = BufferUtil.z(path, i+1);
+						path = BufferUtil.D(path, 0, i);
+					}
+				}
+				else {
+					attributeName = BufferUtil.z(path, i+1);
+					path = BufferUtil.D(path, 0, i);
+				}
+			}
+			
+			try {
+				ReadDocument.uA(path);
+			}
+			catch(Exception) {
+				throw new EngineException(501, "Invalid property name");
+			}
+
+			String value = "";
+			if (attributeName.Length > 0)
+			{
+				NamedXmlAttribute attribute = FindAttribute(ReadDocument.D, attributeName);
+				if (attribute == null)
+				{
+					throw new EngineException(501, "Invalid property name");
+				}
+				value = attribute.GetValue();
+			}
+			else value = ReadDocument.OT();
+
+			ReadDocument.uA("/");
+
+			return value;
+		}
+
+		private NamedXmlAttribute FindAttribute(ObjectList attributes, String name) {
+			// find the *first* attribute whose name matches name
+			for (int i = 0; i < attributes.Size(); i++) {
+				if(((NamedXmlAttribute) attributes.GetItem(i)).GetName().Equals(name))
+					return (NamedXmlAttribute) attributes.GetItem(i);
+			}
+
+			return null;
+		}
+
+		public void ParseEntryContent(String url) {
+			ApplyHeaders();
+			yN(this.contentType);
+			os(url);
+			content = aO();
+
+			for (int i = 0; i < nn.Size(); i++) {
+				HeaderEntry header = (HeaderEntry) nn.GetItem(i);
+				if (header != null && BufferUtil.FQ(header.b(), "content-type")) {
+					if (BufferUtil.FQ(header.y(), "application/atom+xml")) {
+						ParseContent(aO());
+					}
+				}
+			}
+		}
+
+		private void SetContentTypeFromFile() {
+			if (this.contentType.Length > 0) {
+				yN(this.contentType);
+			}
+			else if (filePath.Length > 0 && new FileHandle(filePath).Exists()) {
+				String extension = BufferUtil.z(filePath, filePath.LastIndexOf('.') + 1).ToLower();
+				if (extension.Equals("htm"))
+					yN("text/html");
+				else if (extension.Equals("txt"))
+					yN("text/plain");
+				else if (extension.Equals("jpg"))
+					yN("image/jpg");
+				else if (extension.Equals("gif"))
+					yN("image/gif");
+				else if (extension.Equals("bmp"))
+					yN("image/bmp");
+				else if (extension.Equals("png"))
+					yN("image/png");
+				else if (extension.Equals("exe"))
+					yN("application/stream");
+			}
+			else if (filePath.Length > 0)
+				yN(this.contentType);
+			else{
+				//default type
+				yN("application/atom+xml");
+			}
+		}
+
+		public void SaveToPath(String url) {
+			ApplyHeaders();
+			SetContentTypeFromFile();
+
+			if(filePath.Length > 0) {
+				if(!new FileHandle(filePath).Exists()) {
+					throw new EngineException(303, "Cannot find file \"" + filePath + "\".");
+				}
+
+				T(filePath);
+				yW(IEngineAccess.X);
+				oL(url);
+				T("");
+			}
+			else {
+				EnsureAtomNamespace();
+				entry.I((ObjectList) namespaces.Clone());
+				ByteBuffer buffer = new ByteBuffer();
+				entry.IS(buffer);
+				yW(buffer.y());
+				oL(url);
+
+				WriteDocument.R(CharsetInfo.w(aO()));
+
+				this.entry = new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS());
+				entries.Clear();
+				entries.Add(new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS()));
+			}
+
+			this.content = aO();
+		}
+
+		public void PublishStream(String url) {
+			ApplyHeaders();
+			SetContentTypeFromFile();
+
+			if (filePath.Length > 0) {
+				if(!new FileHandle(filePath).Exists()) {
+					throw new EngineException(303, "Cannot find file \"" + filePath + "\".");
+				}
+
+				T(filePath);
+				yW(IEngineAccess.X);
+				oi(url);
+				T("");
+			} else {
+				EnsureAtomNamespace();
+				entry.I((ObjectList) namespaces.Clone());
+				ByteBuffer buffer = new ByteBuffer();
+				entry.IS(buffer);
+				yW(buffer.y());
+				oi(url);
+				WriteDocument.R(CharsetInfo.w(aO()));
+				this.entry = new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS());
+				entries.Clear();
+				entries.Add(new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS()));
+			}
+
+			this.content = aO();
+		}
+
+		public void SetFeedProperty(String name, String value) {
+			if(name.StartsWith("/")) {
+				if(!name.StartsWith("/feed/")) {
+					throw new EngineException(501, "Invalid property name");
+				}
+				name = BufferUtil.z(name, "/feed/".Length);
+			}
+			feed.SetPathValue(name, value);
+		}
+
+		public void WriteToFile(String path) {
+			// gets the data and writes it to the file
+			BuildContent();
+
+			try {
+				MessageStream stream = (MessageStream)(System.IO.Stream)new DelegatingStream(new FileWriteStream(path));
+				stream.oY(GetContent());
+				stream.ou();
+			}
+			catch (System.IO.IOException) {
+				throw new EngineException(304, "Can't write to file \"" + path + "\".");
+			}
+		}
+
+		public void ParseFeedEntries(String path) {
+			// resets the object and loads in an atom feed.
+			ResetState();
+			SetDirty(false);
+
+			ReadDocument.z(path);
+			ReadDocument.uA("/");
+			namespaces = ReadDocument.OX();
+			ReadDocument.uA("/feed");
+			feed.SetRoot(ReadDocument.avq);
+
+			this.entries = new EntryList(ReadDocument.avq);
+			XmlElement element = ReadDocument.avq.FirstChild();
+			for (int i = 0; element != null; element = element.NextSibling(), i++) {
+				if (BufferUtil.FQ("entry", element.GetQualifiedName())) {
+					if (maxEntries != -1 && entries.Size() >= maxEntries)
+						break;
+					entries.AddWithoutSync(new EntryNode(element, ReadDocument.avq, i, ""));
+				}
+			}
+			SetDirty(false);
+		}
+
+		public void PublishText(String url) {
+			ApplyHeaders();
+			yN(this.contentType);
+			os(url);
+			content = aO();
+			ParseContent(content);
+		}
+
+		protected internal void ParseContent(byte[] data) {
+			// takes feed element as input
+			ResetState();
+			content = data;
+			if(ByteBuffer.C(data, Utf8Bom))
+				LoadFromXml(CharsetInfo.v(data, Utf8Bom.Length, data.Length - Utf8Bom.Length));
+			else
+				LoadFromXml(CharsetInfo.w(data));
+		}
+
+		private void LoadFromXml(String xml) {
+			SetDirty(false);
+			ReadDocument.R(xml);
+			ReadDocument.uA("/");
+			namespaces = ReadDocument.OX();
+			if (ReadDocument.OJ().Equals("entry")) {
+				ReadDocument.uA("/entry");
+				entries = new EntryList(ReadDocument.avq);
+				entries.AddWithoutSync(new EntryNode(ReadDocument.avq, ReadDocument.avq, 0, ""));
+			}
+			else {
+				try {
+					ReadDocument.uA("/feed");
+				}
+				catch(Exception) {
+					throw new EngineException("Invalid feed: feed element not found.");
+				}
+				feed.SetRoot(ReadDocument.avq);
+
+				this.entries = new EntryList(ReadDocument.avq);
+				XmlElement element = ReadDocument.avq.FirstChild();
+				for (int i = 0; element != null; element = element.NextSibling(), i++) {
+					if (BufferUtil.FQ("entry", element.GetQualifiedName())) {
+						if (maxEntries != -1 && entries.Size() >= maxEntries)
+							break;
+						entries.AddWithoutSync(new EntryNode(element, ReadDocument.avq, i, ""));
+					}
+				}
+			}
+			SetDirty(false);
+		}
+
+		private void EnsureAtomNamespace() {
+			for (int i = 0; i < namespaces.Size(); i++) {
+				NamespaceBinding binding = (NamespaceBinding) namespaces.ItemAt(i);
+				if("http://www.w3.org/2005/Atom".Equals(binding.GetUri()) || XmlnsPrefix.Equals(binding.GetPrefix()))
+					return; // the namespace is already declared
+			}
+			namespaces.Add(new NamespaceBinding("http://www.w3.org/2005/Atom", XmlnsPrefix));
+		}
+
+		private void BuildContent() {
+			ByteBuffer buffer = new ByteBuffer();
+			buffer.U("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<feed");
+			EnsureAtomNamespace();
+			for(int i = 0; i < this.namespaces.Size(); i++) {
+				NamespaceBinding binding = (NamespaceBinding) this.namespaces.ItemAt(i);
+				buffer.I(" ");
+				if(!binding.GetPrefix().Equals(XmlnsPrefix)) {
+					buffer.I(":");
+					buffer.I(binding.GetPrefix());
+				}
+				buffer.I("=\"");
+				buffer.I(binding.GetUri());
+				buffer.I("\"");
+			}
+			buffer.I(">");
+			feed.WriteTo(buffer);
+			buffer.I("\r\n</feed>");
+
+			content = buffer.y();
+			SetDirty(false);
+		}
+
+		public override void NotifyConnected(int connectionId, String host) {
+			if(events != null) events.FireConnected(connectionId, host);
+		}
+
+		public override void NotifyConnectionStatus(String connectionEvent, int statusCode, String description, String extra) {
+			if(events != null) {
+				events.FireConnectionStatus(connectionEvent, statusCode, description);
+			}
+		}
+
+		public override void NotifyDisconnected(int connectionId, String reason) {
+			base.NotifyDisconnected(connectionId, reason);
+			
+			if(events != null) {
+				events.FireDisconnected(connectionId, reason);
+			}
+		}
+
+		public override void NotifyStartTransfer(int connectionId) {
+			if(events != null) {
+				events.FireStartTransfer(connectionId);
+			}
+		}
+
+		public override void NotifyTransfer(int connectionId, long bytesTransferred, byte[] data) {
+			if(events != null) {
+				events.FireTransfer(connectionId, bytesTransferred, je[connectionId].M(bytesTransferred), data);
+			}
+		}
+
+		public override void NotifyEndTransfer(int connectionId) {
+			if(events != null) {
+				events.FireEndTransfer(connectionId);
+			}
+		}
+
+		public override void FireError(int connectionId, String description) {
+			if(events != null) {
+				events.FireError(connectionId, description);
+			}
+		}
+
+		public override void NotifyHeader(String field, String value) {
+			if(events != null) {
+				events.FireHeader(field, value);
+			}
+		}
+
+		public override void NotifyRedirect(String location, bool[] accept) {
+			if(events != null) {
+				events.FireRedirect(location, accept);
+			}
+		}
+
+		public override void NotifySetCookie(String domain, String name, String value, String path, String expires, bool secure) {
+			if(events != null) {
+				events.FireSetCookie(domain, name, value, path, expires, secure);
+			}
+		}
+
+		public override void NotifyStatus(String httpVersion, int statusCode, String description) {
+			if(events != null) {
+				events.FireStatus(httpVersion, statusCode, description);
+			}
+		}
+
+		private static byte[] Utf8Bom = new byte[]{239, 187, 191};
+		private static String XmlnsPrefix = "xmlns";
+	}
+}

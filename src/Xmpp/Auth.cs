@@ -1,0 +1,272 @@
+using System;
+
+namespace Xmpp
+{
+  abstract class AuthHeaderBuilder
+  {
+    /// <summary>
+    /// -1 turns off the final encoding step; any other value is handed to the encoder as its mode.
+    /// </summary>
+    protected internal int WrapWidth = -1;
+    public void SetWrapWidth(int a) { WrapWidth = a; }
+
+    public abstract string BuildCredential(string user, string password, string authzid);
+  }
+
+  sealed class SaslPlainAuth : AuthHeaderBuilder
+  {
+    public override string BuildCredential(string user, string password, string authzid)
+    {
+      // authzid, user and password are joined by NUL bytes in that order, and an empty authzid
+      // leaves a leading NUL.
+      string auth = authzid + '\0' + user + '\0' + password;
+      if (-1 != WrapWidth)
+      {
+        auth = BufferUtil.y(WrapWidth, auth);
+      }
+      return auth;
+    }
+  }
+
+  sealed class OAuthBearerAuth : AuthHeaderBuilder
+  {
+    public override string BuildCredential(string user, string password, string token)
+    {
+      // The prefix is added only when missing, so an already prefixed token is not doubled.
+      if (!token.StartsWith("Bearer ")) token = "Bearer " + token;
+      // Fields end with 0x01, and a second 0x01 ends the message.
+      string auth = String.Concat("user=", user, '\x0001', "auth=", token, '\x0001', '\x0001');
+      if (-1 != WrapWidth)
+      {
+        auth = BufferUtil.eI(BufferUtil.Q(BufferUtil.ev(auth), false));
+      }
+      return auth;
+    }
+  }
+
+  sealed class DigestAuth : AuthHeaderBuilder
+  {
+    private int step = 1;
+    private string method = "AUTHENTICATE";
+    private string digestUri = "";
+    private string realm = "";
+    private string nonce = "";
+    private string opaque = "";
+    private string algorithm = "MD5";
+    private string qop = "";
+    private string cnonce = "";
+    private string charset = "utf-8";
+    private int nonceCount = 1;
+
+    private string entityHash = "00000000000000000000000000000000";
+    private string rspAuth = "";
+    private static byte[] separator = { (byte) ':' };
+    private static Base64Encoder encoder = null;
+
+    static DigestAuth() { encoder = new Base64Encoder(null, new Object()); }
+
+    private static string DecodeText(int mode, string data, string textCharset)
+    {
+      byte[] strB = BufferUtil.FO(data, textCharset);
+      return DecodeToText(mode, strB, textCharset);
+    }
+
+    private static string DecodeToText(int mode, byte[] data, string textCharset)
+    {
+      byte[] rB = Decode(mode, data);
+      return BufferUtil.Fa(rB, textCharset);
+    }
+
+    private static byte[] Decode(int mode, byte[] data)
+    {
+      // A single static encoder is shared, so every set-feed-read sequence runs under its lock.
+      lock (encoder)
+      {
+        encoder.g(mode);
+        encoder.k(data);
+        encoder.b();
+        return encoder.l();
+      }
+    }
+
+    private static string EncodeToText(int mode, byte[] data, string textCharset)
+    {
+      byte[] rB = Encode(mode, data);
+      return BufferUtil.Fa(rB, textCharset);
+    }
+
+    private static byte[] Encode(int mode, byte[] data)
+    {
+      lock (encoder)
+      {
+        encoder.g(mode);
+        encoder.y(data);
+        encoder.f();
+        return encoder.S();
+      }
+    }
+
+    private static byte[] EncodeHex(byte[] data)
+    {
+      return Encode(8, data);
+    }
+
+    private static byte[] Digest(int mode, byte[] data)
+    {
+      return Encode(mode, data);
+    }
+
+    public string GetRspAuth() { return rspAuth; }
+    /// <summary>
+    /// Setting the client nonce also restarts the nonce count at 1, as a new nonce requires.
+    /// </summary>
+    public void SetServerNonce(string b) { cnonce = b; nonceCount = 1; }
+    public void SetDigestUri(string b) { digestUri = b; }
+    public void ParseChallenge(string b)
+    {
+      if (0 == b.Length) return;
+      if (-1 != WrapWidth)
+      {
+        b = DecodeText(WrapWidth, b, charset);
+      }
+      ObjectList parameters = OC.A(b, ',');
+      // The first challenge supplies the parameters, and the second only carries rspauth to check;
+      // later calls change nothing but the step.
+      if (step == 1)
+      {
+        charset = OC.V(parameters, "charset");
+        qop = OC.V(parameters, "qop");
+        algorithm = OC.V(parameters, "algorithm");
+        if (0 == algorithm.Length)
+        {
+          algorithm = "MD5";
+        }
+        realm = OC.V(parameters, "realm");
+        nonce = OC.V(parameters, "nonce");
+        opaque = OC.V(parameters, "opaque");
+        if (0 < qop.Length)
+        {
+          string[] strA = BufferUtil.C(qop, ",", true);
+          qop = "";
+          // Only the first offered auth or auth-int is kept; with neither, qop is empty.
+          for (int i = 0; i < strA.Length; i++)
+          {
+            if (strA[i].Equals("auth") || strA[i].Equals("auth-int"))
+            {
+              qop = strA[i];
+              break;
+            }
+          }
+        }
+        // A cnonce that starts with "*" is fixed by the caller and is not replaced; otherwise a
+        // fresh one is hashed from the challenge and the current time.
+        if (0 < qop.Length && !cnonce.StartsWith("*"))
+        {
+          ByteBuffer buffer = new ByteBuffer();
+          buffer.p(charset);
+          buffer.I(qop);
+          buffer.I(algorithm);
+          buffer.I(realm);
+          buffer.I(nonce);
+          buffer.I(opaque);
+          buffer.S(TimeHelper.GetUnixTimeMillis());
+          SetServerNonce(EncodeToText(1, Digest(6, buffer.y()), charset));
+        }
+      }
+      else if (step == 2)
+      {
+        rspAuth = OC.V(parameters, "rspauth");
+      }
+      step++;
+    }
+
+    public override string BuildCredential(string user, string password, string authzid)
+    {
+      string clientNonce = cnonce;
+      if (clientNonce.StartsWith("*"))
+      {
+        clientNonce = BufferUtil.z(clientNonce, 1);
+      }
+      // The count is taken and then incremented, so each call to BuildCredential uses the next nc
+      // value.
+      byte[] count = Encode (8, BufferUtil.FG(nonceCount++, 4));
+      int mode = -1;
+      // Only algorithms that start with MD5 select hash mode 6; any other leaves mode -1 in the
+      // Digest calls.
+      if (algorithm.ToUpper().StartsWith("MD5"))
+      {
+        mode = 6;
+      }
+      ByteBuffer buffer = new ByteBuffer();
+      buffer.p(charset);
+      buffer.I(user);
+      buffer.f(separator);
+      buffer.I(realm);
+      buffer.f(separator);
+      buffer.I(password);
+      if (BufferUtil.FQ(algorithm, "md5-sess"))
+      {
+        // For md5-sess, A1 is H(user:realm:password):nonce:cnonce, followed by :authzid when one
+        // is given.
+        buffer.w (Digest (mode, buffer.y()));
+        buffer.f(separator);
+        buffer.I(nonce);
+        buffer.f(separator);
+        buffer.I(clientNonce);
+
+        if (null != authzid && 0 < authzid.Length)
+        {
+          buffer.f(separator);
+          buffer.I(authzid);
+        }
+      }
+      byte[] a1 = buffer.y();
+      buffer.U(method);
+      buffer.f(separator);
+      buffer.I(digestUri);
+      // For auth-int and auth-conf, A2 adds the entity hash, which stays fixed at the all-zero
+      // value.
+      if (BufferUtil.FQ(qop, "auth-int") || BufferUtil.FQ(qop, "auth-conf"))
+      {
+        buffer.f(separator);
+        buffer.I(entityHash);
+      }
+      byte[] a2 = buffer.y();
+      // response = H(hex(H(A1)):nonce:nc:cnonce:qop:hex(H(A2))), in hex.
+      buffer.w(EncodeHex(Digest(mode, a1)));
+      buffer.f(separator);
+      buffer.I(nonce);
+      buffer.f(separator);
+      buffer.f(count);
+      buffer.f(separator);
+      buffer.I(clientNonce);
+      buffer.f(separator);
+      buffer.I(qop);
+      buffer.f(separator);
+      buffer.f(EncodeHex(Digest(mode, a2)));
+      byte[] response = EncodeHex(Digest(mode, buffer.y()));
+      buffer.U("username=\"" + user + "\"");
+      buffer.I(",realm=\"" + realm + "\"");
+      buffer.I(",nonce=\"" + nonce + "\"");
+      buffer.I(",cnonce=\"" + clientNonce + "\"");
+      buffer.I(",nc=").f(count);
+
+      if (0 < qop.Length)
+      {
+        buffer.I(",qop=" + qop);
+      }
+      if (0 < digestUri.Length)
+      {
+        buffer.I(",digest-uri=\"" + digestUri + "\"");
+      }
+      buffer.I(",response=").f(response);
+      buffer.I(",charset=" + charset);
+      if (-1 != WrapWidth)
+      {
+        buffer.w (Encode(WrapWidth, buffer.y()));
+      }
+      string result = buffer.k();
+      return result;
+    }
+  }
+}

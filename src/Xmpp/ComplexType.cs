@@ -1,0 +1,28 @@
+namespace Xmpp
+{
+	using System;
+	
+	internal class ComplexType : SchemaNamedElement
+	{
+	  public ObjectList GetProperties() 
+	  {
+		return properties;
+	  }
+	  private ObjectList properties = new ObjectList();
+	
+	  /// <summary>
+	  /// Properties are read from 1-based Property children until one is missing; the reader is
+	  /// returned to the element afterwards.
+	  /// </summary>
+	  public ComplexType(String aNamespace, XmlDoc aDoc) : base(aNamespace, aDoc)
+	  {
+	    String lPath = aDoc.Ov();
+	    for (int i = 1; aDoc.uc(lPath + "/Property[" + i + "]"); i++)
+		{
+		  properties.Add(new EdmProperty(GetNamespace(), aDoc));
+		}
+	
+	    aDoc.uA(lPath);
+	  }
+	}
+}

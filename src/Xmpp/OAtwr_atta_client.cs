@@ -1,0 +1,757 @@
+namespace   Xmpp
+{
+    internal sealed class MimeMessage : IConnectionControl
+    {
+        #region Event handler/delegate
+        private IFtpTransferEvents events;
+        #endregion
+
+        #region FIELDS
+        
+        private const int CommandCancel = 0;
+        private const int CommandSend = 1;
+
+        private MimeBuilder builder;
+        private int currentCommand = 0;
+        private string mimeHeader = "";
+        private bool prepared = false;
+        private FileHandle tempFile = null;
+        private ObjectList parts = new ObjectList();
+        private int textEncoding = 1;
+        private bool overrideFilename = false;
+        #endregion
+        
+        #region PUBLIC
+
+        /**
+         * Constructor.
+         */
+        public MimeMessage(object obj, object connObj): base(obj, connObj) 
+        { 
+            
+            if (obj is IFtpTransferEvents)
+            {
+                this.events = (IFtpTransferEvents)obj;
+            }
+            
+            builder = new MimeBuilder(null, connObj);
+            builder.k(1000);
+            // An EngineException while adding the first entity is ignored. SetTextBody and
+            // GetBodyText address the entity at index 0.
+            try {builder.gX().Add(new MimeEntity());} catch (EngineException) {}
+
+        } // MimeMessage
+        
+        /**
+         * Destructor
+         */
+        public override void ReleaseResources(bool detach) 
+        {
+            if (builder != null)
+            {
+                builder.Dispose();
+            }
+            base.ReleaseResources(detach);
+        } // destructor
+
+        /// <summary>
+        /// Each option either returns its current value when R() is true or sets it from the
+        /// parameter. After a set, an empty string is returned.
+        /// </summary>
+        protected internal override string GetProperty(ClientOptions parameter) 
+        {
+            int attachmentIndex;
+            if (parameter.Q("MessageTextEncoding")) 
+            {
+            if (parameter.R()) 
+            {
+            return "" + (textEncoding);
+            } else 
+            {
+            textEncoding = parameter.D();
+            }
+            } else if (parameter.Q("OverrideFilename")) 
+            {
+            if (parameter.R()) 
+            {
+            return "" + (GetOverrideFilename());
+            } else 
+            {
+            SetOverrideFilename(parameter.p());
+            }
+            } else if (parameter.Q("AttachmentType")) 
+            {
+            // The attachment index comes from the parameter and is not range-checked here.
+            attachmentIndex = parameter.C();
+            if (parameter.R()) 
+            {
+            return ((MimePart)(parts.ItemAt(attachmentIndex))).e();
+            } else 
+            {
+            ((MimePart)(parts.ItemAt(attachmentIndex))).e(parameter.I());
+            }
+            } else if (parameter.Q("AttachmentEncoding")) 
+            {
+            attachmentIndex = parameter.C();
+            if (parameter.R()) 
+            {
+            return "" + (((MimePart)(parts.ItemAt(attachmentIndex))).w());
+            } else 
+            {
+            ((MimePart)(parts.ItemAt(attachmentIndex))).A(parameter.D());
+            }
+            } else 
+            {
+            return base.GetProperty(parameter);
+            }
+            return "";
+
+
+        }
+
+        public void AddTextPart(string id) 
+        {
+            if (prepared) 
+            {
+            // Parts cannot change once the body is built for the current send.
+            throw new EngineException(166, "Busy performing current action.");
+            }
+            AddPart(new MimePart(id, "", null, ""));
+
+
+        }
+
+        public override void Send() 
+        {
+            this.Execute(CommandSend);
+
+
+        }
+
+        public void Cancel() 
+        {
+            this.Execute(CommandCancel);
+
+
+        }
+
+        public bool IsIdle() 
+        {
+            return currentCommand == 0;
+
+
+        }
+
+        #endregion
+
+        #region PROTECTED
+
+        protected internal override void Reset() {
+            if (parts != null) parts.Clear();
+            base.Reset();
+           
+        } // mre_trig
+
+        protected internal bool IsReady() 
+        {
+            return true;
+        }
+
+        protected internal void Prepare() 
+        {
+            // The prepared flag makes Prepare a no-op after the first build within one send;
+            // BuildBody itself throws if called twice.
+            if(!prepared)BuildBody(IsReady());
+        }
+
+        private void BuildBody(bool encode) 
+        {
+            if (prepared) 
+            {
+            throw new EngineException(166, "Busy performing current action.");
+            }
+            builder.tk(1);
+            ObjectList attachments = builder.gX();
+            
+            for (int i_ = 0; i_ < GetPartCount(); i_++)
+            {
+            MimePart attachment = (MimePart)(parts.ItemAt(i_));
+            if (overrideFilename) 
+            {
+            // When overrideFilename is set, each part's h value is replaced from its HH value
+            // before it is added to the builder.
+            attachment.h(attachment.HH());
+            }
+            attachments.Add(attachment);
+            }
+            if (GetPartCount() > 0) 
+            {
+            if (encode) 
+            {
+            // With parts present and encode true, the multipart body goes to a temporary file
+            // passed on by path instead of being held in memory. IsReady always returns true, so
+            // this branch is the one taken.
+            tempFile = FileHandle.CreateTemp("ipw", "tmp");
+            builder.z(BufferUtil.eA(tempFile.GetPath()));
+            builder.tS(3);
+            mimeHeader = builder.gg();
+            // This preamble sits before the first boundary; the text after mimeHeader is what
+            // receivers that read MIME skip.
+            yU("\r\nThis is a message encoded in MIME format.\r\n\r\n");
+            base.T(tempFile.GetPath());
+            } else 
+            {
+            builder.A();
+            mimeHeader = builder.gg();
+            yU("\r\nThis is a message encoded in MIME format.\r\n\r\n" + BufferUtil.Fa(builder.z(), CharsetInfo.N()));
+            }
+            } else 
+            {
+            // With no parts, no multipart header is produced and the plain text body is sent as
+            // is, with no file.
+            mimeHeader = "";
+            yU(GetBodyText());
+            base.T("");
+            }
+            prepared = true;
+        }
+
+        private void Execute(int command) 
+        {
+            if (command == CommandCancel) 
+            {
+            // Cancel takes neither the lock nor the busy check and does not reset currentCommand.
+            // The send's own finally block frees the slot.
+            E();
+            } else if (command == CommandSend) 
+            {
+            // The busy check and claiming currentCommand share the fc lock, so two concurrent Send
+            // calls cannot both pass the check.
+            lock(fc) 
+            {
+            if (currentCommand != 0) 
+            {
+            throw new EngineException(166, "Busy performing current action.");
+            }
+            C();
+            currentCommand = command;
+            }
+            try 
+            {
+            this.Prepare();
+            yy(3);
+            }finally 
+            {
+            // The finally block clears the prepared flag, deletes the temporary file and frees the
+            // command slot even when preparation or sending throws, so the next Send starts from a
+            // clean state.
+            prepared = false;
+            if (tempFile != null) 
+            {
+            try 
+            {
+            tempFile.Delete();
+            } catch (System.Exception) 
+            {
+            // A failed delete is passed to J instead of being thrown, so it cannot replace an
+            // exception already propagating from the send.
+            J(new EngineException(304, "Could not delete temporary file \"" + tempFile.GetName() + "\"."));
+            }
+            tempFile = null;
+            }
+               
+            lock(fc) 
+            {
+            currentCommand = 0;
+            }
+            }
+            }
+
+
+        }
+
+        public override string GetEncodedContent() 
+        {
+            // The multipart header is appended after the base content, so it is empty when the
+            // message has no parts.
+            return base.GetEncodedContent() + mimeHeader;
+
+
+        }
+
+        #endregion
+    
+        #region PUBLIC
+
+        public ObjectList GetParts() 
+        {
+            return parts;
+
+
+        }
+
+        public int GetPartCount() 
+        {
+            return parts.Size();
+
+
+        }
+
+        public bool GetOverrideFilename() 
+        {
+            return overrideFilename;
+
+
+        }
+
+        public void SetOverrideFilename(bool overrideFilename) 
+        {
+            this.overrideFilename = overrideFilename;
+
+
+        }
+
+        public void AddPart(MimePart attachment) 
+        {
+            parts.Add(attachment);
+
+
+        }
+
+        public string GetBodyText() 
+        {
+            try 
+            {
+            return BufferUtil.Fa(builder.tR(0), CharsetInfo.N());
+            } catch (EngineException) 
+            {
+            // An EngineException while reading the body reads back as an empty string.
+            return "";
+            }
+
+
+        }
+
+        public void SetTextBody(string text) 
+        {
+            if (prepared) 
+            {
+            throw new EngineException(166, "Busy performing current action.");
+            }
+            
+            string localCharset = "ISO-2022-JP";
+            // For the ISO-2022-JP charset the encoding code 0 is forced and MessageTextEncoding is
+            // ignored. Other charsets use textEncoding.
+            if(BufferUtil.FQ(localCharset,CharsetInfo.N())) 
+            {
+            builder.k(0,0);
+            builder.D(0,"charset=\"" + CharsetInfo.N() + "\"");
+            } else if(CharsetInfo.N().Length>0) 
+            {
+            builder.D(0,"charset=\"" + CharsetInfo.N() + "\"");
+            builder.k(0,textEncoding);
+            } else 
+            {
+            builder.k(0,textEncoding);         
+            }
+            builder.M(0,"text/plain");
+            // Null text stores IEngineAccess.X rather than encoding a null string.
+            builder.O(0,text == null? IEngineAccess.X : CharsetInfo.e(text));
+
+
+        }
+
+        #endregion
+     
+        #region Event handler/delegate firing methods
+        public override void OnConnectionStatus(string connectionEvent, int statusCode, string description, string eventID) 
+        {
+            
+            // Invoke the ConnectionStatus event.
+            if (this.events != null)
+                this.events.FireConnectionStatus(connectionEvent, statusCode, description);
+            
+        } // fireConnectionStatus
+        
+        public override void OnPITrail(int direction, string message) 
+        {
+            
+            // Invoke the PITrail event.
+            if (this.events != null)
+                this.events.FirePITrail(direction, message);
+            
+        } // firePITrail
+        
+        public override void OnStartTransfer(int direction) 
+        {
+            
+            // Invoke the StartTransfer event.
+            if (this.events != null)
+                this.events.FireStartTransfer(direction);
+            
+        } // fireStartTransfer
+        
+        public override void OnTransfer(int direction, long bytesTransferred, byte[] text) 
+        {
+            
+            // Invoke the Transfer event.
+            if (this.events != null)
+                this.events.FireTransfer(direction, bytesTransferred, je[direction].M(bytesTransferred));
+            
+        } // fireTransfer
+        
+        public override void OnEndTransfer(int direction) 
+        {
+            
+            // Invoke the EndTransfer event.
+            if (this.events != null)
+                this.events.FireEndTransfer(direction);
+            
+        } // fireEndTransfer
+        
+        public override void FireError(int errorCode, string description) 
+        {
+            
+            // Invoke the Error event.
+            if (this.events != null)
+                    this.events.FireError(errorCode, description);
+            
+        } // fireError
+        
+        #endregion
+    }
+
+	internal sealed class FormDataPart : MimeEntity {
+		#region FIELDS
+		private ByteStreamContent byteContent = null;
+		private string contentId = "";
+		#endregion
+		#region PUBLIC
+
+		/**
+		 * Public default constructor
+		 */
+		public FormDataPart() : this("", "", null, null) {
+		}
+		
+		/**
+		 * Public constructor for creating a file field.
+		*/ 
+		public FormDataPart (string name, string filename)
+		: this(name, filename, ((MessageStream)(null)), null)
+		{
+			;
+		}	
+
+		public FormDataPart (string name, MessageStream stream)
+		: this(name, "", stream, null)
+		{
+		}
+		
+		public FormDataPart (string name, byte[] data)
+		: this(name, "", ((MessageStream)(null)), data)
+		{
+		}
+		
+		/// <summary>
+		/// A non-empty data array takes precedence over the stream; an empty or null array falls
+		/// through to the stream. The disposition is always form-data.
+		/// </summary>
+		public FormDataPart (string name, string filename, MessageStream stream, byte[] data) {
+			// Set the filename, or None
+			if (filename.Length > 0) {
+			this.SetName(filename);
+			}
+			
+			// Set the name
+			if (name.Length > 0){
+			oE(name);
+			}
+			// Set the contents of the attachment
+			if (data != null && data.Length > 0) {
+			SetContent(data);
+			} else if (stream != null) {
+			SetContentType(stream);
+			}
+			
+			// Set the content disposition of the attachment
+			this.U("form-data");
+		}
+
+		protected internal override string GetTransferEncoding() {
+			return "";
+		}
+		
+		public string GetHeaders() {
+			return this.Ht();
+		}
+
+		public MessageStream GetContentType() {
+			if (byteContent == null) {
+				return Ha();
+			}
+			{
+				return null;
+			}
+		}
+
+		public void SetName(string arg) {
+			this.z(arg);
+			
+			// Only the final file name from the path is passed to h, while z receives the full
+			// argument.
+			FileHandle f = new FileHandle(arg);
+			h(f.GetName());
+			this.U("form-data");
+		}
+
+		public void SetContentType(MessageStream arg) 
+		{
+			Bg(arg);
+		}
+
+		public void SetContent(byte[] arg)
+		{
+			SetContentRange(arg, 0, arg != null ? arg.Length : 0);
+		}
+
+		public void SetContentRange(byte[] data, int index, int len) 
+		{
+			// Earlier byte content is released first, so a null array or a zero length leaves the
+			// part with no byte content.
+			ReleaseStream();
+			
+			if (data != null && len > 0) {
+				byteContent = new ByteStreamContent(data, index, len);
+				Bg(byteContent);
+			}
+		}
+		#endregion
+
+		#region PROTECTED
+
+		
+		private void ReleaseStream() {
+			if (byteContent != null) {
+				try {
+					byteContent.ou();
+				} catch (System.Exception) {
+				}
+				byteContent = null;
+			}	
+			
+		}
+		
+		public string GetContentId() {
+			return contentId;
+		}
+		
+		public void SetContentId(string arg) {
+			if (arg == null) {
+				contentId = "";
+			}
+			else contentId = arg;		
+		}
+		
+		#endregion
+
+		public override object Clone() {
+			// A shallow copy shares byteContent with the original.
+			return MemberwiseClone();
+		}
+
+	}
+
+	/// <summary>
+	///  Proxy (and/or Firewall) settings.
+	/// </summary>
+	internal sealed class FirewallSettings : SettingsBase {
+		private bool connected = false;
+		private string authorization = "";
+		private string host = "";
+		private string password = "";
+		private int port = 0;
+		private int firewallType = 0;
+		private string user = "";
+		private bool autoDetect = false;
+		private string proxyAgent = "";
+		private string domain = "";
+
+		public FirewallSettings() {
+		}
+		public string GetAuthorization() {
+			return authorization;
+		}
+		public string GetHost() {
+			return host;
+		}
+		public string GetPassword() {
+			return password;
+		}
+		public int GetPort() {
+			return port;
+		}
+		public int GetFirewallType() {
+			return firewallType;
+		}
+		public string GetUser() {
+			return user;
+		}
+		public bool IsConnected() {
+			return connected;
+		}
+		public bool GetAutoDetect() {
+			return this.autoDetect;
+		}
+		public string GetProxyAgent() {
+			return this.proxyAgent;
+		}
+		public string GetDomain() {
+			return domain;
+		}
+		public void SetAuthorization(string newvalue) {
+			if (connected) 
+			throw new EngineException(211, "Cannot change Firewall Authorization while connected.");
+			authorization = newvalue == null ? "" : newvalue;
+		}
+
+		public void SetHost(string newvalue) {
+			if (connected) 
+			throw new EngineException(211, "Cannot change Firewall Host while connected.");
+			host = newvalue == null ? "" : newvalue;
+		}
+
+		public void SetPassword(string newvalue) {
+			if (connected) 
+			throw new EngineException(211, "Cannot change Firewall Password while connected.");
+			password = newvalue == null ? "" : newvalue;
+			UpdateAuthorization();
+		}
+
+		public void SetPort(int newvalue) {
+			if (connected) 
+			throw new EngineException(211, "Cannot change Firewall Port while connected.");
+			port = newvalue;
+		}
+
+		public void SetFirewallType(int newvalue) {
+			if (connected) 
+			throw new EngineException(211, "Cannot change Firewall Type while connected.");
+			firewallType = newvalue;
+			if (port == 0) {
+				// The default port is filled only while port is still zero. Type 1 gets 80 and any
+				// other type gets 1080. Changing the type later does not replace an earlier
+				// default, so set the port explicitly if it must follow the type.
+				port = newvalue == 1 ? 80 : 1080;
+			}
+		}
+
+		public void SetUser(string newvalue) {
+			if (connected) 
+			throw new EngineException(211, "Cannot change Firewall User while connected.");
+			user = newvalue == null ? "" : newvalue;
+			UpdateAuthorization();
+		}
+
+		public void SetAutoDetect(bool newvalue) {
+			if (connected) 
+			throw new EngineException(211, "Cannot change Firewall AutoDetect while connected.");
+			this.autoDetect = newvalue;
+		}
+
+		public void SetDomain(string newvalue) {
+			// Unlike the other setters, this one neither checks the connected state nor maps null
+			// to an empty string.
+			domain = newvalue;
+		}
+		
+		private void UpdateAuthorization() 
+		{
+			if (user.Length == 0 && password.Length == 0) 
+			{
+			authorization = "";
+			} else 
+			{
+			Base64Encoder br = new Base64Encoder(null,new object());
+			br.ajr = 1;
+			// The value encoded is "user:password" joined by a single colon, e.g. user "a" and
+			// password "b" encode the three bytes "a:b".
+			br.y(BufferUtil.eA(user + ":" + password));
+			try 
+			{
+			// A failure in this step is swallowed, and whatever br.S() then returns becomes the
+			// authorization value.
+			br.uk(2);
+			} catch (EngineException) 
+			{
+			}
+			authorization = BufferUtil.eI(br.S());
+			}
+		}
+		
+		public void SetConnected(bool c) 
+		{
+			connected = c;
+		}		
+	}
+
+	internal sealed class NamedFormField : MimeEntity {
+
+		private string fieldValue;
+		internal static char[] TrimCharacters;
+		#region PUBLIC
+
+		/**
+		 * Default constructor
+		 */
+		public NamedFormField() : this("", "") {
+		}
+		private bool quoted = false;
+		
+		public NamedFormField (string name, string value) {
+			oE(name);
+			SetFieldValue(value);
+			this.U("form-data");
+		}
+
+		protected internal override string GetTransferEncoding() {
+			return "";
+		}
+
+		/// <summary>
+		///  Read. The value of this attachment.
+		/// </summary>
+		public string GetFieldValue() {
+			return fieldValue;
+		}
+
+		/// <summary>
+		///  Write. The value of this attachment.
+		/// </summary>
+		public void SetFieldValue(string newvalue) {
+			fieldValue = newvalue;
+		}
+
+
+		public string GetContentName() {
+			return e();
+		} 
+
+		public void SetFileName(string b) {
+			this.quoted = BufferUtil.eK(b);
+			base.e(b);
+			// Setting a file name clears W each time.
+			W.Clear();
+		}
+		
+		public bool IsQuoted() {
+			return this.quoted;
+		}
+		
+		#endregion 
+
+		public override object Clone() {
+			return MemberwiseClone();
+		}
+	}
+}

@@ -1,0 +1,936 @@
+using System;
+
+namespace Xmpp {
+  internal sealed class SoapClient : WebDavBase {
+    private int _CurrentOperation = 0;
+    private int _MethodStyle = 2;
+    private string _EncodingStyleNamespace = "http://schemas.xmlsoap.org/soap/encoding/";
+    private string _SOAPHeader = "";
+    private string _MethodName = "";
+    private string _MethodNamespace = "";
+    private string _MethodURI = "";
+    private int _SOAPVersion = 0;
+    private ObjectList _SOAPParams = new ObjectList();
+    private string _MethodNamespacePrefix = "m";
+    private string _EncodingStyleNamespacePrefix = "encodingStyle";
+    private string _MethodAttributes = "";
+    private XmlDoc sender = null;
+    private IHttpDownloadEvents asyncobj = null;
+    protected internal bool AutoReadResponse = true;
+
+    // Config Constructor
+    public SoapClient(object asyncobj, object callbackobj) : base(asyncobj, callbackobj) {
+      if(asyncobj is IHttpDownloadEvents) {
+        this.asyncobj = (IHttpDownloadEvents)asyncobj;
+      }
+      KC(0);
+      this.sender = new XmlDoc(null, callbackobj);
+
+      try {
+        this.sender.uo(true);
+        this.sender.uM(true);
+        SetParamCount(0);
+      } catch(EngineException) {}
+      M(false);
+    }
+
+    public override void CloseTransport(bool disposing) {
+      if (this.sender != null) this.sender.Dispose();
+      base.CloseTransport(disposing);
+    }
+
+    public string GetResponseString() {
+      return BufferUtil.eM(Fa());
+    }
+
+    protected internal override string GetOption(ClientOptions c) {
+      if(c.Q("IgnoreBadAttributePrefixes") || c.Q("IgnoreBadElementPrefixes") || c.Q("CacheContent") || c.Q("PreserveWhitespace")) {
+        return this.sender.c(c);
+      }
+
+      if(c.Q("MethodNamespacePrefix")) {
+        if(c.R())
+          return _MethodNamespacePrefix;
+        _MethodNamespacePrefix = c.w();
+      } else if(c.Q("EncodingStyleNamespacePrefix")) {
+        if(c.R()) {
+          return _EncodingStyleNamespacePrefix;
+        }
+        _EncodingStyleNamespacePrefix = c.w();
+      } else if(c.Q("XSubTree") && c.R()) {
+        return GetEnvelopeNamespacePrefix();
+      } else if(c.Q("RequestPacket") && c.R()) {
+        return GetResponseString();
+      } else if(c.Q("MethodAttributes")) {
+        if(c.R()) {
+          return _MethodAttributes;
+        }
+        _MethodAttributes = c.w();
+      } else if(c.Q("ParseResponse")) {
+        if(c.R()) {
+          return "" + AutoReadResponse;
+        }
+        AutoReadResponse = c.p();
+      } else {
+        return base.GetOption(c);
+      }
+      return "";
+    }
+
+    public void BuildRequest() {
+      RunOperation(3);
+    }
+
+    public void ParseResponse() {
+      RunOperation(5);
+    }
+
+    public void ResetOperation() {
+      RunOperation(0);
+    }
+
+    public void AbortRequest() {
+      RunOperation(2);
+    }
+
+    public void ReceiveResponse() {
+      RunOperation(4);
+    }
+
+    public void SendRequest() {
+      RunOperation(1);
+    }
+
+    public string GetParameterValue(string name) {
+      for (int i = 0; i < _SOAPParams.Size(); i++) {
+        SoapParameter param = (SoapParameter) _SOAPParams.GetItem(i);
+        if (param.GetName().Equals(name)) return param.GetValue();
+      }
+      throw new EngineException(174, "The requested parameter was not found.");
+    }
+
+    public void AddHeader(string aName, string idref) {
+      sender.OX().Add(new NamespaceBinding(idref, aName));
+    }
+
+    public void AddParameter(string aName, string aValue) {
+      _SOAPParams.Add(new SoapParameter( aName, aValue ) );
+    }
+
+    public string GetSoapAction() {
+      return _MethodURI;
+    }
+
+    public void SetSoapAction(string methodURI) { _MethodURI = (object) methodURI != null ? methodURI : ""; }
+
+    public string GetMethodName() {
+      return _MethodName;
+    }
+
+    public void SetMethodName(string aMethodName) {
+      _MethodName = (object)aMethodName != null ? aMethodName : "";
+      if ( !(_MethodNamespace.Length <= 0 && _MethodName.Length <= 0) ) {
+        _MethodURI = _MethodNamespace + "#" + _MethodName;
+      }
+    }
+
+    public string GetMethodNamespace() {
+      return _MethodNamespace;
+    }
+
+    public void SetMethodNamespace(string methodNamespace) {
+      _MethodNamespace = (object)methodNamespace != null ? methodNamespace : "";
+      if ( !(_MethodNamespace.Length <= 0 && _MethodName.Length <= 0) ) {
+        _MethodURI = _MethodNamespace + "#" + _MethodName;
+      }
+    }
+
+    public int GetSoapVersion() {
+      return _SOAPVersion;
+    }
+
+    public string GetEnvelopeNamespacePrefix() {
+      return sender.ON();
+    }
+
+    public ObjectList GetHeaders() {
+      return sender.OX();
+    }
+
+    public ObjectList GetParameters() {
+      return _SOAPParams;
+    }
+
+    private void SetParamCount(int count) {
+      if (count < 0) {
+        throw new EngineException(202, "SOAPParamCount must be greater than or equal to 0.");
+      }
+      _SOAPParams.SetLength(count);
+    }
+
+    public string GetOptionValue(string prefix) {
+      return sender.N(prefix);
+    }
+
+    public bool HasOption(string prefix) {
+      return sender.uu(prefix);
+    }
+
+    public string GetFirstParameterValue() {
+      if (_SOAPParams.Size() == 0) return "";
+      SoapParameter param = (SoapParameter) _SOAPParams.GetItem(0);
+      return param != null ? param.GetValue() : "";
+    }
+
+    public string GetEncodingStyleUri() {
+      return _EncodingStyleNamespace;
+    }
+
+    public void SetEncodingStyleUri(string aEncodingStyleNamespace) {
+      _EncodingStyleNamespace = (object)aEncodingStyleNamespace != null ? aEncodingStyleNamespace : "";
+    }
+
+    public string GetHeaderXml() {
+      return _SOAPHeader;
+    }
+
+    public void SetHeaderXml(string aSOAPHeader) {
+      _SOAPHeader = (object)aSOAPHeader != null ? aSOAPHeader : "";
+    }
+
+    public string GetResponseBodyText() {
+      byte[] content = aO();
+      return BufferUtil.eM(content.Length != 0 ? content : Fa());
+    }
+
+    public void SetRequestText(string responsePacket) {
+      yW((object)responsePacket != null ? BufferUtil.er(responsePacket) : IEngineAccess.X);
+    }
+
+    public int GetOutputMode() {
+      return _MethodStyle;
+    }
+
+    public void SetOutputMode(int sOAPMethodStyle) { _MethodStyle = sOAPMethodStyle; }
+
+    public ObjectList GetEnvelopeElements() {
+      return sender.Q();
+    }
+
+    public int GetEnvelopeElementCount() {
+      return sender.b().Size();
+    }
+
+    public string GetResultElementName() {
+      return sender.OJ();
+    }
+
+    public string GetResultNamespace() {
+      return sender.Oc();
+    }
+
+    public string GetResultEncodingStyle() {
+      return sender.Or();
+    }
+
+    public string GetResultType() {
+      return sender.Ov();
+    }
+
+    public void SelectEnvelopeNode(string aXSubTree) {
+      sender.uA(aXSubTree);
+    }
+
+    public string GetResultPrefix() {
+      return sender.Od();
+    }
+
+    public string GetResponseContent() {
+      string result = "";
+      switch (_MethodStyle) {
+      case 0 /* SOAPMethodStyles.RPCEncoded */:
+        result = EscapeXml(sender.OT(), false);
+        break;
+      case 1 /* SOAPMethodStyles.RPCLiteral */:
+        result = sender.OT();
+        break;
+      case 2 /* SOAPMethodStyles.DocLiteral */:
+        result = BuildResultXml();
+        break;
+      }
+      return result;
+    }
+
+    public string BuildResultXml() {
+      if (sender.OT().Length > 0) {
+        return 
+          "<" 
+          + sender.OJ()
+          + ">"
+          + sender.OT()
+          + "</"
+          + sender.OJ()
+          + ">";
+      } else {
+        return "<" + sender.OJ() + "/>";
+      }
+    }
+
+    public string GetEnvelopeNamespace() {
+      switch (GetSoapVersion()) {
+      case 1:
+        return "http://www.w3.org/2003/05/soap-envelope";
+      default:
+        return "http://schemas.xmlsoap.org/soap/envelope/";
+      }
+    }
+
+    public string GetContentType() {
+      switch (GetSoapVersion()) {
+      case 1:
+        return "application/soap+xml; action=\"" + _MethodURI + "\";charset=UTF-8";
+      default:
+        return "text/xml;charset=UTF-8";
+      }
+    }
+
+    public void RunOperation(int soapRPCMethod) {
+      ExecuteOperation(soapRPCMethod);
+    }
+
+    private static string EscapeXml(string s, bool displayQuotes) {
+      TextBuilder sb = new TextBuilder();
+      for (int i = 0; i < s.Length; i++) {
+        char c = s[i];
+        switch (c) {
+          case '&':
+            sb.Kr("&amp;");
+            break;
+          case '<':
+            sb.Kr("&lt;");
+            break;
+          case '>':
+            sb.Kr("&gt;");
+            break;
+          case '"':
+            if (displayQuotes) {
+              sb.Kr("&quot;");
+            } else {
+              sb.Kr(c);
+            }
+            break;
+          case '\t':
+          case '\n':
+          case '\r':
+          case ' ':
+            sb.Kr(c);
+            break;
+          default:
+            sb.Kr(c);
+            break;
+        }
+      }
+      return sb.h();
+    }
+
+    private void ExecuteOperation(int soapRPCMethod) {
+      if (soapRPCMethod == 0) {
+        E();
+        return;
+      }
+      lock(fc) {
+        if(this._CurrentOperation != 0) {
+          throw new EngineException(168, "Busy performing current operation.");
+        }
+
+      x();
+      this._CurrentOperation = soapRPCMethod;
+      }
+
+      try {
+        switch (soapRPCMethod) {
+          case 1: /* RPC */
+            BuildSoapEnvelope();
+            try {
+              yS(2 /* SOAP Namespace */);
+            } catch(EngineException e) {
+              if (e.e() == 151 /* Input Data Error */) {
+                if (FV().IndexOf("xml") >= 0) {
+                  yW(aO());
+                  ParseResponseParameters();
+                }
+              }
+              throw e;
+            }
+
+            if (AutoReadResponse) {
+              ParseResponseParameters();
+            }
+            break;
+          case 2: /* Marshal */
+            yW(IEngineAccess.X);
+            sender.GL();
+            SetParamCount(0);
+            yS(4 /* Marshal Namespace */);
+            break;
+          case 3: /* Send */
+            BuildSoapEnvelope();
+            break;
+          case 4: /* Handle Response */
+            try {
+              yS(2  /* SOAP Namespace */);
+            } catch(EngineException e) {
+              if (e.e() == 151 /* Input Data Error */) {
+                if (FV().IndexOf("xml") >= 0) {
+                  yW(aO());
+                  ParseResponseParameters();
+                }
+              }
+              throw e;
+            }
+            yW(IEngineAccess.X);
+            break;
+          case 5: /* SOAP Fault */
+            ParseResponseParameters();
+            break;
+        }
+      } catch (EngineException e) {
+        yW(IEngineAccess.X);
+        d(e);
+      } finally {
+        lock(fc) {
+          this._CurrentOperation = 0;
+          if(((IEngineAccess)this).o != null) {
+            if(((IEngineAccess)this).o.e() == 201) {
+              NQ();
+            }
+            ((IEngineAccess)this).A();
+          }
+        }
+      }
+    }
+
+    protected internal override void WriteSoapActionHeader(TextBuilder aSB) {
+      /* Set SOAPAction header if SOAP 1.1 is in use */
+      if (GetSoapVersion() == 0 /* SOAPVersions.SOAP1_1 */) {
+        aSB.Kr("SOAPAction: " + _MethodURI + "\r\n");
+      }
+    }
+
+    private string FindEnvelopePrefix() {
+      string envelopeNamespace = GetEnvelopeNamespace();
+      for (int i = 0; i < GetHeaders().Size(); i++) {
+        NamespaceBinding ns = (NamespaceBinding) GetHeaders().ItemAt(i);
+        if (BufferUtil.FQ(envelopeNamespace, ns.GetUri())) {
+          return ns.GetPrefix();
+        }
+      }
+      return "SOAP-ENV";
+    }
+
+    protected internal void BuildSoapEnvelope() {
+      if (_MethodName.Length == 0) {
+        throw new EngineException(171 /* No Method Name */, "No method name. Please specify a valid MethodName.");
+      }
+      if (_MethodNamespace.Length == 0) {
+        throw new EngineException(172 /* No Method Namespace URI */, "No method URI. Please specify a valid MethodURI.");
+      }
+
+      /* Set the HTTP content-type header */
+      if (BufferUtil.eK(FO())) yN(GetContentType());
+
+      string prefix = FindEnvelopePrefix();
+      string eNamespace = GetEnvelopeNamespace();
+      ByteBuffer sbSOAPPacket = new ByteBuffer();
+
+      sbSOAPPacket.p("UTF-8");
+      sbSOAPPacket.I("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+      sbSOAPPacket.I("<" + prefix + ":Envelope xmlns:" + prefix + "=\"" + eNamespace + "\"");
+      if ( !(_EncodingStyleNamespace.Length <= 0) ) {
+        sbSOAPPacket.I(" " + prefix + ":" + _EncodingStyleNamespacePrefix + "=\"" + _EncodingStyleNamespace + "\"");
+      }
+
+      for (int i = 0; i < sender.OO(); i++) {
+        NamespaceBinding ns = sender.uQ(i);
+        if (!ns.MatchesUri(eNamespace)) {
+          sbSOAPPacket.I(" xmlns:" + ns.GetPrefix() + "=\"" + ns.GetUri() + "\"");
+        }
+      }
+      sbSOAPPacket.I(">");
+
+      if ( !(_SOAPHeader.Length <= 0) ) {
+        sbSOAPPacket.I("<" + prefix + ":Header>" + _SOAPHeader + "</" + prefix + ":Header>");
+      }
+      sbSOAPPacket.I("<" + prefix + ":Body><");
+      if (_MethodNamespacePrefix.Length > 0) {
+        sbSOAPPacket.I(_MethodNamespacePrefix + ":");
+      }
+      sbSOAPPacket.I(_MethodName);
+      
+      if ( !(_MethodNamespace.Length <= 0) ) {
+        sbSOAPPacket.I("");
+        if (_MethodNamespacePrefix.Length > 0) {
+          sbSOAPPacket.I(":" + _MethodNamespacePrefix);
+        }
+        sbSOAPPacket.I("=\"" + _MethodNamespace + "\"");
+      }
+
+      if (!(_MethodAttributes == null) && _MethodAttributes.Length > 0) {
+        if (!_MethodAttributes.StartsWith(" ")) {
+          sbSOAPPacket.I(" ");
+        }
+        sbSOAPPacket.I(_MethodAttributes);
+      }
+
+      sbSOAPPacket.I(">");
+      for (int i = 0; i < _SOAPParams.Size(); i++) {
+        SoapParameter parameter = (SoapParameter) _SOAPParams.GetItem(i);
+        
+        if (parameter == null) {
+          continue;
+        }
+      
+        string name = parameter.GetName();
+        if (name == null) {
+          name = "";
+        }
+        
+        string dataType = parameter.GetTypeName();
+        if (dataType == null) {
+          dataType = "";
+        } else if(dataType.Length > 0) {
+          if (_MethodStyle == 1 /* SOAPMethodStyles.RPCLiteral */) {
+            dataType = EscapeXml(dataType, true);
+          }
+          dataType = " " + dataType;
+        }
+
+        sbSOAPPacket.I("<" + name + dataType + ">");
+        int size = parameter.GetValueLength();
+        if (size == 0) {
+          sbSOAPPacket.I("");
+        } else if (_MethodStyle == 0 /* SOAPMethodStyles.RPCEncoded */) {
+          string str = parameter.GetValue();
+          str = EscapeXml(str, false);
+          sbSOAPPacket.I(str);
+        } else {
+          int pos = 0, remaining = size;
+          while (remaining > 0) {
+            int fragment = remaining > 65536 ? 65536 : remaining;
+            sbSOAPPacket.f(parameter.GetValueChunk(pos, fragment));
+            remaining -= fragment;
+            pos += fragment;
+          }
+        }
+        sbSOAPPacket.I("</" + name + ">");
+      }
+
+      if (_MethodNamespacePrefix.Length > 0) {
+        sbSOAPPacket.I("</" + _MethodNamespacePrefix + ":");
+      }
+      else {
+        sbSOAPPacket.I("</");
+      }
+
+      sbSOAPPacket.I(_MethodName + "></" + prefix + ":Body>");
+      sbSOAPPacket.I("</" + prefix + ":Envelope>");
+      yW(sbSOAPPacket.y());
+    }
+
+    protected internal void StoreResponseBody() {
+      sender.g(GetResponseBodyText(), false);
+    }
+
+    protected internal void ParseResponseParameters() {
+		StoreResponseBody();
+      if(sender.uL("/Envelope/Body/Fault")) {
+        sender.uA("/Envelope/Body/Fault");
+        throw new EngineException(173, "SOAP Fault. See the FaultCode or FaultString property for details.");
+      }
+
+      SetParamCount(0);
+      sender.uA("/Envelope/Body/[1]");
+      int nodeCount = sender.b().Size();
+      for (int i = 1; i <= nodeCount; i++) {
+        sender.uA("/Envelope/Body/[1]/[" + i + "]");
+        TextBuilder attributeText = new TextBuilder();
+      
+        bool first = true;
+        for (int j = 0; j < sender.D.Size(); j++) {
+          NamedXmlAttribute ns = (NamedXmlAttribute) sender.D.GetItem(j);
+          if (!first) attributeText.Kr(' ');
+          attributeText.Kr(ns.GetName()).Kr("=\"").Kr(ns.GetValue()).Kr("\"");
+          first = false;
+        }
+
+        _SOAPParams.Add(new SoapParameter(sender.OJ(), sender.OT(), attributeText.h()));
+      }
+    }
+
+    public string GetFaultCode() {
+      string result = "";
+      switch(GetSoapVersion()) {
+        case 1:
+          /* Faultcode is actually faultcode -> faultvalue */
+          if(sender.uL("/Envelope/Body/Fault/Code/Value")) {
+            sender.uA("/Envelope/Body/Fault/Code/Value");
+            result = sender.OT();
+            if(sender.uL("../Subcode/Value")) {
+              sender.uA("../Subcode/Value");
+              result += " " + sender.OT();
+            }
+          }
+        break;
+        default:
+          if(sender.uL("/Envelope/Body/Fault/faultcode")) {
+            sender.uA("/Envelope/Body/Fault/faultcode");
+            result = sender.OT();
+          }
+        break;
+      }
+      return result;
+    }
+
+    public string GetFaultString() {
+      switch(GetSoapVersion()) {
+        case 1:
+          if(sender.uL("/Envelope/Body/Fault/Reason/Text")) {
+            sender.uA("/Envelope/Body/Fault/Reason/Text");
+            return sender.OT();
+          }
+        break;
+        default:
+          if(sender.uL("/Fault/Text")) {
+            sender.uA("/Fault/Text");
+            return sender.OT();
+          }
+        break;
+      }
+      return "";
+    }
+
+    public string GetFaultActor() {
+      switch(GetSoapVersion()) {
+        case 1:
+          if(sender.uL("/Envelope/Body/Fault/Role")) {
+            sender.uA("/Envelope/Body/Fault/Role");
+            return sender.OT();
+          }
+        break;
+        default:
+          if(sender.uL("/Envelope/Body/Fault/faultactor")) {
+            sender.uA("/Envelope/Body/Fault/faultactor");
+            return sender.OT();
+          }
+        break;
+      }
+      return "";
+    }
+
+    public override void OnConnected(int iConnectionId, string sDescription) {
+      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireConnected(iConnectionId, sDescription);
+    }
+
+    public override void OnConnectionStatus(string sLocalHost, int iLocalPort, string sRemoteHost, string sRemoteHostIP) {
+      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireConnectionStatus(sLocalHost, iLocalPort, sRemoteHost);
+    }
+
+    
+    public override void OnRedirect(string location, bool[] accept) {
+      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireRedirect(location, accept);
+    }
+
+    public override void OnDisconnected(int iConnectionId, string sDescription) {
+      base.OnDisconnected(iConnectionId, sDescription);
+      if (asyncobj != null) {
+        ((IHttpDownloadEvents)asyncobj).FireDisconnected(iConnectionId, sDescription);
+      }
+    }
+
+    public override void OnHeader(string field, string value) {
+      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireHeader(field, value);
+    }
+
+    public override void OnSetCookie(string cookie, string value, string name, string domain, string expires, bool secure) {
+      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireSetCookie(cookie, value, name, domain, expires, secure);
+    }
+
+    public override void OnStartTransfer(int direction) {
+      if (direction == 1) {
+        if(asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireStartTransfer(direction);
+      }
+    }
+
+    public override void OnTransfer(int direction, long progress, byte[] bytes) {
+      if (direction == 1) {
+        if(asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireTransfer(direction, progress, je[direction].M(progress));
+      }
+    }
+
+    public override void OnEndTransfer(int direction) {
+      if (direction == 1) {
+        if(asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireEndTransfer(direction);
+      }
+    }
+
+    public override void FireError(int errorCode, string description) {
+      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireError(errorCode, description);
+    }
+  }
+
+  internal sealed class SoapParameter : SettingsBase {
+    
+    private string _Name;
+    private string _DataType;
+
+    // Constructors
+    public SoapParameter() : this("", "", "") {}
+
+    public SoapParameter(string aName, string aValue) : this(aName, aValue, "") {}
+
+    private ByteBuffer _Data = new ByteBuffer();
+
+    public SoapParameter(string aName, string aValue, string aXmlAttributes) {
+      _Name = aName;
+      _Data.p( "UTF-8" );
+      _Data.U( aValue );
+      _DataType = aXmlAttributes;
+    }
+
+    // Instance Methods
+    public string GetName() {
+      return _Name;
+    }
+
+    public string GetValue() {
+      return _Data.I();
+    }
+
+    public byte[] GetValueChunk(int position, int size) {
+      return _Data.w( position, position + size );
+    }
+
+    public int GetValueLength() {
+      return _Data.R();
+    }
+
+    public string GetTypeName() {
+      return _DataType;
+    }
+
+    public void SetName(string aName) {
+      _Name = aName;
+    }
+
+    public void SetValue(string aValue) {
+      _Data.U( aValue );
+    }
+
+    public void SetTypeName(string aDataType) {
+      _DataType = aDataType;
+    }
+
+    public override object Clone() {
+      return MemberwiseClone();
+    }
+  }
+
+  internal sealed class ObjectStack {
+
+    public void Push(object item) {
+      _Items.Add(item);
+    }
+
+    public object Pop() {
+      if(IsEmpty()) {
+        throw new EngineException(3501, "Stack is empty.");
+      }
+
+      object result = _Items.ItemAt(GetCount() - 1);
+      _Items.RemoveAtIndex(GetCount() - 1);
+      return result;
+    }
+
+    public object Peek() {
+      if(IsEmpty()) {
+        throw new EngineException(3501, "Stack is empty.");
+      }
+      return _Items.ItemAt(GetCount() - 1);
+    }
+
+    public int GetCount() {
+      return _Items.Size();
+    }
+
+    public bool IsEmpty() {
+      return GetCount() == 0;
+    }
+
+    public void Clear() {
+      _Items.Clear();
+    }
+
+    public object PeekAt(int offset) {
+      return _Items.ItemAt(GetCount() - offset - 1);
+    }
+
+    private ObjectList _Items = new ObjectList();
+  }
+
+  internal sealed class SyslogClient : DnsClientBase {
+    private static PatternMatcher _ParsePacket;
+    private static string[] _FacilityNames;
+    private static string[] _SeverityNames;
+
+    // Config options
+    private bool _UseHostname = true;
+    private bool _UseLocalTime = false;
+
+    static SyslogClient() {
+      _ParsePacket = new PatternMatcher("<(\\d{1,3})>((?:Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec) ([ \\d]?\\d)( \\d{4})? \\d{2}:\\d{2}:\\d{2}(:\\d{2,3})?) ([^ ]+) (.*)", 5);
+      _FacilityNames = new string[] {"Kernel", "User-level", "Mail System", "System Daemons", "Security/authorization", "Internal", "Line Printer Subsystem", "Network News Subsystem", "UUCP Subsystem", "Clock Daemon", "Security/Authorization", "FTP", "NTP Subsystem", "Log Audit", "Log Alert", "Clock Daemon", "Local Use 0", "Local Use 1", "Local Use 2", "Local Use 3", "Local Use 4", "Local Use 5", "Local Use 6", "Local Use 7"};
+      _SeverityNames = new string[] {"Emergency: System Is Unusable", "Alert: Action Must Be Taken Immediately", "Critical Condition", "Error Condition", "Warning Condition", "Notice: Normal But Significant Condition", "Informational Message", "Debug-level Messages"};
+    }
+    private IPacketEvents asyncobj = null;
+
+    // Config Constructor
+    public SyslogClient(object asyncobj, object callbackobj) : base(asyncobj, callbackobj) {
+      if(asyncobj is IPacketEvents) {
+        this.asyncobj = (IPacketEvents)asyncobj;
+      }
+
+      try {
+        W(0);
+        ef(514);
+        eC(514);
+        eb("255.255.255.255");
+      } catch(EngineException) {}
+    }
+
+    protected internal override string GetOption(ClientOptions c) {
+      if(c.Q("UseHostname")) {
+        if(c.R()) {
+          return "" + _UseHostname;
+        }
+        _UseHostname = c.p();
+      } else if(c.Q("UseLocalTime")) {
+        if(c.R()) {
+          return "" + _UseLocalTime;
+        }
+        _UseLocalTime = c.p();
+      } else {
+        return base.GetOption(c);
+      }
+      return "";
+    }
+
+    public void SendMessage(int facility, int severity, string message) {
+      byte priorityValue = (byte)((facility << 3) & 0xF8 | (severity & 0x07));
+      
+      TextCodec curtime = new TextCodec();
+      string format = "";
+      if(curtime.x() >= 10) { format = "MMM dd HH:mm:ss"; } else { format = "MMM  d HH:mm:ss"; }
+      
+	  string timestamp = "";
+      if(_UseLocalTime) {
+        timestamp = curtime.Q(format); 
+      } else { 
+		timestamp = curtime.k(format); 
+      }
+      
+      string hostname = "";
+      try {
+        if(_UseHostname) {
+          hostname = SyncHelper.S(); 
+        } else {
+          hostname = SyncHelper.k();
+        }
+      } catch(Exception) {
+        hostname = "";
+      }
+
+      string packet = "<" + priorityValue + ">" + timestamp + " " + hostname + " " + message;
+      
+      lock(fc) {
+        if(!b()) {
+          C(true);
+        }
+        O(BufferUtil.FO(packet, CharsetInfo.N()));
+      }
+	}
+
+    public override void ReceivePacket(byte[] data, string remote, int remotePort) {
+      PatternMatch packet = _ParsePacket.R(BufferUtil.Fa(data, CharsetInfo.C()));
+      if(packet.A()) {
+        int value = int.Parse(packet.w(1));
+        int facilityIndex = (value >> 3) & 0x1F;
+        int severityIndex = value & 0x07;
+        string timestamp = packet.w(2);
+        bool isLocalTime = (packet.w(3).Length > 0) && packet.O(4) && packet.O(5);
+        string hostname = packet.w(6);
+        string message = packet.w(7);
+        
+        RaisePacketIn(facilityIndex, severityIndex, timestamp, hostname, message, isLocalTime, data, remote, remotePort);
+      } else {
+        RaisePacketIn(0, 0, "", "", "", false, data, remote, remotePort);
+      }
+    }
+
+    public void RaisePacketIn(int facilityIndex, int severityIndex, string timestamp, string hostname, string message, bool isLocalTime, byte[] packet, string remote, int remotePort) {
+      if(asyncobj != null) {
+        string facility = "<unknown facility>";
+        if(facilityIndex > -1 && facilityIndex < _FacilityNames.Length) {
+          facility = _FacilityNames[facilityIndex];
+        }
+
+        string severity = "<unknown severity>";
+        if(severityIndex > -1 && severityIndex < _SeverityNames.Length) {
+          severity = _SeverityNames[severityIndex];
+        }
+
+        asyncobj.FirePacketIn(facilityIndex, facility, severityIndex, severity, timestamp, hostname, message, isLocalTime, packet, remote, remotePort);
+      }
+    }
+  }
+
+  internal sealed class QualifiedName {
+
+    public string Namespace;
+    public string Name;
+    public string Prefix;
+    public bool IsRequired;
+    // Constructors
+    public QualifiedName() : this("", "", "") {}
+
+    public QualifiedName(string aNamespace, string aName, string aURI) {
+      Name = aName;
+      Prefix = aURI;
+      Namespace = aNamespace;
+    }
+
+    // Instance Methods
+    public string GetQualifiedName() {
+      if (Namespace.Length > 0) {
+        return Namespace + ":" + Name;
+      }
+      return Name;
+    }
+
+    public ObjectList Attributes = new ObjectList();
+    public NamespaceBinding AddAttribute(string Namespace, string URI) {
+      NamespaceBinding ns = new NamespaceBinding( URI, Namespace );
+      Attributes.Add(ns);
+      return ns;
+    }
+
+    public NamespaceBinding FindAttribute(String URI) {
+      for (int i = Attributes.Size() - 1; i >= 0; i--) {
+        NamespaceBinding ns = (NamespaceBinding)Attributes.ItemAt(i);
+        if (ns.GetPrefix().Equals(URI)) {
+          return ns;
+        }
+      }
+      return null;
+    }
+  }
+}

@@ -1,0 +1,76 @@
+namespace Xmpp
+{
+	using System;
+	
+	internal abstract class SchemaNamedElement : SettingsBase
+	{
+	  public SchemaNamedElement()
+	  {
+	  }
+	  /// <summary>
+	  /// Reads Name and optional Documentation Summary and LongDescription, then moves the reader
+	  /// back to the element so derived constructors start from the same node.
+	  /// </summary>
+	  public SchemaNamedElement(string aNamespace, XmlDoc aDoc)
+	  {
+	    namespaceName = aNamespace;
+	    name = aDoc.y("Name");
+		String lPath = aDoc.Ov();
+		if (aDoc.uc(lPath + "/Documentation/Summary"))
+		{
+		  summary = aDoc.OT();
+		}
+		if (aDoc.uc(lPath + "/Documentation/LongDescription"))
+		{
+	      longDescription = aDoc.OT();
+		}
+	    aDoc.uA(lPath);
+	  }
+	
+	  private String namespaceName = "";
+	  public string GetNamespace() 
+	  {
+		return namespaceName;
+	  }
+	
+	  private String name = "";
+	  public string GetName() 
+	  {
+		return name;
+	  }
+	  
+	  private string longDescription = "";
+	  public string GetLongDescription() 
+	  {
+		return longDescription;
+	  }
+	
+	  public void SetLongDescription(string aValue)
+	  {
+		longDescription = aValue;
+	  }
+	  
+	  private string summary = "";
+	  public string GetSummary() 
+	  {
+		return summary;
+	  }
+	
+	  public void SetSummary(string aValue)
+	  {
+		summary = aValue;
+	  }
+	  
+	  internal protected string TrimNamespace(string aValue)
+	  {
+		// Strips "Namespace." from a qualified name, e.g. namespace "NW" turns "NW.Order" into
+		// "Order".
+		if (!DataServiceClient.IsNullOrEmpty(aValue) && aValue.StartsWith(namespaceName)) 
+		{
+		  aValue = BufferUtil.z(aValue, namespaceName.Length + 1);
+		}   
+		  
+		return aValue;
+	  }
+	}
+}

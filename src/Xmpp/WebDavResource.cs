@@ -1,0 +1,1103 @@
+namespace Xmpp {
+    using System;
+    internal class WebDavResource : WebDavBase {
+        private string baseUrl = "";
+
+        private string requestBody = "";
+
+        private string lockToken = "";
+
+        private string lockScope = "";
+
+        private string lockType = "write";
+
+        private string lockOwner = "";
+
+        private string lockTimeout = "";
+
+        public bool suppressBody = false;
+
+        private int depth = 0;
+
+        private int parseMode = 0;
+
+        private DavMultiStatusParser multiStatusParser = null;
+
+        protected internal ObjectList namespaceDeclarations = new ObjectList();
+
+        private ObjectList properties = new ObjectList();
+
+        private ObjectList directoryEntries = new ObjectList();
+
+        private int maxResources = -1;
+
+        private bool overwrite = false;
+
+        protected internal string ifCondition = "";
+
+        private string userName = "";
+
+        private string password = "";
+
+        private IWebDavEvents events = null;
+
+        /// <summary> Constructor. </summary>
+        public WebDavResource(object owner, object context) : base(owner, context)
+        {
+            // Events fire only when the owner implements IWebDavEvents. Otherwise every event
+            // handler below does nothing.
+            if (owner is IWebDavEvents)
+            {
+                events = (IWebDavEvents)owner;
+            }
+            try
+            {
+                // Errors from the initial reset are ignored so that construction still succeeds.
+                ResetState();
+            }
+            catch (EngineException)
+            {
+            }
+            KC(0L);
+            multiStatusParser = new DavMultiStatusParser(this, context);
+        }
+
+        public override void Dispose(bool disposing)
+        {
+            if (multiStatusParser != null)
+            {
+                multiStatusParser.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        public void SetBaseUrl(string value)
+        {
+            baseUrl = BufferUtil.M(value);
+        }
+
+        protected internal void SendText(string text)
+        {
+            KM(text);
+        }
+
+        public string GetBaseUrl()
+        {
+            return baseUrl;
+        }
+
+        public void SetDepth(int value)
+        {
+            depth = value;
+        }
+
+        public int GetDepth()
+        {
+            return depth;
+        }
+
+        private void AppendDepthHeader(TextBuilder builder)
+        {
+            switch (depth)
+            {
+                // Depth values are shifted by one: 0 sends no Depth header, 1 sends "Depth: 0", 2
+                // sends "Depth: 1", 3 sends "Depth: infinity". Any other value also sends no
+                // header.
+                case 1:
+                    builder.Kr("Depth: 0\r\n");
+                    break;
+                case 2:
+                    builder.Kr("Depth: 1\r\n");
+                    break;
+                case 3:
+                    builder.Kr("Depth: infinity\r\n");
+                    break;
+            }
+        }
+
+        public string GetUserName()
+        {
+            return userName;
+        }
+
+        public void SetUserName(string value)
+        {
+            userName = BufferUtil.p(value);
+        }
+
+        public string GetPassword()
+        {
+            return password;
+        }
+
+        public void SetPassword(string value)
+        {
+            password = BufferUtil.p(value);
+        }
+
+        public string GetIfCondition()
+        {
+            return ifCondition;
+        }
+
+        public void SetIfCondition(string value)
+        {
+            lock (fc)
+            {
+                ifCondition = BufferUtil.p(value);
+            }
+        }
+
+        public void ApplyCredentials(MessageStream stream)
+        {
+            base.e(stream);
+            if (stream != null)
+            {
+                // The If condition is cleared whenever a new stream is attached.
+                ifCondition = "";
+            }
+        }
+
+        public void SetCredentials(MessageStream stream)
+        {
+            I(stream);
+            if (ix != null)
+            {
+                ifCondition = "";
+            }
+        }
+
+        /// <summary> Specifies the lock token.  </summary>
+        public void SetLockToken(string value)
+        {
+            lockToken = value != null ? value : "";
+        }
+
+        public string GetLockToken()
+        {
+            return lockToken;
+        }
+
+        /// <summary> Specifies the lock scope for a LockResource operation.  </summary>
+        public void SetLockScope(string value)
+        {
+            lockScope = value != null ? value : "";
+        }
+
+        public string GetLockScope()
+        {
+            return lockScope;
+        }
+
+        /// <summary> Specifies the lock type for a LockResource operation.  </summary>
+        public void SetLockType(string value)
+        {
+            lockType = value != null ? value : "";
+        }
+
+        public string GetLockType()
+        {
+            return lockType;
+        }
+
+        /// <summary> Specifies the lock owner for a LockResource operation.  </summary>
+        public void SetLockOwner(string value)
+        {
+            lockOwner = value != null ? value : "";
+        }
+
+        public string GetLockOwner()
+        {
+            return lockOwner;
+        }
+
+        /// <summary> Specifies the lock timeout for a LockResource operation.  </summary>
+        public void SetTimeout(int seconds)
+        {
+            // Zero clears the timeout so no Timeout header is sent, -1 becomes "Infinite", and any
+            // other value becomes "Second-N"; for example 3600 gives "Second-3600".
+            lockTimeout = seconds == 0 ? "" : seconds == -1 ? "Infinite" : "Second-" + seconds;
+        }
+
+        public int GetTimeoutSeconds()
+        {
+            // This reverses SetTimeout, so "Second-3600" gives 3600 and "Infinite" gives -1. The
+            // match ignores case because the value may come from the server's lock response.
+            // Anything else, including empty, gives 0, and digits too large for an Int64 throw
+            // from Parse.
+            if (lockTimeout.ToLower().StartsWith("second-"))
+            {
+                return (int)Int64.Parse(BufferUtil.z(lockTimeout, "second-".Length));
+            }
+            else
+            {
+                if (lockTimeout.ToLower().Equals("infinite"))
+                {
+                    return -1;
+                }
+            }
+            return 0;
+        }
+
+        public ObjectList GetNamespaces()
+        {
+            return namespaceDeclarations;
+        }
+
+        protected internal virtual void EnsureDavNamespace()
+        {
+            for (int i = 0; i < namespaceDeclarations.Size(); i++)
+            {
+                NamespaceBinding binding = (NamespaceBinding)namespaceDeclarations.ItemAt(i);
+                if ("DAV:".Equals(binding.GetUri()))
+                {
+                    return;
+                }
+            }
+            // When no DAV: binding exists, one is added as a default-namespace declaration, so
+            // every built request body declares DAV:.
+            namespaceDeclarations.Add(new NamespaceBinding("DAV:", "xmlns"));
+        }
+
+        protected internal string BuildNamespaceDeclarations()
+        {
+            TextBuilder builder = new TextBuilder();
+            EnsureDavNamespace();
+            try
+            {
+                for (int i = 0; i < namespaceDeclarations.Size(); i++)
+                {
+                    NamespaceBinding binding = (NamespaceBinding)namespaceDeclarations.GetItem(i);
+                    builder.Kr(" " + binding.ToString());
+                }
+            }
+            catch (EngineException)
+            {
+            }
+            return builder.h();
+        }
+
+        public DavProperty GetProperty(int index)
+        {
+            EnsureProperty(index);
+            return (DavProperty)properties.GetItem(index);
+        }
+
+        internal void EnsureProperty(int index)
+        {
+            if (!(index >= 0 && index < properties.Size()))
+            {
+                throw new EngineException(202, "Invalid DAVPropertyIndex.");
+            }
+            if (properties.GetItem(index) == null)
+            {
+                // A null slot is filled on demand so callers of GetProperty never receive null.
+                properties.SetItem(new XmlQualifiedName(), index);
+            }
+        }
+
+        internal void ClearProperties()
+        {
+            properties.Clear();
+        }
+
+        /// <summary> If this collection is empty, a PROPFIND request will use the
+        ///	"allprop" element, i.e. retrieve all the resource properties. Otherwise a
+        ///	"prop" element is used to retrieve the properties which are specified in
+        ///	this collection.  </summary>
+        public ObjectList GetProperties()
+        {
+            return properties;
+        }
+
+        public int PropertyCount()
+        {
+            return properties.Size();
+        }
+
+        internal void ResizeProperties(int count)
+        {
+            // Shrinking truncates the list. Growing appends fresh DavProperty objects, so every
+            // new index is filled.
+            if (count <= properties.Size())
+            {
+                properties.SetLength(count);
+            }
+            else
+            {
+                for (int i = properties.Size(); i < count; i++)
+                {
+                    properties.AddItem(new DavProperty());
+                }
+            }
+        }
+
+        public ObjectList GetDirectoryEntries()
+        {
+            return directoryEntries;
+        }
+
+        protected internal override string ResolveProperty(ClientOptions option)
+        {
+            // MaxResources limits how many entries are stored in the directory list. -1 stores all
+            // entries and 0 stores none, but the DirList event still fires for each entry.
+            if (option.Q("MaxResources"))
+            {
+                if (!option.R())
+                {
+                    maxResources = option.D();
+                    return "";
+                }
+                else
+                {
+                    return "" + maxResources;
+                }
+            }
+            else
+            {
+                return base.ResolveProperty(option);
+            }
+        }
+
+        public int FindPropertyIndex(string name)
+        {
+            for (int i = 0; i < properties.Size(); i++)
+            {
+                if (BufferUtil.FQ(name, GetProperty(i).GetName()))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        public int FindEmptyPropertyIndex()
+        {
+            for (int i = 0; i < properties.Size(); i++)
+            {
+                if (BufferUtil.FQ("", GetProperty(i).GetName()))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        public void SetProperty(string name, string value)
+        {
+            int index = this.FindPropertyIndex(name);
+            int candidate;
+            if (index == -1)
+            {
+                // FindEmptyPropertyIndex always searches from the start, so the loop counter does
+                // not drive the search. The loop stops when no unnamed slot remains or when the
+                // first unnamed slot has empty content.
+                for (candidate = 0; candidate < properties.Size(); candidate++)
+                {
+                    candidate = FindEmptyPropertyIndex();
+                    if (candidate == -1)
+                    {
+                        break;
+                    }
+                    if (GetProperty(candidate).GetContent().Equals(""))
+                    {
+                        index = candidate;
+                        break;
+                    }
+                }
+            }
+            // If the name was not found and no unnamed, empty slot exists, a new DAV: property is
+            // appended with operation 0, so PatchProperties skips it until an operation is set.
+            if (index == -1)
+            {
+                properties.AddItem(new DavProperty("DAV:", name, 0, "", value, ""));
+            }
+            else
+            {
+                GetProperty(index).SetName(name);
+                GetProperty(index).SetContent(value);
+            }
+        }
+
+        public void AddNamespace(string prefix, string uri)
+        {
+            namespaceDeclarations.Add(new NamespaceBinding(uri, prefix));
+        }
+
+        public string GetPropertyValue(string name)
+        {
+            for (int i = 0; i < properties.Size(); i++)
+            {
+                if (GetProperty(i).GetName().Equals(name))
+                {
+                    return GetProperty(i).GetContent();
+                }
+            }
+            throw new EngineException(472, "No such property: " + name + ".");
+        }
+
+        public void ResetState()
+        {
+            ResetAllFields();
+        }
+
+        protected internal void ResetAllFields()
+        {
+            base.l();
+            lockTimeout = "";
+            lockOwner = "";
+            lockType = "";
+            lockScope = "";
+            lockToken = "";
+            requestBody = "";
+            baseUrl = "";
+            ifCondition = "";
+            depth = 0;
+            overwrite = false;
+            properties.Clear();
+            namespaceDeclarations.Clear();
+        }
+
+        /// <summary> Initiates a LOCK operation. LockResource can be used to lock (new or
+        ///	existing) resources.  </summary>
+        public void LockResource(string url)
+        {
+            TextBuilder headers = CreateRequestBuilder();
+            AppendDepthHeader(headers);
+            if (lockTimeout.Length > 0)
+            {
+                headers.Kr("Timeout: ").Kr(lockTimeout).Kr("\r\n");
+            }
+            if (lockToken.Length > 0)
+            {
+                headers.Kr("If: (<").Kr(lockToken).Kr(">)\r\n");
+            }
+            PrepareRequest();
+            ya(url);
+            Ke("LOCK");
+            KM(headers.h());
+            // A body is sent only for a new lock. When a token is held, the request carries only
+            // the If header, which refreshes that lock.
+            if (lockToken.Length == 0)
+            {
+                yW(BufferUtil.ev(BuildLockBody()));
+            }
+            try
+            {
+                yS(2);
+            }
+            finally
+            {
+                Ke("");
+                yW(IEngineAccess.X);
+            }
+            // Only a 200 status is parsed. Any other status raises 9999, including other 2xx
+            // codes.
+            if (yF(Fj()).Equals("200"))
+            {
+                XmlDoc doc = new XmlDoc(null, fc);
+                doc.g(CharsetInfo.w(aO()), true);
+                if (doc.uL("/prop/lockdiscovery/activelock/locktype/[1]"))
+                {
+                    doc.uA("/prop/lockdiscovery/activelock/locktype/[1]");
+                    lockType = doc.Om();
+                }
+                else
+                {
+                    lockType = "";
+                }
+                if (doc.uL("/prop/lockdiscovery/activelock/lockscope/[1]"))
+                {
+                    doc.uA("/prop/lockdiscovery/activelock/lockscope/[1]");
+                    lockScope = doc.Om();
+                }
+                else
+                {
+                    lockScope = "";
+                }
+                if (doc.uL("/prop/lockdiscovery/activelock/owner/href"))
+                {
+                    doc.uA("/prop/lockdiscovery/activelock/owner/href");
+                    lockOwner = doc.OT();
+                }
+                else
+                {
+                    lockOwner = "";
+                }
+                if (doc.uL("/prop/lockdiscovery/activelock/timeout"))
+                {
+                    doc.uA("/prop/lockdiscovery/activelock/timeout");
+                    lockTimeout = doc.OT();
+                }
+                else
+                {
+                    lockTimeout = "";
+                }
+                // A 200 response without a lock token is an error. By then the type, scope, owner
+                // and timeout have already been overwritten from the response.
+                if (doc.uL("/prop/lockdiscovery/activelock/locktoken/href"))
+                {
+                    doc.uA("/prop/lockdiscovery/activelock/locktoken/href");
+                    lockToken = doc.OT();
+                }
+                else
+                {
+                    throw new EngineException(476, "Server did not return a locktokens value.");
+                }
+            }
+            else
+            {
+                throw new EngineException(9999, "Unknown server response: " + Fj() + ".");
+            }
+        }
+
+        /// <summary> Initiates an UNLOCK operation. UnlockResource is used to remove locks on
+        ///	resources.  </summary>
+        public void UnlockResource(string url)
+        {
+            TextBuilder headers = CreateRequestBuilder();
+            if (lockToken.Length > 0)
+            {
+                headers.Kr("Lock-Token: <").Kr(lockToken).Kr(">\r\n");
+            }
+            PrepareRequest();
+            KM(headers.h());
+            ya(url);
+            Ke("UNLOCK");
+            try
+            {
+                yS(2);
+            }
+            finally
+            {
+                Ke("");
+            }
+        }
+
+        /// <summary> Initiates an MKCOL operation. MkCol creates a new collection
+        ///	(directory) in the resource store.  </summary>
+        public void CreateCollection(string url)
+        {
+            PrepareRequest();
+            KM(CreateRequestBuilder().h());
+            ya(url);
+            Ke("MKCOL");
+            try
+            {
+                yS(2);
+            }
+            finally
+            {
+                Ke("");
+            }
+            // A 207 Multi-Status from MKCOL, DELETE, COPY or MOVE means part of the operation
+            // failed, so it is raised as error 471.
+            if (yF(Fj()).Equals("207"))
+            {
+                throw new EngineException(471, "Server error: " + Fj());
+            }
+        }
+
+        public void PutResource(string url)
+        {
+            try
+            {
+                // The If condition is applied only for the duration of this PUT and is cleared in
+                // finally, so it does not leak into later requests.
+                PrepareRequest();
+                ((IReplyProvider)this).x(ifCondition);
+                KM(CreateRequestBuilder().h());
+                ya(url);
+                yS(1);
+            }
+            finally
+            {
+                ((IReplyProvider)this).x("");
+            }
+        }
+
+        public void PutData(string url, byte[] data)
+        {
+            PrepareRequest();
+            yW(data);
+            KM(CreateRequestBuilder().h());
+            try
+            {
+                base.oL(url);
+            }
+            finally
+            {
+                yW(IEngineAccess.X);
+            }
+        }
+
+        /// <summary>
+        /// The If condition is applied for this request only and reset in finally, in the same way
+        /// as in PutResource.
+        /// </summary>
+        public void GetResource(string url)
+        {
+            try
+            {
+                PrepareRequest();
+                T(ifCondition);
+                KM(CreateRequestBuilder().h());
+                base.oi(url);
+            }
+            finally
+            {
+                T("");
+            }
+        }
+
+        /// <summary> Initiates a COPY operation. This method can be used to copy resources
+        ///	within a collection and from one collection to another.  </summary>
+        public void CopyResource(string source, string destination)
+        {
+            SendCopyOrMove("COPY", source, destination);
+        }
+
+        /// <summary> Initiates a MOVE operation. The resource at the specified source URL
+        ///	will be moved to the location specified in the Destination URL.  </summary>
+        public void MoveResource(string source, string destination)
+        {
+            SendCopyOrMove("MOVE", source, destination);
+        }
+
+        /// <summary> Initiates a DELETE operation.  </summary>
+        public void DeleteResource(string url)
+        {
+            PrepareRequest();
+            KM(CreateRequestBuilder().h());
+            ya(url);
+            Ke("DELETE");
+            try
+            {
+                yS(2);
+            }
+            finally
+            {
+                Ke("");
+            }
+            if (yF(Fj()).Equals("207"))
+            {
+                throw new EngineException(471, "Server error: " + Fj());
+            }
+        }
+
+        /// <summary> Initiates a PROPFIND operation, and retrieves the property names for a
+        ///	resource.  </summary>
+        public void ListPropertyNames(string url)
+        {
+            string prefix = GetNamespacePrefix();
+            string body = "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+                        "<" + prefix + "propfind" + BuildNamespaceDeclarations() + "><" + prefix + "propname/></" + prefix + "propfind>";
+            SendDavRequest(url, "PROPFIND", body);
+        }
+
+        /// <summary> Initiates a PROPFIND operation, and retrieves the resource's properties.
+        ///	All the resource's properties are retrieved when no properties are
+        ///	specified.  </summary>
+        public void FindProperties(string url)
+        {
+            SendDavRequest(url, "PROPFIND", BuildPropFindBody());
+        }
+
+        /// <summary> Initiates a PROPPATCH operation, used to set or remove resource
+        ///	properties.  </summary>
+        public void PatchProperties(string url)
+        {
+            SendDavRequest(url, "PROPPATCH", BuildPropertyUpdateBody());
+        }
+
+        /// <summary> Initiates a PROPFIND operation to explore a resource hierarchy.  </summary>
+        public void ListDirectory(string url)
+        {
+            // The flag is true only while the PROPFIND is in flight. It is not reset if the
+            // request throws, because there is no finally here.
+            suppressBody = true;
+            directoryEntries.Clear();
+            // An empty body is sent. Under WebDAV, a PROPFIND without a body asks for all
+            // properties.
+            SendDavRequest(url, "PROPFIND", "");
+            suppressBody = false;
+        }
+
+        protected internal TextBuilder CreateRequestBuilder()
+        {
+            TextBuilder builder = new TextBuilder(baseUrl);
+            // Cache-Control: no-cache is added only when Gi() on the settings is non-empty.
+            if (FF().Gi().Length > 0)
+            {
+                builder.Kr("Cache-Control: no-cache\r\n");
+            }
+            return builder;
+        }
+
+        private void SendCopyOrMove(string method, string source, string destination)
+        {
+            TextBuilder headers = CreateRequestBuilder();
+            headers.Kr("Destination: ").Kr(destination).Kr("\r\n");
+            AppendDepthHeader(headers);
+            // The Overwrite header is sent only when the flag is true. When false no header is
+            // sent, so the server applies its own default.
+            if (overwrite)
+            {
+                headers.Kr("Overwrite: ").Kr("T").Kr("\r\n");
+            }
+            if (lockToken.Length > 0)
+            {
+                headers.Kr("If: (<").Kr(lockToken).Kr(">)\r\n");
+            }
+            // The stored request body is set as post data before PrepareRequest runs. It is not
+            // cleared after the request.
+            if (requestBody.Length > 0)
+            {
+                yW(BufferUtil.ev(requestBody));
+            }
+            PrepareRequest();
+            Ke(method);
+            ya(source);
+            KM(headers.h());
+            try
+            {
+                yS(2);
+            }
+            finally
+            {
+                Ke("");
+            }
+            if (yF(Fj()).Equals("207"))
+            {
+                throw new EngineException(471, "Server error: " + Fj());
+            }
+        }
+
+        private static string[] patchOperations = { "", "set", "remove" };
+
+        private string BuildLockBody()
+        {
+            TextBuilder builder = new TextBuilder();
+            string prefix = GetNamespacePrefix();
+            string element;
+            builder.Kr("<?xml version=\"1.0\" encoding=\"utf-8\"?>").Kr("<" + prefix + "lockinfo" + BuildNamespaceDeclarations() + ">");
+            if (lockScope.Length > 0)
+            {
+                element = lockScope;
+                // Only the standard DAV values get the DAV prefix. Any other scope or type is
+                // written as given, so it can carry its own prefix.
+                if (element.Equals("exclusive") || element.Equals("shared"))
+                {
+                    element = prefix + element;
+                }
+                builder.Kr("<" + prefix + "lockscope>").Kr("<").Kr(element).Kr("/>").Kr("</" + prefix + "lockscope>");
+            }
+            if (lockType.Length > 0)
+            {
+                element = lockType;
+                if (element.Equals("write"))
+                {
+                    element = prefix + element;
+                }
+                builder.Kr("<" + prefix + "locktype>").Kr("<").Kr(element).Kr("/>").Kr("</" + prefix + "locktype>");
+            }
+            builder.Kr("<" + prefix + "owner>").Kr("<" + prefix + "href>").Kr(lockOwner).Kr("</" + prefix + "href>").Kr("</" + prefix + "owner>");
+            builder.Kr("</" + prefix + "lockinfo>");
+            return builder.h();
+        }
+
+        /// <summary>
+        /// The last DAV: binding with a real prefix wins. A default-namespace binding ("xmlns")
+        /// yields an empty prefix, so DAV elements go unprefixed.
+        /// </summary>
+        protected internal virtual string GetNamespacePrefix()
+        {
+            string prefix = "";
+            for (int i = 0; i < namespaceDeclarations.Size(); i++)
+            {
+                NamespaceBinding binding = (NamespaceBinding)namespaceDeclarations.ItemAt(i);
+                if (binding.GetUri().Equals("DAV:") && binding.GetPrefix().Length > 0 && !binding.GetPrefix().Equals("xmlns"))
+                {
+                    prefix = ((NamespaceBinding)namespaceDeclarations.ItemAt(i)).GetPrefix() + ":";
+                }
+            }
+            return prefix;
+        }
+
+        private string BuildPropFindBody()
+        {
+            TextBuilder builder = new TextBuilder();
+            builder.Kr("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+            string prefix = GetNamespacePrefix();
+            builder.Kr("<" + prefix + "propfind" + BuildNamespaceDeclarations() + ">");
+            if (properties.Size() == 0)
+            {
+                builder.Kr("<" + prefix + "allprop/>");
+            }
+            else
+            {
+                builder.Kr("<" + prefix + "prop>");
+                for (int i = 0; i < properties.Size(); i++)
+                {
+                    DavProperty property = GetProperty(i);
+                    // A property in a custom namespace uses that namespace's declared prefix. If
+                    // the namespace was never declared, it falls back to no prefix rather than the
+                    // DAV prefix.
+                    builder.Kr("<").Kr(property.GetXmlNamespace().Length > 0 ? PrefixForNamespace(property.GetXmlNamespace()) : prefix).Kr(property.GetName() + "/>");
+                }
+                builder.Kr("</" + prefix + "prop>");
+            }
+            builder.Kr("</" + prefix + "propfind>");
+            return builder.h();
+        }
+
+        private string PrefixForNamespace(string uri)
+        {
+            for (int i = 0; i < namespaceDeclarations.Size(); i++)
+            {
+                NamespaceBinding binding = (NamespaceBinding)namespaceDeclarations.ItemAt(i);
+                if (binding.GetUri().Equals(uri) && !binding.GetPrefix().Equals("xmlns"))
+                {
+                    return binding.GetPrefix() + ":";
+                }
+            }
+            return "";
+        }
+
+        private string BuildPropertyUpdateBody()
+        {
+            TextBuilder builder = new TextBuilder();
+            string prefix = GetNamespacePrefix();
+            builder.Kr("<?xml version=\"1.0\" encoding=\"utf-8\"?>").Kr("<" + prefix + "propertyupdate" + BuildNamespaceDeclarations() + ">");
+            bool hasOperation = false;
+            for (int i = 0; i < properties.Size(); i++)
+            {
+                // The operation is an index into patchOperations: 0 skips the property, 1 emits
+                // set and 2 emits remove. Any other value is out of range for that array.
+                int operation = GetProperty(i).GetPriority();
+                if (operation == 0)
+                {
+                    continue;
+                }
+                else
+                {
+                    hasOperation = true;
+                }
+                DavProperty property = GetProperty(i);
+                builder.Kr("<" + prefix + patchOperations[operation] + ">")
+                .Kr("<" + prefix + "prop>")
+                .Kr("<").Kr(property.GetXmlNamespace().Length > 0 ? PrefixForNamespace(property.GetXmlNamespace()) : prefix).Kr(property.GetName());
+                // A non-empty value is written as element content without XML escaping. An empty
+                // value produces a self-closing element, which is the usual form for remove.
+                if (property.GetContent().Length > 0)
+                {
+                    builder.Kr(">" + property.GetContent() + "</").Kr(property.GetXmlNamespace().Length > 0 ? PrefixForNamespace(property.GetXmlNamespace()) : prefix).Kr(property.GetName() + ">");
+                }
+                else
+                {
+                    builder.Kr("/>");
+                }
+                builder.Kr("</" + prefix + "prop>").Kr("</" + prefix + patchOperations[operation] + ">");
+            }
+            // Throwing here means no request is sent when every property has operation 0.
+            if (!hasOperation)
+            {
+                throw new EngineException(477, "PatchProperties cannot be performed when no property operations are specified.");
+            }
+            builder.Kr("</" + prefix + "propertyupdate>");
+            return builder.h();
+        }
+
+        protected internal void SendDavRequest(string url, string method, string body)
+        {
+            PrepareRequest();
+            TextBuilder headers = CreateRequestBuilder();
+            AppendDepthHeader(headers);
+            KM(headers.h());
+            yN("text/xml; charset=\"utf-8\"");
+            Ke(method);
+            ya(url);
+            yW(BufferUtil.ev(body));
+            // Parsing is enabled only during this request and reset in finally, so bodies from
+            // other methods are never fed to the multistatus parser.
+            parseMode = 1;
+            // Properties and namespaces are cleared before sending so that the parser can fill
+            // them from the response. Those set by the caller are therefore lost after any
+            // PROPFIND or PROPPATCH.
+            properties.SetLength(0);
+            namespaceDeclarations.Clear();
+            multiStatusParser.GL();
+            try
+            {
+                yS(2);
+            }
+            finally
+            {
+                yW(IEngineAccess.X);
+                Ke("");
+                parseMode = 0;
+            }
+        }
+
+        /// <summary>
+        /// The base reset wipes per-request state. The value from O() and a clone of the connection
+        /// settings are saved first and restored afterwards, together with the credentials.
+        /// </summary>
+        protected internal void PrepareRequest()
+        {
+            ConnectionSettings settings = null;
+            string saved = O();
+            try
+            {
+                // If cloning fails, the settings are left as the reset produced them rather than
+                // aborting the request.
+                settings = (ConnectionSettings)FF().Clone();
+            }
+            catch (Exception)
+            {
+            }
+            base.l();
+            this.Q(saved);
+            yZ(userName);
+            KB(password);
+            if (settings != null)
+            {
+                yU(settings);
+            }
+        }
+
+        public override void OnTransferData(int direction, long bytesTransferred, byte[] data)
+        {
+            if (events != null)
+            {
+                events.FireTransfer(direction, bytesTransferred, je[direction].M(bytesTransferred), data);
+                try
+                {
+                    // Only received data for a PROPFIND or PROPPATCH with a 2xx status is parsed.
+                    // Parse errors are reported through J rather than stopping the transfer.
+                    // Nothing is parsed unless an events sink exists.
+                    if (direction == 1 && parseMode == 1 && yF(Fj()).StartsWith("2"))
+                    {
+                        try
+                        {
+                            String text = BufferUtil.eM(data);
+                            multiStatusParser.ub(text);
+                        }
+                        catch (EngineException exception)
+                        {
+                            J(exception);
+                        }
+                    }
+                }
+                catch (EngineException)
+                {
+                }
+            }
+        }
+
+        public override void OnConnectionStatus(string connectionEvent, int statusCode, string description, string extra)
+        {
+            if (events != null)
+            {
+                events.FireConnectionStatus(connectionEvent, statusCode, description);
+            }
+        }
+
+        public override void OnConnected(int statusCode, string description)
+        {
+            if (events != null)
+            {
+                events.FireConnected(statusCode, description);
+            }
+        }
+
+        public override void OnDisconnected(int statusCode, string description)
+        {
+            base.OnDisconnected(statusCode, description);
+            if (events != null)
+            {
+                events.FireDisconnected(statusCode, description);
+            }
+        }
+
+        public override void OnHeader(string field, string value)
+        {
+            // Header and cookie events are suppressed while o is set.
+            if (events != null && ((IEngineAccess)this).o == null)
+            {
+                events.FireHeader(field, value);
+            }
+        }
+
+        public override void OnRedirect(string location, bool[] accept)
+        {
+            if (events != null)
+            {
+                events.FireRedirect(location, accept);
+            }
+        }
+
+        public override void OnStatus(string httpVersion, int statusCode, string description)
+        {
+            if (events != null)
+            {
+                events.FireStatus(httpVersion, statusCode, description);
+            }
+        }
+
+        public override void OnStartTransfer(int direction)
+        {
+            if (events != null)
+            {
+                events.FireStartTransfer(direction);
+            }
+        }
+
+        public override void OnEndTransfer(int direction)
+        {
+            if (events != null)
+            {
+                events.FireEndTransfer(direction);
+            }
+        }
+
+        public override void FireError(int errorCode, string description)
+        {
+            if (events != null)
+            {
+                events.FireError(errorCode, description);
+            }
+        }
+
+        public override void OnSetCookie(string name, string value, string expires, string domain, string path, bool secure)
+        {
+            if (events != null && ((IEngineAccess)this).o == null)
+            {
+                events.FireSetCookie(name, value, expires, domain, path, secure);
+            }
+        }
+
+        public void OnResourceProperties(string resourceUri, string resourceProperties)
+        {
+            if (events != null)
+            {
+                events.FireResourceProperties(resourceUri, resourceProperties);
+            }
+        }
+
+        public virtual void OnDirectoryEntry(string resourceUri, string displayName, string contentLanguage, string contentLength, string contentType, string lastModified)
+        {
+            // With maxResources at 5, the sixth and later entries are not stored, yet each one
+            // still raises DirList.
+            if (maxResources == -1 || (maxResources > 0 && directoryEntries.Size() < maxResources))
+            {
+                XmlQualifiedName entry = new XmlQualifiedName(resourceUri, displayName, contentLanguage, contentLength, contentType, lastModified);
+                directoryEntries.AddItem(entry);
+            }
+            if (events != null)
+            {
+                events.FireDirList(resourceUri, displayName, contentLanguage, contentLength, contentType, lastModified);
+            }
+        }
+    }
+}

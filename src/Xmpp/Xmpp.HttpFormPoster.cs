@@ -1,0 +1,227 @@
+namespace Xmpp {
+  internal sealed class HttpFormPoster : WebDavBase {
+    private int busyAction = 0;
+    private int encoding = 0;
+    private ObjectList formVars = new ObjectList();
+    private MimeBuilder mimeBuilder = null;
+    private IHttpEvents events = null;
+
+    public HttpFormPoster(object owner, object syncRoot) : base (owner, syncRoot) {
+      if (owner is IHttpEvents) {
+        events = (IHttpEvents)owner;
+      }
+      mimeBuilder = new MimeBuilder(null, syncRoot);
+      mimeBuilder.k(-1);
+    }
+
+    public override void ReleaseResources(bool disposing) {
+      if (mimeBuilder != null) mimeBuilder.Dispose();
+      base.ReleaseResources(disposing);
+    }
+
+    public void AddVariable(string name, string value)
+    {
+      formVars.Add(new NamedFormField(name, value));
+    }
+
+    public void SendUrlEncoded()
+    {
+      StartPost(0);
+    }
+
+    public void SendRaw()
+    {
+      StartPost(2);
+    }
+
+    public void SendMultipart()
+    {
+      StartPost(1);
+    }
+
+    public void SendMultipartTo(string url)
+    {
+      ya(url);
+      StartPost(1);
+    }
+
+    private string BuildQuery()
+    {
+      TextBuilder query = new TextBuilder();
+      for (int i = 0; i < GetFormVarCount(); i++) {
+        NamedFormField field = GetFormVar(i);
+        query.Kr(BufferUtil.N(3, field.HH()));
+        query.Kr('=');
+        query.Kr(BufferUtil.N(3, field.GetFieldValue()));
+        if (i < GetFormVarCount() - 1) {
+          query.Kr('&');
+        }
+      }
+      return query.h();
+    }
+
+    public void StartPost(int action)
+    {
+      DoPost(action);
+    }
+
+    protected internal override string ResolveOption(ClientOptions option) {
+      if (!option.Q("usePlatformURLEncoder")) {
+        return base.ResolveOption(option);
+      }
+      if (option.R()) {
+        return "false";
+      }
+      return "";
+    }
+
+    private void DoPost(int action)
+    {
+      if (action == 0) {
+        E();
+        return;
+      }
+      lock (fc) {
+        if (busyAction != 0) {
+          throw new EngineException(143, "Busy performing other action.");
+        }
+        x();
+        busyAction = action;
+      }
+      try {
+        if (action == 2) {
+          formVars.Clear();
+          mimeBuilder.tS(5);
+          yS(4);
+          SetEncoding(0);
+          return;
+        }
+        switch (encoding) {
+          case 0:
+            yW(BufferUtil.eA(BuildQuery()));
+            yS(2);
+            break;
+          case 1:
+            mimeBuilder.tS(5);
+            ObjectList parts = mimeBuilder.gX();
+            for (int i = 0; i < GetFormVarCount(); i++) {
+              NamedFormField field = GetFormVar(i);
+              field.BI(BufferUtil.eA(field.GetFieldValue()));
+              field.A(0);
+              field.f("Content-Disposition: form-data; name=\"" + field.HH() + "\"\r\n");
+              parts.Add(field);
+            }
+            mimeBuilder.tS(4);
+            yN("multipart/form-data; boundary=\"" + mimeBuilder.h() + "\"");
+            yW(mimeBuilder.z());
+            yS(2);
+            break;
+          case 2:
+            ya(base.S() + "?" + BuildQuery());
+            yS(1);
+            break;
+        }
+      }
+      finally {
+        lock (fc) {
+          busyAction = 0;
+        }
+      }
+    }
+
+    public void SetEncoding(int value)
+    {
+      encoding = value;
+      switch (encoding) {
+        case 0:
+          yN("application/x-www-form-urlencoded");
+          break;
+        case 1:
+          yN("multipart/form-data");
+          break;
+        case 2:
+          yN("");
+          break;
+      }
+    }
+
+    public int GetEncoding()
+    {
+      return encoding;
+    }
+
+    public NamedFormField GetFormVar(int index)
+    {
+      EnsureFormVar(index);
+      return (NamedFormField)formVars.GetItem(index);
+    }
+
+    internal void EnsureFormVar(int index)
+    {
+      if (index < 0 || index >= formVars.Size()) {
+        throw new EngineException(202, "Invalid FormVarIndex.");
+      }
+      if (formVars.GetItem(index) == null) {
+        formVars.SetItem(new NamedFormField(), index);
+      }
+    }
+
+    public ObjectList GetFormVars()
+    {
+      return formVars;
+    }
+
+    public int GetFormVarCount()
+    {
+      return formVars.Size();
+    }
+
+    public override void OnConnected(int statusCode, string description) {
+      if (events != null) {
+        events.FireConnected(statusCode, description);
+      }
+    }
+
+    public override void OnConnectionStatus(string connectionEvent, int statusCode, string description, string extra) {
+      if (events != null) {
+        events.FireConnectionStatus(connectionEvent, statusCode, description);
+      }
+    }
+
+    public override void OnRedirect(string location, bool[] accept) {
+      if (events != null) events.FireRedirect(location, accept);
+    }
+
+    public override void OnDisconnected(int statusCode, string description)
+    {
+      base.OnDisconnected(statusCode, description);
+      if (events != null) {
+        events.FireDisconnected(statusCode, description);
+      }
+    }
+
+    public override void OnHeader(string field, string value) {
+      if (events != null && ((IEngineAccess)this).o == null) events.FireHeader(field, value);
+    }
+
+    public override void OnSetCookie(string name, string value, string expires, string domain, string path, bool secure) {
+      if (events != null && ((IEngineAccess)this).o == null) events.FireSetCookie(name, value, expires, domain, path, secure);
+    }
+
+    public override void OnStartTransfer(int direction) {
+      if (events != null) events.FireStartTransfer(direction);
+    }
+
+    public override void OnTransfer(int direction, long bytesTransferred, byte[] text) {
+      if (events != null) events.FireTransfer(direction, bytesTransferred, je[direction].M(bytesTransferred), text);
+    }
+
+    public override void OnEndTransfer(int direction) {
+      if (events != null) events.FireEndTransfer(direction);
+    }
+
+    public override void FireError(int errorCode, string description) {
+      if (events != null) events.FireError(errorCode, description);
+    }
+  }
+}

@@ -1,0 +1,2487 @@
+using System;
+using System.IO;
+using System.Collections;
+
+namespace Xmpp {
+
+    internal sealed class XmppClient : IReplyProvider, IXmlContentEvents {
+    #region Public Methods
+
+        public XmppClient(object parent, object control) : base(parent, control) {
+            if (parent is IXmppEvents) {
+                events = (IXmppEvents)parent;
+            }
+
+            CharsetInfo.h("utf-8");
+            CharsetInfo.C("utf-8");
+
+            outgoingValidator = new XmppStreamHandler(null, control);
+            outgoingValidator.f(false);
+            incomingParser = new XmppStreamHandler(this, control);
+            incomingParser.f(false);
+
+            stanzaDoc = new XmlDoc(null, control);
+            stanzaDoc.f(false);
+            htmlDoc = new XmlDoc(this, control);
+            htmlDoc.f(false);
+
+            try {
+                Initialize();
+            }
+            catch (EngineException) {}
+        }
+        
+        public override void SetEventSink(object sink) {
+            if (sink is IXmppEvents) {
+                events = (IXmppEvents)sink;
+            }
+            base.SetEventSink(sink);
+        }
+
+        public override void Dispose(bool disposing) {
+            if (outgoingValidator != null) outgoingValidator.Dispose();
+            if (incomingParser != null) incomingParser.Dispose();
+
+            if (stanzaDoc != null) stanzaDoc.Dispose();
+            if (htmlDoc != null) htmlDoc.Dispose();
+
+            base.Dispose(disposing);
+        }
+
+        public StringPair GetRosterEntry(string name, bool create) {
+            StringPair entry = (StringPair)SyncHelper.O(registrationFields, name);
+            if (entry == null && create) {
+                entry = new StringPair(name, "");
+                SyncHelper.B(registrationFields, name, entry);
+            }
+            return entry;
+        }
+
+        public System.Collections.Hashtable RosterTable() {
+            return registrationFields;
+        }
+
+        public string AuthorizationIdentity() {
+            return authorizationIdentity;
+        }
+
+        public void SetAuthorizationIdentity(string identity) {
+            authorizationIdentity = identity;
+        }
+
+        public string LoginIdentity() {
+            string identity = jid.User;
+            string domain = "";
+            if (serviceDomain.Length > 0) {
+                domain = serviceDomain;
+            } else if (!BufferUtil.FQ(serverOverride, ServerHostName())) {
+                domain = serverOverride;
+            } else if (!BufferUtil.FQ(this.serverName, DefaultServerName())) {
+                domain = this.serverName;
+            }
+            if (domain.Length > 0) {
+                identity = identity + "@" + domain;
+            }
+            return identity;
+        }
+
+        public string UserName() {
+            return jid.User;
+        }
+
+        public void ChangeUserName(string userName) {
+            if (NA()) {
+                throw new EngineException(602, "Cannot change User while connected.");
+            }
+            SetIdentity(userName, ServiceDomain(), Resource());
+        }
+
+        public string ServerAddress() {
+            if (serverOverride.Length > 0) {
+                return serverOverride;
+            }
+            return jid.Domain;
+        }
+
+        public void SetServerOverride(string value) {
+            serverOverride = (value == null)? "" : value;
+        }
+
+        public string ServerHostName() {
+            if (serverName.Length > 0) {
+                return serverName;
+            }
+            return DefaultServerName();
+        }
+
+        public void SetServerName(string value) {
+            serverName = (value == null)? "" : value;
+            serverNameAutoSet = false;
+        }
+
+        public string ServiceDomain() {
+            return serviceDomain;
+        }
+
+        public void SetServiceDomain(string value) {
+            serviceDomain = (value == null)? "" : value;
+        }
+
+        public string Password() {
+            return password;
+        }
+
+        public void SetPassword(string value) {
+            password = value;
+        }
+
+        public string Resource() {
+            return jid.Resource;
+        }
+
+        public void ChangeResource(string resource) {
+            if (NA()) {
+                throw new EngineException(602, "Cannot change Resource while connected.");
+            }
+            SetIdentity(UserName(), ServerAddress(), resource);
+        }
+
+        public Jid ToJid(string address) {
+            return new Jid(address, ServerAddress());
+        }
+
+        public string FullJid() {
+            return jid.FullJid;
+        }
+
+        public void SetIdentity(string user, string domain, string resource) {
+            jid.Reset();
+            jid.Parse(user, domain, resource);
+        }
+
+        public int PresenceCode() {
+            return presenceCode;
+        }
+
+        public void SetPresenceCode(int code) {
+            SetPresence(code, PresenceDescriptions[code]);
+        }
+
+        
+        public void SetAvailable(bool value) {
+            if (NA() && !ignorePresence) {
+                if (value) {
+                    Send("<presence/>");
+                    SetPresence(presenceCode, statusText);
+                }
+                else if (available) {
+                    Send("<presence type='unavailable'/>");
+                }
+            }
+            available = value;
+        }
+
+        public string StatusText() {
+            return statusText;
+        }
+
+        public void SetStatusText(string value) {
+            SetPresence(presenceCode, value);
+        }
+
+        public string AuthMethodList() {
+            if (authMethods == AllAuthMethods) {
+                return "*";
+            }
+            return BufferUtil.Fd(authMethods, ",");
+        }
+
+        public void SetAuthMethodList(string value) {
+            authMethods = FilterAuthMethods(value);
+            if (authMethods.Length == 0) {
+                string message = "Invalid argument: authentication method list contained no recognizable methods.";
+                throw new EngineException(202, message);
+            }
+        }
+
+        public string DefaultAuthMethodList() {
+            return BufferUtil.Fd(defaultAuthMethods, ",");
+        }
+
+        public void SetDefaultAuthMethods(string value) {
+            defaultAuthMethods = FilterAuthMethods(value);
+        }
+
+        public static string[] FilterAuthMethods(string methods) {
+            if (methods.Equals("*")) {
+                return AllAuthMethods;
+            }
+            string[] requested = BufferUtil.C(methods, ",", true);
+            ObjectList supported = new ObjectList();
+            for (int index = 0; index < requested.Length; index++) {
+                string method = requested[index];
+                for (int known = 0; known < AllAuthMethods.Length; known++) {
+                    if (BufferUtil.FQ(method, AllAuthMethods[known])) {
+                        supported.Add(AllAuthMethods[known]);
+                    }
+                }
+            }
+            return (string[])supported.ToArray(typeof(string));
+        }
+
+        public string DefaultServerName() {
+            return Nw();
+        }
+
+        public void SetServerHost(string host) {
+            ef(host);  // hostname
+
+            // talk.google.com and talkx.l.google.com map to the gmail.com domain
+            if (BufferUtil.FQ(host, "talk.google.com") || BufferUtil.FQ(host, "talkx.l.google.com")) {
+                SetServerName("gmail.com");
+                serverNameAutoSet = true;
+            }
+            else if (serverNameAutoSet) {
+                SetServerName("");
+                serverNameAutoSet = false;
+            }
+        }
+
+        public int GetPort() {
+            return Nr();
+        }
+
+        public void SetPort(int port) {
+            eb(port);
+        }
+
+        public string OutgoingBuffer() {
+            return outgoingBuffer.h();
+        }
+
+        public void SetOutgoingBuffer(string value) {
+            lock (fc) {
+                outgoingBuffer.b(0);
+                outgoingBuffer.Kr((value == null)? "": value);
+            }
+        }
+
+        public string Thread() {
+            return thread;
+        }
+
+        public void SetThread(string value) {
+            lock (fc) {
+                thread = value;
+            }
+        }
+
+        public string Subject() {
+            return subject;
+        }
+
+        public void SetSubject(string value) {
+            lock (fc) {
+                subject = value;
+            }
+        }
+
+        public int MessageTypeIndex() {
+            return messageTypeIndex;
+        }
+
+        public void SetMessageTypeIndex(int value) {
+            lock (fc) {
+                messageTypeIndex = value;
+            }
+        }
+
+        public string Body() {
+            return body;
+        }
+
+        public void SetBody(string value) {
+            body = value;
+        }
+
+        public string HtmlBody() {
+            return htmlBody;
+        }
+
+        public void SetHtmlBody(string value) {
+            if (parseHtml) {
+                htmlBuilder = new TextBuilder();
+                plainTextBuilder = new TextBuilder();
+
+                htmlDoc.ub(value);
+
+                htmlBody = htmlBuilder.h();
+                body = plainTextBuilder.h();
+            }
+            else {
+                htmlBody = value;
+            }
+        }
+
+        public string LastReceivedBody() {
+            return lastMessageXml;
+        }
+
+        public string DelayStamp() {
+            return delayStamp;
+        }
+        
+        public string LocalFilePath() {
+            return localFile;
+        }
+
+        public void SetLocalFilePath(string value) {
+            localFile = value;
+        }
+
+        public string SavePath() {
+            return savePath;
+        }
+
+        public void SetSavePath(string value) {
+            savePath = value;
+        }
+
+        public PresenceInfo GetBuddy(int index) {
+            EnsureBuddy(index);
+            return (PresenceInfo)buddies.GetItem(index);
+        }
+
+        private void SetBuddy(int index, PresenceInfo buddy) {
+            EnsureBuddy(index);
+            buddies.SetItem(buddy, index);
+        }
+
+        private void EnsureBuddy(int index) {
+            if (index < 0 || index >= buddies.Size()) {
+                throw new EngineException(202, "Invalid XMPPBuddyIndex.");
+            }
+
+            if (buddies.GetItem(index) == null) {
+                buddies.SetItem(new PresenceInfo(this), index);
+            }
+        }
+
+        public ObjectList BuddyList() {
+            return buddies;
+        }
+
+        public int BuddyCount() {
+            return buddies.Size();
+        }
+
+        protected internal override string GetOption(ClientOptions option) {
+            if (option.Q("MessageXML")) {
+                if (option.R()) {
+                    return LastReceivedBody();
+                }
+            } else if (option.Q("ParseHTML")) {
+                if (option.R()) {
+                    return "" + parseHtml;
+                }
+                parseHtml = option.p();
+            } else if (option.Q("AuthorizationIdentity")) {
+                if (option.R()) {
+                    return AuthorizationIdentity();
+                }
+                SetAuthorizationIdentity(option.I());
+            } else if (option.Q("DefaultAuthMethods")) {
+                if (option.R()) {
+                    return DefaultAuthMethodList();
+                }
+                SetDefaultAuthMethods(option.I());
+            } else if (option.Q("IgnorePresence")) {
+                if (option.R()) {
+                    return "" + ignorePresence;
+                }
+                ignorePresence = option.p();
+            } else if (option.Q("RetrieveRoster")) {
+                if (option.R()) {
+                    return "" + retrieveRoster;
+                }
+                retrieveRoster = option.p();
+            } else if (option.Q("UseCompression")) {
+                if (option.R()) {
+                    return "" + useCompression;
+                }
+                useCompression = option.p();
+            } else if (option.Q("SendSubscriptionResponse")) {
+                if (option.R()) {
+                    return "" + sendSubscriptionResponse;
+                }
+                sendSubscriptionResponse = option.p();
+            } else if (option.Q("FireAsMessage")) {
+                if (option.R()) {
+                    return ((fireAsMessageCodes.Length > 0)? BufferUtil.D(fireAsMessageCodes, 1, fireAsMessageCodes.Length - 1) : fireAsMessageCodes);
+                }
+                fireAsMessageCodes = "," + option.I() + ",";
+            } else if (option.Q("FacebookAccessToken") || option.Q("AccessToken")) {
+                if (option.R()) return accessToken;
+                accessToken = option.I();
+            } else if (option.Q("FacebookAppId") || option.Q("ClientId")) {
+                if (option.R()) return clientId;
+                clientId = option.I();
+            } else if (option.Q("EscapeNameAndGroup")) {
+                if (option.R()) return "" + escapeNameAndGroup;
+                escapeNameAndGroup = option.p();
+            } else if (option.Q("Overwrite")) {
+                if (option.R()) return "" + overwrite;
+                overwrite = option.p();
+            } else if (option.Q("BlockSize")) {
+                if (option.R()) return "" + blockSize;
+                blockSize = option.D();
+            } else if (option.Q("EnableMessageDeliveryReceipts")) {
+                if (option.R()) return "" + deliveryReceipts;
+                deliveryReceipts = option.p();
+            } else if (option.Q("MessageDeliveryReceiptId")) {
+                if (option.R()) return deliveryReceiptId;
+            } else if (option.Q("MessageId")) {
+                if (option.R()) return "" + messageCounter;
+                messageCounter = option.D();
+            } else if (option.Q("MessageDelayTimestamp")) {
+                if (option.R()) return DelayStamp();
+            } else {
+                return base.GetOption(option);
+            }
+            return "";
+        }
+
+        public void Login(string user, string pass) {
+
+            jid.Domain = "";
+            ChangeUserName(user);
+            SetPassword(pass);
+            ((ITimeoutProvider)this).Z();
+            try {
+                Connect();
+            }
+            catch (EngineException ex) {
+                Disconnect();
+                throw ex;
+            }
+        }
+
+        private void Initialize() {
+            ChangeResource("IP*Works! XMPP Agent");
+            eO(true);
+            W(20);
+            SetServerHost("");
+            SetPort(5222);
+            ResetState();
+        }
+
+        private void ResetState() {
+            incomingParser.Reset();
+            incomingParser.uM(false);
+            incomingParser.uo(true);
+            outgoingValidator.Reset();
+            outgoingValidator.uM(false);
+            outgoingValidator.uo(true);
+
+            stanzaDoc.GL();
+            stanzaDoc.uK(true);
+            stanzaDoc.uM(true);
+
+            streamId = "";
+            streamVersion = 0;
+            bindRequired = false;
+            sessionRequired = false;
+            skipMechanisms = false;
+            featuresReceived = false;
+            iqCounter = 0;
+            lastId = "";
+            it = "";
+            awaitingResponse = false;
+            streamOpen = false;
+            streamStarted = false;
+
+            serverAuthMethods.SetLength(0);
+            compressionMethods.SetLength(0);
+        }
+
+        public void SetConnected(bool value) {
+            if (value)
+                Connect();
+            else if (NA())
+                es(false);
+        }
+
+        public void Connect() {
+			lock (fc) {
+				try {	
+					ResetState();
+					s(2, "Connecting to server.");
+					a(true, true);
+					s(2, "Opening XML streams.");
+					OpenStreams();
+					Authenticate();
+					if (useCompression && compressionMethods.Size() > 0) {
+						NegotiateCompression();
+					}
+					if (bindRequired) {
+						s(2, "Binding resource.");
+						BindResource();
+					}
+					if (sessionRequired) {
+						s(2, "Initiating IM session.");
+						StartSession();
+					}
+					if (retrieveRoster) {
+						RequestRoster();
+					}
+					s(2, "Setting status to 'available'.");
+					SetAvailable(true);
+					s(2, "Login complete.");
+				}
+				finally {
+					base.Q();
+				}
+			}
+        }
+
+        public void Disconnect() {
+			lock (fc) {
+				if (streamOpen && NA()) {
+					try {
+						((ITimeoutProvider)this).Z();
+						CancelTransfers();
+						SetAvailable(false);
+						CloseStreams();
+					}
+					finally {
+						((ISyncRootSetter)this).k();
+						while (NA()){
+							eG();
+						}
+						base.L = 0;
+					}
+				}
+			}
+		}
+		
+		public void OpenStreams() {
+			String header = "" + 
+						"<?xml version='1.0'?>" + 
+						"<stream:stream to='" + 
+						ServerHostName() + 
+						"' " + 
+						"xmlns='jabber:client' " +
+						"xmlns:stream='http://etherx.jabber.org/streams' " +
+						"version='1.0'>";
+			
+			Send(header);
+			streamOpen = true;
+			lock (fc) {
+				while (!streamStarted || !featuresReceived) {
+					eG();
+				}
+			}
+		}
+
+		public void CloseStreams() {
+			if (streamOpen) {
+				outgoingValidator.uo(false);
+				incomingParser.uo(false);
+				Send(StreamEnd);
+				streamOpen = false;
+				if (compressor != null) {
+					compressor.C();
+					compressor = null;
+				}
+			}
+		}
+
+		public void RegisterAccount(string server) {
+			lock (fc) {
+				bool wasDisconnected = !NA();
+				if (wasDisconnected) {
+					ResetState();
+					((ITimeoutProvider)this).Z();
+					SetServerHost(server);
+					a(true, true);
+					OpenStreams();
+				}
+				string request = "<iq type='get' id='" + NextId();
+				if (serverName != null &&  serverName.Length > 0) {
+					request = request + "' to='" + ServerHostName();
+				}
+				request = request + "'><query xmlns='jabber:iq:register'/></iq>";
+				try {
+					SendAndWait(request, "iq", "", false);
+				}
+				finally {
+					if (wasDisconnected) {
+						Disconnect();
+					}
+				}
+			}
+		}
+
+		private void ParseRegistrationFields() {
+			try {
+				registrationFields.Clear();
+				stanzaDoc.uA("/iq/query");
+
+				int count = stanzaDoc.b().S();
+				for (int index = 1; index <= count; index++) {
+					stanzaDoc.uA("/iq/query/[" + index + "]");
+					string name = stanzaDoc.OJ();
+					if (!BufferUtil.FQ(name, "instructions") && !IsElement("x", "jabber:x:data")) {
+						SyncHelper.B(registrationFields, name, new StringPair(name, stanzaDoc.OT()));
+					}
+				}
+			}
+			catch (EngineException ex) {
+				string message = "XML data is invalid: " + EngineException.T(ex);
+				throw new EngineException(603, message);
+			}
+		}
+
+		public void AddRosterRecord(string name, string value) {
+			SyncHelper.B(registrationFields, name, new StringPair(name, jid.BareJid));
+		}
+
+		public void SubmitRegistration(string server) {
+			lock (fc) {
+				bool wasDisconnected = !NA();
+				if (wasDisconnected) {
+					ResetState();
+					((ITimeoutProvider)this).Z();
+					SetServerHost(server);
+					a(true, true);
+					OpenStreams();
+				}
+				StringPair userField = GetRosterEntry("username", true);
+				if (userField.GetValue().Length == 0) {
+					userField.SetValue(jid.User);
+				}
+				StringPair passwordField = GetRosterEntry("password", true);
+				if (passwordField.GetValue().Length == 0) {
+					passwordField.SetValue(password);
+				}
+				TextBuilder fields = new TextBuilder();
+
+				System.Collections.IEnumerator keys = SyncHelper.T(registrationFields);
+				while (keys.MoveNext()) {
+					StringPair field = (StringPair)SyncHelper.O(registrationFields, keys.Current);
+					if (field.Value.Length > 0) {
+                        fields.Kr("<" + field.Name + ">" + field.Value + "</" + field.Name + ">");
+					}
+				}
+				string request = "<iq type='set' to='" + ServerHostName() + "' id='" + NextId() + "'>" + 
+							"<query xmlns='jabber:iq:register'>" + 
+							fields.h() + 
+							"</query></iq>";
+				try {
+					SendAndWait(request, "iq", "", false);
+				}
+				finally {
+					if (wasDisconnected) {
+						Disconnect();
+					}
+				}
+			}
+		}
+
+		public void RemoveRegistration() {
+			string request = "<iq " +
+						"type='set' " +
+						"id='" + NextId() + "'>" +
+						"<query xmlns='jabber:iq:register'>" +
+						"<remove/>" +
+						"</query>" +
+						"</iq>";
+			SendAndWait(request, StreamErrorElements, StreamErrorNamespaces, true);
+			Disconnect();
+		}
+
+		public void AuthenticateIq(bool allowDigest, bool allowPlaintext) {
+			string query = "<iq type='get' id='" + NextId() + "'>" +
+						"<query xmlns='jabber:iq:auth'>" +
+						"<username>" + UserName() + "</username>" +
+						"</query>" +
+						"</iq>";
+			SendRequest(query);
+
+			stanzaDoc.uA("/iq/query/");
+			bool hasDigest = stanzaDoc.uL("digest");
+			bool hasPassword = stanzaDoc.uL("password");
+			if (!hasDigest && !hasPassword) {
+				string message = "Cannot authenticate using known IQ authentication methods.";
+				throw new EngineException(607, message);
+			}
+			if (!allowPlaintext && !hasDigest) {
+				string message = "Cannot authenticate using digest IQ authentication.";
+				throw new EngineException(607, message);
+			}
+			if (!allowDigest && !hasPassword) {
+				string message = "Cannot authenticate using plaintext IQ authentication.";
+				throw new EngineException(607, message);
+			}
+			int fieldCount = stanzaDoc.b().S();
+
+			TextBuilder request = new TextBuilder();
+			request.Kr("<iq type='set' id='" + NextId() + "'>");
+			request.Kr("<query xmlns='jabber:iq:auth'>");
+			for (int index = 1; index <= fieldCount; index++) {
+				stanzaDoc.uA("[" + index + "]");
+				if (IsElement("resource")) {
+					if (Resource().Length > 0) {
+						request.Kr("<resource>" + Resource() + "</resource>");
+					}
+					else {
+						request.Kr("<resource/>");
+					}
+				} else if (IsElement("username")) {
+					request.Kr("<username>" + UserName() + "</username>");
+				} else if (IsElement("digest") && allowDigest) {
+					request.Kr("<digest>" + ComputeDigest() + "</digest>");
+				} else if (IsElement("password") && !allowDigest) {
+					request.Kr("<password>" + Password() + "</password>");
+				} else if (stanzaDoc.OT().Length > 0) {
+					string name = stanzaDoc.OJ();
+					request.Kr("<" + name + ">" + stanzaDoc.OT() + "</" + name + ">");
+				}
+				stanzaDoc.uA("..");
+			}
+			request.Kr("</query>");
+			request.Kr("</iq>");
+			SendRequest(request.h());
+		}
+
+		private void AuthenticateSasl(string method) {
+			s(2, "Authenticating using " + method + ".");
+			if (BufferUtil.FQ(method, "SASL/PLAIN")) {
+				SaslPlainAuth plain = new SaslPlainAuth();
+				string credential = BufferUtil.y(1, 
+				             plain.BuildCredential(LoginIdentity(), Password(), authorizationIdentity));
+				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='PLAIN'>" + 
+				  credential + 
+				  "</auth>", SaslResultElements, SaslResultNamespaces, false);
+			}
+			else if (BufferUtil.FQ(method, "SASL/DIGEST-MD5")) {
+				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='DIGEST-MD5'/>", 
+				  "challenge", 
+				  "urn:ietf:params:xml:ns:xmpp-sasl", 
+				  false);
+				DigestAuth digest = new DigestAuth();
+				digest.SetWrapWidth(1);
+				digest.SetDigestUri("xmpp/" + ServerHostName());
+				digest.ParseChallenge(stanzaDoc.OT());
+				string credential = digest.BuildCredential(UserName(), Password(), authorizationIdentity);
+				SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>" + 
+				  credential.Replace("\r\n", "") + 
+				  "</response>", 
+				  DigestResponseElements, DigestResponseNamespaces, false);
+				if (IsElement("challenge", "urn:ietf:params:xml:ns:xmpp-sasl")) {
+					digest.ParseChallenge(stanzaDoc.OT());
+					rspAuth = digest.GetRspAuth();
+					SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'/>", SaslResultElements, SaslResultNamespaces, false);
+				}
+			 } else if (BufferUtil.FQ(method, "SASL/NTLM")) {
+			 	SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='NTLM'/>", 
+				  "challenge", 
+				  "urn:ietf:params:xml:ns:xmpp-sasl", 
+				  false);
+				while (IsElement("challenge", "urn:ietf:params:xml:ns:xmpp-sasl")) {
+					string challenge = stanzaDoc.OT();
+					if (challenge.Equals("="))
+						challenge = "";
+					string token = S("NTLM", UserName(), Password(), ServerHostName(), challenge);
+					SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>" + token + "</response>", 
+					  NtlmResponseElements, NtlmResponseNamespaces, false);
+				}
+			 } else if (BufferUtil.FQ(method, "SASL/GSSAPI")) {
+			 	string target = base.V();
+				if (target == null || target.Length == 0) target = "XMPP/" + Nw();
+				string token = S("Kerberos", UserName(), Password(), target, "");
+
+				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='GSSAPI'>" + token + "</auth>", 
+				  "challenge", 
+				  "urn:ietf:params:xml:ns:xmpp-sasl", 
+				  false);
+				if (IsElement("challenge", "urn:ietf:params:xml:ns:xmpp-sasl")) {
+					SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>=</response>", 
+					  GssapiResponseElements, GssapiResponseNamespaces, false);
+					if (IsElement("challenge", "urn:ietf:params:xml:ns:xmpp-sasl")) {
+						token = E(stanzaDoc.OT(), UserName());
+
+						SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>" + token + "</response>", 
+						  GssapiResponseElements, GssapiResponseNamespaces, false);
+					}
+				}
+			 } else if (BufferUtil.FQ(method, "SASL/X-FACEBOOK-PLATFORM")) {
+				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='X-FACEBOOK-PLATFORM'/>", 
+				  "challenge", 
+				  "urn:ietf:params:xml:ns:xmpp-sasl", 
+				  false);
+				CalWriter writer = new CalWriter();
+				writer.S(BufferUtil.O(1, stanzaDoc.OT()));
+				writer.n('&');
+				writer.g('&');
+				writer.d("access_token=");
+				writer.d(BufferUtil.N(3, accessToken));
+				writer.g('&');
+				writer.d("api_key=");
+				writer.d(BufferUtil.N(3, clientId));
+
+				SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>" + 
+				  BufferUtil.N(1, writer.h()) + 
+				  "</response>", 
+				  SaslResultElements, SaslResultNamespaces, false);
+			} else if (BufferUtil.FQ(method, "SASL/X-MESSENGER-OAUTH2")) {
+				SendAndWait("<auth xmlns=\"urn:ietf:params:xml:ns:xmpp-sasl\" mechanism=\"X-MESSENGER-OAUTH2\">" + 
+				  accessToken + 
+				  "</auth>", 
+				  SaslResultElements, SaslResultNamespaces, false);
+			} else if (BufferUtil.FQ(method, "SASL/EXTERNAL")) {
+				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='EXTERNAL'>" + 
+				  BufferUtil.y(1, LoginIdentity()) + 
+				  "</auth>", 
+				  SaslResultElements, SaslResultNamespaces, false);
+			}
+			
+			if (IsElement("failure", "urn:ietf:params:xml:ns:xmpp-sasl")) {
+				throw new EngineException(607, "SASL authentication failed.");
+			}
+
+			if (IsElement("success", "urn:ietf:params:xml:ns:xmpp-sasl")) {
+				s(2, "SASL authentication succeeded. Reopening XML streams.");
+				ResetState();
+				OpenStreams();
+			}
+			else {
+				throw new EngineException(604, "Invalid server response during SASL authentication.");
+			}
+		}
+
+		private void Authenticate() {
+			// authentication methods in order of our preference
+			for (int preferred = 0; preferred < authMethods.Length; preferred++) {
+				for (int offered = 0; offered < serverAuthMethods.Size(); offered++) {
+					if (BufferUtil.FQ(authMethods[preferred], (string)serverAuthMethods.GetItem(offered))) {
+						if (BufferUtil.FQ(authMethods[preferred], "SASL/DIGEST-MD5") || // These are the ones that we currently support
+							BufferUtil.FQ(authMethods[preferred], "SASL/PLAIN") ||
+							BufferUtil.FQ(authMethods[preferred], "SASL/NTLM") ||
+							BufferUtil.FQ(authMethods[preferred], "SASL/GSSAPI") ||
+							BufferUtil.FQ(authMethods[preferred], "SASL/X-FACEBOOK-PLATFORM") ||
+							BufferUtil.FQ(authMethods[preferred], "SASL/X-MESSENGER-OAUTH2") ||
+							BufferUtil.FQ(authMethods[preferred], "SASL/EXTERNAL"))
+						{
+							AuthenticateSasl(authMethods[preferred]);
+						} else if (BufferUtil.FQ(authMethods[preferred], "AuthIQ/Digest") || BufferUtil.FQ(authMethods[preferred], "AuthIQ/Plaintext")) {
+							AuthenticateIq(BufferUtil.FQ(authMethods[preferred], "AuthIQ/Digest"), BufferUtil.FQ(authMethods[preferred], "AuthIQ/Plaintext"));
+						}
+						return;
+					}
+				}
+			}
+			//if we are still here, none of the preferred authentication methods are supported by the server, just pick one and go with it.
+			bool useDigest = false;
+			bool usePlaintext = false;
+			for (int index = 0; index < authMethods.Length; index++) {
+				if (BufferUtil.FQ(authMethods[index], "AuthIQ/Digest")) {
+					useDigest = true;
+				} else if (BufferUtil.FQ(authMethods[index], "AuthIQ/Plaintext")) {
+					usePlaintext = true;
+				}
+			}
+			if (!useDigest && !usePlaintext) { 
+				string message = "Cannot authenticate using current AuthMethods.";
+				throw new EngineException(607, message);
+			}
+			AuthenticateIq(useDigest, usePlaintext);
+		}
+
+        private void NegotiateCompression() {
+			//access compression methods in order of our preference
+			for (int index = 0; index < compressionMethods.Size(); index++) {
+				if (BufferUtil.FQ("zlib", (string)compressionMethods.GetItem(index))) {
+					SendRequest("<compress xmlns='http://jabber.org/protocol/compress'><method>zlib</method></compress>");
+					compressor = new gg();
+					ResetState();
+					OpenStreams();
+				}
+			}
+		}
+
+		public void BindResource() {
+			string header = "<iq type='set' id='" +
+						 NextId() + "'>";
+			string bind = "";
+			string resource = Resource();
+			if (resource.Length > 0) {
+				bind = "<bind xmlns='urn:ietf:params:xml:ns:xmpp-bind'><resource>" +
+					  resource +
+					  "</resource></bind>";
+			}
+			else {
+				bind = "<bind xmlns='urn:ietf:params:xml:ns:xmpp-bind'/>";
+			}
+			string footer = "</iq>";
+			SendRequest(header + bind + footer);
+        }
+
+		public void StartSession() {
+			String request = "<iq type='set' id ='" + NextId() +
+				    "'><session xmlns='urn:ietf:params:xml:ns:xmpp-session'/></iq>";
+			SendRequest(request);
+		}
+
+
+		public void RequestRoster() {
+			s(2, "Retrieving roster (buddy list).");
+			string request = "<iq id='" + NextId() + "' type='get'>" +
+				    "<query xmlns='jabber:iq:roster'/>" +
+				    "</iq>";
+			SendRequest(request);
+		}
+
+		public string SendMessage(string to) {
+			lock (fc) {
+				bool wasDisconnected = !NA();
+				string toAttribute = " to='" + ToJid(to).FullJid + "'";
+				string fromAttribute = " from='" + FullJid() + "'";
+				string typeAttribute = " type='" + MessageTypes[messageTypeIndex] + "'";
+				string messageId = "XMPPMessage" + NextMessageId();
+				string threadElement = "";
+				string subjectElement = "";
+				string bodyElement = "";
+				string receiptElement = "";
+				if (thread.Length > 0) {
+					threadElement = "<thread>" + thread + "</thread>";
+				}
+				if (subject.Length > 0) {
+					subjectElement = "<subject>" + subject + "</subject>";
+				}
+				if (body.Length > 0) {
+					bodyElement = "<body>" + EscapeXml(body) + "</body>";
+				}
+				else if (htmlBody.Length > 0) {
+					bodyElement = "<body/>";
+				}
+				if (deliveryReceipts) {
+					receiptElement = "<request xmlns='urn:xmpp:receipts'/>";
+				}
+				string message = "<message" + 
+							  toAttribute + 
+							  fromAttribute + 
+							  typeAttribute + 
+							  " id='" + messageId + "'>" + 
+							  threadElement + 
+							  subjectElement + 
+							  bodyElement + 
+							  htmlBody + 
+							  outgoingBuffer.h() + 
+							  receiptElement + 
+							  "</message>";
+				thread = (subject = (htmlBody = (body = "")));
+				outgoingBuffer.b(0);
+				if (wasDisconnected) {
+					Connect();
+				}
+				Send(message);
+				if (wasDisconnected) {
+					eG();
+					Disconnect();
+				}
+				return messageId;
+			}
+		}
+
+		public void ReceiveNext(string data) {
+			Send(data);
+		}
+
+		public void AcceptSubscription(string from) {
+			from = ToJid(from).BareJid;
+			Send("<presence to='" + from + "' type='subscribed'/>");
+			Send("<presence to='" + from + "'/>");
+		}
+
+		public void DenySubscription(string from) {
+			Send("<presence to='" + ToJid(from).BareJid + "' type='unsubscribed'/>");
+		}
+
+		public void RequestSubscription(string to) {
+			Send("<presence to='" + ToJid(to).BareJid + "' type='subscribe'/>");
+		}
+
+		public void CancelSubscription(string to) {
+			Send("<presence to='" + ToJid(to).BareJid + "' type='unsubscribe'/>");
+		}
+
+		public void SendRosterItem(PresenceInfo item) {
+			TextBuilder groups = new TextBuilder();
+			if (item.Status.Length > 0) {
+				StringTokenizer tokenizer = new StringTokenizer(item.Status, ",");
+				while (tokenizer.HasMoreTokens()) {
+					string group = tokenizer.NextToken();
+					if (escapeNameAndGroup) group = EscapeXml(group);
+					groups.Kr("<group>" + group + "</group>");
+				}
+			}
+			string request = "<iq from='" + FullJid() + "' " +
+						"type='set' " +
+						"id='" + NextId() + "'>" +
+						"<query xmlns='jabber:iq:roster'>" +
+						"<item jid='" + item.Jid.BareJid + "'" +
+						(item.Description.Length > 0 ? " name='" + (escapeNameAndGroup ? EscapeXml(item.Description) : item.Description) + "'" : "") +
+						(item.Show.Length > 0 ? " nickname='" + (escapeNameAndGroup ? EscapeXml(item.Show) : item.Show) + "'" : "") +
+						">" +
+						groups.h() +
+						"</item>" +
+						"</query>" +
+						"</iq>";
+			SendRequest(request);
+		}
+
+		private PresenceInfo FindBuddy(Jid target) {
+			int index = 0;
+			while (index < BuddyCount()) {
+				if (GetBuddy(index).Equals(target))
+					return GetBuddy(index);
+				index++;
+			}
+			return null;
+		}
+
+		public void AddBuddy(string buddyJid, string name, string groups) {
+			Jid target = ToJid(buddyJid);
+			PresenceInfo buddy = FindBuddy(target);
+			if (buddy == null) {
+				buddy = new PresenceInfo(this);
+				buddy.Jid = target;
+				buddy.Description = name;
+			}
+			string[] currentGroups = BufferUtil.x(buddy.GetStatus(), ",");
+			string[] addedGroups = BufferUtil.x(groups, ",");
+			ObjectList merged = new ObjectList();
+			for (int index = 0; index < currentGroups.Length; index++) {
+				if (merged.IndexOf(currentGroups[index]) < 0) {
+					merged.Add(currentGroups[index]);
+				}
+			}
+			for (int index = 0; index < addedGroups.Length; index++) {
+				if (merged.IndexOf(addedGroups[index]) < 0) {
+					merged.Add(addedGroups[index]);
+				}
+			}
+			buddy.Status = BufferUtil.Fd((string[])merged.ToArray(typeof(string)), ",");
+			SendRosterItem(buddy);
+		}
+
+		public void RemoveBuddy(string buddyJid, string name, string groups) {
+			Jid target = ToJid(buddyJid);
+			PresenceInfo buddy = FindBuddy(target);
+			if (buddy == null)
+				return;
+			if (groups == null || groups.Length == 0) {
+				string request = "<iq from ='" + FullJid() + "' " +
+							"type='set' " +
+							"id='" + NextId() + "'>" +
+							"<query xmlns='jabber:iq:roster'>" +
+							"<item jid='" + target.BareJid + "' subscription='remove'/>" +
+							"</query>" +
+							"</iq>";
+				SendRequest(request);
+			}
+			else {
+				string[] currentGroups = BufferUtil.x(buddy.GetStatus(), ",");
+				string[] removedGroups = BufferUtil.x(groups, ",");
+				ObjectList remaining = new ObjectList();
+				for (int index = 0; index < currentGroups.Length; index++) {
+					if (remaining.IndexOf(currentGroups[index]) < 0) {
+						remaining.Add(currentGroups[index]);
+					}
+				}
+				for (int index = 0; index < removedGroups.Length; index++) {
+					remaining.Remove(removedGroups[index]);
+				}
+				buddy.Status = BufferUtil.Fd((string[])remaining.ToArray(typeof(string)), ",");
+				SendRosterItem(buddy);
+			}
+		}
+
+		public void ChangePassword(string newPassword) {
+			string request = "<iq from='" + FullJid() + "' " +
+						"type='set' " +
+						"id='" + NextId() + "'>" +
+						"<query xmlns='jabber:iq:register'>" +
+						"<username>" + jid.User + "</username>" +
+						"<password>" + newPassword + "</password>" +
+						"</query>" +
+						"</iq>";
+			SendRequest(request);
+		}
+
+		public void SetPresence(int code, string status) {
+			presenceCode = code;
+			statusText = status;
+			if (NA()) {
+				SendPresence();
+			}
+		}
+
+		public void ProbePresence(string to) {
+			Send("<presence type='probe' to='" + ToJid(to).FullJid + "'/>");
+		}
+
+		public void SendFile(string to) {
+			if ((localFile == null || localFile.Length <= 0) && sendStream == null) {
+				throw new EngineException(610, "LocalFile and SendStream cannot both empty.");
+			}
+			string toAttribute = " to='" + ToJid(to).FullJid + "'";
+			string fromAttribute = " from='" + FullJid() + "'";
+			FileTransfer transfer = new FileTransfer(0);
+			transfer.Tag = NextId();
+			transfer.Comment = NextId();
+			try {
+				transfer.OpenInput(localFile, sendStream, sendStreamName);
+			}
+			catch (System.IO.IOException ex) {
+				transfer.TryCloseStreams(hx);
+				throw new EngineException(611, "Cannot send file: " + ex.Message);
+			}
+
+			bool[] accept = new bool[1];
+			accept[0] = true;
+			string[] fileName = new string[1];
+			fileName[0] = transfer.FileName;
+			NotifyStartTransfer(transfer.BlockSize, transfer.Comment, to, fileName, transfer.LastModified, ((PercentCalculator)transfer).Total, accept);
+			transfer.FileName = fileName[0];
+			if (!(accept[0] && transfer.FileName != null && transfer.FileName.Length > 0)) {
+				EndTransfer(transfer, null, false, false);
+				if (transfer.FileName == null || transfer.FileName.Length <= 0) {
+					throw new EngineException(611, "Cannot send file: filename cannot be empty.");
+				}
+			}
+			else {
+				string fileElement = "<file xmlns='http://jabber.org/protocol/si/profile/file-transfer'";
+				fileElement = fileElement + " name='" + EscapeXml(transfer.FileName) + "'";
+				if (transfer.LastModified != null && transfer.LastModified.Length > 0) {
+					fileElement = fileElement + " date='" + transfer.LastModified + "'";
+				}
+				fileElement = fileElement + " size='" + ((PercentCalculator)transfer).Total + "'/>";
+				string request = "<iq type='set'" + 
+							 " id='" + transfer.Tag + "'" +
+							 toAttribute +
+							 fromAttribute +
+							 "><si xmlns='http://jabber.org/protocol/si' id='" + transfer.Comment + "' profile='http://jabber.org/protocol/si/profile/file-transfer'>" +
+							 fileElement +
+							 "<feature xmlns='http://jabber.org/protocol/feature-neg'><x xmlns='jabber:x:data' type='form'><field var='stream-method' type='list-single'><option><value>http://jabber.org/protocol/ibb</value></option></field></x></feature></si></iq>";
+				try {
+					Send(request);
+					lock (fc) {
+						transfers.Add(transfer);
+					}
+				}
+				catch (EngineException ex) {
+					EndTransfer(transfer, null, false, false);
+					throw ex;
+				}
+			}
+		}
+
+		public void SetFileStream(MessageStream stream, string name) {
+			sendStream = stream;
+			sendStreamName = name;
+			if (sendStream != null)
+				localFile = "";
+		}
+
+		public void SetReceiveStream(MessageStream stream) {
+			receiveStream = stream;
+        }
+
+        public override void Close() {
+			CancelTransfers();
+			base.Close();
+		}
+
+		private void CancelTransfers() {
+			for (int index = 0; index < transfers.Size(); index++) {
+				((FileTransfer)transfers.ItemAt(index)).TryCloseStreams(hx);
+			}
+			transfers.Clear();
+		}
+		
+		private void ExpectResponse(string[] elements, string[] namespaces) {
+			expectedElements = elements;
+			expectedNamespaces = namespaces;
+			awaitingResponse = true;
+			((ITimeoutProvider)this).Z();
+		}
+		
+		private void CheckIqError() {
+			stanzaDoc.uA("/");
+			if (IsElement("iq")) {
+				string type = stanzaDoc.N("type");
+				if (BufferUtil.FQ(type, "result")) {
+					return;
+				}
+				else if (BufferUtil.FQ(type, "error")) {
+					ThrowStanzaError();
+				}
+			}
+		}
+
+		private string NextId() {
+			byte[] counter = BufferUtil.ee(++iqCounter);
+			return lastId = BufferUtil.eJ(BufferUtil.e(8, counter));
+		}
+
+		private string NextMessageId() {
+			byte[] counter = BufferUtil.ee(++messageCounter);
+			return lastId = BufferUtil.eJ(BufferUtil.e(8, counter));
+		}
+		
+		private void SendAndWait(string data, string element, string ns, bool ignoreDisconnect) {
+			string[] elements = new string[1];
+            elements[0] = element;
+			string[] namespaces = new string[1];
+			namespaces[0] = ns;
+			SendAndWait(data, elements, namespaces, ignoreDisconnect);
+		}
+		
+		private void SendAndWait(string data, string[] elements, string[] namespaces, bool ignoreDisconnect) {
+			lock (fc) {
+				ExpectResponse(elements, namespaces);
+				Send(data);
+				while (awaitingResponse && NA()) {
+					eG();
+				}
+			}
+			if (!NA() && elements != StreamErrorElements && namespaces != StreamErrorNamespaces){ // server disconnected
+				stanzaDoc.uA("/");
+				if (IsElement("stream:error")) HandleStreamError(true);
+				else CheckIqError();
+				if (ignoreDisconnect) {
+					ResetState();
+				}
+				else {
+					throw new EngineException(601, "Server disconnected.");
+				}
+			}
+			base.L = 0;
+		}
+
+		private void SendRequest(string data) {
+			SendAndWait(data, NoElements, NoElements, false);
+		}
+
+		private void Send(string data) {
+            ((IEngineAccess)this).A();
+			lock (fc) {
+				try	{
+					outgoingValidator.ub(data);
+				}
+				finally	{
+					outgoingValidator.Reset();
+				}
+
+				if (NA()) {
+					s(0, data);
+					it = "";
+					if (compressor != null) {
+						eD(compressor.C(CharsetInfo.e(data)));
+					}
+					else {
+						eD(CharsetInfo.e(data));
+					}
+				}
+			}
+		}
+
+		private void SendPresence() {
+			Send("<presence>" +
+			   "<show>" + ShowValues[presenceCode] + "</show>" +
+			   "<status>" + statusText + "</status>" + 
+			   "</presence>");
+		}
+		
+		private void HandleStreamError(bool reset) {
+			int code = 600;
+			string message = "XMPP protocol error.";
+			stanzaDoc.uA("/");
+			if (stanzaDoc.b().S() > 0) {
+				stanzaDoc.uA("[1]");
+				message = stanzaDoc.OJ();
+				stanzaDoc.uA("..");
+			}
+			if (stanzaDoc.uL("str:text")) {
+				stanzaDoc.uA("str:text");
+				message = (message.Length > 0 ? message + ": " : "") + stanzaDoc.OT();
+				stanzaDoc.uA("..");
+			}
+			d(new EngineException(code, message));
+			J(((IEngineAccess)this).o);
+			if (reset) {
+				((IEngineAccess)this).A();
+			}
+		}
+
+		private void ThrowStanzaError() {
+			HandleStanzaError(true);
+		}
+		
+		private void HandleStanzaError(bool throwError) {
+			string message = "XMPP protocol error";
+			EngineException error = null;
+			try {
+				stanzaDoc.uA("error");
+				string code = stanzaDoc.N("code");
+				string type = stanzaDoc.N("type");
+				if (code.Length > 0) {
+					message = message + " (" + code + ")";
+				}
+				else if (type.Equals("cancel") && stanzaDoc.OP() == 1) {
+					XmlElement condition = (XmlElement)stanzaDoc.b().h(0);
+					message = message + " (" + condition.GetQualifiedName() + ")";
+				}
+				if (stanzaDoc.uL("text")) {
+					stanzaDoc.uA("text");
+				}
+				string text = stanzaDoc.OT();
+				if (text.Length > 0) {
+					message = message + ": " + text;
+				}
+				else {
+					message = message + ".";
+				}
+				error = new EngineException(600, message);
+			}
+			catch (EngineException ex) {
+				message = "XML data is invalid: " + EngineException.T(ex);
+				error = new EngineException(ex, 603, message);
+			}
+			if (throwError) {
+				throw error;
+			}
+			else {
+				J(error);
+			}
+		}
+
+		private void ParseFeatures() {
+			if (streamVersion >= 1) {
+				for (int index = 1; index <= stanzaDoc.b().S(); index++) {
+					stanzaDoc.uA("[" + index + "]");
+					if (IsElement("mechanisms", "urn:ietf:params:xml:ns:xmpp-sasl")) {
+						for (int mechanism = 1; mechanism <= stanzaDoc.b().S() && !skipMechanisms; mechanism++) {
+							stanzaDoc.uA("mechanism[" + mechanism + "]");
+							serverAuthMethods.Add("SASL/" + stanzaDoc.OT());
+							stanzaDoc.uA("..");
+						}
+					}
+					else if (IsElement("auth", "jabber:iq:auth")) {
+						serverAuthMethods.Add("AuthIQ/Plaintext");
+						serverAuthMethods.Add("AuthIQ/Digest");
+					}
+					else if (IsElement("bind", "urn:ietf:params:xml:ns:xmpp-bind")) {
+						bindRequired = true;
+					}
+					else if (IsElement("session", "urn:ietf:params:xml:ns:xmpp-session")) {
+						sessionRequired = true;
+					}
+					else if (IsElement("starttls", "urn:ietf:params:xml:ns:xmpp-tls")) {
+						if (stanzaDoc.uL("required")) {
+							if (!ih) {
+								throw new EngineException(605, "TLS required but component is operating in plaintext mode.");
+							}
+						}
+					}
+					else if (IsElement("compression", "http://jabber.org/features/compress")) {
+						for (int method = 1; method <= stanzaDoc.b().S(); method++) {
+							stanzaDoc.uA("method[" + method + "]");
+							compressionMethods.Add(stanzaDoc.OT());
+							stanzaDoc.uA("..");
+						}
+					}
+					stanzaDoc.uA("..");
+				}
+			}
+			featuresReceived = true;
+		}
+
+		private bool IsElement(string name) {
+			return IsElement(name, "");
+		}
+
+		private bool IsElement(string name, string ns) {
+			if (ns.Length > 0) {
+				if (!stanzaDoc.Oc().Equals(ns))
+					return false;
+			}
+			return stanzaDoc.OJ().Equals(name);
+		}
+
+		private bool IsNamespace(string ns) {
+			return stanzaDoc.Oc().Equals(ns);
+		}
+
+		private void HandlePresence() {
+			string from = stanzaDoc.N("from");
+			string to = stanzaDoc.N("to");
+			string type = stanzaDoc.N("type");
+			if (BufferUtil.FQ(type, "error")) {
+				HandleStanzaError(false);
+			}
+			else if (sendSubscriptionResponse && BufferUtil.FQ(type, "subscribe")) {
+				bool[] accept = new bool[1];
+				NotifySubscriptionRequest(from, accept);
+				if (accept[0]) {
+					AcceptSubscription(from);
+				}
+				else {
+					DenySubscription(from);
+				}
+			}
+			else {
+				int code = type.Length > 0? 0 : 1;
+				string status = "";
+				int count = stanzaDoc.b().S();
+				for (int index = 1; index <= count; index++) {
+					stanzaDoc.uA("[" + index + "]");
+					string name = stanzaDoc.OJ();
+					if (BufferUtil.FQ(name, "show")) {
+						string show = stanzaDoc.OT();
+						for (int value = 0; value < ShowValues.Length; value++) {
+							if (BufferUtil.FQ(show, ShowValues[value])) {
+								code = value;
+								if (status.Length == 0) {
+									status = PresenceDescriptions[value];
+								}
+							}
+						}
+					}
+					else if (BufferUtil.FQ(name, "status")) {
+						status = stanzaDoc.OT();
+					}
+					stanzaDoc.uA("..");
+				}
+				if (status.Length == 0) {
+					status = PresenceDescriptions[code];
+				}
+				NotifyPresence(from, code, status);
+			}
+		}
+
+		private void HandleMessage() {
+			string from = stanzaDoc.N("from");
+			string to = stanzaDoc.N("to");
+			string id = stanzaDoc.N("id");
+			string type = stanzaDoc.N("type");
+			int typeIndex = 0;
+			for (int index = 0; index < MessageTypes.Length; index++) {
+				 if (BufferUtil.FQ(type, MessageTypes[index])) {
+				 	typeIndex = index;
+					break;
+				}
+			}
+			string errorCode = "";
+			if (typeIndex == 4) {
+				stanzaDoc.uA("error");
+				int code = 700;
+				try {
+					code = int.Parse(stanzaDoc.N("code"));
+				}
+				catch (System.FormatException) {}
+				string description = stanzaDoc.OS();
+				FireError(code, description);
+				errorCode = "," + code + ",";
+			}
+			if (typeIndex != 4 || (errorCode.Length > 0 && fireAsMessageCodes.IndexOf(errorCode) >= 0)) {
+				string messageSubject = "";
+				string messageThread = "";
+				string messageBody = "";
+				string messageHtml = "";
+				TextBuilder other = new TextBuilder();
+				int count = stanzaDoc.b().S();
+				for (int index = 1; index <= count; index++) {
+					stanzaDoc.uA("/message/[" + index + "]");
+					string name = stanzaDoc.OJ();
+					if (BufferUtil.FQ(name, "body")) {
+						messageBody = stanzaDoc.OT();
+					}
+					else if (BufferUtil.FQ(name, "thread")) {
+						messageThread = stanzaDoc.OT();
+					}
+					else if (BufferUtil.FQ(name, "html")) {
+						messageHtml = stanzaDoc.ON();
+					}
+					else if (BufferUtil.FQ(name, "subject")) {
+						messageSubject = stanzaDoc.OT();
+					} else if (deliveryReceipts && IsElement("received", "urn:xmpp:receipts")) {
+						deliveryReceiptId = stanzaDoc.N("id");
+					} else if (deliveryReceipts && IsElement("request", "urn:xmpp:receipts")) {
+						// send receipt:
+						string receipt = "<message from='" + EscapeXml(to) + "' to='" + EscapeXml(from) + "' id='XMPPMessage" + NextMessageId() + "'><received xmlns='urn:xmpp:receipts' id='" + EscapeXml(id) + "'/></message>";
+						Send(receipt);
+					}
+					else if (IsElement("delay", "urn:xmpp:delay")) {
+						delayStamp = stanzaDoc.N("stamp");
+					} else {
+						other.Kr(stanzaDoc.ON());
+					}
+				}
+				lock(fc){
+					lastMessageXml = it;
+					NotifyMessage(id, from, typeIndex, messageSubject, messageThread, messageBody, messageHtml, other.h());
+					lastMessageXml = "";
+					deliveryReceiptId = "";
+					delayStamp = "";
+				}
+			}
+		}
+
+		private void HandleIq() {
+			string id = "";
+			string type = "";
+			string from = "";
+			id = stanzaDoc.N("id");
+			type = stanzaDoc.N("type");
+			from = stanzaDoc.N("from");
+			bool[] handled = new bool[1];
+			NotifyIq(it, id, from, type, handled);
+			if (!handled[0]) {
+				if (BufferUtil.FQ(type, "error")) {
+					EndTransfer(FindTransfer(id, false, -1), from, false, false, false);
+					ThrowStanzaError();
+				}
+				bool replied = false;
+				try	{
+					if (stanzaDoc.b().S() > 0) {
+						stanzaDoc.uA("[1]");
+						if (IsElement("query", "jabber:iq:roster")) {
+							HandleRoster(type);
+						}
+						else if (IsElement("query", "jabber:iq:register")) {
+							ParseRegistrationFields();
+						}
+						else if (IsElement("bind", "urn:ietf:params:xml:ns:xmpp-bind")) {
+							stanzaDoc.uA("jid");
+							SetIdentity(stanzaDoc.OT(), "", "");
+						}
+						else if (IsElement("query", "http://jabber.org/protocol/disco#info")) {
+							HandleDiscoInfo(id, type, from);
+						}
+						else if (IsElement("ping", "urn:xmpp:ping")) {
+							replied = true;
+							string response = "<iq from='" + 
+							             FullJid() + 
+							             "' to='" + 
+							             (from.Length > 0 ? EscapeXml(from) : ServerHostName()) + 
+							             "' id='" + 
+							             EscapeXml(id) + 
+							             "' type='result'/>";
+							Send(response);
+						}
+						else if (IsElement("si", "http://jabber.org/protocol/si")) {
+							replied = true;
+							//start file transfer
+							HandleStreamInitiation(id, type, from);
+						}
+						else if (IsNamespace("http://jabber.org/protocol/ibb")) {
+							replied = true;
+							HandleIbb(id, from);
+						}
+					}
+				}
+				catch (Exception) {
+					if (BufferUtil.FQ(type, "set") && id.Length > 0) {
+						string response = "<iq from='" + 
+						               FullJid() + 
+						               "' to='" + 
+						               ServerHostName() + 
+						               "' id='" + 
+						               EscapeXml(id) + 
+						               "' type='error'/>";
+						Send(response);
+					}
+					return;
+				}
+				if (BufferUtil.FQ(type, "result")) {
+					if (!replied) {
+						 FileTransfer transfer = FindTransfer(id, false, 0);
+						 if (transfer != null) {
+						 	SendNextBlock(transfer, from);
+						 }
+					}
+				}
+				else if (!replied && BufferUtil.FQ(type, "set") && id.Length > 0) {
+					string response = "<iq from='" + 
+					             FullJid() + 
+					             "' to='" +
+					             ServerHostName() + 
+					             "' id='" + 
+					             EscapeXml(id) + 
+					             "' type='result'/>";
+					Send(response);
+				}
+			}
+		}
+
+		private void SendNextBlock(FileTransfer transfer, string to) {
+			byte[] buffer = new byte[blockSize];
+			try	{
+				int count = transfer.ReadBytes(buffer);
+				if (count > 0) {
+					bool[] cancel = new bool[1];
+					NotifyTransfer(transfer.BlockSize, transfer.Comment, transfer.FileName, transfer.BytesTransferred, transfer.GetProgress(), IEngineAccess.X, cancel);
+					if (cancel[0]) {
+						EndTransfer(transfer, to, false, true);
+						return;
+					}
+					transfer.Tag = NextId();
+					string request = "<iq from='" + 
+					            FullJid() + 
+					            "' to='" + 
+					            (to.Length > 0 ? EscapeXml(to) : ServerHostName()) + 
+					            "' id='" + 
+					            transfer.Tag + 
+					            "' type='set'>" +
+					            "<data xmlns='http://jabber.org/protocol/ibb' sid='" + transfer.Comment + "' seq='" + transfer.ChunkCount + "'>" + 
+					            BufferUtil.eJ(BufferUtil.B(buffer, 0, count, false)) + 
+					            "</data>" + 
+					            "</iq>";
+					transfer.ChunkCount++;
+					Send(request);
+				}
+				else {
+					EndTransfer(transfer, to, true, true);
+				}
+			}
+			catch (System.IO.IOException ex) {
+				EndTransfer(transfer, to, false, true);
+				FireError(611, "Read file error: " + EngineException.T(ex));
+			}
+		}
+
+		private void HandleIbb(string id, string from) {
+			if (from == null || from.Length <= 0) from = ServerHostName();
+			FileTransfer transfer = FindTransfer(stanzaDoc.N("sid"), true, 1);
+			if (transfer == null) {
+				FireError(612, "XMPP file transfer protocol error: Unknown file transfer session.");
+				SendIqError(id, from, "item-not-found");
+			}
+			else {
+				if (IsElement("open")) {
+					try	{
+						transfer.OpenOutput(savePath, receiveStream, overwrite);
+					}
+					catch (EngineException ex) {
+						SendIqError(id, from, "not-acceptable");
+						EndTransfer(transfer, from, false, false);
+						FireError(ex.e(), ex.f());
+						return;
+					}
+				}
+				else if (IsElement("data")) {
+					byte[] data = BufferUtil.l(stanzaDoc.OT());
+					bool[] cancel = new bool[1];
+					NotifyTransfer(transfer.BlockSize, transfer.Comment, transfer.FileName, transfer.BytesTransferred + data.Length, transfer.GetPercent(transfer.BytesTransferred + data.Length), transfer.Output == null ? data : IEngineAccess.X, cancel);
+					if (cancel[0]) {
+						SendIqError(id, from, "not-acceptable");
+						EndTransfer(transfer, from, false, false);
+						return;
+					}
+					try	{
+						transfer.WriteBytes(data);
+					}
+					catch (System.IO.IOException ex) {
+						SendIqError(id, from, "not-acceptable");
+						EndTransfer(transfer, from, false, false);
+						FireError(611, "Write file error: " + EngineException.T(ex));
+						return;
+					}
+				}
+				else if (IsElement("close")) {
+					EndTransfer(transfer, from, true, true);
+				}
+				string response = "<iq from='" + 
+				            FullJid() + 
+				            "' to='" + 
+				            EscapeXml(from) + 
+				            "' id='" + 
+				            EscapeXml(id) + 
+				            "' type='result'/>";
+				Send(response);
+			}
+		}
+
+		private void EndTransfer(FileTransfer transfer, string to, bool success, bool throwOnError) {
+			EndTransfer(transfer, to, success, throwOnError, true);
+		}
+
+		private void EndTransfer(FileTransfer transfer, string to, bool success, bool throwOnError, bool sendClose) {
+			if (transfer != null) {
+				try	{
+					if (transfer.IsClosed) {
+						transfer.IsClosed = false;
+						transfer.Tag = NextId();
+						if (sendClose) {
+							string request = "<iq from='" + 
+							            FullJid() + 
+							            "' to='" + 
+							            (to.Length > 0 ? EscapeXml(to) : ServerHostName()) + 
+							            "' id='" + 
+							            transfer.Tag + 
+							            "' type='set'>" + 
+							            "<close xmlns='http://jabber.org/protocol/ibb' sid='" + EscapeXml(transfer.Comment) + "'/></iq>";
+							Send(request);
+						}
+					}
+				}
+				catch (EngineException) {
+				}
+				try	{
+					try	{
+						transfer.CloseStreams(hx);
+					}
+					catch (System.IO.IOException ex) {
+						success = false;
+						if (throwOnError) throw new EngineException(ex);
+					}
+				}
+				finally	{
+					NotifyEndTransfer(transfer.BlockSize, transfer.Comment, transfer.FileName, success && !(transfer.BytesTransferred < ((PercentCalculator)transfer).Total));
+					lock (fc) {
+						if (transfers.Contains(transfer)) {
+							transfers.RemoveItem(transfer);
+						}
+					}
+				}
+			}
+		}
+
+		private FileTransfer FindTransfer(string id, bool bySession, int kind) {
+			for (int index = 0; index < transfers.Size(); index++) {
+				FileTransfer transfer = (FileTransfer)transfers.ItemAt(index);
+				if ((!bySession && transfer.Tag.Equals(id)) && (kind == -1 || transfer.BlockSize == kind))
+					return transfer;
+				if ((bySession && transfer.Comment.Equals(id)) && (kind == -1 || transfer.BlockSize == kind))
+					return transfer;
+			}
+			return null;
+		}
+
+		private void HandleStreamInitiation(string id, string type, string from) {
+			if (from == null || from.Length <= 0) {
+				from = ServerHostName();
+			}
+			FileTransfer transfer = null;
+			string response = "";
+			if (BufferUtil.FQ(type, "set")) {
+				transfer = new FileTransfer(1);
+				transfer.Comment = stanzaDoc.N("id");
+				if (!stanzaDoc.uc("/iq/si/file")) {
+					SendIqError(id, from, "");
+				} else {
+					transfer.FileName = stanzaDoc.N("name");
+					transfer.LastModified = stanzaDoc.N("date");
+					transfer.Tag = id;
+					((PercentCalculator)transfer).Total = BufferUtil.eW(stanzaDoc.N("size"));
+					if (!stanzaDoc.uc("/iq/si/feature/x/field")) {
+						FireError(611, "XMPP file transfer protocol error: Miss field element.");
+						SendIqError(id, from, "");
+					}
+					else if (stanzaDoc.ON().IndexOf("http://jabber.org/protocol/ibb") < 0) {
+						FireError(611, "XMPP file transfer protocol error: Cannot found IBB protocol.");
+						SendIqError(id, from, "service-unavailable");
+					}
+					else {
+						string[] fileName = new string[1];
+						fileName[0] = transfer.FileName;
+						bool[] accept = new bool[1];
+						accept[0] = true;
+						NotifyStartTransfer(transfer.BlockSize, transfer.Comment, from, fileName, transfer.LastModified, ((PercentCalculator)transfer).Total, accept);
+						transfer.FileName = fileName[0];
+						if (!(accept[0] && transfer.FileName != null && transfer.FileName.Length > 0)) {
+							SendIqError(id, from, "not-acceptable");
+							EndTransfer(transfer, from, false, false);
+							if (!(transfer.FileName != null && transfer.FileName.Length > 0)) {
+								throw new EngineException(611, "Cannot send file: filename cannot be empty.");
+							}
+						}
+						else {
+							response = "<iq type='result'" +
+										 " id='" + EscapeXml(id) + "'" +
+										 " to='" + EscapeXml(from) + "'" +
+										 " from='" + FullJid() + "'><si xmlns='http://jabber.org/protocol/si'>" +
+										 "<feature xmlns='http://jabber.org/protocol/feature-neg'><x xmlns='jabber:x:data' type='submit'><field var='stream-method'><value>http://jabber.org/protocol/ibb</value></field></x></feature></si></iq>";
+							 Send(response);
+							 lock (fc) {
+								 transfers.Add(transfer);
+							 }
+						}
+					}
+				}
+			}
+			else if (BufferUtil.FQ(type, "result")) {
+                transfer = FindTransfer(id, false, 0);
+				if (transfer == null) {
+					FireError(612, "XMPP file transfer protocol error: Unknown file transfer session.");
+					SendIqError(id, from, "item-not-found");
+				}
+				else {
+					if (!(stanzaDoc.uc("/iq/si/feature/x/field") &&
+						stanzaDoc.ON().IndexOf("http://jabber.org/protocol/ibb") >= 0)) {
+						SendIqError(id, from, "service-unavailable");
+						FireError(611, "Unsupported file transfer protocol.");
+						EndTransfer(transfer, from, false, true);
+					}
+					else {
+						transfer.Tag = NextId();
+						response = "<iq type='set'" +
+									" id='" + transfer.Tag + "'" +
+									" to='" + EscapeXml(from) + "'" +
+									" from='" + FullJid() + "'><open xmlns='http://jabber.org/protocol/ibb' sid='" + transfer.Comment + "' block-size='" + blockSize + "'/></iq>";
+						Send(response);
+						transfer.IsClosed = true;
+					}
+				}
+			}
+		}
+
+		private void SendIqError(string id, string to, string condition) {
+			string response = "<iq from='" + FullJid() + "' to='" + EscapeXml(to) + "' id='" + EscapeXml(id) + "' type='error'>";
+			if (condition != null && condition.Length > 0) {
+				response += "<error type='cancel'><";
+				response += condition;
+				response += " xmlns='urn:ietf:params:xml:ns:xmpp-stanzas'/></error>";
+			}
+			response += "</iq>";
+			Send(response);
+		}
+
+		private void HandleDiscoInfo(string id, string type, string from) {
+			if (BufferUtil.FQ(type, "get")) {
+				string response = "<iq type='result' id='" + EscapeXml(id) + "' to='" + (from.Length > 0 ? EscapeXml(from) : ServerHostName()) + "' from='" + FullJid() + "'><query xmlns='http://jabber.org/protocol/disco#info'><feature var='http://jabber.org/protocol/disco#info'/><feature var='http://jabber.org/protocol/si/profile/file-transfer'/><feature var='http://jabber.org/protocol/ibb'/><feature var='urn:xmpp:jingle:1'/>";
+				if (deliveryReceipts) {
+					response += "<feature var='urn:xmpp:receipts'/>";
+				}
+				response += "</query></iq>";
+				Send(response);
+			}
+		}
+
+		private void HandleRoster(string type) {
+			int count = stanzaDoc.b().S();
+			if (BufferUtil.FQ(type, "result")) {
+				buddies.Clear();
+			}
+			for (int index = 0; index < count; index++) {
+				PresenceInfo item = ParseRosterItem(index);
+				if (BufferUtil.FQ(type, "result")) {
+					buddies.Add(item);
+				}
+				else if (BufferUtil.FQ(type, "set")) {
+					UpdateBuddy(item);
+				}
+			}
+			NotifySync();
+		}
+
+		private PresenceInfo ParseRosterItem(int index) {
+			PresenceInfo item = new PresenceInfo(this);
+			stanzaDoc.uA("[" + ++index + "]");
+			if (!IsElement("item")) {
+				string message = "XML data is invalid: expected \"item\" tag but found \"" + stanzaDoc.OJ() + "\".";
+				throw new EngineException(603, message);
+			}
+			item.Jid = ToJid(stanzaDoc.N("jid"));
+			item.Description = stanzaDoc.N("name");
+			item.Hint = stanzaDoc.N("ask");
+			item.Show = stanzaDoc.N("nickname");
+			string subscription = stanzaDoc.N("subscription");
+			for (int type = 0; type < SubscriptionTypes.Length; type++) {
+				if (BufferUtil.FQ(subscription, SubscriptionTypes[type])) {
+					item.Priority = type;
+				}
+			}
+			int groupCount = stanzaDoc.b().S();
+			for (int group = 1; group <= groupCount; group++) {
+				stanzaDoc.uA("[" + group + "]");
+				if (!IsElement("group")) {
+					string message = "XML data is invalid: expected \"group\" tag but found \"" + stanzaDoc.OJ() + "\".";
+					throw new EngineException(603, message);
+				}
+				item.Status = item.Status + (group > 1 ? "," : "") + stanzaDoc.OT();
+				stanzaDoc.uA("..");
+			}
+			stanzaDoc.uA("..");
+			return item;
+		}
+
+		private void UpdateBuddy(PresenceInfo item) {
+			int index = 0;
+			while (index < BuddyCount()) {
+				if (GetBuddy(index).Equals(item))
+					break;
+				++index;
+			}
+			if (item.Priority != 4) {
+				if (index == BuddyCount()) {
+					buddies.Add(new PresenceInfo(this));
+				}
+				SetBuddy(index, item);
+				NotifyBuddyUpdate(index);
+			}
+			else {
+				if (index == buddies.Size()) {
+					return;
+				}
+				SetBuddy(index, item);
+				NotifyBuddyUpdate(index);
+				buddies.RemoveAtIndex(index);
+			}
+		}
+
+		private string ComputeDigest() {
+			byte[] data = BufferUtil.eA(streamId + password);
+			data = BufferUtil.e(7, data);
+			data = BufferUtil.e(8, data);
+			return BufferUtil.eJ(data);
+		}
+
+		public override void OnDataReceived(byte[] data, bool urgent) {
+			try {
+                if (compressor != null) {
+                    data = compressor.M(data, 0, data.Length);
+                }
+				incomingParser.ub(CharsetInfo.w(data));
+			}
+			catch (EngineException ex) {
+				d(ex);
+			}
+		}
+		
+		public void OnStreamStart(string data) {
+			s(1, data);
+			streamId = incomingParser.N("id");
+			string version = incomingParser.N("version");
+			if (version.Equals("1.0")) {
+				streamVersion = 1;
+			}
+			else {
+				serverAuthMethods.Add("AuthIQ/Plaintext");
+				serverAuthMethods.Add("AuthIQ/Digest");
+				featuresReceived = true;
+			}
+			streamStarted = true;
+		}
+
+		public void OnStreamEnd(string data) {
+			s(1, data);
+			CloseStreams();
+		}
+		
+		public void OnXmlElement(string element) {
+			it = element;
+			s(1, element);
+			stanzaDoc.g(element, true);
+			string name = stanzaDoc.OJ();
+			string rootName = stanzaDoc.Od();
+			string ns = stanzaDoc.Oc();
+			bool matched = false;
+			if (awaitingResponse) {
+				if ((expectedElements != null && expectedElements.Length > 0) || (expectedNamespaces != null && expectedNamespaces.Length > 0)) {
+					for (int index = 0; index < expectedNamespaces.Length && !matched; index++) {
+						if (BufferUtil.FQ(ns, expectedNamespaces[index])) {
+							matched = BufferUtil.FQ(name, expectedElements[index]);
+						}
+					}
+				}
+				else {
+					stanzaDoc.uA("/");
+					if (IsElement("iq")) {
+						string id = stanzaDoc.N("id");
+						string type = stanzaDoc.N("type");
+						matched = BufferUtil.FQ(id, lastId) && BufferUtil.FQ(type, "result");
+					}
+					else {
+						matched = true;
+					}
+				}
+			}
+			try {
+				if (BufferUtil.FQ(name, "stream:features")) {
+					ParseFeatures();
+				}
+				else if (BufferUtil.FQ(name, "presence")) {
+					HandlePresence();
+				}
+				else if (BufferUtil.FQ(name, "message")) {
+					HandleMessage();
+				}
+				else if (BufferUtil.FQ(name, "iq")) {
+					HandleIq();
+				}
+				else if (BufferUtil.FQ(name, "stream:error") && matched) {
+					HandleStreamError(false);
+				}
+				else if (BufferUtil.FQ(rootName, "stream:stream")) {
+					string message = "XML data is invalid: encountered unknown root element tag \"" + stanzaDoc.OJ() + "\".";
+					d(new EngineException(603, message));
+				}			
+			}
+			catch (EngineException ex) {
+				if (matched) {
+					d(ex);
+				}
+				else {
+					J(ex);
+				}
+			}
+			if (awaitingResponse && matched) {
+				expectedElements = (expectedNamespaces = null);
+				awaitingResponse = false;
+			}
+			SyncHelper.p(fc);
+		}
+
+		// Event sinks
+		
+		public void NotifyBuddyUpdate(int index) {
+			if (events != null) {
+				events.FireBuddyUpdate(index);
+			}
+		}
+
+		public override void OnConnectionStatus(string connectionEvent, int statusCode, string description, string extra) {
+			if (events != null) {
+				events.FireConnectionStatus(connectionEvent, statusCode, description);
+			}
+		}
+		
+		public override void OnConnected(int statusCode, string description) {
+            if (events != null) {
+                events.FireConnected(statusCode, description);
+            }
+		}
+		
+		public override void OnDisconnected(int statusCode, string description) {
+            if (compressor != null) {
+                compressor.C();
+                compressor = null;
+            }
+            if (events != null) {
+                events.FireDisconnected(statusCode, description);
+            }
+		}
+
+		public override void OnReadyToSend() {
+			if (events != null) {
+				events.FireReadyToSend();
+			}
+		}
+
+		public override void FireError(int code, string description) {
+			if (events != null) {
+				events.FireError(code, description);
+			}
+		}
+		
+		public void NotifyMessage(string id, string from, int type, string subject, string thread, string body, string html, string other) {
+			if (events != null) {
+				Jid sender = new Jid(from);
+				events.FireMessageIn(id, sender.User, sender.Domain, sender.Resource, type, subject, thread, body, html, other);
+			}
+		}
+
+		public void NotifyIq(string iq, string id, string from, string type, bool[] handled) {
+			if (events != null) {
+				events.FireIQ(iq, id, from, type, handled);
+			}
+		}
+
+		public override void s(int direction, string data) {
+			if (events != null) {
+				events.FirePITrail(direction, data);
+			}
+		}
+
+		public void NotifySync() {
+			if (events != null) {
+				events.FireSync();
+			}
+		}
+
+		public void NotifyPresence(string from, int code, string status) {
+			if (events != null) {
+				Jid sender = new Jid(from);
+				events.FirePresence(sender.User, sender.Domain, sender.Resource, code, status);
+			}
+		}
+
+		public void NotifySubscriptionRequest(string from, bool[] accept) {
+			if (events != null) {
+				Jid sender = new Jid(from);
+				events.FireSubscriptionRequest(sender.User, sender.Domain, accept);
+			}
+		}
+
+		public void NotifyStartTransfer(int direction, string transferId, string peer, string[] fileName, string fileDate, long fileSize, bool[] accept) {
+			if (events != null) {
+				Jid sender = new Jid(peer);
+				events.FireStartTransfer(direction, transferId, sender.User, sender.Domain, sender.Resource, fileName, fileDate, fileSize, accept);
+			}
+		}
+
+		public void NotifyTransfer(int direction, string transferId, string fileName, long bytesTransferred, int percentDone, byte[] text, bool[] cancel) {
+			if (events != null) {
+				events.FireTransfer(direction, transferId, fileName, bytesTransferred, percentDone, text, cancel);
+			}
+		}
+
+		public void NotifyEndTransfer(int direction, string transferId, string fileName, bool success) {
+			if (events != null) {
+				events.FireEndTransfer(direction, transferId, fileName, success);
+			}
+		}
+
+		private string EscapeXml(string text) {
+			TextBuilder escaped = new TextBuilder();
+			for (int index = 0; index < text.Length; index++) {
+				char c = text[index];
+				switch (c) {
+					case '<':
+						escaped.Kr("&lt;");
+						break;
+					case '>':
+						escaped.Kr("&gt;");
+						break;
+					case '\'':
+						escaped.Kr("&apos;");
+						break;
+					case '"':
+						escaped.Kr("&quot;");
+						break;
+					case '&':
+						escaped.Kr("&amp;");
+						break;
+					default:
+						escaped.Kr(c);
+						break;
+				}
+			}
+			return escaped.h();
+		}
+
+		private static void AppendText(TextBuilder builder, string text)
+			{ if (builder != null) { builder.Kr(text); } }
+		private static void AppendChar(TextBuilder builder, char c)
+			{ if (builder != null) { builder.Kr(c); } }
+
+		public void FireCharacters(byte[] text) {
+			bool lastWasSpace = false;
+			if (body.Length > 0) {
+				char last = body[body.Length - 1];
+				if (last == ' ' || last == '\n') {
+					lastWasSpace = true;
+				}
+			}
+			for (int index = 0; index < text.Length; index++) {
+				char c = (char)text[index];
+				switch (c) {
+					case '\t':
+					case '\n':
+					case '\r':
+					case ' ':
+						AppendChar(htmlBuilder, c);		
+						if (inPre) {
+							AppendChar(plainTextBuilder, c);
+						}
+						else if (!lastWasSpace) {
+							AppendChar(plainTextBuilder, ' ');
+						}
+						lastWasSpace = true;
+						break;
+					case '\u0001':
+						AppendChar(plainTextBuilder, '<');
+						lastWasSpace = false;
+						AppendText(htmlBuilder, "&lt;");
+						break;
+					case '\u0002':
+						AppendChar(plainTextBuilder, '>');
+						lastWasSpace = false;
+						AppendText(htmlBuilder, "&gt;");
+						break;
+					case '\u0003':
+						AppendChar(plainTextBuilder, '&');
+						lastWasSpace = false;
+						AppendText(htmlBuilder, "&amp;");
+						break;
+					case '\u0004':
+						AppendChar(plainTextBuilder, ' ');
+						lastWasSpace = true;
+						AppendText(htmlBuilder, "&nbsp;");
+						break;
+					case '\u0005':
+						AppendChar(plainTextBuilder, '"');
+						lastWasSpace = false;
+						AppendText(htmlBuilder, "&quot;");
+						break;
+					default:
+						AppendChar(plainTextBuilder, c);
+						lastWasSpace = false;
+						AppendChar(htmlBuilder, c);
+						break;
+				}
+			}
+		}
+
+        public void FireStartPrefixMapping(string prefix, string uri)
+		{}
+
+        public void FireEndPrefixMapping(string prefix) 
+		{}
+
+        public void FireIgnorableWhitespace(string text) {
+			if (body.Length > 0) {
+				char last = body[body.Length - 1];
+				if (last != ' ' && last != '\n') {
+					AppendChar(plainTextBuilder, ' ');
+				}
+			}
+			AppendText(htmlBuilder, text);
+        }
+
+		public void FireEvalEntity(string entity, string[] value) {
+			if (BufferUtil.FQ(entity, "lt")) {
+				value[0] = "" + 
+                           '\u0001';
+			}
+			else if (BufferUtil.FQ(entity, "gt")) {
+				value[0] = "" + 
+                           '\u0002';
+			}
+			else if (BufferUtil.FQ(entity, "amp")) {
+				value[0] = "" + 
+                           '\u0003';
+			}
+			else if (BufferUtil.FQ(entity, "nbsp")) {
+				value[0] = "" + 
+                           '\u0004';
+			}
+			else if (BufferUtil.FQ(entity, "quot")) {
+				value[0] = "" + 
+                           '\u0005';
+			}
+		}
+
+        public void FireStartElement(string ns, string element, string qualifiedName, bool isEmpty) {
+            AppendText(htmlBuilder, "<" + qualifiedName);
+            if (BufferUtil.FQ(qualifiedName, "PRE")) inPre = true;
+            for (int index = 0; index < htmlDoc.D.S(); index++) {
+                NamedXmlAttribute attribute = (NamedXmlAttribute)htmlDoc.D.C(index);
+                string name = attribute.GetName();
+                string value = attribute.GetValue();
+                AppendText(htmlBuilder, " " + name);
+                if (value.Length > 0) {
+                    char quote = value.IndexOf("\"") > 0 ? '\'' : '"';
+                    AppendText(htmlBuilder, "=" + quote);
+                    char[] chars = value.ToCharArray();
+                    for (int position = 0; position < chars.Length; position++) {
+                        switch (chars[position]) {
+                            case '\u0001':
+                                AppendText(htmlBuilder, "&lt;");
+                                break;
+                            case '\u0002':
+                                AppendText(htmlBuilder, "&gt;");
+                                break;
+                            case '\u0003':
+                                AppendText(htmlBuilder, "&amp;");
+                                break;
+                            case '\u0004':
+                                AppendText(htmlBuilder, "&nbsp;");
+                                break;
+                            case '\u0005':
+                                AppendText(htmlBuilder, "&quot;");
+                                break;
+                            default:
+                                AppendChar(htmlBuilder, chars[position]);
+                                break;
+                        }
+                    }
+                    AppendChar(htmlBuilder, quote);
+                }
+            }
+            AppendText(htmlBuilder, ">");
+            if (BufferUtil.FQ(qualifiedName, "P")) {
+                AppendText(plainTextBuilder, "\r\n\r\n");
+            }
+            else if (BufferUtil.FQ(qualifiedName, "BR") ||
+                     BufferUtil.FQ(qualifiedName, "LI") ||
+                     BufferUtil.FQ(qualifiedName, "DT") ||
+                     BufferUtil.FQ(qualifiedName, "DD") ||
+                     BufferUtil.FQ(qualifiedName, "UL") ||
+                     BufferUtil.FQ(qualifiedName, "H1") ||
+                     BufferUtil.FQ(qualifiedName, "H2") ||
+                     BufferUtil.FQ(qualifiedName, "H3") ||
+                     BufferUtil.FQ(qualifiedName, "H4") ||
+                     BufferUtil.FQ(qualifiedName, "H5") ||
+                     BufferUtil.FQ(qualifiedName, "H6") ||
+                     BufferUtil.FQ(qualifiedName, "H7") ||
+                     BufferUtil.FQ(qualifiedName, "H8") ||
+                     BufferUtil.FQ(qualifiedName, "H9") ||
+                     BufferUtil.FQ(qualifiedName, "DIV") ||
+                     BufferUtil.FQ(qualifiedName, "OL") ||
+                     BufferUtil.FQ(qualifiedName, "TR")) {
+                AppendText(plainTextBuilder, "\r\n");
+            }
+            if (BufferUtil.FQ(qualifiedName, "TD") ||
+                BufferUtil.FQ(qualifiedName, "TH") ||
+                BufferUtil.FQ(qualifiedName, "LI") ||
+                BufferUtil.FQ(qualifiedName, "DT") ||
+                BufferUtil.FQ(qualifiedName, "DD")) {
+                AppendText(plainTextBuilder, "  ");
+            }
+        }
+
+		public void FireEndElement(string ns, string element, string qualifiedName, bool isEmpty) { 
+			if (BufferUtil.FQ(qualifiedName, "PRE")) inPre = false;
+			AppendText(htmlBuilder, "</" + qualifiedName + ">");
+		}
+
+		public void FirePI(string text) 
+		{ 
+			AppendText(htmlBuilder, "<?" + text + ">"); 
+		}
+
+		public void FireComment(string text) 
+		{ AppendText(htmlBuilder, "<!--" + text + "-->"); }
+
+		public void FireSpecialSection(string sectionId, string text)
+		{ AppendText(htmlBuilder, "<![ " + sectionId + " [" + text + "]]>"); }
+
+		public void FireMeta(string text) 
+		{ AppendText(htmlBuilder, "<!" + text + ">"); }
+
+    #endregion
+
+
+
+    #region Private Fields
+
+        private static string StreamEnd = "</stream:stream>";
+        private static byte[] StreamEndBytes = BufferUtil.eA(StreamEnd);
+
+        private XmppStreamHandler outgoingValidator = null;
+        private XmppStreamHandler incomingParser = null;
+
+        private XmlDoc stanzaDoc = null;
+        private XmlDoc htmlDoc = null;
+
+        private bool streamOpen = false;
+        private bool streamStarted = false;
+
+        private int streamVersion = 0;
+
+        private bool bindRequired = false;
+        private bool sessionRequired = false;
+        private bool skipMechanisms = false;
+        private bool ignorePresence = false;
+
+        private bool retrieveRoster = true;
+
+        private bool useCompression = false;
+
+        private static string[] NoElements = new string[0];
+
+        private Jid jid = new Jid("", "", "");
+
+        private static string[] DigestResponseElements = new string[]{"success", "challenge", "failure"};
+        private static string[] DigestResponseNamespaces = new string[]{"urn:ietf:params:xml:ns:xmpp-sasl", "urn:ietf:params:xml:ns:xmpp-sasl", "urn:ietf:params:xml:ns:xmpp-sasl"};
+        private static string[] SaslResultElements = new string[]{"success", "failure"};
+        private static string[] SaslResultNamespaces = new string[]{"urn:ietf:params:xml:ns:xmpp-sasl", "urn:ietf:params:xml:ns:xmpp-sasl"};
+        private static string[] NtlmResponseElements = new string[]{"success", "challenge", "failure"};
+        private static string[] NtlmResponseNamespaces = new string[]{"urn:ietf:params:xml:ns:xmpp-sasl", "urn:ietf:params:xml:ns:xmpp-sasl", "urn:ietf:params:xml:ns:xmpp-sasl"};
+        private static string[] GssapiResponseElements = new string[]{"success", "challenge", "failure"};
+        private static string[] GssapiResponseNamespaces = new string[]{"urn:ietf:params:xml:ns:xmpp-sasl", "urn:ietf:params:xml:ns:xmpp-sasl", "urn:ietf:params:xml:ns:xmpp-sasl"};
+        private static string[] StreamErrorElements = new string[]{"stream:error"};
+        private static string[] StreamErrorNamespaces = new string[]{"http://etherx.jabber.org/streams"};
+
+        private string authorizationIdentity = "";
+        private string serverOverride = "";
+
+        private string serverName = "";
+        private bool serverNameAutoSet = false;
+
+        private string serviceDomain = "";
+
+        private string password = "";
+        private string rspAuth = "";
+        private string streamId = "";
+
+        private static string[] ShowValues = new string[]{"offline", "chat", "away", "xa", "dnd"};
+        private static string[] PresenceDescriptions = new string[]{"Offline.", "Available for Chat.", "Away.", "Extended Away.", "Do Not Disturb."};
+        private int presenceCode = 1;
+        private string statusText = PresenceDescriptions[1];
+
+        private bool available = false;
+
+        private static string[] AllAuthMethods = new string[]{"SASL/DIGEST-MD5", "AuthIQ/Digest", "SASL/PLAIN", "AuthIQ/Plaintext", "SASL/NTLM", "SASL/GSSAPI", "SASL/X-FACEBOOK-PLATFORM", "SASL/X-MESSENGER-OAUTH2", "SASL/EXTERNAL"};
+        private string[] authMethods = AllAuthMethods;
+        private string[] defaultAuthMethods = new string[]{"AuthIQ/Digest", "AuthIQ/Plaintext"};
+        private ObjectList serverAuthMethods = new ObjectList();
+        private ObjectList compressionMethods = new ObjectList();
+
+        internal static string[] SubscriptionTypes = new string[]{"none", "to", "from", "both", "remove"};
+        private System.Collections.Hashtable registrationFields = new System.Collections.Hashtable();
+        private ObjectList buddies = new ObjectList();
+
+        private TextBuilder outgoingBuffer = new TextBuilder();
+        private string thread = "";
+        private string subject = "";
+        private string body = "";
+        private string htmlBody = "";
+        private string lastMessageXml = "";
+        private string delayStamp = "";
+
+        private static string[] MessageTypes = new string[]{"normal", "chat", "groupchat", "headline", "error"};
+        private TextBuilder plainTextBuilder = null;
+        private TextBuilder htmlBuilder = null;
+        private bool parseHtml = false;
+        private bool inPre = false;  // inside a PRE element
+
+        private string fireAsMessageCodes = "";
+        private int messageTypeIndex = 0;
+        private int iqCounter = 0;
+        private int messageCounter = 0;
+        private string lastId = "";
+
+        private bool featuresReceived = false;
+        private bool awaitingResponse = false;
+        private string[] expectedElements = null;
+        private string[] expectedNamespaces = null;
+        private bool sendSubscriptionResponse = true;
+        private gg compressor = null; // zlib stream
+        private IXmppEvents events = null;
+
+        private string accessToken = "";
+        private string clientId = "";
+
+        private bool escapeNameAndGroup = true;
+
+        private string localFile = "";
+        private string savePath = "";
+        private MessageStream sendStream = null;
+        private string sendStreamName = "";
+        private MessageStream receiveStream = null;
+        private bool overwrite = false;
+
+        private ObjectList transfers = new ObjectList();
+        private int blockSize = 4096;
+
+        private bool deliveryReceipts = false;
+        private string deliveryReceiptId = "";
+    #endregion
+    }
+}

@@ -1,0 +1,62 @@
+namespace Xmpp {
+internal sealed class XmppStreamHandler : XmlDoc {
+	private XmppClient client = null;
+	private int depth = 0;
+	private TextBuilder buffer = null;
+	public XmppStreamHandler(XmppClient client, object context) : base(null, context) {
+		uK(false);
+		this.client = client;
+		if (client != null) {
+			buffer = new TextBuilder();
+		}
+	}
+protected internal override void OnCharacterData(char ch) {
+		if (buffer != null) {
+			buffer.Kr(ch);
+		}
+		base.OnCharacterData(ch);
+		this.A();
+	}
+public override void Reset() {
+		depth = 0;
+		if (buffer != null) {
+			buffer.b(0);
+		}
+		base.Reset();
+	}
+private string TakeText() {
+		string text = buffer.h();
+		buffer.b(0);
+		return text;
+	}
+public override void OnStartElement(string uri, string localName, string qName, bool flag) {
+		string message;
+		if (client != null) {
+			if (depth == 0) {
+				if (!BufferUtil.FQ(localName, "stream") || !BufferUtil.FQ(uri, "http://etherx.jabber.org/streams")) {
+					message = "XML data is invalid: expected \"stream\" open tag but found \"" + localName + "\".";
+					d(new EngineException(603, message));
+				}
+				client.OnStreamStart(TakeText());
+			}
+			depth++;
+		}
+	}
+public override void OnEndElement(string uri, string localName, string qName, bool flag) {
+		string message;
+		if (client != null) {
+			depth--;
+			if (depth == 0) {
+				if (!BufferUtil.FQ(localName, "stream") || !BufferUtil.FQ(uri, "http://etherx.jabber.org/streams")) {
+					message = "XML data is invalid: expected \"stream\" close tag but found \"" + localName + "\".";
+					d(new EngineException(603, message));
+				}
+				client.OnStreamEnd(TakeText());
+			}
+			else if (depth == 1) {
+				client.OnXmlElement(TakeText());
+			}
+		}
+	}
+}
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Security;
+using System.Security.Permissions;
+using System.ComponentModel;
+using System.Text;
+
+namespace nsoftware.IPWorks {
+/// <summary>
+/// Licence provider for Caldav. A saved key is returned as the licence only in runtime mode;
+/// otherwise a key is looked up and saved, and a licence with no key bytes is returned.
+/// </summary>
+internal sealed class CaldavExtraValues : LicenseProvider {
+  public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
+  {
+    {
+      int lic_len = 0;
+      nsoftware.Xmpp.ComponentLicense lic_worker = null;
+      string lic_tmp;
+      Caldav lic_obj;
+      // With no context there is nothing to read or save, so no licence is given.
+      if (null == context) { return null; }
+      if (context.UsageMode == LicenseUsageMode.Runtime) {
+        lic_tmp = null;
+        try {
+          lic_tmp = context.GetSavedLicenseKey(type, null);
+        } catch (SecurityException e) {
+        } catch (UriFormatException e) {
+        }
+        if (null != lic_tmp) {
+          // The key is passed on as bytes with a trailing zero character appended.
+          lic_worker = new nsoftware.Xmpp.ComponentLicense(Encoding.Default.GetBytes(lic_tmp + (char)0));
+          // The cast throws InvalidCastException if the instance is not a Caldav.
+          lic_obj = (Caldav)instance;
+          lic_obj.RuntimeLicense = lic_tmp;
+        }
+        if (null != lic_worker) { return lic_worker; }
+      }
+      if (null == lic_worker) {
+        lic_tmp = null;
+        try {
+          lic_tmp = nsoftware.Xmpp.LicenseHelper.b(98, type, ref lic_len);
+        } catch (Exception e) {
+        }
+        if (null != lic_tmp) {
+          // Saving the key here lets a later runtime lookup find it through GetSavedLicenseKey.
+          context.SetSavedLicenseKey(type, lic_tmp);
+        }
+      }
+      return new nsoftware.Xmpp.ComponentLicense((byte[])null);
+    }
+  }
+  }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
+using System.Security.Permissions;
+using nsoftware.IPWorks.Xmpp;
+
+namespace nsoftware.IPWorks {
+
+    /// <summary>
+    /// Exception raised by Ping members when the underlying engine reports an error.
+    /// </summary>
+    [Serializable()]
+    public class IPWorksPingException : IPWorksException {
+        public IPWorksPingException() {}
+
+        public IPWorksPingException(string msg) : base(msg) {}
+
+        public IPWorksPingException(string msg, Exception e) : base(msg, e) {}
+
+        /// <summary>
+        /// Needed so the exception can be rebuilt when it is deserialized.
+        /// </summary>
+        protected IPWorksPingException( SerializationInfo info, StreamingContext context ) : base(info, context) {}
+
+        [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
+        public override void GetObjectData( SerializationInfo info, StreamingContext context ) {
+            base.GetObjectData(info, context);
+        }
+
+        /// <summary>
+        /// Carries over the engine error's details.
+        /// </summary>
+        internal IPWorksPingException(EngineException e) : base(e) {}
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace nsoftware.IPWorks {
+	/// <summary>
+	/// Read-only data for a completed connection; internal fields stay at their defaults unless
+	/// set.
+	/// </summary>
+	public class LdapConnectedEventArgs : EventArgs {
+		public int StatusCode {
+			get {return _StatusCode;}
+		}
+		public String Description {
+			get {return _Description;}
+		}
+		internal String Charset = null;
+		internal int                _StatusCode = 0;
+		internal String             _Description = null;
+	}
+}

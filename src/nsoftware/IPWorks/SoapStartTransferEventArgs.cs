@@ -1,0 +1,19 @@
+using System;
+
+namespace nsoftware.IPWorks {
+  /// <summary>
+  ///  The StartTransfer event is fired when a document transfer begins.
+  ///  
+  /// </summary>
+  
+  public class SoapStartTransferEventArgs : EventArgs {
+    /// <summary>
+    /// Read-only to handlers; set internally before firing.
+    /// </summary>
+    public int Direction {
+      get { return this._Direction; }
+    }
+	internal int _Direction = 0;
+	internal string Charset = null;
+  }
+}

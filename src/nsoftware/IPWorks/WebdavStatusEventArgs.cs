@@ -1,0 +1,17 @@
+using System;
+namespace nsoftware.IPWorks {
+/// <summary>
+/// HTTPVersion is kept as text taken from the status line.
+/// </summary>
+public class WebdavStatusEventArgs : System.EventArgs {
+  internal string Charset = null;
+  internal string _HTTPVersion = null;
+  public string HTTPVersion {get { return _HTTPVersion; } }
+  internal int _StatusCode = 0;
+  public int StatusCode {get { return _StatusCode; } }
+
+  internal string _Description = null;
+  public string Description {get { return _Description; } }
+
+}
+}
