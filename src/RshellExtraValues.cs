@@ -1,6 +1,6 @@
 using System;
 using System.Drawing; using System.Text; using System.ComponentModel; using System.ComponentModel.Design; using System.Security.Permissions; using Xmpp; namespace nsoftware.IPWorks {
-	using Branding = Xmpp.LicenseHelper;
+	using Branding = global::Xmpp.LicenseHelper;
     /// <summary>
     /// License provider for Rshell: at runtime it returns a license built from the saved key;
     /// otherwise it asks the design-time helper for a key and stores it in the context.

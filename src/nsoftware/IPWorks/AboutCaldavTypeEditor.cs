@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 namespace nsoftware.IPWorks {
 [ComVisible(false)]
-public class AboutCaldavTypeEditor : nsoftware.Xmpp.TypeEditorBase
+public class AboutCaldavTypeEditor : global::Xmpp.TypeEditorBase
 {
   /// <summary>
   /// Hands the about-box edit to the shared base with the code this component uses.

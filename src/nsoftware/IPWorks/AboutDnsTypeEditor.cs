@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 namespace nsoftware.IPWorks {
 [ComVisible(false)]
-public class AboutDnsTypeEditor : nsoftware.Xmpp.TypeEditorBase
+public class AboutDnsTypeEditor : global::Xmpp.TypeEditorBase
 {
   /// <summary>
   /// Hands the about-box edit to the shared base with code 58, the same code the Dns licence calls

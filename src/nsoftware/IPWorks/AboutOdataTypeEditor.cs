@@ -12,7 +12,7 @@ namespace nsoftware.IPWorks
     /// Design-time editor for the About property.
     /// </summary>
     [ComVisible(false)]
-    public class AboutOdataTypeEditor : Xmpp.TypeEditorBase
+    public class AboutOdataTypeEditor : global::Xmpp.TypeEditorBase
     {
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {

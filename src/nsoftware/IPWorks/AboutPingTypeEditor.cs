@@ -12,7 +12,7 @@ namespace nsoftware.IPWorks
     /// Design-time editor for the Ping About property.
     /// </summary>
     [ComVisible(false)]
-    public class AboutPingTypeEditor : Xmpp.TypeEditorBase
+    public class AboutPingTypeEditor : global::Xmpp.TypeEditorBase
     {
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {

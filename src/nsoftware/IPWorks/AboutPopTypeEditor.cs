@@ -5,14 +5,14 @@ namespace nsoftware.IPWorks {
 	using System.ComponentModel;
 	using System.ComponentModel.Design;
 	using System.Drawing.Design;
-	using Xmpp;
+	using global::Xmpp;
 
 	/// <summary>
 	/// Designer editor for the About property of Pop; the value 24 must match the one used by
 	/// PopExtraValues.
 	/// </summary>
 	[ComVisible(false)]
-	public class AboutPopTypeEditor : Xmpp.TypeEditorBase {
+	public class AboutPopTypeEditor : global::Xmpp.TypeEditorBase {
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
 			// Passes the same numeric id that PopExtraValues uses, so both refer to the same
 			// component.

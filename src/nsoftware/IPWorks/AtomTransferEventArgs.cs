@@ -16,7 +16,7 @@ namespace nsoftware.IPWorks {
 		}
 		public string Text {
 			// Decodes on every get with Charset, so repeated reads allocate new strings.
-			get { return Xmpp.TextDecoder.Decode(TextB, Charset); }
+			get { return global::Xmpp.TextDecoder.Decode(TextB, Charset); }
 		}
 		internal string Charset = null;
 		internal int _Direction = 0;

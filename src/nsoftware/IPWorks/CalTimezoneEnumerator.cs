@@ -1,5 +1,5 @@
 namespace nsoftware.IPWorks {
-  using Xmpp;
+  using global::Xmpp;
   using System.Collections;
   using System.Collections.Generic;
 

@@ -9,10 +9,10 @@ namespace nsoftware.IPWorks {
     /// </summary>
     public class ConnectionMapEnumerator : IEnumerator<KeyValuePair<object, Connection>>, IDisposable
     {
-        private Xmpp.ValueTransform Wrap;
+        private global::Xmpp.ValueTransform Wrap;
         private IEnumerator m_Enumerator = null;
 
-        internal ConnectionMapEnumerator(IEnumerator enumerator, Xmpp.ValueTransform wrap)
+        internal ConnectionMapEnumerator(IEnumerator enumerator, global::Xmpp.ValueTransform wrap)
         {
             m_Enumerator = enumerator;
             Wrap = wrap;

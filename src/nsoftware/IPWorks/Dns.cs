@@ -15,12 +15,12 @@ namespace nsoftware.IPWorks {
   /// </remarks>
   [DefaultEvent("OnResponse")]
   [LicenseProviderAttribute(typeof(DnsExtraValues))]
-  public class Dns : System.Web.UI.Control, nsoftware.Xmpp.IResponseEvents {
+  public class Dns : System.Web.UI.Control, global::Xmpp.IResponseEvents {
     /// <summary>
     /// Every property and method forwards to this resolver. If its construction throws an
     /// EngineException, it stays null.
     /// </summary>
-    private nsoftware.Xmpp.DnsResolver obj;
+    private global::Xmpp.DnsResolver obj;
     /// <summary>
     /// The same lock object is handed to the resolver when it is created.
     /// </summary>
@@ -78,17 +78,17 @@ namespace nsoftware.IPWorks {
       if (container != null) { container.Add(this); }
       try {
         this.syncObj = new System.Object();
-        this.obj = new nsoftware.Xmpp.DnsResolver(this, this.syncObj);
+        this.obj = new global::Xmpp.DnsResolver(this, this.syncObj);
         // Sets the default timeout to 60, which matches the DefaultValue on Timeout.
         this.obj.W(60);
       }
-      catch (nsoftware.Xmpp.EngineException e) {  }
-      if (nsoftware.Xmpp.IEngineAccess.R()) { rtk_pass = true; }
+      catch (global::Xmpp.EngineException e) {  }
+      if (global::Xmpp.IEngineAccess.R()) { rtk_pass = true; }
       else {
         // A key given explicitly takes precedence over any LicenseManager lookup.
         if (rtk != null) {
           this.rtk = rtk;
-          nsoftware.Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
+          global::Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
           rtk_pass = true;
         }
         else if (GetHttpContext() != null && System.ComponentModel.LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime) {
@@ -97,7 +97,7 @@ namespace nsoftware.IPWorks {
           lock (typeof(System.ComponentModel.LicenseManager)) {
             System.ComponentModel.LicenseContext oldCtx = System.ComponentModel.LicenseManager.CurrentContext;
             try {
-              System.ComponentModel.LicenseManager.CurrentContext = new nsoftware.Xmpp.RuntimeLicenseContext();
+              System.ComponentModel.LicenseManager.CurrentContext = new global::Xmpp.RuntimeLicenseContext();
               System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
               System.ComponentModel.LicenseManager.Validate(typeof(Dns), this);
             } catch (Exception e) {  }
@@ -136,7 +136,7 @@ namespace nsoftware.IPWorks {
           int rtk_len = 0;
           // When no key is held, one is derived on the first read. A failure leaves the key null.
           if (this.rtk == null || this.rtk.Length <= 0) {
-            this.rtk = nsoftware.Xmpp.LicenseHelper.b(58, typeof(Dns), ref rtk_len);
+            this.rtk = global::Xmpp.LicenseHelper.b(58, typeof(Dns), ref rtk_len);
           }
         }
         catch (Exception ex) { }
@@ -210,8 +210,8 @@ namespace nsoftware.IPWorks {
     public object SyncRoot
     {
       // The lock object is kept in the resolver, not in the syncObj field.
-      get { return ((nsoftware.Xmpp.IEngineAccess)this.obj).k(); }
-      set { ((nsoftware.Xmpp.IEngineAccess)this.obj).D(value); }
+      get { return ((global::Xmpp.IEngineAccess)this.obj).k(); }
+      set { ((global::Xmpp.IEngineAccess)this.obj).D(value); }
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -219,7 +219,7 @@ namespace nsoftware.IPWorks {
       // When no handler is attached, no event data is built and the error is dropped here.
       if(OnError != null) {
         DnsErrorEventArgs e = new DnsErrorEventArgs();
-        e.Charset = ((nsoftware.Xmpp.IEngineAccess)this.obj).x();
+        e.Charset = ((global::Xmpp.IEngineAccess)this.obj).x();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -227,7 +227,7 @@ namespace nsoftware.IPWorks {
         } catch (Exception ex) {
           // A handler exception does not escape to the caller. It is wrapped with code -1 and
           // passed back to the resolver.
-          nsoftware.Xmpp.EngineException xwe = new nsoftware.Xmpp.EngineException(ex, -1, "External application error: " + ex.Message);
+          global::Xmpp.EngineException xwe = new global::Xmpp.EngineException(ex, -1, "External application error: " + ex.Message);
           obj.d(xwe);
         }
       }
@@ -237,7 +237,7 @@ namespace nsoftware.IPWorks {
     public void FireResponse(int requestId, string domain, int statusCode, string description, bool authoritative) {
       if(OnResponse != null) {
         DnsResponseEventArgs e = new DnsResponseEventArgs();
-        e.Charset = ((nsoftware.Xmpp.IEngineAccess)this.obj).x();
+        e.Charset = ((global::Xmpp.IEngineAccess)this.obj).x();
         e._RequestId = requestId;
         e._Domain = domain;
         e._StatusCode = statusCode;
@@ -246,7 +246,7 @@ namespace nsoftware.IPWorks {
         try {
           OnResponse(this, e);
         } catch (Exception ex) {
-          nsoftware.Xmpp.EngineException xwe = new nsoftware.Xmpp.EngineException(ex, -1, "External application error: " + ex.Message);
+          global::Xmpp.EngineException xwe = new global::Xmpp.EngineException(ex, -1, "External application error: " + ex.Message);
           // A handler exception is reported through OnError first, then passed to the resolver.
           // Note that errArgs.Charset is left null.
           if (OnError != null) {
@@ -285,7 +285,7 @@ namespace nsoftware.IPWorks {
           // inside a loop.
           return new DNSRecordList(this.obj.GetCurrentRecordSection(), true);
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           // This getter throws the base IPWorksException, unlike the other members, which throw
           // IPWorksDnsException.
           throw new IPWorksException(e);
@@ -304,9 +304,9 @@ namespace nsoftware.IPWorks {
     public int DNSPort {
       get {
         try {
-          return ((nsoftware.Xmpp.DnsClient)obj).GetTimeout();
+          return ((global::Xmpp.DnsClient)obj).GetTimeout();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -314,7 +314,7 @@ namespace nsoftware.IPWorks {
         try {
           this.obj.SetTimeout(value);
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -331,9 +331,9 @@ namespace nsoftware.IPWorks {
     public string DNSServer {
       get {
         try {
-          return ((nsoftware.Xmpp.DnsClient)obj).GetDnsServer();
+          return ((global::Xmpp.DnsClient)obj).GetDnsServer();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -341,7 +341,7 @@ namespace nsoftware.IPWorks {
         try {
           this.obj.ApplyDnsServer(value);
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -361,7 +361,7 @@ namespace nsoftware.IPWorks {
         try {
           return this.obj.IsIdle();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -381,7 +381,7 @@ namespace nsoftware.IPWorks {
         try {
           return obj.ep();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -389,7 +389,7 @@ namespace nsoftware.IPWorks {
         try {
           this.obj.ea(value);
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -410,7 +410,7 @@ namespace nsoftware.IPWorks {
           // through without checking.
           return (DnsQueryTypes)obj.GetQueryType();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -418,7 +418,7 @@ namespace nsoftware.IPWorks {
         try {
           this.obj.SetQueryType((int)value);
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -437,7 +437,7 @@ namespace nsoftware.IPWorks {
         try {
           return (DnsRecordSources)obj.GetRecordSource();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -445,7 +445,7 @@ namespace nsoftware.IPWorks {
         try {
           this.obj.SetRecordSource((int)value);
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -465,7 +465,7 @@ namespace nsoftware.IPWorks {
         try {
           return this.obj.GetRecursionDesired();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -473,7 +473,7 @@ namespace nsoftware.IPWorks {
         try {
           this.obj.SetRecursionDesired(value);
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -490,9 +490,9 @@ namespace nsoftware.IPWorks {
     public int RequestId {
       get {
         try {
-          return ((nsoftware.Xmpp.DnsClient)obj).GetRequestId();
+          return ((global::Xmpp.DnsClient)obj).GetRequestId();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -500,7 +500,7 @@ namespace nsoftware.IPWorks {
         try {
           this.obj.SetRequestId(value);
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -520,7 +520,7 @@ namespace nsoftware.IPWorks {
         try {
           return obj.GetStatus();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -546,7 +546,7 @@ namespace nsoftware.IPWorks {
         try {
           return this.obj.GetTimeout();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -564,7 +564,7 @@ namespace nsoftware.IPWorks {
         try {
           return this.obj.q();
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -572,7 +572,7 @@ namespace nsoftware.IPWorks {
         try {
           this.obj.W(value);
         }
-        catch (nsoftware.Xmpp.EngineException e) {
+        catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
         }
       }
@@ -582,69 +582,69 @@ namespace nsoftware.IPWorks {
       // The licence is checked lazily on the first call when the constructor did not pass. The
       // same block appears in every public method.
       if (!this.rtk_pass) {
-        nsoftware.Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
+        global::Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
         this.rtk_pass = true;
       }
       // "NodeID" is answered locally and never reaches the resolver.
       if (configurationString == "NodeID") {
-        return nsoftware.Xmpp.NodeIdProvider.u();
+        return global::Xmpp.NodeIdProvider.u();
       }
       try {
-        return ((nsoftware.Xmpp.IEngineAccess)obj).M(configurationString);
+        return ((global::Xmpp.IEngineAccess)obj).M(configurationString);
       }
-      catch (nsoftware.Xmpp.EngineException e) {
+      catch (global::Xmpp.EngineException e) {
         throw new IPWorksDnsException(e);
       }
     }
 
     public void DoEvents() {
       if (!this.rtk_pass) {
-        nsoftware.Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
+        global::Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
         this.rtk_pass = true;
       }
       try {
         this.obj.ea();
       }
-      catch (nsoftware.Xmpp.EngineException e) {
+      catch (global::Xmpp.EngineException e) {
         throw new IPWorksDnsException(e);
       }
     }
 
     public string GetFieldValue(int recordIndex, string fieldName) {
       if (!this.rtk_pass) {
-        nsoftware.Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
+        global::Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
         this.rtk_pass = true;
       }
       try {
         return this.obj.GetRecordValue(recordIndex, fieldName);
       }
-      catch (nsoftware.Xmpp.EngineException e) {
+      catch (global::Xmpp.EngineException e) {
         throw new IPWorksDnsException(e);
       }
     }
 
     public void Interrupt() {
       if (!this.rtk_pass) {
-        nsoftware.Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
+        global::Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
         this.rtk_pass = true;
       }
       try {
         this.obj.Disconnect();
       }
-      catch (nsoftware.Xmpp.EngineException e) {
+      catch (global::Xmpp.EngineException e) {
         throw new IPWorksDnsException(e);
       }
     }
 
     public void Query(string domain) {
       if (!this.rtk_pass) {
-        nsoftware.Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
+        global::Xmpp.LicenseHelper.L(58, typeof(Dns), rtk);
         this.rtk_pass = true;
       }
       try {
         this.obj.Query(domain);
       }
-      catch (nsoftware.Xmpp.EngineException e) {
+      catch (global::Xmpp.EngineException e) {
         throw new IPWorksDnsException(e);
       }
     }

@@ -14,7 +14,7 @@ internal sealed class DnsExtraValues : LicenseProvider {
   {
     {
       int lic_len = 0;
-      nsoftware.Xmpp.ComponentLicense lic_worker = null;
+      global::Xmpp.ComponentLicense lic_worker = null;
       string lic_tmp;
       Dns lic_obj;
       // With no context there is nothing to read or save, so no licence is given.
@@ -28,7 +28,7 @@ internal sealed class DnsExtraValues : LicenseProvider {
         }
         if (null != lic_tmp) {
           // The key is passed on as bytes with a trailing zero character appended.
-          lic_worker = new nsoftware.Xmpp.ComponentLicense(Encoding.Default.GetBytes(lic_tmp + (char)0));
+          lic_worker = new global::Xmpp.ComponentLicense(Encoding.Default.GetBytes(lic_tmp + (char)0));
           // The cast throws InvalidCastException if the instance is not a Dns.
           lic_obj = (Dns)instance;
           lic_obj.RuntimeLicense = lic_tmp;
@@ -38,7 +38,7 @@ internal sealed class DnsExtraValues : LicenseProvider {
       if (null == lic_worker) {
         lic_tmp = null;
         try {
-          lic_tmp = nsoftware.Xmpp.LicenseHelper.b(58, type, ref lic_len);
+          lic_tmp = global::Xmpp.LicenseHelper.b(58, type, ref lic_len);
         } catch (Exception e) {
         }
         if (null != lic_tmp) {
@@ -46,7 +46,7 @@ internal sealed class DnsExtraValues : LicenseProvider {
           context.SetSavedLicenseKey(type, lic_tmp);
         }
       }
-      return new nsoftware.Xmpp.ComponentLicense((byte[])null);
+      return new global::Xmpp.ComponentLicense((byte[])null);
     }
   }
   }

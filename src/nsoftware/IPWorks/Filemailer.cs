@@ -13,8 +13,8 @@ using Xmpp;
 namespace nsoftware.IPWorks {
 	[System.ComponentModel.DefaultEvent("OnTransfer")]
 	[System.ComponentModel.LicenseProviderAttribute(typeof(FilemailerExtraValues))]
-	public class Filemailer : System.Web.UI.Control, Xmpp.IFtpTransferEvents {
-		private Xmpp.MimeMessage obj;
+	public class Filemailer : System.Web.UI.Control, global::Xmpp.IFtpTransferEvents {
+		private global::Xmpp.MimeMessage obj;
 		private object syncObj;
 		private string rtk;
 		private System.ComponentModel.License lob = null;
@@ -58,7 +58,7 @@ namespace nsoftware.IPWorks {
 			// DefaultValue attributes on the properties.
 			try {
 				syncObj = new object();
-				obj = new Xmpp.MimeMessage(this, syncObj);
+				obj = new global::Xmpp.MimeMessage(this, syncObj);
 				obj.oG(0);
 				obj.yr("");
 				obj.yJ("");
@@ -75,16 +75,16 @@ namespace nsoftware.IPWorks {
 				obj.yI("");
 				obj.W(60);
 			}
-			catch(Xmpp.EngineException ex) {}
+			catch(global::Xmpp.EngineException ex) {}
 			// There are four license paths, tried in order: engine access already granted, an
 			// explicit runtime key, a web request at runtime, and otherwise ordinary
 			// LicenseManager validation, which can throw.
-			if (Xmpp.IEngineAccess.R()) {
+			if (global::Xmpp.IEngineAccess.R()) {
 				rtk_pass = true;
 			}
 			else if (rtk != null) {
 				this.rtk = rtk;
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			else if ((GetHttpContext() != null) && (System.ComponentModel.LicenseManager.CurrentContext.UsageMode == System.ComponentModel.LicenseUsageMode.Runtime)) {
@@ -96,7 +96,7 @@ namespace nsoftware.IPWorks {
 						// Under a web request at runtime, validation runs against a runtime
 						// license context; the caller's context is saved first so it can be put
 						// back.
-						System.ComponentModel.LicenseManager.CurrentContext = new Xmpp.RuntimeLicenseContext();
+						System.ComponentModel.LicenseManager.CurrentContext = new global::Xmpp.RuntimeLicenseContext();
 						// LockContext stops other code from replacing CurrentContext while
 						// Validate runs; UnlockContext in the finally block must use this same
 						// lock object.
@@ -148,7 +148,7 @@ namespace nsoftware.IPWorks {
 				if ((rtk != null) && (rtk.Length > 0)) return rtk; else {
 					try {
 						int mRet = 0;
-						this.rtk = Xmpp.LicenseHelper.b(41, typeof(Filemailer), ref mRet);
+						this.rtk = global::Xmpp.LicenseHelper.b(41, typeof(Filemailer), ref mRet);
 					}
 					catch(Exception e) {}
 					return (this.rtk == null) ? "" : this.rtk;
@@ -261,8 +261,8 @@ namespace nsoftware.IPWorks {
 		public object SyncRoot { 
 			// The lock object lives in the engine, so both the getter and the setter go to the
 			// engine rather than to the syncObj field kept here.
-			get { return ((Xmpp.IEngineAccess)(obj)).k(); } 
-			set { ((Xmpp.ISyncRootSetter)(obj)).e(value); }
+			get { return ((global::Xmpp.IEngineAccess)(obj)).k(); } 
+			set { ((global::Xmpp.ISyncRootSetter)(obj)).e(value); }
 		}
     
 		/// <summary>
@@ -278,7 +278,7 @@ namespace nsoftware.IPWorks {
 				FilemailerConnectionStatusEventArgs e = new FilemailerConnectionStatusEventArgs();
 				// Each event's args carry the engine's current charset, so handlers decode text
 				// the same way the engine does.
-				e.Charset = ((Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -304,7 +304,7 @@ namespace nsoftware.IPWorks {
 		public void FireEndTransfer(int direction) {
 			if (OnEndTransfer != null) {
 				FilemailerEndTransferEventArgs e = new FilemailerEndTransferEventArgs();
-				e.Charset = ((Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
 				e._Direction = direction;
 				try {
 					OnEndTransfer(this, e);
@@ -328,7 +328,7 @@ namespace nsoftware.IPWorks {
 		public void FireError(int errorCode, string description) {
 			if (OnError != null) {
 				FilemailerErrorEventArgs e = new FilemailerErrorEventArgs();
-				e.Charset = ((Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -349,7 +349,7 @@ namespace nsoftware.IPWorks {
 		public void FirePITrail(int direction, string message) {
 			if (OnPITrail != null) {
 				FilemailerPITrailEventArgs e = new FilemailerPITrailEventArgs();
-				e.Charset = ((Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
 				e._Direction = direction;
 				e._Message = message;
 				try {
@@ -374,7 +374,7 @@ namespace nsoftware.IPWorks {
 		public void FireStartTransfer(int direction) {
 			if (OnStartTransfer != null) {
 				FilemailerStartTransferEventArgs e = new FilemailerStartTransferEventArgs();
-				e.Charset = ((Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
 				e._Direction = direction;
 				try {
 					OnStartTransfer(this, e);
@@ -398,7 +398,7 @@ namespace nsoftware.IPWorks {
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone) {
 			if (OnTransfer != null) {
 				FilemailerTransferEventArgs e = new FilemailerTransferEventArgs();
-				e.Charset = ((Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -432,7 +432,7 @@ namespace nsoftware.IPWorks {
 					// through to the list wrapper.
 					return new FileAttachmentList(obj.GetParts(), false);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -449,11 +449,11 @@ namespace nsoftware.IPWorks {
 		public Firewall Firewall { 
 			get {
 				try {
-					Xmpp.FirewallSettings nw = obj.NN();
+					global::Xmpp.FirewallSettings nw = obj.NN();
 					// A null from the engine is returned as null and not as an empty Firewall.
 					return nw != null ? new Firewall(nw) : null;
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -463,7 +463,7 @@ namespace nsoftware.IPWorks {
 					// settings.
 					obj.ea(value != null ? value.Unwrap() : null);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -485,7 +485,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return new MessageRecipientList(obj.h(), false);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -504,7 +504,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return (FilemailerAuthMechanisms)(obj.R());
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -512,7 +512,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.oG((int)value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -531,7 +531,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.FG();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -539,7 +539,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yr(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -558,7 +558,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.FV();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -566,7 +566,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yJ(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -588,7 +588,7 @@ namespace nsoftware.IPWorks {
 					// only the setter reaches the engine.
 					return "";
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -596,7 +596,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yv(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -616,7 +616,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.NA();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -626,7 +626,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.es(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -645,7 +645,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.Fr();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -653,7 +653,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.KK(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -672,7 +672,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.Fa();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -680,7 +680,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yP(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -701,7 +701,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.IsIdle();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -720,7 +720,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return (FilemailerImportances)(obj.Fh());
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -728,7 +728,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.KH((int)value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -747,9 +747,9 @@ namespace nsoftware.IPWorks {
 		public string LastReply { 
 			get {
 				try {
-					return ((Xmpp.IReplyProvider)(obj)).l();
+					return ((global::Xmpp.IReplyProvider)(obj)).l();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -769,7 +769,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.d();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -777,7 +777,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.Z(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -797,7 +797,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.FF();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -805,7 +805,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yG(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -824,7 +824,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.FQ();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -832,7 +832,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yQ(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -852,7 +852,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.FN();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -862,7 +862,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.ya(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -882,7 +882,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.Fj();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -890,7 +890,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.KD(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -909,7 +909,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.GetBodyText();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -917,7 +917,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.SetTextBody(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -937,7 +937,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.GetEncodedContent();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -945,7 +945,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.ye(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -965,7 +965,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.z();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -973,7 +973,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yF(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -992,7 +992,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return (FilemailerPriorities)(obj.FC());
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1000,7 +1000,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.KB((int)value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1019,7 +1019,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.FB();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1027,7 +1027,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.KF(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1046,7 +1046,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.Fy();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1054,7 +1054,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yC(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1073,7 +1073,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.FO();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1081,7 +1081,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yM(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1100,7 +1100,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return (FilemailerSensitivities)(obj.FS());
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1108,7 +1108,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.Ky((int)value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1127,7 +1127,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.FU();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1135,7 +1135,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yI(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1154,9 +1154,9 @@ namespace nsoftware.IPWorks {
 				try {
 					// The timeout is read through a separate engine interface but set through W,
 					// the same call the constructor uses for the default of 60.
-					return ((Xmpp.ITimeoutProvider)(obj)).q();
+					return ((global::Xmpp.ITimeoutProvider)(obj)).q();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1164,7 +1164,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.W(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1184,7 +1184,7 @@ namespace nsoftware.IPWorks {
 				try {
 					return obj.w();
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1192,7 +1192,7 @@ namespace nsoftware.IPWorks {
 				try {
 					obj.yD(value);
 				}
-				catch(Xmpp.EngineException ex) {
+				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
 				}
 			}
@@ -1207,14 +1207,14 @@ namespace nsoftware.IPWorks {
 			// key is checked on first use and the flag is set so later calls skip it. The same
 			// check also appears in Config, Connect and the other methods below.
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
 				// The argument is a file path; the engine adds it as a part of the message.
 				obj.AddTextPart(fileName);
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1224,19 +1224,19 @@ namespace nsoftware.IPWorks {
 		///	</summary>
 		public string Config(string configurationString) {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			// "NodeID" is answered here, without going to the engine.
 			if (configurationString == "NodeID") {
-				return Xmpp.NodeIdProvider.u();
+				return global::Xmpp.NodeIdProvider.u();
 			}
 			try {
 				// Any other setting string goes to the engine, which both reads and writes
 				// configuration values through it.
-				return ((Xmpp.IEngineAccess)(obj)).M(configurationString);
+				return ((global::Xmpp.IEngineAccess)(obj)).M(configurationString);
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1247,13 +1247,13 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void Connect() {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
-				((Xmpp.IConnectionControl)(obj)).Q();
+				((global::Xmpp.IConnectionControl)(obj)).Q();
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1264,13 +1264,13 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void Disconnect() {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
-				((Xmpp.IConnectionControl)(obj)).O();
+				((global::Xmpp.IConnectionControl)(obj)).O();
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1281,7 +1281,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void DoEvents() {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1289,7 +1289,7 @@ namespace nsoftware.IPWorks {
 				// uses the overload that takes the settings.
 				obj.ea();
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1300,13 +1300,13 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void Interrupt() {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
 				obj.Cancel();
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1317,13 +1317,13 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void ProcessQueue(string queueDir) {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
 				obj.D(queueDir);
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1334,14 +1334,14 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public string Queue(string queueDir) {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
 				// Returns the value the engine gives for the queued message.
 				return obj.Q(queueDir);
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1352,13 +1352,13 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void ResetHeaders() {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
-				((Xmpp.IConnectionControl)(obj)).V();
+				((global::Xmpp.IConnectionControl)(obj)).V();
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1369,13 +1369,13 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void Send() {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
 				obj.Send();
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}
@@ -1386,16 +1386,16 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void SetMessageStream(System.IO.Stream messageStream) {
 			if (!rtk_pass) {
-				Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
+				global::Xmpp.LicenseHelper.L(41, typeof(Filemailer), rtk);
 				rtk_pass = true;
 			}
 			try {
 				// The cast throws InvalidCastException for any stream that is not an
 				// Xmpp.MessageStream. That exception is not an EngineException, so it is not
 				// wrapped below.
-				obj.J((Xmpp.MessageStream)messageStream);
+				obj.J((global::Xmpp.MessageStream)messageStream);
 			}
-			catch(Xmpp.EngineException ex) {
+			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
 			}
 		}

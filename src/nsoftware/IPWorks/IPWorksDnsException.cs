@@ -16,6 +16,6 @@ namespace nsoftware.IPWorks {
     [SecurityPermissionAttribute(SecurityAction.Demand,SerializationFormatter=true)]
     public override void GetObjectData(SerializationInfo info, StreamingContext context)
       { base.GetObjectData(info, context); }
-    internal IPWorksDnsException(nsoftware.Xmpp.EngineException e) : base(e) {}
+    internal IPWorksDnsException(global::Xmpp.EngineException e) : base(e) {}
   }
 }

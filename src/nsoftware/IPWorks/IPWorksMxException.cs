@@ -32,7 +32,7 @@ namespace nsoftware.IPWorks {
     /// <summary>
     /// Used by MxLookup to rewrap engine failures so callers only see this type.
     /// </summary>
-    internal IPWorksMxException(Xmpp.EngineException e) : base(e) { }
+    internal IPWorksMxException(global::Xmpp.EngineException e) : base(e) { }
 
   }
 

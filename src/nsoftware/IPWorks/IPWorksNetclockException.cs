@@ -31,7 +31,7 @@ namespace nsoftware.IPWorks {
     /// <summary>
     /// Used by Netclock to rewrap engine failures so callers see only this type.
     /// </summary>
-    internal IPWorksNetclockException(Xmpp.EngineException e) : base(e) { }
+    internal IPWorksNetclockException(global::Xmpp.EngineException e) : base(e) { }
 
   }
 

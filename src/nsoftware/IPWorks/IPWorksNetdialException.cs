@@ -19,6 +19,6 @@ public class IPWorksNetdialException : IPWorksException {
  public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) {
   base.GetObjectData(info, context);
  }
- internal IPWorksNetdialException(Xmpp.EngineException e) : base(e) {}
+ internal IPWorksNetdialException(global::Xmpp.EngineException e) : base(e) {}
 }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
-using nsoftware.IPWorks.Xmpp;
+using global::Xmpp;
 
 namespace nsoftware.IPWorks {
 

@@ -30,7 +30,7 @@ namespace nsoftware.IPWorks {
     /// <summary>
     /// Wraps an engine failure so callers only ever see the public exception type.
     /// </summary>
-    internal IPWorksSnppException(Xmpp.EngineException e) : base(e) {}
+    internal IPWorksSnppException(global::Xmpp.EngineException e) : base(e) {}
 
 	}
 }

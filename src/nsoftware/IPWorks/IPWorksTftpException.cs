@@ -2,7 +2,7 @@ namespace nsoftware.IPWorks {
 using System;
 using System.Security.Permissions;
 using System.Runtime.Serialization;
-using Xmpp;
+using global::Xmpp;
 
 /// <summary>
 /// Exception raised by every Tftp property and method when the engine reports an EngineException.

@@ -2,7 +2,7 @@ namespace nsoftware.IPWorks {
 using System;
 using System.Security.Permissions;
 using System.Runtime.Serialization;
-using Xmpp;
+using global::Xmpp;
 
 /// <summary>
 /// Exception for the route tracer; it wraps engine errors in the same way as the Tftp exception.

@@ -9,22 +9,22 @@ namespace nsoftware.IPWorks {
 	/// engine errors to IPWorksException.
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
-	public class JSONElement: ICloneable, IDisposable, Xmpp.ISerializableProps
+	public class JSONElement: ICloneable, IDisposable, global::Xmpp.ISerializableProps
 	{
-		private Xmpp.NativeJsonElement obj = null;
+		private global::Xmpp.NativeJsonElement obj = null;
 		/// <summary>
 		/// Creates a new JSONElement instance.
 		/// </summary>
 		public JSONElement()
 		{
-			obj = new Xmpp.NativeJsonElement();
+			obj = new global::Xmpp.NativeJsonElement();
 		}
 
-		internal JSONElement(Xmpp.NativeJsonElement obj)
+		internal JSONElement(global::Xmpp.NativeJsonElement obj)
 		{
 			this.obj = obj;
 		}
-		internal Xmpp.NativeJsonElement Unwrap()
+		internal global::Xmpp.NativeJsonElement Unwrap()
 		{
 			return obj;
 		}
@@ -37,7 +37,7 @@ namespace nsoftware.IPWorks {
 			get {
 				try {
 					return obj.GetName();
-				} catch(Xmpp.EngineException ex) {
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -51,7 +51,7 @@ namespace nsoftware.IPWorks {
 			get {
 				try {
 					return obj.GetText();
-				} catch(Xmpp.EngineException ex) {
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -72,7 +72,7 @@ namespace nsoftware.IPWorks {
 
 		public object Clone() {
 			// Clones the native element, so the copy shares no state with this instance.
-			return new JSONElement((Xmpp.NativeJsonElement)obj.Clone());
+			return new JSONElement((global::Xmpp.NativeJsonElement)obj.Clone());
 		}
 
 		#endregion
@@ -82,15 +82,15 @@ namespace nsoftware.IPWorks {
 		public string[] GetDescriptiveProps() {
 			// Falls back to no props and no serialization when the native element does not expose
 			// ISerializableProps.
-			if (obj is Xmpp.ISerializableProps)
-				return ((Xmpp.ISerializableProps)obj).GetDescriptiveProps();
+			if (obj is global::Xmpp.ISerializableProps)
+				return ((global::Xmpp.ISerializableProps)obj).GetDescriptiveProps();
 			return new string[0];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
-			if (obj is Xmpp.ISerializableProps)
-				return ((Xmpp.ISerializableProps)obj).GetShouldSerialize();
+			if (obj is global::Xmpp.ISerializableProps)
+				return ((global::Xmpp.ISerializableProps)obj).GetShouldSerialize();
 			return false;
 		}
 		#endregion
@@ -158,7 +158,7 @@ namespace nsoftware.IPWorks {
 
 			public new System.Collections.Generic.IEnumerator<JSONElement> GetEnumerator()
 			{
-				return new JSONElementEnumerator(m_List.GetEnumerator(), new Xmpp.ValueTransform(Wrap)); 
+				return new JSONElementEnumerator(m_List.GetEnumerator(), new global::Xmpp.ValueTransform(Wrap)); 
 			}
 
 			#endregion
@@ -215,10 +215,10 @@ namespace nsoftware.IPWorks {
 				// Already-wrapped items pass through unchanged, so the underlying list may hold
 				// either form.
 				if (o is JSONElement) return o;
-				return new JSONElement((Xmpp.NativeJsonElement)o);
+				return new JSONElement((global::Xmpp.NativeJsonElement)o);
 			}
 			private static object Unwrap(object o) {
-				if (o is Xmpp.NativeJsonElement) return o;
+				if (o is global::Xmpp.NativeJsonElement) return o;
 				return ((JSONElement)o).Unwrap();
 			}
 
@@ -281,7 +281,7 @@ namespace nsoftware.IPWorks {
 
 			System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 			{
-				return new Xmpp.WrappingEnumerator(m_List.GetEnumerator(), new Xmpp.ValueTransform(Wrap));
+				return new global::Xmpp.WrappingEnumerator(m_List.GetEnumerator(), new global::Xmpp.ValueTransform(Wrap));
 			}
 
 			#endregion
@@ -294,7 +294,7 @@ namespace nsoftware.IPWorks {
 			/// </summary>
 			public object Clone()
 			{
-				Xmpp.ObjectList obj = new Xmpp.ObjectList();
+				global::Xmpp.ObjectList obj = new global::Xmpp.ObjectList();
 				for (int i = 0; i < Count; i++) {
 					obj.Add(this[i].Clone());
 				}
@@ -319,10 +319,10 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public class JSONElementEnumerator : IEnumerator<JSONElement>, IDisposable
 		{
-			private Xmpp.ValueTransform Wrap;
+			private global::Xmpp.ValueTransform Wrap;
 			private System.Collections.IEnumerator m_Enumerator = null;
 
-			internal JSONElementEnumerator(System.Collections.IEnumerator enumerator, Xmpp.ValueTransform wrap)
+			internal JSONElementEnumerator(System.Collections.IEnumerator enumerator, global::Xmpp.ValueTransform wrap)
 			{
 				m_Enumerator = enumerator;
 				Wrap = wrap;

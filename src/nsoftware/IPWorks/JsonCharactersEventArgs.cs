@@ -1,7 +1,7 @@
 using System;
 
 namespace nsoftware.IPWorks {
-using Xmpp;
+using global::Xmpp;
 
 /// <summary>
 ///   The data for the Characters event of the JSON component.

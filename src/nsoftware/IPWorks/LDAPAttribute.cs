@@ -10,15 +10,15 @@ namespace nsoftware.IPWorks {
 	/// engine errors surface as IPWorksException.
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
-	public class LDAPAttribute: ICloneable, IDisposable, Xmpp.ISerializableProps
+	public class LDAPAttribute: ICloneable, IDisposable, global::Xmpp.ISerializableProps
 	{
-		private Xmpp.BinaryValue obj = null;
+		private global::Xmpp.BinaryValue obj = null;
 		/// <summary>
 		/// Creates a new LDAPAttribute instance.
 		/// </summary>
 		public LDAPAttribute()
 		{
-			obj = new Xmpp.BinaryValue();
+			obj = new global::Xmpp.BinaryValue();
 		}
 
 		/// <summary>
@@ -26,7 +26,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public LDAPAttribute(string attributeType)
 		{
-			obj = new Xmpp.BinaryValue(attributeType);
+			obj = new global::Xmpp.BinaryValue(attributeType);
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public LDAPAttribute(string attributeType, string value)
 		{
-			obj = new Xmpp.BinaryValue(attributeType, value);
+			obj = new global::Xmpp.BinaryValue(attributeType, value);
 		}
 
 		/// <summary>
@@ -44,14 +44,14 @@ namespace nsoftware.IPWorks {
 		{
 			// The mod op travels to the engine as its integer value, so the enum numbering must
 			// match what the engine expects.
-			obj = new Xmpp.BinaryValue(attributeType, value, (int)LDAPAttributeModOp);
+			obj = new global::Xmpp.BinaryValue(attributeType, value, (int)LDAPAttributeModOp);
 		}
 
-		internal LDAPAttribute(Xmpp.BinaryValue obj)
+		internal LDAPAttribute(global::Xmpp.BinaryValue obj)
 		{
 			this.obj = obj;
 		}
-		internal Xmpp.BinaryValue Unwrap()
+		internal global::Xmpp.BinaryValue Unwrap()
 		{
 			return obj;
 		}
@@ -64,14 +64,14 @@ namespace nsoftware.IPWorks {
 			get {
 				try {
 					return obj.GetName();
-				} catch(Xmpp.EngineException ex) {
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
 			set {
 				try {
 					obj.SetName(value);
-				} catch(Xmpp.EngineException ex) {
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -85,14 +85,14 @@ namespace nsoftware.IPWorks {
 			get {
 				try {
 					return (LDAPAttributeModOps)obj.GetModOp();
-				} catch(Xmpp.EngineException ex) {
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
 			set {
 				try {
 					obj.SetModOp((int)value);
-				} catch(Xmpp.EngineException ex) {
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -105,7 +105,7 @@ namespace nsoftware.IPWorks {
 			get {
 				try {
 					return obj.GetConvertedValue();
-				} catch(Xmpp.EngineException ex) {
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -114,7 +114,7 @@ namespace nsoftware.IPWorks {
 					// Stores a copy, so later changes to the caller's array do not alter the
 					// attribute. Null is passed through.
 					obj.SetValue(value != null ? (byte[])value.Clone() : null);
-				} catch(Xmpp.EngineException ex) {
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -128,15 +128,15 @@ namespace nsoftware.IPWorks {
 				try {
 					// Text goes through the value's own charset in both directions, so Value and
 					// ValueB are two views of the same bytes.
-					return Xmpp.TextDecoder.Decode(obj.GetConvertedValue(), obj.GetCharset());
-				} catch(Xmpp.EngineException ex) {
+					return global::Xmpp.TextDecoder.Decode(obj.GetConvertedValue(), obj.GetCharset());
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetValue(Xmpp.TextDecoder.Encode(value, obj.GetCharset()));
-				} catch(Xmpp.EngineException ex) {
+					obj.SetValue(global::Xmpp.TextDecoder.Encode(value, obj.GetCharset()));
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -149,7 +149,7 @@ namespace nsoftware.IPWorks {
 			try {
 				// Stores a slice of the given buffer; offset and length must lie within it.
 				obj.SetValueRange(value, offset, length);
-			} catch(Xmpp.EngineException ex) {
+			} catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksException(ex);
 			}
 		}
@@ -168,7 +168,7 @@ namespace nsoftware.IPWorks {
 
 		public object Clone() {
 			// Clones the BinaryValue, so the copy's value bytes are independent of this instance.
-			return new LDAPAttribute((Xmpp.BinaryValue)obj.Clone());
+			return new LDAPAttribute((global::Xmpp.BinaryValue)obj.Clone());
 		}
 
 		#endregion
@@ -176,15 +176,15 @@ namespace nsoftware.IPWorks {
 		#region Unique IPWorks Identifiers
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public string[] GetDescriptiveProps() {
-			if (obj is Xmpp.ISerializableProps)
-				return ((Xmpp.ISerializableProps)obj).GetDescriptiveProps();
+			if (obj is global::Xmpp.ISerializableProps)
+				return ((global::Xmpp.ISerializableProps)obj).GetDescriptiveProps();
 			return new string[0];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
-			if (obj is Xmpp.ISerializableProps)
-				return ((Xmpp.ISerializableProps)obj).GetShouldSerialize();
+			if (obj is global::Xmpp.ISerializableProps)
+				return ((global::Xmpp.ISerializableProps)obj).GetShouldSerialize();
 			return false;
 		}
 		#endregion
@@ -246,7 +246,7 @@ namespace nsoftware.IPWorks {
 
 			public new System.Collections.Generic.IEnumerator<LDAPAttribute> GetEnumerator()
 			{
-				return new LDAPAttributeEnumerator(m_List.GetEnumerator(), new Xmpp.ValueTransform(Wrap)); 
+				return new LDAPAttributeEnumerator(m_List.GetEnumerator(), new global::Xmpp.ValueTransform(Wrap)); 
 			}
 
 			#endregion
@@ -301,11 +301,11 @@ namespace nsoftware.IPWorks {
 
 			private static object Wrap(object o) {
 				if (o is LDAPAttribute) return o;
-				return new LDAPAttribute((Xmpp.BinaryValue)o);
+				return new LDAPAttribute((global::Xmpp.BinaryValue)o);
 			}
 			private static object Unwrap(object o) {
 				// The underlying list may hold raw or wrapped items; both are accepted.
-				if (o is Xmpp.BinaryValue) return o;
+				if (o is global::Xmpp.BinaryValue) return o;
 				return ((LDAPAttribute)o).Unwrap();
 			}
 
@@ -365,7 +365,7 @@ namespace nsoftware.IPWorks {
 
 			System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 			{
-				return new Xmpp.WrappingEnumerator(m_List.GetEnumerator(), new Xmpp.ValueTransform(Wrap));
+				return new global::Xmpp.WrappingEnumerator(m_List.GetEnumerator(), new global::Xmpp.ValueTransform(Wrap));
 			}
 
 			#endregion
@@ -377,7 +377,7 @@ namespace nsoftware.IPWorks {
 			/// </summary>
 			public object Clone()
 			{
-				Xmpp.ObjectList obj = new Xmpp.ObjectList();
+				global::Xmpp.ObjectList obj = new global::Xmpp.ObjectList();
 				for (int i = 0; i < Count; i++) {
 					obj.Add(this[i].Clone());
 				}
@@ -402,10 +402,10 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public class LDAPAttributeEnumerator : IEnumerator<LDAPAttribute>, IDisposable
 		{
-			private Xmpp.ValueTransform Wrap;
+			private global::Xmpp.ValueTransform Wrap;
 			private System.Collections.IEnumerator m_Enumerator = null;
 
-			internal LDAPAttributeEnumerator(System.Collections.IEnumerator enumerator, Xmpp.ValueTransform wrap)
+			internal LDAPAttributeEnumerator(System.Collections.IEnumerator enumerator, global::Xmpp.ValueTransform wrap)
 			{
 				m_Enumerator = enumerator;
 				Wrap = wrap;

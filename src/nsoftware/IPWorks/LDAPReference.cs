@@ -10,22 +10,22 @@ namespace nsoftware.IPWorks {
 	/// IPWorksException.
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
-	public class LDAPReference: ICloneable, IDisposable, Xmpp.ISerializableProps
+	public class LDAPReference: ICloneable, IDisposable, global::Xmpp.ISerializableProps
 	{
-		private Xmpp.TextValue obj = null;
+		private global::Xmpp.TextValue obj = null;
 		/// <summary>
 		/// Creates a new LDAPReference instance.
 		/// </summary>
 		public LDAPReference()
 		{
-			obj = new Xmpp.TextValue();
+			obj = new global::Xmpp.TextValue();
 		}
 
-		internal LDAPReference(Xmpp.TextValue obj)
+		internal LDAPReference(global::Xmpp.TextValue obj)
 		{
 			this.obj = obj;
 		}
-		internal Xmpp.TextValue Unwrap()
+		internal global::Xmpp.TextValue Unwrap()
 		{
 			return obj;
 		}
@@ -38,7 +38,7 @@ namespace nsoftware.IPWorks {
 			get {
 				try {
 					return obj.GetText();
-				} catch(Xmpp.EngineException ex) {
+				} catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
 				}
 			}
@@ -58,7 +58,7 @@ namespace nsoftware.IPWorks {
 
 		public object Clone() {
 			// Clones the TextValue so the copy is independent.
-			return new LDAPReference((Xmpp.TextValue)obj.Clone());
+			return new LDAPReference((global::Xmpp.TextValue)obj.Clone());
 		}
 
 		#endregion
@@ -67,15 +67,15 @@ namespace nsoftware.IPWorks {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public string[] GetDescriptiveProps() {
 			// Without ISerializableProps on the inner value, nothing is reported or serialized.
-			if (obj is Xmpp.ISerializableProps)
-				return ((Xmpp.ISerializableProps)obj).GetDescriptiveProps();
+			if (obj is global::Xmpp.ISerializableProps)
+				return ((global::Xmpp.ISerializableProps)obj).GetDescriptiveProps();
 			return new string[0];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
-			if (obj is Xmpp.ISerializableProps)
-				return ((Xmpp.ISerializableProps)obj).GetShouldSerialize();
+			if (obj is global::Xmpp.ISerializableProps)
+				return ((global::Xmpp.ISerializableProps)obj).GetShouldSerialize();
 			return false;
 		}
 		#endregion
@@ -140,7 +140,7 @@ namespace nsoftware.IPWorks {
 
 			public new System.Collections.Generic.IEnumerator<LDAPReference> GetEnumerator()
 			{
-				return new LDAPReferenceEnumerator(m_List.GetEnumerator(), new Xmpp.ValueTransform(Wrap)); 
+				return new LDAPReferenceEnumerator(m_List.GetEnumerator(), new global::Xmpp.ValueTransform(Wrap)); 
 			}
 
 			#endregion
@@ -195,11 +195,11 @@ namespace nsoftware.IPWorks {
 
 			private static object Wrap(object o) {
 				if (o is LDAPReference) return o;
-				return new LDAPReference((Xmpp.TextValue)o);
+				return new LDAPReference((global::Xmpp.TextValue)o);
 			}
 			private static object Unwrap(object o) {
 				// Accepts raw or wrapped items, so mixed contents are tolerated.
-				if (o is Xmpp.TextValue) return o;
+				if (o is global::Xmpp.TextValue) return o;
 				return ((LDAPReference)o).Unwrap();
 			}
 
@@ -259,7 +259,7 @@ namespace nsoftware.IPWorks {
 
 			System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 			{
-				return new Xmpp.WrappingEnumerator(m_List.GetEnumerator(), new Xmpp.ValueTransform(Wrap));
+				return new global::Xmpp.WrappingEnumerator(m_List.GetEnumerator(), new global::Xmpp.ValueTransform(Wrap));
 			}
 
 			#endregion
@@ -271,7 +271,7 @@ namespace nsoftware.IPWorks {
 			/// </summary>
 			public object Clone()
 			{
-				Xmpp.ObjectList obj = new Xmpp.ObjectList();
+				global::Xmpp.ObjectList obj = new global::Xmpp.ObjectList();
 				for (int i = 0; i < Count; i++) {
 					obj.Add(this[i].Clone());
 				}
@@ -295,10 +295,10 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public class LDAPReferenceEnumerator : IEnumerator<LDAPReference>, IDisposable
 		{
-			private Xmpp.ValueTransform Wrap;
+			private global::Xmpp.ValueTransform Wrap;
 			private System.Collections.IEnumerator m_Enumerator = null;
 
-			internal LDAPReferenceEnumerator(System.Collections.IEnumerator enumerator, Xmpp.ValueTransform wrap)
+			internal LDAPReferenceEnumerator(System.Collections.IEnumerator enumerator, global::Xmpp.ValueTransform wrap)
 			{
 				m_Enumerator = enumerator;
 				Wrap = wrap;

@@ -12,7 +12,7 @@ namespace nsoftware.IPWorks
 {
 	/// <summary>IPWorks MxLookup Class.</summary>
 	[LicenseProviderAttribute(typeof(MxExtraValues)), DefaultEvent("OnResponse")]
-	public class MxLookup : System.Web.UI.Control, Xmpp.IQueryResponseEvents
+	public class MxLookup : System.Web.UI.Control, global::Xmpp.IQueryResponseEvents
 	{
 		/// <summary>
 		/// Shared by every instance so that only code holding this object can unlock the
@@ -27,7 +27,7 @@ namespace nsoftware.IPWorks
 		/// <param name="e">An OnResponseEventArgs object containing the event data.</param>
 		public delegate void OnResponseHandler(object sender, MxResponseEventArgs e);
 		
-		Xmpp.DnsClient obj;
+		global::Xmpp.DnsClient obj;
 		object syncObj;
 		string rtk;
 		System.ComponentModel.License lob;
@@ -103,22 +103,22 @@ namespace nsoftware.IPWorks
 				syncObj = new object();
 				// The engine receives this instance and the lock object so that it can raise
 				// events back through FireError and FireResponse.
-				obj = new Xmpp.DnsClient(this, syncObj);
+				obj = new global::Xmpp.DnsClient(this, syncObj);
 				obj.W(60);
 			}
-			catch (Xmpp.EngineException e) {
+			catch (global::Xmpp.EngineException e) {
 				// An engine failure here is swallowed, leaving obj null; later property and method
 				// calls on obj would then fail.
 				;
 			}
-			if (Xmpp.IEngineAccess.R())
+			if (global::Xmpp.IEngineAccess.R())
 			{
 				rtk_pass = true;
 			}
 			else if (rtk != null) {
 				this.rtk = rtk;
 				// An explicit key is checked once here, so later method calls skip the check.
-				Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk);
+				global::Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk);
 				rtk_pass = true;
 			}
 			//If this component is being used in an ASP page, we have an extra check to make sure the
@@ -137,7 +137,7 @@ namespace nsoftware.IPWorks
 					try {
 						// The context is replaced before LockContext, because a locked context
 						// cannot be changed until it is unlocked with the same object.
-						System.ComponentModel.LicenseManager.CurrentContext = new Xmpp.RuntimeLicenseContext();
+						System.ComponentModel.LicenseManager.CurrentContext = new global::Xmpp.RuntimeLicenseContext();
 						System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
 						System.ComponentModel.LicenseManager.Validate(typeof(MxLookup), this);
 					} catch (Exception) {
@@ -180,7 +180,7 @@ namespace nsoftware.IPWorks
 				try
 				{
 					int rtkType = 0;
-					rtk = Xmpp.LicenseHelper.b(29, typeof(MxLookup), ref rtkType);
+					rtk = global::Xmpp.LicenseHelper.b(29, typeof(MxLookup), ref rtkType);
 				}
 				catch(Exception) {
 				}
@@ -257,7 +257,7 @@ namespace nsoftware.IPWorks
 		{
 			// Delegates to the engine, so it throws if engine creation failed in the constructor.
 			get { return obj.k(); }
-			set { ((Xmpp.IEngineAccess)obj).D(value); }
+			set { ((global::Xmpp.IEngineAccess)obj).D(value); }
 		}//property SyncRoot
 		
 //************* Events Raising Code ************************************
@@ -266,14 +266,14 @@ namespace nsoftware.IPWorks
 			// With no handler attached, errors are dropped silently.
 			if(OnError != null) {
 				MxErrorEventArgs e = new MxErrorEventArgs();
-				e.Charset = ((Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
 					OnError(this,e);
 				}
 				catch (Exception exc) {
-					Xmpp.EngineException ex = new Xmpp.EngineException(exc, -1,
+					global::Xmpp.EngineException ex = new global::Xmpp.EngineException(exc, -1,
 						"External application error: " + exc.Message);
 					obj.d(ex);				
 				}
@@ -285,7 +285,7 @@ namespace nsoftware.IPWorks
 			if(OnResponse != null) {
                 
 				MxResponseEventArgs e = new MxResponseEventArgs();
-				e.Charset = ((Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
 				e._RequestId = requestId;
 				e._Domain = domain;
 				e._MailServer = mailServer;
@@ -298,7 +298,7 @@ namespace nsoftware.IPWorks
 					OnResponse(this,e);
 				}
 				catch (Exception exc) {
-					Xmpp.EngineException ex = new Xmpp.EngineException(exc, -1, "External application error: " + exc.Message);
+					global::Xmpp.EngineException ex = new global::Xmpp.EngineException(exc, -1, "External application error: " + exc.Message);
 					if(OnError != null) {
 						// Charset is not set on this error object, unlike in FireError.
 						MxErrorEventArgs err = new MxErrorEventArgs();
@@ -321,11 +321,11 @@ namespace nsoftware.IPWorks
 			get { 
 				// The engine call used here is GetTimeout, not a port accessor.
 				try { return obj.GetTimeout(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}
 			set {
 				try { obj.SetTimeout(value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}   
 		}
 			
@@ -336,11 +336,11 @@ namespace nsoftware.IPWorks
 		{
 			get { 
 				try { return obj.GetDnsServer(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}
 			set {
 				try { obj.SetDnsServer(value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}   
 		}
 			
@@ -351,7 +351,7 @@ namespace nsoftware.IPWorks
 		{
 			get {
 				try { return obj.IsIdle(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}
 			
 		}
@@ -363,11 +363,11 @@ namespace nsoftware.IPWorks
 		{
 			get { 
 				try { return obj.ep(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}
 			set {
 				try { obj.ea(value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}   
 		}
 			
@@ -378,7 +378,7 @@ namespace nsoftware.IPWorks
 		{
 			get {
 				try { return obj.GetResult(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}
 			
 		}
@@ -390,11 +390,11 @@ namespace nsoftware.IPWorks
 		{
 			get { 
 				try { return obj.GetRequestId(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}
 			set {
 				try { obj.SetRequestId(value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}   
 		}
 			
@@ -405,7 +405,7 @@ namespace nsoftware.IPWorks
 		{
 			get {
 				try { return obj.GetErrorMessage(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}
 			
 		}
@@ -417,11 +417,11 @@ namespace nsoftware.IPWorks
 		{
 			get { 
 				try { return obj.q(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}
 			set {
 				try { obj.W(value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}   
 		}
 			
@@ -430,26 +430,26 @@ namespace nsoftware.IPWorks
 		public string Config(string configurationString) {
 			// Repeated before every public method: a licence that was not cleared in the
 			// constructor is checked on first use, then the check is skipped.
-			if (!rtk_pass) { Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
+			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
 			// "NodeID" is answered directly and never reaches the engine.
-			if (configurationString == "NodeID") { return Xmpp.NodeIdProvider.u(); }
-			try { return ((Xmpp.IEngineAccess)obj).M(configurationString); }
-			catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+			if (configurationString == "NodeID") { return global::Xmpp.NodeIdProvider.u(); }
+			try { return ((global::Xmpp.IEngineAccess)obj).M(configurationString); }
+			catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 		}
 
 		
 		/// <summary>Processes events from the internal message queue.</summary>
 		public void DoEvents() {
-			if (!rtk_pass) { Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
+			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
 			try { obj.ea(); }
-			catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+			catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 		}
 				
 		/// <summary>Interrupt the current method.</summary>
 		public void Interrupt() {
-			if (!rtk_pass) { Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
+			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
 			try { obj.n(); }
-			catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+			catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 		}
 				
 		/// <summary>Looks up the mail servers for the domain of the specified email address.</summary>
@@ -457,10 +457,10 @@ namespace nsoftware.IPWorks
 		/// Results are provided through the OnResponse event.
 		/// </remarks>
 		public void Resolve(string emailAddress) {
-			if (!rtk_pass) { Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
+			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
 			// Results arrive through OnResponse; MailServer and Status reflect the outcome.
 			try { obj.Query(emailAddress); }
-			catch(Xmpp.EngineException e) { throw new IPWorksMxException(e); }
+			catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 		}
 				
 	}  // End of MxLookup class.
@@ -482,7 +482,7 @@ namespace nsoftware.IPWorks
 			int[] rtkLType = new int[1];
 		
 			string st;
-			Xmpp.ComponentLicense license = null;
+			global::Xmpp.ComponentLicense license = null;
 			
 			// With no context there is no licence; LicenseManager treats null as not licensed.
 			if( null == context )
@@ -503,7 +503,7 @@ namespace nsoftware.IPWorks
 				if(st != null) {
 					// The key gets a trailing NUL before encoding with the system default code
 					// page.
-					license = new Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(st + "\0"));
+					license = new global::Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(st + "\0"));
 					MxLookup c = (MxLookup)instance;
 					// The instance must be an MxLookup; any other type throws
 					// InvalidCastException.
@@ -524,7 +524,7 @@ namespace nsoftware.IPWorks
 				
 				st = null;
 				try {
-				    st = Xmpp.LicenseHelper.b(29,type, ref rtkLType[0]);
+				    st = global::Xmpp.LicenseHelper.b(29,type, ref rtkLType[0]);
 				}
 				catch (Exception) {
 				}
@@ -535,13 +535,13 @@ namespace nsoftware.IPWorks
 			}
 			
 			// Returned even when no key was found, so this provider itself never rejects.
-			return new Xmpp.ComponentLicense(null);
+			return new global::Xmpp.ComponentLicense(null);
 		}
 	}
 	
 //************* UITypeEditor for AboutMx ************************
 	[ComVisible(false)]
-	public class AboutMxTypeEditor: Xmpp.TypeEditorBase {
+	public class AboutMxTypeEditor: global::Xmpp.TypeEditorBase {
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
 			// Id 29 identifies the MX component, the same id the licence calls use.
 			return ApplyEditor(29, context, provider, value);

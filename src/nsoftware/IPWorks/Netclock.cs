@@ -12,7 +12,7 @@ namespace nsoftware.IPWorks
 {
 	/// <summary>IPWorks Netclock Class.</summary>
 	[DefaultEvent("OnError"), LicenseProviderAttribute(typeof(NetclockExtraValues))]
-	public class Netclock : System.Web.UI.Control, Xmpp.IErrorEvents
+	public class Netclock : System.Web.UI.Control, global::Xmpp.IErrorEvents
 	{
 		/// <summary>
 		/// Shared by every instance so that only code holding this object can unlock the
@@ -24,7 +24,7 @@ namespace nsoftware.IPWorks
 		/// <param name="e">An OnErrorEventArgs object containing the event data.</param>
 		public delegate void OnErrorHandler(object sender, NetclockErrorEventArgs e);
 		
-		Xmpp.NistTimeClient obj;
+		global::Xmpp.NistTimeClient obj;
 		object syncObj;
 		string rtk;
 		System.ComponentModel.License lob;
@@ -90,25 +90,25 @@ namespace nsoftware.IPWorks
 			try
 			{
 				syncObj = new object();
-				obj = new Xmpp.NistTimeClient(this, syncObj);
+				obj = new global::Xmpp.NistTimeClient(this, syncObj);
 				obj.SetProtocol(0);
 				obj.W(60);
 				// Matches the TimeServer DefaultValue, so the designer sees the default as
 				// unchanged.
 				obj.SetHost("time.nist.gov");
 			}
-			catch (Xmpp.EngineException e) {
+			catch (global::Xmpp.EngineException e) {
 				// Swallowed; obj stays null and later calls on it fail.
 				;
 			}
-			if (Xmpp.IEngineAccess.R())
+			if (global::Xmpp.IEngineAccess.R())
 			{
 				rtk_pass = true;
 			}
 			else if (rtk != null) {
 				this.rtk = rtk;
 				// Id 43 is used for every Netclock licence call.
-				Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk);
+				global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk);
 				rtk_pass = true;
 			}
 			//If this component is being used in an ASP page, we have an extra check to make sure the
@@ -124,7 +124,7 @@ namespace nsoftware.IPWorks
 				lock(typeof(System.ComponentModel.LicenseManager)) {
 					var currentContext = System.ComponentModel.LicenseManager.CurrentContext;
 					try {
-						System.ComponentModel.LicenseManager.CurrentContext = new Xmpp.RuntimeLicenseContext();
+						System.ComponentModel.LicenseManager.CurrentContext = new global::Xmpp.RuntimeLicenseContext();
 						// Locked after being replaced, because a locked context cannot be
 						// reassigned.
 						System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
@@ -167,7 +167,7 @@ namespace nsoftware.IPWorks
 				try
 				{
 					int rtkType = 0;
-					rtk = Xmpp.LicenseHelper.b(43, typeof(Netclock), ref rtkType);
+					rtk = global::Xmpp.LicenseHelper.b(43, typeof(Netclock), ref rtkType);
 				}
 				catch(Exception) {
 				}
@@ -233,7 +233,7 @@ namespace nsoftware.IPWorks
 		public object SyncRoot	  
 		{
 			get { return obj.k(); }
-			set { ((Xmpp.IEngineAccess)obj).D(value); }
+			set { ((global::Xmpp.IEngineAccess)obj).D(value); }
 		}//property SyncRoot
 		
 //************* Events Raising Code ************************************
@@ -242,14 +242,14 @@ namespace nsoftware.IPWorks
 			// Errors are dropped when no handler is attached.
 			if(OnError != null) {
 				NetclockErrorEventArgs e = new NetclockErrorEventArgs();
-				e.Charset = ((Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
 					OnError(this,e);
 				}
 				catch (Exception exc) {
-					Xmpp.EngineException ex = new Xmpp.EngineException(exc, -1,
+					global::Xmpp.EngineException ex = new global::Xmpp.EngineException(exc, -1,
 						"External application error: " + exc.Message);
 					obj.d(ex);				
 				}
@@ -266,7 +266,7 @@ namespace nsoftware.IPWorks
 		{
 			get {
 				try { return obj.IsIdle(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}
 			
 		}
@@ -278,11 +278,11 @@ namespace nsoftware.IPWorks
 		{
 			get { 
 				try { return obj.ep(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}
 			set {
 				try { obj.ea(value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}   
 		}
 			
@@ -293,7 +293,7 @@ namespace nsoftware.IPWorks
 		{
 			get {
 				try { return obj.GetLocalTime(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}
 			
 		}
@@ -307,11 +307,11 @@ namespace nsoftware.IPWorks
 				// The cast does not check the value, so an int with no enum member passes through
 				// unchanged.
 				try { return (NetclockProtocols) obj.GetProtocol(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}
 			set {
 				try { obj.SetProtocol((int) value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}   
 		}
 			
@@ -322,7 +322,7 @@ namespace nsoftware.IPWorks
 		{
 			get {
 				try { return obj.GetTimeText(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}
 			
 		}
@@ -334,11 +334,11 @@ namespace nsoftware.IPWorks
 		{
 			get { 
 				try { return obj.q(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}
 			set {
 				try { obj.W(value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}   
 		}
 			
@@ -349,11 +349,11 @@ namespace nsoftware.IPWorks
 		{
 			get { 
 				try { return obj.GetPort(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}
 			set {
 				try { obj.SetPort(value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}   
 		}
 			
@@ -364,52 +364,52 @@ namespace nsoftware.IPWorks
 		{
 			get { 
 				try { return obj.GetHost(); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}
 			set {
 				try { obj.SetHost(value); }
-				catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}   
 		}
 			
 		//*************************** Methods Exposed ************************
 		
 		public string Config(string configurationString) {
-			if (!rtk_pass) { Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
+			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
 			// "NodeID" is answered locally and never reaches the engine.
-			if (configurationString == "NodeID") { return Xmpp.NodeIdProvider.u(); }
-			try { return ((Xmpp.IEngineAccess)obj).M(configurationString); }
-			catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+			if (configurationString == "NodeID") { return global::Xmpp.NodeIdProvider.u(); }
+			try { return ((global::Xmpp.IEngineAccess)obj).M(configurationString); }
+			catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 		}
 
 		
 		/// <summary>Processes events from the internal message queue.</summary>
 		public void DoEvents() {
-			if (!rtk_pass) { Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
+			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
 			try { obj.ea(); }
-			catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+			catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 		}
 				
 		/// <summary>Requests the time from the TimeServer at the TimePort and sets the system clock to it.</summary>
 		public void GetAndSetTime() {
-			if (!rtk_pass) { Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
+			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
 			// Also changes the local system clock, which normally needs OS privileges.
 			try { obj.SetSystemClock(); }
-			catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+			catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 		}
 				
 		/// <summary>Requests the time from the TimeServer at the TimePort.</summary>
 		public void GetTime() {
-			if (!rtk_pass) { Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
+			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
 			try { obj.GetTime(); }
-			catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+			catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 		}
 				
 		/// <summary>Interrupt the current method.</summary>
 		public void Interrupt() {
-			if (!rtk_pass) { Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
+			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
 			try { obj.n(); }
-			catch(Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
+			catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 		}
 				
 	}  // End of Netclock class.
@@ -428,7 +428,7 @@ namespace nsoftware.IPWorks
 			int[] rtkLType = new int[1];
 		
 			string st;
-			Xmpp.ComponentLicense license = null;
+			global::Xmpp.ComponentLicense license = null;
 			
 			// A null context means not licensed.
 			if( null == context )
@@ -448,7 +448,7 @@ namespace nsoftware.IPWorks
 	
 				if(st != null) {
 					// NUL-terminated and encoded with the system default code page.
-					license = new Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(st + "\0"));
+					license = new global::Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(st + "\0"));
 					// Throws InvalidCastException if the instance is not a Netclock.
 					Netclock c = (Netclock)instance;
 					c.RuntimeLicense = st;
@@ -467,7 +467,7 @@ namespace nsoftware.IPWorks
 				
 				st = null;
 				try {
-				    st = Xmpp.LicenseHelper.b(43,type, ref rtkLType[0]);
+				    st = global::Xmpp.LicenseHelper.b(43,type, ref rtkLType[0]);
 				}
 				catch (Exception) {
 				}
@@ -478,13 +478,13 @@ namespace nsoftware.IPWorks
 			}
 			
 			// Always returns a licence object, so validation never fails here.
-			return new Xmpp.ComponentLicense(null);
+			return new global::Xmpp.ComponentLicense(null);
 		}
 	}
 	
 //************* UITypeEditor for AboutNetclock ************************
 	[ComVisible(false)]
-	public class AboutNetclockTypeEditor: Xmpp.TypeEditorBase {
+	public class AboutNetclockTypeEditor: global::Xmpp.TypeEditorBase {
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
 			return ApplyEditor(43, context, provider, value);
 		}

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using System.Web;
 
-using nsoftware.IPWorks.Xmpp;
+using global::Xmpp;
 
 namespace nsoftware.IPWorks
 {
@@ -102,7 +102,7 @@ namespace nsoftware.IPWorks
 
         public Ping(System.ComponentModel.IContainer container) : this(container, null) {}
         #endregion
-        private Xmpp.PingEngine obj;
+        private global::Xmpp.PingEngine obj;
         private Object syncObj;
         private bool rtk_pass = false;
  
@@ -119,7 +119,7 @@ namespace nsoftware.IPWorks
             //constructors
             try { 
                 syncObj = new Object();
-                obj = new Xmpp.PingEngine(this, syncObj);
+                obj = new global::Xmpp.PingEngine(this, syncObj);
                 //default values
                 obj.SetPacketSize(64);
                 obj.SetRemoteHost("");

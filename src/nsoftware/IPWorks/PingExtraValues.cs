@@ -4,7 +4,7 @@ namespace nsoftware.IPWorks {
 	using System.Security;
 	using System.ComponentModel;
 	
-	using nsoftware.IPWorks.Xmpp;
+	using global::Xmpp;
 
 	/// <summary>
 	/// License provider for Ping. At runtime it returns a license built from the key saved in the

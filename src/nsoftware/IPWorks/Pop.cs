@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
-using nsoftware.IPWorks.Xmpp;
+using global::Xmpp;
 
 namespace nsoftware.IPWorks
 {

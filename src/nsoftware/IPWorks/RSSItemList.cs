@@ -109,14 +109,14 @@ namespace nsoftware.IPWorks {
     private static object Wrap(object o) {
       // An object that is already wrapped is returned as is, so wrapping twice is harmless.
       if (o is RSSItem) return o;
-      else return new RSSItem((Xmpp.RssItem)o);
+      else return new RSSItem((global::Xmpp.RssItem)o);
     }
     /// <summary>
     /// Performs the unwrap operation on a wrapped RSSItem object
     /// </summary>
     private static object Unwrap(object o) {
       // An engine object passes through unchanged, so callers may hand in either form.
-      if (o is Xmpp.RssItem) return o;
+      if (o is global::Xmpp.RssItem) return o;
       else return ((RSSItem)o).Unwrap();
     }
     /// <summary>
@@ -198,15 +198,15 @@ namespace nsoftware.IPWorks {
     IEnumerator IEnumerable.GetEnumerator() {
       // The non-generic enumerator uses Xmpp.WrappingEnumerator instead of RSSItemEnumerator. Both
       // apply the same Wrap transform.
-      return new Xmpp.WrappingEnumerator(m_List.GetEnumerator(), Wrap);
+      return new global::Xmpp.WrappingEnumerator(m_List.GetEnumerator(), Wrap);
     }
 
     /// <summary>
     /// This operation clones a RSSItemList object
     /// </summary> 
     public object Clone() {
-      Xmpp.ObjectList arr;
-      arr = new Xmpp.ObjectList();
+      global::Xmpp.ObjectList arr;
+      arr = new global::Xmpp.ObjectList();
       for (int ix = 0; ix < Count; ix++) {
         arr.Add(this[ix].Clone());
       }
@@ -219,10 +219,10 @@ namespace nsoftware.IPWorks {
   /// and Reset come straight from the engine enumerator.
   /// </summary>
   public class RSSItemEnumerator : IEnumerator<RSSItem> {
-    private Xmpp.ValueTransform Wrap;
+    private global::Xmpp.ValueTransform Wrap;
     private IEnumerator m_Enumerator = null;
 
-    internal RSSItemEnumerator(IEnumerator enumerator, Xmpp.ValueTransform wrap) {
+    internal RSSItemEnumerator(IEnumerator enumerator, global::Xmpp.ValueTransform wrap) {
       m_Enumerator = enumerator;
       Wrap = wrap;
     }

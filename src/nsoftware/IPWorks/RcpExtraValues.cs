@@ -1,7 +1,7 @@
 namespace nsoftware.IPWorks {
 	using System;
 	using System.ComponentModel;
-	using Xmpp;
+	using global::Xmpp;
 
 	internal sealed class RcpExtraValues : LicenseProvider {
 		public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
@@ -23,7 +23,7 @@ namespace nsoftware.IPWorks {
 				if (key != null) {
 					// The key is passed as bytes with a trailing NUL character, encoded in the
 					// system default code page.
-					license = new Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(key + '\0'));
+					license = new global::Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(key + '\0'));
 					// The instance is cast straight to Rcp, so this provider is only meant for Rcp
 					// components.
 					Rcp c = (Rcp) instance;
@@ -37,7 +37,7 @@ namespace nsoftware.IPWorks {
 			if (license == null) {
 				string key = null;
 				try {
-					key = Xmpp.LicenseHelper.b(45, type, ref status);
+					key = global::Xmpp.LicenseHelper.b(45, type, ref status);
 				} catch (Exception) {
 				}
 				if (key != null) {

@@ -19,7 +19,7 @@ namespace nsoftware.IPWorks {
         public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
         {
             int scc = 0;
-            Xmpp.ComponentLicense licenseStream = null;
+            global::Xmpp.ComponentLicense licenseStream = null;
             if (context == null) {
                 return null;
             }
@@ -37,7 +37,7 @@ namespace nsoftware.IPWorks {
                 if (key != null) {
                     // The key is passed as its bytes with a trailing zero byte appended, in the
                     // system default encoding.
-                    licenseStream = new Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(key + "\0"));
+                    licenseStream = new global::Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(key + "\0"));
 
                     // This cast assumes the licensed instance is a Rest; any other instance type
                     // throws here.
@@ -56,7 +56,7 @@ namespace nsoftware.IPWorks {
                 try {
                     // Any exception from the lookup is swallowed, leaving key null so nothing is
                     // saved.
-                    key = Xmpp.LicenseHelper.b(34, type, ref scc);
+                    key = global::Xmpp.LicenseHelper.b(34, type, ref scc);
                 } catch (Exception) {
                 }
 
@@ -66,12 +66,12 @@ namespace nsoftware.IPWorks {
                     context.SetSavedLicenseKey(type, key);
                 }
             }
-            return new Xmpp.ComponentLicense(null);
+            return new global::Xmpp.ComponentLicense(null);
         }        
     }
 
     [ComVisible(false)]
-	public class AboutRestTypeEditor : Xmpp.TypeEditorBase
+	public class AboutRestTypeEditor : global::Xmpp.TypeEditorBase
     {
         public override System.Object EditValue(ITypeDescriptorContext context, IServiceProvider provider, Object value)
         {
@@ -123,7 +123,7 @@ namespace nsoftware.IPWorks {
         /// Decoded on each read from the raw bytes using Charset, so TextB stays the unaltered
         /// data.
         /// </summary>
-        public string Text { get { return Xmpp.TextDecoder.f(_TextB, Charset); } }
+        public string Text { get { return global::Xmpp.TextDecoder.f(_TextB, Charset); } }
         public byte[] TextB { get { return _TextB; }  }
         internal bool _EOL = false;
         public bool EOL { get { return _EOL; }  }
@@ -132,7 +132,7 @@ namespace nsoftware.IPWorks {
     public class RexecStdoutEventArgs : System.EventArgs {        
         internal string Charset = null;
         internal byte [] _TextB = null;
-        public string Text { get { return Xmpp.TextDecoder.f(_TextB, Charset); } }
+        public string Text { get { return global::Xmpp.TextDecoder.f(_TextB, Charset); } }
         public byte[] TextB { get { return _TextB; }  }
         internal bool _EOL = false;
         public bool EOL { get { return _EOL; }  }

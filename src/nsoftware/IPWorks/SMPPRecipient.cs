@@ -7,30 +7,30 @@ namespace nsoftware.IPWorks {
   /// properties.
   /// </summary>
   [TypeConverter(typeof(ExpandableObjectConverter))]
-  public class SMPPRecipient : ICloneable, IDisposable, Xmpp.ISerializableProps {
+  public class SMPPRecipient : ICloneable, IDisposable, global::Xmpp.ISerializableProps {
     /// <summary>
     /// This is the engine object that all properties read and write. It is null only after Dispose.
     /// </summary>
-    private Xmpp.NativeSmppRecipient obj = null;
+    private global::Xmpp.NativeSmppRecipient obj = null;
 
     public SMPPRecipient() {
-      obj = new Xmpp.NativeSmppRecipient();
+      obj = new global::Xmpp.NativeSmppRecipient();
     }
     public SMPPRecipient(string address) {
-      obj = new Xmpp.NativeSmppRecipient(address);
+      obj = new global::Xmpp.NativeSmppRecipient(address);
     }
     public SMPPRecipient(string address, int recipientType) {
-      obj = new Xmpp.NativeSmppRecipient(address, recipientType);
+      obj = new global::Xmpp.NativeSmppRecipient(address, recipientType);
     }
 
     /// <summary>
     /// This constructor wraps an existing engine object without copying it, so the wrapper and the
     /// engine list share state.
     /// </summary>
-    internal SMPPRecipient(Xmpp.NativeSmppRecipient obj) {
+    internal SMPPRecipient(global::Xmpp.NativeSmppRecipient obj) {
       this.obj = obj;
     }
-    internal Xmpp.NativeSmppRecipient Unwrap() {
+    internal global::Xmpp.NativeSmppRecipient Unwrap() {
       return obj;
     }
 
@@ -46,7 +46,7 @@ namespace nsoftware.IPWorks {
           // public exception type.
           return obj.GetAddress();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -54,7 +54,7 @@ namespace nsoftware.IPWorks {
         try {
           obj.SetAddress(value);
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -71,7 +71,7 @@ namespace nsoftware.IPWorks {
           // value with no matching enum member passes through unchecked.
           return (SMPPRecipientTypes) obj.GetRecipientType();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -79,7 +79,7 @@ namespace nsoftware.IPWorks {
         try {
           obj.SetRecipientType((int) value);
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -104,20 +104,20 @@ namespace nsoftware.IPWorks {
     /// This operation clones a SMPPRecipient object
     /// </summary> 
     public object Clone() {
-      return new SMPPRecipient((Xmpp.NativeSmppRecipient) obj.Clone());
+      return new SMPPRecipient((global::Xmpp.NativeSmppRecipient) obj.Clone());
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public string[] GetDescriptiveProps() {
-      if(obj is Xmpp.ISerializableProps)
-        return ((Xmpp.ISerializableProps)obj).GetDescriptiveProps();
+      if(obj is global::Xmpp.ISerializableProps)
+        return ((global::Xmpp.ISerializableProps)obj).GetDescriptiveProps();
 
       return new string[0];
     }
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool GetShouldSerialize() {
-      if(obj is Xmpp.ISerializableProps)
-        return ((Xmpp.ISerializableProps)obj).GetShouldSerialize();
+      if(obj is global::Xmpp.ISerializableProps)
+        return ((global::Xmpp.ISerializableProps)obj).GetShouldSerialize();
       return false;
     }
 #endregion

@@ -103,14 +103,14 @@ namespace nsoftware.IPWorks {
     private static object Wrap(object o) {
       // An object that is already wrapped is returned unchanged, so Wrap is idempotent.
       if (o is SMPPRecipient) return o;
-      else return new SMPPRecipient((Xmpp.NativeSmppRecipient)o);
+      else return new SMPPRecipient((global::Xmpp.NativeSmppRecipient)o);
     }
     /// <summary>
     /// Performs the unwrap operation on a wrapped SMPPRecipient object
     /// </summary>
     private static object Unwrap(object o) {
       // An engine object passes through, letting callers pass either form.
-      if (o is Xmpp.NativeSmppRecipient) return o;
+      if (o is global::Xmpp.NativeSmppRecipient) return o;
       else return ((SMPPRecipient)o).Unwrap();
     }
     /// <summary>
@@ -193,15 +193,15 @@ namespace nsoftware.IPWorks {
     /// The non-generic enumeration uses Xmpp.WrappingEnumerator with the same Wrap transform.
     /// </summary>
     IEnumerator IEnumerable.GetEnumerator() {
-      return new Xmpp.WrappingEnumerator(m_List.GetEnumerator(), Wrap);
+      return new global::Xmpp.WrappingEnumerator(m_List.GetEnumerator(), Wrap);
     }
 
     /// <summary>
     /// This operation clones a SMPPRecipientList object
     /// </summary> 
     public object Clone() {
-      Xmpp.ObjectList arr;
-      arr = new Xmpp.ObjectList();
+      global::Xmpp.ObjectList arr;
+      arr = new global::Xmpp.ObjectList();
       for (int ix = 0; ix < Count; ix++) {
         arr.Add(this[ix].Clone());
       }
@@ -213,10 +213,10 @@ namespace nsoftware.IPWorks {
   /// This adapts an untyped engine enumerator and wraps each element as it is read.
   /// </summary>
   public class SMPPRecipientEnumerator : IEnumerator<SMPPRecipient> {
-    private Xmpp.ValueTransform Wrap;
+    private global::Xmpp.ValueTransform Wrap;
     private IEnumerator m_Enumerator = null;
 
-    internal SMPPRecipientEnumerator(IEnumerator enumerator, Xmpp.ValueTransform wrap) {
+    internal SMPPRecipientEnumerator(IEnumerator enumerator, global::Xmpp.ValueTransform wrap) {
       m_Enumerator = enumerator;
       Wrap = wrap;
     }

@@ -6,27 +6,27 @@ namespace nsoftware.IPWorks {
   /// ExpandableObjectConverter lets a designer property grid expand the parameter into its fields.
   /// </summary>
   [TypeConverter(typeof(ExpandableObjectConverter))]
-  public class SOAPParam : ICloneable, IDisposable, Xmpp.ISerializableProps {
+  public class SOAPParam : ICloneable, IDisposable, global::Xmpp.ISerializableProps {
     /// <summary>
     /// The engine parameter backs every property. It is null only after Dispose.
     /// </summary>
-    private Xmpp.SoapParameter obj = null;
+    private global::Xmpp.SoapParameter obj = null;
 
     public SOAPParam() {
-      obj = new Xmpp.SoapParameter();
+      obj = new global::Xmpp.SoapParameter();
     }
     public SOAPParam(string name, string value) {
-      obj = new Xmpp.SoapParameter(name, value);
+      obj = new global::Xmpp.SoapParameter(name, value);
     }
 
     /// <summary>
     /// This constructor wraps an existing engine parameter without copying it, so edits reach the
     /// owning engine list.
     /// </summary>
-    internal SOAPParam(Xmpp.SoapParameter obj) {
+    internal SOAPParam(global::Xmpp.SoapParameter obj) {
       this.obj = obj;
     }
-    internal Xmpp.SoapParameter Unwrap() {
+    internal global::Xmpp.SoapParameter Unwrap() {
       return obj;
     }
 
@@ -40,7 +40,7 @@ namespace nsoftware.IPWorks {
         try {
           return obj.GetTypeName();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -48,7 +48,7 @@ namespace nsoftware.IPWorks {
         try {
           obj.SetTypeName(value);
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -65,7 +65,7 @@ namespace nsoftware.IPWorks {
           // callers.
           return obj.GetName();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -73,7 +73,7 @@ namespace nsoftware.IPWorks {
         try {
           obj.SetName(value);
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -89,7 +89,7 @@ namespace nsoftware.IPWorks {
           // The value is passed to and from the engine as a plain string, with no conversion here.
           return obj.GetValue();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -97,7 +97,7 @@ namespace nsoftware.IPWorks {
         try {
           obj.SetValue(value);
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -121,20 +121,20 @@ namespace nsoftware.IPWorks {
     /// This operation clones a SOAPParam object
     /// </summary> 
     public object Clone() {
-      return new SOAPParam((Xmpp.SoapParameter) obj.Clone());
+      return new SOAPParam((global::Xmpp.SoapParameter) obj.Clone());
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public string[] GetDescriptiveProps() {
-      if(obj is Xmpp.ISerializableProps)
-        return ((Xmpp.ISerializableProps)obj).GetDescriptiveProps();
+      if(obj is global::Xmpp.ISerializableProps)
+        return ((global::Xmpp.ISerializableProps)obj).GetDescriptiveProps();
 
       return new string[0];
     }
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool GetShouldSerialize() {
-      if(obj is Xmpp.ISerializableProps)
-        return ((Xmpp.ISerializableProps)obj).GetShouldSerialize();
+      if(obj is global::Xmpp.ISerializableProps)
+        return ((global::Xmpp.ISerializableProps)obj).GetShouldSerialize();
       return false;
     }
 #endregion

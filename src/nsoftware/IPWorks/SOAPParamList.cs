@@ -100,13 +100,13 @@ namespace nsoftware.IPWorks {
     private static object Wrap(object o) {
       // An object that is already wrapped is returned unchanged, so wrapping twice does no harm.
       if (o is SOAPParam) return o;
-      else return new SOAPParam((Xmpp.SoapParameter)o);
+      else return new SOAPParam((global::Xmpp.SoapParameter)o);
     }
     /// <summary>
     /// Performs the unwrap operation on a wrapped SOAPParam object
     /// </summary>
     private static object Unwrap(object o) {
-      if (o is Xmpp.SoapParameter) return o;
+      if (o is global::Xmpp.SoapParameter) return o;
       else return ((SOAPParam)o).Unwrap();
     }
     /// <summary>
@@ -189,15 +189,15 @@ namespace nsoftware.IPWorks {
     /// transform.
     /// </summary>
     IEnumerator IEnumerable.GetEnumerator() {
-      return new Xmpp.WrappingEnumerator(m_List.GetEnumerator(), Wrap);
+      return new global::Xmpp.WrappingEnumerator(m_List.GetEnumerator(), Wrap);
     }
 
     /// <summary>
     /// This operation clones a SOAPParamList object
     /// </summary> 
     public object Clone() {
-      Xmpp.ObjectList arr;
-      arr = new Xmpp.ObjectList();
+      global::Xmpp.ObjectList arr;
+      arr = new global::Xmpp.ObjectList();
       for (int ix = 0; ix < Count; ix++) {
         arr.Add(this[ix].Clone());
       }
@@ -209,10 +209,10 @@ namespace nsoftware.IPWorks {
   /// This adapts an untyped engine enumerator and wraps each element on access.
   /// </summary>
   public class SOAPParamEnumerator : IEnumerator<SOAPParam> {
-    private Xmpp.ValueTransform Wrap;
+    private global::Xmpp.ValueTransform Wrap;
     private IEnumerator m_Enumerator = null;
 
-    internal SOAPParamEnumerator(IEnumerator enumerator, Xmpp.ValueTransform wrap) {
+    internal SOAPParamEnumerator(IEnumerator enumerator, global::Xmpp.ValueTransform wrap) {
       m_Enumerator = enumerator;
       Wrap = wrap;
     }

@@ -4,7 +4,7 @@ namespace nsoftware.IPWorks {
     using System.ComponentModel.Design.Serialization;
 
 
-    using Xmpp;
+    using global::Xmpp;
     using System.Runtime.InteropServices;
 
     #region AboutSoapTypeEditor Type Editor

@@ -4,7 +4,7 @@ namespace nsoftware.IPWorks {
 
 
     using System.Drawing.Design;
-    using Xmpp;
+    using global::Xmpp;
     using System.Web.UI;
 
     #region IPWorksTelnetException

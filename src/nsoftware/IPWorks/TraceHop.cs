@@ -6,25 +6,25 @@ namespace nsoftware.IPWorks {
   /// ExpandableObjectConverter lets designers show each hop's fields in a property grid.
   /// </summary>
   [TypeConverter(typeof(ExpandableObjectConverter))]
-  public class TraceHop : ICloneable, IDisposable, Xmpp.ISerializableProps {
+  public class TraceHop : ICloneable, IDisposable, global::Xmpp.ISerializableProps {
     /// <summary>
     /// The engine hop backs all properties. The public surface is read-only, and only the engine
     /// fills it.
     /// </summary>
-    private Xmpp.NativeTraceHop obj = null;
+    private global::Xmpp.NativeTraceHop obj = null;
 
     public TraceHop() {
-      obj = new Xmpp.NativeTraceHop();
+      obj = new global::Xmpp.NativeTraceHop();
     }
 
     /// <summary>
     /// This wraps an existing engine hop without copying it, so it reflects whatever the engine
     /// holds.
     /// </summary>
-    internal TraceHop(Xmpp.NativeTraceHop obj) {
+    internal TraceHop(global::Xmpp.NativeTraceHop obj) {
       this.obj = obj;
     }
-    internal Xmpp.NativeTraceHop Unwrap() {
+    internal global::Xmpp.NativeTraceHop Unwrap() {
       return obj;
     }
 
@@ -40,7 +40,7 @@ namespace nsoftware.IPWorks {
           // type. All getters below follow this pattern.
           return obj.GetErrorCode();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -55,7 +55,7 @@ namespace nsoftware.IPWorks {
         try {
           return obj.GetErrorDescription();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -70,7 +70,7 @@ namespace nsoftware.IPWorks {
         try {
           return obj.GetHostAddress();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -85,7 +85,7 @@ namespace nsoftware.IPWorks {
         try {
           return obj.GetHostName();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -101,7 +101,7 @@ namespace nsoftware.IPWorks {
           // The engine value is returned unchanged, in the milliseconds stated above.
           return obj.GetTime();
         }
-        catch(Xmpp.EngineException ex) {
+        catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
         }
       }
@@ -125,20 +125,20 @@ namespace nsoftware.IPWorks {
     /// This operation clones a TraceHop object
     /// </summary> 
     public object Clone() {
-      return new TraceHop((Xmpp.NativeTraceHop) obj.Clone());
+      return new TraceHop((global::Xmpp.NativeTraceHop) obj.Clone());
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public string[] GetDescriptiveProps() {
-      if(obj is Xmpp.ISerializableProps)
-        return ((Xmpp.ISerializableProps)obj).GetDescriptiveProps();
+      if(obj is global::Xmpp.ISerializableProps)
+        return ((global::Xmpp.ISerializableProps)obj).GetDescriptiveProps();
 
       return new string[0];
     }
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool GetShouldSerialize() {
-      if(obj is Xmpp.ISerializableProps)
-        return ((Xmpp.ISerializableProps)obj).GetShouldSerialize();
+      if(obj is global::Xmpp.ISerializableProps)
+        return ((global::Xmpp.ISerializableProps)obj).GetShouldSerialize();
       return false;
     }
 #endregion

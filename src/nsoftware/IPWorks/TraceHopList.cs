@@ -97,13 +97,13 @@ namespace nsoftware.IPWorks {
     private static object Wrap(object o) {
       // An object that is already wrapped is returned unchanged.
       if (o is TraceHop) return o;
-      else return new TraceHop((Xmpp.NativeTraceHop)o);
+      else return new TraceHop((global::Xmpp.NativeTraceHop)o);
     }
     /// <summary>
     /// Performs the unwrap operation on a wrapped TraceHop object
     /// </summary>
     private static object Unwrap(object o) {
-      if (o is Xmpp.NativeTraceHop) return o;
+      if (o is global::Xmpp.NativeTraceHop) return o;
       else return ((TraceHop)o).Unwrap();
     }
     /// <summary>
@@ -184,15 +184,15 @@ namespace nsoftware.IPWorks {
     /// The non-generic enumeration uses Xmpp.WrappingEnumerator with the same Wrap transform.
     /// </summary>
     IEnumerator IEnumerable.GetEnumerator() {
-      return new Xmpp.WrappingEnumerator(m_List.GetEnumerator(), Wrap);
+      return new global::Xmpp.WrappingEnumerator(m_List.GetEnumerator(), Wrap);
     }
 
     /// <summary>
     /// This operation clones a TraceHopList object
     /// </summary> 
     public object Clone() {
-      Xmpp.ObjectList arr;
-      arr = new Xmpp.ObjectList();
+      global::Xmpp.ObjectList arr;
+      arr = new global::Xmpp.ObjectList();
       for (int ix = 0; ix < Count; ix++) {
         arr.Add(this[ix].Clone());
       }

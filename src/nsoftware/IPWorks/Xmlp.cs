@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 namespace nsoftware.IPWorks {
-using Xmpp;
+using global::Xmpp;
 /*
  * IPWorks Xmlp Component
  */

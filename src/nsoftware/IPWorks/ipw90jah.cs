@@ -48,7 +48,7 @@ namespace nsoftware.IPWorks {
 }
 
 [System.Runtime.InteropServices.ComVisible(false)]
-public class AboutNetclockTypeEditor : Xmpp.TypeEditorBase {
+public class AboutNetclockTypeEditor : global::Xmpp.TypeEditorBase {
  public override Object EditValue(System.ComponentModel.ITypeDescriptorContext context, System.IServiceProvider provider, Object value) {
   return p(43, context, provider, value);
  }

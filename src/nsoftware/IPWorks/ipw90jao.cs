@@ -21,7 +21,7 @@ public class IPWorksNetcodeException : IPWorksException {
   public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) {
    base.GetObjectData(info, context);
   }
-  internal IPWorksNetcodeException(Xmpp.EngineException e) : base(e) {}
+  internal IPWorksNetcodeException(global::Xmpp.EngineException e) : base(e) {}
 }
 
 /// <summary>
@@ -564,10 +564,10 @@ public String Config(String configurationString) {
     
   // "NodeID" is answered directly by NodeIdProvider and never reaches the engine.
   if (configurationString == "NodeID") {
-   return Xmpp.NodeIdProvider.u();
+   return global::Xmpp.NodeIdProvider.u();
   } else {
    try {
-    return ((Xmpp.IEngineAccess) obj).M(configurationString);
+    return ((global::Xmpp.IEngineAccess) obj).M(configurationString);
    } catch (EngineException e) {
     throw new IPWorksNetcodeException(e);
    }
@@ -683,7 +683,7 @@ internal sealed class NetcodeExtraValues : System.ComponentModel.LicenseProvider
 }
 
 [System.Runtime.InteropServices.ComVisible(false)]
-public class AboutNetcodeTypeEditor : Xmpp.TypeEditorBase {
+public class AboutNetcodeTypeEditor : global::Xmpp.TypeEditorBase {
  public override Object EditValue(System.ComponentModel.ITypeDescriptorContext context, System.IServiceProvider provider, Object value) {
   // Code 14 selects Netcode's about information.
   return p(14, context, provider, value);

@@ -18,7 +18,7 @@ internal sealed class NntpExtraValues : LicenseProvider
   public override License GetLicense(LicenseContext context, Type type , object instance , bool allowExceptions)
   {
     int ret_code = 0;
-    Xmpp.ComponentLicense lic_obj = null;
+    global::Xmpp.ComponentLicense lic_obj = null;
     if (null == context)
       return null;
     if (context.UsageMode == LicenseUsageMode.Runtime)
@@ -35,7 +35,7 @@ internal sealed class NntpExtraValues : LicenseProvider
       if (null != license_key)
       {
         // The key is passed as bytes of the system default code page with a trailing NUL appended.
-        lic_obj = new Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(license_key.ToString() + "\0"));
+        lic_obj = new global::Xmpp.ComponentLicense(System.Text.Encoding.Default.GetBytes(license_key.ToString() + "\0"));
         // Throws InvalidCastException if instance is not an Nntp, and NullReferenceException if it
         // is null.
         Nntp lic_control = (Nntp)instance;
@@ -52,7 +52,7 @@ internal sealed class NntpExtraValues : LicenseProvider
       {
         // Any exception from the helper is treated as no key found; ret_code is filled by
         // reference but not read afterwards.
-        lic = nsoftware.Xmpp.LicenseHelper.GetLicenseKey(25,type, ref ret_code);
+        lic = global::Xmpp.LicenseHelper.GetLicenseKey(25,type, ref ret_code);
       }
       catch (System.Exception)
       {
@@ -65,7 +65,7 @@ internal sealed class NntpExtraValues : LicenseProvider
       }
     }
     // Reached whenever no saved runtime key was returned, even after a key was just saved.
-    return new Xmpp.ComponentLicense(null);
+    return new global::Xmpp.ComponentLicense(null);
   }
 }
 
@@ -76,7 +76,7 @@ namespace nsoftware.IPWorks {
 /// lookup.
 /// </summary>
 [System.Runtime.InteropServices.ComVisible(false)]
-public class AboutNntpTypeEditor : nsoftware.Xmpp.TypeEditorBase
+public class AboutNntpTypeEditor : global::Xmpp.TypeEditorBase
 {
   public override object EditValue(System.ComponentModel.ITypeDescriptorContext context
     , System.IServiceProvider provider, object value)
@@ -244,7 +244,7 @@ public class OdataTransferEventArgs : EventArgs
   public string Text { get {
     // Uses the Charset set on this instance, so it must be assigned before Text is read for the
     // decoding to apply.
-    return Xmpp.TextDecoder.Decode(TextB, Charset);	}}
+    return global::Xmpp.TextDecoder.Decode(TextB, Charset);	}}
 }
 
 }  // end of namespace

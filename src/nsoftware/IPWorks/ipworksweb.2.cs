@@ -201,7 +201,7 @@ namespace nsoftware.IPWorks{
 		/// repeatedly in a handler.
 		/// </summary>
 		public string Text {
-			get { return Xmpp.TextDecoder.Decode(TextB, Charset); }
+			get { return global::Xmpp.TextDecoder.Decode(TextB, Charset); }
 		}
 		#endregion
 	}

@@ -2,7 +2,7 @@ namespace nsoftware.IPWorks {
 using System;
 using System.Web;
 using System.ComponentModel;
-using Xmpp;
+using global::Xmpp;
 
 [Serializable]
 public class IPWorksRcpException : IPWorksException {
@@ -118,9 +118,9 @@ public class RcpProgressEventArgs : EventArgs {
 /// </summary>
 [DefaultEvent("OnProgress")]
 [LicenseProviderAttribute(typeof(RcpExtraValues))]
-public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
+public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   /* private */
-  private Xmpp.ComponentCore obj;
+  private global::Xmpp.ComponentCore obj;
   /// <summary>
   /// Lock object handed to the core at construction; SyncRoot can later replace it.
   /// </summary>
@@ -182,11 +182,11 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     if (container != null) container.Add(this);
     try {
       syncObj = new object();
-      obj = new Xmpp.ComponentCore(this, syncObj);
+      obj = new global::Xmpp.ComponentCore(this, syncObj);
       // These initial values match the DefaultValue attributes below (FileMode "0600", Timeout 60,
       // empty strings, protocol 0), so designer output stays minimal.
       obj.h("0600");
-      ((Xmpp.IReplyProvider)obj).x("");
+      ((global::Xmpp.IReplyProvider)obj).x("");
       obj.k("");
       obj.g(0);
       obj.w("");
@@ -195,16 +195,16 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
       // Core errors while setting defaults are ignored, so construction continues to the licence
       // check.
       obj.x("");
-    } catch (Xmpp.EngineException) {
+    } catch (global::Xmpp.EngineException) {
     }
     // When this succeeds no key is needed and later method calls skip the licence step.
-    if (Xmpp.IEngineAccess.R()) {
+    if (global::Xmpp.IEngineAccess.R()) {
       rtk_pass = true;
     } else if (rtk != null) {
       // A key given by the caller is registered with the helper right away, marking the instance
       // as checked.
       this.rtk = rtk;
-      Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
+      global::Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
       rtk_pass = true;
     } else if (GetHttpContext() != null && LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime) {
       // Locking the LicenseManager type serialises this swap of the process-wide current context
@@ -212,7 +212,7 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
       lock (typeof(LicenseManager)) {
         System.ComponentModel.LicenseContext oldContext = LicenseManager.CurrentContext;
         try {
-          LicenseManager.CurrentContext = new Xmpp.RuntimeLicenseContext();
+          LicenseManager.CurrentContext = new global::Xmpp.RuntimeLicenseContext();
           // Locking the context stops other code from replacing it while Validate runs.
           LicenseManager.LockContext(licenseManagerLock);
           LicenseManager.Validate(typeof(Rcp), this);
@@ -256,7 +256,7 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
       else {
         try {
           int dummy = 0;
-          rtk = Xmpp.LicenseHelper.b(45, typeof(Rcp), ref dummy);
+          rtk = global::Xmpp.LicenseHelper.b(45, typeof(Rcp), ref dummy);
         } catch (Exception) {
         }
         // Never returns null; an absent key reads as "".
@@ -361,7 +361,7 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     // For general sync purposes, à la Control.Invoke, or any manner of locking this component.
     get {
       // The returned object is whatever lock the core currently holds, initially syncObj.
-      return ((Xmpp.IEngineAccess) obj).k();
+      return ((global::Xmpp.IEngineAccess) obj).k();
     }
     set {
       obj.e(value);
@@ -378,7 +378,7 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
   public void FireConnected(int statusCode, string description) {
     if (connectedHandler != null) {
       RcpConnectedEventArgs e = new RcpConnectedEventArgs();
-      e.Charset = ((Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
       e._StatusCode = statusCode;
       e._Description = description;
       // Exceptions from user handlers are not let out directly: they become EngineException with
@@ -386,7 +386,7 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
       try {
         connectedHandler(this, e);
       } catch (Exception ex) {
-        Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
+        global::Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
 
         if (errorHandler != null) {
           RcpErrorEventArgs errev = new RcpErrorEventArgs();
@@ -406,14 +406,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
   public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
     if (connectionStatusHandler != null) {
       RcpConnectionStatusEventArgs e = new RcpConnectionStatusEventArgs();
-      e.Charset = ((Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
       e._Description = description;
       try {
         connectionStatusHandler(this, e);
       } catch (Exception ex) {
-        Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
+        global::Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
 
         if (errorHandler != null) {
           RcpErrorEventArgs errev = new RcpErrorEventArgs();
@@ -431,13 +431,13 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
   public void FireDisconnected(int statusCode, string description) {
     if (disconnectedHandler != null) {
       RcpDisconnectedEventArgs e = new RcpDisconnectedEventArgs();
-      e.Charset = ((Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
       e._StatusCode = statusCode;
       e._Description = description;
       try {
         disconnectedHandler(this, e);
       } catch (Exception ex) {
-        Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
+        global::Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
 
         if (errorHandler != null) {
           RcpErrorEventArgs errev = new RcpErrorEventArgs();
@@ -455,14 +455,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
   public void FireError(int errorCode, string description) {
     if (errorHandler != null) {
       RcpErrorEventArgs e = new RcpErrorEventArgs();
-      e.Charset = ((Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
         errorHandler(this, e);
       } catch (Exception ex) {
         // No OnError re-raise here, so a throwing error handler cannot recurse into itself.
-        Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
+        global::Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
 
         obj.d(evex);
       }
@@ -473,12 +473,12 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
   public void FireProgress(int percentDone) {
     if (progressHandler != null) {
       RcpProgressEventArgs e = new RcpProgressEventArgs();
-      e.Charset = ((Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
       e._PercentDone = percentDone;
       try {
         progressHandler(this, e);
       } catch (Exception ex) {
-        Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
+        global::Xmpp.EngineException evex = new EngineException(ex, -1, "External application error: " + ex.Message);
 
         if (errorHandler != null) {
           RcpErrorEventArgs errev = new RcpErrorEventArgs();
@@ -507,9 +507,9 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
       try {
         // Each read wraps the current core settings in a new Firewall object; a null settings
         // object reads as null.
-        Xmpp.FirewallSettings p = obj.NN();
+        global::Xmpp.FirewallSettings p = obj.NN();
         return p != null ? new Firewall(p) : null;
-      } catch (Xmpp.EngineException ex) {
+      } catch (global::Xmpp.EngineException ex) {
         throw new IPWorksRcpException(ex);
       }
     }
@@ -517,7 +517,7 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
       try {
         // A null Firewall is passed to the core as null.
         obj.ea(value != null ? value.Unwrap() : null);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -536,14 +536,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.Gi();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.h(value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -559,7 +559,7 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.Gj();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -573,14 +573,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.C();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
-        ((Xmpp.IReplyProvider) obj).x(value);
-      } catch (Xmpp.EngineException e) {
+        ((global::Xmpp.IReplyProvider) obj).x(value);
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -595,14 +595,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.d();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.Z(value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -617,14 +617,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.c();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.ou(value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -638,14 +638,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.Ga();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.k(value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -661,14 +661,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
         // The core stores the protocol as an int; the cast trusts that value maps to an
         // RcpProtocols member.
         return (RcpProtocols) obj.Gt();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.g((int) value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -682,14 +682,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.GP();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.w(value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -703,14 +703,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.Nw();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.ef(value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -725,14 +725,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.Nr();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.eb(value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -745,15 +745,15 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
   public int Timeout {
     get {
       try {
-        return ((Xmpp.ITimeoutProvider) obj).q();
-      } catch (Xmpp.EngineException e) {
+        return ((global::Xmpp.ITimeoutProvider) obj).q();
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.W(value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -767,14 +767,14 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     get {
       try {
         return obj.GH();
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
     set {
       try {
         obj.x(value);
-      } catch (Xmpp.EngineException e) {
+      } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
     }
@@ -785,29 +785,29 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
     // Methods register the key with the helper on first use if the constructor did not, even when
     // rtk is null.
     if (!rtk_pass) {
-      Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
+      global::Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
       rtk_pass = true;
     }
     // "NodeID" is answered locally and never reaches the core.
     if (("NodeID" == configurationString)) {
-      return Xmpp.NodeIdProvider.u();
+      return global::Xmpp.NodeIdProvider.u();
     }
     try {
       // Any other configuration string, including one that sets a value, is handled by the core.
-      return ((Xmpp.IEngineAccess) obj).M(configurationString);
-    } catch (Xmpp.EngineException e) {
+      return ((global::Xmpp.IEngineAccess) obj).M(configurationString);
+    } catch (global::Xmpp.EngineException e) {
       throw new IPWorksRcpException(e);
     }
   }
 
   public void DoEvents() {
     if (!rtk_pass) {
-      Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
+      global::Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
       rtk_pass = true;
     }
     try {
       obj.ea();
-    } catch (Xmpp.EngineException e) {
+    } catch (global::Xmpp.EngineException e) {
       throw new IPWorksRcpException(e);
     }
   }
@@ -817,24 +817,24 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
   /// </summary>
   public void GetFile() {
     if (!rtk_pass) {
-      Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
+      global::Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
       rtk_pass = true;
     }
     try {
       obj.Gs();
-    } catch (Xmpp.EngineException e) {
+    } catch (global::Xmpp.EngineException e) {
       throw new IPWorksRcpException(e);
     }
   }
 
   public void Interrupt() {
     if (!rtk_pass) {
-      Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
+      global::Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
       rtk_pass = true;
     }
     try {
       obj.n();
-    } catch (Xmpp.EngineException e) {
+    } catch (global::Xmpp.EngineException e) {
       throw new IPWorksRcpException(e);
     }
   }
@@ -844,12 +844,12 @@ public class Rcp : System.Web.UI.Control, Xmpp.IProgressEvents {
   /// </summary>
   public void PutFile() {
     if (!rtk_pass) {
-      Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
+      global::Xmpp.LicenseHelper.L(45, typeof(Rcp), rtk);
       rtk_pass = true;
     }
     try {
       obj.GL();
-    } catch (Xmpp.EngineException e) {
+    } catch (global::Xmpp.EngineException e) {
       throw new IPWorksRcpException(e);
     }
   }

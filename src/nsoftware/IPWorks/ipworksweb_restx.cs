@@ -2,7 +2,7 @@ namespace nsoftware.IPWorks {
 using System;
 using System.Web;
 using System.ComponentModel;
-using Xmpp;
+using global::Xmpp;
 
 /// <summary>
 /// Keeps the raw bytes and decodes them only when Text is read, using Charset.
@@ -17,7 +17,7 @@ public class RestCharactersEventArgs : EventArgs {
   /// Decoded anew on every read; TextB stays the undecoded source.
   /// </summary>
   public string Text {
-    get { return Xmpp.TextDecoder.f(TextB, Charset); }
+    get { return global::Xmpp.TextDecoder.f(TextB, Charset); }
   }
   public RestCharactersEventArgs() {
   }

@@ -9,7 +9,7 @@ namespace nsoftware.IPWorks{
 
 			int numlics = 0;
 
-			Xmpp.ComponentLicense result = null;
+			global::Xmpp.ComponentLicense result = null;
 
 			if (null != context){
 
@@ -30,7 +30,7 @@ namespace nsoftware.IPWorks{
 					
 						// The saved key is passed as bytes with a trailing NUL terminator
 						// appended, encoded with the system default code page.
-						result = new Xmpp.ComponentLicense( System.Text.Encoding.Default.GetBytes(searchData + "\0") );
+						result = new global::Xmpp.ComponentLicense( System.Text.Encoding.Default.GetBytes(searchData + "\0") );
 						
 						// The instance must be a non-null Htmlmailer; any other object makes this
 						// cast throw, and null fails on the next line.
@@ -52,7 +52,7 @@ namespace nsoftware.IPWorks{
 				   try{
 					  // The number passed here must match the one used by the about editor below.
 					  // Any exception leaves licenseKey null, so no key is saved.
-					  licenseKey = Xmpp.LicenseHelper.GetLicenseKey(42, type, ref numlics);
+					  licenseKey = global::Xmpp.LicenseHelper.GetLicenseKey(42, type, ref numlics);
 					}
 					catch (Exception)
 					{
@@ -68,7 +68,7 @@ namespace nsoftware.IPWorks{
 
 				// This is reached in design mode, or at run time when no saved key exists. Either
 				// way the license carries no key data.
-				return new Xmpp.ComponentLicense(null);
+				return new global::Xmpp.ComponentLicense(null);
 
 			}
 
@@ -81,7 +81,7 @@ namespace nsoftware.IPWorks{
 
 	///<summary>Designer enabled type editor used with the object properties.</summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-	public class AboutHtmlmailerTypeEditor : Xmpp.TypeEditorBase {
+	public class AboutHtmlmailerTypeEditor : global::Xmpp.TypeEditorBase {
 		public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value) {
 			return base.EditAboutValue(42, context, provider, value);
 		}

@@ -4,7 +4,7 @@ using System.Data;
 using System.Text;
 using System.ComponentModel;
 using nsoftware.IPWorks;
-using Xmpp;
+using global::Xmpp;
 /// <summary>
 /// Licence provider for Telnet: at runtime a saved key is reused, otherwise a key is computed and
 /// saved in the context.

@@ -4,7 +4,7 @@ using System.Web;
 using System.ComponentModel;
 using System.IO;
 using nsoftware.IPWorks;
-using Xmpp;
+using global::Xmpp;
 using System.Threading;
 using ComponentModel = System.ComponentModel;
 

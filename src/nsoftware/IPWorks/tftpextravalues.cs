@@ -3,7 +3,7 @@ using System;
 using System.Text;
 using System.ComponentModel;
 using nsoftware.IPWorks;
-using Xmpp;
+using global::Xmpp;
 /// <summary>
 /// Licence provider for Tftp, named on the Tftp class; it follows the same steps as the Telnet
 /// provider with id 46.
