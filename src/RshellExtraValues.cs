@@ -30,7 +30,7 @@ using System.Drawing; using System.Text; using System.ComponentModel; using Syst
                 string key = null;
                 // Any exception from the helper leaves key null, so nothing is saved and no
                 // exception reaches the caller even when allowExceptions is true.
-                try {key =  Branding.GetDesignTimeKey(21, type, ref trophyCode); } catch (System.Exception) {  }
+                try {key =  Branding.b(21, type, ref trophyCode); } catch (System.Exception) {  }
     			// Storing the key here is what the runtime branch reads back later through
     			// GetSavedLicenseKey.
     			if (key != null) context.SetSavedLicenseKey(type, key);
@@ -40,7 +40,7 @@ using System.Drawing; using System.Text; using System.ComponentModel; using Syst
     	}
     }
 	[System.Runtime.InteropServices.ComVisible(false)]
-	public class AboutRshellTypeEditor:TypeEditorBase { public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, System.IServiceProvider provider, object value) { return ShowAboutProperty(21, context, provider, value); } }
+	public class AboutRshellTypeEditor:TypeEditorBase { public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, System.IServiceProvider provider, object value) { return p(21, context, provider, value); } }
 	public class RssConnectedEventArgs:EventArgs
 	{
 		/// <summary>

@@ -15,14 +15,14 @@ namespace Xmpp
 		{
 			// The cursor position is saved here and restored at the end, because the TryXPath
 			// probes below move the shared document cursor that the caller keeps using.
-			String xpath = doc.GetXPath();
+			String xpath = doc.Ov();
 			int index = 1;
 			ObjectList keys = new ObjectList();
 			// PropertyRef indices are 1-based, and the loop stops at the first index that does not
 			// resolve, so a gap in the sequence ends the scan early.
-			for (; doc.TryXPath(xpath + "/Key/PropertyRef[" + index + "]"); index++)
+			for (; doc.uc(xpath + "/Key/PropertyRef[" + index + "]"); index++)
 			{
-				keys.Add(doc.GetAttribute("Name"));
+				keys.Add(doc.N("Name"));
 			}
 			// When the entity has no Key element, keyNames stays null rather than becoming an
 			// empty array, so callers of GetKeyNames must check for null.
@@ -34,11 +34,11 @@ namespace Xmpp
 			}
 			// Each successful TryXPath leaves the cursor on the matched NavigationProperty, which
 			// is the element that the NavigationProperty constructor reads its attributes from.
-			for (index = 1; doc.TryXPath(xpath + "/NavigationProperty[" + index + "]"); index++)
+			for (index = 1; doc.uc(xpath + "/NavigationProperty[" + index + "]"); index++)
 			{
 				navigationProperties.Add(new NavigationProperty(this.GetNamespace(), doc));
 			}
-			doc.SetXPath(xpath);
+			doc.uA(xpath);
 		}
 	}
 	// Type that encapsulates an EntityType relationship element
@@ -48,14 +48,14 @@ namespace Xmpp
 		private AssociationEnd secondEnd = null;
 		public Association (String schemaNamespace, XmlDoc doc) : base (schemaNamespace, doc)
 		{
-			String xpath = doc.GetXPath();
+			String xpath = doc.Ov();
 			// Only the first two End children are read. A missing End still constructs an
 			// AssociationEnd from whatever the failed SetXPath leaves current.
-			doc.SetXPath(xpath + "/End[1]");
+			doc.uA(xpath + "/End[1]");
 			firstEnd = new AssociationEnd(this.GetNamespace(), doc);
-			doc.SetXPath(xpath + "/End[2]");
+			doc.uA(xpath + "/End[2]");
 			secondEnd = new AssociationEnd(this.GetNamespace(), doc);
-			doc.SetXPath(xpath);
+			doc.uA(xpath);
 		}
 		// Look for the association end with a given name and return it.
 		public AssociationEnd GetEnd(string name)
@@ -80,10 +80,10 @@ namespace Xmpp
 		public int OnDeleteAction()	{ return onDeleteAction; }
 		public AssociationEnd (String schemaNamespace, XmlDoc doc) : base (schemaNamespace, doc)
 		{
-			String xpath = doc.GetXPath();
-			role = doc.GetAttribute("Role");
-			type = doc.GetAttribute("Type");
-			string multiplicityText = doc.GetAttribute("Multiplicity");
+			String xpath = doc.Ov();
+			role = doc.N("Role");
+			type = doc.N("Type");
+			string multiplicityText = doc.N("Multiplicity");
 			// Multiplicity encoding: "1" becomes 1, "*" becomes 2, and anything else, including
 			// "0..1" or a missing attribute, becomes 0.
 			if (DataServiceClient.EqualsIgnoreCase(multiplicityText, "1"))
@@ -100,9 +100,9 @@ namespace Xmpp
 			}
 			// OnDeleteAction is 1 only for an OnDelete element whose Action is "Cascade". Any
 			// other action, or no OnDelete element, leaves it at 0.
-			if (doc.TryXPath(doc.GetXPath() + "/OnDelete"))
+			if (doc.uc(doc.Ov() + "/OnDelete"))
 			{
-				string action = doc.GetAttribute("Action");
+				string action = doc.N("Action");
 				if (DataServiceClient.EqualsIgnoreCase(action, "Cascade"))
 				{
 					onDeleteAction = 1;
@@ -112,7 +112,7 @@ namespace Xmpp
 					onDeleteAction = 0;
 				}
 			}
-			doc.SetXPath(xpath);
+			doc.uA(xpath);
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace Xmpp {
 			ReadDocument = new XmlDoc(this, context);
 			WriteDocument = new XmlDoc(this, context);
 
-			CharsetInfo.x("UTF-8");
+			CharsetInfo.SetCharset("UTF-8");
 			try {
 				ResetState();
 			}
@@ -49,16 +49,16 @@ namespace Xmpp {
 			entry = new EntryNode();
 			content = IEngineAccess.X;
 			namespaces.Clear();
-			ReadDocument.J();
+			ReadDocument.Reset();
 			ReadDocument.uM(true);
-			WriteDocument.J();
+			WriteDocument.Reset();
 			WriteDocument.uM(true);
-			ReadDocument.M("http://www.w3.org/2005/Atom");
-			WriteDocument.M("http://www.w3.org/2005/Atom");
+			ReadDocument.Config("http://www.w3.org/2005/Atom");
+			WriteDocument.Config("http://www.w3.org/2005/Atom");
 		}
 
 		public void ParseBytes(byte[] data) {
-			ParseContent(BufferUtil.J(data));
+			ParseContent(BufferUtil.Copy(data));
 		}
 
 		public byte[] GetContent() {
@@ -154,7 +154,7 @@ namespace Xmpp {
 			filePath = value;
 		}
 		
-		protected internal override String ResolveQueryOption(ClientOptions option) {
+		protected internal override String GetConfigValue(ClientOptions option) {
 			if(option.Q("MaxEntries")) {
 				if(option.R())
 					return "" + maxEntries;
@@ -162,7 +162,7 @@ namespace Xmpp {
 					maxEntries = option.D();
 			}
 			else {
-				return base.ResolveQueryOption(option);
+				return base.GetConfigValue(option);
 			}
 			
 			return "";
@@ -369,8 +369,8 @@ namespace Xmpp {
 
 			try {
 				MessageStream stream = (MessageStream)(System.IO.Stream)new DelegatingStream(new FileWriteStream(path));
-				stream.oY(GetContent());
-				stream.ou();
+				stream.Write(GetContent());
+				stream.Close();
 			}
 			catch (System.IO.IOException) {
 				throw new EngineException(304, "Can't write to file \"" + path + "\".");

@@ -22,7 +22,7 @@ namespace Xmpp
       string auth = authzid + '\0' + user + '\0' + password;
       if (-1 != WrapWidth)
       {
-        auth = BufferUtil.y(WrapWidth, auth);
+        auth = BufferUtil.N(WrapWidth, auth);
       }
       return auth;
     }
@@ -38,7 +38,7 @@ namespace Xmpp
       string auth = String.Concat("user=", user, '\x0001', "auth=", token, '\x0001', '\x0001');
       if (-1 != WrapWidth)
       {
-        auth = BufferUtil.eI(BufferUtil.Q(BufferUtil.ev(auth), false));
+        auth = BufferUtil.N(1, auth);
       }
       return auth;
     }
@@ -146,7 +146,7 @@ namespace Xmpp
         opaque = OC.V(parameters, "opaque");
         if (0 < qop.Length)
         {
-          string[] strA = BufferUtil.C(qop, ",", true);
+          string[] strA = BufferUtil.Q(qop, ",", true, false);
           qop = "";
           // Only the first offered auth or auth-int is kept; with neither, qop is empty.
           for (int i = 0; i < strA.Length; i++)
@@ -189,7 +189,7 @@ namespace Xmpp
       }
       // The count is taken and then incremented, so each call to BuildCredential uses the next nc
       // value.
-      byte[] count = Encode (8, BufferUtil.FG(nonceCount++, 4));
+      byte[] count = Encode (8, BufferUtil.ee(nonceCount++));
       int mode = -1;
       // Only algorithms that start with MD5 select hash mode 6; any other leaves mode -1 in the
       // Digest calls.

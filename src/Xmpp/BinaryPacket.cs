@@ -11,20 +11,20 @@ namespace Xmpp {
 		/// them.
 		/// </summary>
 		public BinaryPacket() : base() {
-			this.k(0);
-			this.k(0);
-			this.k(0);
-			this.k(0);
+			this.l(0);
+			this.l(0);
+			this.l(0);
+			this.l(0);
 		}
 		/// <summary>
 		/// The four reads skip the same four header bytes, which leaves the cursor on the first
 		/// payload byte.
 		/// </summary>
 		public BinaryPacket(byte[] dat) : base(dat) {
-			base.O();
-			base.O();
-			base.O();
-			base.O();
+			base.V();
+			base.V();
+			base.V();
+			base.V();
 		}
 		public override int GetPayloadCapacity() {
 			return base.tq - 16;
@@ -35,7 +35,7 @@ namespace Xmpp {
 		public override void WriteLengthPrefixed(byte[] dat) {
 			// The length prefix is one byte, so only the low 8 bits of the length are written. A
 			// 300-byte array gets prefix 44 but all 300 bytes are written.
-			base.e((dat.Length & 255));
+			base.l((dat.Length & 255));
 			base.g(dat, 0, dat.Length);
 		}
 		public override byte[] ReadLengthPrefixed() {

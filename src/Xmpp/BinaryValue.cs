@@ -84,11 +84,11 @@ internal sealed class BinaryValue : SettingsBase {
           String sid = "S";
           sid += "-" + raw[offset++];
           sid += "-" + raw[offset++]; offset += 6;
-          sid += "-" + BufferUtil.F(raw, offset, 4); offset += 4;
-          sid += "-" + BufferUtil.F(raw, offset, 4); offset += 4;
-          sid += "-" + BufferUtil.F(raw, offset, 4); offset += 4;
-          sid += "-" + BufferUtil.F(raw, offset, 4); offset += 4;
-          sid += "-" + BufferUtil.F(raw, offset, 4);
+          sid += "-" + BufferUtil.ReadLittleEndian(raw, offset, 4); offset += 4;
+          sid += "-" + BufferUtil.ReadLittleEndian(raw, offset, 4); offset += 4;
+          sid += "-" + BufferUtil.ReadLittleEndian(raw, offset, 4); offset += 4;
+          sid += "-" + BufferUtil.ReadLittleEndian(raw, offset, 4); offset += 4;
+          sid += "-" + BufferUtil.ReadLittleEndian(raw, offset, 4);
           result = BufferUtil.eA(sid);
         }
       }
@@ -118,7 +118,7 @@ internal sealed class BinaryValue : SettingsBase {
                 result[offset++] = (byte)(int.Parse(parts[i]) & 255);
               }
               else {
-                BufferUtil.J(long.Parse(parts[i]), result, offset, 4); offset += 4;
+                BufferUtil.WriteLittleEndian(long.Parse(parts[i]), result, offset, 4); offset += 4;
               }
             }
           }
@@ -133,12 +133,12 @@ internal sealed class BinaryValue : SettingsBase {
     return MemberwiseClone();
   }
 
-  public override String t() {
+  public override String GetCharset() {
     // Engine level 3 and above uses UTF-8 in place of the base encoding.
     if (engine != null && engine.f() >= 3)
       return "UTF-8";
     else
-      return base.t();
+      return base.GetCharset();
   }
 }
 }

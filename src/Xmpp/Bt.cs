@@ -112,9 +112,9 @@ namespace Xmpp
 		{
 			// Only Relationship, FromRole and ToRole are read from metadata. The other fields are
 			// filled only through their setters.
-			relationship = doc.GetAttribute("Relationship");
-			fromRole = doc.GetAttribute("FromRole");
-			toRole = doc.GetAttribute("ToRole");
+			relationship = doc.N("Relationship");
+			fromRole = doc.N("FromRole");
+			toRole = doc.N("ToRole");
 		}
 		public String GetRelationshipName()
 		{
@@ -134,7 +134,7 @@ namespace Xmpp
 		}
 		public EntitySet(String schemaNamespace, XmlDoc doc) : base (schemaNamespace, doc)
 		{
-			entityType = doc.GetAttribute("EntityType");
+			entityType = doc.N("EntityType");
 		}
 		public String GetName()
 		{

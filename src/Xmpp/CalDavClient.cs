@@ -291,9 +291,9 @@ namespace Xmpp {
     // The cached text is reused only when nothing tracked has changed since it was saved;
     // otherwise the calendar is rebuilt from the fields, without METHOD.
     if (IsEventStateCurrent())
-      yW(BufferUtil.er(eventText));
+      yW(BufferUtil.eA(eventText));
     else
-      yW(BufferUtil.er(BuildCalendar()));
+      yW(BufferUtil.eA(BuildCalendar()));
     ya(DestURL);
     yS(5);
     // The ETag is read from the PUT response headers, so the caller can use it to detect later
@@ -305,12 +305,12 @@ namespace Xmpp {
     // end up empty instead of keeping their old values.
     ResetEvent();
     this.PutResource(ResourceURL);
-    this.calendarData = BufferUtil.eM(aO());
+    this.calendarData = BufferUtil.eJ(aO());
     // Mode 1 walks every component under VCALENDAR and raises EventDetails for each one.
     ParseCalendar(this.calendarData, 1);
     // The raw text is snapshotted after parsing, so the saved lists match what the parse just
     // filled and an unchanged PUT resends the server's text as received.
-    SaveEventState(BufferUtil.eM(aO()));
+    SaveEventState(BufferUtil.eJ(aO()));
 }
     public void Options(string DestURL) {CheckParaCF();
     ResetEvent();
@@ -340,7 +340,7 @@ namespace Xmpp {
       throw new EngineException(704, "You must set a ReportFilter.StartDate before requesting a Free/Busy report.");
     }
     SendDavRequest(URL, "REPORT", BuildFreeBusyQueryBody());
-    this.calendarData = BufferUtil.eM(aO());
+    this.calendarData = BufferUtil.eJ(aO());
     // Mode 0 parses only the first VEVENT, VTODO, VJOURNAL or VFREEBUSY, which fills freeBusy and
     // raises FreeBusy for each period.
     this.ParseCalendar(this.calendarData);
@@ -846,7 +846,7 @@ namespace Xmpp {
     XmlDoc doc = new XmlDoc(calendarEvents, new object());
     doc.uM(true);
     doc.uK(true);
-    doc.R(BufferUtil.eM(aO()));
+    doc.R(BufferUtil.eJ(aO()));
     doc.uA("/");
     if (doc.OJ().IndexOf("multistatus") == -1) throw new EngineException(700, "Unrecognized response.");
     int responseCount = doc.OP();
@@ -921,7 +921,7 @@ namespace Xmpp {
       }
       else if (doc.OJ().Equals("FREEBUSY")) {
         string period = doc.OT();
-        string fbType = doc.y("FBTYPE");
+        string fbType = doc.N("FBTYPE");
         freeBusy.AddItem((object)new StringPair2(fbType, period));
         FireFreeBusy(fbType, period);
         // eG runs after each FreeBusy event is raised.
@@ -945,7 +945,7 @@ namespace Xmpp {
     private void ParseCalendar(string text, int mode) {
     string xml = this.ConvertToXml(text);
     if (debugTrace) {
-      OnTransferData(0, 0L, BufferUtil.er(xml));
+      OnTransferData(0, 0L, BufferUtil.eA(xml));
     }
     XmlDoc doc = new XmlDoc(calendarEvents, new object());
     doc.uK(true);
@@ -953,8 +953,8 @@ namespace Xmpp {
     doc.R(xml);
     timeZones.Parse(doc);
     XPathReader reader = new XPathReader();
-    serverProductId = reader.S(doc, "/VCALENDAR/PRODID");
-    version = reader.S(doc, "/VCALENDAR/VERSION");
+    serverProductId = reader.ReadValue(doc, "/VCALENDAR/PRODID");
+    version = reader.ReadValue(doc, "/VCALENDAR/VERSION");
     if (version.Length == 0) version = "2.0";
     if (mode == 0) {
       this.SetEventType(0);
@@ -1220,10 +1220,10 @@ namespace Xmpp {
     /// Handles the named configuration options. For the settable ones, option.R() true means a read
     /// and false means a write. Any name that is not listed falls through to the base class.
     /// </summary>
-    protected internal override string ResolveProperty(ClientOptions option) {
+    protected internal override string GetConfigValue(ClientOptions option) {
     bool isOther = !option.Q("FullRequest");
     if (!isOther){
-      return BufferUtil.eM(ne) + BufferUtil.eM(nf.y());
+      return BufferUtil.eJ(ne) + BufferUtil.eJ(nf.y());
     }
     else{
       isOther = !option.Q("FullResponse");
@@ -1233,7 +1233,7 @@ namespace Xmpp {
         parts[1] = "\r\n";
         parts[2] = aV();
         parts[3] = "\r\n";
-        parts[4] = BufferUtil.eM(aO());
+        parts[4] = BufferUtil.eJ(aO());
         return parts[0] + parts[1] + parts[2] + parts[3] + parts[4];
       }
       else {
@@ -1372,7 +1372,7 @@ namespace Xmpp {
                                   return "";
                                 }
                               }
-                              else return base.ResolveProperty(option);
+                              else return base.GetConfigValue(option);
                             }
                           }
                         }

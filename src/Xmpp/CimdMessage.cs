@@ -164,7 +164,7 @@ namespace Xmpp {
 			return ParseNumber(ReadField());
 		}
 		public string ReadString() {
-			return BufferUtil.eI(ReadField());
+			return BufferUtil.eJ(ReadField());
 		}
 		public byte[] ReadRawBytes() {
 			return BufferUtil.V(8, ReadField());
@@ -203,7 +203,7 @@ namespace Xmpp {
 			// The cached error fields are updated, so a message built locally reports the same
 			// error as one that is parsed.
 			if (i == 901) errorText = s;
-			WriteField(i, BufferUtil.ev(s));
+			WriteField(i, BufferUtil.eA(s));
 		}
 		public void WriteErrorCode(int i, int ni) {
 			if (i == 900) errorCode = ni;
@@ -223,7 +223,7 @@ namespace Xmpp {
 			// example "0a".
 			string s = (sum < 16) ? "0" : "";
 			s += BufferUtil.ec(sum);
-			y(BufferUtil.ev(s));
+			y(BufferUtil.eA(s));
 
 			// ETX closes the message and must come after the checksum.
 			l(3);
@@ -254,7 +254,7 @@ namespace Xmpp {
 			// A null or empty number field parses as 0.
 			if (Xc == null || Xc.Length == 0) return 0;
 
-			return BufferUtil.eY(BufferUtil.eI(Xc));
+			return BufferUtil.eY(BufferUtil.eJ(Xc));
 		}
 	}
 }

@@ -520,7 +520,7 @@ namespace Xmpp
 	
 	  public ObjectList GetReaderItems() 
 	  {
-		return reader.Q();
+		return reader.D;
 	  }
 	
 	  public ObjectList GetReaderAttributes() 
@@ -602,7 +602,7 @@ namespace Xmpp
 		entryIndex = 0;
 		entries.Clear();
 	
-		reader.J();
+		reader.Reset();
 	
 		totalCount = 0;
 	
@@ -715,10 +715,10 @@ namespace Xmpp
 	  /// </summary>
 	  private void ParseResponse(String aContent)
 	  {
-		reader.J();
+		reader.Reset();
 		reader.T(false);
 		reader.uM(true);
-		reader.ub(aContent);
+		reader.R(aContent);
 		reader.uA("/");
 		String lTopNodeName = reader.Om();
 	
@@ -794,7 +794,7 @@ namespace Xmpp
 		  entries.Clear();
 	      reader.uA("/entry");
 		  AtomEntry lEntry = new AtomEntry(reader.avq, reader.avq, 0, "", "/entry");
-		  String lEtag = reader.y("etag");
+		  String lEtag = reader.N("etag");
 		  // The etag attribute on the entry element wins; the response ETag header is the
 		  // fallback.
 		  if (IsNullOrEmpty(lEtag)) lEtag = FindETagHeader();
@@ -864,7 +864,7 @@ namespace Xmpp
 		// Paths are 1-based; the loop stops at the first Schema index that does not exist.
 		for (int i = 1; reader.uc("/Edmx/DataServices/Schema[" + i + "]"); i++)
 		{
-		  String lNamespace = reader.y("Namespace");
+		  String lNamespace = reader.N("Namespace");
 		  int lCount = reader.OP();
 		  for (int j = 1; j <= lCount; j++)
 		  {
@@ -1296,14 +1296,14 @@ namespace Xmpp
 	
 	  public bool HasReaderAttribute(String aName)
 	  {
-		return reader.uu(aName);
+		return reader.uL(aName);
 	  }
 	
 	  #endregion
 	
 	  #region Event firing methods
 	
-	  protected internal override string HandleRequest(ClientOptions aKeyword)
+	  protected internal override string GetConfigValue(ClientOptions aKeyword)
 	  {
 		if (aKeyword.Q("TransferredHeaders"))
 		{
@@ -1321,7 +1321,7 @@ namespace Xmpp
 		      byte[] buffer = new byte[16384];
 		      int i;
 		      // Reads the file in 16 KB chunks and parses it exactly like a server response.
-		      while ((i = lStream.X(buffer, 0, buffer.Length)) > 0)
+		      while ((i = lStream.Read(buffer, 0, buffer.Length)) > 0)
 		      {
 	            tmpStr.R(buffer, 0, i);
 		      }
@@ -1337,7 +1337,7 @@ namespace Xmpp
 		    {
 		      try
 		      {
-		        lStream.ou();
+		        lStream.Close();
 		      }
 		      catch (IOException)
 		      {
@@ -1368,7 +1368,7 @@ namespace Xmpp
 		}
 		else
 		{
-		  return base.HandleRequest(aKeyword);
+		  return base.GetConfigValue(aKeyword);
 		}
 	
 		return "";

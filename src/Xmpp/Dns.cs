@@ -63,9 +63,9 @@ namespace Xmpp
       // load the adapter information unless running on Mono
       try
       {
-        // Adapter loading is skipped when ClientState.R() is true, because RefreshAdapters and
+        // Adapter loading is skipped when IEngineAccess.IsMono() is true, because RefreshAdapters and
         // GetNetworkParameters throw error 702 in that case.
-        if (!ClientState.R())
+        if (!IEngineAccess.IsMono())
         {
           ResetState();
         }
@@ -77,7 +77,7 @@ namespace Xmpp
     }
 
     #region Implementation
-    protected internal override string GetConfigValue(SettingsReader setting)
+    protected internal override string GetConfigValue(ClientOptions setting)
     {
       if (setting.Q("MaxRequests"))
       {
@@ -114,7 +114,7 @@ namespace Xmpp
         }
         else
         {
-          _ARPAddress = setting.w();
+          _ARPAddress = setting.I();
         }
       }
       else if (setting.Q("FlushDNS"))
@@ -429,7 +429,7 @@ namespace Xmpp
     /// <returns></returns>
     private nsoftware.Sys.Internal.Public.NetworkParameters GetNetworkParameters()
     {
-      if (ClientState.R())
+      if (IEngineAccess.IsMono())
       {
         string msg = "This functionality is not available on Mono.";
         throw new ProtocolException(702, msg);
@@ -448,7 +448,7 @@ namespace Xmpp
     /// </summary>
     internal void RefreshAdapters()
     {
-      if (ClientState.R())
+      if (IEngineAccess.IsMono())
       {
         string msg = "This functionality is not available on Mono.";
         throw new ProtocolException(702, msg);
@@ -581,7 +581,7 @@ namespace Xmpp
     {
       try
       {
-        if (ClientState.R())
+        if (IEngineAccess.IsMono())
         {
           string msg = "This functionality is not available on Mono.";
           throw new ProtocolException(702, msg);
@@ -699,7 +699,7 @@ namespace Xmpp
       {
         if (addressList[i].AddressFamily == AddressFamily.InterNetwork)
         {
-          if (StringUtil.eK(ipAddress))
+          if (BufferUtil.eK(ipAddress))
           {
             ipAddress = _ToString(addressList[i]);
           }
@@ -719,7 +719,7 @@ namespace Xmpp
       {
         if (addressList[i].AddressFamily != AddressFamily.InterNetwork)
         {
-          if (StringUtil.eK(ipAddress))
+          if (BufferUtil.eK(ipAddress))
           {
             ipAddress = _ToString(addressList[i]);
           }

@@ -99,7 +99,7 @@ namespace Xmpp
 					{
 						throw new EngineException(530, "Busy performing current action.");
 					}
-					if (base.B > 0)
+					if (q() > 0)
 					{
 						pendingRequestId = CurrentRequestId;
 					}
@@ -183,7 +183,7 @@ namespace Xmpp
 				{
 					while (b() && pendingRequestId != 0)
 					{
-						int dt = (int)((startTime + base.B * fh) - TimeHelper.GetUnixTimeMillis());
+						int dt = (int)((startTime + q() * fh) - TimeHelper.GetUnixTimeMillis());
 						if (dt <= 0)
 						{
 							throw new EngineException(201, "Timeout.");
@@ -201,7 +201,7 @@ namespace Xmpp
 			}
 		}
 
-		internal override void CancelQuery()
+		internal override void Hangup()
 		{
 			Query(null);
 		}
@@ -280,7 +280,7 @@ namespace Xmpp
 						return ((end > 0) ? end : query.Length);
 					if (end == 0)
 						end = start + 2;
-					start = BufferUtil.q(query, start, 2) & 0x3FFF;
+					start = BufferUtil.t(query, start, 2) & 0x3FFF;
 				}
 				else
 				{
@@ -304,7 +304,7 @@ namespace Xmpp
 			{
 				return;
 			}
-			int id = BufferUtil.q(response, 0, 2);
+			int id = BufferUtil.t(response, 0, 2);
 			int rcode = (response[3] & 0x0F);
 			int start = 12;
 			bool containsSrv = false;
@@ -337,10 +337,10 @@ namespace Xmpp
 			}
 			else
 			{
-				int queryCount = BufferUtil.q(response, 4, 2);
-				int answerCount = BufferUtil.q(response, 6, 2);
-				int authoritativeCount = BufferUtil.q(response, 8, 2);
-				int additionalCount = BufferUtil.q(response, 10, 2);
+				int queryCount = BufferUtil.t(response, 4, 2);
+				int answerCount = BufferUtil.t(response, 6, 2);
+				int authoritativeCount = BufferUtil.t(response, 8, 2);
+				int additionalCount = BufferUtil.t(response, 10, 2);
 				if (answerCount == 0)
 				{
 					errorMessage = "No mail servers were found.";
@@ -360,17 +360,17 @@ namespace Xmpp
 					{
 						TextBuilder recordName = new TextBuilder();
 						start = ReadName(response, start, recordName);
-						int type = BufferUtil.q(response, start, 2);
+						int type = BufferUtil.t(response, start, 2);
 						start += 2;
-						int rrClass = BufferUtil.q(response, start, 2);
+						int rrClass = BufferUtil.t(response, start, 2);
 						start += 2;
-						int timeLeft = BufferUtil.q(response, start, 4);
+						int timeLeft = BufferUtil.t(response, start, 4);
 						start += 4;
-						int rdlength = BufferUtil.q(response, start, 2);
+						int rdlength = BufferUtil.t(response, start, 2);
 						start += 2;
 						if ((type == 15) && (rrClass == 1))	// MX record
 						{
-							int preference = BufferUtil.q(response, start, 2);
+							int preference = BufferUtil.t(response, start, 2);
 							TextBuilder mailServer = new TextBuilder();
 							ReadName(response, start + 2, mailServer);
 

@@ -30,7 +30,7 @@ namespace Xmpp
 		{
 			tcpConnection = new ISyncRootSetter(null, ctl);
 			tcpHandler = new TcpMessageHandler(this, tcpConnection);
-			tcpConnection.q(tcpHandler);
+			tcpConnection.SetEventSink(tcpHandler);
 
 			if (parent is IResponseEvents)
 			{
@@ -138,10 +138,10 @@ namespace Xmpp
 
 		public void Disconnect()
 		{
-			CancelQuery();
+			Hangup();
 			if (useTcp && tcpConnection.NA())
 			{
-				tcpConnection.n();
+				tcpConnection.Disconnect();
 			}
 		}
 
@@ -406,7 +406,7 @@ namespace Xmpp
 
 				int[] headers = new int[3] {ancount, authoritative, additional};
 
-				packet.R(response, response.Length);
+				packet.w(response);
 
 				for (int i = 0; i < qdcount; i++)
 				{
@@ -487,7 +487,7 @@ namespace Xmpp
 			}
 			finally
 			{
-				if (((ITimeoutProvider)this).B > 0 && statusText.Length > 0)
+				if (q() > 0 && statusText.Length > 0)
 				{
 					try
 					{

@@ -1,7 +1,6 @@
 using System.ComponentModel.Design;
 using System.Security.Cryptography.X509Certificates;
 using nsoftware.IPWorks;
-using nsoftware.IPWorksWeb;
 
 
 namespace Xmpp{

@@ -59,19 +59,19 @@ public void OpenInput(string path, MessageStream stream, string name) {
 			LastModified = TextCodec.g(info.LastWriteTime, "yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'");
 		}
 		if (Input != null) {
-			SetTotal(Input.q());
+			SetTotal(Input.Available());
 		}
 	}
 public void WriteBytes(byte[] data) {
 		if (data != null && data.Length > 0) {
 			BytesTransferred += data.Length;
 			if (Output != null) {
-				Output.oY(data);
+				Output.Write(data);
 			}
 		}
 	}
 public int ReadBytes(byte[] buffer) {
-		int count = Input.oB(buffer);
+		int count = Input.Read(buffer);
 		if (count > 0) {
 			BytesTransferred += count;
 		}
@@ -79,10 +79,10 @@ public int ReadBytes(byte[] buffer) {
 	}
 public void CloseStreams(bool force) {
 		if (Output != null && (OwnsOutput || force)) {
-			Output.ou();
+			Output.Close();
 		}
 		if (Input != null && (OwnsInput || force)) {
-			Input.ou();
+			Input.Close();
 		}
 	}
 public void TryCloseStreams(bool force) {

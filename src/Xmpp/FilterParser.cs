@@ -69,10 +69,10 @@ internal sealed class FilterParser {
       type = attribute;
 
     if (rule.Length > 0)
-      node.d(BufferUtil.ev(rule), 129);
+      node.d(BufferUtil.eA(rule), 129);
     if (type.Length > 0)
-      node.d(BufferUtil.ev(type), 130);
-    node.d(BufferUtil.ev(value), 131);
+      node.d(BufferUtil.eA(type), 130);
+    node.d(BufferUtil.eA(value), 131);
     node.a(dnAttributes, 132);
     node.y(169);
   }
@@ -121,7 +121,7 @@ internal sealed class FilterParser {
       TimeHelper.SafeCopy(data, start, attribute, 0, end - start);
       node.N(attribute);
       position++;
-      ByteBuffer2 buffer = new ByteBuffer2();
+      ByteBuffer buffer = new ByteBuffer();
       while (true) {
         // The type moves through states: 0 is unset, 135 is star seen, 163 is value bytes seen,
         // and 164 is substring.
@@ -139,10 +139,10 @@ internal sealed class FilterParser {
           case 163:
             type = 164;
             substring = new FilterNode();
-            substring.d(buffer.f(), 128);
+            substring.d(buffer.y(), 128);
             break;
           case 164: //Have the starting bytes. Have got the next star.
-            byte[] middle = buffer.f();
+            byte[] middle = buffer.y();
             if (middle.Length > 0) {
               substring.d(middle, 129); //SubString.
             }
@@ -150,7 +150,7 @@ internal sealed class FilterParser {
           default:
             throw new EngineException(335, "Error in filter.");
           }
-          buffer = new ByteBuffer2();
+          buffer = new ByteBuffer();
         } else if (ch == ')') {
           switch (type) {
           case 135: //Present.
@@ -158,7 +158,7 @@ internal sealed class FilterParser {
             node.d(attribute, type);
             return node;
           case 164: //Have starting bytes. Substring.
-            byte[] last = buffer.f();
+            byte[] last = buffer.y();
             if (last.Length > 0) {
               substring.d(last, 130); //Substring.
             }
@@ -169,7 +169,7 @@ internal sealed class FilterParser {
           case 166: //Less.
           case 168: //Approx.
           case 163: //Equality
-            node.N(buffer.f());
+            node.N(buffer.y());
             break;
           }
           node.y(type);
@@ -195,7 +195,7 @@ internal sealed class FilterParser {
               ch = data[position++];
           }
 
-          buffer.oY(ch);
+          buffer.l(ch);
         }
       }
     }

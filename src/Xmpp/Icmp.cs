@@ -94,7 +94,7 @@ namespace Xmpp {
 
     /*      METHODS       */
 
-        protected internal override string ReadSetting(ClientOptions setting) {
+        protected internal override string GetConfigValue(ClientOptions setting) {
             if (setting.Q("")) {
                     if (setting.R()) return "" + this.GetUseIcmpDll();
                     this.SetUseIcmpDll(setting.p());
@@ -116,7 +116,7 @@ namespace Xmpp {
             } else if(setting.Q("ReceiveAll")) {
                 if (setting.R()) return "" + this.GetReceiveAll();
                 this.SetReceiveAll(setting.p());
-            } else return base.ReadSetting(setting);
+            } else return base.GetConfigValue(setting);
             return "";
         }
         private UInt16 ComputeChecksum(byte[] data, int offset, int length, byte[] pseudoHeader) {
@@ -242,9 +242,9 @@ namespace Xmpp {
                     addrBytes = wh.GetAddressBytes();
                     System.Array.Copy(addrBytes, 0, pseudoHdr, 16, addrBytes.Length);
                     
-                    BufferUtil.w(messageBytes.Length, pseudoHdr, 32);
+                    BufferUtil.WriteBigEndian(messageBytes.Length, pseudoHdr, 32, 4);
 
-                    BufferUtil.w(58, pseudoHdr, 36);
+                    BufferUtil.WriteBigEndian(58, pseudoHdr, 36, 4);
                 }
                 messageBytes[0] = messageType;
                 messageBytes[1] = messageCode;
@@ -431,8 +431,8 @@ namespace Xmpp {
                     addrBytes = wc.GetAddressBytes();
                 }
                 System.Array.Copy(addrBytes, 0, pseudoHdr, 16, addrBytes.Length);
-                BufferUtil.w(packet.Length, pseudoHdr, 32);
-                BufferUtil.w(58, pseudoHdr, 36);
+                BufferUtil.WriteBigEndian(packet.Length, pseudoHdr, 32, 4);
+                BufferUtil.WriteBigEndian(58, pseudoHdr, 36, 4);
                 UInt16 calculatedChecksum = ComputeChecksum(packet, 0, packet.Length, pseudoHdr);
                 this.RaiseDataIn(type, code, data, checksum == calculatedChecksum, remoteAddress);
             }

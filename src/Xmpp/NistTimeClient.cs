@@ -63,7 +63,7 @@ namespace Xmpp
 		
 		
 		
-		protected internal override string GetProperty(ClientOptions m)
+		protected internal override string GetConfigValue(ClientOptions m)
 		{
 			
 			bool aa = (bool)(!m.Q("ReturnSecondsFraction"));
@@ -82,7 +82,7 @@ namespace Xmpp
 			else
 			{
 				
-				return base.GetProperty(m);
+				return base.GetConfigValue(m);
 			}
 			
 			return ("");
@@ -98,13 +98,13 @@ namespace Xmpp
 		}
 		
 		
-		internal override void Abort()
+		internal override void Hangup()
 		{
 			
 			lock (fc)
 			{
 				
-				base.Abort();
+				base.Hangup();
 				_lastPrimaryTime = _lastAlternateTime = "";
 				SyncHelper.p(fc);
 			}
@@ -134,7 +134,7 @@ namespace Xmpp
 			if (ad)
 			{
 				
-				Abort();
+				Hangup();
 			}
 			else
 			{
@@ -169,7 +169,7 @@ namespace Xmpp
 					else
 					{
 						
-						aa.f(BufferUtil.ev("time?"));
+						aa.f(BufferUtil.eA("time?"));
 					}
 					
 					this.C(true);
@@ -276,7 +276,7 @@ namespace Xmpp
 		}
 		
 		
-		public override void ProcessResponse(byte[] m, string aa, int ab)
+		public override void ParseResponse(byte[] m, string aa, int ab)
 		{
 			
 			try
@@ -304,13 +304,13 @@ namespace Xmpp
 				af = (int)(44);
 			}
 			
-			ai = (long)((BufferUtil.h(m, ae, (int)(4)) & 4294967295L));
+			ai = (long)((BufferUtil.t(m, ae, (int)(4)) & 4294967295L));
 			@as = 0L;
 			bm = (bool)(af > (int)(0) && m.Length >= af + (int)(4));
 			if (bm)
 			{
 				
-				@as = (long)((BufferUtil.h(m, af, (int)(4)) & 4294967295L));
+				@as = (long)((BufferUtil.t(m, af, (int)(4)) & 4294967295L));
 				ay = (double)(@as / (double)(4294967296.0));
 				@as = (long)(((ay + (double)(.00005)) * (double)(10000.0)));
 			}

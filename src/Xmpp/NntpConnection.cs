@@ -69,14 +69,14 @@ internal sealed class NntpConnection : IReplyProvider {
 		ClearArticleFields();
 	}
 	
-	override public void AttachTarget(Object target) {
+	override public void SetEventSink(Object target) {
 		if (target is INewsGroupEvents) {
 			events = (INewsGroupEvents) target;
 		}
-		base.AttachTarget(target);
+		base.SetEventSink(target);
 	}
 
-	override protected internal string GetSetting(ClientOptions option) {
+	override protected internal string GetConfigValue(ClientOptions option) {
 		if (option.Q("MaxHeaderLength")) {
 			if (option.R()) {
 				return "" + GetWrapWidth();
@@ -120,7 +120,7 @@ internal sealed class NntpConnection : IReplyProvider {
 		} else if (option.Q("GroupSearchArticleNumber")) {
 			return "" + searchArticleNumber;
 		} else {
-			return base.GetSetting(option);
+			return base.GetConfigValue(option);
 		}
 		return "";
 	}
@@ -506,7 +506,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	
 	private void PerformAction(int action) {
 		if (action == 0) {
-			E();
+			Interrupt();
 		} else if (currentAction != 0) {
 			throw new EngineException(187, "Busy performing current action.");
 		} else {
@@ -685,7 +685,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	}
 	
 	public string GetBodyText() {
-		return bodyText != null ? bodyText.I() : "";
+		return bodyText != null ? bodyText.k() : "";
 	}
 	
 	public void SetBodyText(string value) {
@@ -822,13 +822,13 @@ internal sealed class NntpConnection : IReplyProvider {
 		return groupList;
 	}
 
-	override public void ReportStatus(string connectionEvent, int statusCode, string description, string extra) {
+	override public void OnConnectionStatus(string connectionEvent, int statusCode, string description, string extra) {
 		if (events != null) {
 			events.FireConnectionStatus(connectionEvent, statusCode, description);
 		}
 	}
 
-	override public void OnConnect(int statusCode, string description) {
+	override public void OnConnected(int statusCode, string description) {
 		if (statusCode == 0) {
 			OnTrace(2, "Connected.");
 		} else {
@@ -836,7 +836,7 @@ internal sealed class NntpConnection : IReplyProvider {
 		}
 	}
 
-	override public void OnDisconnect(int statusCode, string description) {
+	override public void OnDisconnected(int statusCode, string description) {
 		if (statusCode == 0) {
 			OnTrace(2, "Disconnected.");
 		} else {
@@ -866,7 +866,7 @@ internal sealed class NntpConnection : IReplyProvider {
 				} else if (data.Length == 1 && data[0] == '.') {
 					receiveState = 0;
 				} else {
-					string line = BufferUtil.eI(data);
+					string line = BufferUtil.eJ(data);
 					string name = HeaderLineParser.ExtractName(line);
 					string value = HeaderLineParser.ExtractValue(line);
 					AddHeader(name, value);
@@ -949,7 +949,7 @@ internal sealed class NntpConnection : IReplyProvider {
 			// BodyLineLimit 0 keeps every line; otherwise only the first N lines are stored,
 			// though every line is still passed on and counted.
 			if (bodyText != null && (bodyLineLimit == 0 || bodyLineCount <= bodyLineLimit)) {
-				bodyText.Q(data);
+				bodyText.f(data);
 				if (endOfLine) bodyText.f(IEngineAccess.l);
 			}
 			
@@ -957,9 +957,9 @@ internal sealed class NntpConnection : IReplyProvider {
 			transferredBytes += data.Length + (endOfLine ? 2 : 0);
 			RaiseTransfer(1, transferredBytes, data, endOfLine);
 			break;
-		default: lineBuffer.Q(data);
+		default: lineBuffer.f(data);
 			// An empty line or a lone "." ends the listing.
-			if (lineBuffer.R() == 0 || (lineBuffer.R() == 1 && lineBuffer.p()[0] == '.')) {
+			if (lineBuffer.R() == 0 || (lineBuffer.R() == 1 && lineBuffer.y()[0] == '.')) {
 				receiveState = 0;
 			} else if (endOfLine) {
 				try {

@@ -97,7 +97,7 @@ namespace Xmpp {
 		/// "True" or "False" for that bit. On a write it sets or clears the bit and returns "". For
 		/// example, writing true for PauseOnScript ORs in 1024.
 		/// </summary>
-		private String OptionFlag(SettingsReader q, uint r) {
+		private String OptionFlag(ClientOptions q, uint r) {
 			String retval = "";
 			if (q.R()) {
 				retval = "" + ((dialOptions & r) == r);
@@ -116,7 +116,7 @@ namespace Xmpp {
 		/// stores the new one and falls through to return "". Keys not handled here go to the base
 		/// class.
 		/// </summary>
-		protected internal override String ProcessSetting(SettingsReader q) {
+		protected internal override String GetConfigValue(ClientOptions q) {
 			if (q.Q("InteractiveDial")) {
 				if (q.R()) {
 					return "" + (interactiveDial ? "True" : "False");
@@ -221,10 +221,10 @@ namespace Xmpp {
 				// DeviceInfo travels as text. Reading encodes the raw bytes, and writing decodes
 				// the text back into bytes, using the same helper pair and mode in both
 				// directions.
-				if (q.R()) return deviceInfo == null ? "" : StringUtil.eJ(StringUtil.e(8, deviceInfo));
-				deviceInfo = StringUtil.V(8, StringUtil.eA(q.I()));
+				if (q.R()) return deviceInfo == null ? "" : BufferUtil.eJ(BufferUtil.e(8, deviceInfo));
+				deviceInfo = BufferUtil.V(8, BufferUtil.eA(q.I()));
 			}
-			else return base.ProcessSetting(q);
+			else return base.GetConfigValue(q);
 			return "";
 		}
 		

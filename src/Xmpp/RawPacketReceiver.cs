@@ -32,7 +32,7 @@ namespace Xmpp
 
   #region Implementation
 
-  protected internal override string GetConfigValue(SettingsReader setting)
+  protected internal override string GetConfigValue(ClientOptions setting)
   {
    if (setting.Q("ReceiveAllMode"))
    {
@@ -161,7 +161,7 @@ namespace Xmpp
    {
     throw new ProtocolException(650, "Can't read packet.");
    }
-   IPAddress ipAddr = new IPAddress(StringUtil.V(_ReceiveBuffer, p, 4));
+   IPAddress ipAddr = new IPAddress(BufferUtil.V(_ReceiveBuffer, p, 4));
    return ipAddr.ToString();
   }
 

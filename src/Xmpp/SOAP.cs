@@ -40,10 +40,10 @@ namespace Xmpp {
     }
 
     public string GetResponseString() {
-      return BufferUtil.eM(Fa());
+      return BufferUtil.eJ(Fa());
     }
 
-    protected internal override string GetOption(ClientOptions c) {
+    protected internal override string GetConfigValue(ClientOptions c) {
       if(c.Q("IgnoreBadAttributePrefixes") || c.Q("IgnoreBadElementPrefixes") || c.Q("CacheContent") || c.Q("PreserveWhitespace")) {
         return this.sender.c(c);
       }
@@ -51,12 +51,12 @@ namespace Xmpp {
       if(c.Q("MethodNamespacePrefix")) {
         if(c.R())
           return _MethodNamespacePrefix;
-        _MethodNamespacePrefix = c.w();
+        _MethodNamespacePrefix = c.I();
       } else if(c.Q("EncodingStyleNamespacePrefix")) {
         if(c.R()) {
           return _EncodingStyleNamespacePrefix;
         }
-        _EncodingStyleNamespacePrefix = c.w();
+        _EncodingStyleNamespacePrefix = c.I();
       } else if(c.Q("XSubTree") && c.R()) {
         return GetEnvelopeNamespacePrefix();
       } else if(c.Q("RequestPacket") && c.R()) {
@@ -65,14 +65,14 @@ namespace Xmpp {
         if(c.R()) {
           return _MethodAttributes;
         }
-        _MethodAttributes = c.w();
+        _MethodAttributes = c.I();
       } else if(c.Q("ParseResponse")) {
         if(c.R()) {
           return "" + AutoReadResponse;
         }
         AutoReadResponse = c.p();
       } else {
-        return base.GetOption(c);
+        return base.GetConfigValue(c);
       }
       return "";
     }
@@ -173,7 +173,7 @@ namespace Xmpp {
     }
 
     public bool HasOption(string prefix) {
-      return sender.uu(prefix);
+      return sender.uL(prefix);
     }
 
     public string GetFirstParameterValue() {
@@ -200,11 +200,11 @@ namespace Xmpp {
 
     public string GetResponseBodyText() {
       byte[] content = aO();
-      return BufferUtil.eM(content.Length != 0 ? content : Fa());
+      return BufferUtil.eJ(content.Length != 0 ? content : Fa());
     }
 
     public void SetRequestText(string responsePacket) {
-      yW((object)responsePacket != null ? BufferUtil.er(responsePacket) : IEngineAccess.X);
+      yW((object)responsePacket != null ? BufferUtil.eA(responsePacket) : IEngineAccess.X);
     }
 
     public int GetOutputMode() {
@@ -214,7 +214,7 @@ namespace Xmpp {
     public void SetOutputMode(int sOAPMethodStyle) { _MethodStyle = sOAPMethodStyle; }
 
     public ObjectList GetEnvelopeElements() {
-      return sender.Q();
+      return sender.D;
     }
 
     public int GetEnvelopeElementCount() {
@@ -369,7 +369,7 @@ namespace Xmpp {
             break;
           case 2: /* Marshal */
             yW(IEngineAccess.X);
-            sender.GL();
+            sender.Reset();
             SetParamCount(0);
             yS(4 /* Marshal Namespace */);
             break;
@@ -703,7 +703,7 @@ namespace Xmpp {
     }
 
     public string GetValue() {
-      return _Data.I();
+      return _Data.k();
     }
 
     public byte[] GetValueChunk(int position, int size) {
@@ -735,202 +735,4 @@ namespace Xmpp {
     }
   }
 
-  internal sealed class ObjectStack {
-
-    public void Push(object item) {
-      _Items.Add(item);
-    }
-
-    public object Pop() {
-      if(IsEmpty()) {
-        throw new EngineException(3501, "Stack is empty.");
-      }
-
-      object result = _Items.ItemAt(GetCount() - 1);
-      _Items.RemoveAtIndex(GetCount() - 1);
-      return result;
-    }
-
-    public object Peek() {
-      if(IsEmpty()) {
-        throw new EngineException(3501, "Stack is empty.");
-      }
-      return _Items.ItemAt(GetCount() - 1);
-    }
-
-    public int GetCount() {
-      return _Items.Size();
-    }
-
-    public bool IsEmpty() {
-      return GetCount() == 0;
-    }
-
-    public void Clear() {
-      _Items.Clear();
-    }
-
-    public object PeekAt(int offset) {
-      return _Items.ItemAt(GetCount() - offset - 1);
-    }
-
-    private ObjectList _Items = new ObjectList();
-  }
-
-  internal sealed class SyslogClient : DnsClientBase {
-    private static PatternMatcher _ParsePacket;
-    private static string[] _FacilityNames;
-    private static string[] _SeverityNames;
-
-    // Config options
-    private bool _UseHostname = true;
-    private bool _UseLocalTime = false;
-
-    static SyslogClient() {
-      _ParsePacket = new PatternMatcher("<(\\d{1,3})>((?:Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec) ([ \\d]?\\d)( \\d{4})? \\d{2}:\\d{2}:\\d{2}(:\\d{2,3})?) ([^ ]+) (.*)", 5);
-      _FacilityNames = new string[] {"Kernel", "User-level", "Mail System", "System Daemons", "Security/authorization", "Internal", "Line Printer Subsystem", "Network News Subsystem", "UUCP Subsystem", "Clock Daemon", "Security/Authorization", "FTP", "NTP Subsystem", "Log Audit", "Log Alert", "Clock Daemon", "Local Use 0", "Local Use 1", "Local Use 2", "Local Use 3", "Local Use 4", "Local Use 5", "Local Use 6", "Local Use 7"};
-      _SeverityNames = new string[] {"Emergency: System Is Unusable", "Alert: Action Must Be Taken Immediately", "Critical Condition", "Error Condition", "Warning Condition", "Notice: Normal But Significant Condition", "Informational Message", "Debug-level Messages"};
-    }
-    private IPacketEvents asyncobj = null;
-
-    // Config Constructor
-    public SyslogClient(object asyncobj, object callbackobj) : base(asyncobj, callbackobj) {
-      if(asyncobj is IPacketEvents) {
-        this.asyncobj = (IPacketEvents)asyncobj;
-      }
-
-      try {
-        W(0);
-        ef(514);
-        eC(514);
-        eb("255.255.255.255");
-      } catch(EngineException) {}
-    }
-
-    protected internal override string GetOption(ClientOptions c) {
-      if(c.Q("UseHostname")) {
-        if(c.R()) {
-          return "" + _UseHostname;
-        }
-        _UseHostname = c.p();
-      } else if(c.Q("UseLocalTime")) {
-        if(c.R()) {
-          return "" + _UseLocalTime;
-        }
-        _UseLocalTime = c.p();
-      } else {
-        return base.GetOption(c);
-      }
-      return "";
-    }
-
-    public void SendMessage(int facility, int severity, string message) {
-      byte priorityValue = (byte)((facility << 3) & 0xF8 | (severity & 0x07));
-      
-      TextCodec curtime = new TextCodec();
-      string format = "";
-      if(curtime.x() >= 10) { format = "MMM dd HH:mm:ss"; } else { format = "MMM  d HH:mm:ss"; }
-      
-	  string timestamp = "";
-      if(_UseLocalTime) {
-        timestamp = curtime.Q(format); 
-      } else { 
-		timestamp = curtime.k(format); 
-      }
-      
-      string hostname = "";
-      try {
-        if(_UseHostname) {
-          hostname = SyncHelper.S(); 
-        } else {
-          hostname = SyncHelper.k();
-        }
-      } catch(Exception) {
-        hostname = "";
-      }
-
-      string packet = "<" + priorityValue + ">" + timestamp + " " + hostname + " " + message;
-      
-      lock(fc) {
-        if(!b()) {
-          C(true);
-        }
-        O(BufferUtil.FO(packet, CharsetInfo.N()));
-      }
-	}
-
-    public override void ReceivePacket(byte[] data, string remote, int remotePort) {
-      PatternMatch packet = _ParsePacket.R(BufferUtil.Fa(data, CharsetInfo.C()));
-      if(packet.A()) {
-        int value = int.Parse(packet.w(1));
-        int facilityIndex = (value >> 3) & 0x1F;
-        int severityIndex = value & 0x07;
-        string timestamp = packet.w(2);
-        bool isLocalTime = (packet.w(3).Length > 0) && packet.O(4) && packet.O(5);
-        string hostname = packet.w(6);
-        string message = packet.w(7);
-        
-        RaisePacketIn(facilityIndex, severityIndex, timestamp, hostname, message, isLocalTime, data, remote, remotePort);
-      } else {
-        RaisePacketIn(0, 0, "", "", "", false, data, remote, remotePort);
-      }
-    }
-
-    public void RaisePacketIn(int facilityIndex, int severityIndex, string timestamp, string hostname, string message, bool isLocalTime, byte[] packet, string remote, int remotePort) {
-      if(asyncobj != null) {
-        string facility = "<unknown facility>";
-        if(facilityIndex > -1 && facilityIndex < _FacilityNames.Length) {
-          facility = _FacilityNames[facilityIndex];
-        }
-
-        string severity = "<unknown severity>";
-        if(severityIndex > -1 && severityIndex < _SeverityNames.Length) {
-          severity = _SeverityNames[severityIndex];
-        }
-
-        asyncobj.FirePacketIn(facilityIndex, facility, severityIndex, severity, timestamp, hostname, message, isLocalTime, packet, remote, remotePort);
-      }
-    }
-  }
-
-  internal sealed class QualifiedName {
-
-    public string Namespace;
-    public string Name;
-    public string Prefix;
-    public bool IsRequired;
-    // Constructors
-    public QualifiedName() : this("", "", "") {}
-
-    public QualifiedName(string aNamespace, string aName, string aURI) {
-      Name = aName;
-      Prefix = aURI;
-      Namespace = aNamespace;
-    }
-
-    // Instance Methods
-    public string GetQualifiedName() {
-      if (Namespace.Length > 0) {
-        return Namespace + ":" + Name;
-      }
-      return Name;
-    }
-
-    public ObjectList Attributes = new ObjectList();
-    public NamespaceBinding AddAttribute(string Namespace, string URI) {
-      NamespaceBinding ns = new NamespaceBinding( URI, Namespace );
-      Attributes.Add(ns);
-      return ns;
-    }
-
-    public NamespaceBinding FindAttribute(String URI) {
-      for (int i = Attributes.Size() - 1; i >= 0; i--) {
-        NamespaceBinding ns = (NamespaceBinding)Attributes.ItemAt(i);
-        if (ns.GetPrefix().Equals(URI)) {
-          return ns;
-        }
-      }
-      return null;
-    }
-  }
 }

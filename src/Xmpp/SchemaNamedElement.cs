@@ -14,7 +14,7 @@ namespace Xmpp
 	  public SchemaNamedElement(string aNamespace, XmlDoc aDoc)
 	  {
 	    namespaceName = aNamespace;
-	    name = aDoc.y("Name");
+	    name = aDoc.N("Name");
 		String lPath = aDoc.Ov();
 		if (aDoc.uc(lPath + "/Documentation/Summary"))
 		{

@@ -38,19 +38,19 @@ namespace Xmpp {
 			ClearFields();
 		}
 
-		public override void AttachListener(object EF) {
+		public override void SetEventSink(object EF) {
 			if (EF is IPiTrailEvents) {
 				listener = (IPiTrailEvents) EF;
 			}
 
-			base.AttachListener(EF);
+			base.SetEventSink(EF);
 		}
 
 		/// <summary>
 		/// Handles only SingleLineMessage and LoginId and passes every other option to the base.
 		/// When the base does not handle a read, the setters return "".
 		/// </summary>
-		protected internal override string ResolveProperty(ClientOptions r) {
+		protected internal override string GetConfigValue(ClientOptions r) {
 			if (r.Q("SingleLineMessage")) {
 				if (r.R()) return singleLineMessage + "";
 
@@ -60,7 +60,7 @@ namespace Xmpp {
 				if (r.R()) return loginId;
 				loginId = r.I();
 			}
-			else return base.ResolveProperty(r);
+			else return base.GetConfigValue(r);
 
 			return "";
 		}
@@ -188,7 +188,7 @@ namespace Xmpp {
 			// Action 0 is handled outside the busy check, so it runs even while another action is
 			// still in progress.
 			if (i == 0) {
-				E();
+				Interrupt();
 				return;
 			}
 

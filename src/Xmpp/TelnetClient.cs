@@ -101,11 +101,11 @@ namespace Xmpp {
       }
     }
 
-    public override void ProcessInput(byte[] aData, bool eol) {
+    public override void OnData(byte[] aData, bool eol) {
       int i = 0;
       while (i < aData.Length) {
         if(_SendBinary) {
-          _readLineData.R(aData, i, aData.Length - i);
+          _readLineData.R(aData, i, aData.Length);
           FlushData();
           return;
         }

@@ -66,7 +66,7 @@ namespace Xmpp
       if (stream!=null) localFile = "";
     }
     // reads or writes one of the transfer settings
-    protected internal override string HandleOption(ClientOptions option)  {
+    protected internal override string GetConfigValue(ClientOptions option)  {
       if (!option.Q("CloseStreamAfterTransfer")) {
         if (option.R()) {
           return "" + closeStreamAfterTransfer;
@@ -107,7 +107,7 @@ namespace Xmpp
           SetSendRolloverOption(option.p());
         }
       }
-      else return base.HandleOption(option);
+      else return base.GetConfigValue(option);
 
       return "";
     }
@@ -193,7 +193,7 @@ namespace Xmpp
       MessageStream sourceStream;
 
       if (action==0) {
-        E();
+        Interrupt();
         return;
       }
 
@@ -210,9 +210,9 @@ namespace Xmpp
       }
 
       // The request always goes to the configured port first; the server's reply port is adopted
-      // later in ProcessPacket.
+      // later in ParseResponse.
       if (action!=0) {
-        ef(0);
+        SetLocalPort(0);
         eC(port);
         C(true);
       }
@@ -274,7 +274,7 @@ namespace Xmpp
 
               if (localStream!=null) {
                 try {
-                localStream.K(receiveBuffer,4,len);
+                localStream.Write(receiveBuffer,4,len);
                 // When the data is written to a stream the event gets an empty array; otherwise
                 // the event carries a copy of the block.
                 data = IEngineAccess.X;
@@ -333,7 +333,7 @@ namespace Xmpp
             else  sourceStream = uploadStream;
 
             try {
-              totalfilesize = sourceStream.q();
+              totalfilesize = sourceStream.Available();
             } catch (Exception) { }
 
             // send the write request
@@ -375,7 +375,7 @@ namespace Xmpp
               try {
                 bytesRead = 0;
                 // fill the packet up to the block size or the end of the file
-                for (int count; bytesRead!=GetBlockSize() && (count=sourceStream.X(sendBuffer,4+bytesRead,GetBlockSize()-bytesRead))!=-1; bytesRead+=count) {
+                for (int count; bytesRead!=GetBlockSize() && (count=sourceStream.Read(sendBuffer,4+bytesRead,GetBlockSize()-bytesRead))!=-1; bytesRead+=count) {
 
                 }
               } catch (IOException ex) {
@@ -401,7 +401,7 @@ namespace Xmpp
                 // is reported as 100.
                 long bytesSent = (blockNumber-1)*GetBlockSize()+bytesRead;
                 RaiseTransfer(0,(int)bytesSent,totalfilesize==0 ? 100 : (int)(100L*bytesSent/totalfilesize),data);
-                F(1);
+                WaitForResponse(1);
               }
 
               NextBlock();
@@ -416,7 +416,7 @@ namespace Xmpp
         // close the local stream if it was opened here or closing was requested
         if ((downloadStream==null || closeStreamAfterTransfer) && localStream!=null) {
           try {
-          localStream.ou();
+          localStream.Close();
           } catch (IOException ex) {
             string emsg = "Cannot write to local file: " + EngineException.T(ex);
             throw new EngineException(128,emsg);
@@ -426,7 +426,7 @@ namespace Xmpp
         // close the source stream if it was opened here or closing was requested
         if ((uploadStream==null || closeStreamAfterTransfer) && sourceStream!=null) {
           try {
-          sourceStream.ou();
+          sourceStream.Close();
           } catch (IOException) {
           }
         }
@@ -510,7 +510,7 @@ namespace Xmpp
       SendWithRetry(expectResponse);
 
       if (receivedOpcode==OpError) {
-        int errorCode = BufferUtil.q(receiveBuffer,2,2);
+        int errorCode = BufferUtil.t(receiveBuffer,2,2);
         string message;
 
         message = "Server error. [" + errorCode + "] ";
@@ -544,7 +544,7 @@ namespace Xmpp
       if (!waitForReply)  return;
 
       if (receivedOpcode==OpError) {
-        int errorCode = BufferUtil.q(receiveBuffer,2,2);
+        int errorCode = BufferUtil.t(receiveBuffer,2,2);
         string message;
 
         message = "Server error. [" + errorCode + "] ";
@@ -567,7 +567,7 @@ namespace Xmpp
         en(true);
 
         // A reply that arrives during the send itself is taken without waiting.
-        if (responseReceived)  this.F(1);
+        if (responseReceived)  this.WaitForResponse(1);
 
         if (!waitForReply)   return;
 
@@ -579,7 +579,7 @@ namespace Xmpp
           ((IEngineAccess)this).A();
 
           lock (fc) {
-            F(timeoutSeconds*1000+1);
+            WaitForResponse(timeoutSeconds*1000+1);
           }
 
           if (TimeHelper.GetUnixTimeMillis()>=finaltime) {
@@ -601,7 +601,7 @@ namespace Xmpp
       }
     }
     // handles a reply or an option acknowledgement from the server
-    public override void ProcessPacket(byte[] packet, string source, int remotePort)  {
+    public override void ParseResponse(byte[] packet, string source, int remotePort)  {
       // Packets from any host other than the target are dropped.
       if (!source.Equals(eW()))  return;
 
@@ -630,17 +630,17 @@ namespace Xmpp
 
       TimeHelper.SafeCopy(packet,0,receiveBuffer,0,receivedLength);
 
-      receivedOpcode = BufferUtil.q(receiveBuffer,0,2);
+      receivedOpcode = BufferUtil.t(receiveBuffer,0,2);
 
       // A reply counts as the awaited one if it is an error, an option acknowledgement, or carries
       // the expected block number.
-      responseReceived = ((receivedOpcode==OpError || blockNumber==BufferUtil.q(receiveBuffer,2,2)) || receivedOpcode==OpOptionAck);
+      responseReceived = ((receivedOpcode==OpError || blockNumber==BufferUtil.t(receiveBuffer,2,2)) || receivedOpcode==OpOptionAck);
 
       if (512!=GetBlockSize()) {
         if (receivedOpcode==OpOptionAck) {
           // The option acknowledgement is expected to start with blksize at offset 2, its value
           // starting at offset 10 after the name's zero byte.
-          string test = BufferUtil.a(receiveBuffer,2,7);
+          string test = BufferUtil.Y(receiveBuffer,2,7);
 
           if (!BufferUtil.FQ(test,"blksize")) {
             FireError(131,"Unknown blocksize ack package.");
@@ -659,7 +659,7 @@ namespace Xmpp
           }
 
           try {
-            test = BufferUtil.a(buffer,0,length);
+            test = BufferUtil.Y(buffer,0,length);
 
             int size = Int32.Parse(test);
 

@@ -337,7 +337,7 @@ namespace Xmpp {
             return directoryEntries;
         }
 
-        protected internal override string ResolveProperty(ClientOptions option)
+        protected internal override string GetConfigValue(ClientOptions option)
         {
             // MaxResources limits how many entries are stored in the directory list. -1 stores all
             // entries and 0 stores none, but the DirList event still fires for each entry.
@@ -355,7 +355,7 @@ namespace Xmpp {
             }
             else
             {
-                return base.ResolveProperty(option);
+                return base.GetConfigValue(option);
             }
         }
 
@@ -480,7 +480,7 @@ namespace Xmpp {
             // the If header, which refreshes that lock.
             if (lockToken.Length == 0)
             {
-                yW(BufferUtil.ev(BuildLockBody()));
+                yW(BufferUtil.eA(BuildLockBody()));
             }
             try
             {
@@ -753,7 +753,7 @@ namespace Xmpp {
             // cleared after the request.
             if (requestBody.Length > 0)
             {
-                yW(BufferUtil.ev(requestBody));
+                yW(BufferUtil.eA(requestBody));
             }
             PrepareRequest();
             Ke(method);
@@ -917,7 +917,7 @@ namespace Xmpp {
             yN("text/xml; charset=\"utf-8\"");
             Ke(method);
             ya(url);
-            yW(BufferUtil.ev(body));
+            yW(BufferUtil.eA(body));
             // Parsing is enabled only during this request and reset in finally, so bodies from
             // other methods are never fed to the multistatus parser.
             parseMode = 1;
@@ -926,7 +926,7 @@ namespace Xmpp {
             // PROPFIND or PROPPATCH.
             properties.SetLength(0);
             namespaceDeclarations.Clear();
-            multiStatusParser.GL();
+            multiStatusParser.Reset();
             try
             {
                 yS(2);
@@ -980,8 +980,8 @@ namespace Xmpp {
                     {
                         try
                         {
-                            String text = BufferUtil.eM(data);
-                            multiStatusParser.ub(text);
+                            String text = BufferUtil.eJ(data);
+                            multiStatusParser.R(text);
                         }
                         catch (EngineException exception)
                         {

@@ -65,9 +65,9 @@ namespace Xmpp {
       DoPost(action);
     }
 
-    protected internal override string ResolveOption(ClientOptions option) {
+    protected internal override string GetConfigValue(ClientOptions option) {
       if (!option.Q("usePlatformURLEncoder")) {
-        return base.ResolveOption(option);
+        return base.GetConfigValue(option);
       }
       if (option.R()) {
         return "false";

@@ -23,7 +23,7 @@ namespace Xmpp {
       base.ReleaseResources(disposing);
     }
 
-    protected internal override string ResolveOption(ClientOptions option) {
+    protected internal override string GetConfigValue(ClientOptions option) {
       int index;
       if (option.Q("DontFoldHeaders")) {
         return bodyBuilder.c(option);
@@ -43,7 +43,7 @@ namespace Xmpp {
         GetFile(index).SetContentId(option.I());
       }
       else {
-        return base.ResolveOption(option);
+        return base.GetConfigValue(option);
       }
       return "";
     }

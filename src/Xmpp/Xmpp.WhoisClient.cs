@@ -29,7 +29,7 @@ namespace Xmpp {
         return;
       }
       if (domain.Length == 0) {
-        E();
+        Interrupt();
         return;
       }
       lock (fc) {

@@ -52,7 +52,7 @@ namespace Xmpp {
             StringPair entry = (StringPair)SyncHelper.O(registrationFields, name);
             if (entry == null && create) {
                 entry = new StringPair(name, "");
-                SyncHelper.B(registrationFields, name, entry);
+                SyncHelper.Put(registrationFields, name, entry);
             }
             return entry;
         }
@@ -216,7 +216,7 @@ namespace Xmpp {
             if (methods.Equals("*")) {
                 return AllAuthMethods;
             }
-            string[] requested = BufferUtil.C(methods, ",", true);
+            string[] requested = BufferUtil.Q(methods, ",", true, false);
             ObjectList supported = new ObjectList();
             for (int index = 0; index < requested.Length; index++) {
                 string method = requested[index];
@@ -313,7 +313,7 @@ namespace Xmpp {
                 htmlBuilder = new TextBuilder();
                 plainTextBuilder = new TextBuilder();
 
-                htmlDoc.ub(value);
+                htmlDoc.R(value);
 
                 htmlBody = htmlBuilder.h();
                 body = plainTextBuilder.h();
@@ -375,7 +375,7 @@ namespace Xmpp {
             return buddies.Size();
         }
 
-        protected internal override string GetOption(ClientOptions option) {
+        protected internal override string GetConfigValue(ClientOptions option) {
             if (option.Q("MessageXML")) {
                 if (option.R()) {
                     return LastReceivedBody();
@@ -446,7 +446,7 @@ namespace Xmpp {
             } else if (option.Q("MessageDelayTimestamp")) {
                 if (option.R()) return DelayStamp();
             } else {
-                return base.GetOption(option);
+                return base.GetConfigValue(option);
             }
             return "";
         }
@@ -483,7 +483,7 @@ namespace Xmpp {
             outgoingValidator.uM(false);
             outgoingValidator.uo(true);
 
-            stanzaDoc.GL();
+            stanzaDoc.Reset();
             stanzaDoc.uK(true);
             stanzaDoc.uM(true);
 
@@ -515,28 +515,28 @@ namespace Xmpp {
 			lock (fc) {
 				try {	
 					ResetState();
-					s(2, "Connecting to server.");
+					OnTrace(2, "Connecting to server.");
 					a(true, true);
-					s(2, "Opening XML streams.");
+					OnTrace(2, "Opening XML streams.");
 					OpenStreams();
 					Authenticate();
 					if (useCompression && compressionMethods.Size() > 0) {
 						NegotiateCompression();
 					}
 					if (bindRequired) {
-						s(2, "Binding resource.");
+						OnTrace(2, "Binding resource.");
 						BindResource();
 					}
 					if (sessionRequired) {
-						s(2, "Initiating IM session.");
+						OnTrace(2, "Initiating IM session.");
 						StartSession();
 					}
 					if (retrieveRoster) {
 						RequestRoster();
 					}
-					s(2, "Setting status to 'available'.");
+					OnTrace(2, "Setting status to 'available'.");
 					SetAvailable(true);
-					s(2, "Login complete.");
+					OnTrace(2, "Login complete.");
 				}
 				finally {
 					base.Q();
@@ -627,12 +627,12 @@ namespace Xmpp {
 				registrationFields.Clear();
 				stanzaDoc.uA("/iq/query");
 
-				int count = stanzaDoc.b().S();
+				int count = stanzaDoc.b().Size();
 				for (int index = 1; index <= count; index++) {
 					stanzaDoc.uA("/iq/query/[" + index + "]");
 					string name = stanzaDoc.OJ();
 					if (!BufferUtil.FQ(name, "instructions") && !IsElement("x", "jabber:x:data")) {
-						SyncHelper.B(registrationFields, name, new StringPair(name, stanzaDoc.OT()));
+						SyncHelper.Put(registrationFields, name, new StringPair(name, stanzaDoc.OT()));
 					}
 				}
 			}
@@ -643,7 +643,7 @@ namespace Xmpp {
 		}
 
 		public void AddRosterRecord(string name, string value) {
-			SyncHelper.B(registrationFields, name, new StringPair(name, jid.BareJid));
+			SyncHelper.Put(registrationFields, name, new StringPair(name, jid.BareJid));
 		}
 
 		public void SubmitRegistration(string server) {
@@ -723,7 +723,7 @@ namespace Xmpp {
 				string message = "Cannot authenticate using plaintext IQ authentication.";
 				throw new EngineException(607, message);
 			}
-			int fieldCount = stanzaDoc.b().S();
+			int fieldCount = stanzaDoc.b().Size();
 
 			TextBuilder request = new TextBuilder();
 			request.Kr("<iq type='set' id='" + NextId() + "'>");
@@ -755,10 +755,10 @@ namespace Xmpp {
 		}
 
 		private void AuthenticateSasl(string method) {
-			s(2, "Authenticating using " + method + ".");
+			OnTrace(2, "Authenticating using " + method + ".");
 			if (BufferUtil.FQ(method, "SASL/PLAIN")) {
 				SaslPlainAuth plain = new SaslPlainAuth();
-				string credential = BufferUtil.y(1, 
+				string credential = BufferUtil.N(1, 
 				             plain.BuildCredential(LoginIdentity(), Password(), authorizationIdentity));
 				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='PLAIN'>" + 
 				  credential + 
@@ -841,7 +841,7 @@ namespace Xmpp {
 				  SaslResultElements, SaslResultNamespaces, false);
 			} else if (BufferUtil.FQ(method, "SASL/EXTERNAL")) {
 				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='EXTERNAL'>" + 
-				  BufferUtil.y(1, LoginIdentity()) + 
+				  BufferUtil.N(1, LoginIdentity()) + 
 				  "</auth>", 
 				  SaslResultElements, SaslResultNamespaces, false);
 			}
@@ -851,7 +851,7 @@ namespace Xmpp {
 			}
 
 			if (IsElement("success", "urn:ietf:params:xml:ns:xmpp-sasl")) {
-				s(2, "SASL authentication succeeded. Reopening XML streams.");
+				OnTrace(2, "SASL authentication succeeded. Reopening XML streams.");
 				ResetState();
 				OpenStreams();
 			}
@@ -935,7 +935,7 @@ namespace Xmpp {
 
 
 		public void RequestRoster() {
-			s(2, "Retrieving roster (buddy list).");
+			OnTrace(2, "Retrieving roster (buddy list).");
 			string request = "<iq id='" + NextId() + "' type='get'>" +
 				    "<query xmlns='jabber:iq:roster'/>" +
 				    "</iq>";
@@ -1279,14 +1279,14 @@ namespace Xmpp {
             ((IEngineAccess)this).A();
 			lock (fc) {
 				try	{
-					outgoingValidator.ub(data);
+					outgoingValidator.R(data);
 				}
 				finally	{
 					outgoingValidator.Reset();
 				}
 
 				if (NA()) {
-					s(0, data);
+					OnTrace(0, data);
 					it = "";
 					if (compressor != null) {
 						eD(compressor.C(CharsetInfo.e(data)));
@@ -1309,7 +1309,7 @@ namespace Xmpp {
 			int code = 600;
 			string message = "XMPP protocol error.";
 			stanzaDoc.uA("/");
-			if (stanzaDoc.b().S() > 0) {
+			if (stanzaDoc.b().Size() > 0) {
 				stanzaDoc.uA("[1]");
 				message = stanzaDoc.OJ();
 				stanzaDoc.uA("..");
@@ -1341,7 +1341,7 @@ namespace Xmpp {
 					message = message + " (" + code + ")";
 				}
 				else if (type.Equals("cancel") && stanzaDoc.OP() == 1) {
-					XmlElement condition = (XmlElement)stanzaDoc.b().h(0);
+					XmlElement condition = (XmlElement)stanzaDoc.b().GetItem(0);
 					message = message + " (" + condition.GetQualifiedName() + ")";
 				}
 				if (stanzaDoc.uL("text")) {
@@ -1370,10 +1370,10 @@ namespace Xmpp {
 
 		private void ParseFeatures() {
 			if (streamVersion >= 1) {
-				for (int index = 1; index <= stanzaDoc.b().S(); index++) {
+				for (int index = 1; index <= stanzaDoc.b().Size(); index++) {
 					stanzaDoc.uA("[" + index + "]");
 					if (IsElement("mechanisms", "urn:ietf:params:xml:ns:xmpp-sasl")) {
-						for (int mechanism = 1; mechanism <= stanzaDoc.b().S() && !skipMechanisms; mechanism++) {
+						for (int mechanism = 1; mechanism <= stanzaDoc.b().Size() && !skipMechanisms; mechanism++) {
 							stanzaDoc.uA("mechanism[" + mechanism + "]");
 							serverAuthMethods.Add("SASL/" + stanzaDoc.OT());
 							stanzaDoc.uA("..");
@@ -1397,7 +1397,7 @@ namespace Xmpp {
 						}
 					}
 					else if (IsElement("compression", "http://jabber.org/features/compress")) {
-						for (int method = 1; method <= stanzaDoc.b().S(); method++) {
+						for (int method = 1; method <= stanzaDoc.b().Size(); method++) {
 							stanzaDoc.uA("method[" + method + "]");
 							compressionMethods.Add(stanzaDoc.OT());
 							stanzaDoc.uA("..");
@@ -1445,7 +1445,7 @@ namespace Xmpp {
 			else {
 				int code = type.Length > 0? 0 : 1;
 				string status = "";
-				int count = stanzaDoc.b().S();
+				int count = stanzaDoc.b().Size();
 				for (int index = 1; index <= count; index++) {
 					stanzaDoc.uA("[" + index + "]");
 					string name = stanzaDoc.OJ();
@@ -1502,7 +1502,7 @@ namespace Xmpp {
 				string messageBody = "";
 				string messageHtml = "";
 				TextBuilder other = new TextBuilder();
-				int count = stanzaDoc.b().S();
+				int count = stanzaDoc.b().Size();
 				for (int index = 1; index <= count; index++) {
 					stanzaDoc.uA("/message/[" + index + "]");
 					string name = stanzaDoc.OJ();
@@ -1556,7 +1556,7 @@ namespace Xmpp {
 				}
 				bool replied = false;
 				try	{
-					if (stanzaDoc.b().S() > 0) {
+					if (stanzaDoc.b().Size() > 0) {
 						stanzaDoc.uA("[1]");
 						if (IsElement("query", "jabber:iq:roster")) {
 							HandleRoster(type);
@@ -1647,7 +1647,7 @@ namespace Xmpp {
 					            transfer.Tag + 
 					            "' type='set'>" +
 					            "<data xmlns='http://jabber.org/protocol/ibb' sid='" + transfer.Comment + "' seq='" + transfer.ChunkCount + "'>" + 
-					            BufferUtil.eJ(BufferUtil.B(buffer, 0, count, false)) + 
+					            BufferUtil.eJ(BufferUtil.e(1, BufferUtil.V(buffer, 0, count))) + 
 					            "</data>" + 
 					            "</iq>";
 					transfer.ChunkCount++;
@@ -1872,7 +1872,7 @@ namespace Xmpp {
 		}
 
 		private void HandleRoster(string type) {
-			int count = stanzaDoc.b().S();
+			int count = stanzaDoc.b().Size();
 			if (BufferUtil.FQ(type, "result")) {
 				buddies.Clear();
 			}
@@ -1905,7 +1905,7 @@ namespace Xmpp {
 					item.Priority = type;
 				}
 			}
-			int groupCount = stanzaDoc.b().S();
+			int groupCount = stanzaDoc.b().Size();
 			for (int group = 1; group <= groupCount; group++) {
 				stanzaDoc.uA("[" + group + "]");
 				if (!IsElement("group")) {
@@ -1950,12 +1950,12 @@ namespace Xmpp {
 			return BufferUtil.eJ(data);
 		}
 
-		public override void OnDataReceived(byte[] data, bool urgent) {
+		public override void OnData(byte[] data, bool urgent) {
 			try {
                 if (compressor != null) {
                     data = compressor.M(data, 0, data.Length);
                 }
-				incomingParser.ub(CharsetInfo.w(data));
+				incomingParser.R(CharsetInfo.w(data));
 			}
 			catch (EngineException ex) {
 				d(ex);
@@ -1963,7 +1963,7 @@ namespace Xmpp {
 		}
 		
 		public void OnStreamStart(string data) {
-			s(1, data);
+			OnTrace(1, data);
 			streamId = incomingParser.N("id");
 			string version = incomingParser.N("version");
 			if (version.Equals("1.0")) {
@@ -1978,13 +1978,13 @@ namespace Xmpp {
 		}
 
 		public void OnStreamEnd(string data) {
-			s(1, data);
+			OnTrace(1, data);
 			CloseStreams();
 		}
 		
 		public void OnXmlElement(string element) {
 			it = element;
-			s(1, element);
+			OnTrace(1, element);
 			stanzaDoc.g(element, true);
 			string name = stanzaDoc.OJ();
 			string rootName = stanzaDoc.Od();
@@ -2101,7 +2101,7 @@ namespace Xmpp {
 			}
 		}
 
-		public override void s(int direction, string data) {
+		public override void OnTrace(int direction, string data) {
 			if (events != null) {
 				events.FirePITrail(direction, data);
 			}
@@ -2279,8 +2279,8 @@ namespace Xmpp {
         public void FireStartElement(string ns, string element, string qualifiedName, bool isEmpty) {
             AppendText(htmlBuilder, "<" + qualifiedName);
             if (BufferUtil.FQ(qualifiedName, "PRE")) inPre = true;
-            for (int index = 0; index < htmlDoc.D.S(); index++) {
-                NamedXmlAttribute attribute = (NamedXmlAttribute)htmlDoc.D.C(index);
+            for (int index = 0; index < htmlDoc.D.Size(); index++) {
+                NamedXmlAttribute attribute = (NamedXmlAttribute)htmlDoc.D.GetItem(index);
                 string name = attribute.GetName();
                 string value = attribute.GetValue();
                 AppendText(htmlBuilder, " " + name);

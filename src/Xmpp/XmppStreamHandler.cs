@@ -10,11 +10,11 @@ internal sealed class XmppStreamHandler : XmlDoc {
 			buffer = new TextBuilder();
 		}
 	}
-protected internal override void OnCharacterData(char ch) {
+protected internal override void OnChar(char ch) {
 		if (buffer != null) {
 			buffer.Kr(ch);
 		}
-		base.OnCharacterData(ch);
+		base.OnChar(ch);
 		this.A();
 	}
 public override void Reset() {

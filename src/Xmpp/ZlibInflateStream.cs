@@ -12,10 +12,10 @@ namespace Xmpp
 		}
 		private void ReadHeader()
 		{
-			int cmf = base.B.Z();
+			int cmf = base.B.ReadByte();
 			int flags;
 			if (cmf == -1) throw new System.IO.IOException("The ZLIB header is invalid.");
-			flags = base.B.Z();
+			flags = base.B.ReadByte();
 			if (flags == -1) throw new System.IO.IOException("The ZLIB header is invalid.");
 			if ((cmf & 0xF) != 8)  throw new System.IO.IOException("Unsupported compression algorithm, or stream is not in zlib format.");
 			// CINFO is the high nibble; above 7 the window would exceed 32 KB.

@@ -35,7 +35,7 @@ public SocketServer(object obj, object param) : base(obj, param) {
 // method wrappers
 public void SendText(object connectionID, string data)
 {
-  this.FindConnection(connectionID).eh(data);
+  this.FindConnection(connectionID).SendFile(data);
 }
 
 public void SendBytes(object connectionID, byte[] data)
@@ -55,7 +55,7 @@ public void DisconnectClient(object connectionID)
 
 public void CloseByKey(string connectionID)
 {
-  this.FindConnection((object)connectionID).E();
+  this.FindConnection((object)connectionID).Interrupt();
 }
 
 public void Stop()
@@ -72,7 +72,7 @@ public void CloseAllConnections()
     this.shuttingDown = true;
     try
     {
-      this.od(false);
+      this.SetListening(false);
     }
     catch (ProtocolException)
     {
@@ -191,7 +191,7 @@ public int GetPriority()
 public void SetPriority(int value)
 {
   this.priority = value;
-  global::SocketOptions.mW((value > 0));
+  SocketOptions.mW((value > 0));
 }
 
 public int GetLineLength()
@@ -225,7 +225,7 @@ protected internal override bool HasCapacity()
 }
 
 // protected methods.
-protected internal override string GetSettingValue(SettingsReader optvar)
+protected internal override string GetConfigValue(ClientOptions optvar)
 {
   bool init = !optvar.Q("MaxConnections");
   if (!init) {
@@ -247,30 +247,30 @@ protected internal override string GetSettingValue(SettingsReader optvar)
       if (!init) {
         init = !optvar.R();
         if (!init) {
-          return "" + this.Ng();
+          return "" + this.GetKeepAlive();
         }
-        this.ej(optvar.p());
+        this.SetKeepAlive(optvar.p());
       } else {
         init = !optvar.Q("Linger");
         if (!init) {
           init = !optvar.R();
           if (!init) {
-            return "" + this.Nt();
+            return "" + this.GetLinger();
           }
-          this.eO(optvar.p());
+          this.SetLinger(optvar.p());
         } else {
           // RecordLength settings need a non-empty connection ID and are applied per connection; a
           // read for a missing connection returns an empty string.
-          init = !optvar.Q("RecordLength") || StringUtil.eK(optvar.h());
+          init = !optvar.Q("RecordLength") || BufferUtil.eK(optvar.h());
           if (!init) {
-            global::ClientConnection tmp = this.FindConnection(optvar.h());
+            ClientConnection tmp = this.FindConnection(optvar.h());
             init = !optvar.R();
             if (!init) {
-              return tmp == null ? "" : ((ClientState)tmp).M(optvar.Q());
+              return tmp == null ? "" : ((ClientState)tmp).Config(optvar.Q());
             }
-            ((ClientState)tmp).M(optvar.Q() + "=" + optvar.I());
+            ((ClientState)tmp).Config(optvar.Q() + "=" + optvar.I());
           } else {
-            return base.GetSettingValue(optvar);
+            return base.GetConfigValue(optvar);
           }
         }
       }
@@ -284,11 +284,11 @@ protected internal override string GetSettingValue(SettingsReader optvar)
 protected internal void RunConnectionWorker(object param)
 {
   try {
-    bool init = StringUtil.eK(((ConfigurableBase)this).x());
+    bool init = BufferUtil.eK(((ConfigurableBase)this).x());
     if (!init) {
       System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(((ConfigurableBase)this).x());
     }
-    init = StringUtil.eK(((ConfigurableBase)this).h());
+    init = BufferUtil.eK(((ConfigurableBase)this).h());
     if (!init) {
       System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(((ConfigurableBase)this).h());
     }
@@ -296,7 +296,7 @@ protected internal void RunConnectionWorker(object param)
   ClientConnection conn = (ClientConnection) param;
   // The per-connection worker starts the connection under its own lock, after applying the owner's
   // culture settings to the pool thread.
-  lock (((ClientState)conn).k()) {
+  lock (((ClientState)conn).GetSyncRoot()) {
     conn.a(true, false);
   }
 }
@@ -311,23 +311,23 @@ protected internal override bool AcceptSocket(System.Net.Sockets.Socket s)
     // The key is the socket's hash code as a string; every public call finds the connection by
     // this string.
     string aKey = "" + s.GetHashCode();
-    global::ClientConnection backConn = this.CreateConnection(s, aKey);
+    ClientConnection backConn = this.CreateConnection(s, aKey);
     backConn.f(false);
     backConn.W(this.GetPriority());
     backConn.eY(this.GetReceiveBuffer());
     backConn.D(this.GetExclusiveMode());
     backConn.er(this.GetLineLength());
-    backConn.eO(this.Nt());
+    backConn.SetLinger(this.GetLinger());
     backConn.em(this.Ns());
     backConn.eP(this.NV());
     backConn.eV(this.Nm());
-    backConn.ej(this.Ng());
+    backConn.SetKeepAlive(this.GetKeepAlive());
     backConn.om(this.Nk());
     backConn.oo(this.Nc());
     backConn.x(base.f());
     backConn.eU(this.Ni());
     backConn.E(this.M());
-    backConn.Q(((ClientState)this).x());
+    backConn.Q(((ClientState)this).GetCharset());
     backConn.N(((ConfigurableBase)this).h());
     backConn.g(((ConfigurableBase)this).x());
     backConn.b(this.l());
@@ -337,20 +337,20 @@ protected internal override bool AcceptSocket(System.Net.Sockets.Socket s)
   return cancel[0];
 }
 
-protected internal global::ClientConnection CreateConnection(System.Net.Sockets.Socket ds, string cKey)
+protected internal ClientConnection CreateConnection(System.Net.Sockets.Socket ds, string cKey)
 {
   ClientConnection conn = new ClientConnection(this, ds, this.fc, cKey);
-  return (global::ClientConnection) conn;
+  return (ClientConnection) conn;
 }
 
-protected internal global::ClientConnection FindConnection(object cKey)
+protected internal ClientConnection FindConnection(object cKey)
 {
   object conn = null;
   lock (this.fc)
     conn = HostInfo.O((IDictionary) this.Connections, cKey);
   if (conn == null)
     throw new ProtocolException(126, "Invalid connectionID.");
-  return (global::ClientConnection) conn;
+  return (ClientConnection) conn;
 }
 
 public void SetMaxConnections(int value)

@@ -465,8 +465,8 @@ namespace Xmpp
 				}
 				else
 				{
-					this.Keys.Add(BufferUtil.Substring(token, 0, separator).Trim());
-					this.Values.Add(BufferUtil.SubstringFrom(token, separator + 1).Trim());
+					this.Keys.Add(BufferUtil.D(token, 0, separator).Trim());
+					this.Values.Add(BufferUtil.z(token, separator + 1).Trim());
 				}
 			}
 		}
@@ -566,13 +566,13 @@ namespace Xmpp
 			XPathReader reader = new XPathReader();
 			// Without a VTIMEZONE element, every field keeps its previous value; Reset first if a
 			// clean result is needed.
-			if (!document.HasElement("/VCALENDAR/VTIMEZONE"))
+			if (!document.uL("/VCALENDAR/VTIMEZONE"))
 			{
 				return;
 			}
-			document.SelectElement("/VCALENDAR/VTIMEZONE");
+			document.uA("/VCALENDAR/VTIMEZONE");
 			// Keeps the whole element text so that equality also compares the raw source.
-			this.rawText = document.GetElementText();
+			this.rawText = document.ON();
 			this.tzId = reader.ReadValue(document, "/VCALENDAR/VTIMEZONE/TZID");
 			this.lastModified = reader.ReadValue(document, "/VCALENDAR/VTIMEZONE/LAST-MODIFIED");
 			this.url = reader.ReadValue(document, "/VCALENDAR/VTIMEZONE/URL");
@@ -801,63 +801,6 @@ namespace Xmpp
 				return false;
 			}
 			return false;
-		}
-	}
-	/// <summary>
-	/// Server-side connection that forwards each event to the owning server, tagged with this
-	/// connection's key so the server can find it.
-	/// </summary>
-	internal sealed class ClientConnection : ISyncRootSetter, ICloneable
-	{
-		private SocketServer server = null;
-		protected internal string key = null;
-		/// <summary>
-		/// The key identifies this connection in every forwarded call and must match the server's
-		/// registration.
-		/// </summary>
-		internal ClientConnection(SocketServer server, Socket socket, object state, string key) : base(null, socket, state)
-		{
-			this.server = server;
-			this.key = key;
-		}
-		public void Dispatch(MessageStream message)
-		{
-			this.ProcessMessage(message);
-		}
-		public string GetKey()
-		{
-			return this.key;
-		}
-		public string GetDisplayKey()
-		{
-			// Shows the remote host rather than the internal key.
-			return this.GetRemoteHost();
-		}
-		public override void SendCommand(int code, string text)
-		{
-			this.server.RemoveConnection(this.key, code, text);
-		}
-		public override void Disconnect()
-		{
-			this.server.NotifyReadyToSend(this.key);
-		}
-		public override void SendBytes(byte[] data, bool endOfLine)
-		{
-			this.server.ReceiveData(this.key, data, endOfLine);
-		}
-		public override void ReportStatus(int code, string text)
-		{
-			this.server.DropConnection(this.key, code, text);
-		}
-		public override void FireError(int code, string description)
-		{
-			this.server.ReportError(this.key, code, description);
-		}
-		public object Clone()
-		{
-			// Cloning always fails with error 702; a connection is bound to one socket and one
-			// server entry.
-			throw new EngineException(702, "Clone is not supported by Connection.");
 		}
 	}
 	internal class HmacCore

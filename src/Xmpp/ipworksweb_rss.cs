@@ -5,7 +5,6 @@ using System.Collections;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using nsoftware.IPWorks;
-using nsoftware.IPWorksWeb;
 
 
 namespace Xmpp{
@@ -52,7 +51,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     base.ReleaseResources(disposing);
   }
   public void SetRawData(string value) {
-    data = BufferUtil.ToBytes(value);
+    data = BufferUtil.eA(value);
     this.ParseDocument();
   }
   public string GetDocument() {
@@ -61,10 +60,10 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
         BuildDocument();
       }
       catch(EngineException ex) {
-        data = BufferUtil.ToBytes(ex.GetDescription());
+        data = BufferUtil.eA(ex.f());
       }
     }
-    return CharsetInfo.Decode(data);
+    return CharsetInfo.w(data);
   }
   private bool NeedsRebuild() {
     if(dirty) {
@@ -180,34 +179,34 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     SyncHelper.Put(ItemRules,"guid",new ElementRule(4,0));
     SyncHelper.Put(ItemRules,"enclosure",new ElementRule(2,0));
   }
-  protected internal override string ApplyConfig(ClientOptions option) {
-    if(option.Is("ValueFormat")) {
-      if(option.IsQuery()) return "" + GetValueFormat();
-      SetValueFormat(option.GetInt());
+  protected internal override string GetConfigValue(ClientOptions option) {
+    if(option.Q("ValueFormat")) {
+      if(option.R()) return "" + GetValueFormat();
+      SetValueFormat(option.D());
     }
-    else if(option.Is("GetPropertyCount")) {
-      return CountProperty(option.GetArgument());
+    else if(option.Q("GetPropertyCount")) {
+      return CountProperty(option.h());
     }
-    else if(option.Is("MaxItems")) {
-      if(option.IsQuery()) return "" + maxItems;
-      maxItems = option.GetInt();
+    else if(option.Q("MaxItems")) {
+      if(option.R()) return "" + maxItems;
+      maxItems = option.D();
     }
-    else if(option.Is("XMLProlog")) {
-      if(option.IsQuery()) return xmlProlog;
-      xmlProlog = option.GetValue();
+    else if(option.Q("XMLProlog")) {
+      if(option.R()) return xmlProlog;
+      xmlProlog = option.I();
       dirty = true;
     }
-    else if(option.Is("ItemAdditionalData") && !option.IsQuery()) {
-      int index = option.GetIndex();
+    else if(option.Q("ItemAdditionalData") && !option.R()) {
+      int index = option.C();
       if(index >= 0 && index < items.Size()) {
-        ((RssItem)items.GetItem(index)).SetTrailer(option.GetValue());
+        ((RssItem)items.GetItem(index)).SetTrailer(option.I());
       }
     }
-    else if(option.Is("CheckContentType")) {
-      if(option.IsQuery()) return "" + checkContentType;
-      checkContentType = option.GetBool();
+    else if(option.Q("CheckContentType")) {
+      if(option.R()) return "" + checkContentType;
+      checkContentType = option.p();
     }
-    else return base.ApplyConfig(option);
+    else return base.GetConfigValue(option);
 
     return "";
   }
@@ -224,8 +223,8 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       index = 0;
     }
     else if(index > 0) {
-      parts[0] = BufferUtil.Substring(path, 0, index);
-      path = BufferUtil.SubstringFrom(path, index + 1);
+      parts[0] = BufferUtil.D(path, 0, index);
+      path = BufferUtil.z(path, index + 1);
     }
     index = path.IndexOf("@");
     if(index < 0) {
@@ -233,8 +232,8 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       parts[2] = "";
     }
     else {
-      parts[1] = BufferUtil.Substring(path, 0, index);
-      parts[2] = BufferUtil.SubstringFrom(path, index + 1);
+      parts[1] = BufferUtil.D(path, 0, index);
+      parts[2] = BufferUtil.z(path, index + 1);
     }
 
     return parts;
@@ -282,13 +281,13 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     data = BufferUtil.Copy(GetTransferredData());
   }
   public void ReplaceDocument(string url) {
-    SetPostData(CharsetInfo.Encode(GetDocument()));
+    SetPostData(CharsetInfo.e(GetDocument()));
     base.Put(url);
     data = BufferUtil.Copy(GetTransferredData());
   }
   public void LoadAtom(string url) {
     LoadFromString(url);
-    if(checkContentType && BufferUtil.EqualsIgnoreCase(GetContentType(), "application/atom+xml")) {
+    if(checkContentType && BufferUtil.FQ(GetContentType(), "application/atom+xml")) {
       throw new EngineException(230,"Cannot parse Atom data.");
     }
     this.ParseDocument();
@@ -317,7 +316,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     this.rootAttributes.Clear();
     // initialize them again
     document.Reset();
-    document.SetOption(true);
+    document.uM(true);
     xmlProlog = "";
     dirty = false;
     this.SetValueFormat(0);
@@ -341,8 +340,8 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       byte[] chunk = new byte[1024 * 16];
 
       int count;
-      while((count = stream.ReadBytes(chunk,0,chunk.Length)) > 0) {
-        buffer.Append(chunk,0,count);
+      while((count = stream.Read(chunk,0,chunk.Length)) > 0) {
+        buffer.R(chunk,0,count);
       }
     }
     catch(System.IO.IOException) {
@@ -353,7 +352,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       // IMPORTANT: close the file now...
       if(stream != null) {
         try {
-          stream.CloseStream();
+          stream.Close();
         }
         catch(IOException) {
           // oh well we tried to close the file...
@@ -361,7 +360,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       }
     }
 
-    this.data = buffer.ToArray();
+    this.data = buffer.y();
     this.ParseDocument();
   }
 
@@ -371,7 +370,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     try {
       stream = new DelegatingStream(new FileWriteStream(fileName));
 
-      stream.WriteBytes(CharsetInfo.Encode(GetDocument()));
+      stream.Write(CharsetInfo.e(GetDocument()));
     }
     catch(IOException) {
       // now throw exception
@@ -381,7 +380,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       // IMPORTANT: close the file now...
       if(stream != null) {
         try {
-          stream.CloseStream();
+          stream.Close();
         }
         catch(IOException) {
           // oh well we tried to close the file...
@@ -390,7 +389,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     }
   }
   private FeedNode GetNode(string name) {
-    if(BufferUtil.EqualsIgnoreCase(name,"channel")) {
+    if(BufferUtil.FQ(name,"channel")) {
       return channel;
     }
     else if(name.ToLower().StartsWith("item")) {
@@ -400,7 +399,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
         else index = name.IndexOf("]",4);
       }
       if(index > -1) {
-        index = Int32.Parse(BufferUtil.Substring(name, 5, index)) - 1;
+        index = Int32.Parse(BufferUtil.D(name, 5, index)) - 1;
       }
       else {
         throw new EngineException(232,"Invalid array index.");
@@ -417,27 +416,27 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     }
     TextBuilder builder = new TextBuilder();
     if(xmlProlog != null && xmlProlog.Length > 0) {
-      builder.Append(xmlProlog);
+      builder.Kr(xmlProlog);
       if(!xmlProlog.EndsWith("\r\n")) {
-        builder.Append("\r\n");
+        builder.Kr("\r\n");
       }
     }
     else {
-      builder.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
+      builder.Kr("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
     }
-    builder.Append("<rss " + version);
+    builder.Kr("<rss " + version);
     for(int i = 0;i < rootAttributes.Size();i++) {
       NamespaceBinding binding = GetRootAttribute(i);
-      builder.Append(" ");
+      builder.Kr(" ");
       if(binding.GetPrefix().Length > 0) {
-        builder.Append(":");
-        builder.Append(binding.GetPrefix());
+        builder.Kr(":");
+        builder.Kr(binding.GetPrefix());
       }
-      builder.Append("=\"");
-      builder.Append(binding.GetUri());
-      builder.Append("\"");
+      builder.Kr("=\"");
+      builder.Kr(binding.GetUri());
+      builder.Kr("\"");
     }
-    builder.Append(">\r\n");
+    builder.Kr(">\r\n");
     channel.WriteOpenTag(builder);
     channel.WriteContent(builder);
     channel.WriteImage(builder);
@@ -447,26 +446,26 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
         ((FeedNode)items.GetItem(i)).SetIndent(GetValueFormat());
         ((FeedNode)items.GetItem(i)).WriteTo(builder);
       }
-      else builder.Append(this.GetItemAt(i).GetXml());
+      else builder.Kr(this.GetItemAt(i).GetXml());
     }
     channel.WriteCloseTag(builder);
-    builder.Append("</rss>");
+    builder.Kr("</rss>");
 
-    data = BufferUtil.ToBytes(builder.GetText());
+    data = BufferUtil.eA(builder.h());
     dirty = false;
   }
   private void ParseDocument() {
-    string text = CharsetInfo.Decode(this.data);
+    string text = CharsetInfo.w(this.data);
 
     int declStart = text.IndexOf("<?xml");
     int encodingStart = text.IndexOf("encoding=\"");
     encodingStart = encodingStart > 0 ? encodingStart + 10 : encodingStart;
     if(declStart >= 0 && encodingStart > 0 && encodingStart < text.IndexOf(">",declStart)) {
-      string encoding = BufferUtil.Substring(text, encodingStart, text.IndexOf("\"",encodingStart));
+      string encoding = BufferUtil.D(text, encodingStart, text.IndexOf("\"",encodingStart));
       CharsetInfo.SetCharset(encoding);
 
       // chop off the data portion with un-supported encoding (if necc)
-      text = CharsetInfo.Decode(this.data);
+      text = CharsetInfo.w(this.data);
     }
 
     // save a copy of the current data and restore it after the reset,
@@ -477,22 +476,22 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
 
     if(text != null && text.Length > 0) {
       if(text.StartsWith("ȹƇƑ")) {
-        text = BufferUtil.SubstringFrom(text, "ȹƇƑ".Length);
+        text = BufferUtil.z(text, "ȹƇƑ".Length);
       }
-      document.Parse(text);
+      document.R(text);
       this.rssVersion = 3;
 
-      document.SetXPath("/");
+      document.uA("/");
       // store the headers.
-      this.rootAttributes = document.GetNamespaces();
+      this.rootAttributes = document.OX();
 
-      string version = document.GetAttribute("version");
+      string version = document.N("version");
       for(int i = 0;i < SupportedVersions.Length;i++) {
         if(SupportedVersions[i].Equals(version)) {
           this.rssVersion = i;
         }
       }
-      this.ReadElements(null,document.Root);
+      this.ReadElements(null,document.avq);
     }
     dirty = false;
   }
@@ -500,17 +499,17 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     for(XmlElement child = element.FirstChild();child != null;child = child.NextSibling()) {
       string name = child.GetQualifiedName();
       FeedNode node = null;
-      if(BufferUtil.EqualsIgnoreCase(name,"channel")) {
+      if(BufferUtil.FQ(name,"channel")) {
         channel.LoadFrom(document,child,false);
         ReadElements(channel,child);
       }
-      else if(BufferUtil.EqualsIgnoreCase(name,"image")) {
+      else if(BufferUtil.FQ(name,"image")) {
         ReadElements(channel,child);
       }
-      else if(BufferUtil.EqualsIgnoreCase(name,"textInput")) {
+      else if(BufferUtil.FQ(name,"textInput")) {
         ReadElements(channel,child);
       }
-      else if(BufferUtil.EqualsIgnoreCase(name,"item")) {
+      else if(BufferUtil.FQ(name,"item")) {
         node = new RssItem(document,child,false);
         if(maxItems == -1 || items.Size() < maxItems) {
           items.Add(node);

@@ -10,7 +10,7 @@ namespace nsoftware.IPWorks {
 		public override Object EditValue(ITypeDescriptorContext context, IServiceProvider provider, Object value) {
 			// The About box is shown through the shared base editor, and its return value becomes
 			// the property's value.
-			return EditAbout(17, context, provider, value);
+			return p(17, context, provider, value);
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace nsoftware.IPWorks {
 		/// Shows the About dialog; 68 is the same code the Json license provider passes.
 		/// </summary>
 		public override Object EditValue(ITypeDescriptorContext context, System.IServiceProvider provider, Object value) {
-			return EditAboutValue(68, context, provider, value);
+			return p(68, context, provider, value);
 		}
 	}
 }

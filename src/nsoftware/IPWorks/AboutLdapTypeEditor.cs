@@ -10,7 +10,7 @@ namespace nsoftware.IPWorks{
         /// Uses the same product number, 33, as the Ldap licence provider.
         /// </summary>
         public override object EditValue( ITypeDescriptorContext context,  IServiceProvider provider,  Object value ) {
-            return EditValue(33, context, provider, value);
+            return p(33, context, provider, value);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace nsoftware.IPWorks{
     public class AboutMcastTypeEditor: TypeEditorBase {
         public override object EditValue( ITypeDescriptorContext context,  IServiceProvider provider,  Object value ) {
             // Uses the same product number, 26, as Mcast licensing.
-            return EditValue(26, context, provider, value);
+            return p(26, context, provider, value);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace nsoftware.IPWorks
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             // The number picks which component the About box is shown for.
-            return EditAbout(81, context, provider, value);
+            return p(81, context, provider, value);
         }
     }
 }

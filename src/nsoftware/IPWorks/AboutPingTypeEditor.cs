@@ -18,7 +18,7 @@ namespace nsoftware.IPWorks
         {
             // The number picks which component the About box is shown for; it matches the one used
             // in the Ping license checks.
-            return EditAbout(44, context, provider, value);
+            return p(44, context, provider, value);
         }
     }
 }

@@ -6,10 +6,10 @@ namespace nsoftware.IPWorks {
 	[System.Runtime.InteropServices.ComVisible(false)]
 	public class AboutSmppTypeEditor : global::Xmpp.TypeEditorBase {
 		/// <summary>
-		/// Opens the about box for product 71 and returns whatever ShowAbout returns.
+		/// Opens the about box for product 71 and returns whatever p returns.
 		/// </summary>
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
-			return ShowAbout(71, context, provider, value);
+			return p(71, context, provider, value);
 		}
 	}
 }

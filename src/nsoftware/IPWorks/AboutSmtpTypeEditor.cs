@@ -11,7 +11,7 @@ namespace nsoftware.IPWorks {
 	public class AboutSmtpTypeEditor : TypeEditorBase {
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
 			// The number selects which component's About dialog is shown.
-			return ShowAbout(23, context, provider, value);
+			return p(23, context, provider, value);
 		}
 	}
 }

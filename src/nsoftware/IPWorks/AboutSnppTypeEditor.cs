@@ -11,7 +11,7 @@ namespace nsoftware.IPWorks {
 	public class AboutSnppTypeEditor : TypeEditorBase {
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
 			// The number selects which component's About dialog is shown.
-			return ShowAbout(32, context, provider, value);
+			return p(32, context, provider, value);
 		}
 	}
 }

@@ -210,8 +210,8 @@ namespace nsoftware.IPWorks {
     public object SyncRoot
     {
       // The lock object is kept in the resolver, not in the syncObj field.
-      get { return ((global::Xmpp.IEngineAccess)this.obj).k(); }
-      set { ((global::Xmpp.IEngineAccess)this.obj).D(value); }
+      get { return ((global::Xmpp.IEngineAccess)this.obj).GetSyncRoot(); }
+      set { ((global::Xmpp.IEngineAccess)this.obj).SetSyncRoot(value); }
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -219,7 +219,7 @@ namespace nsoftware.IPWorks {
       // When no handler is attached, no event data is built and the error is dropped here.
       if(OnError != null) {
         DnsErrorEventArgs e = new DnsErrorEventArgs();
-        e.Charset = ((global::Xmpp.IEngineAccess)this.obj).x();
+        e.Charset = ((global::Xmpp.IEngineAccess)this.obj).GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -237,7 +237,7 @@ namespace nsoftware.IPWorks {
     public void FireResponse(int requestId, string domain, int statusCode, string description, bool authoritative) {
       if(OnResponse != null) {
         DnsResponseEventArgs e = new DnsResponseEventArgs();
-        e.Charset = ((global::Xmpp.IEngineAccess)this.obj).x();
+        e.Charset = ((global::Xmpp.IEngineAccess)this.obj).GetCharset();
         e._RequestId = requestId;
         e._Domain = domain;
         e._StatusCode = statusCode;
@@ -379,7 +379,7 @@ namespace nsoftware.IPWorks {
     public string LocalHost {
       get {
         try {
-          return obj.ep();
+          return obj.GetLocalHost();
         }
         catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
@@ -387,7 +387,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-          this.obj.ea(value);
+          this.obj.SetLocalHost(value);
         }
         catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
@@ -587,10 +587,10 @@ namespace nsoftware.IPWorks {
       }
       // "NodeID" is answered locally and never reaches the resolver.
       if (configurationString == "NodeID") {
-        return global::Xmpp.NodeIdProvider.u();
+        return global::Xmpp.NodeIdProvider.GetNodeId();
       }
       try {
-        return ((global::Xmpp.IEngineAccess)obj).M(configurationString);
+        return ((global::Xmpp.IEngineAccess)obj).Config(configurationString);
       }
       catch (global::Xmpp.EngineException e) {
         throw new IPWorksDnsException(e);
@@ -603,7 +603,7 @@ namespace nsoftware.IPWorks {
         this.rtk_pass = true;
       }
       try {
-        this.obj.ea();
+        this.obj.DoEvents();
       }
       catch (global::Xmpp.EngineException e) {
         throw new IPWorksDnsException(e);

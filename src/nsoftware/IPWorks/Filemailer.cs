@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using System.Web;
 using System.Web.UI;
-using nsoftware.IPWorks.Design;
 using nsoftware.IPWorks;
 using Xmpp;
 namespace nsoftware.IPWorks {
@@ -261,8 +260,8 @@ namespace nsoftware.IPWorks {
 		public object SyncRoot { 
 			// The lock object lives in the engine, so both the getter and the setter go to the
 			// engine rather than to the syncObj field kept here.
-			get { return ((global::Xmpp.IEngineAccess)(obj)).k(); } 
-			set { ((global::Xmpp.ISyncRootSetter)(obj)).e(value); }
+			get { return ((global::Xmpp.IEngineAccess)(obj)).GetSyncRoot(); } 
+			set { ((global::Xmpp.ISyncRootSetter)obj).SetSyncRoot(value); }
 		}
     
 		/// <summary>
@@ -278,7 +277,7 @@ namespace nsoftware.IPWorks {
 				FilemailerConnectionStatusEventArgs e = new FilemailerConnectionStatusEventArgs();
 				// Each event's args carry the engine's current charset, so handlers decode text
 				// the same way the engine does.
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -304,7 +303,7 @@ namespace nsoftware.IPWorks {
 		public void FireEndTransfer(int direction) {
 			if (OnEndTransfer != null) {
 				FilemailerEndTransferEventArgs e = new FilemailerEndTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
 				e._Direction = direction;
 				try {
 					OnEndTransfer(this, e);
@@ -328,7 +327,7 @@ namespace nsoftware.IPWorks {
 		public void FireError(int errorCode, string description) {
 			if (OnError != null) {
 				FilemailerErrorEventArgs e = new FilemailerErrorEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -349,7 +348,7 @@ namespace nsoftware.IPWorks {
 		public void FirePITrail(int direction, string message) {
 			if (OnPITrail != null) {
 				FilemailerPITrailEventArgs e = new FilemailerPITrailEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
 				e._Direction = direction;
 				e._Message = message;
 				try {
@@ -374,7 +373,7 @@ namespace nsoftware.IPWorks {
 		public void FireStartTransfer(int direction) {
 			if (OnStartTransfer != null) {
 				FilemailerStartTransferEventArgs e = new FilemailerStartTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
 				e._Direction = direction;
 				try {
 					OnStartTransfer(this, e);
@@ -398,7 +397,7 @@ namespace nsoftware.IPWorks {
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone) {
 			if (OnTransfer != null) {
 				FilemailerTransferEventArgs e = new FilemailerTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -449,7 +448,7 @@ namespace nsoftware.IPWorks {
 		public Firewall Firewall { 
 			get {
 				try {
-					global::Xmpp.FirewallSettings nw = obj.NN();
+					global::Xmpp.FirewallSettings nw = obj.GetFirewall();
 					// A null from the engine is returned as null and not as an empty Firewall.
 					return nw != null ? new Firewall(nw) : null;
 				}
@@ -461,7 +460,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// Assigning null passes null to the engine, which clears the firewall
 					// settings.
-					obj.ea(value != null ? value.Unwrap() : null);
+					obj.SetFirewall(value != null ? value.Unwrap() : null);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1229,12 +1228,12 @@ namespace nsoftware.IPWorks {
 			}
 			// "NodeID" is answered here, without going to the engine.
 			if (configurationString == "NodeID") {
-				return global::Xmpp.NodeIdProvider.u();
+				return global::Xmpp.NodeIdProvider.GetNodeId();
 			}
 			try {
 				// Any other setting string goes to the engine, which both reads and writes
 				// configuration values through it.
-				return ((global::Xmpp.IEngineAccess)(obj)).M(configurationString);
+				return ((global::Xmpp.IEngineAccess)(obj)).Config(configurationString);
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
@@ -1287,7 +1286,7 @@ namespace nsoftware.IPWorks {
 			try {
 				// Calls the engine's overload of ea that takes no argument; the Firewall setter
 				// uses the overload that takes the settings.
-				obj.ea();
+				obj.DoEvents();
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);

@@ -50,7 +50,7 @@ namespace nsoftware.IPWorks
 				string _lk = null;
 				try
 				{
-					 _lk = LicenseHelper.GetLicenseKey( 17, type, ref _ratnum );
+					 _lk = LicenseHelper.b( 17, type, ref _ratnum );
 				}
 				catch (Exception) { }
 				// The key is stored only when one was found.

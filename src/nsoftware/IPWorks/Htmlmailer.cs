@@ -73,14 +73,14 @@ namespace nsoftware.IPWorks
 
       // When the engine reports the unrestricted build, every license check is skipped and no
       // License object is kept, so MyDispose has nothing to release.
-      if (IEngineAccess.IsUltimate()) { rtk_pass = true; return; }
+      if (IEngineAccess.R()) { rtk_pass = true; return; }
 
       // An explicit key is checked at once. If it is rejected, the exception leaves the
       // constructor and rtk_pass is never set.
       if (rtk != null)
       {
         this.rtk = rtk;
-        LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk);
+        LicenseHelper.L(42, typeof(Htmlmailer), rtk);
         rtk_pass = true;
       }
       else if (GetHttpContext() != null && LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime)
@@ -143,7 +143,7 @@ namespace nsoftware.IPWorks
         {
           // Any failure while deriving the key is ignored, and the getter then returns "" rather
           // than null.
-          int errCode = 0; rtk = LicenseHelper.GetRuntimeKey(42, typeof(Htmlmailer), ref errCode);
+          int errCode = 0; rtk = LicenseHelper.b(42, typeof(Htmlmailer), ref errCode);
         }
         catch (Exception)
         {
@@ -194,11 +194,11 @@ namespace nsoftware.IPWorks
           if (OnError != null)
           {
             HtmlmailerErrorEventArgs errInfo = new HtmlmailerErrorEventArgs();
-            errInfo._ErrorCode = oExt.GetErrorCode(); errInfo._Description = oExt.GetDescription();
+            errInfo._ErrorCode = oExt.e(); errInfo._Description = oExt.f();
             OnError(this, errInfo);
           }
           // ReportError runs whether or not OnError has a handler.
-          obj.ReportError(oExt);
+          obj.d(oExt);
         }
       }
     }
@@ -233,10 +233,10 @@ namespace nsoftware.IPWorks
           if (OnError != null)
           {
             HtmlmailerErrorEventArgs errInfo = new HtmlmailerErrorEventArgs();
-            errInfo._ErrorCode = oExt.GetErrorCode(); errInfo._Description = oExt.GetDescription();
+            errInfo._ErrorCode = oExt.e(); errInfo._Description = oExt.f();
             OnError(this, errInfo);
           }
-          obj.ReportError(oExt);
+          obj.d(oExt);
         }
       }
     }
@@ -268,7 +268,7 @@ namespace nsoftware.IPWorks
           // OnError is not raised again for its own handler's exception, which would recurse. The
           // failure goes only to the engine.
           EngineException oExt = new EngineException(ex, -1, "External application error: " + ex.Message);
-          obj.ReportError(oExt);
+          obj.d(oExt);
         }
       }
     }
@@ -303,10 +303,10 @@ namespace nsoftware.IPWorks
           if (OnError != null)
           {
             HtmlmailerErrorEventArgs errInfo = new HtmlmailerErrorEventArgs();
-            errInfo._ErrorCode = oExt.GetErrorCode(); errInfo._Description = oExt.GetDescription();
+            errInfo._ErrorCode = oExt.e(); errInfo._Description = oExt.f();
             OnError(this, errInfo);
           }
-          obj.ReportError(oExt);
+          obj.d(oExt);
         }
       }
     }
@@ -340,10 +340,10 @@ namespace nsoftware.IPWorks
           if (OnError != null)
           {
             HtmlmailerErrorEventArgs errInfo = new HtmlmailerErrorEventArgs();
-            errInfo._ErrorCode = oExt.GetErrorCode(); errInfo._Description = oExt.GetDescription();
+            errInfo._ErrorCode = oExt.e(); errInfo._Description = oExt.f();
             OnError(this, errInfo);
           }
-          obj.ReportError(oExt);
+          obj.d(oExt);
         }
       }
     }
@@ -378,10 +378,10 @@ namespace nsoftware.IPWorks
           if (OnError != null)
           {
             HtmlmailerErrorEventArgs errInfo = new HtmlmailerErrorEventArgs();
-            errInfo._ErrorCode = oExt.GetErrorCode(); errInfo._Description = oExt.GetDescription();
+            errInfo._ErrorCode = oExt.e(); errInfo._Description = oExt.f();
             OnError(this, errInfo);
           }
-          obj.ReportError(oExt);
+          obj.d(oExt);
         }
       }
     }
@@ -1301,7 +1301,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return ((ITimeoutProvider)obj).GetTimeout();
+          return ((ITimeoutProvider)obj).q();
         }
         catch (EngineException ex)
         {
@@ -1361,9 +1361,9 @@ namespace nsoftware.IPWorks
     public void AddAttachment(string fileName)
     {
       // Deferred license check, repeated at the start of every method. It runs at most once per
-      // instance: after a successful ValidateRuntimeKey, rtk_pass short-circuits later calls, and
+      // instance: after a successful LicenseHelper.L, rtk_pass short-circuits later calls, and
       // a failure throws before the engine is touched.
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {
@@ -1380,7 +1380,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public string Config(string configurationString)
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       // "NodeID" is answered locally and never reaches the engine's Config.
       if (configurationString == "NodeID") return NodeIdProvider.GetNodeId();
@@ -1399,7 +1399,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void Connect()
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {
@@ -1416,7 +1416,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void Disconnect()
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {
@@ -1433,7 +1433,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void DoEvents()
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {
@@ -1450,7 +1450,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void Interrupt()
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {
@@ -1467,7 +1467,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void ProcessQueue(string queueDir)
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {
@@ -1484,7 +1484,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public string Queue(string queueDir)
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {
@@ -1502,7 +1502,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void ResetHeaders()
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {
@@ -1519,7 +1519,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void Send()
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {
@@ -1536,7 +1536,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void SetMessageHTMLStream(System.IO.Stream messageStream)
     {
-      if (!rtk_pass) { LicenseHelper.ValidateRuntimeKey(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
+      if (!rtk_pass) { LicenseHelper.L(42, typeof(Htmlmailer), rtk); rtk_pass = true; }
 
       try
       {

@@ -60,7 +60,7 @@ public override License GetLicense(LicenseContext context, Type type, object ins
                 try {
                     // Any failure is swallowed so that license lookup never throws to the caller.
                     // licString then stays null and nothing is saved.
-                    licString = LicenseHelper.GetDevelopmentLicense( (int)31, type, ref keyRespBuf);                    
+                    licString = LicenseHelper.b( (int)31, type, ref keyRespBuf);                    
                 } catch (System.Exception) {
                 }
     
@@ -88,8 +88,8 @@ public class AboutImapTypeEditor : TypeEditorBase {
 	/// Shows the About Box.
 	/// </summary>
 	public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value) {
-		// The same product number is passed here as in GetDevelopmentLicense above.
-		return this.ShowAboutBox((int)31, context, provider, value);
+		// The same product number is passed here as in LicenseHelper.b above.
+		return this.p((int)31, context, provider, value);
 	}
 
 }

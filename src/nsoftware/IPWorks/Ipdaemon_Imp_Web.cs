@@ -292,7 +292,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
     catch (EngineException e) { }
 
     // When the check is skipped, later calls also skip it, because rtk_pass is already true.
-    if (IEngineAccess.IsLicenseCheckSkipped()) {
+    if (IEngineAccess.R()) {
         rtk_pass = true;
         return;
     }
@@ -301,7 +301,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
     // check.
     if (rtk != null) {
         this.rtk = rtk;
-        LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+        LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
         return;
     }
@@ -360,7 +360,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
     get { if (rtk != null && rtk.Length > 0) return rtk;
       try {  
          int keyResp = 0;
-         rtk = LicenseHelper.GetDevelopmentLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), ref keyResp);
+         rtk = LicenseHelper.b( 12, typeof(nsoftware.IPWorks.Ipdaemon), ref keyResp);
       }
       catch (Exception ) {}     
       return (rtk == null) ? "" : rtk; }
@@ -444,15 +444,15 @@ public class Ipdaemon : Control, IMultiSocketEvents
         if (m_OnError != null) {
           IpdaemonErrorEventArgs ee = new IpdaemonErrorEventArgs();
           
-          ee._ErrorCode = xw.GetCode();
+          ee._ErrorCode = xw.e();
           
-          ee._Description = xw.GetDescription();
+          ee._Description = xw.f();
           
           // The error args carry no ConnectionId, even when the failing event had one.
           m_OnError(this, ee);
         }
         // The engine is told about the error even when no OnError handler is attached.
-        obj.ReportError(xw);
+        obj.d(xw);
       }
     }
   }
@@ -499,13 +499,13 @@ public class Ipdaemon : Control, IMultiSocketEvents
         if (m_OnError != null) {
           IpdaemonErrorEventArgs ee = new IpdaemonErrorEventArgs();
           
-          ee._ErrorCode = xw.GetCode();
+          ee._ErrorCode = xw.e();
           
-          ee._Description = xw.GetDescription();
+          ee._Description = xw.f();
           
           m_OnError(this, ee);
         }
-        obj.ReportError(xw);
+        obj.d(xw);
       }
       // This is written back even when the handler threw, so any change made before the exception
       // still applies.
@@ -550,13 +550,13 @@ public class Ipdaemon : Control, IMultiSocketEvents
         if (m_OnError != null) {
           IpdaemonErrorEventArgs ee = new IpdaemonErrorEventArgs();
           
-          ee._ErrorCode = xw.GetCode();
+          ee._ErrorCode = xw.e();
           
-          ee._Description = xw.GetDescription();
+          ee._Description = xw.f();
           
           m_OnError(this, ee);
         }
-        obj.ReportError(xw);
+        obj.d(xw);
       }
     }
   }
@@ -598,13 +598,13 @@ public class Ipdaemon : Control, IMultiSocketEvents
         if (m_OnError != null) {
           IpdaemonErrorEventArgs ee = new IpdaemonErrorEventArgs();
           
-          ee._ErrorCode = xw.GetCode();
+          ee._ErrorCode = xw.e();
           
-          ee._Description = xw.GetDescription();
+          ee._Description = xw.f();
           
           m_OnError(this, ee);
         }
-        obj.ReportError(xw);
+        obj.d(xw);
       }
     }
   }
@@ -645,7 +645,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
         m_OnError(this, e);
       } catch (System.Exception ex) {
         EngineException xw = new EngineException(ex, -1, "External application error: " + ex.Message);
-        obj.ReportError(xw);
+        obj.d(xw);
       }
     }
   }
@@ -686,13 +686,13 @@ public class Ipdaemon : Control, IMultiSocketEvents
         if (m_OnError != null) {
           IpdaemonErrorEventArgs ee = new IpdaemonErrorEventArgs();
           
-          ee._ErrorCode = xw.GetCode();
+          ee._ErrorCode = xw.e();
           
-          ee._Description = xw.GetDescription();
+          ee._Description = xw.f();
           
           m_OnError(this, ee);
         }
-        obj.ReportError(xw);
+        obj.d(xw);
       }
     }
   }
@@ -799,7 +799,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
   /// </summary>
   public void SetDefaultEOL(byte[] value, int offset, int length )
   {
-    try { obj.SetReceiveBuffer(BufferUtil.CopyRange(value, offset, length)); }
+    try { obj.SetReceiveBuffer(BufferUtil.V(value, offset, length)); }
     catch(EngineException e) { throw new IPWorksIpdaemonException(e); }
   }
 
@@ -922,7 +922,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
       // The license is checked lazily on first use when the constructor did not already pass it. A
       // failed check throws before any state changes.
       if (!rtk_pass) {
-    LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+    LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
        }
       // The engine starts or stops accepting connections on LocalPort with the settings that are
@@ -973,7 +973,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
   public string Config(string configurationString)
   {
      if (!rtk_pass) {
-    LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+    LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
        }
     // This key is answered locally and never reaches the engine.
@@ -993,7 +993,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
 [Description("Terminates a connection.")]
 public void Disconnect(string connectionId) {
     if (!rtk_pass) {
-    LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+    LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
        }
     try { obj.DisconnectClient(connectionId); }
@@ -1006,7 +1006,7 @@ public void Disconnect(string connectionId) {
 [Description("Processes events from the internal message queue.")]
 public void DoEvents() {
     if (!rtk_pass) {
-    LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+    LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
        }
     try { obj.DoEvents(); }
@@ -1019,7 +1019,7 @@ public void DoEvents() {
 [Description("Interrupts the current action.")]
 public void Interrupt(string connectionId) {
     if (!rtk_pass) {
-    LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+    LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
        }
     // Interrupt acts on a single connection, chosen by its key.
@@ -1033,7 +1033,7 @@ public void Interrupt(string connectionId) {
 [Description("Sends a block of data.")]
 public void Send(string connectionId, byte[] text) {
     if (!rtk_pass) {
-    LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+    LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
        }
     try { obj.SendBytes(connectionId, text); }
@@ -1046,7 +1046,7 @@ public void Send(string connectionId, byte[] text) {
 [Description("Sends a file.")]
 public void SendFile(string connectionId, string fileName) {
     if (!rtk_pass) {
-    LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+    LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
        }
     // The file name is passed to the engine's SendText. How the file is read and sent is decided
@@ -1061,7 +1061,7 @@ public void SendFile(string connectionId, string fileName) {
 [Description("Sends one line of text.")]
 public void SendLine(string connectionId, string text) {
     if (!rtk_pass) {
-    LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+    LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
        }
     try { obj.SendLine(connectionId, text); }
@@ -1074,7 +1074,7 @@ public void SendLine(string connectionId, string text) {
 [Description("Shuts down the daemon.")]
 public void Shutdown() {
     if (!rtk_pass) {
-    LicenseHelper.ValidateRuntimeLicense( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
+    LicenseHelper.L( 12, typeof(nsoftware.IPWorks.Ipdaemon), rtk);
         rtk_pass = true;
        }
     try { obj.Stop(); }

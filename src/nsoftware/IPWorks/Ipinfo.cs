@@ -119,9 +119,9 @@ namespace nsoftware.IPWorks {
 			if (IEngineAccess.IsMono()) { rtk_pass = true; }
 			else if (rtk!=null) {
 				this.rtk = rtk;
-				// An explicit key is checked at once. rtk_pass is set only if Verify returns, so a
+				// An explicit key is checked at once. rtk_pass is set only if LicenseHelper.L returns, so a
 				// key that fails never marks the instance as licensed.
-				LicenseHelper.Verify(15, typeof(Ipinfo), rtk);
+				LicenseHelper.L(15, typeof(Ipinfo), rtk);
 				rtk_pass = true;
 			} else if (GetHttpContext() != null && LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime) {
 				// LicenseManager.CurrentContext is process-wide. Locking on its type keeps
@@ -135,7 +135,7 @@ namespace nsoftware.IPWorks {
 						LicenseManager.CurrentContext = new RuntimeLicenseContext();
 						LicenseManager.LockContext(licenseManagerLock);
 						// The result is not kept and failures are swallowed. rtk_pass stays false,
-						// so the first method call runs LicenseHelper.Verify instead.
+						// so the first method call runs LicenseHelper.L instead.
 						LicenseManager.Validate(typeof(Ipinfo), this);
 					} catch(Exception) {
 					} finally {
@@ -185,9 +185,9 @@ namespace nsoftware.IPWorks {
 					return rtk;
 				try {
 					int _v = 0;
-					// _v is only an out slot for Derive and is not read afterwards. If Derive
+					// _v is only an out slot for LicenseHelper.b and is not read afterwards. If LicenseHelper.b
 					// throws, rtk keeps its previous value.
-					rtk = LicenseHelper.Derive(15, typeof(Ipinfo), ref _v);
+					rtk = LicenseHelper.b(15, typeof(Ipinfo), ref _v);
 				}
 				catch (Exception) {
 				}
@@ -286,7 +286,7 @@ namespace nsoftware.IPWorks {
 				}
 				catch (Exception e) {
 					EngineException ipwkse = new EngineException(e, -1, "External application error: " + e.Message);
-					obj.ReportException(ipwkse);
+					obj.d(ipwkse);
 				}
 			}
 		}
@@ -310,11 +310,11 @@ namespace nsoftware.IPWorks {
 				  EngineException ipwkse = new EngineException(e, -1, "External application error: " + e.Message);
 					if (OnError != null) {
 						IpinfoErrorEventArgs errArgs = new IpinfoErrorEventArgs();
-						errArgs._ErrorCode = ipwkse.GetErrorCode();
-						errArgs._Description = ipwkse.GetDescription();
+						errArgs._ErrorCode = ipwkse.e();
+						errArgs._Description = ipwkse.f();
 						OnError(this, errArgs);
 					}
-					obj.ReportException(ipwkse);
+					obj.d(ipwkse);
 				}
 			}
 		}
@@ -1151,9 +1151,9 @@ namespace nsoftware.IPWorks {
 		#region Methods
 		public string Config(string configurationString) {
 			// Deferred license check. It covers instances whose constructor skipped or failed
-			// validation and runs again on each call until Verify succeeds.
+			// validation and runs again on each call until LicenseHelper.L succeeds.
 			if (!rtk_pass) {
-				LicenseHelper.Verify(15, typeof(Ipinfo), rtk);
+				LicenseHelper.L(15, typeof(Ipinfo), rtk);
 				rtk_pass = true;
 			}
 			// Exact, case-sensitive match. "NodeID" is answered locally and never reaches the
@@ -1177,7 +1177,7 @@ namespace nsoftware.IPWorks {
 				throw new IPWorksIpinfoException("The DHCPRelease method is not available in Mono.");
 			}
 			if (!rtk_pass) {
-				LicenseHelper.Verify(15, typeof(Ipinfo), rtk);
+				LicenseHelper.L(15, typeof(Ipinfo), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1192,7 +1192,7 @@ namespace nsoftware.IPWorks {
 		/// <summary>Requests a new IP address from a DHCP server.</summary>
 		public void DHCPRenew() {
 			if (!rtk_pass) {
-				LicenseHelper.Verify(15, typeof(Ipinfo), rtk);
+				LicenseHelper.L(15, typeof(Ipinfo), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1207,7 +1207,7 @@ namespace nsoftware.IPWorks {
 		/// <remarks>This method processes events from the internal message queue.  During that time, other events (those originating outside this class) will be processed as well.  Use this method when performing a lengthy operation but still need to process user events.</remarks>
 		public void DoEvents() {
 			if (!rtk_pass) {
-				LicenseHelper.Verify(15, typeof(Ipinfo), rtk);
+				LicenseHelper.L(15, typeof(Ipinfo), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1224,7 +1224,7 @@ namespace nsoftware.IPWorks {
 		/// <param name="IPAddress">IP address for requests MAC address.</param>
 		public string GetMAC(string IPAddress) {
 			if (!rtk_pass) {
-				LicenseHelper.Verify(15, typeof(Ipinfo), rtk);
+				LicenseHelper.L(15, typeof(Ipinfo), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1238,7 +1238,7 @@ namespace nsoftware.IPWorks {
 		/// <summary>Resets the component to its original state, makes it look like the component has just been initialized.</summary>
 		public void Reset() {
 			if (!rtk_pass) {
-				LicenseHelper.Verify(15, typeof(Ipinfo), rtk);
+				LicenseHelper.L(15, typeof(Ipinfo), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1255,7 +1255,7 @@ namespace nsoftware.IPWorks {
 		/// <param name="hostAddress">Dotted string representing an IPv4 or IPv6 address to resolve.</param>
 		public string ResolveAddress(string hostAddress) {
 			if (!rtk_pass) {
-				LicenseHelper.Verify(15, typeof(Ipinfo), rtk);
+				LicenseHelper.L(15, typeof(Ipinfo), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1272,7 +1272,7 @@ namespace nsoftware.IPWorks {
 		/// <param name="hostName">The name of the host.</param>
 		public string ResolveName(string hostName) {
 			if (!rtk_pass) {
-				LicenseHelper.Verify(15, typeof(Ipinfo), rtk);
+				LicenseHelper.L(15, typeof(Ipinfo), rtk);
 				rtk_pass = true;
 			}
 			try {

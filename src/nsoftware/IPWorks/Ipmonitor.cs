@@ -197,7 +197,7 @@ private static object GetHttpContext() {
   // Define an object with which to lock (synchronize on) this component.
   [Browsable(false), Description("Gets or sets an object that can be used to synchronize access to this component.")]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-  public object SyncRoot { get { return obj.k(); } set { ((IEngineAccess)obj).D(value); } }
+  public object SyncRoot { get { return obj.GetSyncRoot(); } set { ((IEngineAccess)obj).SetSyncRoot(value); } }
 
 
   // Methods for raising events.
@@ -208,7 +208,7 @@ private static object GetHttpContext() {
      if(OnError != null) {
       IpmonitorErrorEventArgs ev = new IpmonitorErrorEventArgs();
       // Charset comes from the engine so Payload and similar text decode consistently.
-      ev.Charset = ((IEngineAccess)obj).x();
+      ev.Charset = ((IEngineAccess)obj).GetCharset();
       ev._ErrorCode = errorCode;
       ev._Description = description;
       try {
@@ -226,7 +226,7 @@ private static object GetHttpContext() {
    public void FireIPAddress(string ipAddress) {
      if(OnIPAddress != null) {
       IpmonitorIPAddressEventArgs ev = new IpmonitorIPAddressEventArgs();
-      ev.Charset = ((IEngineAccess)obj).x();
+      ev.Charset = ((IEngineAccess)obj).GetCharset();
       ev._IpAddress = ipAddress;
       try {
         OnIPAddress(this, ev);
@@ -250,7 +250,7 @@ private static object GetHttpContext() {
      // Every header value is copied into the args only when someone is listening.
      if(OnIPPacket != null) {
       IpmonitorIPPacketEventArgs ev = new IpmonitorIPPacketEventArgs();
-      ev.Charset = ((IEngineAccess)obj).x();
+      ev.Charset = ((IEngineAccess)obj).GetCharset();
       ev._SourceAddress = sourceAddress;
       ev._SourcePort = sourcePort;
       ev._DestinationAddress = destinationAddress;
@@ -294,7 +294,7 @@ private static object GetHttpContext() {
     get {
       try {
        // Engine errors are rethrown as IPWorksIpmonitorException in all the accessors below.
-       return obj.eJ();
+       return obj.GetAcceptData();
       } catch (EngineException e) {
         throw new IPWorksIpmonitorException(e);
       }
@@ -356,7 +356,7 @@ private static object GetHttpContext() {
     get {
       try {
        // Same bytes as IPPacketB, decoded with the engine charset on each read.
-       return TextDecoder.f(obj.GetReceiveBuffer(), ((IEngineAccess)obj).x());
+       return TextDecoder.Decode(obj.GetReceiveBuffer(), ((IEngineAccess)obj).GetCharset());
       } catch (EngineException e) {
         throw new IPWorksIpmonitorException(e);
       }
@@ -370,14 +370,14 @@ private static object GetHttpContext() {
   public string LocalHost {
     get {
       try {
-       return obj.ep();
+       return obj.GetLocalHost();
       } catch (EngineException e) {
         throw new IPWorksIpmonitorException(e);
       }
     }
     set {
       try {
-       obj.ea(value);
+       obj.SetLocalHost(value);
       } catch (EngineException e) {
         throw new IPWorksIpmonitorException(e);
       }
@@ -398,10 +398,10 @@ private static object GetHttpContext() {
 
     // "NodeID" is answered locally and never reaches the engine.
     if(configurationString == "NodeID")
-      return NodeIdProvider.u();
+      return NodeIdProvider.GetNodeId();
 
     try {
-     return ((IEngineAccess)obj).M(configurationString); 
+     return ((IEngineAccess)obj).Config(configurationString); 
     } catch (EngineException e) {
       throw new IPWorksIpmonitorException(e);
     }
@@ -417,7 +417,7 @@ private static object GetHttpContext() {
         rtk_pass = true;
       }
     try {
-     obj.ea(); 
+     obj.DoEvents(); 
     } catch (EngineException e) {
       throw new IPWorksIpmonitorException(e);
     }

@@ -110,7 +110,7 @@ public class IpmonitorIPPacketEventArgs : EventArgs {
   /// </summary>
   public string Payload {
     get {
-      return TextDecoder.f(PayloadB, Charset);
+      return TextDecoder.Decode(PayloadB, Charset);
     }
   }
 #endregion

@@ -62,7 +62,7 @@ namespace nsoftware.IPWorks
 	  String key = null;
 	  try {
 		// Any exception from the helper leaves key null, and nothing is saved into the context.
-		key = LicenseHelper.GetRuntimeLicenseKey(11, type, ref error);
+		key = LicenseHelper.b(11, type, ref error);
 	  } catch (Exception) {}
 	  if (key != null) {
 		context.SetSavedLicenseKey(type, key);
@@ -104,29 +104,29 @@ namespace nsoftware.IPWorks
 			try {
 				syncObj = new System.Object();
 				// syncObj is the default lock object handed to the engine; assigning SyncRoot
-				// later replaces it via AcquireSync.
+				// later replaces it via SetSyncRoot.
 				obj = new ISyncRootSetter(this, syncObj);
-				obj.set_OutEOL(new byte[0]);
-				obj.set_KeepAlive(false);
-				obj.set_Linger(true);
-				obj.set_LocalPort(0);
-				obj.set_RemoteHost("");
-				obj.set_RemotePort(0);
-				obj.set_Timeout(60);
+				obj.eY(new byte[0]);
+				obj.SetKeepAlive(false);
+				obj.SetLinger(true);
+				obj.SetLocalPort(0);
+				obj.ef("");
+				obj.eb(0);
+				obj.W(60);
 
 			} catch (EngineException e) { }
 
 			// Exactly one licensing path runs: the global switch, an explicit key, ASP.NET runtime
 			// validation inside a request, or plain LicenseManager validation otherwise. Only the
 			// first two set rtk_pass here.
-			if (IEngineAccess.IsLicenseCheckDisabled()) {
+			if (IEngineAccess.R()) {
 				rtk_pass = true;
 			}
 			else if (rtk != null) {
 				this.rtk = rtk;
 				// An explicit key is validated at once, so a bad key fails the constructor rather
 				// than the first network call.
-				LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+				LicenseHelper.L(11, typeof(Ipport), rtk);
 				rtk_pass = true;
 			}
 			else if (GetHttpContext() != null &&
@@ -213,7 +213,7 @@ namespace nsoftware.IPWorks
 				if (rtk != null && rtk.Length > 0) return rtk;
 				try {
 				int error = 0;
-			rtk = LicenseHelper.GetRuntimeLicenseKey(11, typeof(Ipport), ref error);
+			rtk = LicenseHelper.b(11, typeof(Ipport), ref error);
 				}
 				catch(Exception e) {}
 				return (rtk == null ? "" : rtk);
@@ -293,10 +293,10 @@ namespace nsoftware.IPWorks
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public object SyncRoot	{
 			get {
-				return ((IEngineAccess)obj).get_SyncRoot();
+				return ((IEngineAccess)obj).GetSyncRoot();
 			}
 			set {
-				obj.AcquireSync(value);
+				obj.SetSyncRoot(value);
 			}
 		}
 
@@ -356,7 +356,7 @@ namespace nsoftware.IPWorks
 		public void FireConnected(int statusCode, string description) {
 			if (_OnConnected != null) {
 				IpportConnectedEventArgs e = new IpportConnectedEventArgs();
-				e.Charset = ((IEngineAccess)obj).get_Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -366,12 +366,12 @@ namespace nsoftware.IPWorks
 
 					if (_OnError != null) {
 						IpportErrorEventArgs e3 = new IpportErrorEventArgs();
-						e3._ErrorCode = exception.Code;
+						e3._ErrorCode = exception.e();
 						e3._Description = exception.Message;
 						_OnError(this, e3);
 					}
 
-					obj.SignalError(exception);
+					obj.d(exception);
 				}
 			}
 		}
@@ -380,7 +380,7 @@ namespace nsoftware.IPWorks
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
 			if (_OnConnectionStatus != null) {
 				IpportConnectionStatusEventArgs e = new IpportConnectionStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).get_Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -391,12 +391,12 @@ namespace nsoftware.IPWorks
 
 					if (_OnError != null) {
 						IpportErrorEventArgs e3 = new IpportErrorEventArgs();
-						e3._ErrorCode = exception.Code;
+						e3._ErrorCode = exception.e();
 						e3._Description = exception.Message;
 						_OnError(this, e3);
 					}
 
-					obj.SignalError(exception);
+					obj.d(exception);
 				}
 			}
 		}
@@ -405,7 +405,7 @@ namespace nsoftware.IPWorks
 		public void FireDataIn(byte[] text, bool EOL) {
 			if (_OnDataIn != null) {
 				IpportDataInEventArgs e = new IpportDataInEventArgs();
-				e.Charset = ((IEngineAccess)obj).get_Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._TextB = text;
 				e._EOL = EOL;
 				try {
@@ -415,12 +415,12 @@ namespace nsoftware.IPWorks
 
 					if (_OnError != null) {
 						IpportErrorEventArgs e3 = new IpportErrorEventArgs();
-						e3._ErrorCode = exception.Code;
+						e3._ErrorCode = exception.e();
 						e3._Description = exception.Message;
 						_OnError(this, e3);
 					}
 
-					obj.SignalError(exception);
+					obj.d(exception);
 				}
 			}
 		}
@@ -429,7 +429,7 @@ namespace nsoftware.IPWorks
 		public void FireDisconnected(int statusCode, string description) {
 			if (_OnDisconnected != null) {
 				IpportDisconnectedEventArgs e = new IpportDisconnectedEventArgs();
-				e.Charset = ((IEngineAccess)obj).get_Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -439,12 +439,12 @@ namespace nsoftware.IPWorks
 
 					if (_OnError != null) {
 						IpportErrorEventArgs e3 = new IpportErrorEventArgs();
-						e3._ErrorCode = exception.Code;
+						e3._ErrorCode = exception.e();
 						e3._Description = exception.Message;
 						_OnError(this, e3);
 					}
 
-					obj.SignalError(exception);
+					obj.d(exception);
 				}
 			}
 		}
@@ -453,7 +453,7 @@ namespace nsoftware.IPWorks
 		public void FireError(int errorCode, string description) {
 			if (_OnError != null) {
 				IpportErrorEventArgs e = new IpportErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj).get_Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -461,7 +461,7 @@ namespace nsoftware.IPWorks
 				} catch (Exception e2) {
 					EngineException exception = new EngineException(e2, -1, "External application error: " + e2.Message);
 
-					obj.SignalError(exception);
+					obj.d(exception);
 				}
 			}
 		}
@@ -470,7 +470,7 @@ namespace nsoftware.IPWorks
 		public void FireReadyToSend() {
 			if (_OnReadyToSend != null) {
 				IpportReadyToSendEventArgs e = new IpportReadyToSendEventArgs();
-				e.Charset = ((IEngineAccess)obj).get_Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				try {
 					_OnReadyToSend(this, e);
 				} catch (Exception e2) {
@@ -478,12 +478,12 @@ namespace nsoftware.IPWorks
 
 					if (_OnError != null) {
 						IpportErrorEventArgs e3 = new IpportErrorEventArgs();
-						e3._ErrorCode = exception.Code;
+						e3._ErrorCode = exception.e();
 						e3._Description = exception.Message;
 						_OnError(this, e3);
 					}
 
-					obj.SignalError(exception);
+					obj.d(exception);
 				}
 			}
 		}
@@ -504,7 +504,7 @@ namespace nsoftware.IPWorks
 			try {
         // Each get wraps the engine's current settings in a new Firewall object, so two reads
         // return different instances.
-        FirewallSettings temp = obj.get_Firewall();
+        FirewallSettings temp = obj.GetFirewall();
 				return (temp != null) ? new Firewall(temp) : null;
 			}
 			catch (EngineException ex) {
@@ -515,7 +515,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try { 
-				obj.set_Firewall((value != null) ? value.Unwrap() : null); 
+				obj.SetFirewall((value != null) ? value.Unwrap() : null); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -538,7 +538,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_AcceptData(); 
+				return obj.GetAcceptData(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -546,7 +546,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_AcceptData(value); 
+				obj.SetAcceptData(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -565,7 +565,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_BytesSent(); 
+				return obj.GetBytesSent(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -583,7 +583,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_Connected(); 
+				return obj.NA(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -593,12 +593,12 @@ namespace nsoftware.IPWorks
       // Every operation that opens, uses or closes a connection repeats this check; rtk_pass makes
       // it a one-time cost per instance, since it stays true after the first success.
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
 			try {
-				obj.set_Connected(value); 
+				obj.es(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -627,7 +627,7 @@ namespace nsoftware.IPWorks
 			try { 
 				// The array is cloned so that later changes by the caller cannot alter data the
 				// engine holds; null is passed through unchanged.
-				obj.set_DataToSend(value != null ? (byte[])value.Clone() : null); 
+				obj.eD(value != null ? (byte[])value.Clone() : null); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -655,19 +655,19 @@ namespace nsoftware.IPWorks
 			try {
 				// The string is encoded with the engine's current Charset, so changing Charset
 				// changes the bytes that are sent for the same text.
-				obj.set_DataToSend(TextDecoder.toByteArray(value, ((IEngineAccess)obj).get_Charset())); 
+				obj.eD(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset())); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
 			} }
     }
     /// <summary>
-    /// Only the slice from offset spanning length bytes is sent; BufferUtil.ToSubArray performs the
+    /// Only the slice from offset spanning length bytes is sent; BufferUtil.V performs the
     /// copy and any range checks.
     /// </summary>
     public void SetDataToSend(Byte[] value, int offset, int length) {
 			try {
-				obj.set_DataToSend(BufferUtil.ToSubArray(value, offset, length));
+				obj.eD(BufferUtil.V(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -685,7 +685,7 @@ namespace nsoftware.IPWorks
 
 			try {
 				// The EOL properties read and write the engine's OutEOL value.
-				return obj.get_OutEOL(); 
+				return obj.GetEOL(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -693,7 +693,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try { 
-				obj.set_OutEOL(value != null ? (byte[])value.Clone() : null); 
+				obj.eY(value != null ? (byte[])value.Clone() : null); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -712,7 +712,7 @@ namespace nsoftware.IPWorks
 			try {
 				// Decoded with the current Charset, so after a Charset change this may no longer
 				// match the string that was assigned.
-				return TextDecoder.fromByteArray(obj.get_OutEOL(), ((IEngineAccess)obj).get_Charset()); 
+				return TextDecoder.Decode(obj.GetEOL(), ((IEngineAccess)obj).GetCharset()); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -720,7 +720,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_OutEOL(TextDecoder.toByteArray(value, ((IEngineAccess)obj).get_Charset())); 
+				obj.eY(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset())); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -728,7 +728,7 @@ namespace nsoftware.IPWorks
     }
     public void SetEOL(Byte[] value, int offset, int length) {
 			try {
-				obj.set_OutEOL(BufferUtil.ToSubArray(value, offset, length));
+				obj.eY(BufferUtil.V(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -745,7 +745,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_KeepAlive(); 
+				return obj.GetKeepAlive(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -753,7 +753,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_KeepAlive(value); 
+				obj.SetKeepAlive(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -770,7 +770,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_Linger(); 
+				return obj.GetLinger(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -778,7 +778,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_Linger(value); 
+				obj.SetLinger(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -796,7 +796,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_LocalHost(); 
+				return obj.GetLocalHost(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -804,7 +804,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_LocalHost(value); 
+				obj.SetLocalHost(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -821,7 +821,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_LocalPort(); 
+				return obj.GetLocalPort(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -829,7 +829,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_LocalPort(value); 
+				obj.SetLocalPort(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -846,7 +846,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_RemoteHost(); 
+				return obj.Nw(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -854,7 +854,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_RemoteHost(value); 
+				obj.ef(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -871,7 +871,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_RemotePort(); 
+				return obj.Nr(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -879,7 +879,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_RemotePort(value); 
+				obj.eb(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -897,7 +897,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_SingleLineMode(); 
+				return obj.GetSingleLineMode(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -905,7 +905,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_SingleLineMode(value); 
+				obj.D(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -922,7 +922,7 @@ namespace nsoftware.IPWorks
       get { 
 
 			try {
-				return obj.get_Timeout(); 
+				return obj.q(); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -930,7 +930,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.set_Timeout(value); 
+				obj.W(value); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -946,7 +946,7 @@ namespace nsoftware.IPWorks
       // Validation runs before the NodeID shortcut below, so even that query requires a passing
       // license.
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
       // The exact string "NodeID" is answered locally by NodeIdProvider and never reaches the
@@ -965,7 +965,7 @@ namespace nsoftware.IPWorks
     /// <summary>Connects to a remote host.</summary>
     public void Connect(string host, int port) {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
@@ -979,7 +979,7 @@ namespace nsoftware.IPWorks
     /// <summary>Disconnects from the remote host.</summary>
     public void Disconnect() {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
@@ -993,7 +993,7 @@ namespace nsoftware.IPWorks
     /// <summary>Processes events from the internal message queue.</summary>
     public void DoEvents() {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
@@ -1007,7 +1007,7 @@ namespace nsoftware.IPWorks
     /// <summary>Reads a line from the internal buffer.</summary>
     public string GetLine() {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
@@ -1021,7 +1021,7 @@ namespace nsoftware.IPWorks
     /// <summary>Interrupts the current method.</summary>
     public void Interrupt() {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
@@ -1035,12 +1035,12 @@ namespace nsoftware.IPWorks
     /// <summary>Sends data to the remote host.</summary>
     public void Send(byte[] text) {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
 			try {
-      obj.Send(text);
+      obj.eD(text);
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -1049,7 +1049,7 @@ namespace nsoftware.IPWorks
     /// <summary>Sends a file to the remote host.</summary>
     public void SendFile(string fileName) {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
@@ -1063,7 +1063,7 @@ namespace nsoftware.IPWorks
     /// <summary>Sends a text string to the remote host.</summary>
     public void SendLine(string text) {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
@@ -1077,14 +1077,14 @@ namespace nsoftware.IPWorks
     /// <summary>Sets the stream that receives incoming data.</summary>
     public void SetReceiveStream(Stream receiveStream) {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
 			try {
       // The stream must be a MessageStream; any other Stream type throws InvalidCastException
       // before the engine sees it. The same holds for SetSendStream.
-      obj.set_ReceiveStream((MessageStream)receiveStream);
+      obj.SetReceiveStream((MessageStream)receiveStream);
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -1093,12 +1093,12 @@ namespace nsoftware.IPWorks
     /// <summary>Sets the stream whose data is sent to the remote host.</summary>
     public void SetSendStream(Stream sendStream) {
       if (!rtk_pass) {
-        LicenseHelper.ValidateRuntimeLicense(11, typeof(Ipport), rtk);
+        LicenseHelper.L(11, typeof(Ipport), rtk);
         rtk_pass = true;
       }
 
 			try {
-      obj.set_SendStream((MessageStream)sendStream);
+      obj.SetSendStream((MessageStream)sendStream);
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -1135,7 +1135,7 @@ namespace nsoftware.IPWorks
 	public class AboutIpportTypeEditor : TypeEditorBase {
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
 			// The value 11 is the same product code passed to every license call in this file.
-			return ShowAbout(11, context, provider, value);
+			return p(11, context, provider, value);
 		}
 	}
 	#region Exception

@@ -17,7 +17,7 @@ public class IpportDataInEventArgs : EventArgs {
   }
   public string Text {
     get {
-      return TextDecoder.f(TextB, Charset);
+      return TextDecoder.Decode(TextB, Charset);
     }
   }
 

@@ -38,7 +38,7 @@ public class JsonCharactersEventArgs : System.EventArgs{
     public string Text { 
       // Decodes again on every read rather than caching, so repeated reads redo the work; a null
       // Charset is passed through unchanged.
-      get { return TextDecoder.f(TextB, Charset); }
+      get { return TextDecoder.Decode(TextB, Charset); }
     }
   #endregion
 

@@ -35,7 +35,7 @@ namespace nsoftware.IPWorks{
 			if (lic == null) {
 				key = null;							
 				// Any failure while looking up the key counts as no key found.
-				try { key = global::Xmpp.LicenseHelper.GetLicenseKey(68, type, ref err); }
+				try { key = global::Xmpp.LicenseHelper.b(68, type, ref err); }
 				catch (Exception) {}
 				if (key != null) context.SetSavedLicenseKey(type, key);
 			}

@@ -89,7 +89,7 @@ namespace nsoftware.IPWorks {
 			// License resolution order: an already licensed engine first, then an explicit runtime
 			// key, then LicenseManager. Only the first two set rtk_pass here; the LicenseManager
 			// path leaves it false.
-			if (IEngineAccess.IsLicensed())
+			if (IEngineAccess.R())
 			{
 				rtk_pass = true;
 			}
@@ -98,7 +98,7 @@ namespace nsoftware.IPWorks {
 				this.rtk = rtk;
 				// An invalid key throws out of the constructor; rtk_pass is set only after the
 				// check returns.
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			else
@@ -115,7 +115,7 @@ namespace nsoftware.IPWorks {
 					{
 						System.ComponentModel.LicenseContext currentContext = System.ComponentModel.LicenseManager.CurrentContext;
 						// Any validation failure on this path is swallowed, so rtk_pass stays
-						// false and the first method call falls back to ValidateRuntimeKey with
+						// false and the first method call falls back to LicenseHelper.L with
 						// whatever key is then set.
 						try
 						{
@@ -180,7 +180,7 @@ namespace nsoftware.IPWorks {
 
 				try {
 					int type = 0;
-					rtk = LicenseHelper.GetRuntimeKey(33, typeof(Ldap), ref type);
+					rtk = LicenseHelper.b(33, typeof(Ldap), ref type);
 				} catch (Exception) {
 				}
 				return (rtk == null) ? "" : rtk;
@@ -299,11 +299,11 @@ namespace nsoftware.IPWorks {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						LdapErrorEventArgs err_args = new LdapErrorEventArgs();
-						err_args._ErrorCode = ex_intl.GetCode();
-						err_args._Description = ex_intl.GetMessage();
+						err_args._ErrorCode = ex_intl.e();
+						err_args._Description = ex_intl.f();
 						OnError(this, err_args);
 					}
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 			}
 		}
@@ -324,11 +324,11 @@ namespace nsoftware.IPWorks {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						LdapErrorEventArgs err_args = new LdapErrorEventArgs();
-						err_args._ErrorCode = ex_intl.GetCode();
-						err_args._Description = ex_intl.GetMessage();
+						err_args._ErrorCode = ex_intl.e();
+						err_args._Description = ex_intl.f();
 						OnError(this, err_args);
 					}
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 			}
 		}
@@ -348,11 +348,11 @@ namespace nsoftware.IPWorks {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						LdapErrorEventArgs err_args = new LdapErrorEventArgs();
-						err_args._ErrorCode = ex_intl.GetCode();
-						err_args._Description = ex_intl.GetMessage();
+						err_args._ErrorCode = ex_intl.e();
+						err_args._Description = ex_intl.f();
 						OnError(this, err_args);
 					}
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 			}
 		}
@@ -374,7 +374,7 @@ namespace nsoftware.IPWorks {
 					OnError(this, e);
 				} catch (Exception ex) {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 			}
 		}
@@ -398,11 +398,11 @@ namespace nsoftware.IPWorks {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						LdapErrorEventArgs err_args = new LdapErrorEventArgs();
-						err_args._ErrorCode = ex_intl.GetCode();
-						err_args._Description = ex_intl.GetMessage();
+						err_args._ErrorCode = ex_intl.e();
+						err_args._Description = ex_intl.f();
 						OnError(this, err_args);
 					}
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 			}
 		}
@@ -424,11 +424,11 @@ namespace nsoftware.IPWorks {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						LdapErrorEventArgs err_args = new LdapErrorEventArgs();
-						err_args._ErrorCode = ex_intl.GetCode();
-						err_args._Description = ex_intl.GetMessage();
+						err_args._ErrorCode = ex_intl.e();
+						err_args._Description = ex_intl.f();
 						OnError(this, err_args);
 					}
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 			}
 		}
@@ -450,11 +450,11 @@ namespace nsoftware.IPWorks {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						LdapErrorEventArgs err_args = new LdapErrorEventArgs();
-						err_args._ErrorCode = ex_intl.GetCode();
-						err_args._Description = ex_intl.GetMessage();
+						err_args._ErrorCode = ex_intl.e();
+						err_args._Description = ex_intl.f();
 						OnError(this, err_args);
 					}
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 			}
 		}
@@ -483,11 +483,11 @@ namespace nsoftware.IPWorks {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						LdapErrorEventArgs err_args = new LdapErrorEventArgs();
-						err_args._ErrorCode = ex_intl.GetCode();
-						err_args._Description = ex_intl.GetMessage();
+						err_args._ErrorCode = ex_intl.e();
+						err_args._Description = ex_intl.f();
 						OnError(this, err_args);
 					}
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 				cancelSearch[0] = e._CancelSearch;
 			}
@@ -508,11 +508,11 @@ namespace nsoftware.IPWorks {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						LdapErrorEventArgs err_args = new LdapErrorEventArgs();
-						err_args._ErrorCode = ex_intl.GetCode();
-						err_args._Description = ex_intl.GetMessage();
+						err_args._ErrorCode = ex_intl.e();
+						err_args._Description = ex_intl.f();
 						OnError(this, err_args);
 					}
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 			}
 		}
@@ -532,11 +532,11 @@ namespace nsoftware.IPWorks {
 					EngineException ex_intl = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						LdapErrorEventArgs err_args = new LdapErrorEventArgs();
-						err_args._ErrorCode = ex_intl.GetCode();
-						err_args._Description = ex_intl.GetMessage();
+						err_args._ErrorCode = ex_intl.e();
+						err_args._Description = ex_intl.f();
 						OnError(this, err_args);
 					}
-					obj.ReportException(ex_intl);
+					obj.d(ex_intl);
 				}
 			}
 		}
@@ -1076,7 +1076,7 @@ namespace nsoftware.IPWorks {
 		public int Timeout {
 			get {
 				try {
-					return ((ITimeoutProvider) obj).GetTimeout();
+					return ((ITimeoutProvider)obj).q();
 				} catch (EngineException a) {
 					throw new IPWorksLdapException(a);
 				}
@@ -1099,7 +1099,7 @@ namespace nsoftware.IPWorks {
 			// license, the stored runtime key is checked on first use and the result cached in
 			// rtk_pass. With no key set this throws before any engine call.
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1115,7 +1115,7 @@ namespace nsoftware.IPWorks {
 		public void Add()
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1131,7 +1131,7 @@ namespace nsoftware.IPWorks {
 		public string Attr(string attrType)
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1147,7 +1147,7 @@ namespace nsoftware.IPWorks {
 		public void Bind()
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1163,7 +1163,7 @@ namespace nsoftware.IPWorks {
 		public void Compare()
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1180,7 +1180,7 @@ namespace nsoftware.IPWorks {
 		{
 			if (!rtk_pass)
 			{
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			// "NodeID" is answered locally from NodeIdProvider and never reaches the engine; every
@@ -1202,7 +1202,7 @@ namespace nsoftware.IPWorks {
 		public void Delete()
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1218,7 +1218,7 @@ namespace nsoftware.IPWorks {
 		public void DoEvents()
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1234,7 +1234,7 @@ namespace nsoftware.IPWorks {
 		public void ExtendedRequest(string requestName, byte[] requestValue)
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1250,7 +1250,7 @@ namespace nsoftware.IPWorks {
 		public void Interrupt()
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1266,7 +1266,7 @@ namespace nsoftware.IPWorks {
 		public void Modify()
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1282,7 +1282,7 @@ namespace nsoftware.IPWorks {
 		public void ModifyRDN(string newRDN)
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1298,7 +1298,7 @@ namespace nsoftware.IPWorks {
 		public void MoveToDN(string newSuperior)
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1314,7 +1314,7 @@ namespace nsoftware.IPWorks {
 		public void Search(string searchFilter)
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1330,7 +1330,7 @@ namespace nsoftware.IPWorks {
 		public void Unbind()
 		{
 			if (!rtk_pass) {
-				LicenseHelper.ValidateRuntimeKey(33, typeof(Ldap), rtk);
+				LicenseHelper.L(33, typeof(Ldap), rtk);
 				rtk_pass = true;
 			}
 			try {

@@ -40,7 +40,7 @@ namespace nsoftware.IPWorks  {
             if (license == null) {
             string key = null;
             try {
-            key = LicenseHelper.GetRuntimeKey(33, type, ref retError);
+            key = LicenseHelper.b(33, type, ref retError);
             } catch (Exception ) {}
             if (key != null) {
                     context.SetSavedLicenseKey(type, key);

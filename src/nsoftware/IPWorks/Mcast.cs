@@ -65,12 +65,12 @@ namespace nsoftware.IPWorks {
 		    }
             // Licensing is settled in a fixed order: design time, then an explicit key, then a web
             // request at runtime, then plain validation.
-            if (IEngineAccess.IsDesignTime()) {
+            if (IEngineAccess.R()) {
                     rtk_pass = true;
             }
             else if (rtk != null) {
                 this.rtk = rtk;
-                LicenseHelper.RegisterRuntimeKey(26, typeof(Mcast), rtk);
+                LicenseHelper.L(26, typeof(Mcast), rtk);
                 rtk_pass = true;
             }
             else if (GetHttpContext()!=null && (LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime))
@@ -119,7 +119,7 @@ namespace nsoftware.IPWorks {
                 else {
                     try {
                         int re = 0; 
-                        rtk = LicenseHelper.GetRuntimeKey(26, typeof(Mcast), ref re);
+                        rtk = LicenseHelper.b(26, typeof(Mcast), ref re);
                         } catch (Exception ) {}
                     return rtk ?? "";
                 }
@@ -204,11 +204,11 @@ namespace nsoftware.IPWorks {
             EngineException exc = new EngineException(ex, -1, "External application error: " + ex.Message);  
             if (OnError != null) {
                    McastErrorEventArgs errev = new McastErrorEventArgs();
-                   errev._ErrorCode = exc.GetCode();
-                   errev._Description = exc.GetDescription();
+                   errev._ErrorCode = exc.e();
+                   errev._Description = exc.f();
                    OnError(this, errev);
             }
-            obj.ReportError(exc); } ;
+            obj.d(exc); } ;
             }
     }
 
@@ -221,7 +221,7 @@ namespace nsoftware.IPWorks {
             e._Description = description;
             try {OnError(this, e); } catch (Exception ex) { 
             EngineException exc = new EngineException(ex, -1, "External application error: " + ex.Message);  
-            obj.ReportError(exc); } ;
+            obj.d(exc); } ;
             }
     }
 
@@ -234,11 +234,11 @@ namespace nsoftware.IPWorks {
             EngineException exc = new EngineException(ex, -1, "External application error: " + ex.Message);  
             if (OnError != null) {
                    McastErrorEventArgs errev = new McastErrorEventArgs();
-                   errev._ErrorCode = exc.GetCode();
-                   errev._Description = exc.GetDescription();
+                   errev._ErrorCode = exc.e();
+                   errev._Description = exc.f();
                    OnError(this, errev);
             }
-            obj.ReportError(exc); } ;
+            obj.d(exc); } ;
             }
     }
 
@@ -274,7 +274,7 @@ namespace nsoftware.IPWorks {
         }
         set {
         try {
-        obj.SetAcceptData(value);
+        obj.en(value);
         }
         catch (EngineException e) {
             throw new IPWorksMcastException(e);
@@ -301,7 +301,7 @@ namespace nsoftware.IPWorks {
     public bool Active {
         get {
         try {
-        return obj.GetActive();
+        return obj.b();
         }
         catch (EngineException e) {
             throw new IPWorksMcastException(e);
@@ -311,11 +311,11 @@ namespace nsoftware.IPWorks {
         // already do so.
         set {
         if (!(rtk_pass)) {
-            LicenseHelper.RegisterRuntimeKey(26, typeof(Mcast), rtk);
+            LicenseHelper.L(26, typeof(Mcast), rtk);
             rtk_pass = true;
         }
         try {
-        obj.SetActive(value);
+        obj.C(value);
         }
         catch (EngineException e) {
             throw new IPWorksMcastException(e);
@@ -392,7 +392,7 @@ namespace nsoftware.IPWorks {
     /// </summary>
     public void SetDataToSend(byte[] value, int offset, int length) {
         try {
-        obj.SetDataToSend(BufferUtil.Slice(value, offset, length));
+        obj.SetDataToSend(BufferUtil.V(value, offset, length));
         }
         catch (EngineException e) {
             throw new IPWorksMcastException(e);
@@ -673,7 +673,7 @@ namespace nsoftware.IPWorks {
         // Every public operation registers the runtime key once before first use when construction
         // did not already do so.
         if (!(rtk_pass)) {
-            LicenseHelper.RegisterRuntimeKey(26, typeof(Mcast), rtk);
+            LicenseHelper.L(26, typeof(Mcast), rtk);
             rtk_pass = true;
         }
 
@@ -702,7 +702,7 @@ namespace nsoftware.IPWorks {
     /// </remarks>
     public void DoEvents() {
         if (!(rtk_pass)) {
-            LicenseHelper.RegisterRuntimeKey(26, typeof(Mcast), rtk);
+            LicenseHelper.L(26, typeof(Mcast), rtk);
             rtk_pass = true;
         }
         try {
@@ -720,7 +720,7 @@ namespace nsoftware.IPWorks {
     public void Send(byte[] text) {
         // A null array is passed to the engine unchanged.
         if (!(rtk_pass)) {
-            LicenseHelper.RegisterRuntimeKey(26, typeof(Mcast), rtk);
+            LicenseHelper.L(26, typeof(Mcast), rtk);
             rtk_pass = true;
         }
         try {

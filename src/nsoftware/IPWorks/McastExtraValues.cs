@@ -39,7 +39,7 @@ namespace nsoftware.IPWorks  {
             string key = null;
             try {
             // Any lookup failure leaves key null, and nothing is saved.
-            key = LicenseHelper.GetRuntimeKey(26, type, ref retError);
+            key = LicenseHelper.b(26, type, ref retError);
             } catch (Exception ) {}
             if (key != null) {
                     context.SetSavedLicenseKey(type, key);

@@ -256,8 +256,8 @@ namespace nsoftware.IPWorks
 		public object SyncRoot	  
 		{
 			// Delegates to the engine, so it throws if engine creation failed in the constructor.
-			get { return obj.k(); }
-			set { ((global::Xmpp.IEngineAccess)obj).D(value); }
+			get { return obj.GetSyncRoot(); }
+			set { ((global::Xmpp.IEngineAccess)obj).SetSyncRoot(value); }
 		}//property SyncRoot
 		
 //************* Events Raising Code ************************************
@@ -266,7 +266,7 @@ namespace nsoftware.IPWorks
 			// With no handler attached, errors are dropped silently.
 			if(OnError != null) {
 				MxErrorEventArgs e = new MxErrorEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -285,7 +285,7 @@ namespace nsoftware.IPWorks
 			if(OnResponse != null) {
                 
 				MxResponseEventArgs e = new MxResponseEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._RequestId = requestId;
 				e._Domain = domain;
 				e._MailServer = mailServer;
@@ -362,11 +362,11 @@ namespace nsoftware.IPWorks
 		public string LocalHost
 		{
 			get { 
-				try { return obj.ep(); }
+				try { return obj.GetLocalHost(); }
 				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}
 			set {
-				try { obj.ea(value); }
+				try { obj.SetLocalHost(value); }
 				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}   
 		}
@@ -432,8 +432,8 @@ namespace nsoftware.IPWorks
 			// constructor is checked on first use, then the check is skipped.
 			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
 			// "NodeID" is answered directly and never reaches the engine.
-			if (configurationString == "NodeID") { return global::Xmpp.NodeIdProvider.u(); }
-			try { return ((global::Xmpp.IEngineAccess)obj).M(configurationString); }
+			if (configurationString == "NodeID") { return global::Xmpp.NodeIdProvider.GetNodeId(); }
+			try { return ((global::Xmpp.IEngineAccess)obj).Config(configurationString); }
 			catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 		}
 
@@ -441,14 +441,14 @@ namespace nsoftware.IPWorks
 		/// <summary>Processes events from the internal message queue.</summary>
 		public void DoEvents() {
 			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
-			try { obj.ea(); }
+			try { obj.DoEvents(); }
 			catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 		}
 				
 		/// <summary>Interrupt the current method.</summary>
 		public void Interrupt() {
 			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
-			try { obj.n(); }
+			try { obj.Interrupt(); }
 			catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 		}
 				
@@ -544,7 +544,7 @@ namespace nsoftware.IPWorks
 	public class AboutMxTypeEditor: global::Xmpp.TypeEditorBase {
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
 			// Id 29 identifies the MX component, the same id the licence calls use.
-			return ApplyEditor(29, context, provider, value);
+			return p(29, context, provider, value);
 		}
 	}
 }

@@ -252,17 +252,17 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 		// Reads and writes of the synchronization object both go to the engine, so the component
 		// keeps no copy of its own.
 		get {
-			return ((IEngineAccess)obj).k();
+			return ((IEngineAccess)obj).GetSyncRoot();
 		}
 		set {
-			obj.D(value);
+			obj.SetSyncRoot(value);
 		}
 	}
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireConnectedEntry(object handle, string entry, string deviceName, string deviceType, string statusDescription) {
 		if (connectedEntryHandler != null) {
 			NetdialConnectedEntryEventArgs e = new NetdialConnectedEntryEventArgs();
-			e.Charset = ((IEngineAccess)obj).x();
+			e.Charset = ((IEngineAccess)obj).GetCharset();
 			e._Handle = handle;
 			e._Entry = entry;
 			e._DeviceName = deviceName;
@@ -288,7 +288,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void FireDevice(string deviceName, string deviceType) {
 		if (deviceHandler != null) {
 			NetdialDeviceEventArgs e = new NetdialDeviceEventArgs();
-			e.Charset = ((IEngineAccess)obj).x();
+			e.Charset = ((IEngineAccess)obj).GetCharset();
 			e._DeviceName = deviceName;
 			e._DeviceType = deviceType;
 			try {
@@ -311,7 +311,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void FireError(int errorCode, string description) {
 		if (errorHandler != null) {
 			NetdialErrorEventArgs e = new NetdialErrorEventArgs();
-			e.Charset = ((IEngineAccess)obj).x();
+			e.Charset = ((IEngineAccess)obj).GetCharset();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 			try {
@@ -328,7 +328,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void FirePhonebookEntry(string entry) {
 		if (phonebookEntryHandler != null) {
 			NetdialPhonebookEntryEventArgs e = new NetdialPhonebookEntryEventArgs();
-			e.Charset = ((IEngineAccess)obj).x();
+			e.Charset = ((IEngineAccess)obj).GetCharset();
 			e._Entry = entry;
 			try {
 				phonebookEntryHandler(this, e);
@@ -350,7 +350,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void FireStatus(int operation, int statusCode, string operationDescription, string statusDescription) {
 		if (statusHandler != null) {
 			NetdialStatusEventArgs e = new NetdialStatusEventArgs();
-			e.Charset = ((IEngineAccess)obj).x();
+			e.Charset = ((IEngineAccess)obj).GetCharset();
 			e._Operation = operation;
 			e._StatusCode = statusCode;
 			e._OperationDescription = operationDescription;
@@ -792,10 +792,10 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 		// string is passed through unchanged.
 		if (configurationString == "NodeID") {
 			
-			return NodeIdProvider.u(); } else {
+			return NodeIdProvider.GetNodeId(); } else {
 			try {
 				
-				return ((IEngineAccess)obj).M(configurationString);
+				return ((IEngineAccess)obj).Config(configurationString);
 			}
 			catch(EngineException e) {
 				throw new IPWorksNetdialException(e);
@@ -841,7 +841,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void DoEvents() {
 			if (rtk_pass == false) { LicenseHelper.L(27, typeof(Netdial), rtk); rtk_pass = true; }
 		try {
-			obj.ea();
+			obj.DoEvents();
 		}
 		catch(EngineException e) {
 			throw new IPWorksNetdialException(e);
@@ -850,7 +850,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void Interrupt() {
 			if (rtk_pass == false) { LicenseHelper.L(27, typeof(Netdial), rtk); rtk_pass = true; }
 		try {
-			obj.n();
+			obj.Interrupt();
 		}
 		catch(EngineException e) {
 			throw new IPWorksNetdialException(e);

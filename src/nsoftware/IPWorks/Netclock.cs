@@ -232,8 +232,8 @@ namespace nsoftware.IPWorks
 		[Browsable(false), Description("Gets or sets an object that can be used to synchronize access to this component."), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public object SyncRoot	  
 		{
-			get { return obj.k(); }
-			set { ((global::Xmpp.IEngineAccess)obj).D(value); }
+			get { return obj.GetSyncRoot(); }
+			set { ((global::Xmpp.IEngineAccess)obj).SetSyncRoot(value); }
 		}//property SyncRoot
 		
 //************* Events Raising Code ************************************
@@ -242,7 +242,7 @@ namespace nsoftware.IPWorks
 			// Errors are dropped when no handler is attached.
 			if(OnError != null) {
 				NetclockErrorEventArgs e = new NetclockErrorEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -277,11 +277,11 @@ namespace nsoftware.IPWorks
 		public string LocalHost
 		{
 			get { 
-				try { return obj.ep(); }
+				try { return obj.GetLocalHost(); }
 				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}
 			set {
-				try { obj.ea(value); }
+				try { obj.SetLocalHost(value); }
 				catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 			}   
 		}
@@ -377,8 +377,8 @@ namespace nsoftware.IPWorks
 		public string Config(string configurationString) {
 			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
 			// "NodeID" is answered locally and never reaches the engine.
-			if (configurationString == "NodeID") { return global::Xmpp.NodeIdProvider.u(); }
-			try { return ((global::Xmpp.IEngineAccess)obj).M(configurationString); }
+			if (configurationString == "NodeID") { return global::Xmpp.NodeIdProvider.GetNodeId(); }
+			try { return ((global::Xmpp.IEngineAccess)obj).Config(configurationString); }
 			catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 		}
 
@@ -386,7 +386,7 @@ namespace nsoftware.IPWorks
 		/// <summary>Processes events from the internal message queue.</summary>
 		public void DoEvents() {
 			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
-			try { obj.ea(); }
+			try { obj.DoEvents(); }
 			catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 		}
 				
@@ -408,7 +408,7 @@ namespace nsoftware.IPWorks
 		/// <summary>Interrupt the current method.</summary>
 		public void Interrupt() {
 			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
-			try { obj.n(); }
+			try { obj.Interrupt(); }
 			catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 		}
 				
@@ -486,7 +486,7 @@ namespace nsoftware.IPWorks
 	[ComVisible(false)]
 	public class AboutNetclockTypeEditor: global::Xmpp.TypeEditorBase {
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
-			return ApplyEditor(43, context, provider, value);
+			return p(43, context, provider, value);
 		}
 	}
 }

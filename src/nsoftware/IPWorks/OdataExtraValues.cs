@@ -40,7 +40,7 @@ namespace nsoftware.IPWorks {
 			if ( savedLicense == null ) {
 				string licenseKey = null;
 				try {
-					licenseKey = LicenseHelper.GetRuntimeLicense(81, type, ref Status);
+					licenseKey = LicenseHelper.b(81, type, ref Status);
 				} catch( Exception ) {}
 				if( licenseKey != null ) {
 					// Saving the key lets a later runtime validation find it in the context.

@@ -127,7 +127,7 @@ namespace nsoftware.IPWorks
             }
             catch (EngineException) {}
 
-                if ( IEngineAccess.IsLicenseCheckDisabled() ) {
+                if ( IEngineAccess.R() ) {
                     rtk_pass = true;
                     return;
                 }
@@ -135,7 +135,7 @@ namespace nsoftware.IPWorks
                 // later calls skip it.
                 if( rtk != null ){
                     this.rtk = rtk; 
-                    LicenseHelper.CheckRuntimeLicense(44, typeof(Ping), rtk);
+                    LicenseHelper.L(44, typeof(Ping), rtk);
                     rtk_pass = true;
                 }
                 else if( GetHttpContext() != null && System.ComponentModel.LicenseManager.CurrentContext.UsageMode == System.ComponentModel.LicenseUsageMode.Runtime) {
@@ -195,7 +195,7 @@ namespace nsoftware.IPWorks
                     else{
                         try {
                             int status = 0;
-                            rtk = LicenseHelper.GetRuntimeLicense(44, typeof(Ping), ref status);
+                            rtk = LicenseHelper.b(44, typeof(Ping), ref status);
                         }
                         catch( Exception ) {
                         }
@@ -267,7 +267,7 @@ namespace nsoftware.IPWorks
             // Reading Active needs no license; setting it runs the one-time check first.
             set {
                     if( !rtk_pass ){ 
-                        LicenseHelper.CheckRuntimeLicense(44, typeof(Ping), rtk);
+                        LicenseHelper.L(44, typeof(Ping), rtk);
                         rtk_pass = true; 
                     }
 
@@ -502,7 +502,7 @@ namespace nsoftware.IPWorks
         /// </summary>
         public string Config (string configurationString) {
             if( !rtk_pass ) {
-                LicenseHelper.CheckRuntimeLicense(44, typeof(Ping), rtk);
+                LicenseHelper.L(44, typeof(Ping), rtk);
                 rtk_pass = true;
             }
             if (configurationString == "NodeID") {
@@ -519,7 +519,7 @@ namespace nsoftware.IPWorks
 
         public void DoEvents() {
             if( !rtk_pass ) {
-                LicenseHelper.CheckRuntimeLicense(44, typeof(Ping), rtk);
+                LicenseHelper.L(44, typeof(Ping), rtk);
                 rtk_pass = true;
             }
             try {
@@ -533,7 +533,7 @@ namespace nsoftware.IPWorks
 
         public void Interrupt() {
             if( !rtk_pass ) {
-                LicenseHelper.CheckRuntimeLicense(44, typeof(Ping), rtk);
+                LicenseHelper.L(44, typeof(Ping), rtk);
                 rtk_pass = true;
             }
             try {
@@ -551,7 +551,7 @@ namespace nsoftware.IPWorks
         /// </summary>
         public void PingHost(string host) {
             if( !rtk_pass ) {
-                LicenseHelper.CheckRuntimeLicense(44, typeof(Ping), rtk);
+                LicenseHelper.L(44, typeof(Ping), rtk);
                 rtk_pass = true;
             }
             try {
@@ -565,7 +565,7 @@ namespace nsoftware.IPWorks
 
         public void WakeOnLAN(string remoteHost, string MACAddress) {
             if( !rtk_pass ) {
-                LicenseHelper.CheckRuntimeLicense(44, typeof(Ping), rtk);
+                LicenseHelper.L(44, typeof(Ping), rtk);
                 rtk_pass = true;
             }
             try {
@@ -636,7 +636,7 @@ namespace nsoftware.IPWorks
                 }
                 catch(Exception ex) {
                     EngineException ex1 = new EngineException(ex, -1, "External application error: " + ex.Message);
-                    obj.ReportError(ex1);
+                    obj.d(ex1);
                 }
             }
         }
@@ -660,11 +660,11 @@ namespace nsoftware.IPWorks
                     EngineException ex1 = new EngineException(ex, -1, "External application error: " + ex.Message);
                     if (errorHandler != null) {
                         PingErrorEventArgs e1 = new PingErrorEventArgs();
-                        e1._ErrorCode = ex1.GetCode();
-                        e1._Description = ex1.GetDescription();
+                        e1._ErrorCode = ex1.e();
+                        e1._Description = ex1.f();
                         errorHandler(this, e1);
                     }
-                    obj.ReportError(ex1);
+                    obj.d(ex1);
                 }
             }
         }

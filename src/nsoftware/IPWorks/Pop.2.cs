@@ -200,8 +200,8 @@ namespace nsoftware.IPWorks {
 		public Object SyncRoot{
 			// The getter reads the lock the engine holds, so after the setter runs it returns the
 			// assigned object.
-			get { return ((global::Xmpp.IEngineAccess)obj).k(); }
-			set { obj.e(value); }
+			get { return ((global::Xmpp.IEngineAccess)obj).GetSyncRoot(); }
+			set { obj.SetSyncRoot(value); }
 		}
 
 		#endregion
@@ -213,7 +213,7 @@ namespace nsoftware.IPWorks {
 			// engine's current charset.
 			if (this.OnConnectionStatus != null) {
 				PopConnectionStatusEventArgs e = new PopConnectionStatusEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -236,7 +236,7 @@ namespace nsoftware.IPWorks {
 		public void FireEndTransfer(int direction) {
 			if (this.OnEndTransfer != null) {
 				PopEndTransferEventArgs e = new PopEndTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._Direction = direction;
 
 				try {
@@ -257,7 +257,7 @@ namespace nsoftware.IPWorks {
 		public void FireError(int errorCode, string description) {
 			if (this.OnError != null) {
 				PopErrorEventArgs e = new PopErrorEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -274,7 +274,7 @@ namespace nsoftware.IPWorks {
 		public void FireHeader(string field, string value) {
 			if (this.OnHeader != null) {
 				PopHeaderEventArgs e = new PopHeaderEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._Field = field;
 				e._Value = value;
 
@@ -296,7 +296,7 @@ namespace nsoftware.IPWorks {
 		public void FireMessageList(int messageNumber, string messageUID, int messageSize) {
 			if (this.OnMessageList != null) {
 				PopMessageListEventArgs e = new PopMessageListEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._MessageNumber = messageNumber;
 				e._MessageUID = messageUID;
 				e._MessageSize = messageSize;
@@ -319,7 +319,7 @@ namespace nsoftware.IPWorks {
 		public void FirePITrail(int direction, string message) {
 			if (this.OnPITrail != null) {
 				PopPITrailEventArgs e = new PopPITrailEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._Direction = direction;
 				e._Message = message;
 
@@ -341,7 +341,7 @@ namespace nsoftware.IPWorks {
 		public void FireStartTransfer(int direction) {
 			if (this.OnStartTransfer != null) {
 				PopStartTransferEventArgs e = new PopStartTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._Direction = direction;
 
 				try {
@@ -362,7 +362,7 @@ namespace nsoftware.IPWorks {
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text, bool EOL) {
 			if (this.OnTransfer != null) {
 				PopTransferEventArgs e = new PopTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).x();
+				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -396,7 +396,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// Each get builds a new Firewall wrapper. A null engine value gives null, and
 					// a null assignment passes null on to the engine.
-					global::Xmpp.FirewallSettings ret = obj.NN();
+					global::Xmpp.FirewallSettings ret = obj.GetFirewall();
 					return (ret == null) ? null : new Firewall(ret);
 				} catch (global::Xmpp.EngineException e) {
 					throw new IPWorksPopException(e);
@@ -404,7 +404,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.ea(value == null ? null : value.Unwrap());
+					obj.SetFirewall(value == null ? null : value.Unwrap());
 				} catch (global::Xmpp.EngineException e) {
 					throw new IPWorksPopException(e);
 				}
@@ -687,7 +687,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// The raw bytes are decoded with the same charset the event arguments carry,
 					// so MessageB and Message stay consistent.
-					return global::Xmpp.TextDecoder.f(obj.PE(), ((global::Xmpp.IEngineAccess)obj).x());
+					return global::Xmpp.TextDecoder.Decode(obj.PE(), ((global::Xmpp.IEngineAccess)obj).GetCharset());
 				} catch (global::Xmpp.EngineException e) {
 					throw new IPWorksPopException(e);
 				}
@@ -970,11 +970,11 @@ namespace nsoftware.IPWorks {
 			// This name is answered here without going through the engine, but only after the key
 			// check above.
 			if (configurationString == "NodeID")
-				return global::Xmpp.NodeIdProvider.u();
+				return global::Xmpp.NodeIdProvider.GetNodeId();
 			try {
 				// Any EngineException leaving the engine is rethrown as IPWorksPopException, the
 				// same wrapping used by the other methods and properties.
-				return ((global::Xmpp.IEngineAccess)obj).M(configurationString);
+				return ((global::Xmpp.IEngineAccess)obj).Config(configurationString);
 			} catch (global::Xmpp.EngineException e) {
 				throw new IPWorksPopException(e);
 			}
@@ -1018,7 +1018,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				obj.ea();
+				obj.DoEvents();
 			} catch (global::Xmpp.EngineException e) {
 				throw new IPWorksPopException(e);
 			}
@@ -1029,7 +1029,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				obj.n();
+				obj.Interrupt();
 			} catch (global::Xmpp.EngineException e) {
 				throw new IPWorksPopException(e);
 			}

@@ -123,7 +123,7 @@ namespace nsoftware.IPWorks {
         /// Decoded on each read from the raw bytes using Charset, so TextB stays the unaltered
         /// data.
         /// </summary>
-        public string Text { get { return global::Xmpp.TextDecoder.f(_TextB, Charset); } }
+        public string Text { get { return global::Xmpp.TextDecoder.Decode(_TextB, Charset); } }
         public byte[] TextB { get { return _TextB; }  }
         internal bool _EOL = false;
         public bool EOL { get { return _EOL; }  }
@@ -132,7 +132,7 @@ namespace nsoftware.IPWorks {
     public class RexecStdoutEventArgs : System.EventArgs {        
         internal string Charset = null;
         internal byte [] _TextB = null;
-        public string Text { get { return global::Xmpp.TextDecoder.f(_TextB, Charset); } }
+        public string Text { get { return global::Xmpp.TextDecoder.Decode(_TextB, Charset); } }
         public byte[] TextB { get { return _TextB; }  }
         internal bool _EOL = false;
         public bool EOL { get { return _EOL; }  }

@@ -33,7 +33,7 @@ namespace nsoftware.IPWorks{
 					try {
 						// Any failure here leaves lr__ null, and nothing is then saved for the
 						// type.
-						lr__ = LicenseHelper.GetDesignTimeLicense(59, type, ref lr);
+						lr__ = LicenseHelper.b(59, type, ref lr);
 					} catch (Exception){};
 					if (null != lr__) context.SetSavedLicenseKey(type, lr__);
 				}
@@ -48,7 +48,7 @@ namespace nsoftware.IPWorks{
    [ComVisible(false)]
 	public class AboutRssTypeEditor : TypeEditorBase {
       public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
-         return this.EditAboutValue(59, context, provider, value);
+         return this.p(59, context, provider, value);
       }
 	}
 }

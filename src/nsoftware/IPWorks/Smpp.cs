@@ -110,13 +110,13 @@ namespace nsoftware.IPWorks {
       } catch (EngineException) { }
       // A runtime license wins over an explicit key. If neither path sets rtk_pass, every public
       // method validates rtk on first call and throws from there instead of from the constructor.
-      if(IEngineAccess.HasRuntimeLicense()) { rtk_pass = true; }
+      if(IEngineAccess.R()) { rtk_pass = true; }
       else if (rtk != null) 
       { 
         this.rtk = rtk;
-        // ValidateRuntimeKey is expected to throw on a bad key. rtk_pass is set only if it
+        // LicenseHelper.L is expected to throw on a bad key. rtk_pass is set only if it
         // returns, so a rejected key leaves the flag false and the constructor fails.
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       else if (GetHttpContext() != null && System.ComponentModel.LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime)
@@ -164,7 +164,7 @@ namespace nsoftware.IPWorks {
         if (rtk == null || rtk.Length <= 0) {
           try {
             int _status = 0;
-            rtk = LicenseHelper.GetRuntimeKey(71, typeof(Smpp), ref _status);
+            rtk = LicenseHelper.b(71, typeof(Smpp), ref _status);
           }catch (Exception) { }
           return rtk == null ? "" : rtk;
         }
@@ -251,11 +251,11 @@ namespace nsoftware.IPWorks {
           EngineException __ex__ = new EngineException(E, -1, "External application error: " + E.Message);
           if (OnError != null) {
             SmppErrorEventArgs e1 = new SmppErrorEventArgs();
-            e1._ErrorCode = __ex__.GetCode();
-            e1._Description = __ex__.GetDescription();
+            e1._ErrorCode = __ex__.e();
+            e1._Description = __ex__.f();
             OnError(this, e1);
           }
-          obj.ReportError( __ex__);
+          obj.d( __ex__);
         }
       }
 
@@ -274,11 +274,11 @@ namespace nsoftware.IPWorks {
           EngineException __ex__ = new EngineException(E, -1, "External application error: " + E.Message);
           if (OnError != null) {
             SmppErrorEventArgs e1 = new SmppErrorEventArgs();
-            e1._ErrorCode = __ex__.GetCode();
-            e1._Description = __ex__.GetDescription();
+            e1._ErrorCode = __ex__.e();
+            e1._Description = __ex__.f();
             OnError(this, e1);
           }
-          obj.ReportError( __ex__);
+          obj.d( __ex__);
         }
       }
 
@@ -296,11 +296,11 @@ namespace nsoftware.IPWorks {
           EngineException __ex__ = new EngineException(E, -1, "External application error: " + E.Message);
           if (OnError != null) {
             SmppErrorEventArgs e1 = new SmppErrorEventArgs();
-            e1._ErrorCode = __ex__.GetCode();
-            e1._Description = __ex__.GetDescription();
+            e1._ErrorCode = __ex__.e();
+            e1._Description = __ex__.f();
             OnError(this, e1);
           }
-          obj.ReportError( __ex__);
+          obj.d( __ex__);
         }
       }
 
@@ -316,7 +316,7 @@ namespace nsoftware.IPWorks {
           OnError(this, e);
         }catch (Exception E) {
           EngineException __ex__ = new EngineException(E, -1, "External application error: " + E.Message);
-          obj.ReportError( __ex__);
+          obj.d( __ex__);
         }
       }
 
@@ -344,11 +344,11 @@ namespace nsoftware.IPWorks {
           EngineException __ex__ = new EngineException(E, -1, "External application error: " + E.Message);
           if (OnError != null) {
             SmppErrorEventArgs e1 = new SmppErrorEventArgs();
-            e1._ErrorCode = __ex__.GetCode();
-            e1._Description = __ex__.GetDescription();
+            e1._ErrorCode = __ex__.e();
+            e1._Description = __ex__.f();
             OnError(this, e1);
           }
-          obj.ReportError( __ex__);
+          obj.d( __ex__);
         }
         // The write-back happens even when the handler threw, so any value it set before failing
         // is still returned to the engine.
@@ -371,11 +371,11 @@ namespace nsoftware.IPWorks {
           EngineException __ex__ = new EngineException(E, -1, "External application error: " + E.Message);
           if (OnError != null) {
             SmppErrorEventArgs e1 = new SmppErrorEventArgs();
-            e1._ErrorCode = __ex__.GetCode();
-            e1._Description = __ex__.GetDescription();
+            e1._ErrorCode = __ex__.e();
+            e1._Description = __ex__.f();
             OnError(this, e1);
           }
-          obj.ReportError( __ex__);
+          obj.d( __ex__);
         }
       }
 
@@ -400,11 +400,11 @@ namespace nsoftware.IPWorks {
           EngineException __ex__ = new EngineException(E, -1, "External application error: " + E.Message);
           if (OnError != null) {
             SmppErrorEventArgs e1 = new SmppErrorEventArgs();
-            e1._ErrorCode = __ex__.GetCode();
-            e1._Description = __ex__.GetDescription();
+            e1._ErrorCode = __ex__.e();
+            e1._Description = __ex__.f();
             OnError(this, e1);
           }
-          obj.ReportError( __ex__);
+          obj.d( __ex__);
         }
       }
 
@@ -420,11 +420,11 @@ namespace nsoftware.IPWorks {
           EngineException __ex__ = new EngineException(E, -1, "External application error: " + E.Message);
           if (OnError != null) {
             SmppErrorEventArgs e1 = new SmppErrorEventArgs();
-            e1._ErrorCode = __ex__.GetCode();
-            e1._Description = __ex__.GetDescription();
+            e1._ErrorCode = __ex__.e();
+            e1._Description = __ex__.f();
             OnError(this, e1);
           }
-          obj.ReportError( __ex__);
+          obj.d( __ex__);
         }
       }
 
@@ -831,7 +831,7 @@ namespace nsoftware.IPWorks {
       // call, so an invalid key surfaces as the validator's exception rather than as an
       // IPWorksSmppException.
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -842,7 +842,7 @@ namespace nsoftware.IPWorks {
     }
     public void CancelMessage(string messageId) {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -853,7 +853,7 @@ namespace nsoftware.IPWorks {
     }
     public void CheckLink() {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -864,7 +864,7 @@ namespace nsoftware.IPWorks {
     }
     public void CheckMessageStatus(string messageId) {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -875,7 +875,7 @@ namespace nsoftware.IPWorks {
     }
     public string Config(string configurationString) {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       // "NodeID" is answered locally without reaching the engine. Every other string goes to the
@@ -893,7 +893,7 @@ namespace nsoftware.IPWorks {
     /// </summary>
     public void Connect(string userId, string password) {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -904,7 +904,7 @@ namespace nsoftware.IPWorks {
     }
     public void Disconnect() {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -915,7 +915,7 @@ namespace nsoftware.IPWorks {
     }
     public void DoEvents() {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -928,7 +928,7 @@ namespace nsoftware.IPWorks {
     }
     public void Interrupt() {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -941,7 +941,7 @@ namespace nsoftware.IPWorks {
     }
     public void ReplaceMessage(string messageId, string newMessage) {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -956,7 +956,7 @@ namespace nsoftware.IPWorks {
     /// </summary>
     public byte[] SendCommand(int commandId, byte[] payload) {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -971,7 +971,7 @@ namespace nsoftware.IPWorks {
     /// </summary>
     public string SendData(byte[] data) {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -982,7 +982,7 @@ namespace nsoftware.IPWorks {
     }
     public string SendMessage(string message) {
       if (!rtk_pass) { 
-        LicenseHelper.ValidateRuntimeKey(71, typeof(Smpp), rtk);
+        LicenseHelper.L(71, typeof(Smpp), rtk);
         rtk_pass = true;
       }
       try {

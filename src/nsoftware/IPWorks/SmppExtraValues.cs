@@ -44,7 +44,7 @@ namespace nsoftware.IPWorks {
 			if (null == retval) {
 				key = null;
 				try {
-					key = global::Xmpp.LicenseHelper.GetLicenseKey(71, type, ref codebase);
+					key = global::Xmpp.LicenseHelper.b(71, type, ref codebase);
 				} catch (Exception) {
 				}
 				if (null != key) {

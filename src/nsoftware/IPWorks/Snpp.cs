@@ -113,14 +113,14 @@ namespace nsoftware.IPWorks {
         obj.SetPagerId("");
         obj.SendRaw("");
         // Default timeout of 60 seconds, matching the Timeout DefaultValue.
-        obj.SetTimeoutSeconds(60);
+        obj.W(60);
       } catch (EngineException) {}
 
-      if (IEngineAccess.IsRuntimeLicensed()) {
+      if (IEngineAccess.R()) {
         rtk_pass = true;
       } else if(null != rtk) {
         this.rtk = rtk;
-        LicenseHelper.SetRuntimeKey(32, typeof(Snpp), rtk);
+        LicenseHelper.L(32, typeof(Snpp), rtk);
         rtk_pass = true;
       } else if(null != GetHttpContext() && (System.ComponentModel.LicenseManager.CurrentContext.UsageMode == System.ComponentModel.LicenseUsageMode.Runtime)) {
         // Locking on the LicenseManager type serializes the context swap across threads in the
@@ -171,7 +171,7 @@ namespace nsoftware.IPWorks {
           try {
             int just = 0;
             // The key is derived on demand and cached; a failure leaves rtk unchanged.
-            rtk = LicenseHelper.GetRuntimeKey(32, typeof(Snpp), ref just);
+            rtk = LicenseHelper.b(32, typeof(Snpp), ref just);
           } catch (Exception) {}
 
           // Never returns null; an absent key reads as an empty string.
@@ -275,11 +275,11 @@ namespace nsoftware.IPWorks {
         EngineException exc = new EngineException(ex, -1, "External application error: " + ex.Message);
         if (OnError != null) {
           SnppErrorEventArgs err = new SnppErrorEventArgs();
-          err._ErrorCode = exc.GetCode();
-          err._Description = exc.GetDescription();
+          err._ErrorCode = exc.e();
+          err._Description = exc.f();
           OnError(this, err);
         }
-        obj.ReportError(exc);
+        obj.d(exc);
       }
 	  }
     }
@@ -303,7 +303,7 @@ namespace nsoftware.IPWorks {
         OnError(this, e);
       } catch (Exception ex) {
         EngineException exc = new EngineException(ex, -1, "External application error: " + ex.Message);
-        obj.ReportError(exc);
+        obj.d(exc);
       }
 	  }
     }
@@ -327,11 +327,11 @@ namespace nsoftware.IPWorks {
           EngineException exc = new EngineException(ex, -1, "External application error: " + ex.Message);
           if (OnError != null) {
             SnppErrorEventArgs err = new SnppErrorEventArgs();
-            err._ErrorCode = exc.GetCode();
-            err._Description = exc.GetDescription();
+            err._ErrorCode = exc.e();
+            err._Description = exc.f();
             OnError(this, err);
           }
-          obj.ReportError(exc);
+          obj.d(exc);
         }
 	  }
     }
@@ -447,7 +447,7 @@ namespace nsoftware.IPWorks {
     public bool Connected {
       get {
         try {
-          return obj.IsConnected();
+          return obj.NA();
         } catch (EngineException ex) {
            throw new IPWorksSnppException(ex);
         }
@@ -456,7 +456,7 @@ namespace nsoftware.IPWorks {
         try {
           // Setting true connects and false disconnects, so the setter can block or throw network
           // errors.
-          obj.SetConnected(value);
+          obj.es(value);
         } catch (EngineException ex) {
            throw new IPWorksSnppException(ex);
         }
@@ -657,7 +657,7 @@ namespace nsoftware.IPWorks {
     public int Timeout {
       get {
         try {
-          return ((ITimeoutProvider)obj).GetTimeout();
+          return ((ITimeoutProvider)obj).q();
         } catch (EngineException ex) {
            throw new IPWorksSnppException(ex);
         }
@@ -665,7 +665,7 @@ namespace nsoftware.IPWorks {
       set {
         try {
           // Value in seconds; 0 means wait indefinitely, as the remarks describe.
-          obj.SetTimeoutSeconds(value);
+          obj.W(value);
         } catch (EngineException ex) {
            throw new IPWorksSnppException(ex);
         }
@@ -680,13 +680,13 @@ namespace nsoftware.IPWorks {
       // Each public operation first registers the runtime key if the constructor did not, so
       // licensing is set before any engine work.
       if(!rtk_pass) {
-        LicenseHelper.SetRuntimeKey(32, typeof(Snpp), rtk);
+        LicenseHelper.L(32, typeof(Snpp), rtk);
         rtk_pass = true;
       }
 	  // "NodeID" is answered locally without consulting the engine.
 	  if (configurationString == "NodeID") return(NodeIdProvider.GetNodeId());
       try {
-        return ((IEngineAccess)obj).QueryConfig(configurationString);
+        return ((IEngineAccess)obj).Config(configurationString);
       } catch (EngineException ex) {
         throw new IPWorksSnppException(ex);
       }
@@ -704,7 +704,7 @@ namespace nsoftware.IPWorks {
     /// </remarks>
     public void Connect() {
       if(!rtk_pass) {
-        LicenseHelper.SetRuntimeKey(32, typeof(Snpp), rtk);
+        LicenseHelper.L(32, typeof(Snpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -722,7 +722,7 @@ namespace nsoftware.IPWorks {
     /// </remarks>
     public void Disconnect() {
       if(!rtk_pass) {
-        LicenseHelper.SetRuntimeKey(32, typeof(Snpp), rtk);
+        LicenseHelper.L(32, typeof(Snpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -746,7 +746,7 @@ namespace nsoftware.IPWorks {
     /// </remarks>
     public void DoEvents() {
       if(!rtk_pass) {
-        LicenseHelper.SetRuntimeKey(32, typeof(Snpp), rtk);
+        LicenseHelper.L(32, typeof(Snpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -764,7 +764,7 @@ namespace nsoftware.IPWorks {
     /// </remarks>
     public void Interrupt() {
       if(!rtk_pass) {
-        LicenseHelper.SetRuntimeKey(32, typeof(Snpp), rtk);
+        LicenseHelper.L(32, typeof(Snpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -782,7 +782,7 @@ namespace nsoftware.IPWorks {
     /// </remarks>
     public void Reset() {
       if(!rtk_pass) {
-        LicenseHelper.SetRuntimeKey(32, typeof(Snpp), rtk);
+        LicenseHelper.L(32, typeof(Snpp), rtk);
         rtk_pass = true;
       }
       try {
@@ -802,7 +802,7 @@ namespace nsoftware.IPWorks {
     /// </remarks>
     public void Send() {
       if(!rtk_pass) {
-        LicenseHelper.SetRuntimeKey(32, typeof(Snpp), rtk);
+        LicenseHelper.L(32, typeof(Snpp), rtk);
         rtk_pass = true;
       }
 		try {

@@ -45,7 +45,7 @@ namespace nsoftware.IPWorks {
 
 				try {
 					// Failure to derive a key is ignored, so nothing is saved.
-					key = LicenseHelper.GetRuntimeKey(32, type, ref sp);
+					key = LicenseHelper.b(32, type, ref sp);
 				} catch(Exception) {}
 
 				if ( null != key ) context.SetSavedLicenseKey(type, key);

@@ -13,7 +13,7 @@ namespace nsoftware.IPWorks {
     public class AboutSoapTypeEditor : TypeEditorBase
     {
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, Object value) {
-            return ShowAbout(55, context, provider, value);
+            return p(55, context, provider, value);
         }
         public AboutSoapTypeEditor() {
         }
@@ -71,7 +71,7 @@ namespace nsoftware.IPWorks {
             if (null == r) {
                 String exprkey = null;
                 try {
-                    exprkey = LicenseHelper.GetLicenseKey (55, type, ref hr);
+                    exprkey = LicenseHelper.b (55, type, ref hr);
                 }
                 catch (Exception) {
 					// ignore

@@ -181,14 +181,14 @@ namespace nsoftware.IPWorks {
                 obj.SetLocalPort (514);
                 // The limited broadcast address is the default destination for outgoing log
                 // packets.
-                obj.SetRemoteHost ("255.255.255.255");
-                obj.SetRemotePort (514);
+                obj.eb ("255.255.255.255");
+                obj.eC (514);
             }
             catch (EngineException) {
             }
 
             // IPWorks runtime license
-            if (IEngineAccess.IsRuntimeLicensed()) {
+            if (IEngineAccess.R()) {
                 rtk_pass = true;
             } else {
                 // if runtime key, don't call Validate
@@ -196,7 +196,7 @@ namespace nsoftware.IPWorks {
                     // An explicit key is validated right away. Validation failure propagates out
                     // of the constructor.
                     this.rtk = rtk;
-                    LicenseHelper.ValidateRuntimeKey (62, typeof(Syslog), rtk);
+                    LicenseHelper.L (62, typeof(Syslog), rtk);
                     rtk_pass = true;
                 } else if (GetHttpContext() != null && (LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime)) {
                     // asp.net preview -- temporarily revert CurrentContext for design license
@@ -251,7 +251,7 @@ namespace nsoftware.IPWorks {
                 }
                 try {
                     int hresult = 0;
-                    rtk = LicenseHelper.GetLicenseKey(62, typeof(Syslog), ref hresult);
+                    rtk = LicenseHelper.b(62, typeof(Syslog), ref hresult);
                 }
                 catch (Exception) {
                 }
@@ -339,7 +339,7 @@ namespace nsoftware.IPWorks {
                     // Error code -1 marks a failure inside application handler code rather than in
                     // the engine.
                     EngineException exs = new EngineException ((Exception)exc_event, -1, "External application error: " + exc_event.Message);
-                    obj.ReportError(exs);
+                    obj.d(exs);
                 }
             }
         }
@@ -370,11 +370,11 @@ namespace nsoftware.IPWorks {
                     if (null != OnError) {
                         // These arguments get no Charset, unlike those built in FireError.
                         SyslogErrorEventArgs errArgs = new SyslogErrorEventArgs();
-                        errArgs._ErrorCode = exs.GetErrorCode();
-                        errArgs._Description = exs.GetDescription();
+                        errArgs._ErrorCode = exs.e();
+                        errArgs._Description = exs.f();
                         OnError(this, errArgs);
                     }
-                    obj.ReportError(exs);
+                    obj.d(exs);
                 }
             }
         }
@@ -389,7 +389,7 @@ namespace nsoftware.IPWorks {
             // keep the engine error as the inner cause.
             get {
                 try {
-                    return obj.GetActive();
+                    return obj.b();
                 }
                 catch (EngineException e) {
                     throw new IPWorksSyslogException(e);
@@ -397,7 +397,7 @@ namespace nsoftware.IPWorks {
             }
             set {
                 try {
-                    obj.SetActive(value);
+                    obj.C(value);
                 }
                 catch (EngineException e) {
                     throw new IPWorksSyslogException(e);
@@ -459,7 +459,7 @@ namespace nsoftware.IPWorks {
         public string RemoteHost {
             get {
                 try {
-                    return obj.GetRemoteHost();
+                    return obj.eW();
                 }
                 catch (EngineException e) {
                     throw new IPWorksSyslogException(e);
@@ -467,7 +467,7 @@ namespace nsoftware.IPWorks {
             }
             set {
                 try {
-                    obj.SetRemoteHost(value);
+                    obj.eb(value);
                 }
                 catch (EngineException e) {
                     throw new IPWorksSyslogException(e);
@@ -482,7 +482,7 @@ namespace nsoftware.IPWorks {
         public int RemotePort {
             get {
                 try {
-                    return obj.GetRemotePort();
+                    return obj.eo();
                 }
                 catch (EngineException e) {
                     throw new IPWorksSyslogException(e);
@@ -490,7 +490,7 @@ namespace nsoftware.IPWorks {
             }
             set {
                 try {
-                    obj.SetRemotePort(value);
+                    obj.eC(value);
                 }
                 catch (EngineException e) {
                     throw new IPWorksSyslogException(e);
@@ -504,7 +504,7 @@ namespace nsoftware.IPWorks {
         /// </summary>
         public string Config(string configurationString) {
             if (!rtk_pass) {
-                LicenseHelper.ValidateRuntimeKey (62, typeof(Syslog), rtk);
+                LicenseHelper.L (62, typeof(Syslog), rtk);
                 rtk_pass = true;
             }
 
@@ -522,7 +522,7 @@ namespace nsoftware.IPWorks {
 
         public void DoEvents() {
             if (!rtk_pass) {
-                LicenseHelper.ValidateRuntimeKey (62, typeof(Syslog), rtk);
+                LicenseHelper.L (62, typeof(Syslog), rtk);
                 rtk_pass = true;
             }
 
@@ -540,7 +540,7 @@ namespace nsoftware.IPWorks {
         /// </summary>
         public void SendPacket(int facility, int severity, string message) {
             if (!rtk_pass) {
-                LicenseHelper.ValidateRuntimeKey (62, typeof(Syslog), rtk);
+                LicenseHelper.L (62, typeof(Syslog), rtk);
                 rtk_pass = true;
             }
 
@@ -565,7 +565,7 @@ namespace nsoftware.IPWorks {
     public class AboutSyslogTypeEditor : TypeEditorBase
     {
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, Object value) {
-            return ShowAbout(62, context, provider, value);
+            return p(62, context, provider, value);
         }
         public AboutSyslogTypeEditor() {
         }
@@ -616,7 +616,7 @@ namespace nsoftware.IPWorks {
             if (null == r) {
                 String exprkey = null;
                 try {
-                    exprkey = LicenseHelper.GetLicenseKey (62, type, ref hr);
+                    exprkey = LicenseHelper.b (62, type, ref hr);
                 }
                 catch (Exception) {
 					// ignore

@@ -55,15 +55,15 @@ namespace nsoftware.IPWorks {
 				obj.SetKeepAlive(false); 
 				obj.SetLinger(true); 
 				obj.SetLocalPort(0); 
-				obj.SetRemoteHost(""); 
-				obj.SetTimeout(0); 
+				obj.ef(""); 
+				obj.W(0); 
 				obj.SetBuffering(false); 
 			}
 			catch (EngineException) {
 			}
 			// When license checks are disabled, both registration and Validate are skipped, and
 			// later calls never register.
-			if (IEngineAccess.IsLicenseCheckDisabled()) {
+			if (IEngineAccess.R()) {
 				rtk_pass = true;
 				return;
 			}
@@ -72,7 +72,7 @@ namespace nsoftware.IPWorks {
 			// skipped.
 			if (rtk != null) {
 				this.rtk = rtk;
-				LicenseHelper.Register(19, typeof(Telnet), rtk);
+				LicenseHelper.L(19, typeof(Telnet), rtk);
 				rtk_pass = true;
 				return;
 			}
@@ -162,7 +162,7 @@ namespace nsoftware.IPWorks {
 				if ( ! ( ( rtk == null ) || ( rtk.Length <= 0 ) ) ) return rtk;
 				try {
 				   int n = 0; 
-				   rtk = LicenseHelper.GetRuntimeKey(19, typeof(Telnet), ref n);
+				   rtk = LicenseHelper.b(19, typeof(Telnet), ref n);
 				} catch (System.Exception) {
 				}
 				return ( rtk != null ) ? rtk : "";
@@ -337,7 +337,7 @@ namespace nsoftware.IPWorks {
 			// Config counts as a licensed call, so it registers the key on first use like the
 			// action methods.
 			if (!rtk_pass) {
-				LicenseHelper.Register(19, typeof(Telnet), rtk);
+				LicenseHelper.L(19, typeof(Telnet), rtk);
 				rtk_pass = true;
 			}
 			
@@ -373,11 +373,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -397,11 +397,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -422,11 +422,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -447,11 +447,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -471,11 +471,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -494,11 +494,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -517,11 +517,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -541,7 +541,7 @@ namespace nsoftware.IPWorks {
 						OnError(this, e);
 				} catch (System.Exception _ex) {
 					EngineException ex = new EngineException(_ex, -1, "External application error: " + _ex.Message);
-					obj.PostError(ex); 
+					obj.d(ex); 
 				}
 			}
 		}
@@ -559,11 +559,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -582,11 +582,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -605,11 +605,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -628,11 +628,11 @@ namespace nsoftware.IPWorks {
 					EngineException _ex = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						TelnetErrorEventArgs errArgs = new TelnetErrorEventArgs();
-						errArgs._ErrorCode = _ex.GetCode();
-						errArgs._Description = _ex.GetDescription();
+						errArgs._ErrorCode = _ex.e();
+						errArgs._Description = _ex.f();
 						OnError(this, errArgs);
 					}
-					obj.PostError(_ex); 
+					obj.d(_ex); 
 				}
 			}
 		}
@@ -760,7 +760,7 @@ namespace nsoftware.IPWorks {
 		public bool Connected {
 			get {
 				try {
-					return obj.GetConnected();
+					return obj.NA();
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -770,11 +770,11 @@ namespace nsoftware.IPWorks {
 				// Registration comes before SetConnected so the connection attempt already carries
 				// the registered key.
 				if (!rtk_pass) {
-					LicenseHelper.Register(19, typeof(Telnet), rtk);
+					LicenseHelper.L(19, typeof(Telnet), rtk);
 					rtk_pass = true;
 				}
 				try {
-					obj.SetConnected(value);
+					obj.es(value);
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -786,7 +786,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void Connect(string host) {
 			if (!rtk_pass) {
-				LicenseHelper.Register(19, typeof(Telnet), rtk);
+				LicenseHelper.L(19, typeof(Telnet), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -819,7 +819,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// The array is cloned so changes the caller makes after assigning do not alter
 					// the bytes passed to the engine. A null value is passed through as null.
-					obj.SetDataToSend(value != null ? (byte[])value.Clone() : null);
+					obj.eD(value != null ? (byte[])value.Clone() : null);
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -846,7 +846,7 @@ namespace nsoftware.IPWorks {
 					// Text is encoded with the engine's current charset, the same charset the
 					// event args use to decode, so text sent and text received go through one
 					// encoding.
-					obj.SetDataToSend(TextDecoder.GetBytes(value, ((IEngineAccess)obj).GetCharset()));
+					obj.eD(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset()));
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -859,7 +859,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void SetDataToSend(byte[] value, int offset, int length) {
 			try {
-				obj.SetDataToSend(BufferUtil.GetSubset(value, offset, length));
+				obj.eD(BufferUtil.V(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -965,7 +965,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// The string is encoded with the engine's charset before it is sent as a
 					// suboption.
-					obj.SendSubOption(TextDecoder.GetBytes(value, ((IEngineAccess)obj).GetCharset()));
+					obj.SendSubOption(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset()));
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -978,7 +978,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void SetDoSubOption(byte[] value, int offset, int length) {
 			try {
-				obj.SendSubOption(BufferUtil.GetSubset(value, offset, length));
+				obj.SendSubOption(BufferUtil.V(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1099,7 +1099,7 @@ namespace nsoftware.IPWorks {
 		public string RemoteHost {
 			get {
 				try {
-					return obj.GetRemoteHost();
+					return obj.Nw();
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1107,7 +1107,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.SetRemoteHost(value);
+					obj.ef(value);
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1126,7 +1126,7 @@ namespace nsoftware.IPWorks {
 		public int RemotePort {
 			get {
 				try {
-					return obj.GetRemotePort();
+					return obj.Nr();
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1134,7 +1134,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.SetRemotePort(value);
+					obj.eb(value);
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1154,7 +1154,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// The timeout is read through ITimeoutProvider but written directly on the
 					// engine.
-					return ((ITimeoutProvider)obj).GetTimeout();
+					return ((ITimeoutProvider)obj).q();
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1162,7 +1162,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.SetTimeout(value);
+					obj.W(value);
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1240,7 +1240,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.WriteAllBytes(TextDecoder.GetBytes(value, ((IEngineAccess)obj).GetCharset()));
+					obj.WriteAllBytes(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset()));
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1253,7 +1253,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void SetUrgentData(byte[] value, int offset, int length) {
 			try {
-				obj.WriteAllBytes(BufferUtil.GetSubset(value, offset, length));
+				obj.WriteAllBytes(BufferUtil.V(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1318,7 +1318,7 @@ namespace nsoftware.IPWorks {
 		public void DoEvents() {
 			// DoEvents counts as a licensed call and registers the key on first use.
 			if (!rtk_pass) {
-				LicenseHelper.Register(19, typeof(Telnet), rtk);
+				LicenseHelper.L(19, typeof(Telnet), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1335,7 +1335,7 @@ namespace nsoftware.IPWorks {
 			// Disconnect is reached through ISyncRootSetter, not directly on the engine, and it
 			// also registers the key on first use.
 			if (!rtk_pass) {
-				LicenseHelper.Register(19, typeof(Telnet), rtk);
+				LicenseHelper.L(19, typeof(Telnet), rtk);
 				rtk_pass = true;
 			}
 			try {
@@ -1352,11 +1352,11 @@ namespace nsoftware.IPWorks {
 			// Send registers on first use. The array goes to the engine uncloned, unlike the
 			// DataToSendB setter.
 			if (!rtk_pass) {
-				LicenseHelper.Register(19, typeof(Telnet), rtk);
+				LicenseHelper.L(19, typeof(Telnet), rtk);
 				rtk_pass = true;
 			}
 			try {
-				obj.Send(text);
+				obj.eD(text);
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);

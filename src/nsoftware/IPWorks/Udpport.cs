@@ -82,14 +82,14 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     try { syncObj = new object();
       obj  = new DnsClientBase(this, syncObj);
       obj.SetLocalPort(0);
-      obj.SetRemoteHost("");
-      obj.SetRemotePort(0);
+      obj.eb("");
+      obj.eC(0);
       obj.SetTimeToLive(0);
     } catch (EngineException) {}
 
     // The license is checked in order: a runtime license already present, then an explicit key,
     // then validation through LicenseManager.
-    if (IEngineAccess.HasRuntimeLicense()) { rtk_pass = true; } else if (rtk != null) { this.rtk = rtk; LicenseHelper.CheckRuntimeKey(13, typeof(Udpport), rtk); rtk_pass = true; } else {
+    if (IEngineAccess.R()) { rtk_pass = true; } else if (rtk != null) { this.rtk = rtk; LicenseHelper.L(13, typeof(Udpport), rtk); rtk_pass = true; } else {
       // At runtime inside a web request, validation runs under a temporary RuntimeLicenseContext,
       // and a failed validation is ignored here.
       if (GetHttpContext() != null && System.ComponentModel.LicenseManager.CurrentContext.UsageMode == System.ComponentModel.LicenseUsageMode.Runtime) {
@@ -145,7 +145,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     get {
       // The key is fetched lazily on first read and cached in rtk; lookup errors give an empty
       // string rather than an exception.
-      if (rtk != null && rtk.Length > 0) return rtk; else { try { int stateValidationResult = 0; rtk = LicenseHelper.GetRuntimeKey(13, typeof(Udpport), ref stateValidationResult); } catch (Exception) { } return rtk == null ? "" : rtk; }
+      if (rtk != null && rtk.Length > 0) return rtk; else { try { int stateValidationResult = 0; rtk = LicenseHelper.b(13, typeof(Udpport), ref stateValidationResult); } catch (Exception) { } return rtk == null ? "" : rtk; }
     }
     // Null or empty values are ignored, so the key can't be cleared that way; only "-" clears it.
     set {if ((value != null) && (value.Length > 0)) rtk = value; if (value == "-") rtk = null;}
@@ -252,11 +252,11 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
         EngineException ipwe = new EngineException(ex, -1, "External application error: " + ex.Message);
         if (on_error != null) {
           UdpportErrorEventArgs err = new UdpportErrorEventArgs();
-          err._ErrorCode = ipwe.GetCode();
-          err._Description = ipwe.GetDescription();
+          err._ErrorCode = ipwe.e();
+          err._Description = ipwe.f();
           on_error(this, err);
         }
-        obj.BubbleException(ipwe);
+        obj.d(ipwe);
       }
     }
   }
@@ -274,7 +274,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
         EngineException ipwe = new EngineException(ex, -1, "External application error: " + ex.Message);
         // An exception from an OnError handler is not sent back into OnError, which would recurse;
         // it goes straight to the engine.
-        obj.BubbleException(ipwe);
+        obj.d(ipwe);
       }
     }
   }
@@ -290,11 +290,11 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
         EngineException ipwe = new EngineException(ex, -1, "External application error: " + ex.Message);
         if (on_error != null) {
           UdpportErrorEventArgs err = new UdpportErrorEventArgs();
-          err._ErrorCode = ipwe.GetCode();
-          err._Description = ipwe.GetDescription();
+          err._ErrorCode = ipwe.e();
+          err._Description = ipwe.f();
           on_error(this, err);
         }
-        obj.BubbleException(ipwe);
+        obj.d(ipwe);
       }
     }
   }
@@ -314,7 +314,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     }
     set {
       try {
-        obj.SetAcceptData(value );
+        obj.en(value );
       }
       catch(EngineException ipwe) {
         throw new IPWorksUdpportException(ipwe);
@@ -329,7 +329,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
   public bool Active {
     get {
       try {
-        return obj.IsActive();
+        return obj.b();
       }
       catch(EngineException ipwe) {
         throw new IPWorksUdpportException(ipwe);
@@ -338,9 +338,9 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     set {
       // The deferred runtime key check runs at most once, on the first call that uses the network;
       // a failed check throws before any work.
-      if (!rtk_pass) { LicenseHelper.CheckRuntimeKey(13, typeof(Udpport), rtk); rtk_pass = true;}
+      if (!rtk_pass) { LicenseHelper.L(13, typeof(Udpport), rtk); rtk_pass = true;}
       try {
-        obj.SetActive(value );
+        obj.C(value );
       }
       catch(EngineException ipwe) {
         throw new IPWorksUdpportException(ipwe);
@@ -393,7 +393,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
   /// </summary>
   public void SetDataToSend(byte[] value, int offset, int length) {
     try {
-      obj.SetDataToSend(BufferUtil.Slice(value, offset, length));
+      obj.SetDataToSend(BufferUtil.V(value, offset, length));
     }
     catch(EngineException ipwe) {
       throw new IPWorksUdpportException(ipwe);
@@ -476,7 +476,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
   public string RemoteHost {
     get {
       try {
-        return obj.GetRemoteHost();
+        return obj.eW();
       }
       catch(EngineException ipwe) {
         throw new IPWorksUdpportException(ipwe);
@@ -484,7 +484,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     }
     set {
       try {
-        obj.SetRemoteHost(value );
+        obj.eb(value );
       }
       catch(EngineException ipwe) {
         throw new IPWorksUdpportException(ipwe);
@@ -499,7 +499,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
   public int RemotePort {
     get {
       try {
-        return obj.GetRemotePort();
+        return obj.eo();
       }
       catch(EngineException ipwe) {
         throw new IPWorksUdpportException(ipwe);
@@ -507,7 +507,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     }
     set {
       try {
-        obj.SetRemotePort(value );
+        obj.eC(value );
       }
       catch(EngineException ipwe) {
         throw new IPWorksUdpportException(ipwe);
@@ -538,7 +538,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     }
   }
 
-  public string Config(string configurationString) {if (!rtk_pass) { LicenseHelper.CheckRuntimeKey(13, typeof(Udpport), rtk); rtk_pass = true;}
+  public string Config(string configurationString) {if (!rtk_pass) { LicenseHelper.L(13, typeof(Udpport), rtk); rtk_pass = true;}
     // "NodeID" is answered locally and never reaches the engine's config handler.
     if (configurationString == "NodeID") { return NodeIdProvider.GetNodeId(); }
     try {
@@ -550,7 +550,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
   }
 
   public void DoEvents() {
-    if (!rtk_pass) { LicenseHelper.CheckRuntimeKey(13, typeof(Udpport), rtk); rtk_pass = true;}
+    if (!rtk_pass) { LicenseHelper.L(13, typeof(Udpport), rtk); rtk_pass = true;}
     try {
       obj.DoEvents();
     }
@@ -560,9 +560,9 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
   }
 
   public void Send(byte[] text) {
-    if (!rtk_pass) { LicenseHelper.CheckRuntimeKey(13, typeof(Udpport), rtk); rtk_pass = true;}
+    if (!rtk_pass) { LicenseHelper.L(13, typeof(Udpport), rtk); rtk_pass = true;}
     try {
-      obj.Send(text);
+      obj.O(text);
     }
     catch(EngineException ipwe) {
       throw new IPWorksUdpportException(ipwe);
@@ -603,7 +603,7 @@ internal sealed class UdpportExtraValues : LicenseProvider {
     if (license_object == null) {
       licenseKey = null;
       try {
-        licenseKey = LicenseHelper.GetRuntimeKey(13, type, ref stateValidationResult);
+        licenseKey = LicenseHelper.b(13, type, ref stateValidationResult);
       } catch (Exception) {
       }
       if (licenseKey != null) {
@@ -618,7 +618,7 @@ internal sealed class UdpportExtraValues : LicenseProvider {
 [System.Runtime.InteropServices.ComVisible(false)]
 public class AboutUdpportTypeEditor : TypeEditorBase {
   public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
-    return ShowAbout(13, context, provider, value);
+    return p(13, context, provider, value);
   }
 }
 

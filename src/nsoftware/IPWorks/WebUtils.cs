@@ -1582,7 +1582,7 @@ namespace nsoftware.IPWorks
           // The string is turned into bytes using the charset the inner object reports when this
           // setter runs. Changing the charset later does not redo a conversion that was already
           // stored.
-          obj.SetContent(TextDecoder.GetBytes(value, obj.GetCharset()));
+          obj.SetContent(TextDecoder.Encode(value, obj.GetCharset()));
         }
         catch(EngineException e)
         {

@@ -230,8 +230,8 @@ namespace nsoftware.IPWorks {
       // SyncRoot reads and writes the lock object held by the engine. Replacing it changes what
       // engine callbacks lock on, so it should be set before connecting, not while events are
       // running.
-      get { return ((IEngineAccess)obj).k(); }
-      set { ((ISyncRootSetter)obj).e(value); }
+      get { return ((IEngineAccess)obj).GetSyncRoot(); }
+      set { ((ISyncRootSetter)obj).SetSyncRoot(value); }
     }
 
     #endregion
@@ -257,7 +257,7 @@ namespace nsoftware.IPWorks {
 
       // Charset is copied from the engine on every event, so the event args can decode text the
       // same way the engine does.
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._BuddyIdx = buddyIdx;
       
@@ -296,7 +296,7 @@ namespace nsoftware.IPWorks {
       if (OnConnected == null) return;
       XmppConnectedEventArgs e = new XmppConnectedEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._StatusCode = statusCode;
       e._Description = description;
@@ -331,7 +331,7 @@ namespace nsoftware.IPWorks {
       if (OnConnectionStatus == null) return;
       XmppConnectionStatusEventArgs e = new XmppConnectionStatusEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
@@ -367,7 +367,7 @@ namespace nsoftware.IPWorks {
       if (OnDisconnected == null) return;
       XmppDisconnectedEventArgs e = new XmppDisconnectedEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._StatusCode = statusCode;
       e._Description = description;
@@ -402,7 +402,7 @@ namespace nsoftware.IPWorks {
       if (OnEndTransfer == null) return;
       XmppEndTransferEventArgs e = new XmppEndTransferEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._Direction = direction;
       e._FileId = fileId;
@@ -439,7 +439,7 @@ namespace nsoftware.IPWorks {
       if (OnError == null) return;
       XmppErrorEventArgs e = new XmppErrorEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._ErrorCode = errorCode;
       e._Description = description;
@@ -468,7 +468,7 @@ namespace nsoftware.IPWorks {
       if (OnIQ == null) return;
       XmppIQEventArgs e = new XmppIQEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._Iq = iq;
       e._Id = id;
@@ -512,7 +512,7 @@ namespace nsoftware.IPWorks {
       if (OnMessageIn == null) return;
       XmppMessageInEventArgs e = new XmppMessageInEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._MessageId = messageId;
       e._From = from;
@@ -555,7 +555,7 @@ namespace nsoftware.IPWorks {
       if (OnPITrail == null) return;
       XmppPITrailEventArgs e = new XmppPITrailEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._Direction = direction;
       e._Pi = pi;
@@ -590,7 +590,7 @@ namespace nsoftware.IPWorks {
       if (OnPresence == null) return;
       XmppPresenceEventArgs e = new XmppPresenceEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._User = user;
       e._Domain = domain;
@@ -628,7 +628,7 @@ namespace nsoftware.IPWorks {
       if (OnReadyToSend == null) return;
       XmppReadyToSendEventArgs e = new XmppReadyToSendEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       
       
@@ -661,7 +661,7 @@ namespace nsoftware.IPWorks {
       if (OnStartTransfer == null) return;
       XmppStartTransferEventArgs e = new XmppStartTransferEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._Direction = direction;
       e._FileId = fileId;
@@ -710,7 +710,7 @@ namespace nsoftware.IPWorks {
       if (OnSubscriptionRequest == null) return;
       XmppSubscriptionRequestEventArgs e = new XmppSubscriptionRequestEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._From = from;
       e._Domain = domain;
@@ -750,7 +750,7 @@ namespace nsoftware.IPWorks {
       if (OnSync == null) return;
       XmppSyncEventArgs e = new XmppSyncEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       
       
@@ -783,7 +783,7 @@ namespace nsoftware.IPWorks {
       if (OnTransfer == null) return;
       XmppTransferEventArgs e = new XmppTransferEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
 
       e._Direction = direction;
       e._FileId = fileId;
@@ -847,7 +847,7 @@ namespace nsoftware.IPWorks {
     public Firewall Firewall {
       get {
         try {
-          FirewallSettings retval = obj.NN();
+          FirewallSettings retval = obj.GetFirewall();
           // A null engine setting becomes a null property, and assigning null passes null through
           // to the engine.
           return retval != null ? new Firewall(retval) : null;
@@ -858,7 +858,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-                    obj.ea(value != null ? value.Unwrap() : null);
+                    obj.SetFirewall(value != null ? value.Unwrap() : null);
         }
         catch(EngineException ex) {
           throw new nsoftware.IPWorks.IPWorksXmppException(ex);
@@ -1514,12 +1514,12 @@ namespace nsoftware.IPWorks {
       // The "NodeID" setting is answered here without calling the engine. This check runs after
       // the licence check, and the comparison is case-sensitive.
       if (configurationString == "NodeID") {
-        return NodeIdProvider.u();
+        return NodeIdProvider.GetNodeId();
       }
       try {
         // Every other configuration string goes to the engine unchanged, along with any
         // "name=value" assignment.
-        return ((IEngineAccess)obj).M(configurationString);
+        return ((IEngineAccess)obj).Config(configurationString);
       }
       catch(EngineException ex) {
         throw new nsoftware.IPWorks.IPWorksXmppException(ex);
@@ -1568,7 +1568,7 @@ namespace nsoftware.IPWorks {
       try {
         // DoEvents needs to be called regularly so the engine can process pending network traffic
         // and raise events on this thread.
-        obj.ea();
+        obj.DoEvents();
       }
       catch(EngineException ex) {
         throw new nsoftware.IPWorks.IPWorksXmppException(ex);

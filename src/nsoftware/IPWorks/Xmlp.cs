@@ -307,8 +307,8 @@ using global::Xmpp;
       // The synchronization object is owned by the engine. Replacing it through the setter affects
       // what obj locks on. It is not reassigned in this class, and the syncObj field keeps its
       // original value.
-      get { return obj.k(); }
-      set { obj.D(value); }
+      get { return obj.GetSyncRoot(); }
+      set { obj.SetSyncRoot(value); }
     }
 
     /* event invocation */
@@ -316,7 +316,7 @@ using global::Xmpp;
     public void FireCharacters(byte[] text) {
       if (charactersHandler != null) {
         XmlpCharactersEventArgs e = new XmlpCharactersEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._TextB = text;
         try {
           charactersHandler(this, e);
@@ -337,7 +337,7 @@ using global::Xmpp;
     public void FireComment(string text) {
       if (commentHandler != null) {
         XmlpCommentEventArgs e = new XmlpCommentEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._Text = text;
         try {
           commentHandler(this, e);
@@ -358,7 +358,7 @@ using global::Xmpp;
     public void FireEndElement(string nameSpace, string element, string QName, bool isEmpty) {
       if (endElementHandler != null) {
         XmlpEndElementEventArgs e = new XmlpEndElementEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._Namespace = nameSpace;
         e._Element = element;
         e._QName = QName;
@@ -382,7 +382,7 @@ using global::Xmpp;
     public void FireEndPrefixMapping(string prefix) {
       if (endPrefixMappingHandler != null) {
         XmlpEndPrefixMappingEventArgs e = new XmlpEndPrefixMappingEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._Prefix = prefix;
         try {
           endPrefixMappingHandler(this, e);
@@ -403,7 +403,7 @@ using global::Xmpp;
     public void FireError(int errorCode, string description) {
       if (errorHandler != null) {
         XmlpErrorEventArgs e = new XmlpErrorEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -419,7 +419,7 @@ using global::Xmpp;
     public void FireEvalEntity(string entity, string[] value) {
       if (evalEntityHandler != null) {
         XmlpEvalEntityEventArgs e = new XmlpEvalEntityEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._Entity = entity;
         e._Value = value[0];
         try {
@@ -442,7 +442,7 @@ using global::Xmpp;
     public void FireIgnorableWhitespace(string text) {
       if (ignorableWhitespaceHandler != null) {
         XmlpIgnorableWhitespaceEventArgs e = new XmlpIgnorableWhitespaceEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._Text = text;
         try {
           ignorableWhitespaceHandler(this, e);
@@ -463,7 +463,7 @@ using global::Xmpp;
     public void FireMeta(string text) {
       if (metaHandler != null) {
         XmlpMetaEventArgs e = new XmlpMetaEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._Text = text;
         try {
           metaHandler(this, e);
@@ -484,7 +484,7 @@ using global::Xmpp;
     public void FirePI(string text) {
       if (piHandler != null) {
         XmlpPIEventArgs e = new XmlpPIEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._Text = text;
         try {
           piHandler(this, e);
@@ -505,7 +505,7 @@ using global::Xmpp;
     public void FireSpecialSection(string sectionId, string text) {
       if (specialSectionHandler != null) {
         XmlpSpecialSectionEventArgs e = new XmlpSpecialSectionEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._SectionId = sectionId;
         e._Text = text;
         try {
@@ -527,7 +527,7 @@ using global::Xmpp;
     public void FireStartElement(string nameSpace, string element, string QName, bool isEmpty) {
       if (startElementHandler != null) {
         XmlpStartElementEventArgs e = new XmlpStartElementEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._Namespace = nameSpace;
         e._Element = element;
         e._QName = QName;
@@ -551,7 +551,7 @@ using global::Xmpp;
     public void FireStartPrefixMapping(string prefix, string URI) {
       if (startPrefixMappingHandler != null) {
         XmlpStartPrefixMappingEventArgs e = new XmlpStartPrefixMappingEventArgs();
-        e.Charset = obj.x();
+        e.Charset = obj.GetCharset();
         e._Prefix = prefix;
         e._URI = URI;
         try {
@@ -593,7 +593,7 @@ using global::Xmpp;
     public XMLAttributeList XAttributes {
       get {
         try {
-          return new XMLAttributeList(this.obj.Q(), true);
+          return new XMLAttributeList(this.obj.D, true);
         }
         catch (EngineException ex) {
           throw new IPWorksException(ex);
@@ -908,10 +908,10 @@ using global::Xmpp;
       // "NodeID" is answered by NodeIdProvider before the engine is consulted, so it works even if
       // obj was not fully set up. Every other string is passed to the engine unchanged.
       if (configurationString == "NodeID")
-        return NodeIdProvider.u();
+        return NodeIdProvider.GetNodeId();
 
       try {
-        return ((IEngineAccess)this.obj).M(configurationString);
+        return ((IEngineAccess)this.obj).Config(configurationString);
       }
       catch (EngineException ex) {
         throw new IPWorksXmlpException(ex);
@@ -945,7 +945,7 @@ using global::Xmpp;
         rtk_pass = true;
       }
       try {
-        return this.obj.uu(XPath);
+        return this.obj.uL(XPath);
       }
       catch (EngineException ex) {
         throw new IPWorksXmlpException(ex);
@@ -1009,7 +1009,7 @@ using global::Xmpp;
         rtk_pass = true;
       }
       try {
-        this.obj.J();
+        this.obj.Reset();
       }
       catch (EngineException ex) {
         throw new IPWorksXmlpException(ex);

@@ -113,7 +113,7 @@ namespace nsoftware.IPWorks
 				ks = null;
 				// Any failure to derive a key is swallowed, and the empty license below is still
 				// returned.
-				try {ks = LicenseHelper.GetRuntimeKey(53, type, ref dt);} catch (Exception) {}
+				try {ks = LicenseHelper.b(53, type, ref dt);} catch (Exception) {}
 				if (ks != null) context.SetSavedLicenseKey(type, ks);
 			}
 			return new ComponentLicense(null);
@@ -164,13 +164,13 @@ namespace nsoftware.IPWorks
 				obj = new WhoisClient(this, syncObj);
 				obj.SetDefaultServer("whois.internic.net");
 				obj.SetServer("");
-				obj.ApplyTimeout(60);
+				obj.W(60);
 			}
 			catch (EngineException) {}
 			// Licence check order: checks disabled, then an explicit key, then a web request at
 			// runtime, then the normal LicenseManager path.
-			if (IEngineAccess.IsLicenseCheckDisabled()) rtk_pass = true;
-			else if (rtk != null) { this.rtk = rtk; LicenseHelper.ValidateRuntimeKey(53, typeof(Whois), rtk); rtk_pass = true; }
+			if (IEngineAccess.R()) rtk_pass = true;
+			else if (rtk != null) { this.rtk = rtk; LicenseHelper.L(53, typeof(Whois), rtk); rtk_pass = true; }
 			else if (GetHttpContext() != null && LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime)
 			{
 				// LicenseManager.CurrentContext is process-wide, so it is swapped under a lock and
@@ -215,7 +215,7 @@ namespace nsoftware.IPWorks
         {
 	        // The derived key is cached in rtk; if derivation fails the getter returns an empty
 	        // string, never null.
-	        get { if (rtk != null && rtk.Length > 0) return rtk; try{int dt = 0;rtk = LicenseHelper.GetRuntimeKey(53, typeof(Whois), ref dt);}catch(Exception){} return rtk == null ? "" : rtk;}
+	        get { if (rtk != null && rtk.Length > 0) return rtk; try{int dt = 0;rtk = LicenseHelper.b(53, typeof(Whois), ref dt);}catch(Exception){} return rtk == null ? "" : rtk;}
             // Null or empty input leaves the current key alone; "-" clears it so the next get
             // derives it again.
             set { if (value != null && value.Length > 0) rtk = value; if (value == "-")rtk = null;}
@@ -253,20 +253,20 @@ namespace nsoftware.IPWorks
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireConnected(int statusCode, string description)
-		{if (connectedHandlers != null){WhoisConnectedEventArgs e = new WhoisConnectedEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._StatusCode = statusCode;e._Description = description;try {connectedHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.GetCode();ee._Description = x.GetDescription();errorHandlers(this, ee);}obj.ReportError(x);}}}
+		{if (connectedHandlers != null){WhoisConnectedEventArgs e = new WhoisConnectedEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._StatusCode = statusCode;e._Description = description;try {connectedHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.e();ee._Description = x.f();errorHandlers(this, ee);}obj.d(x);}}}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description)
-		{if (connectionStatusHandlers != null){WhoisConnectionStatusEventArgs e = new WhoisConnectionStatusEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._ConnectionEvent = connectionEvent;e._StatusCode = statusCode;e._Description = description;try {connectionStatusHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.GetCode();ee._Description = x.GetDescription();errorHandlers(this, ee);}obj.ReportError(x);}}}
+		{if (connectionStatusHandlers != null){WhoisConnectionStatusEventArgs e = new WhoisConnectionStatusEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._ConnectionEvent = connectionEvent;e._StatusCode = statusCode;e._Description = description;try {connectionStatusHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.e();ee._Description = x.f();errorHandlers(this, ee);}obj.d(x);}}}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireDisconnected(int statusCode, string description)
-		{if (disconnectedHandlers != null){WhoisDisconnectedEventArgs e = new WhoisDisconnectedEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._StatusCode = statusCode;e._Description = description;try {disconnectedHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.GetCode();ee._Description = x.GetDescription();errorHandlers(this, ee);}obj.ReportError(x);}}}
+		{if (disconnectedHandlers != null){WhoisDisconnectedEventArgs e = new WhoisDisconnectedEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._StatusCode = statusCode;e._Description = description;try {disconnectedHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.e();ee._Description = x.f();errorHandlers(this, ee);}obj.d(x);}}}
 		/// <summary>
 		/// An exception from an OnError handler is not sent back to OnError, which avoids
 		/// recursion; it goes only to ReportError.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireError(int errorCode, string description)
-		{if (errorHandlers != null){WhoisErrorEventArgs e = new WhoisErrorEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._ErrorCode = errorCode;e._Description = description;try {errorHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);obj.ReportError(x);}}}
+		{if (errorHandlers != null){WhoisErrorEventArgs e = new WhoisErrorEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._ErrorCode = errorCode;e._Description = description;try {errorHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);obj.d(x);}}}
 
 		[Category("Whois"), Browsable(true), Description("A set of properties related to firewall access."),DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		public Firewall Firewall
@@ -301,20 +301,20 @@ namespace nsoftware.IPWorks
 
 		[Category("Whois"), Browsable(true), Description("A timeout for the component."),DefaultValue(60)]
 		public int Timeout
-		{ get { try{return ((ITimeoutProvider) obj).QueryTimeout();}catch(EngineException e){throw new IPWorksWhoisException(e);}} set {try{obj.ApplyTimeout(value);}catch(EngineException e){throw new IPWorksWhoisException(e);}} }
+		{ get { try{return ((ITimeoutProvider) obj).q();}catch(EngineException e){throw new IPWorksWhoisException(e);}} set {try{obj.W(value);}catch(EngineException e){throw new IPWorksWhoisException(e);}} }
 
 		/// <summary>
 		/// Every public method first checks the runtime key once, if the constructor did not; after
 		/// that rtk_pass skips the check.
 		/// </summary>
 		public string Config(string configurationString)
-		{if (!rtk_pass){LicenseHelper.ValidateRuntimeKey(53, typeof(Whois), rtk);rtk_pass = true;}if (configurationString == "NodeID")return NodeIdProvider.GetNodeId();try{return ((IEngineAccess) obj).Config(configurationString);}catch(EngineException e){throw new IPWorksWhoisException(e);}}
+		{if (!rtk_pass){LicenseHelper.L(53, typeof(Whois), rtk);rtk_pass = true;}if (configurationString == "NodeID")return NodeIdProvider.GetNodeId();try{return ((IEngineAccess) obj).Config(configurationString);}catch(EngineException e){throw new IPWorksWhoisException(e);}}
 		public void DoEvents()
-		{if (!rtk_pass){LicenseHelper.ValidateRuntimeKey(53, typeof(Whois), rtk);rtk_pass = true;}try{obj.DoEvents();}catch(EngineException e){throw new IPWorksWhoisException(e);}}
+		{if (!rtk_pass){LicenseHelper.L(53, typeof(Whois), rtk);rtk_pass = true;}try{obj.DoEvents();}catch(EngineException e){throw new IPWorksWhoisException(e);}}
 		public void Interrupt()
-		{if (!rtk_pass){LicenseHelper.ValidateRuntimeKey(53, typeof(Whois), rtk);rtk_pass = true;}try{obj.Interrupt();}catch(EngineException e){throw new IPWorksWhoisException(e);}}
+		{if (!rtk_pass){LicenseHelper.L(53, typeof(Whois), rtk);rtk_pass = true;}try{obj.Interrupt();}catch(EngineException e){throw new IPWorksWhoisException(e);}}
 		public void Query(string domain)
-		{if (!rtk_pass){LicenseHelper.ValidateRuntimeKey(53, typeof(Whois), rtk);rtk_pass = true;}try{obj.Lookup(domain);}catch(EngineException e){throw new IPWorksWhoisException(e);}}
+		{if (!rtk_pass){LicenseHelper.L(53, typeof(Whois), rtk);rtk_pass = true;}try{obj.Lookup(domain);}catch(EngineException e){throw new IPWorksWhoisException(e);}}
 	}
 }
 
@@ -323,6 +323,6 @@ namespace nsoftware.IPWorks
 	[System.Runtime.InteropServices.ComVisible(false)]
 	public class AboutWhoisTypeEditor : TypeEditorBase
 	{
-		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) { return ShowAbout(53, context, provider, value);}
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) { return p(53, context, provider, value);}
 	}
 }

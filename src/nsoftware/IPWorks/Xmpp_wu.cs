@@ -38,7 +38,7 @@ namespace nsoftware.IPWorks
 				ks = null;
 				// When a key can be derived it is saved into the context, but a license with no
 				// key is still returned.
-				try {ks = LicenseHelper.GetRuntimeKey(51, type, ref dt);} catch (Exception) {}
+				try {ks = LicenseHelper.b(51, type, ref dt);} catch (Exception) {}
 				if (ks != null) context.SetSavedLicenseKey(type, ks);
 			}
 			return new ComponentLicense(null);
@@ -51,6 +51,6 @@ namespace nsoftware.IPWorks
 	[System.Runtime.InteropServices.ComVisible(false)]
 	public class AboutWebuploadTypeEditor : TypeEditorBase
 	{
-		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) { return ShowAbout(51, context, provider, value);}
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) { return p(51, context, provider, value);}
 	}
 }

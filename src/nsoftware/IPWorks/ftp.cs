@@ -101,7 +101,7 @@ namespace nsoftware.IPWorks {
 			catch (EngineException) { }
 
 			// A machine-wide license makes every later check unnecessary.
-			if(IEngineAccess.IsLicensed()) {
+			if(IEngineAccess.R()) {
 				rtk_pass = true;
 			} 
 			else {
@@ -109,7 +109,7 @@ namespace nsoftware.IPWorks {
 				// exception escapes the constructor and rtk_pass stays false.
 				if(rtk != null){
 					this.rtk = rtk;
-					LicenseHelper.Validate(17, typeof(Ftp), rtk);
+					LicenseHelper.L(17, typeof(Ftp), rtk);
 					rtk_pass = true;
 				}
 				else if (GetHttpContext() != null && System.ComponentModel.LicenseManager.CurrentContext.UsageMode == System.ComponentModel.LicenseUsageMode.Runtime){
@@ -167,7 +167,7 @@ namespace nsoftware.IPWorks {
 				if(rtk != null && rtk.Length > 0) return rtk;
 				try {
 					int rtk_errcode = 0;
-					rtk = LicenseHelper.GetRuntimeKey(17, typeof(Ftp), ref rtk_errcode);
+					rtk = LicenseHelper.b(17, typeof(Ftp), ref rtk_errcode);
 				} catch (Exception) { }					
 				return rtk != null ? rtk : "";
 			}
@@ -242,7 +242,7 @@ namespace nsoftware.IPWorks {
 				FtpConnectionStatusEventArgs e = new FtpConnectionStatusEventArgs();
 				// Charset is copied from the engine so the event args decode text the same way the
 				// engine does.
-				e.Charset = ((IEngineAccess)obj)._Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -254,11 +254,11 @@ namespace nsoftware.IPWorks {
 					if (OnError != null)
 					{
 						FtpErrorEventArgs errargs = new FtpErrorEventArgs();
-						errargs._ErrorCode = iwex.Code;
+						errargs._ErrorCode = iwex.e();
 						errargs._Description = iwex.Message;
 						OnError(this,errargs);
 					}
-					obj.FireException(iwex);
+					obj.d(iwex);
 				}
 			}
 		}
@@ -273,7 +273,7 @@ namespace nsoftware.IPWorks {
 			if (OnDirList != null)
 			{
 				FtpDirListEventArgs e = new FtpDirListEventArgs();
-				e.Charset = ((IEngineAccess)obj)._Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._DirEntry = dirEntry;
 				e._FileName = fileName;
 				e._IsDir = isDir;
@@ -287,11 +287,11 @@ namespace nsoftware.IPWorks {
 					if (OnError != null)
 					{
 						FtpErrorEventArgs errargs = new FtpErrorEventArgs();
-						errargs._ErrorCode = iwex.Code;
+						errargs._ErrorCode = iwex.e();
 						errargs._Description = iwex.Message;
 						OnError(this,errargs);
 					}
-					obj.FireException(iwex);
+					obj.d(iwex);
 				}
 			}
 		}
@@ -306,7 +306,7 @@ namespace nsoftware.IPWorks {
 			if (OnEndTransfer != null)
 			{
 				FtpEndTransferEventArgs e = new FtpEndTransferEventArgs();
-				e.Charset = ((IEngineAccess)obj)._Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._Direction = direction;
 
 			   	try {
@@ -316,11 +316,11 @@ namespace nsoftware.IPWorks {
 					if (OnError != null)
 					{
 						FtpErrorEventArgs errargs = new FtpErrorEventArgs();
-						errargs._ErrorCode = iwex.Code;
+						errargs._ErrorCode = iwex.e();
 						errargs._Description = iwex.Message;
 						OnError(this,errargs);
 					}
-					obj.FireException(iwex);
+					obj.d(iwex);
 				}
 			}
 		}
@@ -335,7 +335,7 @@ namespace nsoftware.IPWorks {
 			if (OnError != null)
 			{
 				FtpErrorEventArgs e = new FtpErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj)._Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -343,7 +343,7 @@ namespace nsoftware.IPWorks {
 					OnError(this, e);
 				} catch (Exception ex) {
 					EngineException iwex = new EngineException(ex, -1, "External application error: " + ex.Message);
-					obj.FireException(iwex);
+					obj.d(iwex);
 				}
 			}
 		}
@@ -358,7 +358,7 @@ namespace nsoftware.IPWorks {
 			if (OnPITrail != null)
 			{
 				FtpPITrailEventArgs e = new FtpPITrailEventArgs();
-				e.Charset = ((IEngineAccess)obj)._Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._Direction = direction;
 				e._Message = message;
 
@@ -369,11 +369,11 @@ namespace nsoftware.IPWorks {
 					if (OnError != null)
 					{
 						FtpErrorEventArgs errargs = new FtpErrorEventArgs();
-						errargs._ErrorCode = iwex.Code;
+						errargs._ErrorCode = iwex.e();
 						errargs._Description = iwex.Message;
 						OnError(this,errargs);
 					}
-					obj.FireException(iwex);
+					obj.d(iwex);
 				}
 			}
 		}
@@ -388,7 +388,7 @@ namespace nsoftware.IPWorks {
 			if (OnStartTransfer != null)
 			{
 				FtpStartTransferEventArgs e = new FtpStartTransferEventArgs();
-				e.Charset = ((IEngineAccess)obj)._Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._Direction = direction;
 
 			   	try {
@@ -398,11 +398,11 @@ namespace nsoftware.IPWorks {
 					if (OnError != null)
 					{
 						FtpErrorEventArgs errargs = new FtpErrorEventArgs();
-						errargs._ErrorCode = iwex.Code;
+						errargs._ErrorCode = iwex.e();
 						errargs._Description = iwex.Message;
 						OnError(this,errargs);
 					}
-					obj.FireException(iwex);
+					obj.d(iwex);
 				}
 			}
 		}
@@ -417,7 +417,7 @@ namespace nsoftware.IPWorks {
 			if (OnTransfer != null)
 			{
 				FtpTransferEventArgs e = new FtpTransferEventArgs();
-				e.Charset = ((IEngineAccess)obj)._Charset();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -430,11 +430,11 @@ namespace nsoftware.IPWorks {
 					if (OnError != null)
 					{
 						FtpErrorEventArgs errargs = new FtpErrorEventArgs();
-						errargs._ErrorCode = iwex.Code;
+						errargs._ErrorCode = iwex.e();
 						errargs._Description = iwex.Message;
 						OnError(this,errargs);
 					}
-					obj.FireException(iwex);
+					obj.d(iwex);
 				}
 			}
 		}
@@ -989,7 +989,7 @@ namespace nsoftware.IPWorks {
 		public object SyncRoot {
 				// The lock object comes from the engine. The constructor creates syncObj and
 				// passes it to the engine, but replacing SyncRoot replaces only the engine's copy.
-				get { return ((IEngineAccess)obj).GetSync(); }
+				get { return ((IEngineAccess)obj).GetSyncRoot(); }
 				set { obj.SetSync(value); }
 		}
 		/// <summary>
@@ -999,7 +999,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void Abort() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1012,7 +1012,7 @@ namespace nsoftware.IPWorks {
 		
 		public void Append() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1029,14 +1029,14 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public string Config(string configurationString) {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			if(configurationString == "NodeID"){
 				return NodeIdProvider.GetNodeId();
 			}
 			try	{
-				return ((IEngineAccess)obj)._Config(configurationString);
+				return ((IEngineAccess)obj).Config(configurationString);
 			}
 			catch (EngineException ex) {
 				throw new IPWorksFtpException(ex);
@@ -1045,7 +1045,7 @@ namespace nsoftware.IPWorks {
 		
 		public void DeleteFile(string fileName) {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1058,7 +1058,7 @@ namespace nsoftware.IPWorks {
 		
 		public void DoEvents() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1071,7 +1071,7 @@ namespace nsoftware.IPWorks {
 		
 		public void Download() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1084,7 +1084,7 @@ namespace nsoftware.IPWorks {
 		
 		public void Interrupt() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1097,7 +1097,7 @@ namespace nsoftware.IPWorks {
 		
 		public void ListDirectory() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1110,7 +1110,7 @@ namespace nsoftware.IPWorks {
 		
 		public void ListDirectoryLong() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1123,7 +1123,7 @@ namespace nsoftware.IPWorks {
 		
 		public void Logoff() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1136,7 +1136,7 @@ namespace nsoftware.IPWorks {
 		
 		public void Logon() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1149,7 +1149,7 @@ namespace nsoftware.IPWorks {
 		
 		public void MakeDirectory(string newDir) {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1162,7 +1162,7 @@ namespace nsoftware.IPWorks {
 		
 		public void RemoveDirectory(string dirName) {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1175,7 +1175,7 @@ namespace nsoftware.IPWorks {
 		
 		public void RenameFile(string newName) {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1192,7 +1192,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void SetDownloadStream(Stream downloadStream) {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1209,7 +1209,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void SetUploadStream(Stream uploadStream) {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1222,7 +1222,7 @@ namespace nsoftware.IPWorks {
 		
 		public void StoreUnique() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{
@@ -1235,7 +1235,7 @@ namespace nsoftware.IPWorks {
 		
 		public void Upload() {
 			if(!rtk_pass) {
-				LicenseHelper.Validate(17, typeof(Ftp), rtk);
+				LicenseHelper.L(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 			try	{

@@ -219,14 +219,14 @@ public String About {
   [System.ComponentModel.DesignerSerializationVisibilityAttribute(System.ComponentModel.DesignerSerializationVisibility.Hidden)]
   public Object SyncRoot {
     get { return (Object) obj.k(); }
-    set { obj.D(value); }
+    set { obj.SetSyncRoot(value); }
   }
 
   [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
   public void FireError(int errorCode, String description) {
    if (errorHandler != null) {
     NetcodeErrorEventArgs e = new NetcodeErrorEventArgs();
-    e.Charset = ((IEngineAccess) obj).x();
+    e.Charset = ((IEngineAccess) obj).GetCharset();
     // An exception thrown by a handler is wrapped as an engine error with code -1 and passed to
     // obj.d instead of propagating from here.
     e._ErrorCode = errorCode;    e._Description = description;    try{ errorHandler(this, e); }
@@ -240,7 +240,7 @@ public String About {
   public void FireProgress(int percentDone) {
    if (progressHandler != null) {
     NetcodeProgressEventArgs e = new NetcodeProgressEventArgs();
-    e.Charset = ((IEngineAccess) obj).x();
+    e.Charset = ((IEngineAccess) obj).GetCharset();
     e._PercentDone = percentDone;    try{ progressHandler(this, e); }
     catch (Exception ex) {
           EngineException xwex = new EngineException(ex, -1, "External application error: " + ex.Message);
@@ -294,14 +294,14 @@ public String DecodedData {
   try {
    // Bytes are turned into text with the engine's current charset, so a charset change alters the
    // string for the same bytes.
-   return TextDecoder.f((byte[]) obj.l(), ((IEngineAccess) obj).x());
+   return TextDecoder.Decode((byte[]) obj.l(), ((IEngineAccess) obj).GetCharset());
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
 }
  set {
   try {
-   obj.y(TextDecoder.x(value,  ((IEngineAccess) obj).x()));
+   obj.y(TextDecoder.Encode(value,  ((IEngineAccess) obj).GetCharset()));
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -376,7 +376,7 @@ public byte[] EncodedDataB {
 public String EncodedData {
  get {
   try {
-   return TextDecoder.f((byte[]) obj.S(), ((IEngineAccess) obj).x());
+   return TextDecoder.Decode((byte[]) obj.S(), ((IEngineAccess) obj).GetCharset());
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -384,7 +384,7 @@ public String EncodedData {
  set {
   try {
    // Text is converted to bytes with the engine charset before it is stored, matching the getter.
-   obj.k(TextDecoder.x(value,  ((IEngineAccess) obj).x()));
+   obj.k(TextDecoder.Encode(value,  ((IEngineAccess) obj).GetCharset()));
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -564,10 +564,10 @@ public String Config(String configurationString) {
     
   // "NodeID" is answered directly by NodeIdProvider and never reaches the engine.
   if (configurationString == "NodeID") {
-   return global::Xmpp.NodeIdProvider.u();
+   return global::Xmpp.NodeIdProvider.GetNodeId();
   } else {
    try {
-    return ((global::Xmpp.IEngineAccess) obj).M(configurationString);
+    return ((global::Xmpp.IEngineAccess) obj).Config(configurationString);
    } catch (EngineException e) {
     throw new IPWorksNetcodeException(e);
    }

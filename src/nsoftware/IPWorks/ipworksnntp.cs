@@ -52,7 +52,7 @@ internal sealed class NntpExtraValues : LicenseProvider
       {
         // Any exception from the helper is treated as no key found; ret_code is filled by
         // reference but not read afterwards.
-        lic = global::Xmpp.LicenseHelper.GetLicenseKey(25,type, ref ret_code);
+        lic = global::Xmpp.LicenseHelper.b(25,type, ref ret_code);
       }
       catch (System.Exception)
       {
@@ -81,7 +81,7 @@ public class AboutNntpTypeEditor : global::Xmpp.TypeEditorBase
   public override object EditValue(System.ComponentModel.ITypeDescriptorContext context
     , System.IServiceProvider provider, object value)
   {
-    return this.ShowAbout(25,context,provider,value);
+    return this.p(25,context,provider,value);
   }
 
 }

@@ -55,7 +55,7 @@ internal sealed class FilemailerExtraValues : LicenseProvider
         // Any failure of the key lookup is swallowed, leaving the key null so that nothing is
         // saved.
         try {
-          key = LicenseHelper.GetLicenseKey(41, type, ref rtvalue);
+          key = LicenseHelper.b(41, type, ref rtvalue);
         }
         catch (Exception) {
         }
@@ -77,7 +77,7 @@ internal sealed class FilemailerExtraValues : LicenseProvider
 public class AboutFilemailerTypeEditor : TypeEditorBase {
   public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
   {
-      return EditAboutValue(41, context, provider, value);
+      return p(41, context, provider, value);
   }
 }
 

@@ -361,7 +361,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
     // For general sync purposes, à la Control.Invoke, or any manner of locking this component.
     get {
       // The returned object is whatever lock the core currently holds, initially syncObj.
-      return ((global::Xmpp.IEngineAccess) obj).k();
+      return ((global::Xmpp.IEngineAccess) obj).GetSyncRoot();
     }
     set {
       obj.e(value);
@@ -378,7 +378,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireConnected(int statusCode, string description) {
     if (connectedHandler != null) {
       RcpConnectedEventArgs e = new RcpConnectedEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
       e._StatusCode = statusCode;
       e._Description = description;
       // Exceptions from user handlers are not let out directly: they become EngineException with
@@ -406,7 +406,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
     if (connectionStatusHandler != null) {
       RcpConnectionStatusEventArgs e = new RcpConnectionStatusEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
       e._Description = description;
@@ -431,7 +431,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireDisconnected(int statusCode, string description) {
     if (disconnectedHandler != null) {
       RcpDisconnectedEventArgs e = new RcpDisconnectedEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
       e._StatusCode = statusCode;
       e._Description = description;
       try {
@@ -455,7 +455,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireError(int errorCode, string description) {
     if (errorHandler != null) {
       RcpErrorEventArgs e = new RcpErrorEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
@@ -473,7 +473,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireProgress(int percentDone) {
     if (progressHandler != null) {
       RcpProgressEventArgs e = new RcpProgressEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).x();
+      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
       e._PercentDone = percentDone;
       try {
         progressHandler(this, e);
@@ -507,7 +507,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
       try {
         // Each read wraps the current core settings in a new Firewall object; a null settings
         // object reads as null.
-        global::Xmpp.FirewallSettings p = obj.NN();
+        global::Xmpp.FirewallSettings p = obj.GetFirewall();
         return p != null ? new Firewall(p) : null;
       } catch (global::Xmpp.EngineException ex) {
         throw new IPWorksRcpException(ex);
@@ -516,7 +516,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
     set {
       try {
         // A null Firewall is passed to the core as null.
-        obj.ea(value != null ? value.Unwrap() : null);
+        obj.SetFirewall(value != null ? value.Unwrap() : null);
       } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
@@ -790,11 +790,11 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
     }
     // "NodeID" is answered locally and never reaches the core.
     if (("NodeID" == configurationString)) {
-      return global::Xmpp.NodeIdProvider.u();
+      return global::Xmpp.NodeIdProvider.GetNodeId();
     }
     try {
       // Any other configuration string, including one that sets a value, is handled by the core.
-      return ((global::Xmpp.IEngineAccess) obj).M(configurationString);
+      return ((global::Xmpp.IEngineAccess) obj).Config(configurationString);
     } catch (global::Xmpp.EngineException e) {
       throw new IPWorksRcpException(e);
     }
@@ -806,7 +806,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
       rtk_pass = true;
     }
     try {
-      obj.ea();
+      obj.DoEvents();
     } catch (global::Xmpp.EngineException e) {
       throw new IPWorksRcpException(e);
     }
@@ -833,7 +833,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
       rtk_pass = true;
     }
     try {
-      obj.n();
+      obj.Interrupt();
     } catch (global::Xmpp.EngineException e) {
       throw new IPWorksRcpException(e);
     }

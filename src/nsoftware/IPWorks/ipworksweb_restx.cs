@@ -17,7 +17,7 @@ public class RestCharactersEventArgs : EventArgs {
   /// Decoded anew on every read; TextB stays the undecoded source.
   /// </summary>
   public string Text {
-    get { return global::Xmpp.TextDecoder.f(TextB, Charset); }
+    get { return global::Xmpp.TextDecoder.Decode(TextB, Charset); }
   }
   public RestCharactersEventArgs() {
   }

@@ -52,7 +52,7 @@ namespace nsoftware.IPWorks{
 				   try{
 					  // The number passed here must match the one used by the about editor below.
 					  // Any exception leaves licenseKey null, so no key is saved.
-					  licenseKey = global::Xmpp.LicenseHelper.GetLicenseKey(42, type, ref numlics);
+					  licenseKey = global::Xmpp.LicenseHelper.b(42, type, ref numlics);
 					}
 					catch (Exception)
 					{
@@ -83,7 +83,7 @@ namespace nsoftware.IPWorks{
     [System.Runtime.InteropServices.ComVisible(false)]
 	public class AboutHtmlmailerTypeEditor : global::Xmpp.TypeEditorBase {
 		public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value) {
-			return base.EditAboutValue(42, context, provider, value);
+			return base.p(42, context, provider, value);
 		}
 
 	}

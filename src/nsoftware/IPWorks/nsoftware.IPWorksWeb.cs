@@ -65,7 +65,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
       if (rtk != null && rtk.Length > 0) return rtk;
       try {
         int command = 0;
-        rtk = LicenseHelper.GetRuntimeKey(23, typeof(Smtp), ref command);
+        rtk = LicenseHelper.b(23, typeof(Smtp), ref command);
       } catch (Exception) {}
       return (rtk == null ? "" : rtk);
     }
@@ -186,11 +186,11 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
         EngineException exception = new EngineException(ex, -1, "External application error: " + ex.Message);
         if(OnError != null) {
           SmtpErrorEventArgs e2 = new SmtpErrorEventArgs();
-          e2._ErrorCode = exception.GetCode();
-          e2._Description = exception.GetDescription();
+          e2._ErrorCode = exception.e();
+          e2._Description = exception.f();
           OnError(this, e2);
         }
-        obj.ReportError(exception);
+        obj.d(exception);
       }
     }
   }
@@ -208,11 +208,11 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
         EngineException exception = new EngineException(ex, -1, "External application error: " + ex.Message);
         if(OnError != null) {
           SmtpErrorEventArgs e2 = new SmtpErrorEventArgs();
-          e2._ErrorCode = exception.GetCode();
-          e2._Description = exception.GetDescription();
+          e2._ErrorCode = exception.e();
+          e2._Description = exception.f();
           OnError(this, e2);
         }
-        obj.ReportError(exception);
+        obj.d(exception);
       }
     }
   }
@@ -230,7 +230,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
       } catch (Exception ex) {
         EngineException exception = new EngineException(ex, -1, "External application error: " + ex.Message);
         
-        obj.ReportError(exception);
+        obj.d(exception);
       }
     }
   }
@@ -248,11 +248,11 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
         EngineException exception = new EngineException(ex, -1, "External application error: " + ex.Message);
         if(OnError != null) {
           SmtpErrorEventArgs e2 = new SmtpErrorEventArgs();
-          e2._ErrorCode = exception.GetCode();
-          e2._Description = exception.GetDescription();
+          e2._ErrorCode = exception.e();
+          e2._Description = exception.f();
           OnError(this, e2);
         }
-        obj.ReportError(exception);
+        obj.d(exception);
       }
     }
   }
@@ -271,11 +271,11 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
         EngineException exception = new EngineException(ex, -1, "External application error: " + ex.Message);
         if(OnError != null) {
           SmtpErrorEventArgs e2 = new SmtpErrorEventArgs();
-          e2._ErrorCode = exception.GetCode();
-          e2._Description = exception.GetDescription();
+          e2._ErrorCode = exception.e();
+          e2._Description = exception.f();
           OnError(this, e2);
         }
-        obj.ReportError(exception);
+        obj.d(exception);
       }
     }
   }
@@ -293,11 +293,11 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
         EngineException exception = new EngineException(ex, -1, "External application error: " + ex.Message);
         if(OnError != null) {
           SmtpErrorEventArgs e2 = new SmtpErrorEventArgs();
-          e2._ErrorCode = exception.GetCode();
-          e2._Description = exception.GetDescription();
+          e2._ErrorCode = exception.e();
+          e2._Description = exception.f();
           OnError(this, e2);
         }
-        obj.ReportError(exception);
+        obj.d(exception);
       }
     }
   }
@@ -317,11 +317,11 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
         EngineException exception = new EngineException(ex, -1, "External application error: " + ex.Message);
         if(OnError != null) {
           SmtpErrorEventArgs e2 = new SmtpErrorEventArgs();
-          e2._ErrorCode = exception.GetCode();
-          e2._Description = exception.GetDescription();
+          e2._ErrorCode = exception.e();
+          e2._Description = exception.f();
           OnError(this, e2);
         }
-        obj.ReportError(exception);
+        obj.d(exception);
       }
     }
   }
@@ -361,13 +361,13 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
     // Licence checks run in order: an engine-wide licence, then an explicit runtime key, then
     // ASP.NET runtime validation, then standard validation. Only the first two set rtk_pass here.
-    if (IEngineAccess.IsLicensed()) {
+    if (IEngineAccess.R()) {
       rtk_pass = true;
     } else if (rtk != null) {
       this.rtk = rtk;
       // A supplied key is checked here, and that check is what sets rtk_pass. An exception from
-      // CheckRuntimeKey leaves rtk_pass false, so every later method checks the key again.
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      // LicenseHelper.L leaves rtk_pass false, so every later method checks the key again.
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     } else if (GetHttpContext() != null 
         && LicenseManager.CurrentContext.UsageMode == LicenseUsageMode.Runtime) {
@@ -863,7 +863,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   public void SetMessage(byte[] value, int offset, int length) {
     try {
       // Only length bytes starting at offset are copied into the engine.
-      obj.SetMessage(BufferUtil.Copy(value, offset, length));
+      obj.SetMessage(BufferUtil.V(value, offset, length));
     }
     catch(EngineException ex) {
       throw new IPWorksSmtpException(ex);
@@ -1191,7 +1191,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
       try {
         // The getter reads through ITimeoutProvider while the setter calls the engine directly.
         // Both act on the same engine object.
-        return ((ITimeoutProvider)obj).GetTimeout();
+        return ((ITimeoutProvider)obj).q();
       }
       catch(EngineException ex) {
         throw new IPWorksSmtpException(ex);
@@ -1235,7 +1235,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   
 
   /// <summary>
-  /// Set by the constructor or by the first successful CheckRuntimeKey. Every public method reads
+  /// Set by the constructor or by the first successful LicenseHelper.L. Every public method reads
   /// it before touching the engine.
   /// </summary>
   private bool rtk_pass = false;
@@ -1245,7 +1245,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
     	// The key is checked only once per instance. After the first success, rtk_pass skips the
     	// check for every later call.
     	if (!rtk_pass) {
-		LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+		LicenseHelper.L(23, typeof(Smtp), rtk);
 		rtk_pass = true;
 	}
 	// "NodeID" is answered locally and is never passed to the engine's Config.
@@ -1261,7 +1261,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   }
   public void Connect() {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1274,7 +1274,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void Disconnect() {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1287,7 +1287,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void DoEvents() {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1300,7 +1300,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void Expand(string emailAddress) {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1313,7 +1313,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void Interrupt() {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1326,7 +1326,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void ProcessQueue(string queueDir) {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1339,7 +1339,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public string Queue(string queueDir) {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1353,7 +1353,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void ResetHeaders() {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1366,7 +1366,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void Send() {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1379,7 +1379,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void SendToTerminalAndEmail() {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1392,7 +1392,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void SendToTerminalOnly() {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1405,7 +1405,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void SendToTerminalOrEmail() {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1418,7 +1418,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void SetMessageStream(System.IO.Stream messageStream) {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {
@@ -1433,7 +1433,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 
   public void Verify(string emailAddress) {
     if (!rtk_pass) {
-      LicenseHelper.CheckRuntimeKey(23, typeof(Smtp), rtk);
+      LicenseHelper.L(23, typeof(Smtp), rtk);
       rtk_pass = true;
     }
     try {

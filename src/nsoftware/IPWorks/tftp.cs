@@ -207,10 +207,10 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public Object SyncRoot {
     get {
       // Reads the engine's lock object; the setter replaces it through the engine interface.
-      return obj.k();
+      return obj.GetSyncRoot();
     }
     set {
-      ((IEngineAccess)obj).D(value);
+      ((IEngineAccess)obj).SetSyncRoot(value);
     }
   }
   #endregion
@@ -220,7 +220,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public void FireEndTransfer(int direction) {
     if (OnEndTransfer != null) {
       TftpEndTransferEventArgs e = new TftpEndTransferEventArgs();
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
       e._Direction = direction;
 
       try {
@@ -244,7 +244,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public void FireError(int errorCode, String description) {
     if (OnError != null) {
       TftpErrorEventArgs e = new TftpErrorEventArgs();
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
       e._ErrorCode = errorCode;
       e._Description = description;
 
@@ -261,7 +261,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public void FireStartTransfer(int direction) {
     if (OnStartTransfer != null) {
       TftpStartTransferEventArgs e = new TftpStartTransferEventArgs();
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
       e._Direction = direction;
 
       try {
@@ -284,7 +284,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
     if (OnTransfer != null) {
       TftpTransferEventArgs e = new TftpTransferEventArgs();
-      e.Charset = ((IEngineAccess)obj).x();
+      e.Charset = ((IEngineAccess)obj).GetCharset();
       e._Direction = direction;
       e._BytesTransferred = bytesTransferred;
       e._PercentDone = percentDone;
@@ -365,7 +365,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public String LocalHost {
     get {
       try {
-        return obj.ep();
+        return obj.GetLocalHost();
       }
       catch(EngineException e) {
         throw new IPWorksTftpException(e);
@@ -373,7 +373,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
     }
     set {
       try {
-        obj.ea(value);
+        obj.SetLocalHost(value);
       }
       catch(EngineException e) {
         throw new IPWorksTftpException(e);
@@ -552,10 +552,10 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
 
     // "NodeID" is answered locally and never reaches the engine.
     if (configurationString == "NodeID") {
-      return NodeIdProvider.u();
+      return NodeIdProvider.GetNodeId();
     }
     try {
-      return ((IEngineAccess)this.obj).M(configurationString);
+      return ((IEngineAccess)this.obj).Config(configurationString);
     }
     catch(EngineException e) {
       throw new IPWorksTftpException(e);
@@ -572,7 +572,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
       rtk_pass = true;
     }
     try {
-      this.obj.ea();
+      this.obj.DoEvents();
     }
     catch(EngineException e) {
       throw new IPWorksTftpException(e);
@@ -606,7 +606,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
       rtk_pass = true;
     }
     try {
-      this.obj.n();
+      this.obj.Interrupt();
     }
     catch(EngineException e) {
       throw new IPWorksTftpException(e);

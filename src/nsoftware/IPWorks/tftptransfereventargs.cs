@@ -51,7 +51,7 @@ public class TftpTransferEventArgs : EventArgs {
   /// Decoded on every read, so callers reading it in a loop should cache the result.
   /// </summary>
   public String Text {
-    get { return TextDecoder.f(TextB, Charset); }
+    get { return TextDecoder.Decode(TextB, Charset); }
   }
   #endregion
 

@@ -1,0 +1,36 @@
+using System.Text.RegularExpressions;
+
+namespace Xmpp {
+  /// <summary>
+  /// The matches of one pattern in a string. Group reads (w, O) use the first match.
+  /// </summary>
+  internal sealed class PatternMatch {
+    private string input;
+    private MatchCollection matches;
+
+    internal PatternMatch(string s, MatchCollection m) {
+      input = s;
+      matches = m;
+    }
+
+    // whether the pattern matched at all
+    internal bool A() { return matches.Count > 0; }
+
+    // text of group n in the first match ("" when the group did not take part)
+    internal string w(int n) { return matches[0].Groups[n].Value; }
+
+    // whether group n took part in the first match
+    internal bool O(int n) { return matches[0].Groups[n].Success; }
+
+    // the input with every match replaced by n; $1 and the like refer to the match's groups
+    internal string l(string n) {
+      TextBuilder result = new TextBuilder();
+      int p = 0;
+      foreach (Match m in matches) {
+        result.Kr(input.Substring(p, m.Index - p)).Kr(m.Result(n));
+        p = m.Index + m.Length;
+      }
+      return result.Kr(input.Substring(p)).h();
+    }
+  }
+}

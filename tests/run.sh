@@ -1,0 +1,13 @@
+#!/usr/bin/env bash
+# Builds the library and runs every test under Mono; the peers the tests need listen on 127.0.0.1.
+# Its last line is "N passed, N failed".
+set -u
+cd "$(dirname "$0")/.."
+export MONO_IOMAP=all
+out=$(mktemp)
+dotnet test tests/IPWorks.Tests 2>&1 | tee "$out"
+rc=${PIPESTATUS[0]}
+passed=$(grep -oE "Passed: +[0-9]+" "$out" | grep -oE "[0-9]+" | tail -1)
+failed=$(grep -oE "Failed: +[0-9]+" "$out" | grep -oE "[0-9]+" | tail -1)
+echo "${passed:-0} passed, ${failed:-0} failed"
+[ "$rc" -eq 0 ] && [ "${passed:-0}" -gt 0 ]
