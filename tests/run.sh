@@ -1,9 +1,12 @@
 #!/usr/bin/env bash
-# Builds the library and runs every test under Mono; the peers the tests need listen on 127.0.0.1.
-# Its last line is "N passed, N failed".
+# Starts each test peer on 127.0.0.1 (tests/peers/*.sh), builds the library and runs every test
+# under Mono. Its last line is "N passed, N failed".
 set -u
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
+for peer in tests/peers/*.sh; do
+  [ -e "$peer" ] && { bash "$peer" || echo "peer $peer did not start"; }
+done
 out=$(mktemp)
 dotnet test tests/IPWorks.Tests 2>&1 | tee "$out"
 rc=${PIPESTATUS[0]}
