@@ -1,9 +1,14 @@
 #!/usr/bin/env bash
-# Starts each test peer on 127.0.0.1 (tests/peers/*.sh), builds the library and runs every test
-# under Mono. Its last line is "N passed, N failed".
+# Installs what is missing (Mono and each test peer's packages, tests/peers/*.pkgs), starts each
+# test peer on 127.0.0.1 (tests/peers/*.sh), builds the library and runs every test under Mono.
+# Its last line is "N passed, N failed".
 set -u
 cd "$(dirname "$0")/.."
-export MONO_IOMAP=all
+export MONO_IOMAP=all DEBIAN_FRONTEND=noninteractive
+pkgs="mono-devel $(cat tests/peers/*.pkgs 2>/dev/null | grep -v '^#' | tr '\n' ' ')"
+if ! dpkg -s $pkgs >/dev/null 2>&1; then
+  { apt-get update -qq && apt-get install -y -qq $pkgs; } >/dev/null || { echo "0 passed, 1 failed"; exit 1; }
+fi
 for peer in tests/peers/*.sh; do
   [ -e "$peer" ] && { bash "$peer" || echo "peer $peer did not start"; }
 done

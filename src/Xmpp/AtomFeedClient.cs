@@ -33,14 +33,14 @@ namespace Xmpp {
 			}
 		}
 		
-		public override void ReleaseDocuments(bool disposing) {
+		public override void Dispose(bool disposing) {
 			if(ReadDocument != null) {
 				ReadDocument.Dispose();
 			}
 			if(ReadDocument != null) {
 				WriteDocument.Dispose();
 			}
-			base.ReleaseDocuments(disposing);
+			base.Dispose(disposing);
 		}
 
 		public void ResetState() {
@@ -255,7 +255,7 @@ namespace Xmpp {
 
 			for (int i = 0; i < nn.Size(); i++) {
 				HeaderEntry header = (HeaderEntry) nn.GetItem(i);
-				if (header != null && BufferUtil.FQ(header.b(), "content-type")) {
+				if (header != null && BufferUtil.FQ(header.GetName(), "content-type")) {
 					if (BufferUtil.FQ(header.y(), "application/atom+xml")) {
 						ParseContent(aO());
 					}
@@ -482,37 +482,37 @@ namespace Xmpp {
 			SetDirty(false);
 		}
 
-		public override void NotifyConnected(int connectionId, String host) {
+		public override void OnConnected(int connectionId, String host) {
 			if(events != null) events.FireConnected(connectionId, host);
 		}
 
-		public override void NotifyConnectionStatus(String connectionEvent, int statusCode, String description, String extra) {
+		public override void OnConnectionStatus(String connectionEvent, int statusCode, String description, String extra) {
 			if(events != null) {
 				events.FireConnectionStatus(connectionEvent, statusCode, description);
 			}
 		}
 
-		public override void NotifyDisconnected(int connectionId, String reason) {
-			base.NotifyDisconnected(connectionId, reason);
+		public override void OnDisconnected(int connectionId, String reason) {
+			base.OnDisconnected(connectionId, reason);
 			
 			if(events != null) {
 				events.FireDisconnected(connectionId, reason);
 			}
 		}
 
-		public override void NotifyStartTransfer(int connectionId) {
+		public override void OnStartTransfer(int connectionId) {
 			if(events != null) {
 				events.FireStartTransfer(connectionId);
 			}
 		}
 
-		public override void NotifyTransfer(int connectionId, long bytesTransferred, byte[] data) {
+		public override void OnTransfer(int connectionId, long bytesTransferred, byte[] data) {
 			if(events != null) {
 				events.FireTransfer(connectionId, bytesTransferred, je[connectionId].M(bytesTransferred), data);
 			}
 		}
 
-		public override void NotifyEndTransfer(int connectionId) {
+		public override void OnEndTransfer(int connectionId) {
 			if(events != null) {
 				events.FireEndTransfer(connectionId);
 			}
@@ -524,25 +524,25 @@ namespace Xmpp {
 			}
 		}
 
-		public override void NotifyHeader(String field, String value) {
+		public override void OnHeader(String field, String value) {
 			if(events != null) {
 				events.FireHeader(field, value);
 			}
 		}
 
-		public override void NotifyRedirect(String location, bool[] accept) {
+		public override void OnRedirect(String location, bool[] accept) {
 			if(events != null) {
 				events.FireRedirect(location, accept);
 			}
 		}
 
-		public override void NotifySetCookie(String domain, String name, String value, String path, String expires, bool secure) {
+		public override void OnSetCookie(String domain, String name, String value, String path, String expires, bool secure) {
 			if(events != null) {
 				events.FireSetCookie(domain, name, value, path, expires, secure);
 			}
 		}
 
-		public override void NotifyStatus(String httpVersion, int statusCode, String description) {
+		public override void OnStatus(String httpVersion, int statusCode, String description) {
 			if(events != null) {
 				events.FireStatus(httpVersion, statusCode, description);
 			}

@@ -92,10 +92,10 @@ namespace Xmpp {
       if (calendarEvents != null) calendarEvents.FireError(ErrorCode, Description);
     }
   
-    public override void OnTransferData(int Direction, long BytesTransferred, byte[] Text)
+    public override void OnTransfer(int Direction, long BytesTransferred, byte[] Text)
     {
       if (calendarEvents != null) calendarEvents.FireTransfer(Direction, BytesTransferred, je[Direction].M(BytesTransferred), Text);
-      base.OnTransferData(Direction, BytesTransferred, Text);
+      base.OnTransfer(Direction, BytesTransferred, Text);
     }
   
     public override void OnConnectionStatus(string ConnectionEvent, int StatusCode, string Description, string Connection)
@@ -945,7 +945,7 @@ namespace Xmpp {
     private void ParseCalendar(string text, int mode) {
     string xml = this.ConvertToXml(text);
     if (debugTrace) {
-      OnTransferData(0, 0L, BufferUtil.eA(xml));
+      OnTransfer(0, 0L, BufferUtil.eA(xml));
     }
     XmlDoc doc = new XmlDoc(calendarEvents, new object());
     doc.uK(true);
@@ -1011,8 +1011,8 @@ namespace Xmpp {
     HeaderLineParser.ParseLines(lines, normalized.h());
     for (int i = 0; i < lines.Size(); i++) {
       HeaderEntry entry = (HeaderEntry)lines.GetItem(i);
-      if (entry.Q("BEGIN")) xml.d("<" + entry.y() + ">\r\n");
-      else if (entry.Q("END")) xml.d("</" + entry.y() + ">\r\n");
+      if (entry.Matches("BEGIN")) xml.d("<" + entry.y() + ">\r\n");
+      else if (entry.Matches("END")) xml.d("</" + entry.y() + ">\r\n");
       else {
         StringTokenizer tokens = new StringTokenizer(entry.b(), ";");
         string name = tokens.NextToken();

@@ -85,7 +85,7 @@ namespace Xmpp
 		// methods
 		public byte[] GetData() 
 		{
-			return this.data;
+			return BufferUtil.V(this.data, dataOffset, recordLength);
 		}
 
 		public String GetName() 
@@ -153,7 +153,7 @@ namespace Xmpp
 			{
 				if (BufferUtil.FQ(_field, _names[i]))
 				{
-					return this.FormatField(i);
+					this.buffer.b(); byte[] v = this.FormatField(i); this.buffer.b(); return v;
 				}
 			}
 			throw new EngineException(221, "No such field exists for this record type.");

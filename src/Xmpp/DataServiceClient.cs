@@ -835,7 +835,7 @@ namespace Xmpp
 		for (int i = 0; i < nn.Size(); i++)
 		{
 	      HeaderEntry lHeader = (HeaderEntry)nn.GetItem(i);
-	      if (EqualsIgnoreCase(lHeader.b(), "etag"))
+	      if (EqualsIgnoreCase(lHeader.GetName(), "etag"))
 		  {
 		    return lHeader.y();
 		  }
@@ -1397,33 +1397,33 @@ namespace Xmpp
 	      events.FireProperty(aProperty, aValue, aHasMoreValues);
 	  }
 	
-	  public override void RaiseConnected(int aStatusCode, String aDescription)
+	  public override void OnConnected(int aStatusCode, String aDescription)
 	  {
 	    if (events != null)
 	      events.FireConnected(aStatusCode, aDescription);
 	  }
 	
-	  public override void RaiseDisconnected(int aStatusCode, String aDescription)
+	  public override void OnDisconnected(int aStatusCode, String aDescription)
 	  {
-		base.RaiseDisconnected(aStatusCode, aDescription);
+		base.OnDisconnected(aStatusCode, aDescription);
 	
 	    if (events != null)
 	      events.FireDisconnected(aStatusCode, aDescription);
 	  }
 	
-	  public override void RaiseHeader(String aField, String aValue)
+	  public override void OnHeader(String aField, String aValue)
 	  {
 	    if (events != null)
 	      events.FireHeader(aField, aValue);
 	  }
 	
-	  public override void RaiseSetCookie(String aCookieName, String aCookieValue, String aExpiration, String aDomain, String aPath, bool aSecure)
+	  public override void OnSetCookie(String aCookieName, String aCookieValue, String aExpiration, String aDomain, String aPath, bool aSecure)
 	  {
 	    if (events != null)
 	      events.FireSetCookie(aCookieName, aCookieValue, aExpiration, aDomain, aPath, aSecure);
 	  }
 	
-	  public override void RaiseStartTransfer(int aDirection)
+	  public override void OnStartTransfer(int aDirection)
 	  {
 		// Only direction 1 transfers are reported to the owner.
 		if (aDirection == 1)
@@ -1433,16 +1433,16 @@ namespace Xmpp
 	    }
 	  }
 	
-	  public override void RaiseTransfer(int aDirection, long aBytesTransferred, int aPercentDone, byte[] aText)
+	  public override void OnTransfer(int aDirection, long aBytesTransferred, byte[] aText)
 	  {
 		if (aDirection == 1)
 	    {
 	      if (events != null)
-	        events.FireTransfer(aDirection, aBytesTransferred, aPercentDone, aText);
+	        events.FireTransfer(aDirection, aBytesTransferred, je[aDirection].M(aBytesTransferred), aText);
 	    }
 	  }
 	
-	  public override void RaiseEndTransfer(int aDirection)
+	  public override void OnEndTransfer(int aDirection)
 	  {
 		if (aDirection == 1)
 	    {
@@ -1457,7 +1457,7 @@ namespace Xmpp
 	      events.FireError(aErrorCode, aDescription);
 	  }
 	
-	  public override void RaiseStatus(string aHttpVersion, int aStatusCode, string aDescription)
+	  public override void OnStatus(string aHttpVersion, int aStatusCode, string aDescription)
 	  {
 	    if (events != null)
 	      events.FireStatus(aHttpVersion, aStatusCode, aDescription);

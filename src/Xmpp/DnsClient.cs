@@ -307,7 +307,7 @@ namespace Xmpp
 			int id = BufferUtil.t(response, 0, 2);
 			int rcode = (response[3] & 0x0F);
 			int start = 12;
-			bool containsSrv = false;
+			bool containsSrv = (response[2] & 0x04) != 0;
 			
 			if (rcode != 0)
 			{
@@ -344,6 +344,7 @@ namespace Xmpp
 				if (answerCount == 0)
 				{
 					errorMessage = "No mail servers were found.";
+					ReadName(response, start, name);
 					RaiseResponse(id, name.h(), "", 0, 0, 100, errorMessage, containsSrv);
 				}
 				else

@@ -128,7 +128,7 @@ namespace Xmpp
 
 		public void SetRecordSource(int source)
 		{
-			if (source < 0 || source > 3)
+			if (source < 0 || source > 2)
 			{
 				String msg = "Invalid record source.";
 				throw new EngineException(222, msg);

@@ -27,7 +27,7 @@ internal sealed class HeaderLineParser {
     return((HeaderEntry)entries.GetItem(index)).GetName();
   }
   public string GetValue(int index) {
-    return((HeaderEntry)entries.GetItem(index)).GetValue();
+    return((HeaderEntry)entries.GetItem(index)).y();
   }
   public void ParseEntries() {
     ParseLines(entries, this.text);
@@ -119,7 +119,7 @@ internal sealed class HeaderLineParser {
       if(entry.GetName().Length > 0) {
         result += entry.GetName() + ":";
       }
-      result += " " + entry.GetValue() + "\r\n";
+      result += " " + entry.y() + "\r\n";
     }
     return result;
   }

@@ -8,6 +8,8 @@ namespace Xmpp {
     protected internal string it = "";
     // The request of the current action (e.g. the queried domain).
     protected internal string hb = "";
+    // Transfer progress by direction (0 sent, 1 received).
+    protected internal TransferProgress[] je = { new TransferProgress(), new TransferProgress() };
 
     public IReplyProvider(object owner, object syncRoot) : base(owner, syncRoot) {}
 
@@ -18,7 +20,7 @@ namespace Xmpp {
     public virtual void OnTrace(int direction, string text) {}
     public virtual void OnStartTransfer(int direction) {}
     public virtual void OnEndTransfer(int direction) {}
-    public virtual void ReportTransfer(int direction, long bytesTransferred, byte[] text) {}
+    public virtual void OnTransfer(int direction, long bytesTransferred, byte[] text) {}
 
     /// <summary>Reads the next reply line into it.</summary>
     public void r() { it = Decode(ReadLine()); }

@@ -149,8 +149,11 @@ namespace Xmpp {
       } else {
         Socket s = socket;
         if (s == null) return;
-        try { s.Shutdown(SocketShutdown.Both); } catch (Exception) {}
-        Close(s, 0, "");
+        // Under fc, so the reader woken by the shutdown finds the socket closed and reports nothing.
+        lock (fc) {
+          try { s.Shutdown(SocketShutdown.Both); } catch (Exception) {}
+          Close(s, 0, "");
+        }
       }
     }
 
@@ -161,6 +164,7 @@ namespace Xmpp {
         IPAddress address = ClientState.Resolve(remoteHost);
         s = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         ApplyOptions(s);
+        s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline, true);
         IPEndPoint local = LocalEndPoint();
         if (local != null) s.Bind(local);
         if (firewall != null) firewall.SetConnected(true);
@@ -212,14 +216,12 @@ namespace Xmpp {
       string description = "";
       try {
         while (true) {
-          lock (fc) {
-            while (!acceptData && socket == s) Monitor.Wait(fc, 100);
-          }
           int n = s.Receive(buffer);
           if (n <= 0) break;
           byte[] data = new byte[n];
           Buffer.BlockCopy(buffer, 0, data, 0, n);
           lock (fc) {
+            while (!acceptData && socket == s) Monitor.Wait(fc, 100);
             if (socket != s) return;
             Deliver(data);
             Monitor.PulseAll(fc);
@@ -265,8 +267,8 @@ namespace Xmpp {
           connectError = new EngineException(302, "Interrupted.");
         }
         Monitor.PulseAll(fc);
+        if (s != null) Close(s, 302, "Interrupted.");
       }
-      if (s != null) Close(s, 302, "Interrupted.");
     }
 
     private void CheckInterrupted() {

@@ -38,7 +38,7 @@ namespace Xmpp
      try
      {
       // The socket's live value is preferred. If the read fails, the stored value is returned.
-      _LoopbackEnabled = (bool)wb.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback);
+      _LoopbackEnabled = (int)wb.GetSocketOption(vo ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback) != 0;
      }
      catch {}
     }
@@ -63,7 +63,7 @@ namespace Xmpp
       {
         try
         {
-          wb.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.MulticastLoopback, bValue);
+          wb.SetSocketOption(vo ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, bValue);
         }
         catch (Exception exc)
         {
@@ -320,6 +320,7 @@ namespace Xmpp
   protected override void OnStarted()
   {
     base.OnStarted();
+    if (_myDNSMcast != null) _myDNSMcast.FireReadyToSend();
     // QoS is set up only when vw or vx is nonzero, and only after the base start step has run.
     if (!(vw == 0 && vx == 0))
     {

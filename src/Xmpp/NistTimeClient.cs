@@ -178,6 +178,7 @@ namespace Xmpp
 					{
 						
 						while (_lastPrimaryTime.Length == (int)(0)) eG();
+						A();
 					}
 				}
 				finally

@@ -998,7 +998,7 @@ internal sealed class NntpConnection : IReplyProvider {
 		}
 	}
 
-	public override void ReportTransfer(int direction, long bytesTransferred, byte[] text) {
+	public override void OnTransfer(int direction, long bytesTransferred, byte[] text) {
 		if (events != null) {
 			events.FireTransfer(direction, bytesTransferred, je[direction].M(bytesTransferred), text, false);
 		}
@@ -1015,7 +1015,7 @@ internal sealed class NntpConnection : IReplyProvider {
 		// within headerLimit; 0 stores nothing. Events are raised for every header whatever the
 		// limit.
 		if (name.Length == 0 && headerLimit != 0 && !(headerLimit != -1 && headerList.Size() > headerLimit)) {
-			((HeaderEntry) headerList.GetLast()).U(value);
+			((HeaderEntry) headerList.GetLast()).AppendValue(value);
 		} else if (headerLimit == -1 || headerList.Size() < headerLimit) {
 			headerList.AddItem(new HeaderEntry(name, value));
 		}

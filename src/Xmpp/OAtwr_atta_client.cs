@@ -197,20 +197,20 @@ namespace   Xmpp
             mimeHeader = builder.gg();
             // This preamble sits before the first boundary; the text after mimeHeader is what
             // receivers that read MIME skip.
-            yU("\r\nThis is a message encoded in MIME format.\r\n\r\n");
+            SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n");
             base.T(tempFile.GetPath());
             } else 
             {
             builder.A();
             mimeHeader = builder.gg();
-            yU("\r\nThis is a message encoded in MIME format.\r\n\r\n" + BufferUtil.Fa(builder.z(), CharsetInfo.N()));
+            SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n" + BufferUtil.Fa(builder.z(), CharsetInfo.N()));
             }
             } else 
             {
             // With no parts, no multipart header is produced and the plain text body is sent as
             // is, with no file.
             mimeHeader = "";
-            yU(GetBodyText());
+            SetMessageText(GetBodyText());
             base.T("");
             }
             prepared = true;
@@ -222,7 +222,7 @@ namespace   Xmpp
             {
             // Cancel takes neither the lock nor the busy check and does not reset currentCommand.
             // The send's own finally block frees the slot.
-            E();
+            Interrupt();
             } else if (command == CommandSend) 
             {
             // The busy check and claiming currentCommand share the fc lock, so two concurrent Send
@@ -496,7 +496,7 @@ namespace   Xmpp
 		}
 
 		public void SetName(string arg) {
-			this.z(arg);
+			this.SetFile(arg);
 			
 			// Only the final file name from the path is passed to h, while z receives the full
 			// argument.

@@ -19,8 +19,8 @@ namespace Xmpp {
     // text of group n in the first match ("" when the group did not take part)
     internal string w(int n) { return matches[0].Groups[n].Value; }
 
-    // whether group n took part in the first match
-    internal bool O(int n) { return matches[0].Groups[n].Success; }
+    // whether group n is absent from the first match
+    internal bool O(int n) { return !matches[0].Groups[n].Success; }
 
     // the input with every match replaced by n; $1 and the like refer to the match's groups
     internal string l(string n) {

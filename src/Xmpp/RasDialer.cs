@@ -32,12 +32,12 @@ namespace Xmpp {
 		private string userName = null;
 		private int vpnType = 0;
 		/// <summary>
-		/// Handle of the established connection, used by Disconnect and by the hang-up wait loops.
+		/// Handle of the established connection, used by Disconnect and its hang-up wait loop.
 		/// It is copied from dialHandle once a non-interactive dial returns.
 		/// </summary>
 		private IntPtr connectionHandle = IntPtr.Zero;
 		/// <summary>
-		/// Handle returned by RasDial. It can be replaced with zero from OnRasEvent when the dial
+		/// Handle returned by RasDial. Hangup replaces it with zero, and so does OnRasEvent when the dial
 		/// fails asynchronously, which ends the wait loop in Dial.
 		/// </summary>
 		private IntPtr dialHandle = IntPtr.Zero;
@@ -491,7 +491,7 @@ return 			FormatIpAddress(entry.ipaddrWins);
 							do {
 								// let pending events process
 								eG();
-								msgInvoked = (Ras.RasGetConnectStatus(connectionHandle, connStatus) == ERROR_INVALID_HANDLE);
+								msgInvoked = (Ras.RasGetConnectStatus(dialHandle, connStatus) == ERROR_INVALID_HANDLE);
 								if (msgInvoked)
 								{
 									RaiseStatus((int) RASCONNSTATE.Disconnected, 0, "Disconnected", "OK");
@@ -503,7 +503,7 @@ return 			FormatIpAddress(entry.ipaddrWins);
 									RaiseStatus((int) connStatus.RasConnState, connStatus.dwError, err, state);
 								}
 							} while (!msgInvoked);
-							connectionHandle = IntPtr.Zero;
+							dialHandle = IntPtr.Zero;
 							// Ends Dial's wait loop on its next check.
 							cancelled = true;
 						}

@@ -31,12 +31,12 @@ namespace Xmpp {
         this.sender.uM(true);
         SetParamCount(0);
       } catch(EngineException) {}
-      M(false);
+      E(false);
     }
 
-    public override void CloseTransport(bool disposing) {
+    public override void Dispose(bool disposing) {
       if (this.sender != null) this.sender.Dispose();
-      base.CloseTransport(disposing);
+      base.Dispose(disposing);
     }
 
     public string GetResponseString() {
@@ -335,7 +335,7 @@ namespace Xmpp {
 
     private void ExecuteOperation(int soapRPCMethod) {
       if (soapRPCMethod == 0) {
-        E();
+        DoEvents();
         return;
       }
       lock(fc) {
@@ -402,7 +402,7 @@ namespace Xmpp {
           this._CurrentOperation = 0;
           if(((IEngineAccess)this).o != null) {
             if(((IEngineAccess)this).o.e() == 201) {
-              NQ();
+              a(false, false);
             }
             ((IEngineAccess)this).A();
           }

@@ -203,8 +203,11 @@ namespace Xmpp {
 			try {
 				switch (i) {
 					case 3:
+						// Send connects and disconnects by itself unless already connected.
+						bool wasConnected = NA();
 						EnsureConnected();
 						SendPage();
+						if (!wasConnected) ForceDisconnect();
 						break;
 					case 1:
 						EnsureConnected();

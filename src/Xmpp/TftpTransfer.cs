@@ -67,7 +67,7 @@ namespace Xmpp
     }
     // reads or writes one of the transfer settings
     protected internal override string GetConfigValue(ClientOptions option)  {
-      if (!option.Q("CloseStreamAfterTransfer")) {
+      if (option.Q("CloseStreamAfterTransfer")) {
         if (option.R()) {
           return "" + closeStreamAfterTransfer;
         }
@@ -75,7 +75,7 @@ namespace Xmpp
           closeStreamAfterTransfer = option.p();
         }
       }
-      else if (!option.Q("TransferMode")) {
+      else if (option.Q("TransferMode")) {
         if (option.R()) {
           return "" + GetTransferMode();
         }
@@ -83,7 +83,7 @@ namespace Xmpp
           this.SetTransferMode(option.D());
         }
       }
-      else if (!option.Q("BlockSize")) {
+      else if (option.Q("BlockSize")) {
         if (option.R()) {
           return "" + GetBlockSize();
         }
@@ -91,7 +91,7 @@ namespace Xmpp
           SetBlockSize(option.D());
         }
       }
-      else if (!option.Q("RollOverNumber")) {
+      else if (option.Q("RollOverNumber")) {
         if (option.R()) {
           return "" + GetRollOverNumber();
         }
@@ -99,7 +99,7 @@ namespace Xmpp
           SetRollOverNumber(option.D());
         }
       }
-      else if (!option.Q("SendRolloverOption")) {
+      else if (option.Q("SendRolloverOption")) {
         if (option.R()) {
           return "" + GetSendRolloverOption();
         }
@@ -603,7 +603,7 @@ namespace Xmpp
     // handles a reply or an option acknowledgement from the server
     public override void ParseResponse(byte[] packet, string source, int remotePort)  {
       // Packets from any host other than the target are dropped.
-      if (!source.Equals(eW()))  return;
+      if (!source.Equals(Resolve(eW()).ToString()))  return;
 
       // Anything larger than a header plus one block is rejected before it can overflow the
       // receive buffer.
@@ -677,6 +677,11 @@ namespace Xmpp
         en(false);
         SyncHelper.p(fc);
       }
+    }
+    // Interrupt: a running transfer throws 302 at its next wake instead of waiting out the timeout
+    internal override void Hangup()  {
+      if (currentAction!=0)  d(new EngineException(302,"Interrupted."));
+      base.Hangup();
     }
     public void RaiseStartTransfer(int direction)  {
       if (events!=null)  events.FireStartTransfer(direction);

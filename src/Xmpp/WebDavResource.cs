@@ -966,7 +966,7 @@ namespace Xmpp {
             }
         }
 
-        public override void OnTransferData(int direction, long bytesTransferred, byte[] data)
+        public override void OnTransfer(int direction, long bytesTransferred, byte[] data)
         {
             if (events != null)
             {

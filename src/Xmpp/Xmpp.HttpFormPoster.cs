@@ -14,9 +14,9 @@ namespace Xmpp {
       mimeBuilder.k(-1);
     }
 
-    public override void ReleaseResources(bool disposing) {
+    public override void Dispose(bool disposing) {
       if (mimeBuilder != null) mimeBuilder.Dispose();
-      base.ReleaseResources(disposing);
+      base.Dispose(disposing);
     }
 
     public void AddVariable(string name, string value)
@@ -78,7 +78,7 @@ namespace Xmpp {
     private void DoPost(int action)
     {
       if (action == 0) {
-        E();
+        DoEvents();
         return;
       }
       lock (fc) {

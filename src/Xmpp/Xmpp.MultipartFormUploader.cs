@@ -18,9 +18,9 @@ namespace Xmpp {
       bodyBuilder.k(-1);
     }
 
-    public override void ReleaseResources(bool disposing) {
+    public override void Dispose(bool disposing) {
       if (bodyBuilder != null) bodyBuilder.Dispose();
-      base.ReleaseResources(disposing);
+      base.Dispose(disposing);
     }
 
     protected internal override string GetConfigValue(ClientOptions option) {
@@ -160,7 +160,7 @@ namespace Xmpp {
     private void DoTransmit(int action)
     {
       if (action == 0) {
-        E();
+        DoEvents();
         return;
       }
       lock (fc) {

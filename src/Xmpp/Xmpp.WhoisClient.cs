@@ -80,7 +80,7 @@ namespace Xmpp {
         this.w();
         eD(BufferUtil.eA(domain + "\r\n"));
         try {
-          while (NA()) {
+          while (NA() || Lines.Count > 0) {
             this.r();
             result.Kr(it).Kr("\r\n");
           }

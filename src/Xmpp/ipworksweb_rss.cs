@@ -34,7 +34,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       events = (IOpmlHttpEvents)owner;
     }
 
-    SetTransferLimit(0L);
+    KC(0L);
     document = new XmlDoc(this,context);
     CharsetInfo.SetCharset("UTF-8");
     this.configTable = new ConfigTable(this,context);
@@ -45,10 +45,10 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     }
 
   }
-  public override void ReleaseResources(bool disposing) {
+  public override void Dispose(bool disposing) {
     if(document != null) document.Dispose();
     if(this.configTable != null) this.configTable.Dispose();
-    base.ReleaseResources(disposing);
+    base.Dispose(disposing);
   }
   public void SetRawData(string value) {
     data = BufferUtil.eA(value);
@@ -277,17 +277,17 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     dirty = true;
   }
   public void LoadFromString(string url) {
-    Get(url);
-    data = BufferUtil.Copy(GetTransferredData());
+    os(url);
+    data = BufferUtil.Copy(aO());
   }
   public void ReplaceDocument(string url) {
-    SetPostData(CharsetInfo.e(GetDocument()));
-    base.Put(url);
-    data = BufferUtil.Copy(GetTransferredData());
+    yW(CharsetInfo.e(GetDocument()));
+    base.oi(url);
+    data = BufferUtil.Copy(aO());
   }
   public void LoadAtom(string url) {
     LoadFromString(url);
-    if(checkContentType && BufferUtil.FQ(GetContentType(), "application/atom+xml")) {
+    if(checkContentType && BufferUtil.FQ(FV(), "application/atom+xml")) {
       throw new EngineException(230,"Cannot parse Atom data.");
     }
     this.ParseDocument();
@@ -524,30 +524,30 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       }
     }
   }
-  public override void RaiseConnected(int code,string description) {
+  public override void OnConnected(int code,string description) {
     if(events!=null) events.FireConnected(code,description);
   }
-  public override void RaiseConnectionStatus(string connectionEvent,int code,string description,string extra) {
+  public override void OnConnectionStatus(string connectionEvent,int code,string description,string extra) {
     if(events!=null) {
       events.FireConnectionStatus(connectionEvent,code,description);
     }
   }
-  public override void RaiseDisconnected(int code,string description) {
+  public override void OnDisconnected(int code,string description) {
     if(events!=null) {
       events.FireDisconnected(code,description);
     }
   }
-  public override void RaiseStartTransfer(int direction) {
+  public override void OnStartTransfer(int direction) {
     if(events!=null) {
       events.FireStartTransfer(direction);
     }
   }
-  public override void RaiseTransfer(int direction,long bytesTransferred,byte[] text) {
+  public override void OnTransfer(int direction,long bytesTransferred,byte[] text) {
     if(events!=null) {
-      events.FireTransfer(direction,bytesTransferred,transfers[direction].GetPercent(bytesTransferred),text);
+      events.FireTransfer(direction,bytesTransferred,je[direction].M(bytesTransferred),text);
     }
   }
-  public override void RaiseEndTransfer(int direction) {
+  public override void OnEndTransfer(int direction) {
     if(events!=null) {
       events.FireEndTransfer(direction);
     }
@@ -557,23 +557,23 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       events.FireError(code,description);
     }
   }
-  public override void RaiseHeader(string field,string value) {
+  public override void OnHeader(string field,string value) {
     if(events!=null) {
       events.FireHeader(field,value);
     }
   }
-  public override void RaiseRedirect(string location,bool[] accept) {
+  public override void OnRedirect(string location,bool[] accept) {
     if(events!=null) {
       events.FireRedirect(location,accept);
     }
   }
-  public override void RaiseSetCookie(string name,string value,string expires,string domain,string path,bool secure) {
+  public override void OnSetCookie(string name,string value,string expires,string domain,string path,bool secure) {
 
     if(events!=null) {
       events.FireSetCookie(name,value,expires,domain,path,secure);
     }
   }
-  public override void RaiseStatus(string httpVersion,int statusCode,string description) {
+  public override void OnStatus(string httpVersion,int statusCode,string description) {
     if(events!=null) {
       events.FireStatus(httpVersion,statusCode,description);
     }

@@ -88,7 +88,7 @@ namespace nsoftware.IPWorks {
     public Stream InputStream {
       get {
         try {
-          return (Stream)obj.GetInputStream();
+          return (Stream)obj.Ha();
         }catch(EngineException e) {
           throw new IPWorksException(e);
         }
@@ -97,7 +97,7 @@ namespace nsoftware.IPWorks {
         try {
           // Same cast rule as the constructors: a Stream that is not a MessageStream throws
           // InvalidCastException.
-          obj.SetInputStream((MessageStream)value);
+          obj.Bg((MessageStream)value);
         }catch(EngineException e) {
           throw new IPWorksException(e);
         }
@@ -112,14 +112,14 @@ namespace nsoftware.IPWorks {
     public string Name {
       get {
         try {
-          return obj.GetName();
+          return obj.HH();
         }catch(EngineException e) {
           throw new IPWorksException(e);
         }
       }
       set {
         try {
-          obj.SetName(value);
+          obj.oE(value);
         }catch(EngineException e) {
           throw new IPWorksException(e);
         }

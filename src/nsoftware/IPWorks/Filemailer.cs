@@ -58,20 +58,20 @@ namespace nsoftware.IPWorks {
 			try {
 				syncObj = new object();
 				obj = new global::Xmpp.MimeMessage(this, syncObj);
-				obj.oG(0);
-				obj.yr("");
-				obj.yJ("");
-				obj.KK("");
-				obj.yP("");
-				obj.KH(0);
-				obj.yQ("");
+				obj.SetAuthMechanism(0);
+				obj.SetBCc("");
+				obj.SetCc("");
+				obj.SetDeliveryNotificationTo("");
+				obj.SetFrom("");
+				obj.SetImportance(0);
+				obj.SetMailServer("");
 				obj.SetTextBody("");
-				obj.KB(0);
-				obj.KF("");
-				obj.yC("");
-				obj.yM("");
-				obj.Ky(0);
-				obj.yI("");
+				obj.SetPriority(0);
+				obj.SetReadReceiptTo("");
+				obj.SetReplyTo("");
+				obj.SetSendTo("");
+				obj.SetSensitivity(0);
+				obj.SetSubject("");
 				obj.W(60);
 			}
 			catch(global::Xmpp.EngineException ex) {}
@@ -482,7 +482,7 @@ namespace nsoftware.IPWorks {
 		public MessageRecipientList MessageRecipients {
 			get {
 				try {
-					return new MessageRecipientList(obj.h(), false);
+					return new MessageRecipientList(obj.GetMessageRecipients(), false);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksException(ex);
@@ -501,7 +501,7 @@ namespace nsoftware.IPWorks {
 		public FilemailerAuthMechanisms AuthMechanism { 
 			get {
 				try {
-					return (FilemailerAuthMechanisms)(obj.R());
+					return (FilemailerAuthMechanisms)(obj.GetAuthMechanism());
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -509,7 +509,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.oG((int)value);
+					obj.SetAuthMechanism((int)value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -528,7 +528,7 @@ namespace nsoftware.IPWorks {
 		public string BCc { 
 			get {
 				try {
-					return obj.FG();
+					return obj.GetBCc();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -536,7 +536,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yr(value);
+					obj.SetBCc(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -555,7 +555,7 @@ namespace nsoftware.IPWorks {
 		public string Cc { 
 			get {
 				try {
-					return obj.FV();
+					return obj.GetCc();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -563,7 +563,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yJ(value);
+					obj.SetCc(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -593,7 +593,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yv(value);
+					obj.SetCommand(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -613,7 +613,7 @@ namespace nsoftware.IPWorks {
 		public bool Connected { 
 			get {
 				try {
-					return obj.NA();
+					return obj.GetConnected();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -623,7 +623,7 @@ namespace nsoftware.IPWorks {
 			// so assigning true or false can start or end a session.
 			set {
 				try {
-					obj.es(value);
+					obj.SetConnected(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -642,7 +642,7 @@ namespace nsoftware.IPWorks {
 		public string DeliveryNotificationTo { 
 			get {
 				try {
-					return obj.Fr();
+					return obj.GetDeliveryNotificationTo();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -650,7 +650,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.KK(value);
+					obj.SetDeliveryNotificationTo(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -669,7 +669,7 @@ namespace nsoftware.IPWorks {
 		public string From { 
 			get {
 				try {
-					return obj.Fa();
+					return obj.GetFrom();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -677,7 +677,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yP(value);
+					obj.SetFrom(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -717,7 +717,7 @@ namespace nsoftware.IPWorks {
 		public FilemailerImportances Importance { 
 			get {
 				try {
-					return (FilemailerImportances)(obj.Fh());
+					return (FilemailerImportances)(obj.GetImportance());
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -725,7 +725,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.KH((int)value);
+					obj.SetImportance((int)value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -746,7 +746,7 @@ namespace nsoftware.IPWorks {
 		public string LastReply { 
 			get {
 				try {
-					return ((global::Xmpp.IReplyProvider)(obj)).l();
+					return ((global::Xmpp.IReplyProvider)(obj)).GetLastReply();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -766,7 +766,7 @@ namespace nsoftware.IPWorks {
 		public string LocalHost {
 			get {
 				try {
-					return obj.d();
+					return obj.GetLocalHost();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -774,7 +774,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.Z(value);
+					obj.SetLocalHost(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -794,7 +794,7 @@ namespace nsoftware.IPWorks {
 		public int MailPort {
 			get {
 				try {
-					return obj.FF();
+					return obj.GetMailPort();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -802,7 +802,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yG(value);
+					obj.SetMailPort(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -821,7 +821,7 @@ namespace nsoftware.IPWorks {
 		public string MailServer {
 			get {
 				try {
-					return obj.FQ();
+					return obj.GetMailServer();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -829,7 +829,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yQ(value);
+					obj.SetMailServer(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -849,7 +849,7 @@ namespace nsoftware.IPWorks {
 		public string MessageDate {
 			get {
 				try {
-					return obj.FN();
+					return obj.GetMessageDate();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -859,7 +859,7 @@ namespace nsoftware.IPWorks {
 			// headers. MessageId below has the same default.
 			set {
 				try {
-					obj.ya(value);
+					obj.SetMessageDate(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -879,7 +879,7 @@ namespace nsoftware.IPWorks {
 		public string MessageId {
 			get {
 				try {
-					return obj.Fj();
+					return obj.GetMessageId();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -887,7 +887,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.KD(value);
+					obj.SetMessageId(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -942,7 +942,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.ye(value);
+					obj.SetOtherHeaders(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -962,7 +962,7 @@ namespace nsoftware.IPWorks {
 		public string Password { 
 			get {
 				try {
-					return obj.z();
+					return obj.GetPassword();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -970,7 +970,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yF(value);
+					obj.SetPassword(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -989,7 +989,7 @@ namespace nsoftware.IPWorks {
 		public FilemailerPriorities Priority {
 			get {
 				try {
-					return (FilemailerPriorities)(obj.FC());
+					return (FilemailerPriorities)(obj.GetPriority());
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -997,7 +997,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.KB((int)value);
+					obj.SetPriority((int)value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1016,7 +1016,7 @@ namespace nsoftware.IPWorks {
 		public string ReadReceiptTo {
 			get {
 				try {
-					return obj.FB();
+					return obj.GetReadReceiptTo();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1024,7 +1024,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.KF(value);
+					obj.SetReadReceiptTo(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1043,7 +1043,7 @@ namespace nsoftware.IPWorks {
 		public string ReplyTo { 
 			get {
 				try {
-					return obj.Fy();
+					return obj.GetReplyTo();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1051,7 +1051,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yC(value);
+					obj.SetReplyTo(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1070,7 +1070,7 @@ namespace nsoftware.IPWorks {
 		public string SendTo { 
 			get {
 				try {
-					return obj.FO();
+					return obj.GetSendTo();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1078,7 +1078,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yM(value);
+					obj.SetSendTo(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1097,7 +1097,7 @@ namespace nsoftware.IPWorks {
 		public FilemailerSensitivities Sensitivity {
 			get {
 				try {
-					return (FilemailerSensitivities)(obj.FS());
+					return (FilemailerSensitivities)(obj.GetSensitivity());
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1105,7 +1105,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.Ky((int)value);
+					obj.SetSensitivity((int)value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1124,7 +1124,7 @@ namespace nsoftware.IPWorks {
 		public string Subject { 
 			get {
 				try {
-					return obj.FU();
+					return obj.GetSubject();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1132,7 +1132,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yI(value);
+					obj.SetSubject(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1181,7 +1181,7 @@ namespace nsoftware.IPWorks {
 		public string User { 
 			get {
 				try {
-					return obj.w();
+					return obj.GetUser();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1189,7 +1189,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.yD(value);
+					obj.SetUser(value);
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1250,7 +1250,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				((global::Xmpp.IConnectionControl)(obj)).Q();
+				((global::Xmpp.IConnectionControl)(obj)).Connect();
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
@@ -1267,7 +1267,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				((global::Xmpp.IConnectionControl)(obj)).O();
+				((global::Xmpp.IConnectionControl)(obj)).Disconnect();
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
@@ -1320,7 +1320,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				obj.D(queueDir);
+				obj.ProcessQueue(queueDir);
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
@@ -1338,7 +1338,7 @@ namespace nsoftware.IPWorks {
 			}
 			try {
 				// Returns the value the engine gives for the queued message.
-				return obj.Q(queueDir);
+				return obj.Queue(queueDir);
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
@@ -1355,7 +1355,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				((global::Xmpp.IConnectionControl)(obj)).V();
+				((global::Xmpp.IConnectionControl)(obj)).ResetHeaders();
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
@@ -1392,7 +1392,7 @@ namespace nsoftware.IPWorks {
 				// The cast throws InvalidCastException for any stream that is not an
 				// Xmpp.MessageStream. That exception is not an EngineException, so it is not
 				// wrapped below.
-				obj.J((global::Xmpp.MessageStream)messageStream);
+				obj.SetMessageStream((global::Xmpp.MessageStream)messageStream);
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);

@@ -65,7 +65,7 @@ namespace nsoftware.IPWorks
         obj.SetSubject("");
         // These values are expected to match the DefaultValue attributes on the properties. If
         // they differ, the designer serializes values it thinks were changed.
-        obj.SetTimeout(60);
+        obj.W(60);
       }
       catch (EngineException)
       {
@@ -1312,7 +1312,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          obj.SetTimeout(value);
+          obj.W(value);
         }
         catch (EngineException ex)
         {

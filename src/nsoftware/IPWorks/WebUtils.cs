@@ -1098,7 +1098,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return(obj.GetFieldName());
+          return(obj.HH());
         }
         catch(EngineException e)
         {
@@ -1109,7 +1109,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          obj.SetFieldName(value);
+          obj.oE(value);
         }
         catch(EngineException e)
         {
@@ -1500,7 +1500,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return(obj.GetMimeType());
+          return(obj.e());
         }
         catch(EngineException e)
         {
@@ -1511,7 +1511,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          obj.SetMimeType(value);
+          obj.e(value);
         }
         catch(EngineException e)
         {
@@ -1656,7 +1656,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return(obj.GetFieldName());
+          return(obj.HH());
         }
         catch(EngineException e)
         {
@@ -1667,7 +1667,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          obj.SetFieldName(value);
+          obj.oE(value);
         }
         catch(EngineException e)
         {

@@ -354,7 +354,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
      obj.SetSensitivity(0);
      obj.SetSubject("");
      // Timeout is in seconds. 60 matches the DefaultValue on the Timeout property.
-     obj.SetTimeout(60);
+     obj.W(60);
     } catch (EngineException) {
     }
 
@@ -683,7 +683,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   {
     get {
       try {
-        return obj.GetIdle();
+        return obj.IsIdle();
       }
       catch(EngineException ex) {
         throw new IPWorksSmtpException(ex);
@@ -1199,7 +1199,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
     }
     set {
       try {
-        obj.SetTimeout(value);
+        obj.W(value);
       }
       catch(EngineException ex) {
         throw new IPWorksSmtpException(ex);

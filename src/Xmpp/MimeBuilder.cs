@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace Xmpp {
+  /// <summary>
+  /// Builds a multipart body from the entities in gX(), in memory (tS(4), read with z()) or into
+  /// the file named by z(path) (tS(3)). Entity 0 of a mail message is its text.
+  /// </summary>
+  internal class MimeBuilder : IDisposable {
+    private ObjectList parts = new ObjectList();
+    private string boundary = "";
+    private string outFile = "";
+    private byte[] result = new byte[0];
+    private int lineLength = 76;
+    private bool writeEncoding = true;
+
+    public MimeBuilder(object owner, object syncRoot) {}
+
+    public ObjectList gX() { return parts; }
+
+    /// <summary>Longest base64 line; 0 or less writes base64 unbroken.</summary>
+    public void k(int value) { lineLength = value; }
+    /// <summary>Whether parts get a Content-Transfer-Encoding line.</summary>
+    public void tE(bool value) { writeEncoding = value; }
+
+    /// <summary>Keeps only the first count entities.</summary>
+    public void tk(int count) {
+      while (parts.Size() > count) parts.RemoveAt(parts.Size() - 1);
+    }
+
+    private MimeEntity Part(int i) { return (MimeEntity) parts.ItemAt(i); }
+    public void k(int i, int encoding) { Part(i).A(encoding); }
+    public void M(int i, string type) { Part(i).e(type); }
+    /// <summary>Sets the Content-Type parameters of entity i.</summary>
+    public void D(int i, string parameters) { Part(i).W.Clear(); Part(i).W.Add(parameters); }
+    public void O(int i, byte[] data) { Part(i).BI(data); }
+    public byte[] tR(int i) { byte[] d = Part(i).content; return d == null ? new byte[0] : d; }
+
+    public string h() { return boundary; }
+    public void z(byte[] path) { outFile = Encoding.UTF8.GetString(path); }
+    public byte[] z() { return result; }
+
+    /// <summary>The message header lines of the built multipart body.</summary>
+    public string gg() {
+      return "MIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"" + boundary + "\"\r\n";
+    }
+
+    public void A() { tS(4); }
+
+    /// <summary>3 builds into the file set by z(path), 4 builds in memory, 5 clears the entities.</summary>
+    public void tS(int action) {
+      if (action == 5) { parts.Clear(); result = new byte[0]; return; }
+      boundary = "boundary." + Guid.NewGuid().ToString("N");
+      Stream output = action == 3 ? (Stream) new FileStream(outFile, FileMode.Create, FileAccess.Write) : new MemoryStream();
+      try {
+        for (int i = 0; i < parts.Size(); i++) {
+          MimeEntity p = Part(i);
+          Write(output, "--" + boundary + "\r\n" + p.Headers(writeEncoding) + "\r\n");
+          byte[] data = Encode(p.Data(), p.w());
+          output.Write(data, 0, data.Length);
+          Write(output, "\r\n");
+        }
+        Write(output, "--" + boundary + "--\r\n");
+        result = action == 3 ? new byte[0] : ((MemoryStream) output).ToArray();
+      } finally {
+        output.Close();
+      }
+    }
+
+    private static void Write(Stream s, string text) {
+      byte[] b = Encoding.UTF8.GetBytes(text);
+      s.Write(b, 0, b.Length);
+    }
+
+    private byte[] Encode(byte[] data, int encoding) {
+      if (encoding == 2) {
+        string b64 = Convert.ToBase64String(data);
+        if (lineLength > 0) {
+          StringBuilder sb = new StringBuilder();
+          for (int i = 0; i < b64.Length; i += lineLength) {
+            if (i > 0) sb.Append("\r\n");
+            sb.Append(b64, i, Math.Min(lineLength, b64.Length - i));
+          }
+          b64 = sb.ToString();
+        }
+        return Encoding.ASCII.GetBytes(b64);
+      }
+      if (encoding == 1) return QuotedPrintable(data);
+      return data;
+    }
+
+    /// <summary>Quoted-printable (RFC 2045): CRLF kept, soft breaks before 76 characters.</summary>
+    internal static byte[] QuotedPrintable(byte[] data) {
+      StringBuilder sb = new StringBuilder();
+      int col = 0;
+      for (int i = 0; i < data.Length; i++) {
+        byte b = data[i];
+        if (b == 13 && i + 1 < data.Length && data[i + 1] == 10) { sb.Append("\r\n"); i++; col = 0; continue; }
+        bool lineEnd = i + 1 == data.Length || (data[i + 1] == 13 && i + 2 < data.Length && data[i + 2] == 10);
+        string t = (b >= 33 && b <= 126 && b != 61) || ((b == 32 || b == 9) && !lineEnd) ? ((char) b).ToString() : "=" + b.ToString("X2");
+        if (col + t.Length > 75) { sb.Append("=\r\n"); col = 0; }
+        sb.Append(t);
+        col += t.Length;
+      }
+      return Encoding.ASCII.GetBytes(sb.ToString());
+    }
+
+    /// <summary>Configuration settings of the builder; it has none of its own.</summary>
+    public string c(ClientOptions option) { return ""; }
+
+    public void Dispose() { parts.Clear(); }
+  }
+}
