@@ -171,7 +171,7 @@ namespace Xmpp {
         protected override void ResolveRemoteEndPoint() {
             if (wi == null) {
                 if (wh == null) throw new EngineException(102, "The RemoteHost address is invalid.");
-                wi = new IPEndPoint(wh, eo());
+                wi = new IPEndPoint(wh, GetRemotePort());
             }
         }
         protected override void CreateIcmpHandle() {
@@ -205,7 +205,7 @@ namespace Xmpp {
             lock(fc) {
                 this.replyReceived = false;
                 bool asyncSend = ((q() > 0) && ((this.GetUseIcmpDll() || this.GetUseIphlpDll()) == false));
-                if (asyncSend) Z();
+                if (asyncSend) U();
                 SendIcmpMessage(buffer, offset, length);
                 while (asyncSend == true && this.replyReceived == false && b()) eG();
             }
@@ -271,7 +271,7 @@ namespace Xmpp {
             ip.IpOptions.OptionsSize = 0;
             ip.IpOptions.OptionsData = IntPtr.Zero;            
             if (fd == false) {
-                Z();
+                U();
             }
             ip.ReplyBufferSize = GetMaxMessageSize();
             ip.ReplyBuffer = NSSystem.AllocHLocal(ip.ReplyBufferSize);

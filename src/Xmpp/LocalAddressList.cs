@@ -7,6 +7,14 @@ using System.Collections;
 // Used to figure out the local IP address.
 internal sealed class LocalAddressList {
 internal static ArrayList GetLocalAddresses(bool ipv6) {
+		// SIO_ADDRESS_LIST_QUERY is Winsock only: under Mono the interfaces give the addresses.
+		if (IEngineAccess.IsMono()) {
+			ArrayList list = new ArrayList();
+			foreach (System.Net.NetworkInformation.NetworkInterface n in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+				foreach (System.Net.NetworkInformation.UnicastIPAddressInformation u in n.GetIPProperties().UnicastAddresses)
+					if ((u.Address.AddressFamily == AddressFamily.InterNetworkV6) == ipv6) list.Add(u.Address);
+			return list;
+		}
 		IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(2048);
 		ArrayList addresses = new ArrayList();
 		var socket = default(Socket);

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using nsoftware.IPWorks;
+using Xunit;
+
+namespace IPWorks.Tests {
+  // Peer (tests/peers/smtp.sh): aiosmtpd on 127.0.0.1:12525 saving each message in
+  // /tmp/ipworks-smtp with X-Env-From / X-Env-To envelope lines first; "reject@..." gets 550;
+  // AUTH accepts user/secret.
+  public class MailTests {
+    const string Host = "127.0.0.1";
+    const int Port = 12525;
+    const string Dir = "/tmp/ipworks-smtp";
+
+    // Runs send and returns the messages the server saved meanwhile.
+    static string[] Received(Action send) {
+      Directory.CreateDirectory(Dir);
+      var before = new HashSet<string>(Directory.GetFiles(Dir));
+      send();
+      return Directory.GetFiles(Dir).Where(f => !before.Contains(f)).OrderBy(f => f).Select(File.ReadAllText).ToArray();
+    }
+
+    static Smtp NewSmtp() {
+      var s = Licensed.Pass(new Smtp());
+      s.MailServer = Host;
+      s.MailPort = Port;
+      s.From = "Sender <sender@example.test>";
+      return s;
+    }
+
+    [Fact]
+    public void SmtpSendsToAllRecipientsWithDotStuffing() {
+      var s = NewSmtp();
+      s.SendTo = "a@example.test, B <b@example.test>";
+      s.Cc = "c@example.test";
+      s.BCc = "d@example.test";
+      s.Subject = "Hello";
+      s.OtherHeaders = "X-Test: 1";
+      s.MessageText = "line one\r\n.starts with a dot\r\n";
+      var trail = new List<string>();
+      long sent = 0;
+      s.OnPITrail += (o, e) => trail.Add(e.Direction + " " + e.Message);
+      s.OnTransfer += (o, e) => sent = e.BytesTransferred;
+      var got = Received(() => s.Send());
+      Assert.Single(got);
+      string m = got[0];
+      Assert.Contains("X-Env-From: sender@example.test", m);
+      foreach (var r in new[] { "a", "b", "c", "d" }) Assert.Contains("X-Env-To: " + r + "@example.test", m);
+      Assert.Contains("Subject: Hello\r\n", m);
+      Assert.Contains("X-Test: 1\r\n", m);
+      Assert.DoesNotContain("d@example.test", m.Substring(m.IndexOf("\r\nFrom:")));
+      Assert.Contains("\r\n\r\nline one\r\n.starts with a dot\r\n", m);
+      Assert.Contains(trail, t => t.StartsWith("0 EHLO"));
+      Assert.Contains(trail, t => t.StartsWith("0 QUIT"));
+      Assert.True(sent > 0);
+      Assert.False(s.Connected);
+    }
+
+    [Fact]
+    public void SmtpKeepsSessionForSeveralMailsAndLogsIn() {
+      var s = NewSmtp();
+      s.User = "user";
+      s.Password = "secret";
+      s.Connect();
+      Assert.True(s.Connected);
+      var got = Received(() => {
+        s.SendTo = "one@example.test";
+        s.Send();
+        s.SendTo = "two@example.test";
+        s.Send();
+      });
+      Assert.True(s.Connected);
+      s.Disconnect();
+      Assert.False(s.Connected);
+      Assert.Equal(2, got.Length);
+      Assert.Contains("X-Env-To: two@example.test", got[1]);
+      Assert.StartsWith("221", s.LastReply);
+    }
+
+    [Fact]
+    public void SmtpRejectedRecipientThrowsAndSendsNothing() {
+      var s = NewSmtp();
+      s.SendTo = "ok@example.test, reject@example.test";
+      s.MessageText = "x";
+      IPWorksSmtpException ex = null;
+      var got = Received(() => ex = Assert.Throws<IPWorksSmtpException>(() => s.Send()));
+      Assert.Equal(550, ex.Code);
+      Assert.Empty(got);
+    }
+
+    [Fact]
+    public void SmtpQueuesAndProcessesQueue() {
+      string q = Path.Combine(Path.GetTempPath(), "mailq" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(q);
+      var s = NewSmtp();
+      s.SendTo = "queued@example.test";
+      s.Subject = "Later";
+      s.MessageText = "queued body\r\n";
+      string file = s.Queue(q);
+      Assert.EndsWith(".queued", file);
+      var got = Received(() => s.ProcessQueue(q));
+      Assert.Single(got);
+      Assert.Contains("X-Env-To: queued@example.test", got[0]);
+      Assert.Contains("queued body", got[0]);
+      Assert.Empty(Directory.GetFiles(q));
+    }
+
+    [Fact]
+    public void FilemailerSendsAttachmentAsMultipart() {
+      string att = Path.GetTempFileName();
+      File.WriteAllBytes(att, new byte[] { 0, 1, 2, 250, 251, 252 });
+      var f = Licensed.Pass(new Filemailer());
+      f.MailServer = Host;
+      f.MailPort = Port;
+      f.From = "sender@example.test";
+      f.SendTo = "to@example.test";
+      f.Subject = "With file";
+      f.MessageText = "see attached";
+      f.AddAttachment(att);
+      Assert.Single(f.Attachments);
+      var got = Received(() => f.Send());
+      Assert.Single(got);
+      string m = got[0];
+      Assert.Contains("Content-Type: multipart/mixed; boundary=", m);
+      Assert.Contains("see attached", m);
+      Assert.Contains("filename=\"" + Path.GetFileName(att) + "\"", m);
+      Assert.Contains("Content-Transfer-Encoding: base64", m);
+      Assert.Contains(Convert.ToBase64String(new byte[] { 0, 1, 2, 250, 251, 252 }), m);
+      Assert.True(f.Idle);
+    }
+  }
+}
