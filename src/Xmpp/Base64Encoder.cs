@@ -17,10 +17,9 @@ namespace Xmpp {
   internal class Base64Encoder : ConfigurableBase {
     private IProgressErrorEvents events;
     private byte[] decoded = new byte[0], encoded = new byte[0];
-    private string decodedFile = "", encodedFile = "", fileName = "", mode = "0755", hmacKey = "", hmacAlgorithm = "SHA1";
+    private string decodedFile = "", encodedFile = "", fileName = "", mode = "0755", hmacKey = "";
     private bool overwrite;
     private int step = 1, fileCnt, last;
-    private long maxFileSize;
     private MessageStream input, output;
 
     /// <summary>Format (a NetcodeFormats value).</summary>
@@ -82,12 +81,6 @@ namespace Xmpp {
       if (option.Q("HMACKey")) {
         if (option.R()) return hmacKey;
         hmacKey = option.I();
-      } else if (option.Q("HMACAlgorithm")) {
-        if (option.R()) return hmacAlgorithm;
-        hmacAlgorithm = option.I();
-      } else if (option.Q("MaxFileSize")) {
-        if (option.R()) return "" + maxFileSize;
-        maxFileSize = long.Parse(option.I());
       } else
         return base.GetConfigValue(option);
       return "";
@@ -128,7 +121,7 @@ namespace Xmpp {
         }
         Progress(1, 1);
         byte[] result = encode ? Encode(data) : Decode(data);
-        if (outFile.Length > 0) target = writer = new SplitFileWriter(outFile, encode ? maxFileSize : 0, overwrite);
+        if (outFile.Length > 0) target = writer = new SplitFileWriter(outFile, 0, overwrite);
         if (target != null) {
           target.Write(result, 0, result.Length);
           target.Flush();
@@ -178,10 +171,7 @@ namespace Xmpp {
     private static string Text(byte[] line) { return Encoding.GetEncoding(28591).GetString(line); }
 
     private HashAlgorithm Mac() {
-      HMAC mac = HMAC.Create("HMAC" + hmacAlgorithm.ToUpperInvariant().Replace("-", ""));
-      if (mac == null) throw new EngineException(101, "Unsupported HMACAlgorithm.");
-      mac.Key = Charset().GetBytes(hmacKey);
-      return mac;
+      return new HMACSHA1(Charset().GetBytes(hmacKey));
     }
 
     private byte[] Encode(byte[] d) {
