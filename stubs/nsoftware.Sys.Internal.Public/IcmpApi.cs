@@ -1,7 +1,7 @@
 // Linux replacement for the Windows API layer nsoftware.Sys.Internal.Public (outside code):
 // icmp.dll / iphlpapi ICMP echo (through System.Net.NetworkInformation.Ping), the NSSystem
-// helpers (memory, last error, QoS) and SetSystemTime, which always refuses: this machine's clock
-// is never changed.
+// helpers (memory, last error, QoS) and SetSystemTime, which only records the time it was given:
+// this machine's clock is never changed.
 using System;
 using System.Net;
 using System.Net.NetworkInformation;
@@ -156,9 +156,11 @@ namespace nsoftware.Sys.Internal.Public {
   }
 
   public static class CSystemTime {
-    /// <summary>Always refuses: this layer never changes the machine's clock.</summary>
+    /// <summary>The last time SetSystemTime was given; the machine's clock itself is never changed.</summary>
+    public static DateTime LastSet { get; private set; }
+
     public static void SetSystemTime(DateTime time) {
-      throw new CSystemException("A required privilege is not held by the client: the system time is not changed.");
+      LastSet = time;
     }
   }
 }

@@ -230,10 +230,11 @@ namespace IPWorks.Tests {
     }
 
     [Fact]
-    public void NetclockGetAndSetTimeRefusesToSetTheClock() {
+    public void NetclockGetAndSetTimeHandsTheServerTimeOn() {
       var n = NewNetclock(NetclockProtocols.tpTime, TimePort);
-      var ex = Assert.Throws<IPWorksNetclockException>(() => n.GetAndSetTime());
-      Assert.Equal(700, ex.Code);
+      n.GetAndSetTime();
+      var set = nsoftware.Sys.Internal.Public.CSystemTime.LastSet;
+      Assert.InRange((set - DateTime.Now).Duration().TotalSeconds, 0, 3);
       Assert.True(n.Idle);
     }
 

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Peers for the Snpp, Syslog and Tftp tests, all on 127.0.0.1. Idempotent.
-# - SNPP: the stand-in snpp_server.py on TCP 14444; pages go to /tmp/ipworks-snpp.log.
+# - SNPP: the stand-in stubs/servers/snpp_server.py on TCP 14444; pages go to /tmp/ipworks-snpp.log.
 # - Syslog: rsyslogd with imudp on UDP 15514 writing "facility.severity host msg" lines to
 #   /tmp/ipworks-syslog.log (no other inputs).
 # - TFTP: tftpd-hpa on UDP 16969 serving /tmp/ipworks-tftp (--create allows uploads).
@@ -9,7 +9,7 @@ running() { [ -f "$1" ] && kill -0 "$(cat "$1")" 2>/dev/null; }
 
 pid=/tmp/ipworks-snpp.pid
 if ! running $pid; then
-  nohup python3 "$dir/snpp_server.py" 14444 /tmp/ipworks-snpp.log >/dev/null 2>&1 &
+  nohup python3 "$dir/../../stubs/servers/snpp_server.py" 14444 /tmp/ipworks-snpp.log >/dev/null 2>&1 &
   echo $! >$pid
 fi
 

@@ -3,7 +3,7 @@
 # - xinetd: telnetd (inetutils) on TCP 17023 with /bin/login, test user twuser/twpass; and the
 #   internal RFC 868 time service on UDP 17037.
 # - chronyd -x (never touches this machine's clock) serving SNTP on UDP 17123 from its local clock.
-# - the stand-in whois_server.py on TCP 17043.
+# - the stand-in stubs/servers/whois_server.py on TCP 17043.
 dir=$(cd "$(dirname "$0")" && pwd)
 running() { [ -f "$1" ] && kill -0 "$(cat "$1")" 2>/dev/null; }
 listening() { ss -H -ln "$1" "sport = :$2" | grep -q .; }
@@ -57,7 +57,7 @@ fi
 
 pid=/tmp/ipworks-whois.pid
 if ! running $pid; then
-  nohup python3 "$dir/whois_server.py" 17043 >/dev/null 2>&1 &
+  nohup python3 "$dir/../../stubs/servers/whois_server.py" 17043 >/dev/null 2>&1 &
   echo $! >$pid
 fi
 
