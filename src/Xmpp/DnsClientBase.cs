@@ -15,7 +15,6 @@ namespace Xmpp {
     private int remotePort = 0;
     private int timeToLive = 0;
     private bool dontRoute = false;
-    private bool acceptData = true;
     private bool reuseAddress = false;
 
     /// <summary>Milliseconds per second of the timeout (q()).</summary>
@@ -77,11 +76,6 @@ namespace Xmpp {
       if (events != null) events.FireReadyToSend();
     }
 
-    public bool GetAcceptData() { return acceptData; }
-
-    public void en(bool value) {
-      lock (fc) { acceptData = value; Monitor.PulseAll(fc); }
-    }
 
     public string eW() { return remoteHost; }
     public void eb(string value) { remoteHost = value == null ? "" : value; }
@@ -138,35 +132,7 @@ namespace Xmpp {
     #region receiving
     private void Receive(object param) {
       Socket s = (Socket) param;
-      byte[] buffer = new byte[65536];
-      while (true) {
-        EndPoint from = new IPEndPoint(s.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, 0);
-        int n;
-        try {
-          n = s.ReceiveFrom(buffer, ref from);
-        } catch (SocketException e) {
-          if (socket != s) return;
-          // An ICMP "port unreachable" for an earlier datagram; the socket stays usable.
-          if (e.SocketErrorCode == SocketError.ConnectionReset) continue;
-          lock (fc) { if (socket == s) FireError((int) e.SocketErrorCode, e.Message); }
-          return;
-        } catch (ObjectDisposedException) {
-          return;
-        }
-        byte[] data = new byte[n];
-        Buffer.BlockCopy(buffer, 0, data, 0, n);
-        IPEndPoint source = (IPEndPoint) from;
-        lock (fc) {
-          while (!acceptData && socket == s) Monitor.Wait(fc, 100);
-          if (socket != s) return;
-          try {
-            ParseResponse(data, source.Address.ToString(), source.Port);
-          } catch (EngineException e) {
-            J(e);
-          }
-          Monitor.PulseAll(fc);
-        }
-      }
+      ReceiveDatagrams(s, () => socket, ParseResponse);
     }
 
     /// <summary>Waits under fc for at most ms milliseconds, or until a datagram is handled.</summary>

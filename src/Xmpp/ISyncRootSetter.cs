@@ -24,7 +24,6 @@ namespace Xmpp {
     private byte[] eol = new byte[0];
     private bool singleLine = false;
     private int maxLineLength = 2048;
-    private bool acceptData = true;
     private int bytesSent = 0;
     private FirewallSettings firewall = null;
     private Stream receiveStream = null;
@@ -84,10 +83,6 @@ namespace Xmpp {
     public bool GetSingleLineMode() { return singleLine; }
     public void D(bool value) { lock (fc) { singleLine = value; } }
     public void er(int value) { maxLineLength = value; }
-    public bool GetAcceptData() { return acceptData; }
-    public void SetAcceptData(bool value) {
-      lock (fc) { acceptData = value; Monitor.PulseAll(fc); }
-    }
     public int GetBytesSent() { return bytesSent; }
     public FirewallSettings GetFirewall() { return firewall; }
     public void SetFirewall(FirewallSettings value) { firewall = value; }

@@ -11,7 +11,6 @@ namespace Xmpp {
   internal class SocketBase : ClientState {
     private string remoteHost = "";
     private int remotePort = 0;
-    private bool acceptData = true;
     private int receiveBufferSize = 0;
 
     /// <summary>The open socket, or null while inactive.</summary>
@@ -88,11 +87,6 @@ namespace Xmpp {
       }
     }
 
-    public bool GetAcceptData() { return acceptData; }
-
-    public void en(bool value) {
-      lock (fc) { acceptData = value; Monitor.PulseAll(fc); }
-    }
 
     public string GetRemoteHost() { return remoteHost; }
     public void SetRemoteHost(string value) { remoteHost = value == null ? "" : value; }
@@ -149,34 +143,7 @@ namespace Xmpp {
 
     private void Receive(object param) {
       Socket s = (Socket) param;
-      byte[] buffer = new byte[65536];
-      while (true) {
-        EndPoint from = new IPEndPoint(s.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, 0);
-        int n;
-        try {
-          n = s.ReceiveFrom(buffer, ref from);
-        } catch (SocketException e) {
-          if (wb != s) return;
-          if (e.SocketErrorCode == SocketError.ConnectionReset) continue;
-          lock (fc) { if (wb == s) FireError((int) e.SocketErrorCode, e.Message); }
-          return;
-        } catch (ObjectDisposedException) {
-          return;
-        }
-        byte[] data = new byte[n];
-        Buffer.BlockCopy(buffer, 0, data, 0, n);
-        IPEndPoint source = (IPEndPoint) from;
-        lock (fc) {
-          while (!acceptData && wb == s) Monitor.Wait(fc, 100);
-          if (wb != s) return;
-          try {
-            OnDataIn(data, source.Address.ToString(), source.Port);
-          } catch (EngineException e) {
-            J(e);
-          }
-          Monitor.PulseAll(fc);
-        }
-      }
+      ReceiveDatagrams(s, () => wb, OnDataIn);
     }
 
     public override void Dispose(bool disposing) {

@@ -564,7 +564,7 @@ namespace Xmpp
         responseReceived = false;
 
         L(this.sendBuffer,0,this.sendLength);
-        en(true);
+        SetAcceptData(true);
 
         // A reply that arrives during the send itself is taken without waiting.
         if (responseReceived)  this.WaitForResponse(1);
@@ -597,7 +597,7 @@ namespace Xmpp
           throw new EngineException(201,"Timeout.");
         }
       } finally {
-        en(false);
+        SetAcceptData(false);
       }
     }
     // handles a reply or an option acknowledgement from the server
@@ -674,7 +674,7 @@ namespace Xmpp
       }
 
       if (responseReceived) {
-        en(false);
+        SetAcceptData(false);
         SyncHelper.p(fc);
       }
     }

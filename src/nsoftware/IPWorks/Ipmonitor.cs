@@ -301,7 +301,7 @@ private static object GetHttpContext() {
     }
     set {
       try {
-       obj.en(value);
+       obj.SetAcceptData(value);
       } catch (EngineException e) {
         throw new IPWorksIpmonitorException(e);
       }

@@ -274,7 +274,7 @@ namespace nsoftware.IPWorks {
         }
         set {
         try {
-        obj.en(value);
+        obj.SetAcceptData(value);
         }
         catch (EngineException e) {
             throw new IPWorksMcastException(e);

@@ -314,7 +314,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     }
     set {
       try {
-        obj.en(value );
+        obj.SetAcceptData(value );
       }
       catch(EngineException ipwe) {
         throw new IPWorksUdpportException(ipwe);
