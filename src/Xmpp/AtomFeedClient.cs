@@ -465,8 +465,8 @@ namespace Xmpp {
 			EnsureAtomNamespace();
 			for(int i = 0; i < this.namespaces.Size(); i++) {
 				NamespaceBinding binding = (NamespaceBinding) this.namespaces.ItemAt(i);
-				buffer.I(" ");
-				if(!binding.GetPrefix().Equals(XmlnsPrefix)) {
+				buffer.I(" xmlns");
+				if(binding.GetPrefix().Length > 0 && !binding.GetPrefix().Equals(XmlnsPrefix)) {
 					buffer.I(":");
 					buffer.I(binding.GetPrefix());
 				}

@@ -10,8 +10,29 @@ namespace Xmpp {
     protected internal string hb = "";
     // Transfer progress by direction (0 sent, 1 received).
     protected internal TransferProgress[] je = { new TransferProgress(), new TransferProgress() };
+    // The local file of a transfer.
+    protected internal string localFile = "";
+    // Whether streams the caller gave are closed too after a transfer (CloseStreamAfterTransfer).
+    protected internal bool hx = true;
+    // Whether the connection runs over SSL/TLS; this client has none, so it stays false.
+    protected internal bool ih = false;
 
     public IReplyProvider(object owner, object syncRoot) : base(owner, syncRoot) {}
+
+    protected internal override string GetConfigValue(ClientOptions option) {
+      if (!option.Q("CloseStreamAfterTransfer")) return base.GetConfigValue(option);
+      if (option.R()) return "" + hx;
+      hx = option.p();
+      return "";
+    }
+
+    // NTLM and Kerberos tokens (S, E) and the Kerberos service name (V) come from the Windows
+    // security packages, which this platform does not have.
+    protected internal string V() { return ""; }
+    protected internal string S(string package, string user, string password, string target, string challenge) {
+      throw new EngineException(607, package + " authentication is not available on this platform.");
+    }
+    protected internal string E(string challenge, string user) { return S("Kerberos", user, "", "", challenge); }
 
     public override void OnData(byte[] data, bool endOfLine) {
       Lines.Enqueue(data);
@@ -32,6 +53,7 @@ namespace Xmpp {
     }
 
     public string GetLastReply() { return it; }
+    public string getLocalFile() { return localFile; }
 
     /// <summary>Begins an action: clears the queued replies and restarts the timeout clock.</summary>
     public void p() {

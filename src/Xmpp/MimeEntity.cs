@@ -43,6 +43,7 @@ namespace Xmpp {
     // Part headers set by the caller; they replace the Content-Disposition line.
     public string Ht() { return headers; }
     public void f(string value) { headers = value == null ? "" : value; }
+    public string C() { return contentId; }
     public void C(string value) { contentId = value == null ? "" : value; }
     public void BI(byte[] value) { content = value; }
     public MessageStream Ha() { return stream; }

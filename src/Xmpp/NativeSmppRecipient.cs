@@ -32,28 +32,28 @@ namespace Xmpp
 		 * 
 		 * @return string
          */
-		public string GetLabel() { return label; }
+		public string GetAddress() { return label; }
 
         /**
 		 * Retrieves the count.
 		 * 
 		 * @return int
          */
-		public int GetCount() { return count; }
+		public int GetRecipientType() { return count; }
 
         /**
 		 * Sets the label.
 		 * 
 		 * @param label string for the call.
          */
-		public void SetLabel(string label) { this.label = label; }
+		public void SetAddress(string label) { this.label = label; }
 
         /**
 		 * Sets the count.
 		 * 
 		 * @param count int for the call.
          */
-		public void SetCount(int count) { this.count = count; }
+		public void SetRecipientType(int count) { this.count = count; }
 
         
         private string label;

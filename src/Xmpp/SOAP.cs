@@ -600,8 +600,8 @@ namespace Xmpp {
           }
         break;
         default:
-          if(sender.uL("/Fault/Text")) {
-            sender.uA("/Fault/Text");
+          if(sender.uL("/Envelope/Body/Fault/faultstring")) {
+            sender.uA("/Envelope/Body/Fault/faultstring");
             return sender.OT();
           }
         break;
@@ -645,6 +645,10 @@ namespace Xmpp {
       if (asyncobj != null) {
         ((IHttpDownloadEvents)asyncobj).FireDisconnected(iConnectionId, sDescription);
       }
+    }
+
+    public override void OnStatus(string httpVersion, int statusCode, string description) {
+      if (asyncobj != null) asyncobj.FireStatus(httpVersion, statusCode, description);
     }
 
     public override void OnHeader(string field, string value) {

@@ -16,6 +16,7 @@ namespace Xmpp {
     private byte[] postData = X;
     private long limit = 65536;
     private int authScheme = 0; // 0 Basic, 1 Digest, 3 none
+    private int follow = 0; // FollowRedirects: 0 never, 1 always, 2 same scheme
     private string statusLine = "", headerText = "", responseType = "";
     private MemoryStream body = new MemoryStream();
     private MemoryStream inbuf = new MemoryStream();
@@ -49,8 +50,13 @@ namespace Xmpp {
     public void KM(string value) { otherHeaders = BufferUtil.M(value); }
     public void Ke(string value) { verb = BufferUtil.p(value); }
     public void T(string value) { attachedFile = BufferUtil.p(value); }
+    public string GetUser() { return user; }
     public void yZ(string value) { user = BufferUtil.p(value); }
+    public string GetPassword() { return password; }
     public void KB(string value) { password = BufferUtil.p(value); }
+    /// <summary>Whether a redirect is followed before the Redirect hook may change it.</summary>
+    public int GetFollowRedirects() { return follow; }
+    public void SetFollowRedirects(int value) { follow = value; }
     public int FP() { return authScheme; }
     public void KK(int value) { authScheme = value; }
     /// <summary>Most bytes of a response body kept in aO(); 0 keeps all.</summary>
@@ -91,7 +97,7 @@ namespace Xmpp {
       if (action == 4) {
         url = contentType = otherHeaders = verb = attachedFile = user = password = cookies = "";
         postData = X;
-        authScheme = 0;
+        authScheme = follow = 0;
         ClearResponse();
         a(false, false);
         return;
@@ -118,10 +124,11 @@ namespace Xmpp {
           continue;
         }
         if (code >= 300 && code < 400 && location != null && hops < 20) {
-          bool[] accept = { false };
+          Uri next = new Uri(target, location);
+          bool[] accept = { follow == 1 || follow == 2 && next.Scheme == target.Scheme };
           OnRedirect(location, accept);
           if (accept[0]) {
-            target = new Uri(target, location);
+            target = next;
             url = target.ToString();
             if (code == 303 || (code < 303 && method == "POST")) { method = "GET"; send = false; }
             digest = null;

@@ -12,7 +12,7 @@ namespace Xmpp {
   /// </summary>
   internal class XmlDoc : IEngineAccess {
     private IXmlContentEvents events;
-    private bool buildDom, flushOnEol, validate = true, cacheContent = true, preserveWhitespace;
+    private bool buildDom = true, flushOnEol, validate = true, cacheContent = true, preserveWhitespace;
     private bool ignoreBadElementPrefixes = true, ignoreBadAttributePrefixes = true;
     private string extraNameChars = "", extraSpaceChars = "";
 
@@ -46,8 +46,9 @@ namespace Xmpp {
     public void uK(bool value) { cacheContent = value; }
     /// <summary>PreserveWhitespace: report white space only text as characters.</summary>
     public void T(bool value) { preserveWhitespace = value; }
-    /// <summary>IgnoreBadElementPrefixes: an undeclared element prefix is no error.</summary>
-    public void f(bool value) { ignoreBadElementPrefixes = value; }
+    /// <summary>Strict element prefixes: f(false) lets an undeclared prefix pass, as the XMPP
+    /// stanzas cut out of a stream (stream:features, stream:error) need.</summary>
+    public void f(bool value) { ignoreBadElementPrefixes = !value; }
     public int OG() { return offset; }
 
     /// <summary>Configuration settings of the parser.</summary>

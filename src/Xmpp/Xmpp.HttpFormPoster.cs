@@ -200,6 +200,10 @@ namespace Xmpp {
       }
     }
 
+    public override void OnStatus(string httpVersion, int statusCode, string description) {
+      if (events != null) events.FireStatus(httpVersion, statusCode, description);
+    }
+
     public override void OnHeader(string field, string value) {
       if (events != null && ((IEngineAccess)this).o == null) events.FireHeader(field, value);
     }

@@ -240,7 +240,7 @@ namespace Xmpp {
           }
           finally {
             busyAction = 0;
-            ((ISyncRootSetter)this).Q();
+            ((IReplyProvider)this).Q();
           }
         }
       }
@@ -272,6 +272,10 @@ namespace Xmpp {
 
     public override void FireError(int errorCode, string description) {
       if (events != null) events.FireError(errorCode, description);
+    }
+
+    public override void OnStatus(string httpVersion, int statusCode, string description) {
+      if (events != null) events.FireStatus(httpVersion, statusCode, description);
     }
 
     public override void OnHeader(string field, string value) {

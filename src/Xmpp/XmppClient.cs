@@ -468,7 +468,7 @@ namespace Xmpp {
 
         private void Initialize() {
             ChangeResource("IP*Works! XMPP Agent");
-            eO(true);
+            SetKeepAlive(true);
             W(20);
             SetServerHost("");
             SetPort(5222);
@@ -554,11 +554,11 @@ namespace Xmpp {
 						CloseStreams();
 					}
 					finally {
-						((ISyncRootSetter)this).k();
+						((ISyncRootSetter)this).a(false, false);
 						while (NA()){
 							eG();
 						}
-						base.L = 0;
+						C();
 					}
 				}
 			}
@@ -1268,7 +1268,7 @@ namespace Xmpp {
 					throw new EngineException(601, "Server disconnected.");
 				}
 			}
-			base.L = 0;
+			C();
 		}
 
 		private void SendRequest(string data) {

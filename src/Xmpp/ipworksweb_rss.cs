@@ -427,7 +427,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     builder.Kr("<rss " + version);
     for(int i = 0;i < rootAttributes.Size();i++) {
       NamespaceBinding binding = GetRootAttribute(i);
-      builder.Kr(" ");
+      builder.Kr(" xmlns");
       if(binding.GetPrefix().Length > 0) {
         builder.Kr(":");
         builder.Kr(binding.GetPrefix());
@@ -603,7 +603,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
   public void FireMeta(string text) {
   }
   public void FirePI(string text) {
-    xmlProlog = xmlProlog + "<?" + text + "?>\r\n";
+    xmlProlog = xmlProlog + text + "\r\n";
   }
   public void FireSpecialSection(string sectionId,string text) {
   }

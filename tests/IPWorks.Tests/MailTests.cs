@@ -8,7 +8,8 @@ using Xunit;
 namespace IPWorks.Tests {
   // Peer (tests/peers/smtp.sh): aiosmtpd on 127.0.0.1:12525 saving each message in
   // /tmp/ipworks-smtp with X-Env-From / X-Env-To envelope lines first; "reject@..." gets 550;
-  // AUTH accepts user/secret.
+  // AUTH accepts user/secret. HtmlmailerTests shares the peer's folder, so they do not run in parallel.
+  [Collection("SMTP peer")]
   public class MailTests {
     const string Host = "127.0.0.1";
     const int Port = 12525;

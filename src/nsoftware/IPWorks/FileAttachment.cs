@@ -30,8 +30,7 @@ namespace nsoftware.IPWorks {
     }
 
     public FileAttachment(string name, Stream inputStream) {
-      // The stream must be a MessageStream at runtime, or the cast throws InvalidCastException
-      // before any engine call.
+      // Any Stream converts to the engine's MessageStream, which reads through it.
       obj = new MimePart(name, (MessageStream)inputStream);
     }
 
@@ -95,8 +94,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-          // Same cast rule as the constructors: a Stream that is not a MessageStream throws
-          // InvalidCastException.
+          // Any Stream converts to the engine's MessageStream, as in the constructors.
           obj.Bg((MessageStream)value);
         }catch(EngineException e) {
           throw new IPWorksException(e);

@@ -1389,9 +1389,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				// The cast throws InvalidCastException for any stream that is not an
-				// Xmpp.MessageStream. That exception is not an EngineException, so it is not
-				// wrapped below.
+				// Any Stream converts to the engine's MessageStream, which reads through it.
 				obj.SetMessageStream((global::Xmpp.MessageStream)messageStream);
 			}
 			catch(global::Xmpp.EngineException ex) {

@@ -1540,8 +1540,7 @@ namespace nsoftware.IPWorks
 
       try
       {
-        // The cast throws InvalidCastException for any stream that is not a MessageStream, before
-        // the engine is called.
+        // Any Stream converts to the engine's MessageStream, which reads through it.
         obj.SetMessageHTMLStream((MessageStream)messageStream);
       }
       catch (EngineException ex)

@@ -1082,8 +1082,8 @@ namespace nsoftware.IPWorks
       }
 
 			try {
-      // The stream must be a MessageStream; any other Stream type throws InvalidCastException
-      // before the engine sees it. The same holds for SetSendStream.
+      // Any Stream converts to the engine's MessageStream, which writes through it. The same
+      // holds for SetSendStream.
       obj.SetReceiveStream((MessageStream)receiveStream);
 			}
 			catch (EngineException ex) {

@@ -555,7 +555,7 @@ namespace nsoftware.IPWorks {
 		public string LastReply {
 			get {
 				try {
-					return ((global::Xmpp.IReplyProvider)obj).l();
+					return ((global::Xmpp.IReplyProvider)obj).GetLastReply();
 				} catch (global::Xmpp.EngineException e) {
 					throw new IPWorksPopException(e);
 				}
@@ -1101,8 +1101,8 @@ namespace nsoftware.IPWorks {
 			}
 		}
 		/// <summary>
-		/// The argument is cast to the engine stream type, so any other Stream throws
-		/// InvalidCastException before the engine is called. Null passes through unchanged.
+		/// Any Stream converts to the engine stream type, which writes through it. Null passes
+		/// through unchanged.
 		/// </summary>
 		public void SetMessageStream(System.IO.Stream messageStream) {
 			if (!rtk_pass) {

@@ -1075,7 +1075,7 @@ namespace nsoftware.IPWorks {
     public string LocalHost {
       get {
         try {
-          return obj.d();
+          return obj.GetLocalHost();
         }
         catch(EngineException ex) {
           throw new nsoftware.IPWorks.IPWorksXmppException(ex);
@@ -1083,7 +1083,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-          obj.Z(value);
+          obj.SetLocalHost(value);
         }
         catch(EngineException ex) {
           throw new nsoftware.IPWorks.IPWorksXmppException(ex);

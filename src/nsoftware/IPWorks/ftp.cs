@@ -1187,8 +1187,7 @@ namespace nsoftware.IPWorks {
 		}
 		
 		/// <summary>
-		/// The argument must be a MessageStream. Any other Stream makes the cast throw
-		/// InvalidCastException, which escapes unwrapped because only EngineException is caught.
+		/// Any Stream converts to the engine's MessageStream, which writes through it.
 		/// </summary>
 		public void SetDownloadStream(Stream downloadStream) {
 			if(!rtk_pass) {
@@ -1204,8 +1203,7 @@ namespace nsoftware.IPWorks {
 		}
 		
 		/// <summary>
-		/// The same MessageStream requirement and unwrapped cast failure apply as for
-		/// SetDownloadStream.
+		/// Any Stream converts to the engine's MessageStream, which reads through it.
 		/// </summary>
 		public void SetUploadStream(Stream uploadStream) {
 			if(!rtk_pass) {

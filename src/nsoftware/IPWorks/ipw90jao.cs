@@ -620,8 +620,7 @@ public void SetInputStream(System.IO.Stream inputStream) {
  if (!rtk_pass) {LicenseHelper.L(14, typeof(Netcode), rtk);rtk_pass=true;}
     
  try {
-  // The cast requires that the stream is a MessageStream; any other Stream throws
-  // InvalidCastException, which is not wrapped in IPWorksNetcodeException.
+  // Any Stream converts to the engine's MessageStream, which reads through it.
   obj.O((MessageStream) inputStream);
  } catch (EngineException e) {
   throw new IPWorksNetcodeException(e);

@@ -1422,8 +1422,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
       rtk_pass = true;
     }
     try {
-      // The stream must be a MessageStream. Any other Stream throws InvalidCastException, which
-      // the EngineException handler does not catch.
+      // Any Stream converts to the engine's MessageStream, which reads through it.
       obj.SetMessageStream((MessageStream)messageStream);
     }
     catch(EngineException ex) {

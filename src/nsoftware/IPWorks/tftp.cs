@@ -635,8 +635,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
    */
   public void SetDownloadStream(System.IO.Stream downloadStream) {
 
-    // The cast throws InvalidCastException, not IPWorksTftpException, for a stream that is not a
-    // MessageStream.
+    // Any Stream converts to the engine's MessageStream, which writes through it.
     if (!rtk_pass) {
       LicenseHelper.L(46, typeof(nsoftware.IPWorks.Tftp), rtk);
       rtk_pass = true;
@@ -654,7 +653,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
    */
   public void SetUploadStream(System.IO.Stream uploadStream) {
 
-    // Same cast rule as SetDownloadStream: only MessageStream instances are accepted.
+    // Any Stream converts to the engine's MessageStream, as in SetDownloadStream.
     if (!rtk_pass) {
       LicenseHelper.L(46, typeof(nsoftware.IPWorks.Tftp), rtk);
       rtk_pass = true;
