@@ -62,8 +62,8 @@ namespace Xmpp
 		{
 			// Ends are matched by role name, ignoring case. When both roles share a name, the
 			// first end always wins.
-			if (DataServiceClient.EqualsIgnoreCase(name, firstEnd.GetName())) return firstEnd;
-			if (DataServiceClient.EqualsIgnoreCase(name, secondEnd.GetName())) return secondEnd;
+			if (DataServiceClient.EqualsIgnoreCase(name, firstEnd.R())) return firstEnd;
+			if (DataServiceClient.EqualsIgnoreCase(name, secondEnd.R())) return secondEnd;
 			return null;
 		}
 	}
@@ -74,7 +74,8 @@ namespace Xmpp
 		private String type = "";
 		private int multiplicity = 0;
 		private int onDeleteAction = 0;
-		public String GetName()	{ return role; }
+		public String R()	{ return role; }
+		public String p()	{ return type; }
 		public String TypeName()	{ return TrimNamespace(type); }
 		public int Multiplicity()	{ return multiplicity; }
 		public int OnDeleteAction()	{ return onDeleteAction; }

@@ -33,6 +33,18 @@ namespace Xmpp
 		{
 			etag = value;
 		}
+		public void Ih(String value) { UpdateNode("id", value); }
+		public void Ic(String value) { UpdateNode("summary", value); }
+		public void Ij(String value) { UpdateNode("title", value); }
+		public void x(String value) { UpdateNode("category@term", value); }
+		public String DY() { return Get("updated"); }
+		// The entry as an XML document.
+		public String Dp()
+		{
+			ByteBuffer buffer = new ByteBuffer();
+			IS(buffer);
+			return buffer.k();
+		}
 		public String GetEditLink()
 		{
 			// Setting the link to "" before parsing means an entry with no edit link returns "" on

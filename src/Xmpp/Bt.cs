@@ -20,9 +20,8 @@ namespace Xmpp
 		public NavigationProperty() : base()
 		{
 		}
-		public String GetLongDescription()
+		public String GetFromRole()
 		{
-			// This returns the FromRole attribute, not a description.
 			return fromRole;
 		}
 		public String GetFromType()
@@ -37,7 +36,7 @@ namespace Xmpp
 		{
 			return toType;
 		}
-		public void TrimNamespace(String value)
+		public void SetToType(String value)
 		{
 			toType = value;
 		}
@@ -49,9 +48,8 @@ namespace Xmpp
 		{
 			fromMultiplicity = value;
 		}
-		public String GetSummary()
+		public String GetFromPropertyName()
 		{
-			// This returns fromPropertyName.
 			return fromPropertyName;
 		}
 		public void SetFromPropertyName(String value)
@@ -74,17 +72,15 @@ namespace Xmpp
 		{
 			return toRole;
 		}
-		public String GetNamespace()
+		public String GetToPropertyName()
 		{
-			// This returns toPropertyName, not a schema namespace, and it hides the base member of
-			// the same name.
 			return toPropertyName;
 		}
 		public void SetToPropertyName(String value)
 		{
 			toPropertyName = value;
 		}
-		public String GetName()
+		public String GetNavigationName()
 		{
 			return navigationName;
 		}
@@ -136,9 +132,8 @@ namespace Xmpp
 		{
 			entityType = doc.N("EntityType");
 		}
-		public String GetName()
+		public String GetEntityType()
 		{
-			// This returns the EntityType attribute, not the set's own name.
 			return entityType;
 		}
 		public override Object Clone()

@@ -321,7 +321,7 @@ namespace Xmpp {
     Ke("OPTIONS");
     SendText(CreateRequestBuilder().h());
     try {
-      yC(1);
+      yS(1);
     }
     finally {
       Ke("");
@@ -950,6 +950,8 @@ namespace Xmpp {
     XmlDoc doc = new XmlDoc(calendarEvents, new object());
     doc.uK(true);
     doc.uM(true);
+    // Property parameters become unquoted attributes (FBTYPE=BUSY), so the text is not validated.
+    doc.uo(false);
     doc.R(xml);
     timeZones.Parse(doc);
     XPathReader reader = new XPathReader();
@@ -1014,7 +1016,7 @@ namespace Xmpp {
       if (entry.Matches("BEGIN")) xml.d("<" + entry.y() + ">\r\n");
       else if (entry.Matches("END")) xml.d("</" + entry.y() + ">\r\n");
       else {
-        StringTokenizer tokens = new StringTokenizer(entry.b(), ";");
+        StringTokenizer tokens = new StringTokenizer(entry.GetName(), ";");
         string name = tokens.NextToken();
         string parameters = "";
         while (tokens.HasMoreTokens()) {

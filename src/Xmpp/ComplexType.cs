@@ -4,7 +4,7 @@ namespace Xmpp
 	
 	internal class ComplexType : SchemaNamedElement
 	{
-	  public ObjectList GetProperties() 
+	  public ObjectList A() 
 	  {
 		return properties;
 	  }

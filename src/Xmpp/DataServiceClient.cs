@@ -58,7 +58,7 @@ namespace Xmpp
 	  {
 		// The stored value is what SendRequestBytes appends to the outgoing header block and what
 		// HasHeader searches for an existing If-Match.
-		otherHeaders = IReplyProvider.I(aValue);
+		otherHeaders = BufferUtil.M(aValue);
 	  }
 	
 	  public string GetRequestUri() 
@@ -100,7 +100,7 @@ namespace Xmpp
 	
 	  public string GetCurrentEntryKey() 
 	  {
-		return CurrentEntry().DA();
+		return CurrentEntry().GetId();
 	  }
 	
 	  public void SetCurrentEntryKey(string aValue)
@@ -194,7 +194,7 @@ namespace Xmpp
 	
 	  public string GetCurrentEntryCategory() 
 	  {
-		return CurrentEntry().DK();
+		return CurrentEntry().GetSummary();
 	  }
 	
 	  public void SetCurrentEntryValue(string aValue)
@@ -204,7 +204,7 @@ namespace Xmpp
 	
 	  public string GetCurrentEntryTitle() 
 	  {
-		return CurrentEntry().DN();
+		return CurrentEntry().GetTitle();
 	  }
 	
 	  public void SetCurrentEntryContent(string aValue)
@@ -224,7 +224,7 @@ namespace Xmpp
 	
 	  public void SetCurrentEntryAuthor(string aValue)
 	  {
-		CurrentEntry().ot(aValue);
+		CurrentEntry().SetXml(aValue);
 	  }
 	
 	  public string GetCustomQueryOptions() 
@@ -353,8 +353,8 @@ namespace Xmpp
 	
 		// Entity types are matched by "Namespace.Name" against the set's name, so an entity set
 		// whose type cannot be resolved throws 903.
-		int lE = FindByName(entityTypes, lS.GetName(), true);
-		if (lE < 0) throw new EngineException(903, "Cannot find entity type: " + lS.GetName() + ".");
+		int lE = FindByName(entityTypes, lS.GetEntityType(), true);
+		if (lE < 0) throw new EngineException(903, "Cannot find entity type: " + lS.GetEntityType() + ".");
 	
 		return (EntityType)entityTypes.ItemAt(lE);
 	  }
@@ -473,9 +473,9 @@ namespace Xmpp
 		ComplexType lN = GetCurrentComplexType();
 		if (lN == null) return null;
 	
-		if ((complexPropertyIndex >= 0) && (complexPropertyIndex < lN.GetProperties().Size()))
+		if ((complexPropertyIndex >= 0) && (complexPropertyIndex < lN.A().Size()))
 		{
-		  return (EdmProperty)lN.GetProperties().ItemAt(complexPropertyIndex);
+		  return (EdmProperty)lN.A().ItemAt(complexPropertyIndex);
 	    }
 	  
 		return null;
@@ -485,7 +485,7 @@ namespace Xmpp
 	  {
 		ComplexType lN = GetCurrentComplexType();
 		if (lN == null) return 0;
-		return lN.GetProperties().Size();
+		return lN.A().Size();
 	  }
 	
 	  public int GetComplexPropertyIndex()
@@ -637,6 +637,12 @@ namespace Xmpp
 		return aUrl + (aUrl.EndsWith("/") ? "" : "/") + aPathAppend;
 	  }
 	
+	  // URL-escapes a query option value (aQuery) or a resource path, whose separators stay.
+	  private static String d(String aValue, bool aQuery)
+	  {
+		return aQuery ? Uri.EscapeDataString(aValue) : Uri.EscapeUriString(aValue);
+	  }
+
 	  private String AppendQuery(String aUrl, String aOptionStr)
 	  {
 		if (IsNullOrEmpty(aOptionStr)) return aUrl;
@@ -662,7 +668,7 @@ namespace Xmpp
 		EngineException lEx = null;
 		// The extra headers are added only for this send and cleared afterwards, so a one-shot
 		// If-Match does not leak into the next request.
-		KS(1);
+		SetFollowRedirects(1);
 	
 		ya(aURL);
 	    yW(aRequest);
@@ -681,6 +687,7 @@ namespace Xmpp
 		}
 	
 	    KM("");
+	    Ke("");
 		byte[] lResponseBytes = aO();
 	    String lParseXml = "";
 	    
@@ -809,12 +816,12 @@ namespace Xmpp
 		if (EqualsIgnoreCase(lTopNodeName, "error"))
 	    {
 		  String lMsg = "";
-		  if (reader.uL("/error/code"))
+		  if (reader.uc("/error/code"))
 		  {
 	        if (!IsNullOrEmpty(reader.OT())) lMsg += "Code: " + reader.OT();
 		  }
 	      
-		  if (reader.uL("/error/message"))
+		  if (reader.uc("/error/message"))
 		  {
 	        if (!IsNullOrEmpty(reader.OT()))
 			{
@@ -907,10 +914,10 @@ namespace Xmpp
 		    Association lAssociation = (Association)lAssociations.ItemAt(lIndex);
 		    lProp.SetLongDescription(lAssociation.GetLongDescription());
 		    lProp.SetSummary(lAssociation.GetSummary());
-		    AssociationEnd fromRole = lAssociation.GetEnd(lProp.GetLongDescription());
-		    if (fromRole == null) throw new EngineException(903, "Cannot find from role: " + lProp.GetLongDescription() + ".");
+		    AssociationEnd fromRole = lAssociation.GetEnd(lProp.GetFromRole());
+		    if (fromRole == null) throw new EngineException(903, "Cannot find from role: " + lProp.GetFromRole() + ".");
 		    lProp.SetFromType(fromRole.R());
-		    lProp.TrimNamespace(fromRole.TypeName());
+		    lProp.SetToType(fromRole.TypeName());
 		    lProp.SetFromMultiplicity(fromRole.Multiplicity());
 		    lProp.SetFromPropertyName(fromRole.p());
 		    // A non-zero delete action on either end overrides the multiplicity stored on the
@@ -1131,7 +1138,7 @@ namespace Xmpp
 	    String propertyXPath = GetPropertyPath(xPath, lEntry);
 	    if (lEntry != null && !IsNullOrEmpty(propertyXPath))
 		{
-		  return lEntry.h(propertyXPath);
+		  return lEntry.Get(propertyXPath);
 		}
 	
 		throw (new EngineException(207, "Invalid xPath, please check if xPath is correct."));
@@ -1354,7 +1361,7 @@ namespace Xmpp
 		}
 		else if (aKeyword.Q("Category"))
 		{
-		  if (aKeyword.R()) return CurrentEntry().U();
+		  if (aKeyword.R()) return CurrentEntry().GetCategory();
 		  CurrentEntry().x(aKeyword.I());
 		}
 		else if (aKeyword.Q("GenerateEntryXML") && aKeyword.R())
@@ -1382,7 +1389,7 @@ namespace Xmpp
 	
 	  private void RaiseEntryFor(AtomEntry aEntry)
 	  {
-		RaiseEntry(aEntry.DA(), aEntry.DN(), aEntry.DK(), aEntry.GetETag());
+		RaiseEntry(aEntry.GetId(), aEntry.GetTitle(), aEntry.GetSummary(), aEntry.GetETag());
 	  }
 	
 	  public void RaiseEntry(String aEntryID, String aName, String aXML, String aEtag)

@@ -58,7 +58,7 @@ namespace Xmpp {
     }
 
     // The text of a child path such as "author/name", or of an attribute ("category@term"); "" if absent.
-    private string Get(string path) {
+    internal string Get(string path) {
       int at = path.IndexOf('@');
       XmlElement e = Find(at < 0 ? path : BufferUtil.D(path, 0, at), false);
       if (e == null) return "";

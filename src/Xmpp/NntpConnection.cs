@@ -175,7 +175,7 @@ internal sealed class NntpConnection : IReplyProvider {
 
 	public void AttachStream(MessageStream stream) {
 		f(stream);
-		if (ix != null) iv = "";
+		if (ix != null) localFile = "";
 	}
 	
 	private void SendCommand(String command) {
@@ -851,7 +851,7 @@ internal sealed class NntpConnection : IReplyProvider {
 		case 1:
 			if (endOfLine) {
 				if (data.Length == 0) {
-					if (iv.Length > 0) {
+					if (localFile.Length > 0) {
 						try {
 							U(0);
 						} catch (EngineException e) {

@@ -12,7 +12,7 @@ namespace Xmpp {
   /// </summary>
   internal class ProtocolEngine : IReplyProvider {
     private IMailListEvents events;
-    private string user = "", password = "", mailServer = "", localFile = "", uid = "", headersString = "";
+    private string user = "", password = "", mailServer = "", uid = "", headersString = "";
     private int authMechanism = 0, mailPort = 110, maxLines = 0, messageNumber = 1, messageCount = 0, messageSize = 0, action = 0;
     private long totalSize = 0;
     private bool includeHeaders = false;
@@ -48,7 +48,6 @@ namespace Xmpp {
     public bool Pv() { return includeHeaders; }
     public void OO(bool value) { includeHeaders = value; }
     public new string C() { return localFile; }
-    public void x(string value) { localFile = BufferUtil.p(value); }
     public string PH() { return mailServer; }
     public void S(string value) { mailServer = BufferUtil.p(value); }
     public int PA() { return mailPort; }

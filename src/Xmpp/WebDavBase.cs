@@ -17,14 +17,13 @@ namespace Xmpp {
     private long limit = 65536;
     private int authScheme = 0; // 0 Basic, 1 Digest, 3 none
     private int follow = 0; // FollowRedirects: 0 never, 1 always, 2 same scheme
+    private bool keepAlive = true;
     private string statusLine = "", headerText = "", responseType = "";
     private MemoryStream body = new MemoryStream();
     private MemoryStream inbuf = new MemoryStream();
     private int inpos = 0;
     private MessageStream download = null;
     private ConnectionSettings settings = new ConnectionSettings();
-    // Upload stream: the request body is read from it when set.
-    protected internal MessageStream ix = null;
     // Response headers (HeaderEntry) of the last request.
     protected internal ObjectList nn = new ObjectList();
     // Request line and headers, and the body, of the last request.
@@ -66,6 +65,16 @@ namespace Xmpp {
     /// <summary>Download stream: the response body is written to it instead of aO().</summary>
     public void e(MessageStream value) { download = value; }
     public void I(MessageStream value) { ix = value; }
+    /// <summary>Whether the connection stays open between requests.</summary>
+    public void yo(bool value) { keepAlive = value; }
+
+    /// <summary>Clears the request of the last call (URL, verb, headers, body, file, credentials, settings).</summary>
+    public new void l() {
+      url = contentType = otherHeaders = verb = attachedFile = user = password = "";
+      postData = X;
+      settings = new ConnectionSettings();
+      ClearResponse();
+    }
 
     /// <summary>Adds a cookie sent with every request until reset.</summary>
     public void E(string name, string value) {
@@ -118,7 +127,7 @@ namespace Xmpp {
           if (h.Matches("WWW-Authenticate") && h.y().StartsWith("Digest")) challenge = h.y();
           if (h.Matches("Connection")) close = BufferUtil.FQ(h.y(), "close");
         }
-        if (close) a(false, false);
+        if (close || !keepAlive) a(false, false);
         if (code == 401 && authScheme == 1 && digest == null && challenge != null && user.Length > 0) {
           digest = Digest(challenge, method, target.PathAndQuery);
           continue;
@@ -173,6 +182,7 @@ namespace Xmpp {
           if (contentType.Length > 0) head.Kr("Content-Type: " + contentType + "\r\n");
           head.Kr("Content-Length: " + length + "\r\n");
         }
+        if (!keepAlive) head.Kr("Connection: close\r\n");
         WriteSoapActionHeader(head);
         head.Kr(otherHeaders).Kr("\r\n");
         ne = BufferUtil.eA(head.h());
@@ -216,17 +226,24 @@ namespace Xmpp {
       }
       if (method == "HEAD" || code == 204 || code == 304) return code;
       je[1].u = size < 0 ? 0 : size;
-      OnStartTransfer(1);
-      long got = 0;
-      if (chunked) {
-        long n;
-        while ((n = Convert.ToInt64(Line().Split(';')[0].Trim(), 16)) > 0) {
-          got = Body(n, got);
-          Line();
+      // A successful body goes to the local file when one is set and no download stream is.
+      FileStream file = null;
+      if (download == null && localFile.Length > 0 && code < 300) download = file = new FileStream(localFile, FileMode.Create);
+      try {
+        OnStartTransfer(1);
+        long got = 0;
+        if (chunked) {
+          long n;
+          while ((n = Convert.ToInt64(Line().Split(';')[0].Trim(), 16)) > 0) {
+            got = Body(n, got);
+            Line();
+          }
+          ReadHeaders(false);
+        } else {
+          Body(size, 0);
         }
-        ReadHeaders(false);
-      } else {
-        Body(size, 0);
+      } finally {
+        if (file != null) { file.Close(); download = null; }
       }
       OnEndTransfer(1);
       return code;

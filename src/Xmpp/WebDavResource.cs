@@ -940,13 +940,13 @@ namespace Xmpp {
         }
 
         /// <summary>
-        /// The base reset wipes per-request state. The value from O() and a clone of the connection
+        /// The base reset wipes per-request state. The charset and a clone of the connection
         /// settings are saved first and restored afterwards, together with the credentials.
         /// </summary>
         protected internal void PrepareRequest()
         {
             ConnectionSettings settings = null;
-            string saved = O();
+            string saved = GetCharset();
             try
             {
                 // If cloning fails, the settings are left as the reset produced them rather than

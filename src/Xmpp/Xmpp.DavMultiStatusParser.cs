@@ -38,7 +38,8 @@ namespace Xmpp {
       TextBuilder result = new TextBuilder();
       for (int i = 0; i < nsPrefixes.Size(); i++) {
         try {
-          result.Kr("").Kr((string)nsPrefixes.GetItem(i)).Kr("=\"").Kr((string)nsUris.GetItem(i)).Kr("\"");
+          string prefix = (string)nsPrefixes.GetItem(i);
+          result.Kr(prefix.Length > 0 ? " xmlns:" : " xmlns").Kr(prefix).Kr("=\"").Kr((string)nsUris.GetItem(i)).Kr("\"");
         }
         catch (Exception) {
         }
@@ -46,7 +47,7 @@ namespace Xmpp {
       for (int i = 0; i < base.D.Size(); i++) {
         NamedXmlAttribute attribute = (NamedXmlAttribute)base.D.GetItem(i);
         try {
-          result.Kr(attribute.GetName()).Kr("=\"").Kr(attribute.GetValue()).Kr("\"");
+          result.Kr(" ").Kr(attribute.GetName()).Kr("=\"").Kr(attribute.GetValue()).Kr("\"");
         }
         catch (EngineException ex) {
           J(ex);

@@ -447,7 +447,7 @@ namespace Xmpp
     public override String ToString()
     {
       TextBuilder builder = new TextBuilder();
-      builder.Kr("");
+      builder.Kr("xmlns");
       if (!prefix.Equals("xmlns")) builder.Kr(":" + prefix);
       builder.Kr("=\"" + uri + "\"");
       return builder.h();
@@ -698,7 +698,7 @@ namespace Xmpp
       this.WriteQuoted(version);
       if (includeEncoding) {
         this.WriteRaw(" encoding=");
-        this.WriteQuoted(CharsetInfo.N());
+        this.WriteQuoted(TextDecoder.Get(CharsetInfo.N()).WebName);
       }
       if (standalone) {
         this.WriteRaw(" standalone=");
@@ -852,7 +852,7 @@ namespace Xmpp
         NamespaceBinding binding = (NamespaceBinding) entry.Attributes.ItemAt(index);
         if (!binding.IsWritten()) {
           binding.SetWritten(true);
-          this.WriteRaw("");
+          this.WriteRaw(" xmlns");
           if (binding.GetPrefix().Length > 0) {
             this.WriteRaw(":" + binding.GetPrefix());
           }

@@ -3,25 +3,31 @@ using System.IO;
 using System.IO.Compression;
 
 /// <summary>
-/// The zlib stream of XMPP stream compression (XEP-0138), one per direction pair: C(data)
-/// compresses outgoing bytes and flushes them whole (sync flush), M(...) inflates incoming bytes
-/// as they arrive, and C() ends both streams. Each direction starts with the 2-byte zlib header.
+/// The zlib stream of XMPP stream compression (XEP-0138), one per direction pair: C(data) turns
+/// outgoing bytes into whole deflate blocks the peer can inflate at once, M(...) inflates incoming
+/// bytes as they arrive, and C() ends both. Each direction starts with the 2-byte zlib header.
+/// Outgoing blocks are stored (not compressed): the DeflateStream of Mono cannot end a block in
+/// the middle of a stream.
 /// </summary>
 internal class gg {
-	private MemoryStream output = new MemoryStream();
-	private DeflateStream deflater;
+	private bool started;
 	private Feed input = new Feed();
 	private DeflateStream inflater;
 	private int headerLeft = 2;
 
 	public byte[] C(byte[] data) {
-		bool first = deflater == null;
-		if (first) deflater = new DeflateStream(output, CompressionMode.Compress, true);
-		output.SetLength(0);
-		if (first) { output.WriteByte(0x78); output.WriteByte(0x9c); }
-		deflater.Write(data, 0, data.Length);
-		deflater.Flush();
-		return output.ToArray();
+		MemoryStream r = new MemoryStream();
+		if (!started) { r.WriteByte(0x78); r.WriteByte(0x01); started = true; }
+		int offset = 0;
+		do {
+			int n = System.Math.Min(65535, data.Length - offset);
+			r.WriteByte(0);
+			r.WriteByte((byte)n); r.WriteByte((byte)(n >> 8));
+			r.WriteByte((byte)~n); r.WriteByte((byte)(~n >> 8));
+			r.Write(data, offset, n);
+			offset += n;
+		} while (offset < data.Length);
+		return r.ToArray();
 	}
 
 	public byte[] M(byte[] data, int offset, int count) {
@@ -36,9 +42,8 @@ internal class gg {
 	}
 
 	public void C() {
-		if (deflater != null) deflater.Dispose();
 		if (inflater != null) inflater.Dispose();
-		deflater = inflater = null;
+		inflater = null;
 	}
 
 	// The compressed bytes received so far and not yet taken by the inflater.

@@ -559,7 +559,7 @@ namespace Xmpp
 				CalDavClient.WriteProperty(writer, "END", "DAYLIGHT");
 			}
 			CalDavClient.WriteProperty(writer, "END", "VTIMEZONE");
-			return writer.GetText();
+			return writer.h();
 		}
 		public void Parse(XmlDoc document)
 		{

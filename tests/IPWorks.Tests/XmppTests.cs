@@ -91,6 +91,7 @@ namespace IPWorks.Tests {
     [Theory]
     [InlineData("*", "wrong", 607)]
     [InlineData("SASL/DIGEST-MD5", "alicepw", 607)]   // the server offers no DIGEST-MD5
+    [InlineData("AuthIQ/Digest", "alicepw", 607)]     // nor a jabber:iq:auth digest field
     // A refused jabber:iq:auth answer is an iq error, not the awaited result: it goes to OnError
     // and the login waits until Timeout.
     [InlineData("AuthIQ/Plaintext", "wrong", 201)]
@@ -121,7 +122,7 @@ namespace IPWorks.Tests {
         alice.X.MessageType = XmppMessageTypes.mtChat;
         alice.X.MessageHTML = Html;
         if (text != null) alice.X.MessageText = text;
-        string id = alice.X.SendMessage("bob@localhost");
+        string id = alice.X.SendMessage("bob@localhost/test");
         WaitFor(() => { lock (got) return got.Count > 0; }, bob.X.DoEvents, "message");
         var m = got[0];
         Assert.Equal(id, m.MessageId);

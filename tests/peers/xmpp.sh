@@ -6,12 +6,13 @@
 port=18322
 dir=/tmp/ipworks-xmpp
 (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && exit 0
-service prosody stop >/dev/null 2>&1 || true
+service prosody stop >/dev/null 2>&1 || prosodyctl stop >/dev/null 2>&1 || true
 mkdir -p $dir/data
 cat > $dir/prosody.cfg.lua <<CFG
 pidfile = "$dir/prosody.pid"
 data_path = "$dir/data"
 log = { info = "$dir/prosody.log" }
+certificates = "$dir"
 run_as_root = true
 interfaces = { "127.0.0.1" }
 c2s_ports = { $port }
