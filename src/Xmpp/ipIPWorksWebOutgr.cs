@@ -91,9 +91,11 @@ public void CloseAllConnections()
     while (enumerator.MoveNext())
     {
       object key = enumerator.Current;
-      // A key may already have been removed by an earlier close in the same loop.
-      if (this.Connections.ContainsKey(key))
-        this.FindConnection(key).a(false, false);
+      // A key may already have been removed by an earlier close in the same loop, or by its own
+      // reader thread: the check and the close are made under fc.
+      lock (this.fc)
+        if (this.Connections.ContainsKey(key))
+          this.FindConnection(key).a(false, false);
     }
     while (HostInfo.R((IDictionary) this.Connections) > 0)
       this.eG();
