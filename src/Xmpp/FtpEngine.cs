@@ -16,7 +16,7 @@ namespace Xmpp {
     private long startByte = 0;
     private bool passive = true, overwrite = false;
     private volatile bool aborting = false;
-    private int transferMode = 0, action = 0;
+    private int transferMode = 0;
     private MessageStream downloadStream = null, uploadStream = null;
     // The data connection of the transfer in progress.
     private Socket data = null;
@@ -84,7 +84,7 @@ namespace Xmpp {
     public FirewallSettings getFirewall() { return GetFirewall(); }
     public void setFirewall(FirewallSettings value) { SetFirewall(value); }
     public string getLastReply() { return it; }
-    public bool getIdle() { return action == 0; }
+    public bool getIdle() { return !running; }
     public bool getConnected() { return NA(); }
     public void setConnected(bool value) { if (value) _Logon(); else _Logoff(); }
     public void SetSync(object value) { SetSyncRoot(value); }
@@ -146,35 +146,24 @@ namespace Xmpp {
 
     /// <summary>Stops the transfer in progress (ABOR); when idle, sends ABOR alone.</summary>
     public void _Abort() {
-      if (action != 0) aborting = true;
+      if (running) aborting = true;
       else if (NA()) Run(delegate { Command("ABOR", true); });
     }
 
-    /// <summary>Runs one action at a time; an action that times out drops the connection.</summary>
+    /// <summary>Runs one action at a time (RunAction); the data connection is closed after it.</summary>
     private void Run(Action body) {
-      lock (fc) {
-        if (action != 0) throw new EngineException(118, "Busy performing current action.");
-        p();
-        action = 1;
+      RunAction(delegate {
         aborting = false;
-      }
-      try {
-        body();
-      } catch (EngineException e) {
-        if (e.e() == 201) try { a(false, false); } catch (EngineException) {}
-        throw;
-      } catch (IOException e) {
-        throw new EngineException(e);
-      } finally {
-        Socket s = data;
-        data = null;
-        if (s != null) s.Close();
-        lock (fc) {
-          action = 0;
-          Q();
+        try {
+          body();
+        } catch (IOException e) {
+          throw new EngineException(e);
+        } finally {
+          Socket s = data;
+          data = null;
+          if (s != null) s.Close();
         }
-      }
-      A();
+      });
     }
 
     internal override void Hangup() {

@@ -15,7 +15,7 @@ namespace Xmpp {
     private string from = "", sendTo = "", cc = "", bcc = "", subject = "", otherHeaders = "", readReceiptTo = "",
       replyTo = "", returnPath = "", deliveryNotificationTo = "", messageDate = "", messageId = "", mailServer = "",
       user = "", password = "", messageFile = "";
-    private int importance = 0, priority = 0, sensitivity = 0, authMechanism = 0, mailPort = 25, action = 0;
+    private int importance = 0, priority = 0, sensitivity = 0, authMechanism = 0, mailPort = 25;
     private bool allowExtensions = true;
     private byte[] message = new byte[0];
     private MessageStream messageStream = null;
@@ -121,7 +121,7 @@ namespace Xmpp {
 
     public bool GetConnected() { return NA(); }
     public void SetConnected(bool value) { yy(value ? 1 : 2); }
-    public virtual bool IsIdle() { return action == 0; }
+    public virtual bool IsIdle() { return !running; }
 
     public ObjectList GetMessageRecipients() {
       recipients.Clear();
@@ -167,9 +167,9 @@ namespace Xmpp {
     public new void Disconnect() { yy(2); }
     public virtual void Send() { yy(3); }
     public void ResetHeaders() { Reset(); }
-    public void SendToTerminalOnly() { Run(delegate { Transmit("SEND"); }); }
-    public void SendToTerminalOrEmail() { Run(delegate { Transmit("SOML"); }); }
-    public void SendToTerminalAndEmail() { Run(delegate { Transmit("SAML"); }); }
+    public void SendToTerminalOnly() { RunAction(delegate { Transmit("SEND"); }); }
+    public void SendToTerminalOrEmail() { RunAction(delegate { Transmit("SOML"); }); }
+    public void SendToTerminalAndEmail() { RunAction(delegate { Transmit("SAML"); }); }
 
     /// <summary>Clears the message fields.</summary>
     protected internal virtual void Reset() {
@@ -180,40 +180,20 @@ namespace Xmpp {
     }
 
     public void yy(int a) {
-      Run(delegate {
+      RunAction(delegate {
         if (a == 1) Open();
         else if (a == 2) Quit();
         else if (a == 3) Transmit("MAIL");
       });
     }
 
-    /// <summary>Runs one action at a time; an action that times out drops the connection.</summary>
-    private void Run(Action body) {
-      lock (fc) {
-        if (action != 0) throw new EngineException(118, "Busy performing current action.");
-        p();
-        action = 1;
-      }
-      try {
-        body();
-      } catch (EngineException e) {
-        if (e.e() == 201) try { a(false, false); } catch (EngineException) {}
-        throw;
-      } finally {
-        lock (fc) {
-          action = 0;
-          Q();
-        }
-      }
-      A();
-    }
 
     /// <summary>Checks an address with VRFY.</summary>
-    public void Verify(string address) { Run(delegate { Open(); Command("VRFY " + address, 250, 252); }); }
+    public void Verify(string address) { RunAction(delegate { Open(); Command("VRFY " + address, 250, 252); }); }
 
     /// <summary>Expands a list with EXPN; each address is reported through the Expand event.</summary>
     public void Expand(string address) {
-      Run(delegate {
+      RunAction(delegate {
         Open();
         foreach (string line in Command("EXPN " + address, 250, 250).Split('\n'))
           if (line.Length > 4 && dirEvents != null) dirEvents.FireExpand(line.Substring(4));
@@ -221,7 +201,7 @@ namespace Xmpp {
     }
 
     /// <summary>Sends a raw command; its reply is read into LastReply.</summary>
-    public void SetCommand(string command) { Run(delegate { Open(); Command(command, 0, 999); }); }
+    public void SetCommand(string command) { RunAction(delegate { Open(); Command(command, 0, 999); }); }
 
     /// <summary>Writes the message to a new ".queued" file in dir and returns its path.</summary>
     public string Queue(string dir) {
@@ -238,7 +218,7 @@ namespace Xmpp {
 
     /// <summary>Sends each ".queued" file in dir and deletes it once sent; failures go to the Error event.</summary>
     public void ProcessQueue(string dir) {
-      Run(delegate {
+      RunAction(delegate {
         foreach (string name in new FileHandle(dir).ListNames(new QueuedFileFilter())) {
           string path = Path.Combine(dir, name);
           try {
@@ -366,8 +346,14 @@ namespace Xmpp {
       if (to.Size() == 0) throw new EngineException(118, "No recipients specified.");
       bool wasConnected = NA();
       byte[] data = Content();
-      Open();
-      Deliver(verb, Address(from), to, data);
+      try {
+        Open();
+        Deliver(verb, Address(from), to, data);
+      } catch (EngineException) {
+        // A failed send leaves no session it opened, and no open transaction in a kept session.
+        if (!wasConnected) a(false, false); else if (NA()) Command("RSET", 250, 250);
+        throw;
+      }
       if (!wasConnected) Quit();
     }
 

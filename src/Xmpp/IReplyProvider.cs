@@ -73,6 +73,30 @@ namespace Xmpp {
     /// <summary>Ends an action: wakes every thread waiting on the sync root.</summary>
     public void Q() { HostInfo.p(fc); }
 
+    /// <summary>Whether RunAction is performing an action.</summary>
+    protected bool running;
+
+    /// <summary>Runs one action at a time; an action that times out drops the connection.</summary>
+    protected void RunAction(System.Action body) {
+      lock (fc) {
+        if (running) throw new EngineException(118, "Busy performing current action.");
+        p();
+        running = true;
+      }
+      try {
+        body();
+      } catch (EngineException e) {
+        if (e.e() == 201) try { a(false, false); } catch (EngineException) {}
+        throw;
+      } finally {
+        lock (fc) {
+          running = false;
+          Q();
+        }
+      }
+      ((IEngineAccess) this).A();
+    }
+
     public virtual void Close() { a(false, false); }
 
     public void f(MessageStream stream) { ix = stream; }

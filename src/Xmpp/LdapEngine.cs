@@ -18,8 +18,9 @@ internal class LdapEngine : ISyncRootSetter {
   private string resultDescription = "", resultDN = "";
   private ObjectList attributes = new ObjectList(), references = new ObjectList();
   private MemoryStream received = new MemoryStream();
-  // The message id awaited, 0 when idle; the search request, resent with each page's cookie.
-  private int pending;
+  // The message id awaited, 0 when idle; the last one abandoned, whose answers are dropped; the
+  // search request, resent with each page's cookie.
+  private int pending, abandoned;
   private FilterNode search;
 
   private const string PagedOid = "1.2.840.113556.1.4.319", SortOid = "1.2.840.113556.1.4.473";
@@ -285,12 +286,13 @@ internal class LdapEngine : ISyncRootSetter {
     Run(op, null);
   }
 
-  /// <summary>Asks the server to abandon an operation; an operation waiting for it ends.</summary>
+  /// <summary>Asks the server to abandon an operation; an operation waiting for it ends and what
+  /// the server still sends for it fires no events.</summary>
   public void Abandon(int id) {
     FilterNode op = new FilterNode();
     op.I(id, 0x50);
     Send(op, null, false);
-    lock (fc) if (pending == id) pending = 0;
+    lock (fc) { abandoned = id; if (pending == id) pending = 0; }
   }
 
   /// <summary>The values of the attributes of that type in Attributes, one a line.</summary>
@@ -369,6 +371,7 @@ internal class LdapEngine : ISyncRootSetter {
 
   private void Handle(FilterNode m) {
     int id = m.C[0].i();
+    if (id == abandoned) return;
     FilterNode op = m.C[1];
     switch (op.T) {
     case 0x64: // SearchResultEntry

@@ -13,7 +13,7 @@ namespace Xmpp {
   internal class ProtocolEngine : IReplyProvider {
     private IMailListEvents events;
     private string user = "", password = "", mailServer = "", uid = "", headersString = "";
-    private int authMechanism = 0, mailPort = 110, maxLines = 0, messageNumber = 1, messageCount = 0, messageSize = 0, action = 0;
+    private int authMechanism = 0, mailPort = 110, maxLines = 0, messageNumber = 1, messageCount = 0, messageSize = 0;
     private long totalSize = 0;
     private bool includeHeaders = false;
     // The retrieved text: the body, after the headers when IncludeHeaders is set.
@@ -63,7 +63,7 @@ namespace Xmpp {
     public string d() { return GetLocalHost(); }
     public void Z(string value) { SetLocalHost(value); }
     public new void es(bool value) { if (value) x(); else T(); }
-    public bool Pd() { return action == 0; }
+    public bool Pd() { return !running; }
 
     public int PO() { return messageCount; }
     public long Pj() { return totalSize; }
@@ -92,21 +92,21 @@ namespace Xmpp {
 
     #region actions
     /// <summary>Connect: connects, logs on and reads MessageCount and TotalSize.</summary>
-    public new void x() { Run(Open); }
+    public new void x() { RunAction(Open); }
 
     /// <summary>Disconnect: QUIT commits the deletions and ends the session.</summary>
     public void T() {
-      Run(delegate {
+      RunAction(delegate {
         if (!NA()) return;
         try { Command("QUIT"); } finally { a(false, false); }
       });
     }
 
     /// <summary>Delete: marks MessageNumber deleted.</summary>
-    public new void f() { Run(delegate { Command("DELE " + messageNumber); }); }
+    public new void f() { RunAction(delegate { Command("DELE " + messageNumber); }); }
 
     /// <summary>Reset: undoes the deletions of this session.</summary>
-    public new void A() { Run(delegate { Command("RSET"); }); }
+    public new void A() { RunAction(delegate { Command("RSET"); }); }
 
     /// <summary>ListMessageSizes: one MessageList event per message with its size.</summary>
     public void O() { List("LIST", false); }
@@ -115,34 +115,14 @@ namespace Xmpp {
     public void I() { List("UIDL", true); }
 
     /// <summary>Retrieve: MessageNumber, whole (RETR) or with MaxLines body lines (TOP).</summary>
-    public new void M() { Run(delegate { Fetch(false); }); }
+    public new void M() { RunAction(delegate { Fetch(false); }); }
 
     /// <summary>RetrieveHeaders: the headers of MessageNumber only (TOP n 0).</summary>
-    public new void w() { Run(delegate { Fetch(true); }); }
+    public new void w() { RunAction(delegate { Fetch(true); }); }
 
     /// <summary>Command: sends a raw command; its status line is read into LastReply.</summary>
-    public void Ow(string command) { Run(delegate { Send(command); }); }
+    public void Ow(string command) { RunAction(delegate { Send(command); }); }
 
-    /// <summary>Runs one action at a time; an action that times out drops the connection.</summary>
-    private void Run(Action body) {
-      lock (fc) {
-        if (action != 0) throw new EngineException(118, "Busy performing current action.");
-        p();
-        action = 1;
-      }
-      try {
-        body();
-      } catch (EngineException e) {
-        if (e.e() == 201) try { a(false, false); } catch (EngineException) {}
-        throw;
-      } finally {
-        lock (fc) {
-          action = 0;
-          Q();
-        }
-      }
-      base.A();
-    }
     #endregion
 
     #region protocol
@@ -216,7 +196,7 @@ namespace Xmpp {
     }
 
     private void List(string command, bool uids) {
-      Run(delegate {
+      RunAction(delegate {
         Command(command);
         for (byte[] line; (line = NextLine()) != null;) {
           string[] f = Decode(line).Split(' ');

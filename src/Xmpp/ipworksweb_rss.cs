@@ -292,6 +292,31 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     }
     this.ParseDocument();
   }
+  // Reads the OPML document at url in place of the feed: each element of head is reported as a
+  // pair, each outline of body with its depth (0 directly in body) and its attributes.
+  public void ReadOpml(string url) {
+    LoadFromString(url);
+    this.ParseDocument();
+    for(XmlElement part = document.avq == null ? null : document.avq.FirstChild();part != null;part = part.NextSibling()) {
+      for(XmlElement child = part.FirstChild();child != null;child = child.NextSibling()) {
+        if(BufferUtil.FQ(part.GetQualifiedName(),"head")) ReportPair(child.GetQualifiedName(),child.GetContent());
+        else if(BufferUtil.FQ(part.GetQualifiedName(),"body")) ReadOutline(child,0);
+      }
+    }
+  }
+  static string[] OutlineFields = {"text","type","title","url","xmlUrl","htmlUrl","created","description"};
+  private void ReadOutline(XmlElement outline,int level) {
+    string[] v = {"","","","","","","",""};
+    string other = "";
+    for(int i = 0;i < outline.attributes.Size();i++) {
+      NamedXmlAttribute a = (NamedXmlAttribute)outline.attributes.ItemAt(i);
+      int k = Array.IndexOf(OutlineFields,a.GetName());
+      if(k >= 0) v[k] = a.GetValue();
+      else other += (other.Length > 0 ? " " : "") + a.GetName() + "=\"" + a.GetValue() + "\"";
+    }
+    ReportDetails(level,v[0],v[1],v[2],v[3],v[4],v[5],v[6],v[7],other);
+    for(XmlElement child = outline.FirstChild();child != null;child = child.NextSibling()) ReadOutline(child,level + 1);
+  }
   public void AddItem(string title,string description,string link) {
     InsertItem(0,title,description,link);
   }

@@ -10,16 +10,26 @@ Usage: http_server.py PORT   (listens on 127.0.0.1)
   GET/POST /redirect  302 to /echo;  /redirect307 is a 307 to /soap
   /auth/...           401 with a Basic challenge unless the user is user:secret, then as the
                       rest of the path says (/auth/soap is /soap; anything else echoes)
+  /digest/...         the same with an MD5 Digest challenge (qop=auth): the response hash is
+                      checked against user:secret and a nonce this server issued
   /cookie             sets two cookies (/echo shows a Cookie header sent as "cookie=...")
   anything else       404
 """
 import re
 import sys
 import base64
+import hashlib
+import os
 import urllib.parse
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from email.parser import BytesParser
 from email.policy import HTTP
+
+NONCES = set()
+
+
+def md5(text):
+    return hashlib.md5(text.encode("utf-8")).hexdigest()
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -93,6 +103,18 @@ class Handler(BaseHTTPRequestHandler):
                 '</soap:Fault></soap:Body></soap:Envelope>' % (env, code, text))
         self.reply(500, body, "text/xml; charset=utf-8")
 
+    def digest_ok(self):
+        auth = self.headers.get("Authorization") or ""
+        if not auth.startswith("Digest "):
+            return False
+        p = {k: a or b for k, a, b in re.findall(r'(\w+)=(?:"([^"]*)"|([^,\s]*))', auth[7:])}
+        if p.get("nonce") not in NONCES or p.get("uri") != self.path or p.get("qop") != "auth":
+            return False
+        ha1 = md5("user:test:secret")
+        ha2 = md5("%s:%s" % (self.command, p["uri"]))
+        return p.get("username") == "user" and p.get("response") == md5(
+            ":".join([ha1, p["nonce"], p.get("nc", ""), p.get("cnonce", ""), "auth", ha2]))
+
     def handle_any(self):
         data = self.body()
         path = urllib.parse.urlsplit(self.path).path
@@ -108,6 +130,13 @@ class Handler(BaseHTTPRequestHandler):
             if self.headers.get("Authorization") != "Basic " + base64.b64encode(b"user:secret").decode():
                 return self.reply(401, "denied", headers=[("WWW-Authenticate", 'Basic realm="test"')])
             return self.soap(data) if path == "/auth/soap" else self.echo(data)
+        if path.startswith("/digest/"):
+            if not self.digest_ok():
+                nonce = os.urandom(16).hex()
+                NONCES.add(nonce)
+                return self.reply(401, "denied", headers=[("WWW-Authenticate",
+                                  'Digest realm="test", qop="auth", algorithm=MD5, nonce="%s", opaque="x1"' % nonce)])
+            return self.soap(data) if path == "/digest/soap" else self.echo(data)
         if path == "/cookie":
             self.send_response(200)
             self.send_header("Set-Cookie", "session=abc123; Path=/; Domain=127.0.0.1")

@@ -157,6 +157,38 @@ namespace IPWorks.Tests {
       Assert.Equal("Renamed", rss.Items[1].Title);
     }
 
+    [Fact]
+    public void RssReadsOpmlHeaderAndNestedOutlines() {
+      var rss = NewRss();
+      var head = new List<string>();
+      var outlines = new List<RssOPMLOutlineEventArgs>();
+      rss.OnOPMLHeader += (s, e) => head.Add(e.Field + "=" + e.Value);
+      rss.OnOPMLOutline += (s, e) => outlines.Add(e);
+      rss.ReadOPML(Server + "/subscriptions.opml");
+      Assert.Equal(new[] { "title=My feeds", "ownerName=Ann & Bob", "dateCreated=Mon, 01 Jan 2024 10:00:00 GMT" }, head);
+      Assert.Equal(new[] { "0 News", "1 Example News", "1 Old", "2 Old site", "0 Blog" }, outlines.ConvertAll(o => o.Level + " " + o.Text));
+      Assert.Equal("News folder", outlines[0].Title);
+      Assert.Equal("Mon, 01 Jan 2024 10:00:00 GMT", outlines[0].Created);
+      RssOPMLOutlineEventArgs feed = outlines[1];
+      Assert.Equal("rss", feed.TypeName);
+      Assert.Equal("http://127.0.0.1:18680/news.xml", feed.XMLURL);
+      Assert.Equal("http://news.example/", feed.HTMLURL);
+      Assert.Equal("Daily", feed.Description);
+      Assert.Equal("language=\"en\"", feed.OtherAttrs);
+      Assert.Equal("http://old.example/", outlines[3].URL);
+      Assert.Equal("", outlines[3].XMLURL);
+    }
+
+    [Fact]
+    public void RssReadOpmlOfMalformedXmlFiresNoOutline() {
+      var rss = NewRss();
+      int events = 0;
+      rss.OnOPMLHeader += (s, e) => events++;
+      rss.OnOPMLOutline += (s, e) => events++;
+      Assert.Equal(202, Assert.Throws<IPWorksRssException>(() => rss.ReadOPML(Server + "/bad.opml")).Code);
+      Assert.Equal(0, events);
+    }
+
     // --- Atom ---
 
     [Fact]

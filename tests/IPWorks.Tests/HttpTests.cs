@@ -76,12 +76,15 @@ namespace IPWorks.Tests {
     }
 
     [Theory]
-    [InlineData("", "", false)]
-    [InlineData("user", "wrong", false)]
-    [InlineData("user", "secret", true)]
-    public void BasicAuthentication(string user, string password, bool ok) {
+    [InlineData(SoapAuthSchemes.authBasic, "", "", false)]
+    [InlineData(SoapAuthSchemes.authBasic, "user", "wrong", false)]
+    [InlineData(SoapAuthSchemes.authBasic, "user", "secret", true)]
+    [InlineData(SoapAuthSchemes.authDigest, "user", "wrong", false)]
+    [InlineData(SoapAuthSchemes.authDigest, "user", "secret", true)]
+    public void Authentication(SoapAuthSchemes scheme, string user, string password, bool ok) {
       var soap = NewSoap("Add");
-      soap.URL = Base + "/auth/soap";
+      soap.URL = Base + (scheme == SoapAuthSchemes.authBasic ? "/auth/soap" : "/digest/soap");
+      soap.AuthScheme = scheme;
       soap.User = user;
       soap.Password = password;
       if (ok) {

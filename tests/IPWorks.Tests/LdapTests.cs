@@ -98,11 +98,48 @@ namespace IPWorks.Tests {
       l.Unbind();
     }
 
-    [Fact]
-    public void ABadFilterIsRefusedBeforeSending() {
+    [Theory]
+    [InlineData("(&(uid=alice)")]
+    [InlineData("(cn=a")]
+    [InlineData("(cn=**)")]
+    [InlineData("")]
+    public void ABadFilterIsRefusedBeforeSending(string filter) {
       Ldap l = Connect();
-      var e = Assert.Throws<IPWorksLdapException>(() => l.Search("(&(uid=alice)"));
+      int sent = l.MessageId;
+      var e = Assert.Throws<IPWorksLdapException>(() => l.Search(filter));
       Assert.Equal(335, e.Code);
+      Assert.Equal(sent, l.MessageId);
+      Assert.True(l.Idle);
+      l.Unbind();
+    }
+
+    [Fact]
+    public void AFilterTheServerCannotDecodeEndsWithTheConnection() {
+      Ldap l = Connect();
+      var events = new List<string>();
+      l.OnSearchComplete += (s, e) => events.Add("complete");
+      l.OnDisconnected += (s, e) => events.Add("disconnected");
+      l.DN = People;
+      // "(!)" parses to a NOT with no filter in it, which slapd answers by closing the connection.
+      Assert.Equal(32000, Assert.Throws<IPWorksLdapException>(() => l.Search("(!)")).Code);
+      Assert.Equal(new[] { "disconnected" }, events);
+      Assert.False(l.Connected);
+      Assert.True(l.Idle);
+    }
+
+    [Fact]
+    public void AbandonedSearchFiresNothingMore() {
+      Ldap l = Connect();
+      var events = new List<string>();
+      l.OnSearchResult += (s, e) => { events.Add("result " + e.MessageId); if (events.Count == 1) l.Abandon(e.MessageId); };
+      l.OnSearchComplete += (s, e) => events.Add("complete " + e.MessageId);
+      l.DN = People;
+      int id = l.MessageId;
+      l.Search("(objectClass=inetOrgPerson)");
+      Assert.True(l.Idle);
+      // The next search's answer comes after anything the server sent for the abandoned one.
+      l.Search("(uid=bob)");
+      Assert.Equal(new[] { "result " + id, "result " + (id + 2), "complete " + (id + 2) }, events);
       l.Unbind();
     }
 

@@ -7,8 +7,9 @@ using Xunit;
 
 namespace IPWorks.Tests {
   // Peer (tests/peers/smtp.sh): aiosmtpd on 127.0.0.1:12525 saving each message in
-  // /tmp/ipworks-smtp with X-Env-From / X-Env-To envelope lines first; "reject@..." gets 550;
-  // AUTH accepts user/secret. HtmlmailerTests shares the peer's folder, so they do not run in parallel.
+  // /tmp/ipworks-smtp with X-Env-Verb / X-Env-From / X-Env-To envelope lines first; "reject@..." gets 550;
+  // AUTH accepts user/secret; VRFY knows user@example.test; EXPN knows list@example.test (Ann, Bob).
+  // HtmlmailerTests shares the peer's folder, so they do not run in parallel.
   [Collection("SMTP peer")]
   public class MailTests {
     const string Host = "127.0.0.1";
@@ -38,7 +39,6 @@ namespace IPWorks.Tests {
       s.Cc = "c@example.test";
       s.BCc = "d@example.test";
       s.Subject = "Hello";
-      s.OtherHeaders = "X-Test: 1";
       s.MessageText = "line one\r\n.starts with a dot\r\n";
       var trail = new List<string>();
       long sent = 0;
@@ -47,10 +47,9 @@ namespace IPWorks.Tests {
       var got = Received(() => s.Send());
       Assert.Single(got);
       string m = got[0];
-      Assert.Contains("X-Env-From: sender@example.test", m);
+      Assert.Contains("X-Env-Verb: MAIL\r\nX-Env-From: sender@example.test", m);
       foreach (var r in new[] { "a", "b", "c", "d" }) Assert.Contains("X-Env-To: " + r + "@example.test", m);
       Assert.Contains("Subject: Hello\r\n", m);
-      Assert.Contains("X-Test: 1\r\n", m);
       Assert.DoesNotContain("d@example.test", m.Substring(m.IndexOf("\r\nFrom:")));
       Assert.Contains("\r\n\r\nline one\r\n.starts with a dot\r\n", m);
       Assert.Contains(trail, t => t.StartsWith("0 EHLO"));
@@ -81,7 +80,83 @@ namespace IPWorks.Tests {
     }
 
     [Fact]
-    public void SmtpRejectedRecipientThrowsAndSendsNothing() {
+    public void SmtpSendsHeaderProperties() {
+      var s = NewSmtp();
+      s.SendTo = "h@example.test";
+      s.Importance = SmtpImportances.miHigh;
+      s.Priority = SmtpPriorities.epUrgent;
+      s.Sensitivity = SmtpSensitivities.esPrivate;
+      s.ReadReceiptTo = "rr@example.test";
+      s.DeliveryNotificationTo = "dn@example.test";
+      s.OtherHeaders = "X-A: 1\r\nX-B: 2";
+      s.MessageDate = "Tue, 01 Jul 2025 10:00:00 +0000";
+      string m = Received(() => s.Send()).Single();
+      foreach (var h in new[] { "Importance: High", "Priority: urgent", "Sensitivity: Private", "Disposition-Notification-To: rr@example.test",
+          "Return-Receipt-To: dn@example.test", "X-A: 1", "X-B: 2", "Date: Tue, 01 Jul 2025 10:00:00 +0000" })
+        Assert.Contains("\r\n" + h + "\r\n", m);
+    }
+
+    [Fact]
+    public void SmtpSendsBodyFromMessageStream() {
+      var s = NewSmtp();
+      s.SendTo = "st@example.test";
+      s.MessageText = "not this";
+      s.SetMessageStream(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("from the stream\r\n")));
+      string m = Received(() => s.Send()).Single();
+      Assert.EndsWith("\r\n\r\nfrom the stream\r\n", m);
+      Assert.DoesNotContain("not this", m);
+    }
+
+    [Theory]
+    [InlineData("SEND")]
+    [InlineData("SOML")]
+    [InlineData("SAML")]
+    public void SmtpSendsToTerminalWithItsCommand(string verb) {
+      var s = NewSmtp();
+      s.SendTo = "term@example.test";
+      s.MessageText = "to the terminal";
+      string m = Received(() => {
+        if (verb == "SEND") s.SendToTerminalOnly();
+        else if (verb == "SOML") s.SendToTerminalOrEmail();
+        else s.SendToTerminalAndEmail();
+      }).Single();
+      Assert.StartsWith("X-Env-Verb: " + verb + "\r\nX-Env-From: sender@example.test\r\nX-Env-To: term@example.test\r\n", m);
+      Assert.False(s.Connected);
+    }
+
+    [Fact]
+    public void SmtpVerifiesAndExpandsAddresses() {
+      var s = NewSmtp();
+      var members = new List<string>();
+      s.OnExpand += (o, e) => members.Add(e.Address);
+      s.Verify("user@example.test");
+      Assert.Equal("250 Mail User <user@example.test>", s.LastReply);
+      Assert.Equal(550, Assert.Throws<IPWorksSmtpException>(() => s.Verify("nobody@example.test")).Code);
+      s.Expand("list@example.test");
+      Assert.Equal(new[] { "Ann <ann@example.test>", "Bob <bob@example.test>" }, members);
+      Assert.Equal(550, Assert.Throws<IPWorksSmtpException>(() => s.Expand("nolist@example.test")).Code);
+      s.Disconnect();
+    }
+
+    [Fact]
+    public void SmtpWrongPasswordFailsAndNextSendLogsInAgain() {
+      var s = NewSmtp();
+      s.SendTo = "auth@example.test";
+      s.User = "user";
+      s.Password = "wrong";
+      var trail = new List<string>();
+      s.OnPITrail += (o, e) => trail.Add(e.Message);
+      IPWorksSmtpException ex = null;
+      Assert.Empty(Received(() => ex = Assert.Throws<IPWorksSmtpException>(() => s.Send())));
+      Assert.Equal(535, ex.Code);
+      Assert.False(s.Connected);
+      s.Password = "secret";
+      Assert.Single(Received(() => s.Send()));
+      Assert.Contains(trail, t => t.StartsWith("235"));
+    }
+
+    [Fact]
+    public void SmtpRejectedRecipientThrowsSendsNothingAndEndsTransaction() {
       var s = NewSmtp();
       s.SendTo = "ok@example.test, reject@example.test";
       s.MessageText = "x";
@@ -89,6 +164,12 @@ namespace IPWorks.Tests {
       var got = Received(() => ex = Assert.Throws<IPWorksSmtpException>(() => s.Send()));
       Assert.Equal(550, ex.Code);
       Assert.Empty(got);
+      Assert.False(s.Connected);
+      s.Connect();
+      Assert.Throws<IPWorksSmtpException>(() => s.Send());
+      s.SendTo = "ok@example.test";
+      Assert.Single(Received(() => s.Send()));
+      s.Disconnect();
     }
 
     [Fact]

@@ -9,6 +9,7 @@ namespace IPWorks.Tests {
   // Peer (tests/peers/xmpp.sh): prosody on 127.0.0.1:18322, domain "localhost", no TLS, users
   // alice/alicepw and bob/bobpw, in-band registration open. Roster and presence tests use accounts
   // they register themselves and remove at the end, so runs leave nothing behind.
+  // tests/peers/xmpp-digest.sh: ejabberd on 127.0.0.1:18323 (same domain and users) offers DIGEST-MD5.
   public class XmppTests {
     const int Port = 18322;
 
@@ -24,9 +25,9 @@ namespace IPWorks.Tests {
     class Client : IDisposable {
       public readonly nsoftware.IPWorks.Xmpp X = Licensed.Pass(new nsoftware.IPWorks.Xmpp());
       public readonly List<string> Log = new List<string>();
-      public Client() {
+      public Client(int port = Port) {
         X.IMServer = "127.0.0.1";
-        X.IMPort = Port;
+        X.IMPort = port;
         X.ServerDomain = "localhost";
         X.Resource = "test";
         X.Timeout = 10;
@@ -70,11 +71,12 @@ namespace IPWorks.Tests {
     }
 
     [Theory]
-    [InlineData("*", "mechanism='PLAIN'")]
-    [InlineData("SASL/PLAIN", "mechanism='PLAIN'")]
-    [InlineData("AuthIQ/Plaintext", "jabber:iq:auth")]
-    public void ConnectAuthenticatesSyncsAndDisconnects(string methods, string seen) {
-      var c = new Client();
+    [InlineData("*", "mechanism='PLAIN'", Port)]
+    [InlineData("SASL/PLAIN", "mechanism='PLAIN'", Port)]
+    [InlineData("AuthIQ/Plaintext", "jabber:iq:auth", Port)]
+    [InlineData("SASL/DIGEST-MD5", "mechanism='DIGEST-MD5'", 18323)]
+    public void ConnectAuthenticatesSyncsAndDisconnects(string methods, string seen, int port) {
+      var c = new Client(port);
       c.X.AuthMethods = methods;
       c.X.Connect("alice@localhost", "alicepw");
       Assert.True(c.X.Connected);
@@ -168,6 +170,13 @@ namespace IPWorks.Tests {
         a.Expect(l => l == "sync", "roster");
         Assert.Equal(1, a.X.Buddies.Count);
 
+        // b cancels a's subscription: a is told b is gone and its roster item loses "to".
+        Assert.Equal(XMPPBuddySubscriptions.stTo, a.X.Buddies[0].Subscription);
+        a.Clear();
+        b.X.Cancel(u1 + "@localhost");
+        a.Expect(l => l.StartsWith("presence " + u2 + "@localhost 0"), "cancelled subscription");
+        WaitFor(() => a.X.Buddies[0].Subscription == XMPPBuddySubscriptions.stNone, a.X.DoEvents, "subscription none");
+
         a.Clear();
         a.X.UnsubscribeTo(u2 + "@localhost");
         a.Expect(l => l.StartsWith("buddy "), "update after unsubscribe");
@@ -226,28 +235,35 @@ namespace IPWorks.Tests {
       using (var c = Connected("alice", "alicepw")) {}
     }
 
-    [Fact]
-    public void FileGoesToOtherAccountInBand() {
+    // Sent from a stream to a stream, or from LocalFile into LocalDirectory.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void FileGoesToOtherAccountInBand(bool files) {
       byte[] content = new byte[10000];
       new Random(7).NextBytes(content);
+      string dir = Path.Combine(Path.GetTempPath(), "xmpp-" + Guid.NewGuid().ToString("N")), inDir = Path.Combine(dir, "in");
+      Directory.CreateDirectory(inDir);
+      File.WriteAllBytes(Path.Combine(dir, "data.bin"), content);
       using (var alice = Connected("alice", "alicepw"))
       using (var bob = Connected("bob", "bobpw")) {
         var received = new MemoryStream();
-        bob.X.SetReceiveStream(received);
+        if (files) bob.X.LocalDirectory = inDir; else bob.X.SetReceiveStream(received);
         var log = new List<string>();
         bob.X.OnStartTransfer += (s, e) => { log.Add("bob start " + e.Direction + " " + e.User + " " + e.Filename + " " + e.Size); e.Accept = true; };
         bob.X.OnEndTransfer += (s, e) => log.Add("bob end " + e.Success);
         alice.X.OnStartTransfer += (s, e) => log.Add("alice start " + e.Direction + " " + e.Filename);
         alice.X.OnTransfer += (s, e) => log.Add("alice transfer " + e.BytesTransferred);
         alice.X.OnEndTransfer += (s, e) => log.Add("alice end " + e.Success);
-        alice.X.SetSendStream(new MemoryStream(content), "data.bin");
+        if (files) alice.X.LocalFile = Path.Combine(dir, "data.bin"); else alice.X.SetSendStream(new MemoryStream(content), "data.bin");
         alice.X.SendFile("bob@localhost/test");
         WaitFor(() => log.Contains("bob end True") && log.Contains("alice end True"), () => { alice.X.DoEvents(); bob.X.DoEvents(); }, "end of transfer: " + string.Join(", ", log));
         Assert.Contains("alice start 0 data.bin", log);
         Assert.Contains("bob start 1 alice data.bin 10000", log);
         Assert.Contains("alice transfer 10000", log);
-        Assert.Equal(content, received.ToArray());
+        Assert.Equal(content, files ? File.ReadAllBytes(Path.Combine(inDir, "data.bin")) : received.ToArray());
       }
+      Directory.Delete(dir, true);
     }
 
     [Fact]

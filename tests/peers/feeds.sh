@@ -5,7 +5,7 @@ dir=$(cd "$(dirname "$0")" && pwd)
 port=18680
 pid=/tmp/ipworks-feeds.pid
 (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && exit 0
-nohup python3 "$dir/../../stubs/servers/feed_server.py" $port "$dir/feeds" >/dev/null 2>&1 &
+nohup /usr/bin/python3 "$dir/../../stubs/servers/feed_server.py" $port "$dir/feeds" >/dev/null 2>&1 &
 echo $! >$pid
 for i in $(seq 50); do
   (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && exit 0

@@ -4,7 +4,7 @@
 dir=$(cd "$(dirname "$0")" && pwd)
 pid=/tmp/ipworks-http.pid
 if ! { [ -f $pid ] && kill -0 "$(cat $pid)" 2>/dev/null; }; then
-  nohup python3 "$dir/../../stubs/servers/http_server.py" 18580 >/dev/null 2>&1 &
+  nohup /usr/bin/python3 "$dir/../../stubs/servers/http_server.py" 18580 >/dev/null 2>&1 &
   echo $! >$pid
 fi
 for i in $(seq 150); do

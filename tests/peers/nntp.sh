@@ -4,7 +4,7 @@
 dir=$(cd "$(dirname "$0")" && pwd)
 pid=/tmp/ipworks-nntp.pid
 if ! { [ -f $pid ] && kill -0 "$(cat $pid)" 2>/dev/null; }; then
-  nohup python3 "$dir/../../stubs/servers/nntp_server.py" 18919 >/dev/null 2>&1 &
+  nohup /usr/bin/python3 "$dir/../../stubs/servers/nntp_server.py" 18919 >/dev/null 2>&1 &
   echo $! >$pid
 fi
 for i in $(seq 50); do

@@ -3,7 +3,7 @@
 # on 127.0.0.1:18880, serving the entity sets of stubs/servers/odata_data.json. Idempotent.
 dir=$(cd "$(dirname "$0")/../../stubs/servers" && pwd)
 (exec 3<>/dev/tcp/127.0.0.1/18880) 2>/dev/null && exit 0
-nohup python3 "$dir/odata_server.py" 18880 "$dir/odata_data.json" >/dev/null 2>&1 &
+nohup /usr/bin/python3 "$dir/odata_server.py" 18880 "$dir/odata_data.json" >/dev/null 2>&1 &
 echo $! >/tmp/ipworks-odata.pid
 for i in $(seq 50); do
   (exec 3<>/dev/tcp/127.0.0.1/18880) 2>/dev/null && exit 0

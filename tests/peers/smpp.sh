@@ -5,7 +5,7 @@
 dir=$(cd "$(dirname "$0")" && pwd)
 pid=/tmp/ipworks-smsc.pid
 if ! { [ -f $pid ] && kill -0 "$(cat $pid)" 2>/dev/null; }; then
-  nohup python3 "$dir/../../stubs/servers/smsc_server.py" 18400 18401 /tmp/ipworks-smsc.log >/dev/null 2>&1 &
+  nohup /usr/bin/python3 "$dir/../../stubs/servers/smsc_server.py" 18400 18401 /tmp/ipworks-smsc.log >/dev/null 2>&1 &
   echo $! >$pid
 fi
 for i in $(seq 50); do

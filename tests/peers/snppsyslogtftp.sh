@@ -9,7 +9,7 @@ running() { [ -f "$1" ] && kill -0 "$(cat "$1")" 2>/dev/null; }
 
 pid=/tmp/ipworks-snpp.pid
 if ! running $pid; then
-  nohup python3 "$dir/../../stubs/servers/snpp_server.py" 14444 /tmp/ipworks-snpp.log >/dev/null 2>&1 &
+  nohup /usr/bin/python3 "$dir/../../stubs/servers/snpp_server.py" 14444 /tmp/ipworks-snpp.log >/dev/null 2>&1 &
   echo $! >$pid
 fi
 

@@ -57,7 +57,7 @@ fi
 
 pid=/tmp/ipworks-whois.pid
 if ! running $pid; then
-  nohup python3 "$dir/../../stubs/servers/whois_server.py" 17043 >/dev/null 2>&1 &
+  nohup /usr/bin/python3 "$dir/../../stubs/servers/whois_server.py" 17043 >/dev/null 2>&1 &
   echo $! >$pid
 fi
 

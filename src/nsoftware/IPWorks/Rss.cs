@@ -381,6 +381,12 @@ namespace nsoftware.IPWorks {
       try { obj.ReplaceDocument(URL); } catch (EngineException e) { throw new IPWorksRssException(e); }
     }
 
+    /// <summary>Fetches the OPML document at url; OnOPMLHeader and OnOPMLOutline report it.</summary>
+    public void ReadOPML(string URL) {
+      if (!rtk_pass) { LicenseHelper.L(59, typeof(Rss), rtk); rtk_pass = true; }
+      try { obj.ReadOpml(URL); } catch (EngineException e) { throw new IPWorksRssException(e); }
+    }
+
     public void ReadFile(string fileName) {
       if (!rtk_pass) { LicenseHelper.L(59, typeof(Rss), rtk); rtk_pass = true; }
       try { obj.LoadFile(fileName); } catch (EngineException e) { throw new IPWorksRssException(e); }
