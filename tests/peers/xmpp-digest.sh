@@ -2,11 +2,13 @@
 # XMPP server offering SASL DIGEST-MD5 for the Xmpp tests (prosody has none): ejabberd with a config
 # of its own, c2s on 127.0.0.1:18323 only, VirtualHost "localhost", plain-stored passwords, no TLS.
 # Run as a bare Erlang node (no distribution, so no epmd or other port). Data and log live in
-# /tmp/ipworks-xmpp-digest. Users alice/alicepw and bob/bobpw. Debian's own ejabberd is stopped.
+# /tmp/ipworks-xmpp-digest. Users alice/alicepw and bob/bobpw. Debian's own ejabberd (and the epmd
+# systemd starts for it) is stopped so it binds nothing.
 port=18323
 dir=/tmp/ipworks-xmpp-digest
 (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && exit 0
-[ -f /run/ejabberd/ejabberd.pid ] && service ejabberd stop >/dev/null 2>&1
+if [ -d /run/systemd/system ]; then systemctl stop ejabberd epmd.service epmd.socket >/dev/null 2>&1
+elif [ -f /run/ejabberd/ejabberd.pid ]; then service ejabberd stop >/dev/null 2>&1; fi
 mkdir -p $dir
 rm -f $dir/ready
 cat > $dir/ejabberd.yml <<CFG
