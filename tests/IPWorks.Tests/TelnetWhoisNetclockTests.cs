@@ -58,16 +58,19 @@ namespace IPWorks.Tests {
     public void TelnetConnectsAndDisconnects() {
       var s = new Session(0);
       var events = new List<string>();
-      s.T.OnConnected += (o, e) => events.Add("connected " + e.StatusCode);
-      s.T.OnConnectionStatus += (o, e) => events.Add(e.ConnectionEvent);
-      s.T.OnDisconnected += (o, e) => events.Add("disconnected");
+      // The events come on the connection's own thread: the list is read and written under a lock.
+      s.T.OnConnected += (o, e) => { lock (events) events.Add("connected " + e.StatusCode); };
+      s.T.OnConnectionStatus += (o, e) => { lock (events) events.Add(e.ConnectionEvent); };
+      s.T.OnDisconnected += (o, e) => { lock (events) events.Add("disconnected"); };
       s.T.Connect(Host);   // Timeout 0: the connection completes in the background
       WaitFor(() => s.T.Connected, s.T.DoEvents, "Connected");
-      Assert.Contains("connected 0", events);
-      Assert.Contains("RemoteHostConnected", events);
+      lock (events) {
+        Assert.Contains("connected 0", events);
+        Assert.Contains("RemoteHostConnected", events);
+      }
       s.T.Disconnect();
       Assert.False(s.T.Connected);
-      Assert.Equal("disconnected", events[events.Count - 1]);
+      lock (events) Assert.Equal("disconnected", events[events.Count - 1]);
     }
 
     [Fact]
