@@ -201,7 +201,7 @@ namespace Xmpp
 							else
 							{
 							
-								if (BufferUtil.t(data, offset, 2) == 0)
+								if (BufferUtil.t(data, offset, 2) == 0 && (buffer.dK(_doubleholder) < 0 || buffer.dK(_doubleholder) == buffer.R() - 2))
 								{
 									if (buffer.R() == 0)
 									{
@@ -354,13 +354,19 @@ namespace Xmpp
 						if (_n == 1) 
 							break;
 						
-						offset = ReadDomainName(data, offset, buffer);
+						buffer.b();
+						buffer.f(BufferUtil.V(data, offset+1, data[offset]&0xff));
+						offset += (data[offset] & 0xff) + 1;
 						if (_n == 2) break;
 						
-						offset = ReadDomainName(data, offset, buffer);
+						buffer.b();
+						buffer.f(BufferUtil.V(data, offset+1, data[offset]&0xff));
+						offset += (data[offset] & 0xff) + 1;
 						if (_n == 3) break;
 						
-						offset = ReadDomainName(data, offset, buffer);
+						buffer.b();
+						buffer.f(BufferUtil.V(data, offset+1, data[offset]&0xff));
+						offset += (data[offset] & 0xff) + 1;
 						if (_n == 4) break;
 						
 						offset = ReadDomainName(data, offset, buffer);

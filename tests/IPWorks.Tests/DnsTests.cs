@@ -31,6 +31,7 @@ namespace IPWorks.Tests {
     [Theory]
     [InlineData(DnsQueryTypes.qtAddress, "www.example.test", "ADDRESS", "127.0.0.10")]
     [InlineData(DnsQueryTypes.qtAAAA, "www.example.test", "ADDRESS", "fd00::10")]
+    [InlineData(DnsQueryTypes.qtAAAA, "v6.example.test", "ADDRESS", "fd00::7:0:0:0:21")]   // fd00:0:0:7::21
     [InlineData(DnsQueryTypes.qtMX, "example.test", "EXCHANGE", "mail1.example.test")]
     [InlineData(DnsQueryTypes.qtText, "example.test", "TXT", "v=spf1 -all")]
     [InlineData(DnsQueryTypes.qtSRV, "_sip._udp.example.test", "PORT", "5060")]
@@ -55,6 +56,18 @@ namespace IPWorks.Tests {
       Assert.Equal(type == DnsQueryTypes.qtRevLookup ? DNSRecordTypes.rtPointer : (DNSRecordTypes)type, record.RecordType);
       Assert.Equal(600, record.TTL);
       Assert.Equal(expected, dns.GetFieldValue(0, field));
+    }
+
+    [Fact]
+    public void NaptrFieldsAreCharacterStringsAndAName() {
+      var dns = NewDns(DnsQueryTypes.qtNAPTR);
+      dns.Query("desk.example.test");
+      Assert.Equal("10", dns.GetFieldValue(0, "ORDER"));
+      Assert.Equal("20", dns.GetFieldValue(0, "PRIORITY"));
+      Assert.Equal("U", dns.GetFieldValue(0, "FLAGS"));
+      Assert.Equal("E2U+sip", dns.GetFieldValue(0, "SERVICES"));
+      Assert.Equal("!^.*$!sip:desk@example.test!", dns.GetFieldValue(0, "REGEXP"));
+      Assert.Equal("", dns.GetFieldValue(0, "REPLACEMENT"));
     }
 
     [Fact]

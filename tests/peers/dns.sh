@@ -16,7 +16,8 @@ dnsmasq --conf-file=/dev/null --port=$port --listen-address=127.0.0.1 --bind-int
   --mx-host=example.test,mail2.example.test,20 --mx-host=example.test,mail1.example.test,10 \
   --txt-record=example.test,"v=spf1 -all" \
   --txt-record=big.example.test,1$txt --txt-record=big.example.test,2$txt --txt-record=big.example.test,3$txt \
-  --srv-host=_sip._udp.example.test,sip.example.test,5060,1,2 || exit 1
+  --srv-host=_sip._udp.example.test,sip.example.test,5060,1,2 --host-record=v6.example.test,fd00:0:0:7::21 \
+  --naptr-record='desk.example.test,10,20,U,E2U+sip,!^.*$!sip:desk@example.test!,.' || exit 1
 for i in $(seq 50); do
   (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && exit 0
   sleep 0.1
