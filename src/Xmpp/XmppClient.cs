@@ -643,7 +643,7 @@ namespace Xmpp {
 		}
 
 		public void AddRosterRecord(string name, string value) {
-			SyncHelper.Put(registrationFields, name, new StringPair(name, jid.BareJid));
+			SyncHelper.Put(registrationFields, name, new StringPair(name, value));
 		}
 
 		public void SubmitRegistration(string server) {
@@ -954,10 +954,10 @@ namespace Xmpp {
 				string bodyElement = "";
 				string receiptElement = "";
 				if (thread.Length > 0) {
-					threadElement = "<thread>" + thread + "</thread>";
+					threadElement = "<thread>" + EscapeXml(thread) + "</thread>";
 				}
 				if (subject.Length > 0) {
-					subjectElement = "<subject>" + subject + "</subject>";
+					subjectElement = "<subject>" + EscapeXml(subject) + "</subject>";
 				}
 				if (body.Length > 0) {
 					bodyElement = "<body>" + EscapeXml(body) + "</body>";
@@ -1301,7 +1301,7 @@ namespace Xmpp {
 		private void SendPresence() {
 			Send("<presence>" +
 			   "<show>" + ShowValues[presenceCode] + "</show>" +
-			   "<status>" + statusText + "</status>" + 
+			   "<status>" + EscapeXml(statusText) + "</status>" + 
 			   "</presence>");
 		}
 		

@@ -54,12 +54,13 @@ namespace IPWorks.Tests {
       return c;
     }
 
-    // Registers a fresh account in-band (Register on a new component, which connects for it).
+    // Registers a fresh account in-band through its registration fields (Register on a new
+    // component, which connects for it).
     static string NewAccount() {
       string user = "t" + Guid.NewGuid().ToString("N").Substring(0, 12);
       using (var c = new Client()) {
-        c.X.User = user;
-        c.X.Password = "pw1";
+        c.X.SetUserInfoField("username", user);
+        c.X.SetUserInfoField("password", "pw1");
         c.X.Register("127.0.0.1");
       }
       return user;
@@ -119,8 +120,8 @@ namespace IPWorks.Tests {
         var got = new List<XmppMessageInEventArgs>();
         bob.X.OnMessageIn += (s, e) => { lock (got) got.Add(e); };
         alice.X.Config("ParseHTML=" + parseHtml);
-        alice.X.MessageSubject = "greeting";
-        alice.X.MessageThread = "th-1";
+        alice.X.MessageSubject = "Q&A <draft>";
+        alice.X.MessageThread = "Q&A <draft>";
         alice.X.MessageType = XmppMessageTypes.mtChat;
         alice.X.MessageHTML = Html;
         if (text != null) alice.X.MessageText = text;
@@ -132,8 +133,8 @@ namespace IPWorks.Tests {
         Assert.Equal("localhost", m.Domain);
         Assert.Equal("test", m.Resource);
         Assert.Equal((int)XmppMessageTypes.mtChat, m.MessageType);
-        Assert.Equal("greeting", m.Subject);
-        Assert.Equal("th-1", m.MessageThread);
+        Assert.Equal("Q&A <draft>", m.Subject);
+        Assert.Equal("Q&A <draft>", m.MessageThread);
         Assert.Equal("hello bob", m.MessageText);
         Assert.StartsWith("<html", m.MessageHTML);
         Assert.Contains("<b>hello</b> bob", m.MessageHTML);
@@ -160,11 +161,11 @@ namespace IPWorks.Tests {
         Assert.Equal("Friends", a.X.Buddies[0].Group);
 
         a.Clear();
-        b.X.ChangePresence((int)XmppPresences.pcAway, "out to lunch");
-        a.Expect(l => l == "presence " + u2 + "@localhost 2 out to lunch", "away");
+        b.X.ChangePresence((int)XmppPresences.pcAway, "R&D <lab>");
+        a.Expect(l => l == "presence " + u2 + "@localhost 2 R&D <lab>", "away");
         a.Clear();
         a.X.ProbePresence(u2 + "@localhost");
-        a.Expect(l => l == "presence " + u2 + "@localhost 2 out to lunch", "probe answer");
+        a.Expect(l => l == "presence " + u2 + "@localhost 2 R&D <lab>", "probe answer");
 
         a.X.RetrieveRoster();
         a.Expect(l => l == "sync", "roster");
