@@ -13,7 +13,7 @@ namespace Xmpp {
     private IDirectoryEvents dirEvents;
     private IFtpClientEvents ftpEvents;
     private string from = "", sendTo = "", cc = "", bcc = "", subject = "", otherHeaders = "", readReceiptTo = "",
-      replyTo = "", returnPath = "", deliveryNotificationTo = "", messageDate = "", messageId = "", mailServer = "",
+      replyTo = "", returnPath = "", deliveryNotificationTo = "", messageDate = "*", messageId = "*", mailServer = "",
       user = "", password = "", messageFile = "";
     private int importance = 0, priority = 0, sensitivity = 0, authMechanism = 0, mailPort = 25;
     private bool allowExtensions = true;
@@ -148,8 +148,8 @@ namespace Xmpp {
       DateTime now = DateTime.Now;
       string s = Header("From", from) + Header("Reply-To", replyTo) + Header("To", sendTo) + Header("Cc", cc)
         + Header("Subject", subject)
-        + Header("Date", messageDate.Length > 0 ? messageDate : now.ToString("ddd, dd MMM yyyy HH:mm:ss ", System.Globalization.CultureInfo.InvariantCulture) + now.ToString("zzz").Replace(":", ""))
-        + Header("Message-ID", messageId) + Header("Return-Path", returnPath)
+        + Header("Date", messageDate != "*" ? messageDate : now.ToString("ddd, dd MMM yyyy HH:mm:ss ", System.Globalization.CultureInfo.InvariantCulture) + now.ToString("zzz").Replace(":", ""))
+        + Header("Message-ID", messageId != "*" ? messageId : "<" + Guid.NewGuid().ToString("N") + "@" + System.Net.Dns.GetHostName() + ">") + Header("Return-Path", returnPath)
         + Header("Disposition-Notification-To", readReceiptTo) + Header("Return-Receipt-To", deliveryNotificationTo);
       if (importance > 0 && importance < 4) s += Header("Importance", importances[importance]);
       if (priority > 0 && priority < 4) s += Header("Priority", priorities[priority]);
@@ -173,7 +173,8 @@ namespace Xmpp {
 
     /// <summary>Clears the message fields.</summary>
     protected internal virtual void Reset() {
-      from = sendTo = cc = bcc = subject = otherHeaders = readReceiptTo = replyTo = returnPath = deliveryNotificationTo = messageDate = messageId = messageFile = "";
+      from = sendTo = cc = bcc = subject = otherHeaders = readReceiptTo = replyTo = returnPath = deliveryNotificationTo = messageFile = "";
+      messageDate = messageId = "*";
       importance = priority = sensitivity = 0;
       message = new byte[0];
       messageStream = null;

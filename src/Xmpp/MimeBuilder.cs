@@ -19,7 +19,8 @@ namespace Xmpp {
 
     public ObjectList gX() { return parts; }
 
-    /// <summary>Longest base64 line; 0 or less writes base64 unbroken.</summary>
+    /// <summary>Longest line the transport takes (SMTP: 1000); base64 lines stay within 76 characters
+    /// and this. 0 or less writes base64 unbroken.</summary>
     public void k(int value) { lineLength = value; }
     /// <summary>Whether parts get a Content-Transfer-Encoding line.</summary>
     public void tE(bool value) { writeEncoding = value; }
@@ -78,9 +79,9 @@ namespace Xmpp {
         string b64 = Convert.ToBase64String(data);
         if (lineLength > 0) {
           StringBuilder sb = new StringBuilder();
-          for (int i = 0; i < b64.Length; i += lineLength) {
+          for (int i = 0, n = Math.Min(lineLength, 76); i < b64.Length; i += n) {
             if (i > 0) sb.Append("\r\n");
-            sb.Append(b64, i, Math.Min(lineLength, b64.Length - i));
+            sb.Append(b64, i, Math.Min(n, b64.Length - i));
           }
           b64 = sb.ToString();
         }

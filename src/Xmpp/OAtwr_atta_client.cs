@@ -123,14 +123,22 @@ namespace   Xmpp
 
         public override void Send() 
         {
-            this.Execute(CommandSend);
+            this.Execute(CommandSend, delegate { yy(3); });
 
 
         }
 
+        /// <summary>Builds the message as Send does and writes it to a new ".queued" file in dir.</summary>
+        public new string Queue(string dir) 
+        {
+            string path = null;
+            this.Execute(CommandSend, delegate { path = base.Queue(dir); });
+            return path;
+        }
+
         public void Cancel() 
         {
-            this.Execute(CommandCancel);
+            this.Execute(CommandCancel, null);
 
 
         }
@@ -216,7 +224,7 @@ namespace   Xmpp
             prepared = true;
         }
 
-        private void Execute(int command) 
+        private void Execute(int command, System.Action action) 
         {
             if (command == CommandCancel) 
             {
@@ -239,7 +247,7 @@ namespace   Xmpp
             try 
             {
             this.Prepare();
-            yy(3);
+            action();
             }finally 
             {
             // The finally block clears the prepared flag, deletes the temporary file and frees the

@@ -158,7 +158,9 @@ namespace IPWorks.Tests {
       string dir = TempDir(), subject = "att " + Guid.NewGuid();
       File.WriteAllBytes(Path.Combine(dir, "a.png"), Png);
       string att = Path.Combine(dir, "data.bin");
-      File.WriteAllBytes(att, new byte[] { 0, 1, 2, 250, 251, 252 });
+      var data = new byte[70000];
+      new Random(29).NextBytes(data);
+      File.WriteAllBytes(att, data);
       var h = NewMailer(subject);
       h.MessageHTML = "<img src=\"" + Path.Combine(dir, "a.png") + "\">";
       h.MessageText = "text";
@@ -167,7 +169,7 @@ namespace IPWorks.Tests {
       var got = Received(subject, () => h.Send());
       Assert.Equal("multipart/mixed(multipart/alternative(text/plain,multipart/related(text/html,image/png)),application/octet-stream)", got.Single().Shape());
       Part file = got[0].Parts[1];
-      Assert.Equal(new byte[] { 0, 1, 2, 250, 251, 252 }, file.Body);
+      Assert.Equal(data, file.Body);
       Assert.Contains("filename=\"data.bin\"", file.Header("Content-Disposition"));
       var boundaries = got[0].All().Where(p => p.Parts.Count > 0).Select(p => p.Header("Content-Type")).Distinct();
       Assert.Equal(3, boundaries.Count());

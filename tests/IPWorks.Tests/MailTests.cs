@@ -24,6 +24,26 @@ namespace IPWorks.Tests {
       return Directory.GetFiles(Dir).Where(f => !before.Contains(f)).OrderBy(f => f).Select(File.ReadAllText).ToArray();
     }
 
+    // The decoded base64 part of a message; its lines are at most 76 characters.
+    static byte[] Attachment(string m) {
+      int start = m.IndexOf("\r\n\r\n", m.IndexOf("Content-Transfer-Encoding: base64")) + 4;
+      string b64 = m.Substring(start, m.IndexOf("\r\n--", start) - start);
+      Assert.All(b64.Split('\n'), l => Assert.True(l.TrimEnd('\r').Length <= 76));
+      return Convert.FromBase64String(b64);
+    }
+
+    static Filemailer NewFilemailer(string att) {
+      var f = Licensed.Pass(new Filemailer());
+      f.MailServer = Host;
+      f.MailPort = Port;
+      f.From = "sender@example.test";
+      f.SendTo = "to@example.test";
+      f.Subject = "With file";
+      f.MessageText = "see attached";
+      f.AddAttachment(att);
+      return f;
+    }
+
     static Smtp NewSmtp() {
       var s = Licensed.Pass(new Smtp());
       s.MailServer = Host;
@@ -52,6 +72,8 @@ namespace IPWorks.Tests {
       Assert.Contains("Subject: Hello\r\n", m);
       Assert.DoesNotContain("d@example.test", m.Substring(m.IndexOf("\r\nFrom:")));
       Assert.Contains("\r\n\r\nline one\r\n.starts with a dot\r\n", m);
+      Assert.Matches(@"\r\nDate: [A-Z][a-z]{2}, \d\d [A-Z][a-z]{2} \d{4} \d\d:\d\d:\d\d [+-]\d{4}\r\n", m);
+      Assert.Matches("\r\nMessage-ID: <[^<>@ ]+@[^<>@ ]+>\r\n", m);
       Assert.Contains(trail, t => t.StartsWith("0 EHLO"));
       Assert.Contains(trail, t => t.StartsWith("0 QUIT"));
       Assert.True(sent > 0);
@@ -90,7 +112,9 @@ namespace IPWorks.Tests {
       s.DeliveryNotificationTo = "dn@example.test";
       s.OtherHeaders = "X-A: 1\r\nX-B: 2";
       s.MessageDate = "Tue, 01 Jul 2025 10:00:00 +0000";
+      s.MessageId = "";
       string m = Received(() => s.Send()).Single();
+      Assert.DoesNotContain("Message-ID", m);
       foreach (var h in new[] { "Importance: High", "Priority: urgent", "Sensitivity: Private", "Disposition-Notification-To: rr@example.test",
           "Return-Receipt-To: dn@example.test", "X-A: 1", "X-B: 2", "Date: Tue, 01 Jul 2025 10:00:00 +0000" })
         Assert.Contains("\r\n" + h + "\r\n", m);
@@ -192,15 +216,10 @@ namespace IPWorks.Tests {
     [Fact]
     public void FilemailerSendsAttachmentAsMultipart() {
       string att = Path.GetTempFileName();
-      File.WriteAllBytes(att, new byte[] { 0, 1, 2, 250, 251, 252 });
-      var f = Licensed.Pass(new Filemailer());
-      f.MailServer = Host;
-      f.MailPort = Port;
-      f.From = "sender@example.test";
-      f.SendTo = "to@example.test";
-      f.Subject = "With file";
-      f.MessageText = "see attached";
-      f.AddAttachment(att);
+      var data = new byte[70000];
+      new Random(29).NextBytes(data);
+      File.WriteAllBytes(att, data);
+      var f = NewFilemailer(att);
       Assert.Single(f.Attachments);
       var got = Received(() => f.Send());
       Assert.Single(got);
@@ -209,8 +228,21 @@ namespace IPWorks.Tests {
       Assert.Contains("see attached", m);
       Assert.Contains("filename=\"" + Path.GetFileName(att) + "\"", m);
       Assert.Contains("Content-Transfer-Encoding: base64", m);
-      Assert.Contains(Convert.ToBase64String(new byte[] { 0, 1, 2, 250, 251, 252 }), m);
+      Assert.Equal(data, Attachment(m));
       Assert.True(f.Idle);
+    }
+
+    [Fact]
+    public void FilemailerQueuesBuiltMessageAfterSend() {
+      string q = Path.Combine(Path.GetTempPath(), "mailq" + Guid.NewGuid().ToString("N")), att = Path.GetTempFileName();
+      Directory.CreateDirectory(q);
+      File.WriteAllBytes(att, new byte[] { 0, 1, 2, 250, 251, 252 });
+      var f = NewFilemailer(att);
+      Received(() => f.Send());
+      f.Queue(q);
+      string m = Received(() => f.ProcessQueue(q)).Single();
+      Assert.Contains("see attached", m);
+      Assert.Equal(new byte[] { 0, 1, 2, 250, 251, 252 }, Attachment(m));
     }
   }
 }
