@@ -468,7 +468,7 @@ namespace Xmpp {
       sbSOAPPacket.I(_MethodName);
       
       if ( !(_MethodNamespace.Length <= 0) ) {
-        sbSOAPPacket.I("");
+        sbSOAPPacket.I(" xmlns");
         if (_MethodNamespacePrefix.Length > 0) {
           sbSOAPPacket.I(":" + _MethodNamespacePrefix);
         }

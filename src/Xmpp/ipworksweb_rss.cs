@@ -66,7 +66,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     return CharsetInfo.w(data);
   }
   private bool NeedsRebuild() {
-    if(dirty) {
+    if(dirty || channel.Modified) {
       return true;
     }
     for(int i = 0;i < items.Size();i++) {

@@ -5,8 +5,9 @@ Usage: http_server.py PORT   (listens on 127.0.0.1)
   GET/POST /echo      answers "METHOD path", then one "name=value" line per form field it parsed
                       (query string, urlencoded or multipart body) and "file name filename size
                       content" for each uploaded file
-  POST /soap          SOAP 1.1: method Add returns Result = a + b; any other method is a
-                      Client fault
+  POST /soap          SOAP 1.1, parsed as XML: method Add in urn:calc returns Result = a + b;
+                      a body that is not XML, a method in another namespace or any other method
+                      is a Client fault
   GET/POST /redirect  302 to /echo;  /redirect307 is a 307 to /soap
   /auth/...           401 with a Basic challenge unless the user is user:secret, then as the
                       rest of the path says (/auth/soap is /soap; anything else echoes)
@@ -21,6 +22,7 @@ import base64
 import hashlib
 import os
 import urllib.parse
+import xml.etree.ElementTree as ET
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from email.parser import BytesParser
 from email.policy import HTTP
@@ -82,11 +84,17 @@ class Handler(BaseHTTPRequestHandler):
         self.reply(200, "\n".join(lines) + "\n")
 
     def soap(self, data):
-        text = data.decode("utf-8")
-        m = re.search(r"<(?:[\w.-]+:)?Body>\s*<(?:[\w.-]+:)?(\w+)[^>]*>(.*?)</(?:[\w.-]+:)?\1>\s*</(?:[\w.-]+:)?Body>", text, re.S)
         env = "http://schemas.xmlsoap.org/soap/envelope/"
-        if m and m.group(1) == "Add":
-            args = dict(re.findall(r"<(\w+)[^>]*>([^<]*)</\1>", m.group(2)))
+        try:
+            body = ET.fromstring(data).find("{%s}Body" % env)
+        except ET.ParseError as e:
+            return self.fault("Client", "Not XML: %s" % e, env)
+        call = body[0] if body is not None and len(body) else None
+        if call is None or not call.tag.startswith("{urn:calc}"):
+            return self.fault("Client", "No method in urn:calc", env)
+        method = call.tag[len("{urn:calc}"):]
+        if method == "Add":
+            args = {c.tag.split("}")[-1]: c.text or "" for c in call}
             try:
                 result = int(args.get("a", "")) + int(args.get("b", ""))
             except ValueError:
@@ -95,7 +103,7 @@ class Handler(BaseHTTPRequestHandler):
                     '<m:AddResponse xmlns:m="urn:calc"><Result>%d</Result><Echo>%s</Echo></m:AddResponse>'
                     '</soap:Body></soap:Envelope>' % (env, result, self.headers.get("SOAPAction", "")))
             return self.reply(200, body, "text/xml; charset=utf-8")
-        self.fault("Client", "Unknown method %s" % (m.group(1) if m else "?"), env)
+        self.fault("Client", "Unknown method %s" % method, env)
 
     def fault(self, code, text, env):
         body = ('<?xml version="1.0" encoding="utf-8"?><soap:Envelope xmlns:soap="%s"><soap:Body><soap:Fault>'

@@ -57,6 +57,7 @@ namespace IPWorks.Tests {
       Assert.Equal("1234", first.EnclosureLength);
       Assert.Equal("audio/mpeg", first.EnclosureType);
       Assert.Equal("Second story", rss.Items[1].Title);
+      Assert.True(rss.Items[1].GuidIsPermaLink);   // a guid without isPermaLink
       Assert.Equal("story-1", rss.GetProperty("item[1]/guid"));
       Assert.Equal("false", rss.GetProperty("item[1]/guid@isPermaLink"));
       Assert.Equal("http://news.example/logo.png", rss.GetProperty("image/url"));
@@ -121,6 +122,19 @@ namespace IPWorks.Tests {
       var back = NewRss();
       back.GetFeed(url);
       AssertBuiltFeed(back);
+    }
+
+    [Fact]
+    public void RssPutsAnEditedChannel() {
+      string url = Server + Unique() + "/feed.xml";
+      var rss = NewRss();
+      rss.GetFeed(Server + "/news.xml");
+      rss.ChannelTitle = "Edited News";
+      rss.Put(url);
+      var back = NewRss();
+      back.GetFeed(url);
+      Assert.Equal("Edited News", back.ChannelTitle);
+      Assert.Equal(2, back.Items.Count);
     }
 
     [Fact]

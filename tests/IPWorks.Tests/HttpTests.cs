@@ -35,13 +35,20 @@ namespace IPWorks.Tests {
       Assert.Equal(0, soap.FaultCode.Length);
     }
 
-    [Fact]
-    public void SoapFaultEndsInAnErrorWithTheFaultDetails() {
-      var soap = NewSoap("Subtract");
-      var ex = Assert.Throws<IPWorksSoapException>(() => soap.SendRequest());
+    // The stand-in parses the request as XML: another method, a method in another namespace and
+    // a body that is not XML are faults.
+    [Theory]
+    [InlineData("Subtract", "urn:calc", null, "Unknown method Subtract")]
+    [InlineData("Add", "urn:other", null, "No method in urn:calc")]
+    [InlineData("Add", "urn:calc", "<Envelope><Body>", "Not XML")]
+    public void SoapFaultEndsInAnErrorWithTheFaultDetails(string method, string uri, string packet, string fault) {
+      var soap = NewSoap(method);
+      soap.MethodURI = uri;
+      if (packet != null) soap.SOAPPacket = packet;
+      var ex = Assert.Throws<IPWorksSoapException>(() => { if (packet == null) soap.SendRequest(); else soap.SendPacket(); });
       Assert.Equal(173, ex.Code);
       Assert.Equal("soap:Client", soap.FaultCode);
-      Assert.Equal("Unknown method Subtract", soap.FaultString);
+      Assert.StartsWith(fault, soap.FaultString);
       Assert.Equal("urn:calc", soap.FaultActor);
     }
 
