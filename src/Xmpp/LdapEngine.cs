@@ -18,6 +18,7 @@ internal class LdapEngine : ISyncRootSetter {
   private string resultDescription = "", resultDN = "";
   private ObjectList attributes = new ObjectList(), references = new ObjectList();
   private MemoryStream received = new MemoryStream();
+  private byte[] saslCredentials = new byte[0];
   // The message id awaited, 0 when idle; the last one abandoned, whose answers are dropped; the
   // search request, resent with each page's cookie.
   private int pending, abandoned;
@@ -93,15 +94,32 @@ internal class LdapEngine : ISyncRootSetter {
   #endregion
 
   #region operations
+  /// <summary>Binds with DN and Password; with DIGEST-MD5, DN is the SASL user name, and each
+  /// challenge (result 14) is answered until the server's result.</summary>
   public void Bind() {
-    if (authMechanism != 0) throw new EngineException(-1, "Only simple authentication is supported.");
+    if (authMechanism > 1) throw new EngineException(-1, "Only simple and DIGEST-MD5 authentication are supported.");
     if (!NA()) w();
-    FilterNode op = new FilterNode();
-    op.I(ldapVersion, 2);
-    op.N(BufferUtil.eA(dn));
-    op.d(BufferUtil.eA(password), 128);
-    op.y(0x60);
-    Run(op, null);
+    DigestAuth digest = new DigestAuth();
+    digest.SetDigestUri("ldap/" + Nw());
+    byte[] credentials = null;
+    while (true) {
+      FilterNode op = new FilterNode(), sasl = new FilterNode();
+      op.I(ldapVersion, 2);
+      op.N(BufferUtil.eA(authMechanism == 0 ? dn : ""));
+      if (authMechanism == 0) op.d(BufferUtil.eA(password), 128);
+      else {
+        sasl.N(BufferUtil.eA("DIGEST-MD5"));
+        if (credentials != null) sasl.N(credentials);
+        sasl.y(0xA3);
+        op.k(sasl);
+      }
+      op.y(0x60);
+      Run(op, null);
+      if (authMechanism == 0 || resultCode != 14) return;
+      digest.ParseChallenge(BufferUtil.eJ(saslCredentials));
+      // The first challenge is answered with the digest, a later one (rspauth) with nothing.
+      credentials = BufferUtil.eA(credentials == null ? digest.BuildCredential(dn, password, "") : "");
+    }
   }
 
   public void Unbind() {
@@ -366,7 +384,8 @@ internal class LdapEngine : ISyncRootSetter {
       offset += size;
     }
     received.SetLength(0);
-    received.Write(buffer, offset, buffer.Length - offset);
+    // An interrupt or unbind in a handler closed the connection: its unread rest is dropped.
+    if (NA()) received.Write(buffer, offset, buffer.Length - offset);
   }
 
   private void Handle(FilterNode m) {
@@ -397,6 +416,7 @@ internal class LdapEngine : ISyncRootSetter {
     resultDescription = op.C[2].s();
     foreach (FilterNode c in op.C)
       if (c.T == 0xA3) foreach (FilterNode uri in c.C) references.Add(new TextValue(uri.s()));
+      else if (c.T == 0x87) saslCredentials = c.B;
     if (op.T == 0x65) { // SearchResultDone
       if (pageSize > 0 && search != null) {
         byte[] cookie = Cookie(m);

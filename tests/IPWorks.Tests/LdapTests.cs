@@ -9,7 +9,7 @@ namespace IPWorks.Tests {
   // Peer (tests/peers/ldap.sh): slapd on 127.0.0.1:18289, suffix dc=example,dc=test, rootdn
   // cn=admin,dc=example,dc=test / "secret"; ou=people holds alice (password alicepw, two phone
   // numbers), bob, carol, dave and erin (inetOrgPerson, sn Smith, Jones, Brown, Adams, White,
-  // uidNumber 1001 to 1005);
+  // uidNumber 1001 to 1005); alice also binds with SASL DIGEST-MD5 as "alice";
   // ou=remote is a referral; the write tests work under ou=scratch with names of their own.
   public class LdapTests {
     const string Base = "dc=example,dc=test", Admin = "cn=admin,dc=example,dc=test", People = "ou=people," + Base;
@@ -359,13 +359,39 @@ namespace IPWorks.Tests {
     }
 
     [Fact]
-    public void InterruptEndsTheOperationAndTheConnection() {
+    public void InterruptEndsTheOperationAndTheConnectionAndLeavesNothingForTheNextBind() {
       Ldap l = Connect();
-      l.OnSearchResult += (s, e) => l.Interrupt();
+      int results = 0;
+      l.OnSearchResult += (s, e) => { results++; l.Interrupt(); };
       l.DN = People;
       Assert.Equal(302, Assert.Throws<IPWorksLdapException>(() => l.Search("(objectClass=*)")).Code);
       Assert.False(l.Connected);
       Assert.True(l.Idle);
+      l.DN = Admin;
+      l.Bind();
+      Assert.Equal(0, l.ResultCode);
+      Assert.Equal(1, results);
+      l.Unbind();
+    }
+
+    [Theory]
+    [InlineData("alicepw", 0, "dn:uid=alice," + People)]
+    [InlineData("wrong", 49, "")]
+    public void DigestMD5BindEndsWithTheServersResult(string password, int code, string whoami) {
+      Ldap l = Licensed.Pass(new Ldap());
+      l.ServerName = "127.0.0.1";
+      l.ServerPort = 18289;
+      l.LDAPVersion = 3;
+      l.AuthMechanism = LdapAuthMechanisms.amDigestMD5;
+      l.DN = "alice";
+      l.Password = password;
+      l.Bind();
+      Assert.Equal(code, l.ResultCode);
+      string got = null;
+      l.OnExtendedResponse += (s, e) => got = Encoding.UTF8.GetString(e.ResponseValueB ?? new byte[0]);
+      l.ExtendedRequest("1.3.6.1.4.1.4203.1.11.3", null);
+      Assert.Equal(whoami, got);
+      l.Unbind();
     }
   }
 }

@@ -4,11 +4,13 @@
 # cn=admin,dc=example,dc=test with password "secret", sssvlv overlay for server-side sort),
 # seeded with ldapadd: five people under ou=people (uidNumber 1001-1005 for the ordering
 # filters and sort keys), alice with password "alicepw" and two phone numbers, an empty
-# ou=scratch for the write tests and a referral entry ou=remote. Idempotent.
+# ou=scratch for the write tests and a referral entry ou=remote. SASL DIGEST-MD5 (host and so
+# realm 127.0.0.1): a SASL name maps to uid=<name>,ou=people, whose cleartext userPassword it
+# checks (alice). Idempotent.
 port=18289
 dir=/tmp/ipworks-ldap
 url=ldap://127.0.0.1:$port/
-ldapsearch -x -H $url -b dc=example,dc=test -s base >/dev/null 2>&1 && exit 0
+ldapwhoami -H $url -Y DIGEST-MD5 -U alice -w alicepw -Q >/dev/null 2>&1 && exit 0
 [ -f $dir/slapd.pid ] && kill "$(cat $dir/slapd.pid)" 2>/dev/null && sleep 0.5
 rm -rf $dir && mkdir -p $dir/db
 cat > $dir/slapd.conf <<CONF
@@ -19,6 +21,8 @@ include /etc/ldap/schema/nis.schema
 modulepath /usr/lib/ldap
 moduleload back_mdb
 moduleload sssvlv
+sasl-host 127.0.0.1
+authz-regexp "^uid=([^,]*),(cn=[^,]*,)?cn=digest-md5,cn=auth$" "uid=\$1,ou=people,dc=example,dc=test"
 pidfile $dir/slapd.pid
 argsfile $dir/slapd.args
 database mdb
