@@ -238,9 +238,12 @@ namespace Xmpp {
         Match m = Regex.Match(it, @"(\d+),(\d+),(\d+),(\d+),(\d+),(\d+)");
         IPEndPoint ep = new IPEndPoint(IPAddress.Parse(m.Groups[1] + "." + m.Groups[2] + "." + m.Groups[3] + "." + m.Groups[4]),
           int.Parse(m.Groups[5].Value) * 256 + int.Parse(m.Groups[6].Value));
-        IAsyncResult ar = s.BeginConnect(ep, null, null);
+        FirewallSettings fw = GetFirewall();
+        bool proxy = fw != null && fw.GetFirewallType() != 0;
+        IAsyncResult ar = s.BeginConnect(proxy ? new IPEndPoint(ClientState.Resolve(fw.GetHost()), fw.GetPort()) : ep, null, null);
         if (!ar.AsyncWaitHandle.WaitOne(Ms())) throw new EngineException(201, "Timeout.");
         Catch(delegate { s.EndConnect(ar); });
+        if (proxy) Through(s, fw, ep.Address.ToString(), ep.Port, Math.Max(Ms(), 0));
         if (Command(command) >= 200) throw new EngineException(118, "FTP protocol error: " + it);
       } else {
         s.Bind(new IPEndPoint(IPAddress.Parse(GetLocalHost()), 0));

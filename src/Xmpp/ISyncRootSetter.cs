@@ -156,20 +156,22 @@ namespace Xmpp {
       Socket s = null;
       try {
         if (remoteHost.Length == 0) throw new EngineException(1117, "RemoteHost is not set.");
-        IPAddress address = ClientState.Resolve(remoteHost);
+        bool proxy = firewall != null && firewall.GetFirewallType() != 0;
+        IPAddress address = ClientState.Resolve(proxy ? firewall.GetHost() : remoteHost);
         s = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         ApplyOptions(s);
         s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.OutOfBandInline, true);
         IPEndPoint local = LocalEndPoint();
         if (local != null) s.Bind(local);
         if (firewall != null) firewall.SetConnected(true);
-        IAsyncResult ar = s.BeginConnect(new IPEndPoint(address, remotePort), null, null);
+        IAsyncResult ar = s.BeginConnect(new IPEndPoint(address, proxy ? firewall.GetPort() : remotePort), null, null);
         int timeout = q();
         if (!ar.AsyncWaitHandle.WaitOne(timeout > 0 ? timeout * 1000 : Timeout.Infinite)) {
           s.Close();
           throw new EngineException(201, "Timeout.");
         }
         s.EndConnect(ar);
+        if (proxy) Through(s, firewall, remoteHost, remotePort, timeout > 0 ? timeout * 1000 : 0);
       } catch (Exception e) {
         if (s != null) s.Close();
         if (firewall != null) firewall.SetConnected(false);
@@ -186,6 +188,59 @@ namespace Xmpp {
         throw ex;
       }
       Start(s);
+    }
+
+    /// <summary>
+    /// Asks the proxy of fw, to which s is connected, for a connection to host:port: HTTP CONNECT
+    /// (type 1), SOCKS4 (2) or SOCKS5 (3); waits up to ms milliseconds (0: no limit) for each reply.
+    /// A refusal throws error 280.
+    /// </summary>
+    internal static void Through(Socket s, FirewallSettings fw, string host, int port, int ms) {
+      int type = fw.GetFirewallType(), old = s.ReceiveTimeout;
+      byte[] user = System.Text.Encoding.UTF8.GetBytes(fw.GetUser()), p = { (byte) (port >> 8), (byte) port }, r;
+      s.ReceiveTimeout = ms;
+      try {
+        if (type == 1) {
+          string auth = user.Length > 0 ? "Proxy-Authorization: Basic " + fw.GetAuthorization() + "\r\n" : "";
+          Put(s, System.Text.Encoding.ASCII.GetBytes("CONNECT " + host + ":" + port + " HTTP/1.0\r\nHost: " + host + ":" + port + "\r\n" + auth + "\r\n"));
+          string head = "";
+          while (!head.EndsWith("\r\n\r\n")) head += (char) Get(s, 1)[0];
+          head = head.Substring(0, head.IndexOf('\r'));
+          string[] status = head.Split(' ');
+          if (status.Length < 2 || !status[0].StartsWith("HTTP/") || !status[1].StartsWith("2")) throw new EngineException(280, "Firewall error: " + head);
+        } else if (type == 2) {
+          Put(s, new byte[] { 4, 1 }, p, ClientState.Resolve(host).GetAddressBytes(), user, new byte[1]);
+          if ((r = Get(s, 8))[1] != 90) throw new EngineException(280, "Firewall error: SOCKS4 request refused (" + r[1] + ").");
+        } else {
+          Put(s, user.Length > 0 ? new byte[] { 5, 2, 0, 2 } : new byte[] { 5, 1, 0 });
+          byte method = Get(s, 2)[1];
+          if (method == 2) {
+            byte[] password = System.Text.Encoding.UTF8.GetBytes(fw.GetPassword());
+            Put(s, new byte[] { 1, (byte) user.Length }, user, new byte[] { (byte) password.Length }, password);
+            if (Get(s, 2)[1] != 0) throw new EngineException(280, "Firewall error: SOCKS5 authentication failed.");
+          } else if (method != 0) throw new EngineException(280, "Firewall error: no SOCKS5 authentication method accepted.");
+          byte[] name = System.Text.Encoding.ASCII.GetBytes(host);
+          Put(s, new byte[] { 5, 1, 0, 3, (byte) name.Length }, name, p);
+          if ((r = Get(s, 5))[1] != 0) throw new EngineException(280, "Firewall error: SOCKS5 request refused (" + r[1] + ").");
+          Get(s, (r[3] == 1 ? 3 : r[3] == 4 ? 15 : r[4]) + 2);
+        }
+      } catch (SocketException e) {
+        throw Wrap(e);
+      }
+      s.ReceiveTimeout = old;
+    }
+
+    private static void Put(Socket s, params byte[][] parts) {
+      MemoryStream m = new MemoryStream();
+      foreach (byte[] part in parts) m.Write(part, 0, part.Length);
+      s.Send(m.ToArray());
+    }
+
+    private static byte[] Get(Socket s, int n) {
+      byte[] b = new byte[n];
+      for (int got = 0, k; got < n; got += k)
+        if ((k = s.Receive(b, got, n - got, SocketFlags.None)) <= 0) throw new EngineException(280, "Firewall error: connection closed by the proxy.");
+      return b;
     }
 
     private void Start(Socket s) {

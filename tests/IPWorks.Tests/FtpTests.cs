@@ -21,7 +21,7 @@ namespace IPWorks.Tests {
     }
 
     // A fresh remote directory (its local path in dir) and a component logged on inside it.
-    Ftp Logon(out string dir, bool passive = true) {
+    Ftp Logon(out string dir, bool passive = true, Firewall firewall = null) {
       string name = "t" + Guid.NewGuid().ToString("N");
       dir = Path.Combine(Root, name);
       Directory.CreateDirectory(dir);
@@ -32,6 +32,7 @@ namespace IPWorks.Tests {
       f.User = "user";
       f.Password = "pass";
       f.Passive = passive;
+      f.Firewall = firewall;
       f.RemotePath = "/" + name;
       f.Logon();
       return f;
@@ -181,6 +182,25 @@ namespace IPWorks.Tests {
       f.StoreUnique();
       Assert.NotEqual("up.txt", f.RemoteFile);
       Assert.Equal("unique", File.ReadAllText(Path.Combine(dir, f.RemoteFile)));
+      f.Logoff();
+    }
+
+    // danted (tests/peers/firewall.sh) connects onwards from 127.0.0.2, and pyftpdlib refuses a
+    // data connection from another address than the control connection's.
+    [Fact]
+    public void TransfersThroughSocks5Firewall() {
+      string dir;
+      var f = Logon(out dir, true, new Firewall { FirewallType = FirewallTypes.fwSOCKS5, Host = "127.0.0.1", Port = 18481, User = "proxyuser", Password = "proxypass" });
+      File.WriteAllText(Path.Combine(dir, "down.txt"), "down");
+      var m = new MemoryStream();
+      f.RemoteFile = "down.txt";
+      f.SetDownloadStream(m);
+      f.Download();
+      Assert.Equal("down", Encoding.ASCII.GetString(m.ToArray()));
+      f.RemoteFile = "up.txt";
+      f.SetUploadStream(new MemoryStream(Encoding.ASCII.GetBytes("up")));
+      f.Upload();
+      Assert.Equal("up", File.ReadAllText(Path.Combine(dir, "up.txt")));
       f.Logoff();
     }
 

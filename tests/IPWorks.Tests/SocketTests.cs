@@ -31,7 +31,7 @@ namespace IPWorks.Tests {
       public List<string> Connected = new List<string>(), Disconnected = new List<string>();
       public Dictionary<string, MemoryStream> In = new Dictionary<string, MemoryStream>();
       public Server(bool accept = true) {
-        D.OnConnectionRequest += (s, e) => { Assert.Equal("127.0.0.1", e.Address); e.Accept = accept; };
+        D.OnConnectionRequest += (s, e) => { Assert.StartsWith("127.0.0.", e.Address); e.Accept = accept; };
         D.OnConnected += (s, e) => { lock (this) { Connected.Add(e.ConnectionId); In[e.ConnectionId] = new MemoryStream(); } };
         D.OnDisconnected += (s, e) => { lock (this) Disconnected.Add(e.ConnectionId); };
         D.OnDataIn += (s, e) => { lock (this) In[e.ConnectionId].Write(e.TextB, 0, e.TextB.Length); };
@@ -285,6 +285,50 @@ namespace IPWorks.Tests {
       Assert.Equal(new[] { 10061 }, errors);
       Assert.False(p.Connected);
       Assert.Throws<IPWorksIpportException>(() => p.SendLine("x"));
+    }
+
+    // The proxies of tests/peers/firewall.sh; they connect onwards from 127.0.0.2.
+    static Ipport Proxied(FirewallTypes type, string password) {
+      var p = Licensed.Pass(new Ipport());
+      p.Timeout = 10;
+      p.Firewall = new Firewall { FirewallType = type, Host = "127.0.0.1", Port = type == FirewallTypes.fwTunnel ? 18480 : 18481, User = "proxyuser", Password = password };
+      return p;
+    }
+
+    [Theory]
+    [InlineData(FirewallTypes.fwTunnel)]
+    [InlineData(FirewallTypes.fwSOCKS4)]
+    [InlineData(FirewallTypes.fwSOCKS5)]
+    public void IpportExchangesDataThroughFirewall(FirewallTypes type) {
+      using (var server = new Server()) {
+        string from = null;
+        server.D.OnConnectionRequest += (s, e) => from = e.Address;
+        var p = Proxied(type, "proxypass");
+        var got = new StringBuilder();
+        p.OnDataIn += (s, e) => { lock (got) got.Append(e.Text); };
+        p.Connect("127.0.0.1", server.D.LocalPort);
+        Until(() => server.Connected.Count == 1);
+        Assert.Equal("127.0.0.2", from);
+        string id = server.Connected[0];
+        p.SendLine("up");
+        server.D.SendLine(id, "down");
+        Until(() => server.Text(id) == "up\r\n");
+        Until(() => { lock (got) return got.ToString() == "down\r\n"; });
+        p.Disconnect();
+      }
+    }
+
+    [Theory]
+    [InlineData(FirewallTypes.fwTunnel)]
+    [InlineData(FirewallTypes.fwSOCKS5)]
+    public void IpportReportsFirewallRefusal(FirewallTypes type) {
+      var p = Proxied(type, "wrong");
+      var errors = new List<int>();
+      p.OnError += (s, e) => errors.Add(e.ErrorCode);
+      var ex = Assert.Throws<IPWorksIpportException>(() => p.Connect("127.0.0.1", FreePort(SocketType.Stream, ProtocolType.Tcp)));
+      Assert.Equal(280, ex.Code);
+      Assert.Equal(new[] { 280 }, errors);
+      Assert.False(p.Connected);
     }
 
     [Fact]
