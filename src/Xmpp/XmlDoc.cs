@@ -25,6 +25,7 @@ namespace Xmpp {
     private StringBuilder markup = new StringBuilder();
     private int state, offset, markupStart, bracketDepth;
     private char quote;
+    private bool textRun;                                 // this run of text (since the last markup) is not blank
     private EngineException pending;
 
     public XmlDoc(object owner, object syncRoot) : base(syncRoot) {
@@ -73,6 +74,7 @@ namespace Xmpp {
       source.Length = text.Length = markup.Length = 0;
       state = offset = bracketDepth = 0;
       quote = '\0';
+      textRun = false;
       pending = null;
     }
 
@@ -124,6 +126,7 @@ namespace Xmpp {
       if (state == 0) {
         if (c == '<') {
           if (text.Length > 0) FlushText();
+          textRun = false;
           markupStart = offset - 1;
           markup.Append(c);
           state = 1;
@@ -131,7 +134,7 @@ namespace Xmpp {
           bracketDepth = 0;
         } else {
           text.Append(c);
-          if (c == '\n' && flushOnEol) FlushText();
+          if (c == '\n' && flushOnEol && (textRun || !IsBlank(text.ToString()))) FlushText();
         }
         return;
       }
@@ -189,9 +192,8 @@ namespace Xmpp {
       string data = text.ToString();
       text.Length = 0;
       data = Expand(data);
-      bool blank = true;
-      for (int i = 0; i < data.Length && blank; i++) blank = IsSpace(data[i]);
-      if (blank && !preserveWhitespace) {
+      bool blank = IsBlank(data);
+      if (blank && !textRun && !preserveWhitespace) {
         if (events != null) events.FireIgnorableWhitespace(data);
         return;
       }
@@ -199,8 +201,14 @@ namespace Xmpp {
         if (validate && !blank) Error(202, "Text outside the document element.");
         return;
       }
+      textRun = true;
       AddContent(data);
       OnCharacters(data);
+    }
+
+    private bool IsBlank(string data) {
+      for (int i = 0; i < data.Length; i++) if (!IsSpace(data[i])) return false;
+      return true;
     }
 
     private string Expand(string data) {
@@ -385,7 +393,8 @@ namespace Xmpp {
       else if (name == "quot") value = "\"";
       else if (name.StartsWith("#")) {
         try {
-          value = "" + (char) (name.StartsWith("#x") ? Convert.ToInt32(name.Substring(2), 16) : int.Parse(name.Substring(1)));
+          int code = name.StartsWith("#x") ? Convert.ToInt32(name.Substring(2), 16) : int.Parse(name.Substring(1));
+          value = code > 0xFFFF ? Char.ConvertFromUtf32(code) : "" + (char) code;
         } catch (Exception) {}
       }
       if (events != null) {
@@ -467,7 +476,7 @@ namespace Xmpp {
     public int OP() { return current == null ? 0 : current.GetChildCount(); }
     public ObjectList b() { return current == null ? new ObjectList() : current.GetChildren(); }
     /// <summary>The namespaces declared on the current element, or in scope while parsing.</summary>
-    public ObjectList OX() { return current == null ? namespaces : current.namespaces; }
+    public ObjectList OX() { return current == null || open.Count > 0 ? namespaces : current.namespaces; }
     public int OO() { return OX().Size(); }
     public NamespaceBinding uQ(int index) { return (NamespaceBinding) OX().ItemAt(index); }
 

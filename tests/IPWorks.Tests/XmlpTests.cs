@@ -32,9 +32,9 @@ namespace IPWorks.Tests {
       x.Input(Doc);
       Assert.Equal(new[] {
         "pi <?xml version=\"1.0\"?>", "ws 1", "meta <!DOCTYPE r>", "ws 1",
-        "map p=urn:p", "start r|r|", "ws 1", "ws 1", "start p:a|a|urn:p", "chars one", "end p:a", "ws 1", "ws 1",
-        "start b|b|", "chars two", "start c|c||empty", "end c|empty", "end b", "ws 1", "ws 1",
-        "start b|b|", "chars three", "end b", "ws 1", "ws 1", "comment note", "ws 1", "end r", "unmap p" }, log);
+        "map p=urn:p", "start r|r|", "ws 2", "start p:a|a|urn:p", "chars one", "end p:a", "ws 2",
+        "start b|b|", "chars two", "start c|c||empty", "end c|empty", "end b", "ws 2",
+        "start b|b|", "chars three", "end b", "ws 2", "comment note", "ws 1", "end r", "unmap p" }, log);
       Assert.Equal(Doc.Length, x.Offset);
     }
 
@@ -166,10 +166,12 @@ namespace IPWorks.Tests {
     public void FlushOnEolAndFlushDeliverHeldText() {
       var log = new List<string>();
       var x = Traced(log);
-      x.Input("<a>one\ntw");
-      Assert.Equal(new[] { "start a|a|", "chars one\n" }, log);
+      // blank lines inside a run of text are text, not ignorable whitespace
+      x.Input("<a>\none\n\n tw");
+      Assert.Equal(new[] { "start a|a|", "chars \none\n", "chars \n" }, log);
       x.Flush();
-      Assert.Equal("chars tw", log[2]);
+      Assert.Equal("chars  tw", log[3]);
+      Assert.Equal("\none\n\n tw", x.XText);
       log.Clear();
       x.Reset();
       x.FlushOnEOL = false;
@@ -184,9 +186,9 @@ namespace IPWorks.Tests {
     [Fact]
     public void EntitiesAreExpandedInTextAndAttributes() {
       var x = Licensed.Pass(new Xmlp());
-      x.Input("<a t=\"&lt;&quot;&#65;\">&amp;&gt;&apos;&#x42;&#67;</a>");
-      Assert.Equal("&>'BC", x.XText);
-      Assert.Equal("<\"A", x.Attr("t"));
+      x.Input("<a t=\"&lt;&quot;&#65;&#x1F600;\">&amp;&gt;&apos;&#x42;&#67;&#128512;</a>");
+      Assert.Equal("&>'BC\U0001F600", x.XText);
+      Assert.Equal("<\"A\U0001F600", x.Attr("t"));
     }
 
     [Fact]
@@ -271,9 +273,12 @@ namespace IPWorks.Tests {
     public void DefaultAndNestedNamespacesResolveAndGoOutOfScope() {
       var log = new List<string>();
       var x = Traced(log);
+      var inScope = new List<int>();
+      x.OnStartElement += (s, e) => inScope.Add(x.Namespaces.Count);
       x.Input("<a xmlns=\"urn:d\"><q:b xmlns:q=\"urn:q\" q:k=\"1\"/><c/></a>");
       Assert.Equal(new[] { "map =urn:d", "start a|a|urn:d", "map q=urn:q", "start q:b|b|urn:q|empty", "end q:b|empty", "unmap q",
         "start c|c|urn:d|empty", "end c|empty", "end a", "unmap " }, log);
+      Assert.Equal(new[] { 1, 2, 1 }, inScope);
       // a step's prefix is looked up where the step starts, so q (declared on b) is matched by local name
       Assert.False(x.HasXPath("/a/q:b"));
       x.XPath = "/a/b";
