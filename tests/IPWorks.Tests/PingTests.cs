@@ -73,8 +73,8 @@ namespace IPWorks.Tests {
 
     [Fact]
     public void IpmonitorCaptureNeedsReceiveAll() {
-      // Capture switches the raw socket to SIO_RCVALL, a Winsock-only control: under Mono the
-      // socket refuses it, so Active=true fails with 202 and the monitor stays inactive.
+      // Capture switches the raw socket to SIO_RCVALL, a Winsock-only control: the Linux kernel
+      // has no such ioctl (ENOTTY), so Active=true fails with 202 and the monitor stays inactive.
       Ipmonitor mon = Licensed.Pass(new Ipmonitor());
       mon.LocalHost = "127.0.0.1";
       IPWorksIpmonitorException e = Assert.Throws<IPWorksIpmonitorException>(() => mon.Active = true);

@@ -150,17 +150,24 @@ namespace IPWorks.Tests {
       return w;
     }
 
-    [Fact]
-    public void WhoisQueriesExplicitServer() {
+    // stubs/servers/whois_server.py: the registry on 127.0.0.1 and the registrar on 127.0.0.2,
+    // both on WhoisPort, answering from stubs/servers/whois_records.txt.
+    const string Registrar = "127.0.0.2";
+
+    [Theory]
+    [InlineData("example.test", "Domain Name: example.test\r\nRegistrar: Example Registrar, Inc.\r\n" +
+      "Registrant Name: Test Owner\r\nRegistrant Email: owner@example.test\r\nAdmin Email: hostmaster@example.test\r\n" +
+      "Name Server: ns1.example.test\r\nCreation Date: 2001-02-03\r\n")]
+    [InlineData("nosuch.test", "No match for \"NOSUCH.TEST\".\r\n")]
+    public void WhoisQueriesExplicitServer(string domain, string info) {
       var errors = new List<string>();
       var w = NewWhois(errors);
       int connected = 0, disconnected = 0;
       w.OnConnected += (o, e) => { if (e.StatusCode == 0) connected++; };
       w.OnDisconnected += (o, e) => disconnected++;
-      w.Server = Host;
-      w.Query("example.test");
-      Assert.Equal("Domain Name: example.test\r\nRegistrant Name: Test Owner\r\n" +
-        "Registrant Email: owner@example.test\r\nCreation Date: 2001-02-03\r\n", w.DomainInfo);
+      w.Server = Registrar;
+      w.Query(domain);
+      Assert.Equal(info, w.DomainInfo);
       Assert.Equal(1, connected);
       Assert.Equal(1, disconnected);
       Assert.True(w.Idle);
@@ -171,18 +178,18 @@ namespace IPWorks.Tests {
     public void WhoisFollowsDefaultServerReferral() {
       var errors = new List<string>();
       var w = NewWhois(errors);
-      w.DefaultServer = Host;   // the registry: answers "domain X" with a Whois Server: line
+      w.DefaultServer = Host;   // the registry: answers "domain X" with a Registrar WHOIS Server: line
       w.Query("example.test");
-      Assert.Equal(Host, w.Server);
-      Assert.StartsWith("Domain Name: example.test\r\nRegistrant Name: Test Owner", w.DomainInfo);
-      Assert.DoesNotContain("Registrar:", w.DomainInfo);
+      Assert.Equal(Registrar, w.Server);
+      Assert.StartsWith("Domain Name: example.test\r\nRegistrar: Example Registrar, Inc.\r\nRegistrant Name: Test Owner", w.DomainInfo);
+      Assert.DoesNotContain("Registry Domain ID", w.DomainInfo);
     }
 
     [Fact]
     public void WhoisWithoutReferralAsksForServer() {
       var w = NewWhois(new List<string>());
-      w.DefaultServer = Host;
-      var ex = Assert.Throws<IPWorksWhoisException>(() => w.Query("example.noref"));
+      w.DefaultServer = Host;   // the registry holds no such name: no referral
+      var ex = Assert.Throws<IPWorksWhoisException>(() => w.Query("nosuch.test"));
       Assert.Equal(125, ex.Code);
       Assert.Equal("", w.Server);
     }
