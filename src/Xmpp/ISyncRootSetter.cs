@@ -145,8 +145,9 @@ namespace Xmpp {
         Socket s = socket;
         if (s == null) return;
         // Under fc, so the reader woken by the shutdown finds the socket closed and reports nothing.
+        // With Linger off there is no shutdown: the close alone resets the connection.
         lock (fc) {
-          try { s.Shutdown(SocketShutdown.Both); } catch (Exception) {}
+          if (GetLinger()) try { s.Shutdown(SocketShutdown.Both); } catch (Exception) {}
           Close(s, 0, "");
         }
       }
@@ -366,13 +367,13 @@ namespace Xmpp {
       w(data, 0, data.Length);
     }
 
-    public void w(byte[] data, int offset, int length) {
+    public void w(byte[] data, int offset, int length, SocketFlags flags = SocketFlags.None) {
       Socket s = socket;
       if (s == null || state != 2) throw new EngineException(1117, "Action impossible while not connected.");
       lock (sendLock) {
         bytesSent = 0;
         try {
-          while (bytesSent < length) bytesSent += s.Send(data, offset + bytesSent, length - bytesSent, SocketFlags.None);
+          while (bytesSent < length) bytesSent += s.Send(data, offset + bytesSent, length - bytesSent, flags);
         } catch (Exception e) {
           throw Wrap(e);
         }

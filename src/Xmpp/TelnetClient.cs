@@ -45,7 +45,7 @@ namespace Xmpp {
     }
 
     public void WriteAllBytes(byte[] i) {
-      this.WriteBytes(i, 0, i.Length);
+      this.w(i, 0, i.Length, System.Net.Sockets.SocketFlags.OutOfBand);
     }
 
     public void SendEscapedByte(int b) {

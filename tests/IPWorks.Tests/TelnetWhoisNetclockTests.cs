@@ -142,6 +142,42 @@ namespace IPWorks.Tests {
       s.T.Disconnect();
     }
 
+    // A session connected to a listener of the test itself; returns the accepted peer.
+    static Socket Peer(Session s) {
+      var l = new TcpListener(IPAddress.Loopback, 0);
+      l.Start();
+      s.T.RemotePort = ((IPEndPoint) l.LocalEndpoint).Port;
+      s.T.Connect(Host);
+      Socket peer = l.AcceptSocket();
+      l.Stop();
+      peer.ReceiveTimeout = 5000;
+      return peer;
+    }
+
+    [Fact]
+    public void TelnetWithoutLingerResetsOnDisconnect() {
+      var s = new Session(5);
+      s.T.Linger = false;
+      using (Socket peer = Peer(s)) {
+        s.T.Disconnect();
+        var ex = Assert.Throws<SocketException>(() => peer.Receive(new byte[1]));
+        Assert.Equal(SocketError.ConnectionReset, ex.SocketErrorCode);
+      }
+    }
+
+    [Fact]
+    public void TelnetSendsUrgentDataOutOfBand() {
+      var s = new Session(5);
+      using (Socket peer = Peer(s)) {
+        s.T.UrgentData = "U1!";
+        byte[] b = new byte[8];
+        Assert.Equal(2, peer.Receive(b));   // TCP marks the last byte urgent: "U1" comes in line
+        Assert.Equal(1, peer.Receive(b, SocketFlags.OutOfBand));
+        Assert.Equal((byte) '!', b[0]);
+        s.T.Disconnect();
+      }
+    }
+
     static Whois NewWhois(List<string> errors) {
       var w = Licensed.Pass(new Whois());
       w.ServerPort = WhoisPort;
