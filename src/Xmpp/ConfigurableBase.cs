@@ -12,6 +12,7 @@ namespace Xmpp {
 
     private int timeout = 0;
     private int actionStart = 0;
+    private bool interrupted = false;
     private string culture = Thread.CurrentThread.CurrentCulture.Name;
     private string uiCulture = Thread.CurrentThread.CurrentUICulture.Name;
 
@@ -33,8 +34,8 @@ namespace Xmpp {
     public int q() { return timeout; }
     public void W(int value) { timeout = value; }
 
-    /// <summary>Starts timing an action (U) and ends it (C).</summary>
-    internal void U() { actionStart = Environment.TickCount; if (actionStart == 0) actionStart = 1; }
+    /// <summary>Starts timing an action, clearing an earlier interrupt (U), and ends it (C).</summary>
+    internal void U() { interrupted = false; actionStart = Environment.TickCount; if (actionStart == 0) actionStart = 1; }
     internal void C() { actionStart = 0; }
 
     /// <summary>Gives other threads the lock for a moment so their events can run.</summary>
@@ -42,16 +43,17 @@ namespace Xmpp {
       lock (fc) Monitor.Wait(fc, 10);
     }
 
-    /// <summary>Wait step of a blocking action: pumps events, then fails once the timeout has passed.</summary>
+    /// <summary>Wait step of a blocking action: pumps events, then fails once interrupted or once the timeout has passed.</summary>
     internal void eG() {
       DoEvents();
+      if (interrupted) throw new EngineException(302, "Interrupted.");
       if (actionStart != 0 && timeout > 0 && unchecked(Environment.TickCount - actionStart) >= timeout * 1000)
         throw new EngineException(201, "Timeout.");
     }
 
-    /// <summary>Stops the current action.</summary>
+    /// <summary>Stops the current action; an engine's Hangup that passes on to this one ends a wait in eG.</summary>
     public void Interrupt() { Hangup(); }
-    internal virtual void Hangup() {}
+    internal virtual void Hangup() { interrupted = true; }
 
     public void Dispose() { Dispose(true); }
     public virtual void Dispose(bool disposing) {}

@@ -204,6 +204,7 @@ namespace Xmpp
 		internal override void Hangup()
 		{
 			Query(null);
+			base.Hangup();
 		}
 
 		public int GetTimeout()

@@ -34,9 +34,10 @@ namespace Xmpp {
       if (events != null) events.FireError(errorCode, errorDescription);
     }
 
-    /// <summary>Stops the current request: closes the socket and wakes any waiting call.</summary>
+    /// <summary>Stops the current request: closes the socket and ends any waiting call (302).</summary>
     internal override void Hangup() {
       C(false);
+      base.Hangup();
     }
     #endregion
 

@@ -11,7 +11,7 @@ namespace Xmpp {
     private IReplyEvents events;
     private int packetSize, typeOfService, requestId, responseTime;
     private string responseSource = "";
-    private bool busy, replied, interrupted;
+    private bool busy, replied;
     private byte[] sent;
     private int sentAt;
 
@@ -39,8 +39,6 @@ namespace Xmpp {
       base.ApplyOptions();
     }
 
-    internal override void Hangup() { interrupted = true; }
-
     /// <summary>
     /// Sends one echo request (identifier, sequence number RequestId, PacketSize data bytes) to
     /// host and waits for its reply; a timeout is reported through FireError.
@@ -51,7 +49,7 @@ namespace Xmpp {
         wi = null;
         bool wasActive = b();
         busy = true;
-        interrupted = replied = false;
+        replied = false;
         responseTime = 0;
         responseSource = "";
         try {
@@ -66,7 +64,7 @@ namespace Xmpp {
           sentAt = Environment.TickCount;
           U();
           SendPacket(sent, 0, sent.Length);
-          while (!replied && !interrupted) eG();
+          while (!replied) eG();
         } catch (EngineException e) {
           if (e.e() != 201) throw;
           FireError(e.e(), e.f());

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net.Sockets;
 using System.Threading;
 using nsoftware.IPWorks;
 using Xunit;
@@ -122,6 +125,45 @@ namespace IPWorks.Tests {
       Assert.True(done.WaitOne(5000));
       Assert.Equal("www.example.test", domain);
       Assert.Equal("127.0.0.10", dns.GetFieldValue(0, "ADDRESS"));
+    }
+
+    // Interrupt from another thread ends a call that waits for an answer with error 302, long before
+    // its timeout. Dns and Netclock ask a UDP socket of the test that never answers; Ping asks
+    // 239.255.0.9 through lo, which the kernel does not answer (as in PingTests).
+    [Theory]
+    [InlineData("Dns")]
+    [InlineData("Netclock")]
+    [InlineData("Ping")]
+    public void InterruptEndsWaitingCall(string component) {
+      using (var silent = new UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0))) {
+        int port = ((System.Net.IPEndPoint) silent.Client.LocalEndPoint).Port;
+        Action call, interrupt;
+        if (component == "Dns") {
+          var dns = NewDns(DnsQueryTypes.qtAddress);
+          dns.DNSPort = port;
+          dns.Timeout = 30;
+          call = () => dns.Query("www.example.test");
+          interrupt = dns.Interrupt;
+        } else if (component == "Netclock") {
+          var n = Licensed.Pass(new Netclock());
+          n.TimeServer = "127.0.0.1";
+          n.TimePort = port;
+          n.Timeout = 30;
+          call = n.GetTime;
+          interrupt = n.Interrupt;
+        } else {
+          var p = Licensed.Pass(new Ping());
+          p.LocalHost = "127.0.0.1";
+          p.Timeout = 30;
+          call = () => p.PingHost("239.255.0.9");
+          interrupt = p.Interrupt;
+        }
+        var watch = Stopwatch.StartNew();
+        using (new Timer(_ => interrupt(), null, 500, Timeout.Infinite)) {
+          Assert.Equal(302, Assert.ThrowsAny<IPWorksException>(call).Code);
+        }
+        Assert.InRange(watch.Elapsed.TotalSeconds, 0, 10);
+      }
     }
 
     [Fact]
