@@ -354,19 +354,13 @@ namespace Xmpp
 						if (_n == 1) 
 							break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.V(data, offset+1, data[offset]&0xff));
-						offset += (data[offset] & 0xff) + 1;
+						offset = ReadCharacterString(data, offset, buffer);
 						if (_n == 2) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.V(data, offset+1, data[offset]&0xff));
-						offset += (data[offset] & 0xff) + 1;
+						offset = ReadCharacterString(data, offset, buffer);
 						if (_n == 3) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.V(data, offset+1, data[offset]&0xff));
-						offset += (data[offset] & 0xff) + 1;
+						offset = ReadCharacterString(data, offset, buffer);
 						if (_n == 4) break;
 						
 						offset = ReadDomainName(data, offset, buffer);
@@ -416,6 +410,14 @@ namespace Xmpp
 			if ((recordType == 37)&&(fieldIndex==3))
 				return BufferUtil.eJ(BufferUtil.e(8,_chunk));
 			return BufferUtil.eJ(_chunk);
+		}
+
+		// A character-string (RFC 1035): a length byte and that many bytes; returns the offset past it.
+		private static int ReadCharacterString(byte[] data, int i, ByteBuffer output)
+		{
+			output.b();
+			output.f(BufferUtil.V(data, i + 1, data[i] & 0xff));
+			return i + (data[i] & 0xff) + 1;
 		}
 
 		private static int ReadDomainName(byte[] data, int i, ByteBuffer output) 

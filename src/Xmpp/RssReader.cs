@@ -820,7 +820,7 @@ namespace Xmpp
         {
             // When no isPermaLink attribute is present, the last value set is used, and true if
             // none was set. Only the exact text "true" counts as true.
-            if (base.GetValueAt("guid@isPermaLink") != null && base.GetValueAt("guid@isPermaLink").Length > 0)
+            if (!string.IsNullOrEmpty(base.GetValueAt("guid@isPermaLink")))
             {
                 _permalink = base.GetValueAt("guid@isPermaLink").Equals("true");
             }
