@@ -50,7 +50,7 @@ namespace IPWorks.Tests {
       var status = new List<string>();
       var trail = new List<string>();
       var f = Licensed.Pass(new Ftp());
-      f.OnConnectionStatus += (o, e) => status.Add(e.ConnectionEvent);
+      f.OnConnectionStatus += (o, e) => { lock (status) status.Add(e.ConnectionEvent); };
       f.OnPITrail += (o, e) => trail.Add(e.Direction + " " + e.Message);
       f.RemoteHost = "127.0.0.1";
       f.RemotePort = 18021;
@@ -83,8 +83,10 @@ namespace IPWorks.Tests {
       Assert.Equal("a b.txt", f.DirList.Cast<DirEntry>().Select(e => e.FileName).OrderBy(n => n).First());
       f.Logoff();
       Assert.False(f.Connected);
-      Assert.Contains("RemoteHostConnected", status);
-      Assert.Contains("RemoteHostDisconnected", status);
+      string[] seen;
+      lock (status) seen = status.ToArray();
+      Assert.Contains("RemoteHostConnected", seen);
+      Assert.Contains("RemoteHostDisconnected", seen);
       Assert.Contains("0 USER user", trail);
       Assert.Contains(trail, t => t.StartsWith("1 230"));
       Assert.Contains("0 QUIT", trail);

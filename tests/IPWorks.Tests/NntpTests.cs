@@ -26,7 +26,7 @@ namespace IPWorks.Tests {
       var n = NewNntp();
       var trail = new List<string>();
       var groups = new List<string>();
-      n.OnPITrail += (o, e) => trail.Add(e.Direction + " " + e.Message);
+      n.OnPITrail += (o, e) => { lock (trail) trail.Add(e.Direction + " " + e.Message); };
       n.OnGroupList += (o, e) => groups.Add(e.Group + " " + e.CanPost);
       n.Connect();
       Assert.True(n.Connected);
@@ -42,7 +42,9 @@ namespace IPWorks.Tests {
       Assert.Empty(groups);
       n.Disconnect();
       Assert.False(n.Connected);
-      Assert.Contains("0 QUIT", trail);
+      string[] seen;
+      lock (trail) seen = trail.ToArray();
+      Assert.Contains("0 QUIT", seen);
     }
 
     [Fact]
@@ -258,7 +260,7 @@ namespace IPWorks.Tests {
     public void LogsOnWithUserAndPassword(string password, bool ok) {
       var n = NewNntp();
       var trail = new List<string>();
-      n.OnPITrail += (o, e) => trail.Add(e.Message);
+      n.OnPITrail += (o, e) => { lock (trail) trail.Add(e.Message); };
       n.User = "tester";
       n.Password = password;
       if (ok) {
@@ -270,8 +272,10 @@ namespace IPWorks.Tests {
         Assert.Contains("481", e.Message);
         Assert.False(n.Connected);
       }
-      Assert.Contains("AUTHINFO PASS ****", trail);
-      Assert.DoesNotContain(trail, t => t.Contains(password));
+      string[] seen;
+      lock (trail) seen = trail.ToArray();
+      Assert.Contains("AUTHINFO PASS ****", seen);
+      Assert.DoesNotContain(seen, t => t.Contains(password));
     }
   }
 }

@@ -37,7 +37,7 @@ namespace IPWorks.Tests {
       var trail = new List<string>();
       var status = new List<string>();
       p.OnPITrail += (o, e) => trail.Add(e.Direction + " " + e.Message);
-      p.OnConnectionStatus += (o, e) => status.Add(e.ConnectionEvent);
+      p.OnConnectionStatus += (o, e) => { lock (status) status.Add(e.ConnectionEvent); };
       p.Connect();
       Assert.True(p.Connected);
       Assert.Equal(3, p.MessageCount);
@@ -47,7 +47,9 @@ namespace IPWorks.Tests {
       Assert.False(p.Connected);
       Assert.StartsWith("+OK", p.LastReply);
       Assert.Equal("0 QUIT", trail[trail.Count - 2]);
-      Assert.Equal(new[] { "RemoteHostConnected", "RemoteHostDisconnected" }, status);
+      string[] seen;
+      lock (status) seen = status.ToArray();
+      Assert.Equal(new[] { "RemoteHostConnected", "RemoteHostDisconnected" }, seen);
     }
 
     [Fact]

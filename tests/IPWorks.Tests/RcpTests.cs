@@ -20,11 +20,11 @@ namespace IPWorks.Tests {
       r.User = "rcpuser";
       r.Password = "rcppass";
       r.Timeout = 15;
-      r.OnConnected += (s, e) => log.Add("connected " + e.StatusCode);
-      r.OnConnectionStatus += (s, e) => log.Add(e.ConnectionEvent);
-      r.OnDisconnected += (s, e) => log.Add("disconnected");
-      r.OnError += (s, e) => log.Add("error " + e.Description);
-      r.OnProgress += (s, e) => log.Add("progress " + e.PercentDone);
+      r.OnConnected += (s, e) => { lock (log) log.Add("connected " + e.StatusCode); };
+      r.OnConnectionStatus += (s, e) => { lock (log) log.Add(e.ConnectionEvent); };
+      r.OnDisconnected += (s, e) => { lock (log) log.Add("disconnected"); };
+      r.OnError += (s, e) => { lock (log) log.Add("error " + e.Description); };
+      r.OnProgress += (s, e) => { lock (log) log.Add("progress " + e.PercentDone); };
       return r;
     }
 
@@ -39,6 +39,7 @@ namespace IPWorks.Tests {
     static string Name() { return "rcp-" + Guid.NewGuid().ToString("N").Substring(0, 12); }
 
     static void CheckEvents(List<string> log) {
+      lock (log) log = new List<string>(log);
       Assert.Contains("RemoteHostConnected", log);
       Assert.Equal("progress 100", log.FindLast(x => x.StartsWith("progress")));
       Assert.True(log.IndexOf("connected 0") < log.FindIndex(x => x.StartsWith("progress")));
@@ -101,6 +102,7 @@ namespace IPWorks.Tests {
       r.RemoteFile = "anything";
       r.LocalFile = local;
       var ex = Assert.Throws<IPWorksRcpException>(() => r.GetFile());
+      lock (log) log = new List<string>(log);
       Assert.Contains("error " + ex.Message, log);
       Assert.False(File.Exists(local));
       Assert.Contains("disconnected", log);
@@ -120,6 +122,7 @@ namespace IPWorks.Tests {
       r.LocalFile = local;
       var ex = Assert.Throws<IPWorksRcpException>(() => { if (put) r.PutFile(); else r.GetFile(); });
       Assert.Contains("No such file or directory", ex.Message);
+      lock (log) log = new List<string>(log);
       Assert.Contains("error " + ex.Message, log);
       Assert.Equal(put, File.Exists(local));
       Assert.DoesNotContain(log, x => x.StartsWith("progress"));

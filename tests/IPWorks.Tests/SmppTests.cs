@@ -50,9 +50,9 @@ namespace IPWorks.Tests {
       smpp.SMPPVersion = version;
       var events = new List<string>();
       var trail = new List<string>();
-      smpp.OnConnected += (s, e) => events.Add("connected " + e.StatusCode);
-      smpp.OnConnectionStatus += (s, e) => events.Add(e.ConnectionEvent);
-      smpp.OnDisconnected += (s, e) => events.Add("disconnected");
+      smpp.OnConnected += (s, e) => { lock (events) events.Add("connected " + e.StatusCode); };
+      smpp.OnConnectionStatus += (s, e) => { lock (events) events.Add(e.ConnectionEvent); };
+      smpp.OnDisconnected += (s, e) => { lock (events) events.Add("disconnected"); };
       smpp.OnPITrail += (s, e) => trail.Add(e.Direction + " " + e.CommandDescription + " " + e.CommandStatus);
       smpp.Connect("smppuser", "secret");
       Assert.True(smpp.Connected);
@@ -63,7 +63,9 @@ namespace IPWorks.Tests {
       Assert.Equal(id + "|5550001|5551234|0|" + Hex("Hello " + version), WaitForLine(id + "|"));
       smpp.Disconnect();
       Assert.False(smpp.Connected);
-      Assert.Equal(new[] { "RemoteHostConnected", "connected 0", "RemoteHostDisconnected", "disconnected" }, events.ToArray());
+      string[] seen;
+      lock (events) seen = events.ToArray();
+      Assert.Equal(new[] { "RemoteHostConnected", "connected 0", "RemoteHostDisconnected", "disconnected" }, seen);
       Assert.Equal(new[] { "0 " + (bindId == 9 ? "bind_transceiver" : "bind_transmitter") + " ESME_ROK", "1 " + (bindId == 9 ? "bind_transceiver" : "bind_transmitter") + "_resp ESME_ROK",
         "0 submit_sm ESME_ROK", "1 submit_sm_resp ESME_ROK", "0 unbind ESME_ROK", "1 unbind_resp ESME_ROK" }, trail.ToArray());
     }
@@ -74,12 +76,14 @@ namespace IPWorks.Tests {
     public void RefusedBindFailsAndDisconnects(string user, string password, int code) {
       var smpp = NewSmpp();
       var events = new List<string>();
-      smpp.OnConnected += (s, e) => events.Add("connected " + e.StatusCode);
-      smpp.OnDisconnected += (s, e) => events.Add("disconnected");
+      smpp.OnConnected += (s, e) => { lock (events) events.Add("connected " + e.StatusCode); };
+      smpp.OnDisconnected += (s, e) => { lock (events) events.Add("disconnected"); };
       var ex = Assert.Throws<IPWorksSmppException>(() => smpp.Connect(user, password));
       Assert.Equal(code, ex.Code);
       Assert.False(smpp.Connected);
-      Assert.Equal(new[] { "connected " + code, "disconnected" }, events.ToArray());
+      string[] seen;
+      lock (events) seen = events.ToArray();
+      Assert.Equal(new[] { "connected " + code, "disconnected" }, seen);
       // Nothing is sent without a bind.
       smpp.AddRecipient(0, "5551234");
       Assert.Throws<IPWorksSmppException>(() => smpp.SendMessage("x"));
@@ -139,7 +143,7 @@ namespace IPWorks.Tests {
       var smpp = NewSmpp();
       var got = new List<string>();
       smpp.OnMessageIn += (s, e) => {
-        got.Add(e.SourceAddress + ">" + e.DestinationAddress + " " + e.Message + " " + e.MessagePart + "/" + e.MessagePartCount + "/" + e.MessagePartReference);
+        lock (got) got.Add(e.SourceAddress + ">" + e.DestinationAddress + " " + e.Message + " " + e.MessagePart + "/" + e.MessagePartCount + "/" + e.MessagePartReference);
         e.ResponseErrorCode = e.SourceAddress == "999" ? 0 : 8;
       };
       smpp.Connect("smppuser", "secret");
@@ -152,7 +156,9 @@ namespace IPWorks.Tests {
       smpp.AddRecipient(0, "998"); // comes back in two parts
       smpp.SendMessage("abcdef");
       WaitFor(() => got.Count == 3);
-      Assert.Equal(new[] { "999>" + me + " echo: ping 0/0/0", "998>" + me + " echo:  1/2/77", "998>" + me + " abcdef 2/2/77" }, got.ToArray());
+      string[] seen;
+      lock (got) seen = got.ToArray();
+      Assert.Equal(new[] { "999>" + me + " echo: ping 0/0/0", "998>" + me + " echo:  1/2/77", "998>" + me + " abcdef 2/2/77" }, seen);
       // The handler's ResponseErrorCode goes back in deliver_sm_resp.
       WaitFor(() => File.ReadAllLines(Log).Count(l => l.StartsWith("deliver_resp|")) >= 3);
       Assert.Equal(new[] { "deliver_resp|999|" + me + "|0", "deliver_resp|998|" + me + "|8", "deliver_resp|998|" + me + "|8" },

@@ -43,7 +43,7 @@ namespace IPWorks.Tests {
     public void SnppSendsAPageAndDisconnects(bool singleLine) {
       var snpp = NewSnpp();
       var trail = new List<string>();
-      snpp.OnPITrail += (s, e) => trail.Add(e.Direction + " " + e.Message);
+      snpp.OnPITrail += (s, e) => { lock (trail) trail.Add(e.Direction + " " + e.Message); };
       if (singleLine) snpp.Config("SingleLineMessage=true");
       string pager = Unique();
       snpp.PagerId = pager;
@@ -52,9 +52,11 @@ namespace IPWorks.Tests {
       snpp.Send();
       Assert.Equal(pager + "|5551234|Server down", WaitForLine(SnppLog, pager + "|"));
       Assert.StartsWith("221", snpp.LastReply); // the reply to QUIT
-      Assert.Contains("0 PAGE " + pager, trail);
-      Assert.Contains(trail, t => t.StartsWith("1 220"));
-      Assert.Equal(singleLine, trail.Contains("0 MESS Server down"));
+      string[] seen;
+      lock (trail) seen = trail.ToArray();
+      Assert.Contains("0 PAGE " + pager, seen);
+      Assert.Contains(seen, t => t.StartsWith("1 220"));
+      Assert.Equal(singleLine, seen.Contains("0 MESS Server down"));
       Assert.False(snpp.Connected);
     }
 
@@ -62,7 +64,7 @@ namespace IPWorks.Tests {
     public void SnppSessionControlAndRawCommands() {
       var snpp = NewSnpp();
       var status = new List<string>();
-      snpp.OnConnectionStatus += (s, e) => status.Add(e.ConnectionEvent);
+      snpp.OnConnectionStatus += (s, e) => { lock (status) status.Add(e.ConnectionEvent); };
       snpp.Connect();
       Assert.True(snpp.Connected);
       snpp.Command = "HELP"; // 214 lines are read through to the closing 250
@@ -77,7 +79,9 @@ namespace IPWorks.Tests {
       snpp.Disconnect();
       Assert.False(snpp.Connected);
       Assert.StartsWith("221", snpp.LastReply);
-      Assert.Equal(new[] { "RemoteHostConnected", "RemoteHostDisconnected" }, status.ToArray());
+      string[] seen;
+      lock (status) seen = status.ToArray();
+      Assert.Equal(new[] { "RemoteHostConnected", "RemoteHostDisconnected" }, seen);
     }
 
     [Fact]
