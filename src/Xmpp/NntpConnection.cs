@@ -237,10 +237,10 @@ internal sealed class NntpConnection : IReplyProvider {
 		}
 		}
 		
-		receiveState = state;
 		transferredBytes = 0;
 		lineBuffer.b();
-		en(true);
+		// Under the sync root, so no line reaches OnData between the state change and the replay.
+		lock (fc) { receiveState = state; en(true); }
 		// Blocks, pumping input, until OnData sets receiveState back to 0 at the terminating "."
 		// line.
 		do {
