@@ -63,7 +63,8 @@ namespace IPWorks.Tests {
       s.T.OnConnectionStatus += (o, e) => { lock (events) events.Add(e.ConnectionEvent); };
       s.T.OnDisconnected += (o, e) => { lock (events) events.Add("disconnected"); };
       s.T.Connect(Host);   // Timeout 0: the connection completes in the background
-      WaitFor(() => s.T.Connected, s.T.DoEvents, "Connected");
+      // Connected turns true just before the connect events are raised: wait for both.
+      WaitFor(() => { if (!s.T.Connected) return false; lock (events) return events.Contains("connected 0"); }, s.T.DoEvents, "Connected");
       lock (events) {
         Assert.Contains("connected 0", events);
         Assert.Contains("RemoteHostConnected", events);
