@@ -39,12 +39,13 @@ namespace IPWorks.Tests {
     static string Name() { return "rcp-" + Guid.NewGuid().ToString("N").Substring(0, 12); }
 
     static void CheckEvents(List<string> log) {
-      lock (log) log = new List<string>(log);
-      Assert.Contains("RemoteHostConnected", log);
-      Assert.Equal("progress 100", log.FindLast(x => x.StartsWith("progress")));
-      Assert.True(log.IndexOf("connected 0") < log.FindIndex(x => x.StartsWith("progress")));
-      Assert.True(log.IndexOf("disconnected") > log.FindLastIndex(x => x.StartsWith("progress")));
-      Assert.DoesNotContain(log, x => x.StartsWith("error"));
+      List<string> seen;
+      lock (log) seen = new List<string>(log);
+      Assert.Contains("RemoteHostConnected", seen);
+      Assert.Equal("progress 100", seen.FindLast(x => x.StartsWith("progress")));
+      Assert.True(seen.IndexOf("connected 0") < seen.FindIndex(x => x.StartsWith("progress")));
+      Assert.True(seen.IndexOf("disconnected") > seen.FindLastIndex(x => x.StartsWith("progress")));
+      Assert.DoesNotContain(seen, x => x.StartsWith("error"));
     }
 
     [Theory]
@@ -102,10 +103,11 @@ namespace IPWorks.Tests {
       r.RemoteFile = "anything";
       r.LocalFile = local;
       var ex = Assert.Throws<IPWorksRcpException>(() => r.GetFile());
-      lock (log) log = new List<string>(log);
-      Assert.Contains("error " + ex.Message, log);
+      string[] seen;
+      lock (log) seen = log.ToArray();
+      Assert.Contains("error " + ex.Message, seen);
       Assert.False(File.Exists(local));
-      Assert.Contains("disconnected", log);
+      Assert.Contains("disconnected", seen);
       Assert.True(r.Idle);
     }
 
@@ -122,10 +124,11 @@ namespace IPWorks.Tests {
       r.LocalFile = local;
       var ex = Assert.Throws<IPWorksRcpException>(() => { if (put) r.PutFile(); else r.GetFile(); });
       Assert.Contains("No such file or directory", ex.Message);
-      lock (log) log = new List<string>(log);
-      Assert.Contains("error " + ex.Message, log);
+      string[] seen;
+      lock (log) seen = log.ToArray();
+      Assert.Contains("error " + ex.Message, seen);
       Assert.Equal(put, File.Exists(local));
-      Assert.DoesNotContain(log, x => x.StartsWith("progress"));
+      Assert.DoesNotContain(seen, x => x.StartsWith("progress"));
       if (put) File.Delete(local);
     }
 

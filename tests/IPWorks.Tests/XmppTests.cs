@@ -155,7 +155,7 @@ namespace IPWorks.Tests {
         WaitFor(() => requests.Count > 0, b.X.DoEvents, "subscription request");
         Assert.Equal(u1 + "@localhost", requests[0]);
         a.Expect(l => l.StartsWith("presence " + u2 + "@localhost 1"), "presence of " + u2);
-        Assert.Equal(1, a.X.Buddies.Count);
+        Assert.Single(a.X.Buddies);
         Assert.Equal(u2 + "@localhost", a.X.Buddies[0].Id);
         Assert.Equal("Bee", a.X.Buddies[0].RealName);
         Assert.Equal("Friends", a.X.Buddies[0].Group);
@@ -169,7 +169,7 @@ namespace IPWorks.Tests {
 
         a.X.RetrieveRoster();
         a.Expect(l => l == "sync", "roster");
-        Assert.Equal(1, a.X.Buddies.Count);
+        Assert.Single(a.X.Buddies);
 
         // b cancels a's subscription: a is told b is gone and its roster item loses "to".
         Assert.Equal(XMPPBuddySubscriptions.stTo, a.X.Buddies[0].Subscription);
