@@ -59,10 +59,11 @@ namespace Xmpp
 		public override void SetXml(String xml)
 		{
 			base.SetXml(xml);
-			// The parsed property and link caches are cleared so that the next access parses the
-			// new XML.
+			// The parsed property and link caches, with the edit link, are cleared so that the next
+			// access parses the new XML. The ETag stays: it is the server's version of the entry.
 			properties = null;
 			links = null;
+			editLink = null;
 		}
 		public String GetAuthor(int part)
 		{
