@@ -1025,7 +1025,7 @@ namespace Xmpp {
         xml.d("<" + name + parameters + ">");
         // Folded continuations ("\r\n ") are joined back together before escaping, so a wrapped
         // value becomes a single text node.
-        xml.d(this.EscapeXml(entry.y().Replace("\r\n ", "")));
+        xml.d(EscapeXml(entry.y().Replace("\r\n ", "")));
         xml.d("</" + name + ">\r\n");
       }
     }
@@ -1130,7 +1130,7 @@ namespace Xmpp {
     }
     return true;
 }
-    private string EscapeXml(string text) {
+    private static string EscapeXml(string text) {
     TextBuilder escaped = new TextBuilder();
     char current;
     int index = 0;
@@ -1191,12 +1191,12 @@ namespace Xmpp {
       if (attributes[0] != ' ') writer.g(' ');
       writer.d(attributes);
     }
-    // An empty or null value gives a self-closing element. The value is not escaped.
+    // An empty or null value gives a self-closing element. The value is escaped as XML text.
     if (value == null || value.Length == 0) {
       writer.d("/>\r\n");
     }
     else {
-      writer.d(">" + value + "</" + prefix + name + ">\r\n");
+      writer.d(">" + EscapeXml(value) + "</" + prefix + name + ">\r\n");
     }
 }
     internal static void WriteProperty(CalWriter writer, string name, int value) {
