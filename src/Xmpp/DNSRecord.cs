@@ -57,6 +57,7 @@ namespace Xmpp
 		}
 
 		int fieldIndex = -1;
+		int bufferedField = -1;
 		byte[] data = null;
 		int dataOffset = 0;
 
@@ -153,7 +154,7 @@ namespace Xmpp
 			{
 				if (BufferUtil.FQ(_field, _names[i]))
 				{
-					this.buffer.b(); byte[] v = this.FormatField(i); this.buffer.b(); return v;
+					return this.FormatField(i);
 				}
 			}
 			throw new EngineException(221, "No such field exists for this record type.");
@@ -161,8 +162,10 @@ namespace Xmpp
 
 		public byte[] FormatField(int _n) 
 		{
-			if (this.buffer.R() == 0) 
+			if (this.buffer.R() == 0 || this.bufferedField != _n) 
 			{
+				this.buffer.b();
+				this.bufferedField = _n;
 				int offset = dataOffset;
 				switch (recordType)
 				{
@@ -313,7 +316,7 @@ namespace Xmpp
 						
 						buffer.b();
 						byte holder = (byte)0x80;
-						for (int i=0; offset<data.Length; ) 
+						for (int i=0; offset<dataOffset+recordLength && offset<data.Length; ) 
 						{
 							for (int x=0; x<8; x++, i++) 
 							{
@@ -390,11 +393,13 @@ namespace Xmpp
 						if (_n == 0) break;
 						
 						offset ++;
+						int _suffixlen = (128-_prefixlen+7)/8;
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.Y(data, offset, 16-_prefixlen)));
+						buffer.f(BufferUtil.eA("" + BufferUtil.Y(data, offset, _suffixlen)));
 						if (_n == 1) break;
 						
-						ReadDomainName(data, 16, buffer);
+						offset += _suffixlen;
+						ReadDomainName(data, offset, buffer);
 						break;
 					default:
 						string _errmsg = "Unknown record type (can't parse fields).";
