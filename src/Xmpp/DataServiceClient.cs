@@ -739,6 +739,7 @@ namespace Xmpp
 		{
 		  entries.Clear();
 	
+		  skipToken = "";
 		  reader.uA("/feed");
 		  GetDocument().SetRoot(reader.avq);
 	      XmlElement lNode = reader.avq.FirstChild();
@@ -1121,6 +1122,7 @@ namespace Xmpp
 		// becomes empty.
 		entries.RemoveAtIndex(entryIndex);
 		if (entryIndex >= entries.Size()) SetCurrentEntryIndex(entries.Size() - 1);
+		else SelectEntry(entryIndex);
 	  }
 	
 	  private bool HasHeader(String aHeaderName)

@@ -141,6 +141,7 @@ namespace IPWorks.Tests {
       odata.ResourcePath = "Products";
       odata.QueryService();
       Assert.Equal("Soap", string.Join(",", Names(odata)));
+      Assert.Equal("", odata.QuerySkipToken);   // the last page has no next link
     }
 
     [Fact]
@@ -222,6 +223,13 @@ namespace IPWorks.Tests {
       odata.ResourcePath = "Products";
       odata.QueryService();
       Assert.Equal("Bread,Milk,Tea", string.Join(",", Names(odata)));
+      // Deleting the first entry leaves the cursor on the next one, which the next delete removes.
+      odata.EntryIndex = 0;
+      odata.DeleteEntry();
+      odata.DeleteEntry();
+      odata.ResourcePath = "Products";
+      odata.QueryService();
+      Assert.Equal("Tea", string.Join(",", Names(odata)));
     }
 
     [Fact]
