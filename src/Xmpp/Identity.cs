@@ -79,8 +79,8 @@ internal sealed class Identity : SettingsBase {
   }
 
   public override int GetHashCode() {
-    // The hash is not derived from address and kind, so two equal instances can hash differently.
-    return base.GetHashCode();
+    // The hash is derived from address and kind, the same fields that Equals compares.
+    return address.GetHashCode() * 31 + kind;
   }
 
   public override Object Clone() {
