@@ -78,7 +78,7 @@ public override bool Equals(object obj) {
 		return false;
 	}
 public override int GetHashCode() {
-		return base.GetHashCode();
+		return StringComparer.OrdinalIgnoreCase.GetHashCode(BareJid);
 	}
 }
 }
