@@ -25,6 +25,7 @@ internal static ArrayList GetLocalAddresses(bool ipv6) {
 			socket = new Socket(System.Net.Sockets.AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.IP);
 		}
 		byte[] data = new byte[2048];
+		GCHandle dataHandle = GCHandle.Alloc(data, GCHandleType.Pinned);
 		socket.IOControl(1207959574, new byte[] { }, data);
 		System.Runtime.InteropServices.Marshal.Copy(data, 0, buffer, (int) data.Length);
 		int count = (int) System.Runtime.InteropServices.Marshal.ReadInt32(buffer, 0);
@@ -52,6 +53,7 @@ internal static ArrayList GetLocalAddresses(bool ipv6) {
 			index++;
 			offset += IntPtr.Size * 2;
 		}
+		dataHandle.Free();
 		System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
 		return addresses;
 	}
