@@ -42,7 +42,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	private string xpatPattern = "";
 	private string xpatRange = "";
 	ByteBuffer lineBuffer = new ByteBuffer();
-	private bool atLineStart = false;
+	private bool atLineStart = true;
 	private string dateHeader = "";
 	private string messageIdHeader = "";
 	private INewsGroupEvents events = null;

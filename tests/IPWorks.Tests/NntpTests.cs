@@ -179,6 +179,24 @@ namespace IPWorks.Tests {
     }
 
     [Fact]
+    public void FirstBodyFetchOfAConnectionUnstuffsALeadingDot() {
+      var n = NewNntp();
+      n.CurrentGroup = "local.test";
+      n.From = "Poster <poster@example.test>";
+      n.Subject = Unique();
+      n.BodyText = ".lead\r\nend";
+      n.PostArticle();
+      n.CurrentGroup = "local.test";
+      var fresh = NewNntp();
+      fresh.CurrentGroup = "local.test";
+      fresh.CurrentArticle = n.LastArticle.ToString();
+      fresh.FetchArticleBody();
+      Assert.Equal(".lead\r\nend\r\n", fresh.BodyText);
+      n.Disconnect();
+      fresh.Disconnect();
+    }
+
+    [Fact]
     public void PostsAttachedFileAndStreamAfterBodyText() {
       var n = NewNntp();
       string file = Path.GetTempFileName();
