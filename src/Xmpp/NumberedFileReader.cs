@@ -38,9 +38,9 @@ internal sealed class NumberedFileReader : MessageStream {
 		}
 		
 		bool exists = new FileHandle(fileName).Exists();
-		// Only the first part must exist. After the first open fileIndex is already 1, so a
+		// Only the first part must exist. Only the first open finds stream still null, so a
 		// missing later part just ends the stream.
-		if ((fileIndex == 0) && (!exists)) {
+		if ((stream == null) && (!exists)) {
             throw new EngineException(4, "File \"" + fileName + "\" does not exist."); 
 		}
 		try {
@@ -48,7 +48,7 @@ internal sealed class NumberedFileReader : MessageStream {
 		} catch (System.IO.IOException) {
             // A later part that can't be opened marks the end: stream is cleared, numbering stops,
             // and the index is stepped back to count the parts actually read.
-            if (fileIndex > 0) {
+            if (stream != null) {
                 stream = null;
                 numbered = false;
                 fileIndex--;
