@@ -32,7 +32,7 @@ public override bool Equals(object obj) {
 		return false;
 	}
 public override int GetHashCode() {
-		return base.GetHashCode();
+		return Jid == null ? 0 : Jid.GetHashCode();
 	}
 public string GetStatus() {
 		return Status;
