@@ -65,7 +65,7 @@ namespace Xmpp
 	  {
 		// Strips "Namespace." from a qualified name, e.g. namespace "NW" turns "NW.Order" into
 		// "Order".
-		if (!DataServiceClient.IsNullOrEmpty(aValue) && aValue.StartsWith(namespaceName)) 
+		if (!DataServiceClient.IsNullOrEmpty(aValue) && !DataServiceClient.IsNullOrEmpty(namespaceName) && aValue.StartsWith(namespaceName + ".")) 
 		{
 		  aValue = BufferUtil.z(aValue, namespaceName.Length + 1);
 		}   
