@@ -413,6 +413,7 @@ namespace Xmpp
           break;
         }
       } finally {
+        try {
         // close the local stream if it was opened here or closing was requested
         if ((downloadStream==null || closeStreamAfterTransfer) && localStream!=null) {
           try {
@@ -430,6 +431,7 @@ namespace Xmpp
           } catch (IOException) {
           }
         }
+        } finally {
 
         // indicate closing of the connection
         C(false);
@@ -439,6 +441,7 @@ namespace Xmpp
           currentAction = 0;
 
           ((IEngineAccess)this).A();
+        }
         }
       }
     }
@@ -575,7 +578,7 @@ namespace Xmpp
         // throws a timeout.
         finaltime = TimeHelper.GetUnixTimeMillis() + timeoutSeconds*1000;
 
-        while (!responseReceived && tries>0) {
+        while (!responseReceived) {
           ((IEngineAccess)this).A();
 
           lock (fc) {
@@ -583,6 +586,7 @@ namespace Xmpp
           }
 
           if (TimeHelper.GetUnixTimeMillis()>=finaltime) {
+            if (tries==0)  break;
 
             L(this.sendBuffer,0,this.sendLength);
 

@@ -227,6 +227,19 @@ namespace IPWorks.Tests {
     }
 
     [Fact]
+    public void TftpWithNoRetransmitsStillWaitsForTheReply() {
+      string name = "get-" + Unique() + ".bin";
+      File.WriteAllBytes(Path.Combine(TftpDir, name), Data(600));
+      var tftp = NewTftp(new List<string>());
+      tftp.MaxRetransmits = 0;
+      tftp.RemoteFile = name;
+      var ms = new MemoryStream();
+      tftp.SetDownloadStream(ms);
+      tftp.GetFile();
+      Assert.Equal(Data(600), ms.ToArray());
+    }
+
+    [Fact]
     public void TftpMissingRemoteFileIsAServerError() {
       var events = new List<string>();
       var tftp = NewTftp(events);
