@@ -292,7 +292,7 @@ namespace Xmpp {
             if (properties.GetItem(index) == null)
             {
                 // A null slot is filled on demand so callers of GetProperty never receive null.
-                properties.SetItem(new XmlQualifiedName(), index);
+                properties.SetItem(new DavProperty(), index);
             }
         }
 
@@ -389,15 +389,13 @@ namespace Xmpp {
             int candidate;
             if (index == -1)
             {
-                // FindEmptyPropertyIndex always searches from the start, so the loop counter does
-                // not drive the search. The loop stops when no unnamed slot remains or when the
-                // first unnamed slot has empty content.
+                // Each slot is checked in turn. The loop stops at the first unnamed slot that has
+                // empty content.
                 for (candidate = 0; candidate < properties.Size(); candidate++)
                 {
-                    candidate = FindEmptyPropertyIndex();
-                    if (candidate == -1)
+                    if (!BufferUtil.FQ("", GetProperty(candidate).GetName()))
                     {
-                        break;
+                        continue;
                     }
                     if (GetProperty(candidate).GetContent().Equals(""))
                     {
@@ -446,7 +444,7 @@ namespace Xmpp {
             base.l();
             lockTimeout = "";
             lockOwner = "";
-            lockType = "";
+            lockType = "write";
             lockScope = "";
             lockToken = "";
             requestBody = "";
@@ -491,9 +489,9 @@ namespace Xmpp {
                 Ke("");
                 yW(IEngineAccess.X);
             }
-            // Only a 200 status is parsed. Any other status raises 9999, including other 2xx
-            // codes.
-            if (yF(Fj()).Equals("200"))
+            // Only a 200 or 201 status is parsed. Any other status raises 9999, including other
+            // 2xx codes.
+            if (yF(Fj()).Equals("200") || yF(Fj()).Equals("201"))
             {
                 XmlDoc doc = new XmlDoc(null, fc);
                 doc.g(CharsetInfo.w(aO()), true);

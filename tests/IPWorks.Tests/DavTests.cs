@@ -138,6 +138,12 @@ namespace IPWorks.Tests {
       Put(other, dir + "l.txt", "v2");
       other.GetResource(dir + "l.txt");
       Assert.Equal("v2", other.TransferredData);
+
+      // With only the scope set, the lock asks for the default type, write, and the server grants it.
+      var fresh = NewWebdav();
+      fresh.LockScope = "exclusive";
+      fresh.LockResource(dir + "l.txt");
+      Assert.Equal("write", fresh.LockType);
     }
 
     [Fact]

@@ -408,7 +408,7 @@ namespace nsoftware.IPWorks {
       set { try { obj.SetLockToken(value); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
     }
     [Description("The type of the lock.")]
-    [DefaultValue("")]
+    [DefaultValue("write")]
     public string LockType {
       get { try { return obj.GetLockType(); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
       set { try { obj.SetLockType(value); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
