@@ -535,6 +535,7 @@ namespace Xmpp
 			CalWriter writer = new CalWriter();
 			CalDavClient.WriteProperty(writer, "BEGIN", "VTIMEZONE");
 			CalDavClient.WriteProperty(writer, "TZID", this.tzId);
+			CalDavClient.WriteProperty(writer, "URL", this.url);
 			CalDavClient.WriteProperty(writer, "LAST-MODIFIED", this.lastModified);
 			// A STANDARD subcomponent is written only if at least one of its fields is set; the
 			// DAYLIGHT one below follows the same rule.
