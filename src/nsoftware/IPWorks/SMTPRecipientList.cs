@@ -203,7 +203,7 @@ namespace nsoftware.IPWorks {
       global::Xmpp.ObjectList arr;
       arr = new global::Xmpp.ObjectList();
       for (int ix = 0; ix < Count; ix++) {
-        arr.Add(this[ix].Clone());
+        arr.Add(UnwrapHelper(this[ix].Clone()));
       }
       return new SMPPRecipientList(arr, readOnly);
     }
