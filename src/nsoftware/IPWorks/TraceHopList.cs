@@ -194,7 +194,8 @@ namespace nsoftware.IPWorks {
       global::Xmpp.ObjectList arr;
       arr = new global::Xmpp.ObjectList();
       for (int ix = 0; ix < Count; ix++) {
-        arr.Add(this[ix].Clone());
+        TraceHop hop = this[ix];
+        arr.Add(hop == null ? null : UnwrapHelper(hop.Clone()));
       }
       return new TraceHopList(arr, readOnly);
     }
