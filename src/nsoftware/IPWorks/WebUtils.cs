@@ -1530,7 +1530,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return(obj.GetHeaders());
+          return(obj.GetFile());
         }
         catch(EngineException e)
         {
