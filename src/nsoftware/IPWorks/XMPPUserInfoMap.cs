@@ -58,7 +58,7 @@ namespace nsoftware.IPWorks {
 		/// Has no bounds check, so an array that is too small throws partway through.
 		/// </summary>
 		public void CopyTo(KeyValuePair<object, XMPPUserInfo>[] array, int index) {
-			foreach (KeyValuePair<object, XMPPUserInfo> p in this) {
+			foreach (KeyValuePair<object, XMPPUserInfo> p in (IEnumerable<KeyValuePair<object, XMPPUserInfo>>) this) {
 				array.SetValue(p, index++);
 			}
 		}
