@@ -182,7 +182,7 @@ namespace nsoftware.IPWorks {
     public object Clone() {
       ObjectList list = new ObjectList();
       for (int i = 0; i < Count; i++) {
-        list.Add(this[i].Clone());
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new FileAttachmentList(list, readOnly);
     }

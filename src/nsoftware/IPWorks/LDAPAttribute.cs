@@ -379,7 +379,7 @@ namespace nsoftware.IPWorks {
 			{
 				global::Xmpp.ObjectList obj = new global::Xmpp.ObjectList();
 				for (int i = 0; i < Count; i++) {
-					obj.Add(this[i].Clone());
+					obj.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 				}
 				return new LDAPAttributeList(obj, readOnly);
 			}

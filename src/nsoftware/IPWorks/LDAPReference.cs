@@ -273,7 +273,7 @@ namespace nsoftware.IPWorks {
 			{
 				global::Xmpp.ObjectList obj = new global::Xmpp.ObjectList();
 				for (int i = 0; i < Count; i++) {
-					obj.Add(UnwrapHelper(this[i].Clone()));
+					obj.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 				}
 				return new LDAPReferenceList(obj, readOnly);
 			}

@@ -208,7 +208,7 @@ namespace nsoftware.IPWorks {
       global::Xmpp.ObjectList arr;
       arr = new global::Xmpp.ObjectList();
       for (int ix = 0; ix < Count; ix++) {
-        arr.Add(this[ix] == null ? null : this[ix].Clone());
+        arr.Add(this[ix] == null ? null : UnwrapHelper(this[ix].Clone()));
       }
       return new RSSItemList(arr, readOnly);
     }

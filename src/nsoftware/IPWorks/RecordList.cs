@@ -51,7 +51,7 @@ namespace nsoftware.IPWorks {
     public object Clone() {
       RecordList<T> copy = (RecordList<T>) MemberwiseClone();
       copy.m_List = new global::Xmpp.ObjectList();
-      foreach (T item in this) copy.m_List.Add(U(item.Clone()));
+      foreach (T item in this) copy.m_List.Add(U(item == null ? null : item.Clone()));
       return copy;
     }
   }

@@ -203,7 +203,7 @@ namespace nsoftware.IPWorks {
       global::Xmpp.ObjectList arr;
       arr = new global::Xmpp.ObjectList();
       for (int ix = 0; ix < Count; ix++) {
-        arr.Add(UnwrapHelper(this[ix].Clone()));
+        arr.Add(this[ix] == null ? null : UnwrapHelper(this[ix].Clone()));
       }
       return new SMPPRecipientList(arr, readOnly);
     }

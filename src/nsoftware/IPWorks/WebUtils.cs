@@ -563,7 +563,7 @@ namespace nsoftware.IPWorks
       ObjectList list = new ObjectList();
       for (int i = 0; i < Count; i++)
       {
-        list.Add(this[i].Clone());
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new DAVPropertyList(list, readOnly);
     }
@@ -1003,7 +1003,7 @@ namespace nsoftware.IPWorks
       ObjectList list = new ObjectList();
       for (int i = 0; i < Count; i++)
       {
-        list.Add(this[i].Clone());
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new DAVResourceList(list, readOnly);
     }
@@ -1386,7 +1386,7 @@ namespace nsoftware.IPWorks
       ObjectList list = new ObjectList();
       for (int i = 0; i < Count; i++)
       {
-        list.Add(this[i].Clone());
+        list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
       }
       return new FormVarList(list, readOnly);
     }

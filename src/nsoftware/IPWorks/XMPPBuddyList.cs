@@ -192,7 +192,7 @@ namespace nsoftware.IPWorks {
 		public object Clone() {
 			ObjectList list = new ObjectList();
 			for (int i = 0; i < Count; i++) {
-				list.Add(UnwrapHelper(this[i].Clone()));
+				list.Add(this[i] == null ? null : UnwrapHelper(this[i].Clone()));
 			}
 			return new XMPPBuddyList(list, readOnly);
 		}
