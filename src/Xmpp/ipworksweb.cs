@@ -90,7 +90,8 @@ namespace Xmpp
 		private int sequence = 0;
 		public ValueMirror() : base()
 		{
-			this.summary = this.description = this.location = this.url = "";
+			this.summary = this.description = this.location = "";
+			this.url = "write";
 			this.sequence = 0;
 		}
 		/// <summary>

@@ -488,7 +488,7 @@ namespace nsoftware.IPWorks {
       set { try { obj.GetParaMsgHeaders().SetSummary(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The type of the lock.")]
-    [DefaultValue("")]
+    [DefaultValue("write")]
     public string LockType {
       get { try { return obj.GetParaMsgHeaders().GetUrl(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
       set { try { obj.GetParaMsgHeaders().SetUrl(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
