@@ -65,7 +65,7 @@ internal sealed class NamedXmlAttribute : SettingsBase {
     }
 
     public override int GetHashCode() {
-      return base.GetHashCode();
+      return Name.GetHashCode();
     }
 
     public override string ToString() {
