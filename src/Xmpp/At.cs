@@ -33,13 +33,13 @@ namespace Xmpp
 		{
 			etag = value;
 		}
-		public void Ih(String value) { UpdateNode("id", value); }
-		public void Ic(String value) { UpdateNode("summary", value); }
-		public void Ij(String value) { UpdateNode("title", value); }
-		public void x(String value) { UpdateNode("category@term", value); }
-		public String DY() { return Get("updated"); }
+		public void SetId(String value) { UpdateNode("id", value); }
+		public void SetSummary(String value) { UpdateNode("summary", value); }
+		public void SetTitle(String value) { UpdateNode("title", value); }
+		public void SetCategory(String value) { UpdateNode("category@term", value); }
+		public String GetUpdated() { return Get("updated"); }
 		// The entry as an XML document.
-		public String Dp()
+		public String GetXml()
 		{
 			ByteBuffer buffer = new ByteBuffer();
 			IS(buffer);

@@ -105,7 +105,7 @@ namespace Xmpp
 	
 	  public void SetCurrentEntryKey(string aValue)
 	  {
-		CurrentEntry().Ih(aValue);
+		CurrentEntry().SetId(aValue);
 	  }
 	
 	  public string GetCurrentEntryName() 
@@ -199,7 +199,7 @@ namespace Xmpp
 	
 	  public void SetCurrentEntryValue(string aValue)
 	  {
-		CurrentEntry().Ic(aValue);
+		CurrentEntry().SetSummary(aValue);
 	  }
 	
 	  public string GetCurrentEntryTitle() 
@@ -209,17 +209,17 @@ namespace Xmpp
 	
 	  public void SetCurrentEntryContent(string aValue)
 	  {
-		CurrentEntry().Ij(aValue);
+		CurrentEntry().SetTitle(aValue);
 	  }
 	
 	  public string GetCurrentEntryUpdated() 
 	  {
-		return CurrentEntry().DY();
+		return CurrentEntry().GetUpdated();
 	  }
 	
 	  public string GetCurrentEntryAuthor() 
 	  {
-		return CurrentEntry().Dp();
+		return CurrentEntry().GetXml();
 	  }
 	
 	  public void SetCurrentEntryAuthor(string aValue)
@@ -1364,7 +1364,7 @@ namespace Xmpp
 		else if (aKeyword.Q("Category"))
 		{
 		  if (aKeyword.R()) return CurrentEntry().GetCategory();
-		  CurrentEntry().x(aKeyword.I());
+		  CurrentEntry().SetCategory(aKeyword.I());
 		}
 		else if (aKeyword.Q("GenerateEntryXML") && aKeyword.R())
 		{
