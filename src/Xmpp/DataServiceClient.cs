@@ -98,22 +98,22 @@ namespace Xmpp
 		feed = aValue;
 	  }
 	
-	  public string GetCurrentEntryKey() 
+	  public string GetCurrentEntryId() 
 	  {
 		return CurrentEntry().GetId();
 	  }
 	
-	  public void SetCurrentEntryKey(string aValue)
+	  public void SetCurrentEntryId(string aValue)
 	  {
 		CurrentEntry().SetId(aValue);
 	  }
 	
-	  public string GetCurrentEntryName() 
+	  public string GetCurrentEntryAuthor() 
 	  {
 		return CurrentEntry().GetAuthor(nameAndEmailFormat);
 	  }
 	
-	  public void SetCurrentEntryName(string aValue)
+	  public void SetCurrentEntryAuthor(string aValue)
 	  {
 		CurrentEntry().SetAuthor(nameAndEmailFormat, aValue);
 	  }
@@ -123,14 +123,13 @@ namespace Xmpp
 		return entries.Size();
 	  }
 	
-	  public string GetCurrentEntryUri() 
+	  public string GetCurrentEntryETag() 
 	  {
-		// The "Uri" accessors read and write the entry's ETag, which the update, delete and save
-		// methods send as If-Match.
+		// The update, delete and save methods send the entry's ETag as If-Match.
 		return CurrentEntry().GetETag();
 	  }
 	
-	  public void SetCurrentEntryUri(string aValue)
+	  public void SetCurrentEntryETag(string aValue)
 	  {
 		CurrentEntry().SetETag(aValue);
 	  }
@@ -192,12 +191,12 @@ namespace Xmpp
 		return CurrentEntry().GetProperties();
 	  }
 	
-	  public string GetCurrentEntryCategory() 
+	  public string GetCurrentEntrySummary() 
 	  {
 		return CurrentEntry().GetSummary();
 	  }
 	
-	  public void SetCurrentEntryValue(string aValue)
+	  public void SetCurrentEntrySummary(string aValue)
 	  {
 		CurrentEntry().SetSummary(aValue);
 	  }
@@ -207,7 +206,7 @@ namespace Xmpp
 		return CurrentEntry().GetTitle();
 	  }
 	
-	  public void SetCurrentEntryContent(string aValue)
+	  public void SetCurrentEntryTitle(string aValue)
 	  {
 		CurrentEntry().SetTitle(aValue);
 	  }
@@ -217,12 +216,12 @@ namespace Xmpp
 		return CurrentEntry().GetUpdated();
 	  }
 	
-	  public string GetCurrentEntryAuthor() 
+	  public string GetCurrentEntryXml() 
 	  {
 		return CurrentEntry().GetXml();
 	  }
 	
-	  public void SetCurrentEntryAuthor(string aValue)
+	  public void SetCurrentEntryXml(string aValue)
 	  {
 		CurrentEntry().SetXml(aValue);
 	  }
@@ -1107,10 +1106,10 @@ namespace Xmpp
 	  { 
 		// If-Match is added only when the entry has an ETag and the caller has not already
 		// supplied one.
-		bool hasETag = IsNullOrEmpty(GetCurrentEntryUri()) || HasHeader("If-Match");
+		bool hasETag = IsNullOrEmpty(GetCurrentEntryETag()) || HasHeader("If-Match");
 		if (!hasETag)
 		{
-		  KM("If-Match:" + GetCurrentEntryUri() + "\r\n" + Fh());
+		  KM("If-Match:" + GetCurrentEntryETag() + "\r\n" + Fh());
 		}
 	
 		String url = this.serviceRootUri;
@@ -1241,10 +1240,10 @@ namespace Xmpp
 	  public void UpdateEntry()
 	  { 
 		AtomEntry entry = CurrentEntry();
-		bool hasETag = IsNullOrEmpty(GetCurrentEntryUri()) || HasHeader("If-Match");
+		bool hasETag = IsNullOrEmpty(GetCurrentEntryETag()) || HasHeader("If-Match");
 		if (!hasETag)
 		{
-		  KM("If-Match:" + GetCurrentEntryUri() + "\r\n" + Fh());
+		  KM("If-Match:" + GetCurrentEntryETag() + "\r\n" + Fh());
 		}
 	
 		String url = this.serviceRootUri;
@@ -1291,16 +1290,16 @@ namespace Xmpp
 		url = AppendPath(url, resourcePath, IsEncodeResourcePaths());
 		url = AppendQuery(url, customQueryOptions);
 	    yN("application/xml");
-		bool hasETag = IsNullOrEmpty(GetCurrentEntryUri()) || HasHeader("If-Match");
+		bool hasETag = IsNullOrEmpty(GetCurrentEntryETag()) || HasHeader("If-Match");
 		if (!hasETag)
 		{
-		  KM("If-Match:" + GetCurrentEntryUri() + "\r\n" + Fh());
+		  KM("If-Match:" + GetCurrentEntryETag() + "\r\n" + Fh());
 		}
 		SendRequestBytes(5, url, lXmlWriter.GetBufferedBytes());
 	    // The local copy changes only after the PUT returned without throwing.
 	    SetPropertyValue(aPropertyXPath, aPropertyValue);
 	    String eTagValue = FindETagHeader();
-	    if (!IsNullOrEmpty(eTagValue)) SetCurrentEntryUri(eTagValue);
+	    if (!IsNullOrEmpty(eTagValue)) SetCurrentEntryETag(eTagValue);
 	  }
 	
 	  public bool HasReaderAttribute(String aName)

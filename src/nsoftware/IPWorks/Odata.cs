@@ -333,11 +333,11 @@ namespace nsoftware.IPWorks {
       get { return obj.GetCurrentEntryIndex(); }
       set { try { obj.SetCurrentEntryIndex(value); } catch (EngineException e) { throw new IPWorksOdataException(e); } }
     }
-    [Browsable(false)] public string EntryAuthor { get { return obj.GetCurrentEntryName(); } set { obj.SetCurrentEntryName(value); } }
-    [Browsable(false)] public string EntryETag { get { return obj.GetCurrentEntryUri(); } set { obj.SetCurrentEntryUri(value); } }
-    [Browsable(false)] public string EntryId { get { return obj.GetCurrentEntryKey(); } set { obj.SetCurrentEntryKey(value); } }
-    [Browsable(false)] public string EntrySummary { get { return obj.GetCurrentEntryCategory(); } set { obj.SetCurrentEntryValue(value); } }
-    [Browsable(false)] public string EntryTitle { get { return obj.GetCurrentEntryTitle(); } set { obj.SetCurrentEntryContent(value); } }
+    [Browsable(false)] public string EntryAuthor { get { return obj.GetCurrentEntryAuthor(); } set { obj.SetCurrentEntryAuthor(value); } }
+    [Browsable(false)] public string EntryETag { get { return obj.GetCurrentEntryETag(); } set { obj.SetCurrentEntryETag(value); } }
+    [Browsable(false)] public string EntryId { get { return obj.GetCurrentEntryId(); } set { obj.SetCurrentEntryId(value); } }
+    [Browsable(false)] public string EntrySummary { get { return obj.GetCurrentEntrySummary(); } set { obj.SetCurrentEntrySummary(value); } }
+    [Browsable(false)] public string EntryTitle { get { return obj.GetCurrentEntryTitle(); } set { obj.SetCurrentEntryTitle(value); } }
     [Browsable(false)] public string EntryUpdated { get { return obj.GetCurrentEntryUpdated(); } }
     [Browsable(false)] public OEntryLinkList EntryLinks { get { return new OEntryLinkList(obj.GetCurrentEntryLinks()); } }
     [Browsable(false)] public OEntryPropertyList EntryProperties { get { return new OEntryPropertyList(obj.GetCurrentEntryProperties()); } }
@@ -345,8 +345,8 @@ namespace nsoftware.IPWorks {
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public string EntryXML {
-      get { return obj.GetCurrentEntryAuthor(); }
-      set { try { obj.SetCurrentEntryAuthor(value); } catch (EngineException e) { throw new IPWorksOdataException(e); } }
+      get { return obj.GetCurrentEntryXml(); }
+      set { try { obj.SetCurrentEntryXml(value); } catch (EngineException e) { throw new IPWorksOdataException(e); } }
     }
 
     // The schema read by GetSchema: the entity sets, and for the selected one the properties and
