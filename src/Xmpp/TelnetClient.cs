@@ -16,7 +16,7 @@ namespace Xmpp {
       } catch(EngineException) {}
     }
 
-    public void SendLine(string aValue) {
+    public void Connect(string aValue) {
       ef(aValue);
       es(true);
     }

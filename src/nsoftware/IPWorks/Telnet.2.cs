@@ -790,7 +790,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				obj.SendLine(host);
+				obj.Connect(host);
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
