@@ -26,14 +26,11 @@ namespace Xmpp {
     }
 
     public void SendTelnetCommand(byte aCommand, byte aOption) {
-      byte[] lin, lit;
       byte[] lad = new byte[3];
       lad[0] = 255;
       lad[1] = aCommand;
       lad[2] = aOption;
-      lit = lad;
-      lin = lit;
-      eD(lin);
+      eD(lad);
     }
 
     public void SetBuffering(bool i) {
@@ -49,13 +46,10 @@ namespace Xmpp {
     }
 
     public void SendEscapedByte(int b) {
-      byte[] li, lk;
       byte[] lg = new byte[2];
       lg[0] = 255;
       lg[1] = (byte)b;
-      lk = lg;
-      li = lk;
-      eD(li);
+      eD(lg);
     }
 
     public void SendDo(int b) {
@@ -79,19 +73,15 @@ namespace Xmpp {
     }
 
     public void SendSubNegotiation(byte[] content, int offset, int length) {
-      byte[] li;
-      byte[] ji;
       byte[] lo = new byte[2];
       lo[0] = 255;
       lo[1] = 250;
-      li = lo;
-      eD(li);
+      eD(lo);
       this.w(content, offset, length);
       byte[] la = new byte[2];
       la[0] = 255;
       la[1] = 240;
-      ji = la;
-      eD(ji);
+      eD(la);
     }
 
     private void FlushData() {
