@@ -495,17 +495,17 @@ namespace Xmpp {
           name = "";
         }
         
-        string dataType = parameter.GetTypeName();
-        if (dataType == null) {
-          dataType = "";
-        } else if(dataType.Length > 0) {
+        string attrs = parameter.GetAttrs();
+        if (attrs == null) {
+          attrs = "";
+        } else if(attrs.Length > 0) {
           if (_MethodStyle == 1 /* SOAPMethodStyles.RPCLiteral */) {
-            dataType = EscapeXml(dataType, true);
+            attrs = EscapeXml(attrs, true);
           }
-          dataType = " " + dataType;
+          attrs = " " + attrs;
         }
 
-        sbSOAPPacket.I("<" + name + dataType + ">");
+        sbSOAPPacket.I("<" + name + attrs + ">");
         int size = parameter.GetValueLength();
         if (size == 0) {
           sbSOAPPacket.I("");
@@ -685,7 +685,7 @@ namespace Xmpp {
   internal sealed class SoapParameter : SettingsBase {
     
     private string _Name;
-    private string _DataType;
+    private string _Attrs;
 
     // Constructors
     public SoapParameter() : this("", "", "") {}
@@ -698,7 +698,7 @@ namespace Xmpp {
       _Name = aName;
       _Data.p( "UTF-8" );
       _Data.U( aValue );
-      _DataType = aXmlAttributes;
+      _Attrs = aXmlAttributes;
     }
 
     // Instance Methods
@@ -718,8 +718,8 @@ namespace Xmpp {
       return _Data.R();
     }
 
-    public string GetTypeName() {
-      return _DataType;
+    public string GetAttrs() {
+      return _Attrs;
     }
 
     public void SetName(string aName) {
@@ -730,8 +730,8 @@ namespace Xmpp {
       _Data.U( aValue );
     }
 
-    public void SetTypeName(string aDataType) {
-      _DataType = aDataType;
+    public void SetAttrs(string aXmlAttributes) {
+      _Attrs = aXmlAttributes;
     }
 
     public override object Clone() {

@@ -38,7 +38,7 @@ namespace nsoftware.IPWorks {
     public string Attrs { 
       get {
         try {
-          return obj.GetTypeName();
+          return obj.GetAttrs();
         }
         catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
@@ -46,7 +46,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-          obj.SetTypeName(value);
+          obj.SetAttrs(value);
         }
         catch(global::Xmpp.EngineException ex) {
           throw new IPWorksException(ex);
