@@ -468,7 +468,7 @@ namespace   Xmpp
 		public FormDataPart (string name, string filename, MessageStream stream, byte[] data) {
 			// Set the filename, or None
 			if (filename.Length > 0) {
-			this.SetName(filename);
+			this.SetFileName(filename);
 			}
 			
 			// Set the name
@@ -479,7 +479,7 @@ namespace   Xmpp
 			if (data != null && data.Length > 0) {
 			SetContent(data);
 			} else if (stream != null) {
-			SetContentType(stream);
+			SetInputStream(stream);
 			}
 			
 			// Set the content disposition of the attachment
@@ -494,7 +494,7 @@ namespace   Xmpp
 			return this.Ht();
 		}
 
-		public MessageStream GetContentType() {
+		public MessageStream GetInputStream() {
 			if (byteContent == null) {
 				return Ha();
 			}
@@ -503,17 +503,17 @@ namespace   Xmpp
 			}
 		}
 
-		public void SetName(string arg) {
+		public void SetFileName(string arg) {
 			this.SetFile(arg);
 			
-			// Only the final file name from the path is passed to h, while z receives the full
+			// Only the final file name from the path is passed to h, while SetFile receives the full
 			// argument.
 			FileHandle f = new FileHandle(arg);
 			h(f.GetName());
 			this.U("form-data");
 		}
 
-		public void SetContentType(MessageStream arg) 
+		public void SetInputStream(MessageStream arg) 
 		{
 			Bg(arg);
 		}

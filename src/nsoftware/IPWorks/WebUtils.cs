@@ -1541,7 +1541,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          obj.SetName(value);
+          obj.SetFileName(value);
         }
         catch(EngineException e)
         {
@@ -1624,7 +1624,7 @@ namespace nsoftware.IPWorks
         {
           // The inner object returns an untyped value, and this cast expects it to be a Stream or
           // null.
-          return (System.IO.Stream)obj.GetContentType();
+          return (System.IO.Stream)obj.GetInputStream();
         }
         catch(EngineException e)
         {
@@ -1637,7 +1637,7 @@ namespace nsoftware.IPWorks
         {
           // The same cast rule applies as in the stream constructor: a plain Stream that is not a
           // MessageStream throws InvalidCastException here, outside the EngineException handling.
-          obj.SetContentType((MessageStream)value);
+          obj.SetInputStream((MessageStream)value);
         }
         catch(EngineException e)
         {
