@@ -590,7 +590,7 @@ namespace Xmpp {
 				Send(StreamEnd);
 				streamOpen = false;
 				if (compressor != null) {
-					compressor.C();
+					compressor.End();
 					compressor = null;
 				}
 			}
@@ -903,7 +903,7 @@ namespace Xmpp {
 			for (int index = 0; index < compressionMethods.Size(); index++) {
 				if (BufferUtil.FQ("zlib", (string)compressionMethods.GetItem(index))) {
 					SendRequest("<compress xmlns='http://jabber.org/protocol/compress'><method>zlib</method></compress>");
-					compressor = new gg();
+					compressor = new ZlibCompressor();
 					ResetState();
 					OpenStreams();
 				}
@@ -1289,7 +1289,7 @@ namespace Xmpp {
 					OnTrace(0, data);
 					it = "";
 					if (compressor != null) {
-						eD(compressor.C(CharsetInfo.e(data)));
+						eD(compressor.Compress(CharsetInfo.e(data)));
 					}
 					else {
 						eD(CharsetInfo.e(data));
@@ -1953,7 +1953,7 @@ namespace Xmpp {
 		public override void OnData(byte[] data, bool urgent) {
 			try {
                 if (compressor != null) {
-                    data = compressor.M(data, 0, data.Length);
+                    data = compressor.Decompress(data, 0, data.Length);
                 }
 				incomingParser.R(CharsetInfo.w(data));
 			}
@@ -2068,7 +2068,7 @@ namespace Xmpp {
 		
 		public override void OnDisconnected(int statusCode, string description) {
             if (compressor != null) {
-                compressor.C();
+                compressor.End();
                 compressor = null;
             }
             if (events != null) {
@@ -2462,7 +2462,7 @@ namespace Xmpp {
         private string[] expectedElements = null;
         private string[] expectedNamespaces = null;
         private bool sendSubscriptionResponse = true;
-        private gg compressor = null; // zlib stream
+        private ZlibCompressor compressor = null; // zlib stream
         private IXmppEvents events = null;
 
         private string accessToken = "";

@@ -3,19 +3,20 @@ using System.IO;
 using System.IO.Compression;
 
 /// <summary>
-/// The zlib stream of XMPP stream compression (XEP-0138), one per direction pair: C(data) turns
-/// outgoing bytes into whole deflate blocks the peer can inflate at once, M(...) inflates incoming
-/// bytes as they arrive, and C() ends both. Each direction starts with the 2-byte zlib header.
+/// The zlib stream of XMPP stream compression (XEP-0138), one per direction pair: Compress(data)
+/// turns outgoing bytes into whole deflate blocks the peer can inflate at once, Decompress(...)
+/// inflates incoming bytes as they arrive, and End() ends both. Each direction starts with the
+/// 2-byte zlib header.
 /// Outgoing blocks are stored (not compressed): the DeflateStream of Mono cannot end a block in
 /// the middle of a stream.
 /// </summary>
-internal class gg {
+internal class ZlibCompressor {
 	private bool started;
 	private Feed input = new Feed();
 	private DeflateStream inflater;
 	private int headerLeft = 2;
 
-	public byte[] C(byte[] data) {
+	public byte[] Compress(byte[] data) {
 		MemoryStream r = new MemoryStream();
 		if (!started) { r.WriteByte(0x78); r.WriteByte(0x01); started = true; }
 		int offset = 0;
@@ -30,7 +31,7 @@ internal class gg {
 		return r.ToArray();
 	}
 
-	public byte[] M(byte[] data, int offset, int count) {
+	public byte[] Decompress(byte[] data, int offset, int count) {
 		while (headerLeft > 0 && count > 0) { headerLeft--; offset++; count--; }
 		if (inflater == null) inflater = new DeflateStream(input, CompressionMode.Decompress, true);
 		input.Add(data, offset, count);
@@ -41,7 +42,7 @@ internal class gg {
 		return r.ToArray();
 	}
 
-	public void C() {
+	public void End() {
 		if (inflater != null) inflater.Dispose();
 		inflater = null;
 	}
