@@ -42,7 +42,7 @@ namespace Xmpp {
     private string duration;
     private string dueDate;
     private ICalendarEvents calendarEvents = null;
-    private ValueMirror msgHeaders = new ValueMirror();
+    private ValueMirror lockMirror = new ValueMirror();
     private EventRecord reportFilter = new EventRecord();
     private VTimeZone timeZones = new VTimeZone();
     private VTimeZone savedTimeZones = new VTimeZone();
@@ -150,23 +150,23 @@ namespace Xmpp {
       }
     }
     /// <summary>
-    /// Makes sure the header mirror exists and is attached to this client before each request,
-    /// because SetParaMsgHeaders can replace it with null or with a mirror bound to another target.
+    /// Makes sure the lock mirror exists and is attached to this client before each request,
+    /// because SetLockMirror can replace it with null or with a mirror bound to another target.
     /// </summary>
-    private void CheckParaCF()
+    private void AttachLockMirror()
     {
-      if (msgHeaders == null) msgHeaders = new ValueMirror();
-      if ((object)msgHeaders.GetTarget() != (object)this) msgHeaders.Attach(this);
+      if (lockMirror == null) lockMirror = new ValueMirror();
+      if ((object)lockMirror.GetTarget() != (object)this) lockMirror.Attach(this);
     }
 
-    public ValueMirror GetParaMsgHeaders() {return msgHeaders;}
+    public ValueMirror GetLockMirror() {return lockMirror;}
     public EventRecord GetParaReportFilter() {return reportFilter;}
     public PostalAddress GetParaRecurrenceProperties() {return recurrence;}
     public VTimeZone GetParaTimeZones() {return timeZones;}
     public ObjectList GetParaAttachments() {return alarms;}
     public ObjectList GetParaCustomProperties() {return customProperties;}
     public ObjectList GetParaFreeBusyProperties() {return freeBusy;}
-    public void SetParaMsgHeaders(ValueMirror val) {msgHeaders=val;}
+    public void SetLockMirror(ValueMirror val) {lockMirror=val;}
     public void SetParaReportFilter(EventRecord val) {reportFilter=val;}
     public void SetParaRecurrenceProperties(PostalAddress val) {recurrence=val;}
     public void SetParaTimeZones(VTimeZone val) {timeZones=val;}
@@ -277,11 +277,11 @@ namespace Xmpp {
     /// The response state is reset before sending so that the status, path, ETag and free/busy
     /// values left over from an earlier call cannot leak into this result.
     /// </summary>
-    public void MkCalendar(string URL) {CheckParaCF();
+    public void MkCalendar(string URL) {AttachLockMirror();
     ResetResponseState();
     SendDavRequest(URL, "MKCALENDAR", BuildMkCalendarBody());
 }
-    public void PutCalendar(string DestURL) {CheckParaCF();
+    public void PutCalendar(string DestURL) {AttachLockMirror();
     ResetResponseState();
     PrepareRequest();
     // The content type is set before the body is chosen, because PutCalendar always uploads
@@ -300,7 +300,7 @@ namespace Xmpp {
     // changes.
     UpdateEtag();
 }
-    public void GetCalendar(string ResourceURL) {CheckParaCF();
+    public void GetCalendar(string ResourceURL) {AttachLockMirror();
     // All event fields are cleared first, so properties that are absent from the fetched calendar
     // end up empty instead of keeping their old values.
     ResetEvent();
@@ -312,7 +312,7 @@ namespace Xmpp {
     // filled and an unchanged PUT resends the server's text as received.
     SaveEventState(BufferUtil.eJ(aO()));
 }
-    public void Options(string DestURL) {CheckParaCF();
+    public void Options(string DestURL) {AttachLockMirror();
     ResetEvent();
     PrepareRequest();
     ya(DestURL);
@@ -327,12 +327,12 @@ namespace Xmpp {
       Ke("");
     }
 }
-    public void CalendarQuery(string URL) {CheckParaCF();
+    public void CalendarQuery(string URL) {AttachLockMirror();
     ResetEvent();
     SendDavRequest(URL, "REPORT", BuildCalendarQueryBody());
     ParseCalendarQueryResponse();
 }
-    public void FreeBusyQuery(string URL) {CheckParaCF();
+    public void FreeBusyQuery(string URL) {AttachLockMirror();
     ResetEvent();
     // The check reads the filter's Location value, which the query builders use as the time-range
     // start. An empty start, or a null filter, stops the request before anything is sent.
@@ -349,24 +349,24 @@ namespace Xmpp {
     // status line.
     FireEventDetails(base.S(), Fj(), GetEtag(), this.calendarData);
 }
-    public void SetSetProperty(string Name, string Value) {CheckParaCF();
+    public void SetSetProperty(string Name, string Value) {AttachLockMirror();
     E(Name, Value);
 }
-    public void SetParseEventProperty(string Name, string Value) {CheckParaCF();
+    public void SetParseEventProperty(string Name, string Value) {AttachLockMirror();
     this.MoveResource(Name, Value);
 }
     /// <summary>
     /// The XML content type is set before the request header check and the send.
     /// </summary>
     public void PostXmlRequest(string DestURL) {yN("text/xml; charset=\"utf-8\"");
-    CheckParaCF();
+    AttachLockMirror();
     UnlockResource(DestURL);
 }
     public void PostXmlResponse(string DestURL) {yN("text/xml; charset=\"utf-8\"");
-    CheckParaCF();
+    AttachLockMirror();
     LockResource(DestURL);
 }
-    public void SendRequest(string URL) {CheckParaCF();
+    public void SendRequest(string URL) {AttachLockMirror();
     DeleteResource(URL);
     UpdateEtag();
 }

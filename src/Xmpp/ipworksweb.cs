@@ -76,23 +76,22 @@ namespace Xmpp
 		}
 	}
 	/// <summary>
-	/// Holds five values locally until Attach, then mirrors them onto a CalDavClient. Summary maps
-	/// to lock token, description to lock scope, location to lock owner, url to lock type, and
-	/// sequence to timeout.
+	/// Holds the lock token, scope, owner, type and timeout locally until Attach, then mirrors them
+	/// onto a CalDavClient.
 	/// </summary>
 	internal sealed class ValueMirror
 	{
-		private string summary;
-		private string description;
-		private string location;
-		private string url;
+		private string lockToken;
+		private string lockScope;
+		private string lockOwner;
+		private string lockType;
 		private CalDavClient target = null;
-		private int sequence = 0;
+		private int lockTimeout = 0;
 		public ValueMirror() : base()
 		{
-			this.summary = this.description = this.location = "";
-			this.url = "write";
-			this.sequence = 0;
+			this.lockToken = this.lockScope = this.lockOwner = "";
+			this.lockType = "write";
+			this.lockTimeout = 0;
 		}
 		/// <summary>
 		/// Pushes every cached value onto the client, so the client is overwritten by whatever this
@@ -101,17 +100,17 @@ namespace Xmpp
 		public void Attach(CalDavClient client)
 		{
 			this.target = client;
-			this.target.SetLockOwner(this.location);
-			this.target.SetLockScope(this.description);
-			this.target.SetTimeout(this.sequence);
-			this.target.SetLockToken(this.summary);
-			this.target.SetLockType(this.url);
+			this.target.SetLockOwner(this.lockOwner);
+			this.target.SetLockScope(this.lockScope);
+			this.target.SetTimeout(this.lockTimeout);
+			this.target.SetLockToken(this.lockToken);
+			this.target.SetLockType(this.lockType);
 		}
 		public CalDavClient GetTarget()
 		{
 			return this.target;
 		}
-		public void SetSummary(string value)
+		public void SetLockToken(string value)
 		{
 			// Once attached, both the client and the local copy are updated, so a later read goes
 			// to the client.
@@ -119,41 +118,41 @@ namespace Xmpp
 			{
 				this.target.SetLockToken(value);
 			}
-			this.summary = value;
+			this.lockToken = value;
 		}
-		public void SetDescription(string value)
+		public void SetLockScope(string value)
 		{
 			if (this.target != null)
 			{
 				this.target.SetLockScope(value);
 			}
-			this.description = value;
+			this.lockScope = value;
 		}
-		public void SetLocation(string value)
+		public void SetLockOwner(string value)
 		{
 			if (this.target != null)
 			{
 				this.target.SetLockOwner(value);
 			}
-			this.location = value;
+			this.lockOwner = value;
 		}
-		public void SetUrl(string value)
+		public void SetLockType(string value)
 		{
 			if (this.target != null)
 			{
 				this.target.SetLockType(value);
 			}
-			this.url = value;
+			this.lockType = value;
 		}
-		public void SetSequence(int value)
+		public void SetLockTimeout(int value)
 		{
 			if (this.target != null)
 			{
 				this.target.SetTimeout(value);
 			}
-			this.sequence = value;
+			this.lockTimeout = value;
 		}
-		public string GetSummary()
+		public string GetLockToken()
 		{
 			// After Attach, reads come from the client, not from the local field, and may differ
 			// from what was last set here.
@@ -161,40 +160,40 @@ namespace Xmpp
 			{
 				return this.target.GetLockToken();
 			}
-			return this.summary;
+			return this.lockToken;
 		}
-		public string GetDescription()
+		public string GetLockScope()
 		{
 			if (this.target != null)
 			{
 				return this.target.GetLockScope();
 			}
-			return this.description;
+			return this.lockScope;
 		}
-		public string GetLocation()
+		public string GetLockOwner()
 		{
 			if (this.target != null)
 			{
 				return this.target.GetLockOwner();
 			}
-			return this.location;
+			return this.lockOwner;
 		}
-		public string GetUrl()
+		public string GetLockType()
 		{
 			if (this.target != null)
 			{
 				return this.target.GetLockType();
 			}
-			return this.url;
+			return this.lockType;
 		}
-		public int GetSequence()
+		public int GetLockTimeout()
 		{
 			if (this.target != null)
 			{
-				// Returns the client's timeout in seconds in place of the stored sequence.
+				// Returns the client's timeout in seconds in place of the stored one.
 				return this.target.GetTimeoutSeconds();
 			}
-			return this.sequence;
+			return this.lockTimeout;
 		}
 		public object ShallowCopy()
 		{

@@ -466,32 +466,32 @@ namespace nsoftware.IPWorks {
     [Description("The owner of the lock.")]
     [DefaultValue("")]
     public string LockOwner {
-      get { try { return obj.GetParaMsgHeaders().GetLocation(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
-      set { try { obj.GetParaMsgHeaders().SetLocation(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return obj.GetLockMirror().GetLockOwner(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      set { try { obj.GetLockMirror().SetLockOwner(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The scope of the lock.")]
     [DefaultValue("")]
     public string LockScope {
-      get { try { return obj.GetParaMsgHeaders().GetDescription(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
-      set { try { obj.GetParaMsgHeaders().SetDescription(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return obj.GetLockMirror().GetLockScope(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      set { try { obj.GetLockMirror().SetLockScope(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The timeout of the lock in seconds (-1 for infinite).")]
     [DefaultValue(0)]
     public int LockTimeout {
-      get { try { return obj.GetParaMsgHeaders().GetSequence(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
-      set { try { obj.GetParaMsgHeaders().SetSequence(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return obj.GetLockMirror().GetLockTimeout(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      set { try { obj.GetLockMirror().SetLockTimeout(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The lock string to be used when submitting operations on a locked resource.")]
     [DefaultValue("")]
     public string LockTokens {
-      get { try { return obj.GetParaMsgHeaders().GetSummary(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
-      set { try { obj.GetParaMsgHeaders().SetSummary(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return obj.GetLockMirror().GetLockToken(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      set { try { obj.GetLockMirror().SetLockToken(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The type of the lock.")]
     [DefaultValue("write")]
     public string LockType {
-      get { try { return obj.GetParaMsgHeaders().GetUrl(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
-      set { try { obj.GetParaMsgHeaders().SetUrl(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return obj.GetLockMirror().GetLockType(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      set { try { obj.GetLockMirror().SetLockType(value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The organizer of the event.")]
     [DefaultValue("")]
