@@ -111,10 +111,10 @@ namespace Xmpp
 				}
 				else
 				{
-					SetAuthorName(BufferUtil.D(value, 0, start));
+					SetAuthorName(BufferUtil.Substring(value, 0, start));
 					// The email is taken from just after " <" up to the first ">". Part 0 needs a
 					// non-null value, because IndexOf is called on it.
-					SetAuthorEmail(BufferUtil.D(value, start + 2, end));
+					SetAuthorEmail(BufferUtil.Substring(value, start + 2, end));
 				}
 			}
 			else if (part == 1)
@@ -315,7 +315,7 @@ namespace Xmpp
 			{
 				throw new EngineException(906, "Name cannot be empty.");
 			}
-			String[] parts = BufferUtil.x(path, "/");
+			String[] parts = BufferUtil.Split(path, "/");
 			int n;
 			// The loop finds the length of the common prefix between the new path and the
 			// currently open elements. For example, "A/B/x" after "A/B/y" shares 2 parts, closes

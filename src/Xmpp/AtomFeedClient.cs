@@ -123,7 +123,7 @@ namespace Xmpp {
 		}
 
 		public void SetBaseUri(String value) {
-			baseUri = BufferUtil.M(value);
+			baseUri = BufferUtil.HeaderLine(value);
 		}
 
 		public String GetBaseUri() {
@@ -200,16 +200,16 @@ namespace Xmpp {
 			String attributeName = "";
 			if(path.IndexOf('@') > 0) {
 				int i = path.IndexOf('@');
-				if(BufferUtil.D(path, i-1, i).Equals("[")) {
+				if(BufferUtil.Substring(path, i-1, i).Equals("[")) {
 					if(path.IndexOf('@', i+1) > i) {
 						i = path.IndexOf('@', i+1);
-						attributeName = BufferUtil.z(path, i+1);
-						path = BufferUtil.D(path, 0, i);
+						attributeName = BufferUtil.Substring(path, i+1);
+						path = BufferUtil.Substring(path, 0, i);
 					}
 				}
 				else {
-					attributeName = BufferUtil.z(path, i+1);
-					path = BufferUtil.D(path, 0, i);
+					attributeName = BufferUtil.Substring(path, i+1);
+					path = BufferUtil.Substring(path, 0, i);
 				}
 			}
 			
@@ -255,8 +255,8 @@ namespace Xmpp {
 
 			for (int i = 0; i < nn.Size(); i++) {
 				HeaderEntry header = (HeaderEntry) nn.GetItem(i);
-				if (header != null && BufferUtil.FQ(header.GetName(), "content-type")) {
-					if (BufferUtil.FQ(header.y(), "application/atom+xml")) {
+				if (header != null && BufferUtil.EqualsIgnoreCase(header.GetName(), "content-type")) {
+					if (BufferUtil.EqualsIgnoreCase(header.y(), "application/atom+xml")) {
 						ParseContent(aO());
 					}
 				}
@@ -268,7 +268,7 @@ namespace Xmpp {
 				yN(this.contentType);
 			}
 			else if (filePath.Length > 0 && new FileHandle(filePath).Exists()) {
-				String extension = BufferUtil.z(filePath, filePath.LastIndexOf('.') + 1).ToLower();
+				String extension = BufferUtil.Substring(filePath, filePath.LastIndexOf('.') + 1).ToLower();
 				if (extension.Equals("htm"))
 					yN("text/html");
 				else if (extension.Equals("txt"))
@@ -358,7 +358,7 @@ namespace Xmpp {
 				if(!name.StartsWith("/feed/")) {
 					throw new EngineException(501, "Invalid property name");
 				}
-				name = BufferUtil.z(name, "/feed/".Length);
+				name = BufferUtil.Substring(name, "/feed/".Length);
 			}
 			feed.SetPathValue(name, value);
 		}
@@ -391,7 +391,7 @@ namespace Xmpp {
 			this.entries = new EntryList(ReadDocument.avq);
 			XmlElement element = ReadDocument.avq.FirstChild();
 			for (int i = 0; element != null; element = element.NextSibling(), i++) {
-				if (BufferUtil.FQ("entry", element.GetQualifiedName())) {
+				if (BufferUtil.EqualsIgnoreCase("entry", element.GetQualifiedName())) {
 					if (maxEntries != -1 && entries.Size() >= maxEntries)
 						break;
 					entries.AddWithoutSync(new EntryNode(element, ReadDocument.avq, i, ""));
@@ -440,7 +440,7 @@ namespace Xmpp {
 				this.entries = new EntryList(ReadDocument.avq);
 				XmlElement element = ReadDocument.avq.FirstChild();
 				for (int i = 0; element != null; element = element.NextSibling(), i++) {
-					if (BufferUtil.FQ("entry", element.GetQualifiedName())) {
+					if (BufferUtil.EqualsIgnoreCase("entry", element.GetQualifiedName())) {
 						if (maxEntries != -1 && entries.Size() >= maxEntries)
 							break;
 						entries.AddWithoutSync(new EntryNode(element, ReadDocument.avq, i, ""));

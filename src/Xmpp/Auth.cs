@@ -22,7 +22,7 @@ namespace Xmpp
       string auth = authzid + '\0' + user + '\0' + password;
       if (-1 != WrapWidth)
       {
-        auth = BufferUtil.N(WrapWidth, auth);
+        auth = BufferUtil.EncodeText(WrapWidth, auth);
       }
       return auth;
     }
@@ -38,7 +38,7 @@ namespace Xmpp
       string auth = String.Concat("user=", user, '\x0001', "auth=", token, '\x0001', '\x0001');
       if (-1 != WrapWidth)
       {
-        auth = BufferUtil.N(1, auth);
+        auth = BufferUtil.EncodeText(1, auth);
       }
       return auth;
     }
@@ -67,14 +67,14 @@ namespace Xmpp
 
     private static string DecodeText(int mode, string data, string textCharset)
     {
-      byte[] strB = BufferUtil.FO(data, textCharset);
+      byte[] strB = BufferUtil.ToBytes(data, textCharset);
       return DecodeToText(mode, strB, textCharset);
     }
 
     private static string DecodeToText(int mode, byte[] data, string textCharset)
     {
       byte[] rB = Decode(mode, data);
-      return BufferUtil.Fa(rB, textCharset);
+      return BufferUtil.ToText(rB, textCharset);
     }
 
     private static byte[] Decode(int mode, byte[] data)
@@ -92,7 +92,7 @@ namespace Xmpp
     private static string EncodeToText(int mode, byte[] data, string textCharset)
     {
       byte[] rB = Encode(mode, data);
-      return BufferUtil.Fa(rB, textCharset);
+      return BufferUtil.ToText(rB, textCharset);
     }
 
     private static byte[] Encode(int mode, byte[] data)
@@ -146,7 +146,7 @@ namespace Xmpp
         opaque = OC.V(parameters, "opaque");
         if (0 < qop.Length)
         {
-          string[] strA = BufferUtil.Q(qop, ",", true, false);
+          string[] strA = BufferUtil.Split(qop, ",", true, false);
           qop = "";
           // Only the first offered auth or auth-int is kept; with neither, qop is empty.
           for (int i = 0; i < strA.Length; i++)
@@ -185,11 +185,11 @@ namespace Xmpp
       string clientNonce = cnonce;
       if (clientNonce.StartsWith("*"))
       {
-        clientNonce = BufferUtil.z(clientNonce, 1);
+        clientNonce = BufferUtil.Substring(clientNonce, 1);
       }
       // The count is taken and then incremented, so each call to BuildCredential uses the next nc
       // value.
-      byte[] count = Encode (8, BufferUtil.ee(nonceCount++));
+      byte[] count = Encode (8, BufferUtil.IntBytes(nonceCount++));
       int mode = -1;
       // Only algorithms that start with MD5 select hash mode 6; any other leaves mode -1 in the
       // Digest calls.
@@ -204,7 +204,7 @@ namespace Xmpp
       buffer.I(realm);
       buffer.f(separator);
       buffer.I(password);
-      if (BufferUtil.FQ(algorithm, "md5-sess"))
+      if (BufferUtil.EqualsIgnoreCase(algorithm, "md5-sess"))
       {
         // For md5-sess, A1 is H(user:realm:password):nonce:cnonce, followed by :authzid when one
         // is given.
@@ -226,7 +226,7 @@ namespace Xmpp
       buffer.I(digestUri);
       // For auth-int and auth-conf, A2 adds the entity hash, which stays fixed at the all-zero
       // value.
-      if (BufferUtil.FQ(qop, "auth-int") || BufferUtil.FQ(qop, "auth-conf"))
+      if (BufferUtil.EqualsIgnoreCase(qop, "auth-int") || BufferUtil.EqualsIgnoreCase(qop, "auth-conf"))
       {
         buffer.f(separator);
         buffer.I(entityHash);

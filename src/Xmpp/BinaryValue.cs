@@ -20,7 +20,7 @@ internal sealed class BinaryValue : SettingsBase {
   public BinaryValue(String name, String value) : this(name, value, 0) {
   }
 
-  public BinaryValue(String name, String value, int modOp) : this(name, BufferUtil.eA(value), modOp) {
+  public BinaryValue(String name, String value, int modOp) : this(name, BufferUtil.ToBytes(value), modOp) {
   }
 
   public BinaryValue(String name, byte[] value, int modOp) : this(null, name, value, modOp) {
@@ -68,16 +68,16 @@ internal sealed class BinaryValue : SettingsBase {
   }
 
   public void SetValueRange(byte[] buffer, int offset, int length) {
-    SetValue(BufferUtil.V(buffer, offset, length));
+    SetValue(BufferUtil.CopyRange(buffer, offset, length));
   }
 
   private byte[] ToDisplayValue(byte[] raw) {
     byte[] result = raw;
     try {
       // With no engine, an empty name, or empty data, the raw bytes pass through unchanged.
-      if (engine != null && !BufferUtil.eK(name) && raw != null && raw.Length > 0) {
+      if (engine != null && !BufferUtil.IsNullOrEmpty(name) && raw != null && raw.Length > 0) {
         if (engine.lY() && name.EndsWith("GUID"))
-          result = BufferUtil.eA(BufferUtil.en(raw));
+          result = BufferUtil.ToBytes(BufferUtil.GuidString(raw));
         else if (engine.lm() && name.EndsWith("Sid") && raw.Length >= 28) {
           int offset = 0;
 
@@ -89,7 +89,7 @@ internal sealed class BinaryValue : SettingsBase {
           sid += "-" + BufferUtil.ReadLittleEndian(raw, offset, 4); offset += 4;
           sid += "-" + BufferUtil.ReadLittleEndian(raw, offset, 4); offset += 4;
           sid += "-" + BufferUtil.ReadLittleEndian(raw, offset, 4);
-          result = BufferUtil.eA(sid);
+          result = BufferUtil.ToBytes(sid);
         }
       }
     }
@@ -100,13 +100,13 @@ internal sealed class BinaryValue : SettingsBase {
   private byte[] FromDisplayValue(byte[] text) {
     byte[] result = text;
     try {
-      if (engine != null && !BufferUtil.eK(name) && text != null && text.Length > 0) {
+      if (engine != null && !BufferUtil.IsNullOrEmpty(name) && text != null && text.Length > 0) {
         if (engine.lY() && name.EndsWith("GUID"))
-          result = BufferUtil.ed(BufferUtil.eJ(text));
+          result = BufferUtil.GuidBytes(BufferUtil.ToText(text));
         else if (engine.lm() && name.EndsWith("Sid")) {
           // Needs "S" plus at least seven parts. Part 2 is written at offset 1 and again at offset
           // 7, and then five 4-byte values fill offsets 8 to 27.
-          String[] parts = BufferUtil.Q(BufferUtil.eJ(text), "-", true, true);
+          String[] parts = BufferUtil.Split(BufferUtil.ToText(text), "-", true, true);
           if (parts != null && parts.Length >= 8 && parts[0].Equals("S")) {
             int offset = 0;
             result = new byte[28];

@@ -5,73 +5,73 @@ using System.Web;
 using System.Security.Cryptography;
 
 /// <summary>
-/// Static string and byte helpers. Text without a named charset is UTF-8. The codec modes of e, V,
-/// N and O follow the Netcode formats: 1 Base64, 3 URL, 6 MD5, 7 SHA-1, 8 hex (6 and 7 only
-/// encode).
+/// Static string and byte helpers. Text without a named charset is UTF-8. The codec modes of
+/// Encode, Decode, EncodeText and DecodeText follow the Netcode formats: 1 Base64, 3 URL, 6 MD5,
+/// 7 SHA-1, 8 hex (6 and 7 only encode).
 /// </summary>
 internal static class BufferUtil {
 	// Substring from start up to, not including, end.
-	internal static string D(string s, int start, int end) {
+	internal static string Substring(string s, int start, int end) {
 		return s.Substring(start, end - start);
 	}
 
-	internal static string z(string s, int start) {
+	internal static string Substring(string s, int start) {
 		return s.Substring(start);
 	}
 
 	// A decimal number, so "010" gives 10; anything else throws.
-	internal static int z(string s) {
+	internal static int ParseInt(string s) {
 		return int.Parse(s);
 	}
 
-	internal static bool FQ(string a, string b) {
+	internal static bool EqualsIgnoreCase(string a, string b) {
 		return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 	}
 
-	internal static bool eK(string s) {
+	internal static bool IsNullOrEmpty(string s) {
 		return s == null || s.Length == 0;
 	}
 
 	// Null becomes "".
-	internal static string p(string s) {
+	internal static string NotNull(string s) {
 		return s == null ? "" : s;
 	}
 
 	// Header text: null becomes "", and non-empty text is ended with CRLF.
-	internal static string M(string s) {
+	internal static string HeaderLine(string s) {
 		if (s == null) return "";
 		return s.Length > 0 && !s.EndsWith("\r\n") ? s + "\r\n" : s;
 	}
 
-	internal static Encoding x() {
+	internal static Encoding TextEncoding() {
 		return Encoding.UTF8;
 	}
 
 	private static Encoding Charset(string name) {
-		return name == null || name.Length == 0 ? x() : Encoding.GetEncoding(name);
+		return name == null || name.Length == 0 ? TextEncoding() : Encoding.GetEncoding(name);
 	}
 
-	internal static byte[] eA(string s) {
-		return x().GetBytes(s);
+	internal static byte[] ToBytes(string s) {
+		return TextEncoding().GetBytes(s);
 	}
 
-	internal static string eJ(byte[] b) {
-		return x().GetString(b);
+	internal static string ToText(byte[] b) {
+		return TextEncoding().GetString(b);
 	}
 
-	internal static string Y(byte[] b, int offset, int length) {
-		return x().GetString(b, offset, length);
+	internal static string ToText(byte[] b, int offset, int length) {
+		return TextEncoding().GetString(b, offset, length);
 	}
 
-	internal static byte[] FO(string s, string charset) {
+	internal static byte[] ToBytes(string s, string charset) {
 		return Charset(charset).GetBytes(s);
 	}
 
-	internal static string Fa(byte[] b, string charset) {
+	internal static string ToText(byte[] b, string charset) {
 		return Charset(charset).GetString(b);
 	}
 
-	internal static byte[] V(byte[] b, int offset, int length) {
+	internal static byte[] CopyRange(byte[] b, int offset, int length) {
 		byte[] r = new byte[length];
 		Array.Copy(b, offset, r, 0, length);
 		return r;
@@ -82,7 +82,7 @@ internal static class BufferUtil {
 	}
 
 	// Splits s at each sep; trim trims the parts, and empty parts are kept only with keepEmpty.
-	internal static string[] Q(string s, string sep, bool trim, bool keepEmpty) {
+	internal static string[] Split(string s, string sep, bool trim, bool keepEmpty) {
 		string[] parts = s.Split(new string[] { sep }, StringSplitOptions.None);
 		System.Collections.ArrayList list = new System.Collections.ArrayList();
 		foreach (string part in parts) {
@@ -92,24 +92,20 @@ internal static class BufferUtil {
 		return (string[])list.ToArray(typeof(string));
 	}
 
-	internal static string[] x(string s, string sep) {
-		return Q(s, sep, false, false);
+	internal static string[] Split(string s, string sep) {
+		return Split(s, sep, false, false);
 	}
 
-	internal static string Fd(string[] parts, string sep) {
+	internal static string Join(string[] parts, string sep) {
 		return string.Join(sep, parts);
 	}
 
-	internal static int eY(string s) {
-		return int.Parse(s);
-	}
-
-	internal static long eW(string s) {
+	internal static long ParseLong(string s) {
 		return long.Parse(s);
 	}
 
 	// Lower-case hex without leading zeros.
-	internal static string ec(int value) {
+	internal static string ToHex(int value) {
 		return value.ToString("x");
 	}
 
@@ -133,27 +129,27 @@ internal static class BufferUtil {
 		for (int i = 0; i < length; i++, value >>= 8) b[offset + i] = (byte)value;
 	}
 
-	internal static int t(byte[] b, int offset, int length) {
+	internal static int ReadInt(byte[] b, int offset, int length) {
 		return (int)ReadBigEndian(b, offset, length);
 	}
 
 	// Four bytes, big-endian.
-	internal static byte[] ee(int value) {
+	internal static byte[] IntBytes(int value) {
 		byte[] r = new byte[4];
 		WriteBigEndian(value, r, 0, 4);
 		return r;
 	}
 
 	// GUID bytes in the Windows order, and back.
-	internal static string en(byte[] raw) {
+	internal static string GuidString(byte[] raw) {
 		return new Guid(raw).ToString();
 	}
 
-	internal static byte[] ed(string s) {
+	internal static byte[] GuidBytes(string s) {
 		return new Guid(s).ToByteArray();
 	}
 
-	internal static byte[] e(int mode, byte[] data) {
+	internal static byte[] Encode(int mode, byte[] data) {
 		switch (mode) {
 		case 1: return Encoding.ASCII.GetBytes(Convert.ToBase64String(data));
 		case 3: return HttpUtility.UrlEncodeToBytes(data);
@@ -167,7 +163,7 @@ internal static class BufferUtil {
 		throw new ArgumentOutOfRangeException("mode");
 	}
 
-	internal static byte[] V(int mode, byte[] data) {
+	internal static byte[] Decode(int mode, byte[] data) {
 		switch (mode) {
 		case 1: return Convert.FromBase64String(Encoding.ASCII.GetString(data));
 		case 3: return HttpUtility.UrlDecodeToBytes(data);
@@ -179,17 +175,17 @@ internal static class BufferUtil {
 		throw new ArgumentOutOfRangeException("mode");
 	}
 
-	internal static string N(int mode, string s) {
-		return eJ(e(mode, eA(s)));
+	internal static string EncodeText(int mode, string s) {
+		return ToText(Encode(mode, ToBytes(s)));
 	}
 
-	internal static string O(int mode, string s) {
-		return eJ(V(mode, eA(s)));
+	internal static string DecodeText(int mode, string s) {
+		return ToText(Decode(mode, ToBytes(s)));
 	}
 
 	// Base64 text to bytes.
-	internal static byte[] l(string s) {
-		return V(1, eA(s));
+	internal static byte[] FromBase64(string s) {
+		return Decode(1, ToBytes(s));
 	}
 }
 }

@@ -32,16 +32,16 @@ internal sealed class ByteBuffer {
 	}
 
 	internal byte[] y() {
-		return BufferUtil.V(data, 0, count);
+		return BufferUtil.CopyRange(data, 0, count);
 	}
 
 	// The bytes from start up to, not including, end.
 	internal byte[] w(int start, int end) {
-		return BufferUtil.V(data, start, end - start);
+		return BufferUtil.CopyRange(data, start, end - start);
 	}
 
 	internal string k() {
-		return BufferUtil.Fa(y(), charset);
+		return BufferUtil.ToText(y(), charset);
 	}
 
 	// Adds the bytes of src from start up to, not including, end.
@@ -62,7 +62,7 @@ internal sealed class ByteBuffer {
 	}
 
 	internal ByteBuffer I(string s) {
-		return f(BufferUtil.FO(s, charset));
+		return f(BufferUtil.ToBytes(s, charset));
 	}
 
 	internal void h(char c) {

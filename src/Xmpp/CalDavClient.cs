@@ -291,9 +291,9 @@ namespace Xmpp {
     // The cached text is reused only when nothing tracked has changed since it was saved;
     // otherwise the calendar is rebuilt from the fields, without METHOD.
     if (IsEventStateCurrent())
-      yW(BufferUtil.eA(eventText));
+      yW(BufferUtil.ToBytes(eventText));
     else
-      yW(BufferUtil.eA(BuildCalendar()));
+      yW(BufferUtil.ToBytes(BuildCalendar()));
     ya(DestURL);
     yS(5);
     // The ETag is read from the PUT response headers, so the caller can use it to detect later
@@ -305,12 +305,12 @@ namespace Xmpp {
     // end up empty instead of keeping their old values.
     ResetEvent();
     this.PutResource(ResourceURL);
-    this.calendarData = BufferUtil.eJ(aO());
+    this.calendarData = BufferUtil.ToText(aO());
     // Mode 1 walks every component under VCALENDAR and raises EventDetails for each one.
     ParseCalendar(this.calendarData, 1);
     // The raw text is snapshotted after parsing, so the saved lists match what the parse just
     // filled and an unchanged PUT resends the server's text as received.
-    SaveEventState(BufferUtil.eJ(aO()));
+    SaveEventState(BufferUtil.ToText(aO()));
 }
     public void Options(string DestURL) {AttachLockMirror();
     ResetEvent();
@@ -340,7 +340,7 @@ namespace Xmpp {
       throw new EngineException(704, "You must set a ReportFilter.StartDate before requesting a Free/Busy report.");
     }
     SendDavRequest(URL, "REPORT", BuildFreeBusyQueryBody());
-    this.calendarData = BufferUtil.eJ(aO());
+    this.calendarData = BufferUtil.ToText(aO());
     // Mode 0 parses only the first VEVENT, VTODO, VJOURNAL or VFREEBUSY, which fills freeBusy and
     // raises FreeBusy for each period.
     this.ParseCalendar(this.calendarData);
@@ -389,9 +389,9 @@ namespace Xmpp {
         if (beginIndex == -1)
           throw new EngineException(704, "Unable to export this calendar. Missing BEGIN:VCALENDAR.");
 
-        withMethod = BufferUtil.D(eventText, 0, beginIndex + beginTag.Length);
+        withMethod = BufferUtil.Substring(eventText, 0, beginIndex + beginTag.Length);
         withMethod += "\r\nMETHOD:REQUEST";
-        withMethod += BufferUtil.z(eventText, beginIndex + beginTag.Length);
+        withMethod += BufferUtil.Substring(eventText, beginIndex + beginTag.Length);
         // The rewritten text is saved back into eventText, so the return below and any later PUT
         // both carry the METHOD line.
         SaveEventState(withMethod);
@@ -814,12 +814,12 @@ namespace Xmpp {
     do {
       valueComma = values.IndexOf(",");
       if (valueComma > 0) {
-        value = BufferUtil.D(values, 0, valueComma);
-        values = BufferUtil.z(values, valueComma + 1);
+        value = BufferUtil.Substring(values, 0, valueComma);
+        values = BufferUtil.Substring(values, valueComma + 1);
         parameterComma = parameters.IndexOf(",");
         if (parameterComma >= 0) {
-          parameter = BufferUtil.D(parameters, 0, parameterComma);
-          parameters = BufferUtil.z(parameters, parameterComma + 1);
+          parameter = BufferUtil.Substring(parameters, 0, parameterComma);
+          parameters = BufferUtil.Substring(parameters, parameterComma + 1);
         }
         else {
           parameter = parameters;
@@ -846,7 +846,7 @@ namespace Xmpp {
     XmlDoc doc = new XmlDoc(calendarEvents, new object());
     doc.uM(true);
     doc.uK(true);
-    doc.R(BufferUtil.eJ(aO()));
+    doc.R(BufferUtil.ToText(aO()));
     doc.uA("/");
     if (doc.OJ().IndexOf("multistatus") == -1) throw new EngineException(700, "Unrecognized response.");
     int responseCount = doc.OP();
@@ -878,10 +878,10 @@ namespace Xmpp {
     this.SetEventType(0);
     doc.uA(path);
     string component = doc.OJ();
-    if (BufferUtil.FQ(component, "VEVENT")) this.SetEventType(0);
-    else if (BufferUtil.FQ(component, "VTODO")) this.SetEventType(1);
-    else if (BufferUtil.FQ(component, "VJOURNAL")) this.SetEventType(2);
-    else if (BufferUtil.FQ(component, "VFREEBUSY")) this.SetEventType(3);
+    if (BufferUtil.EqualsIgnoreCase(component, "VEVENT")) this.SetEventType(0);
+    else if (BufferUtil.EqualsIgnoreCase(component, "VTODO")) this.SetEventType(1);
+    else if (BufferUtil.EqualsIgnoreCase(component, "VJOURNAL")) this.SetEventType(2);
+    else if (BufferUtil.EqualsIgnoreCase(component, "VFREEBUSY")) this.SetEventType(3);
     else return;
     this.SetPriority(reader.T(reader.P(doc, path, "/PRIORITY")));
     SetSequence(reader.T(reader.P(doc, path, "/SEQUENCE")));
@@ -945,7 +945,7 @@ namespace Xmpp {
     private void ParseCalendar(string text, int mode) {
     string xml = this.ConvertToXml(text);
     if (debugTrace) {
-      OnTransfer(0, 0L, BufferUtil.eA(xml));
+      OnTransfer(0, 0L, BufferUtil.ToBytes(xml));
     }
     XmlDoc doc = new XmlDoc(calendarEvents, new object());
     doc.uK(true);
@@ -983,7 +983,7 @@ namespace Xmpp {
         string childPath = "/VCALENDAR/[" + i + "]";
         doc.uA(childPath);
         string component = doc.OJ();
-        if (BufferUtil.FQ(component, "VEVENT") || BufferUtil.FQ(component, "VTODO") || BufferUtil.FQ(component, "VJOURNAL") || BufferUtil.FQ(component, "VFREEBUSY")) {
+        if (BufferUtil.EqualsIgnoreCase(component, "VEVENT") || BufferUtil.EqualsIgnoreCase(component, "VTODO") || BufferUtil.EqualsIgnoreCase(component, "VJOURNAL") || BufferUtil.EqualsIgnoreCase(component, "VFREEBUSY")) {
           // When DebugTrace is on, the data passed to EventDetails is the component's own XML
           // instead of the whole calendar text.
           if (debugTrace) itemData = doc.ON();
@@ -1225,7 +1225,7 @@ namespace Xmpp {
     protected internal override string GetConfigValue(ClientOptions option) {
     bool isOther = !option.Q("FullRequest");
     if (!isOther){
-      return BufferUtil.eJ(ne) + BufferUtil.eJ(nf.y());
+      return BufferUtil.ToText(ne) + BufferUtil.ToText(nf.y());
     }
     else{
       isOther = !option.Q("FullResponse");
@@ -1235,7 +1235,7 @@ namespace Xmpp {
         parts[1] = "\r\n";
         parts[2] = aV();
         parts[3] = "\r\n";
-        parts[4] = BufferUtil.eJ(aO());
+        parts[4] = BufferUtil.ToText(aO());
         return parts[0] + parts[1] + parts[2] + parts[3] + parts[4];
       }
       else {

@@ -20,6 +20,6 @@ internal class CalWriter {
 	public void x() { text.Length = 0; }
 	public void H(int count, char c) { text.Append(c, count); }
 	public void E(int count) { text.Remove(0, count); }
-	public byte[] w() { return BufferUtil.eA(text.ToString()); }
+	public byte[] w() { return BufferUtil.ToBytes(text.ToString()); }
 }
 }

@@ -164,10 +164,10 @@ namespace Xmpp {
 			return ParseNumber(ReadField());
 		}
 		public string ReadString() {
-			return BufferUtil.eJ(ReadField());
+			return BufferUtil.ToText(ReadField());
 		}
 		public byte[] ReadRawBytes() {
-			return BufferUtil.V(8, ReadField());
+			return BufferUtil.Decode(8, ReadField());
 		}
 		public void SkipField() {
 			ReadField();
@@ -203,7 +203,7 @@ namespace Xmpp {
 			// The cached error fields are updated, so a message built locally reports the same
 			// error as one that is parsed.
 			if (i == 901) errorText = s;
-			WriteField(i, BufferUtil.eA(s));
+			WriteField(i, BufferUtil.ToBytes(s));
 		}
 		public void WriteErrorCode(int i, int ni) {
 			if (i == 900) errorCode = ni;
@@ -222,8 +222,8 @@ namespace Xmpp {
 			// A sum below 16 gets a leading "0" so the checksum is always two characters, for
 			// example "0a".
 			string s = (sum < 16) ? "0" : "";
-			s += BufferUtil.ec(sum);
-			y(BufferUtil.eA(s));
+			s += BufferUtil.ToHex(sum);
+			y(BufferUtil.ToBytes(s));
 
 			// ETX closes the message and must come after the checksum.
 			l(3);
@@ -254,7 +254,7 @@ namespace Xmpp {
 			// A null or empty number field parses as 0.
 			if (Xc == null || Xc.Length == 0) return 0;
 
-			return BufferUtil.eY(BufferUtil.eJ(Xc));
+			return BufferUtil.ParseInt(BufferUtil.ToText(Xc));
 		}
 	}
 }

@@ -30,16 +30,16 @@ namespace Xmpp {
     public override void FireError(int errorCode, string description) { if (events != null) events.FireError(errorCode, description); }
 
     public string Gi() { return fileMode; }
-    public void h(string value) { fileMode = BufferUtil.p(value); }
+    public void h(string value) { fileMode = BufferUtil.NotNull(value); }
     public new string C() { return localFile; }
     public string Ga() { return password; }
-    public void k(string value) { password = BufferUtil.p(value); }
+    public void k(string value) { password = BufferUtil.NotNull(value); }
     public int Gt() { return protocol; }
     public void g(int value) { protocol = value; }
     public string GP() { return remoteFile; }
-    public new void w(string value) { remoteFile = BufferUtil.p(value); }
+    public new void w(string value) { remoteFile = BufferUtil.NotNull(value); }
     public string GH() { return user; }
-    public new void x(string value) { user = BufferUtil.p(value); }
+    public new void x(string value) { user = BufferUtil.NotNull(value); }
     public bool Gj() { return !busy; }
     public void e(object value) { SetSyncRoot(value); }
     public string d() { return GetLocalHost(); }

@@ -154,7 +154,7 @@ namespace Xmpp {
     public byte[] SendCommand(int commandId, byte[] payload) {
       byte[] r = null;
       Run(delegate { r = Request(commandId, new Pdu().Add(payload)); });
-      return BufferUtil.V(r, 16, r.Length - 16);
+      return BufferUtil.CopyRange(r, 16, r.Length - 16);
     }
 
     /// <summary>
@@ -169,7 +169,7 @@ namespace Xmpp {
             CimdMessage m = Op(3);
             m.WriteTextField(21, n.GetAddress());
             if (sender.Length > 0) m.WriteTextField(23, sender);
-            if (dataCoding == 0) m.WriteField(33, data); else m.WriteField(34, BufferUtil.e(8, data));
+            if (dataCoding == 0) m.WriteField(33, data); else m.WriteField(34, BufferUtil.Encode(8, data));
             m = Cimd(m);
             while (m.HasValidEnvelope()) {
               if (m.ReadCommandCode() == 60) messageId = m.ReadString(); else m.SkipField();
@@ -226,7 +226,7 @@ namespace Xmpp {
       int seq = ++sequence;
       Send(commandId, 0, seq, body.M());
       byte[] r = Reply(seq);
-      int status = BufferUtil.t(r, 8, 4);
+      int status = BufferUtil.ReadInt(r, 8, 4);
       if (status != 0) throw new EngineException(status, "SMPP error " + status + ": " + StatusName(status) + ".");
       return r;
     }
@@ -272,8 +272,8 @@ namespace Xmpp {
         CimdMessage m = new CimdMessage(pdu);
         events.FirePITrail(direction, pdu, pdu.Length, m.GetCommand(), m.DescribeCommand(), m.GetErrorText(), m.GetSequence());
       } else {
-        int id = BufferUtil.t(pdu, 4, 4);
-        events.FirePITrail(direction, pdu, pdu.Length, id, CommandName(id), StatusName(BufferUtil.t(pdu, 8, 4)), BufferUtil.t(pdu, 12, 4));
+        int id = BufferUtil.ReadInt(pdu, 4, 4);
+        events.FirePITrail(direction, pdu, pdu.Length, id, CommandName(id), StatusName(BufferUtil.ReadInt(pdu, 8, 4)), BufferUtil.ReadInt(pdu, 12, 4));
       }
     }
 
@@ -290,11 +290,11 @@ namespace Xmpp {
           if (end <= 0) return;
         } else {
           if (n < 4) return;
-          end = BufferUtil.t(buf, 0, 4);
+          end = BufferUtil.ReadInt(buf, 0, 4);
           if (end < 16 || n < end) { if (end < 16) input.SetLength(0); return; }
         }
-        byte[] pdu = BufferUtil.V(buf, start, end - start);
-        byte[] rest = BufferUtil.V(buf, end, n - end);
+        byte[] pdu = BufferUtil.CopyRange(buf, start, end - start);
+        byte[] rest = BufferUtil.CopyRange(buf, end, n - end);
         input.SetLength(0);
         input.Write(rest, 0, rest.Length);
         try {
@@ -311,7 +311,7 @@ namespace Xmpp {
         replies[new CimdMessage(pdu).GetSequence()] = pdu;
         return;
       }
-      int id = BufferUtil.t(pdu, 4, 4), seq = BufferUtil.t(pdu, 12, 4);
+      int id = BufferUtil.ReadInt(pdu, 4, 4), seq = BufferUtil.ReadInt(pdu, 12, 4);
       if ((id & 0x80000000) != 0) {
         replies[seq] = pdu;
         return;
@@ -371,17 +371,17 @@ namespace Xmpp {
       public Pdu() {}
       public Pdu(byte[] pdu) : base(pdu) { ua = 16; }
       public Pdu B(int value) { l(value); return this; }
-      public Pdu N(int value, int size) { y(BufferUtil.V(BufferUtil.ee(value), 4 - size, size)); return this; }
-      public Pdu S(string value) { y(BufferUtil.eA(value + "\0")); return this; }
+      public Pdu N(int value, int size) { y(BufferUtil.CopyRange(BufferUtil.IntBytes(value), 4 - size, size)); return this; }
+      public Pdu S(string value) { y(BufferUtil.ToBytes(value + "\0")); return this; }
       public Pdu Add(byte[] data) { y(data); return this; }
       public bool More() { return ua + 4 <= tq; }
       public int B() { return ua < tq ? V() : 0; }
-      public int N(int size) { return BufferUtil.t(C(size), 0, size); }
+      public int N(int size) { return BufferUtil.ReadInt(C(size), 0, size); }
       public byte[] Bytes(int count) { return C(count); }
       public string S() {
         int end = ua;
         while (end < tq && O(end) != 0) end++;
-        string s = BufferUtil.Y(M(), ua, end - ua);
+        string s = BufferUtil.ToText(M(), ua, end - ua);
         ua = Math.Min(end + 1, tq);
         return s;
       }

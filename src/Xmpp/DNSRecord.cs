@@ -86,7 +86,7 @@ namespace Xmpp
 		// methods
 		public byte[] GetData() 
 		{
-			return BufferUtil.V(this.data, dataOffset, recordLength);
+			return BufferUtil.CopyRange(this.data, dataOffset, recordLength);
 		}
 
 		public String GetName() 
@@ -152,7 +152,7 @@ namespace Xmpp
 			string[] _names = recordTypes[recordType].FieldNames;
 			for (int i=0; i<_names.Length; ++i)
 			{
-				if (BufferUtil.FQ(_field, _names[i]))
+				if (BufferUtil.EqualsIgnoreCase(_field, _names[i]))
 				{
 					return this.FormatField(i);
 				}
@@ -170,10 +170,10 @@ namespace Xmpp
 				switch (recordType)
 				{
 					case 1: //A
-						this.buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff))).l((byte)'.');
-						this.buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff))).l((byte)'.');
-						this.buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff))).l((byte)'.');
-						this.buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff)));
+						this.buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
+						this.buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
+						this.buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
+						this.buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
 						break;
 					case 2:  //NS
 					case 3:  //MD
@@ -189,22 +189,22 @@ namespace Xmpp
 						offset = ReadDomainName(data, offset, buffer);
 						break;
 					case 28: //AAAA
-						byte[] _shorthold = BufferUtil.eA(":");
-						byte[] _doubleholder = BufferUtil.eA("::");
+						byte[] _shorthold = BufferUtil.ToBytes(":");
+						byte[] _doubleholder = BufferUtil.ToBytes("::");
 
 						for (int _maxshorts=offset+16; offset<_maxshorts; offset+=2)
 						{
 							if ((offset == (_maxshorts - 4)) && (buffer.R() == 2))
 							{
-								buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff))).l((byte)'.');
-								buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff))).l((byte)'.');
-								buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff))).l((byte)'.');
-								buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff)));
+								buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
+								buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
+								buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
+								buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
 							}
 							else
 							{
 							
-								if (BufferUtil.t(data, offset, 2) == 0 && (buffer.dK(_doubleholder) < 0 || buffer.dK(_doubleholder) == buffer.R() - 2))
+								if (BufferUtil.ReadInt(data, offset, 2) == 0 && (buffer.dK(_doubleholder) < 0 || buffer.dK(_doubleholder) == buffer.R() - 2))
 								{
 									if (buffer.R() == 0)
 									{
@@ -228,8 +228,8 @@ namespace Xmpp
 								}
 								else
 								{
-									int value = BufferUtil.t(data, offset, 2);
-									string hexrep = BufferUtil.ec(value);
+									int value = BufferUtil.ReadInt(data, offset, 2);
+									string hexrep = BufferUtil.ToHex(value);
 									buffer.I(hexrep);
 									if (offset < (_maxshorts - 2))
 									{
@@ -248,42 +248,42 @@ namespace Xmpp
 						if (_n == 1) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 4)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						if (_n == 2) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 4)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						if (_n == 3) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 4)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						if (_n == 4) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 4)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						if (_n == 5) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 4)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						break;
 					case 16: //TXT
 						buffer.b();
-						buffer.f(BufferUtil.V(data, offset+1, data[offset]&0xff));
+						buffer.f(BufferUtil.CopyRange(data, offset+1, data[offset]&0xff));
 						offset += data[offset] + 1;
 						break;
 					case 13: //HINFO
 						buffer.b();
-						buffer.f(BufferUtil.V(data, offset+1, data[offset]&0xff));
+						buffer.f(BufferUtil.CopyRange(data, offset+1, data[offset]&0xff));
 						offset += (data[offset] & 0xff) + 1;
 						if (_n == 0) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.V(data, offset+1, data[offset]&0xff));
+						buffer.f(BufferUtil.CopyRange(data, offset+1, data[offset]&0xff));
 						offset += (data[offset] & 0xff) + 1;
 						break;
 					case 14:
@@ -296,21 +296,21 @@ namespace Xmpp
 					case 15:
 					case 18:
 					case 21:
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 2)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 0) break;
 						
 						offset = ReadDomainName(data, offset, buffer);
 						break;
 					case 11:
-						buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff))).l((byte)'.');
-						buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff))).l((byte)'.');
-						buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff))).l((byte)'.');
-						buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff)));
+						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
+						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
+						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
+						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
 						if (_n == 0) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + (data[offset ++]&0xff)));
+						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
 						
 						if (_n == 1) break;
 						
@@ -323,36 +323,36 @@ namespace Xmpp
 								if ((data[offset]&(holder>>x)) != 0) 
 								{
 									if (buffer.R() > 0) buffer.l((byte)' ');
-									buffer.f(BufferUtil.eA("" + i));
+									buffer.f(BufferUtil.ToBytes("" + i));
 								}
 							}
 							offset++;
 						}
 						break;
 					case 33: //SRV
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 2)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 0) break;
 
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 2)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;						
 						if (_n == 1) break;
 
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 2)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;						
 						if (_n == 2) break;
 
 						offset = ReadDomainName(data, offset, buffer);
 						break;
 					case 35: //NAPTR
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 2)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 0) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 2)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 1) 
 							break;
@@ -369,17 +369,17 @@ namespace Xmpp
 						offset = ReadDomainName(data, offset, buffer);
 						break;
 					case 37: //CERT
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 2)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 0) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 2)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 1) break;
 						
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.t(data, offset, 1)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 1)));
 						offset += 1;
 						if (_n == 2) break;
 						
@@ -387,15 +387,15 @@ namespace Xmpp
 						buffer.R(data, offset, offset+this.recordLength-5);
 						break;
 					case 38: //A6
-						int _prefixlen = BufferUtil.t(data, offset, 1);
+						int _prefixlen = BufferUtil.ReadInt(data, offset, 1);
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + _prefixlen));
+						buffer.f(BufferUtil.ToBytes("" + _prefixlen));
 						if (_n == 0) break;
 						
 						offset ++;
 						int _suffixlen = (128-_prefixlen+7)/8;
 						buffer.b();
-						buffer.f(BufferUtil.eA("" + BufferUtil.Y(data, offset, _suffixlen)));
+						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ToText(data, offset, _suffixlen)));
 						if (_n == 1) break;
 						
 						offset += _suffixlen;
@@ -413,15 +413,15 @@ namespace Xmpp
 		{
 			byte[] _chunk = this.FormatField(fieldIndex);
 			if ((recordType == 37)&&(fieldIndex==3))
-				return BufferUtil.eJ(BufferUtil.e(8,_chunk));
-			return BufferUtil.eJ(_chunk);
+				return BufferUtil.ToText(BufferUtil.Encode(8,_chunk));
+			return BufferUtil.ToText(_chunk);
 		}
 
 		// A character-string (RFC 1035): a length byte and that many bytes; returns the offset past it.
 		private static int ReadCharacterString(byte[] data, int i, ByteBuffer output)
 		{
 			output.b();
-			output.f(BufferUtil.V(data, i + 1, data[i] & 0xff));
+			output.f(BufferUtil.CopyRange(data, i + 1, data[i] & 0xff));
 			return i + (data[i] & 0xff) + 1;
 		}
 

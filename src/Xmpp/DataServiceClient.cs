@@ -58,7 +58,7 @@ namespace Xmpp
 	  {
 		// The stored value is what SendRequestBytes appends to the outgoing header block and what
 		// HasHeader searches for an existing If-Match.
-		otherHeaders = BufferUtil.M(aValue);
+		otherHeaders = BufferUtil.HeaderLine(aValue);
 	  }
 	
 	  public string GetRequestUri() 
@@ -769,7 +769,7 @@ namespace Xmpp
 		            lIndex += "$skiptoken=".Length;
 		            // Keeps everything after "$skiptoken=" in the next-link href, so the next
 		            // ExecuteQuery continues from that page.
-		            skipToken = BufferUtil.D(lRef, lIndex, lRef.Length);
+		            skipToken = BufferUtil.Substring(lRef, lIndex, lRef.Length);
 		          }
 		          break;
 		        }
@@ -782,7 +782,7 @@ namespace Xmpp
 		      try
 		      {
 		        // A non-numeric count leaves totalCount at 0 rather than failing the whole feed.
-		        totalCount = BufferUtil.eY(reader.OT());
+		        totalCount = BufferUtil.ParseInt(reader.OT());
 		      }
 		      catch (Exception)
 		      {
@@ -974,7 +974,7 @@ namespace Xmpp
 		  {
 		    // For "/feed/entry[3]/content" the digits between "entry[" and the first "]/" parse to
 		    // 3, giving entries index 2.
-		    String number = BufferUtil.D(aXPath, index + 6, stopIndex);
+		    String number = BufferUtil.Substring(aXPath, index + 6, stopIndex);
 		    int entryNumber = 0;
 		    try
 		    {
@@ -1026,7 +1026,7 @@ namespace Xmpp
 		  {
 		    index = aXPath.IndexOf("content/properties/");
 		  }
-	      return BufferUtil.z(aXPath, index);
+	      return BufferUtil.Substring(aXPath, index);
 		}
 	
 		// if use relative xPath find full xPath in similar element node.
@@ -1044,7 +1044,7 @@ namespace Xmpp
 		if (path != null)
 		{
 		  int propertiesIndex = path.IndexOf("properties/");
-		  aXPath = BufferUtil.D(path, 0, propertiesIndex + "properties/".Length) + aXPath;
+		  aXPath = BufferUtil.Substring(path, 0, propertiesIndex + "properties/".Length) + aXPath;
 		  return GetPropertyPath(aXPath, aEntry);
 		}
 	
@@ -1367,7 +1367,7 @@ namespace Xmpp
 		}
 		else if (aKeyword.Q("GenerateEntryXML") && aKeyword.R())
 		{
-	      return BufferUtil.eJ(CurrentEntry().WriteEntry(reader.OX(), true));
+	      return BufferUtil.ToText(CurrentEntry().WriteEntry(reader.OX(), true));
 		}
 		else if (aKeyword.Q("EncodeResourcePath"))
 		{

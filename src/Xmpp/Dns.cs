@@ -699,7 +699,7 @@ namespace Xmpp
       {
         if (addressList[i].AddressFamily == AddressFamily.InterNetwork)
         {
-          if (BufferUtil.eK(ipAddress))
+          if (BufferUtil.IsNullOrEmpty(ipAddress))
           {
             ipAddress = _ToString(addressList[i]);
           }
@@ -719,7 +719,7 @@ namespace Xmpp
       {
         if (addressList[i].AddressFamily != AddressFamily.InterNetwork)
         {
-          if (BufferUtil.eK(ipAddress))
+          if (BufferUtil.IsNullOrEmpty(ipAddress))
           {
             ipAddress = _ToString(addressList[i]);
           }

@@ -110,7 +110,7 @@ namespace Xmpp
 			errorMessage = "";
 			lastQuestion = question;
 
-			byte[] questionBytes = BufferUtil.eA(question);
+			byte[] questionBytes = BufferUtil.ToBytes(question);
 			int start = question.LastIndexOf('@') + 1;
 			int len;
 
@@ -281,7 +281,7 @@ namespace Xmpp
 						return ((end > 0) ? end : query.Length);
 					if (end == 0)
 						end = start + 2;
-					start = BufferUtil.t(query, start, 2) & 0x3FFF;
+					start = BufferUtil.ReadInt(query, start, 2) & 0x3FFF;
 				}
 				else
 				{
@@ -289,7 +289,7 @@ namespace Xmpp
 						return ((end > 0) ? end : query.Length);
 					if (buffer.V() > 0)
 						buffer.Kr('.');
-					buffer.Kr(BufferUtil.Y(query, start + 1, query[start]));
+					buffer.Kr(BufferUtil.ToText(query, start + 1, query[start]));
 					start += query[start] + 1;
 				}
 				if (start >= query.Length)
@@ -305,7 +305,7 @@ namespace Xmpp
 			{
 				return;
 			}
-			int id = BufferUtil.t(response, 0, 2);
+			int id = BufferUtil.ReadInt(response, 0, 2);
 			int rcode = (response[3] & 0x0F);
 			int start = 12;
 			bool containsSrv = (response[2] & 0x04) != 0;
@@ -338,10 +338,10 @@ namespace Xmpp
 			}
 			else
 			{
-				int queryCount = BufferUtil.t(response, 4, 2);
-				int answerCount = BufferUtil.t(response, 6, 2);
-				int authoritativeCount = BufferUtil.t(response, 8, 2);
-				int additionalCount = BufferUtil.t(response, 10, 2);
+				int queryCount = BufferUtil.ReadInt(response, 4, 2);
+				int answerCount = BufferUtil.ReadInt(response, 6, 2);
+				int authoritativeCount = BufferUtil.ReadInt(response, 8, 2);
+				int additionalCount = BufferUtil.ReadInt(response, 10, 2);
 				if (answerCount == 0)
 				{
 					errorMessage = "No mail servers were found.";
@@ -362,17 +362,17 @@ namespace Xmpp
 					{
 						TextBuilder recordName = new TextBuilder();
 						start = ReadName(response, start, recordName);
-						int type = BufferUtil.t(response, start, 2);
+						int type = BufferUtil.ReadInt(response, start, 2);
 						start += 2;
-						int rrClass = BufferUtil.t(response, start, 2);
+						int rrClass = BufferUtil.ReadInt(response, start, 2);
 						start += 2;
-						int timeLeft = BufferUtil.t(response, start, 4);
+						int timeLeft = BufferUtil.ReadInt(response, start, 4);
 						start += 4;
-						int rdlength = BufferUtil.t(response, start, 2);
+						int rdlength = BufferUtil.ReadInt(response, start, 2);
 						start += 2;
 						if ((type == 15) && (rrClass == 1))	// MX record
 						{
-							int preference = BufferUtil.t(response, start, 2);
+							int preference = BufferUtil.ReadInt(response, start, 2);
 							TextBuilder mailServer = new TextBuilder();
 							ReadName(response, start + 2, mailServer);
 

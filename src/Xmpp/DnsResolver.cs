@@ -88,7 +88,7 @@ namespace Xmpp
 				String msg = "Invalid record index (out of range).";
 				throw new EngineException(220, msg);
 			}
-			return BufferUtil.eJ(((DnsRecord)section.GetItem(index)).GetFieldByName(field));
+			return BufferUtil.ToText(((DnsRecord)section.GetItem(index)).GetFieldByName(field));
 		}
 
 		public void SetQueryType(int value)
@@ -187,7 +187,7 @@ namespace Xmpp
 
 				Reset();
 					
-				question = BufferUtil.p(questionText);
+				question = BufferUtil.NotNull(questionText);
 
 				if (question.Length == 0)
 				{
@@ -230,7 +230,7 @@ namespace Xmpp
 				query.l((byte)(0));
 
 				int current = 0;
-				byte[] question_b = BufferUtil.eA(question);
+				byte[] question_b = BufferUtil.ToBytes(question);
 				while (true) 
 				{
 					int temp = current;
@@ -304,7 +304,7 @@ namespace Xmpp
 			try 
 			{
 				for (int i = 0; i < 4; i++)
-					addr = BufferUtil.z(tok.NextToken()) + "." + addr;
+					addr = BufferUtil.ParseInt(tok.NextToken()) + "." + addr;
 				addr += "in-addr.arpa";
 			}
 			catch (Exception ex) 
@@ -313,7 +313,7 @@ namespace Xmpp
 			}
 			if (addr.Length == 0)
 			{
-				String[] parts = BufferUtil.Q(ip, ":", true, true);
+				String[] parts = BufferUtil.Split(ip, ":", true, true);
 				try 
 				{
 					int nonEmpty = 0;

@@ -60,16 +60,16 @@ namespace Xmpp {
     // The text of a child path such as "author/name", or of an attribute ("category@term"); "" if absent.
     internal string Get(string path) {
       int at = path.IndexOf('@');
-      XmlElement e = Find(at < 0 ? path : BufferUtil.D(path, 0, at), false);
+      XmlElement e = Find(at < 0 ? path : BufferUtil.Substring(path, 0, at), false);
       if (e == null) return "";
       if (at < 0) return e.GetContent();
-      NamedXmlAttribute a = FindAttribute(e.attributes, BufferUtil.z(path, at + 1));
+      NamedXmlAttribute a = FindAttribute(e.attributes, BufferUtil.Substring(path, at + 1));
       return a == null ? "" : a.GetValue();
     }
 
     private XmlElement Find(string path, bool create) {
       XmlElement e = element;
-      foreach (string part in BufferUtil.x(path, "/")) {
+      foreach (string part in BufferUtil.Split(path, "/")) {
         if (part.Length == 0) continue;
         XmlElement child = e.FindChild(part);
         if (child == null) {
@@ -86,11 +86,11 @@ namespace Xmpp {
     /// <summary>Sets the text of a child path (or "path@attribute"), adding what is missing.</summary>
     public void UpdateNode(string name, string value) {
       int at = name.IndexOf('@');
-      XmlElement e = Find(at < 0 ? name : BufferUtil.D(name, 0, at), true);
+      XmlElement e = Find(at < 0 ? name : BufferUtil.Substring(name, 0, at), true);
       if (at < 0) e.SetContent(value);
       else {
-        NamedXmlAttribute a = FindAttribute(e.attributes, BufferUtil.z(name, at + 1));
-        if (a == null) e.attributes.Add(new NamedXmlAttribute(BufferUtil.z(name, at + 1), "", "", value));
+        NamedXmlAttribute a = FindAttribute(e.attributes, BufferUtil.Substring(name, at + 1));
+        if (a == null) e.attributes.Add(new NamedXmlAttribute(BufferUtil.Substring(name, at + 1), "", "", value));
         else a.Value = value;
       }
       u = true;

@@ -101,8 +101,8 @@ namespace Xmpp {
 			XmlElement element = root;
 			String name = "";
 
-			name = BufferUtil.z(path, path.IndexOf('@') + 1);
-			path = BufferUtil.D(path, 0, path.IndexOf('@'));
+			name = BufferUtil.Substring(path, path.IndexOf('@') + 1);
+			path = BufferUtil.Substring(path, 0, path.IndexOf('@'));
            	element = element.FindChild(path);
 			if(element == null || FindAttribute(element.attributes, name) == null) {
 				return -1;
@@ -112,7 +112,7 @@ namespace Xmpp {
 		}
 		
         protected internal String GetElementText(String path) {
-			String[] parts = BufferUtil.x(path, "/");
+			String[] parts = BufferUtil.Split(path, "/");
 
 			// the current element
 			XmlElement element = root;
@@ -124,11 +124,11 @@ namespace Xmpp {
 				StringTokenizer tokenizer;
 				int at = part.IndexOf('@');
 				if(at > 0) {
-					if(BufferUtil.D(part, at-1, at).Equals("[")) {
+					if(BufferUtil.Substring(part, at-1, at).Equals("[")) {
 						if(part.IndexOf('@', at+1) > at) {
 							at = part.IndexOf('@', at+1);
-							name = BufferUtil.z(part, at+1);
-							part = BufferUtil.D(part, 0, at);
+							name = BufferUtil.Substring(part, at+1);
+							part = BufferUtil.Substring(part, 0, at);
 							tokenizer = new StringTokenizer(part, "/");
 							if(tokenizer.HasMoreTokens() && element != null) {
 								element = element.ResolvePath(tokenizer, false);
@@ -136,8 +136,8 @@ namespace Xmpp {
 						}
 					}
 					else {
-						name = BufferUtil.z(part, at+1);
-						part = BufferUtil.D(part, 0, at);
+						name = BufferUtil.Substring(part, at+1);
+						part = BufferUtil.Substring(part, 0, at);
 						element = element.FindChild(part);
 					}
 				}
@@ -395,8 +395,8 @@ namespace Xmpp {
 			XmlElement element = root;
 			String name = "";
 
-			name = BufferUtil.z(path, path.IndexOf('@') + 1);
-			path = BufferUtil.D(path, 0, path.IndexOf('@'));
+			name = BufferUtil.Substring(path, path.IndexOf('@') + 1);
+			path = BufferUtil.Substring(path, 0, path.IndexOf('@'));
 			if(isRemoved) {
 				// remove the element, including its type
 				if(root.FindChild(path) != null) {
@@ -426,7 +426,7 @@ namespace Xmpp {
 				return;
 			}
 
-			String[] parts = BufferUtil.x(path, "/");
+			String[] parts = BufferUtil.Split(path, "/");
 
 			// start at the feed element
 			XmlElement element = root;
@@ -438,8 +438,8 @@ namespace Xmpp {
 
 				// separate the attribute name from the element name
 				if(part.IndexOf('@') > 0) {
-					name = BufferUtil.z(part, part.IndexOf('@') + 1);
-					part = BufferUtil.D(part, 0, part.IndexOf('@'));
+					name = BufferUtil.Substring(part, part.IndexOf('@') + 1);
+					part = BufferUtil.Substring(part, 0, part.IndexOf('@'));
 				}
 
 				if(this.FindIndexedChild(part, element) != null) {
@@ -472,7 +472,7 @@ namespace Xmpp {
 		}
 
         private void RemovePath(String path) {
-			String[] parts = BufferUtil.x(path, "/");
+			String[] parts = BufferUtil.Split(path, "/");
 
 			// start at the feed element
 			XmlElement element = root;
@@ -482,8 +482,8 @@ namespace Xmpp {
 				// the current path part
 				String part = parts[i];
 				if (part.IndexOf('@') > 0) {
-					name = BufferUtil.z(part, part.IndexOf('@') + 1);
-					part = BufferUtil.D(part, 0, part.IndexOf('@'));
+					name = BufferUtil.Substring(part, part.IndexOf('@') + 1);
+					part = BufferUtil.Substring(part, 0, part.IndexOf('@'));
 				}
 
 				// is it there?
@@ -515,9 +515,9 @@ namespace Xmpp {
 		private XmlElement FindIndexedChild(String part, XmlElement parent) {
             // Parse out the bracket index
             if (part.IndexOf('[') > -1) {
-                String name = BufferUtil.D(part, 0, part.IndexOf('['));
+                String name = BufferUtil.Substring(part, 0, part.IndexOf('['));
                 int count = 1;
-                int index = int.Parse(BufferUtil.D(part, part.IndexOf('[') + 1, part.Length - 1));
+                int index = int.Parse(BufferUtil.Substring(part, part.IndexOf('[') + 1, part.Length - 1));
                 bool done = false;
                 for (int i = 0; i < parent.GetChildCount(); ++i) {
                     XmlElement child = parent.GetChildAt(i);
@@ -558,11 +558,11 @@ namespace Xmpp {
 				XmlElement child = parent.GetChildAt(i);
 
 				// at feed level the non-entry elements are written first
-				if (parent == root && !entriesPass && BufferUtil.FQ("entry", child.GetQualifiedName())) {
+				if (parent == root && !entriesPass && BufferUtil.EqualsIgnoreCase("entry", child.GetQualifiedName())) {
 					continue;
 				}
 				// and the entries afterwards, in their order
-				if (parent == root && entriesPass && !BufferUtil.FQ("entry", child.GetQualifiedName())) {
+				if (parent == root && entriesPass && !BufferUtil.EqualsIgnoreCase("entry", child.GetQualifiedName())) {
 					continue;
 				}
 
@@ -670,8 +670,8 @@ namespace Xmpp {
 		
 		private int ParseType(String type) {
 			// returns the type of the type string
-			if(BufferUtil.FQ(type, "html")) return 1; //html
-			if(BufferUtil.FQ(type, "xhtml")) return 2; //xhtml
+			if(BufferUtil.EqualsIgnoreCase(type, "html")) return 1; //html
+			if(BufferUtil.EqualsIgnoreCase(type, "xhtml")) return 2; //xhtml
 			return 0; //text
 		}
 

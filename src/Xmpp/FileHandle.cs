@@ -177,7 +177,7 @@ internal string[] ListNames(IRequestFilter filter) {
 			string[] entries = System.IO.Directory.GetFileSystemEntries(info.FullName);
 			System.Collections.ArrayList names = new System.Collections.ArrayList();
 			for (int index = 0; index < entries.Length; index++) {
-				string name = BufferUtil.p(entries[index]);
+				string name = BufferUtil.NotNull(entries[index]);
 				// Properly strip the file name out.
 				int slash = name.LastIndexOf('/');
 				name = name.Substring(slash + 1);

@@ -109,6 +109,6 @@ internal sealed class FilterNode {
     return v;
   }
 
-  internal string s() { return B == null ? "" : BufferUtil.eJ(B); }
+  internal string s() { return B == null ? "" : BufferUtil.ToText(B); }
 }
 }

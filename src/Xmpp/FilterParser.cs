@@ -59,20 +59,20 @@ internal sealed class FilterParser {
     string type = "";
 
     if (dnAttributes) {
-      type = BufferUtil.D(attribute, 0, index);
-      rule = BufferUtil.z(attribute, index + 4);
+      type = BufferUtil.Substring(attribute, 0, index);
+      rule = BufferUtil.Substring(attribute, index + 4);
     } else if ((index = attribute.IndexOf(":")) > -1) {
-      type = BufferUtil.D(attribute, 0, index);
-      rule = BufferUtil.z(attribute, index + 1);
+      type = BufferUtil.Substring(attribute, 0, index);
+      rule = BufferUtil.Substring(attribute, index + 1);
     }
     else
       type = attribute;
 
     if (rule.Length > 0)
-      node.d(BufferUtil.eA(rule), 129);
+      node.d(BufferUtil.ToBytes(rule), 129);
     if (type.Length > 0)
-      node.d(BufferUtil.eA(type), 130);
-    node.d(BufferUtil.eA(value), 131);
+      node.d(BufferUtil.ToBytes(type), 130);
+    node.d(BufferUtil.ToBytes(value), 131);
     node.a(dnAttributes, 132);
     node.y(169);
   }
@@ -100,13 +100,13 @@ internal sealed class FilterParser {
         type = 166;
         break;
       case ':':
-        String attributeText = BufferUtil.Y(data, start, position-1-start);
-        String valueText = BufferUtil.Y(data, position+1, data.Length-(position+1));
+        String attributeText = BufferUtil.ToText(data, start, position-1-start);
+        String valueText = BufferUtil.ToText(data, position+1, data.Length-(position+1));
 
         // The value runs to the end of the buffer, so it is cut at the first ')'. A ')' at index 0
         // is not found by the "> 0" test.
         if (valueText.IndexOf(")") > 0)
-          valueText = BufferUtil.D(valueText, 0, valueText.IndexOf(")"));
+          valueText = BufferUtil.Substring(valueText, 0, valueText.IndexOf(")"));
 
         AddExtensibleMatch(node, attributeText, valueText);
 

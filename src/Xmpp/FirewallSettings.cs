@@ -113,7 +113,7 @@ namespace Xmpp {
 			br.ajr = 1;
 			// The value encoded is "user:password" joined by a single colon, e.g. user "a" and
 			// password "b" encode the three bytes "a:b".
-			br.y(BufferUtil.eA(user + ":" + password));
+			br.y(BufferUtil.ToBytes(user + ":" + password));
 			try 
 			{
 			// A failure in this step is swallowed, and whatever br.S() then returns becomes the
@@ -122,7 +122,7 @@ namespace Xmpp {
 			} catch (EngineException) 
 			{
 			}
-			authorization = BufferUtil.eJ(br.S());
+			authorization = BufferUtil.ToText(br.S());
 			}
 		}
 		

@@ -308,7 +308,7 @@ namespace Xmpp {
           if (n <= 0) break;
           output.Write(buffer, 0, n);
           total += n;
-          OnTransfer(1, total, BufferUtil.V(buffer, 0, n));
+          OnTransfer(1, total, BufferUtil.CopyRange(buffer, 0, n));
         }
         Finish(s, 1);
       } finally {
@@ -363,7 +363,7 @@ namespace Xmpp {
         while (!aborting && (n = input.Read(buffer, 0, buffer.Length)) > 0) {
           Catch(delegate { for (int sent = 0; sent < n; ) sent += s.Send(buffer, sent, n - sent, SocketFlags.None); });
           total += n;
-          OnTransfer(0, total, BufferUtil.V(buffer, 0, n));
+          OnTransfer(0, total, BufferUtil.CopyRange(buffer, 0, n));
         }
         Finish(s, 0);
       } finally {

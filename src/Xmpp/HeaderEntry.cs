@@ -15,6 +15,6 @@ namespace Xmpp {
     public void AppendValue(string more) { value += " " + more; }
 
     /// <summary>Whether the header has this name; case does not count.</summary>
-    public bool Matches(string other) { return BufferUtil.FQ(name, other); }
+    public bool Matches(string other) { return BufferUtil.EqualsIgnoreCase(name, other); }
   }
 }

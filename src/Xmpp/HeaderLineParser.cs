@@ -40,18 +40,18 @@ internal sealed class HeaderLineParser {
     if(index == -1) {
       index = line.Length;
     }
-    return BufferUtil.D(line, 0, index);
+    return BufferUtil.Substring(line, 0, index);
   }
   internal static string ExtractValue(string line) {
     if(line == null || line.Length == 0 || IsWhitespace(line[0])) {
-      return BufferUtil.z(line, 0);
+      return BufferUtil.Substring(line, 0);
     }
     int index = line.IndexOf(": ");
     if(index != -1) {
-      return BufferUtil.z(line, index + 2);
+      return BufferUtil.Substring(line, index + 2);
     }
     index = line.IndexOf(':');
-    return index == -1 ? "" : BufferUtil.z(line, index + 1);
+    return index == -1 ? "" : BufferUtil.Substring(line, index + 1);
   }
   public static void ParseLines(ObjectList list,string data) {
     list.Clear();
@@ -68,10 +68,10 @@ internal sealed class HeaderLineParser {
         if(end == -1) {
           int start = pos;
           pos = data.Length;
-          line += BufferUtil.z(data, start);
+          line += BufferUtil.Substring(data, start);
           break;
         }
-        line += BufferUtil.D(data,pos,end);
+        line += BufferUtil.Substring(data,pos,end);
         pos = end + 2;
         if(pos == data.Length || !IsWhitespace(data[pos])) {
           break;
@@ -99,9 +99,9 @@ internal sealed class HeaderLineParser {
       }
       else {
         // get and store the value
-        string name = BufferUtil.D(line,0,index++).Trim();
+        string name = BufferUtil.Substring(line,0,index++).Trim();
         for(;index < line.Length && IsWhitespace(line[index]);index++) ;
-        string value = BufferUtil.z(line,index).Trim();
+        string value = BufferUtil.Substring(line,index).Trim();
         if(name.Length == 0) {
           // value...continuation line
           ((HeaderEntry)list.GetLast()).AppendValue(value);
@@ -145,12 +145,12 @@ internal sealed class HeaderLineParser {
       int end = data.IndexOf("\r\n",pos);
       if(end < 0) {
         // didn't find any more CRLFs: append the rest of the data and return
-        result += BufferUtil.z(data, pos);
+        result += BufferUtil.Substring(data, pos);
         pos = data.Length;
         continue;
       }
       // found CRLF: append from current position to CRLF, not inclusive
-      result += BufferUtil.D(data, pos, end);
+      result += BufferUtil.Substring(data, pos, end);
       // need to determine if next line is continuation line
       pos = end + 2;
       if(pos >= data.Length || IsWhitespace(data[pos])) {

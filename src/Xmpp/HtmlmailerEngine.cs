@@ -18,13 +18,13 @@ namespace Xmpp {
     public HtmlmailerEngine(object owner, object syncRoot) : base(owner, syncRoot) {}
 
     public string GetMessageHTML() { return html; }
-    public void SetMessageHTML(string value) { html = BufferUtil.p(value); }
+    public void SetMessageHTML(string value) { html = BufferUtil.NotNull(value); }
     public string GetHTMLFile() { return htmlFile; }
-    public void SetHTMLFile(string value) { htmlFile = BufferUtil.p(value); }
+    public void SetHTMLFile(string value) { htmlFile = BufferUtil.NotNull(value); }
     /// <summary>A stream whose content is the HTML of the next message.</summary>
     public void SetMessageHTMLStream(MessageStream value) { htmlStream = value; }
     public new string GetMessageText() { return text; }
-    public new void SetMessageText(string value) { text = BufferUtil.p(value); }
+    public new void SetMessageText(string value) { text = BufferUtil.NotNull(value); }
     public bool GetParseHTML() { return parseHtml; }
     public void SetParseHTML(bool value) { parseHtml = value; }
     public ObjectList GetAttachments() { return attachments; }

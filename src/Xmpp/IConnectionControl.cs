@@ -64,37 +64,37 @@ namespace Xmpp {
 
     #region properties
     public string GetFrom() { return from; }
-    public void SetFrom(string value) { from = BufferUtil.p(value); }
+    public void SetFrom(string value) { from = BufferUtil.NotNull(value); }
     public string GetSendTo() { return sendTo; }
-    public void SetSendTo(string value) { sendTo = BufferUtil.p(value); }
+    public void SetSendTo(string value) { sendTo = BufferUtil.NotNull(value); }
     public string GetCc() { return cc; }
-    public void SetCc(string value) { cc = BufferUtil.p(value); }
+    public void SetCc(string value) { cc = BufferUtil.NotNull(value); }
     public string GetBCc() { return bcc; }
-    public void SetBCc(string value) { bcc = BufferUtil.p(value); }
+    public void SetBCc(string value) { bcc = BufferUtil.NotNull(value); }
     public string GetSubject() { return subject; }
-    public void SetSubject(string value) { subject = BufferUtil.p(value); }
+    public void SetSubject(string value) { subject = BufferUtil.NotNull(value); }
     public string GetOtherHeaders() { return otherHeaders; }
-    public void SetOtherHeaders(string value) { otherHeaders = BufferUtil.p(value); }
+    public void SetOtherHeaders(string value) { otherHeaders = BufferUtil.NotNull(value); }
     public string GetReadReceiptTo() { return readReceiptTo; }
-    public void SetReadReceiptTo(string value) { readReceiptTo = BufferUtil.p(value); }
+    public void SetReadReceiptTo(string value) { readReceiptTo = BufferUtil.NotNull(value); }
     public string GetReplyTo() { return replyTo; }
-    public void SetReplyTo(string value) { replyTo = BufferUtil.p(value); }
+    public void SetReplyTo(string value) { replyTo = BufferUtil.NotNull(value); }
     public string GetReturnPath() { return returnPath; }
-    public void SetReturnPath(string value) { returnPath = BufferUtil.p(value); }
+    public void SetReturnPath(string value) { returnPath = BufferUtil.NotNull(value); }
     public string GetDeliveryNotificationTo() { return deliveryNotificationTo; }
-    public void SetDeliveryNotificationTo(string value) { deliveryNotificationTo = BufferUtil.p(value); }
+    public void SetDeliveryNotificationTo(string value) { deliveryNotificationTo = BufferUtil.NotNull(value); }
     public string GetMessageDate() { return messageDate; }
-    public void SetMessageDate(string value) { messageDate = BufferUtil.p(value); }
+    public void SetMessageDate(string value) { messageDate = BufferUtil.NotNull(value); }
     public string GetMessageId() { return messageId; }
-    public void SetMessageId(string value) { messageId = BufferUtil.p(value); }
+    public void SetMessageId(string value) { messageId = BufferUtil.NotNull(value); }
     public string GetMailServer() { return mailServer; }
-    public void SetMailServer(string value) { mailServer = BufferUtil.p(value); }
+    public void SetMailServer(string value) { mailServer = BufferUtil.NotNull(value); }
     public int GetMailPort() { return mailPort; }
     public void SetMailPort(int value) { mailPort = value; }
     public string GetUser() { return user; }
-    public void SetUser(string value) { user = BufferUtil.p(value); }
+    public void SetUser(string value) { user = BufferUtil.NotNull(value); }
     public string GetPassword() { return password; }
-    public void SetPassword(string value) { password = BufferUtil.p(value); }
+    public void SetPassword(string value) { password = BufferUtil.NotNull(value); }
     public int GetImportance() { return importance; }
     public void SetImportance(int value) { importance = value; }
     public int GetPriority() { return priority; }
@@ -110,14 +110,14 @@ namespace Xmpp {
     public byte[] GetMessage() { return message; }
     public void SetMessage(byte[] value) { message = value == null ? new byte[0] : value; }
     public string GetMessageText() { return Decode(message); }
-    public void SetMessageText(string value) { message = Encode(BufferUtil.p(value)); }
+    public void SetMessageText(string value) { message = Encode(BufferUtil.NotNull(value)); }
     /// <summary>A file whose content follows the message text ("" none).</summary>
-    public void T(string file) { messageFile = BufferUtil.p(file); }
+    public void T(string file) { messageFile = BufferUtil.NotNull(file); }
     /// <summary>A stream that replaces the message body on the next send.</summary>
     public void SetMessageStream(MessageStream value) { messageStream = value; }
 
     /// <summary>The extra header lines to send, each ended with CRLF.</summary>
-    public virtual string GetEncodedContent() { return BufferUtil.M(otherHeaders); }
+    public virtual string GetEncodedContent() { return BufferUtil.HeaderLine(otherHeaders); }
 
     public bool GetConnected() { return NA(); }
     public void SetConnected(bool value) { yy(value ? 1 : 2); }
@@ -132,7 +132,7 @@ namespace Xmpp {
     }
 
     private void AddRecipients(string list, int kind) {
-      foreach (string a in BufferUtil.Q(list, ",", true, false)) recipients.Add(new Identity(a, kind));
+      foreach (string a in BufferUtil.Split(list, ",", true, false)) recipients.Add(new Identity(a, kind));
     }
 
     /// <summary>The message headers as they are sent.</summary>
@@ -235,7 +235,7 @@ namespace Xmpp {
               pos = end + 2;
             }
             Open();
-            Deliver("MAIL", sender, to, BufferUtil.V(data, pos, data.Length - pos));
+            Deliver("MAIL", sender, to, BufferUtil.CopyRange(data, pos, data.Length - pos));
             File.Delete(path);
           } catch (EngineException e) {
             J(e);
@@ -378,7 +378,7 @@ namespace Xmpp {
       for (int off = 0; off < body.Length; off += 16384) {
         int n = Math.Min(16384, body.Length - off);
         w(body, off, n);
-        OnTransfer(0, off + n, BufferUtil.V(body, off, n));
+        OnTransfer(0, off + n, BufferUtil.CopyRange(body, off, n));
       }
       OnEndTransfer(0);
       Command(".", 250, 250);

@@ -62,7 +62,7 @@ namespace Xmpp {
 
     public string GetLastReply() { return it; }
     public string getLocalFile() { return localFile; }
-    public void x(string value) { localFile = BufferUtil.p(value); }
+    public void x(string value) { localFile = BufferUtil.NotNull(value); }
 
     /// <summary>Begins an action: clears the queued replies and restarts the timeout clock.</summary>
     public void p() {
@@ -147,7 +147,7 @@ namespace Xmpp {
       }
       w(output.GetBuffer(), 0, (int) output.Length);
       jb += count;
-      OnTransfer(0, jb, BufferUtil.V(data, 0, count));
+      OnTransfer(0, jb, BufferUtil.CopyRange(data, 0, count));
     }
 
     /// <summary>Ends an upload: sends eol unless the data sent ends with it (or none was sent).</summary>

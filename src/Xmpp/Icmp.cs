@@ -263,7 +263,7 @@ namespace Xmpp {
             if (this.icmpHandle == IntPtr.Zero) throw new EngineException(109, "Control must be Active for this operation.");
             if (length > GetMaxMessageSize()) throw new EngineException(118, "Message can't be longer than MaxMessageSize.");
             EchoRequest ip = new EchoRequest();
-            ip.Payload = BufferUtil.V(buffer, offset, length);
+            ip.Payload = BufferUtil.CopyRange(buffer, offset, length);
             ip.IpOptions = new ip_option_information();
             ip.IpOptions.Ttl = (byte)((this.GetTimeToLive() > 0 ? this.GetTimeToLive() : 0xff) & 0xFF);
             ip.IpOptions.Tos = this.messageType;

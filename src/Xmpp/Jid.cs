@@ -26,8 +26,8 @@ public void Parse(string address, string defaultDomain, string defaultResource) 
 		// Find the index of the first "/", allow for nested resources in resource.
 		int index = address.IndexOf("/");
 		if (index >= 0) {
-			Resource = BufferUtil.z(address, index +1);
-			User = BufferUtil.D(address, 0, index);
+			Resource = BufferUtil.Substring(address, index +1);
+			User = BufferUtil.Substring(address, 0, index);
 		}
 		else {
 			Resource = defaultResource;
@@ -37,8 +37,8 @@ public void Parse(string address, string defaultDomain, string defaultResource) 
 		// Find the index of the first "@", allow for nested @'s in xmppAddress.
 		index = User.IndexOf("@");
 		if (index >= 0) {
-			Domain = BufferUtil.z(User, index +1);
-			User = BufferUtil.D(User, 0, index);
+			Domain = BufferUtil.Substring(User, index +1);
+			User = BufferUtil.Substring(User, 0, index);
 		}
 		else {
 			Domain = defaultDomain;
@@ -70,10 +70,10 @@ internal Jid(string address, string defaultDomain, string defaultResource) {
 	}
 public override bool Equals(object obj) {
 		if (obj is Jid) {
-			return BufferUtil.FQ(this.BareJid, ((Jid)obj).BareJid);
+			return BufferUtil.EqualsIgnoreCase(this.BareJid, ((Jid)obj).BareJid);
 		}
 		else if (obj is string) {
-			return BufferUtil.FQ(this.BareJid, (string) obj);
+			return BufferUtil.EqualsIgnoreCase(this.BareJid, (string) obj);
 		}
 		return false;
 	}

@@ -105,10 +105,10 @@ internal class LdapEngine : ISyncRootSetter {
     while (true) {
       FilterNode op = new FilterNode(), sasl = new FilterNode();
       op.I(ldapVersion, 2);
-      op.N(BufferUtil.eA(authMechanism == 0 ? dn : ""));
-      if (authMechanism == 0) op.d(BufferUtil.eA(password), 128);
+      op.N(BufferUtil.ToBytes(authMechanism == 0 ? dn : ""));
+      if (authMechanism == 0) op.d(BufferUtil.ToBytes(password), 128);
       else {
-        sasl.N(BufferUtil.eA("DIGEST-MD5"));
+        sasl.N(BufferUtil.ToBytes("DIGEST-MD5"));
         if (credentials != null) sasl.N(credentials);
         sasl.y(0xA3);
         op.k(sasl);
@@ -116,9 +116,9 @@ internal class LdapEngine : ISyncRootSetter {
       op.y(0x60);
       Run(op, null);
       if (authMechanism == 0 || resultCode != 14) return;
-      digest.ParseChallenge(BufferUtil.eJ(saslCredentials));
+      digest.ParseChallenge(BufferUtil.ToText(saslCredentials));
       // The first challenge is answered with the digest, a later one (rspauth) with nothing.
-      credentials = BufferUtil.eA(credentials == null ? digest.BuildCredential(dn, password, "") : "");
+      credentials = BufferUtil.ToBytes(credentials == null ? digest.BuildCredential(dn, password, "") : "");
     }
   }
 
@@ -135,22 +135,22 @@ internal class LdapEngine : ISyncRootSetter {
   }
 
   public void Search(string filter) {
-    filter = BufferUtil.p(filter).Trim();
+    filter = BufferUtil.NotNull(filter).Trim();
     if (!filter.StartsWith("(")) filter = "(" + filter + ")";
     FilterNode op = new FilterNode();
-    op.N(BufferUtil.eA(dn));
+    op.N(BufferUtil.ToBytes(dn));
     op.I(scope, 10);
     op.I(derefAliases, 10);
     op.I(sizeLimit, 2);
     op.I(timeLimit, 2);
     op.a(!returnValues, 1);
-    op.k(new FilterParser(BufferUtil.eA(filter), 0).GetFilter());
+    op.k(new FilterParser(BufferUtil.ToBytes(filter), 0).GetFilter());
     FilterNode list = new FilterNode();
     ArrayList names = new ArrayList();
     foreach (BinaryValue v in attributes)
-      if (!BufferUtil.eK(v.GetName()) && !names.Contains(v.GetName().ToLower())) {
+      if (!BufferUtil.IsNullOrEmpty(v.GetName()) && !names.Contains(v.GetName().ToLower())) {
         names.Add(v.GetName().ToLower());
-        list.N(BufferUtil.eA(v.GetName()));
+        list.N(BufferUtil.ToBytes(v.GetName()));
       }
     list.v();
     op.k(list);
@@ -179,8 +179,8 @@ internal class LdapEngine : ISyncRootSetter {
         string type = item.TrimStart('-');
         FilterNode key = new FilterNode();
         int colon = type.IndexOf(':');
-        key.N(BufferUtil.eA(colon < 0 ? type : type.Substring(0, colon)));
-        if (colon >= 0) key.d(BufferUtil.eA(type.Substring(colon + 1)), 128);
+        key.N(BufferUtil.ToBytes(colon < 0 ? type : type.Substring(0, colon)));
+        if (colon >= 0) key.d(BufferUtil.ToBytes(type.Substring(colon + 1)), 128);
         if (item.StartsWith("-")) key.a(true, 129);
         key.v();
         keys.k(key);
@@ -195,7 +195,7 @@ internal class LdapEngine : ISyncRootSetter {
 
   private static FilterNode Control(string oid, FilterNode value) {
     FilterNode c = new FilterNode();
-    c.N(BufferUtil.eA(oid));
+    c.N(BufferUtil.ToBytes(oid));
     c.N(value.e());
     c.v();
     return c;
@@ -203,7 +203,7 @@ internal class LdapEngine : ISyncRootSetter {
 
   public void Add() {
     FilterNode op = new FilterNode();
-    op.N(BufferUtil.eA(dn));
+    op.N(BufferUtil.ToBytes(dn));
     FilterNode list = new FilterNode();
     ArrayList names = new ArrayList();
     foreach (BinaryValue v in attributes) {
@@ -223,7 +223,7 @@ internal class LdapEngine : ISyncRootSetter {
   /// </summary>
   private FilterNode Attribute(string name, int from) {
     FilterNode a = new FilterNode(), values = new FilterNode();
-    a.N(BufferUtil.eA(name));
+    a.N(BufferUtil.ToBytes(name));
     for (int i = Math.Max(from, 0); i < attributes.Count; i++) {
       BinaryValue v = (BinaryValue) attributes[i];
       bool same = string.Equals(v.GetName(), name, StringComparison.OrdinalIgnoreCase);
@@ -239,7 +239,7 @@ internal class LdapEngine : ISyncRootSetter {
 
   public void Modify() {
     FilterNode op = new FilterNode(), changes = new FilterNode();
-    op.N(BufferUtil.eA(dn));
+    op.N(BufferUtil.ToBytes(dn));
     for (int i = 0; i < attributes.Count; i++) {
       BinaryValue v = (BinaryValue) attributes[i];
       FilterNode change = new FilterNode();
@@ -259,7 +259,7 @@ internal class LdapEngine : ISyncRootSetter {
 
   public void Delete() {
     FilterNode op = new FilterNode();
-    op.d(BufferUtil.eA(dn), 0x4A);
+    op.d(BufferUtil.ToBytes(dn), 0x4A);
     Run(op, null);
   }
 
@@ -274,10 +274,10 @@ internal class LdapEngine : ISyncRootSetter {
 
   private void ModifyDN(string newRDN, string newSuperior) {
     FilterNode op = new FilterNode();
-    op.N(BufferUtil.eA(dn));
-    op.N(BufferUtil.eA(BufferUtil.p(newRDN)));
+    op.N(BufferUtil.ToBytes(dn));
+    op.N(BufferUtil.ToBytes(BufferUtil.NotNull(newRDN)));
     op.a(deleteOldRDN, 1);
-    if (newSuperior != null) op.d(BufferUtil.eA(newSuperior), 128);
+    if (newSuperior != null) op.d(BufferUtil.ToBytes(newSuperior), 128);
     op.y(0x6C);
     Run(op, null);
   }
@@ -287,8 +287,8 @@ internal class LdapEngine : ISyncRootSetter {
     if (attributes.Count == 0) throw new EngineException(-1, "No attribute to compare.");
     BinaryValue v = (BinaryValue) attributes[0];
     FilterNode op = new FilterNode(), ava = new FilterNode();
-    op.N(BufferUtil.eA(dn));
-    ava.N(BufferUtil.eA(v.GetName()));
+    op.N(BufferUtil.ToBytes(dn));
+    ava.N(BufferUtil.ToBytes(v.GetName()));
     ava.N(v.GetRawValue() == null ? new byte[0] : v.GetRawValue());
     ava.v();
     op.k(ava);
@@ -298,7 +298,7 @@ internal class LdapEngine : ISyncRootSetter {
 
   public void SendExtendedRequest(string requestName, byte[] requestValue) {
     FilterNode op = new FilterNode();
-    op.d(BufferUtil.eA(BufferUtil.p(requestName)), 128);
+    op.d(BufferUtil.ToBytes(BufferUtil.NotNull(requestName)), 128);
     if (requestValue != null && requestValue.Length > 0) op.d(requestValue, 129);
     op.y(0x77);
     Run(op, null);

@@ -30,7 +30,7 @@ internal class MessageBuffer {
 	}
 
 	public virtual byte[] ReadLengthPrefixed() {
-		return C(BufferUtil.t(C(4), 0, 4));
+		return C(BufferUtil.ReadInt(C(4), 0, 4));
 	}
 
 	public void g(byte[] dat, int offset, int length) {
@@ -49,7 +49,7 @@ internal class MessageBuffer {
 
 	// Four bytes, big-endian.
 	public void M(int value) {
-		y(BufferUtil.ee(value));
+		y(BufferUtil.IntBytes(value));
 	}
 
 	// Adds n zero bytes.
@@ -59,7 +59,7 @@ internal class MessageBuffer {
 
 	// Every byte held.
 	public byte[] M() {
-		return BufferUtil.V(buf, 0, tq);
+		return BufferUtil.CopyRange(buf, 0, tq);
 	}
 
 	// The read cursor.
@@ -76,7 +76,7 @@ internal class MessageBuffer {
 	}
 
 	public byte[] C(int count) {
-		byte[] r = BufferUtil.V(buf, ua, count);
+		byte[] r = BufferUtil.CopyRange(buf, ua, count);
 		ua += count;
 		return r;
 	}

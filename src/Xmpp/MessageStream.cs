@@ -60,7 +60,7 @@ internal class MessageStream {
 	}
 
 	public virtual void Write(string text) {
-		Write(BufferUtil.eA(text));
+		Write(BufferUtil.ToBytes(text));
 	}
 
 	public virtual void Write(byte[] buffer) {

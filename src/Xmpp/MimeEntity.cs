@@ -67,7 +67,7 @@ namespace Xmpp {
         s += "\r\n";
       }
       if (headers.Length > 0) {
-        s += BufferUtil.M(headers);
+        s += BufferUtil.HeaderLine(headers);
       } else if (disposition.Length > 0 || fname.Length > 0) {
         s += "Content-Disposition: " + (disposition.Length > 0 ? disposition : "attachment");
         if (form && name.Length > 0) s += "; name=\"" + name + "\"";

@@ -200,7 +200,7 @@ namespace   Xmpp
             // passed on by path instead of being held in memory. IsReady always returns true, so
             // this branch is the one taken.
             tempFile = FileHandle.CreateTemp("ipw", "tmp");
-            builder.z(BufferUtil.eA(tempFile.GetPath()));
+            builder.z(BufferUtil.ToBytes(tempFile.GetPath()));
             builder.tS(3);
             mimeHeader = builder.gg();
             // This preamble sits before the first boundary; the text after mimeHeader is what
@@ -211,7 +211,7 @@ namespace   Xmpp
             {
             builder.A();
             mimeHeader = builder.gg();
-            SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n" + BufferUtil.Fa(builder.z(), CharsetInfo.N()));
+            SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n" + BufferUtil.ToText(builder.z(), CharsetInfo.N()));
             }
             } else 
             {
@@ -330,7 +330,7 @@ namespace   Xmpp
         {
             try 
             {
-            return BufferUtil.Fa(builder.tR(0), CharsetInfo.N());
+            return BufferUtil.ToText(builder.tR(0), CharsetInfo.N());
             } catch (EngineException) 
             {
             // An EngineException while reading the body reads back as an empty string.
@@ -350,7 +350,7 @@ namespace   Xmpp
             string localCharset = "ISO-2022-JP";
             // For the ISO-2022-JP charset the encoding code 0 is forced and MessageTextEncoding is
             // ignored. Other charsets use textEncoding.
-            if(BufferUtil.FQ(localCharset,CharsetInfo.N())) 
+            if(BufferUtil.EqualsIgnoreCase(localCharset,CharsetInfo.N())) 
             {
             builder.k(0,0);
             builder.D(0,"charset=\"" + CharsetInfo.N() + "\"");
@@ -614,7 +614,7 @@ namespace   Xmpp
 		} 
 
 		public void SetFileName(string b) {
-			this.quoted = BufferUtil.eK(b);
+			this.quoted = BufferUtil.IsNullOrEmpty(b);
 			base.e(b);
 			// Setting a file name clears W each time.
 			W.Clear();

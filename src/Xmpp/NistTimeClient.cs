@@ -169,7 +169,7 @@ namespace Xmpp
 					else
 					{
 						
-						aa.f(BufferUtil.eA("time?"));
+						aa.f(BufferUtil.ToBytes("time?"));
 					}
 					
 					this.C(true);
@@ -305,13 +305,13 @@ namespace Xmpp
 				af = (int)(44);
 			}
 			
-			ai = (long)((BufferUtil.t(m, ae, (int)(4)) & 4294967295L));
+			ai = (long)((BufferUtil.ReadInt(m, ae, (int)(4)) & 4294967295L));
 			@as = 0L;
 			bm = (bool)(af > (int)(0) && m.Length >= af + (int)(4));
 			if (bm)
 			{
 				
-				@as = (long)((BufferUtil.t(m, af, (int)(4)) & 4294967295L));
+				@as = (long)((BufferUtil.ReadInt(m, af, (int)(4)) & 4294967295L));
 				ay = (double)(@as / (double)(4294967296.0));
 				@as = (long)(((ay + (double)(.00005)) * (double)(10000.0)));
 			}

@@ -403,7 +403,7 @@ internal sealed class NntpConnection : IReplyProvider {
 		string name = reader.NextToken();
 		string last = reader.NextToken();
 		string first = reader.NextToken();
-		bool canPost = BufferUtil.FQ(reader.NextToken(), "Y");
+		bool canPost = BufferUtil.EqualsIgnoreCase(reader.NextToken(), "Y");
 		int firstNumber = 0;
 		int lastNumber = 0;
 		
@@ -629,7 +629,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	}
 	
 	public void SetFrom(string value) {
-		from = BufferUtil.p(value);
+		from = BufferUtil.NotNull(value);
 	}
 	
 	public string GetReplyTo() {
@@ -645,7 +645,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	}
 	
 	public void SetSubject(string value) {
-		subject = BufferUtil.p(value);
+		subject = BufferUtil.NotNull(value);
 	}
 	
 	public string GetNewsgroups() {
@@ -661,7 +661,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	}
 	
 	public void SetReferences(string value) {
-		references = BufferUtil.p(value);
+		references = BufferUtil.NotNull(value);
 	}
 	
 	public string GetOrganization() {
@@ -677,7 +677,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	}
 	
 	public void SetExtraHeaders(string value) {
-		extraHeaders = BufferUtil.M(value);
+		extraHeaders = BufferUtil.HeaderLine(value);
 	}
 	
 	public string GetArticleText() {
@@ -866,7 +866,7 @@ internal sealed class NntpConnection : IReplyProvider {
 				} else if (data.Length == 1 && data[0] == '.') {
 					receiveState = 0;
 				} else {
-					string line = BufferUtil.eJ(data);
+					string line = BufferUtil.ToText(data);
 					string name = HeaderLineParser.ExtractName(line);
 					string value = HeaderLineParser.ExtractValue(line);
 					AddHeader(name, value);
@@ -882,29 +882,29 @@ internal sealed class NntpConnection : IReplyProvider {
 						}
 						articleText.Kr(" ").Kr(value).Kr("\r\n");
 					}
-					if (BufferUtil.FQ(lastHeaderName, "Content-Type")) {
+					if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "Content-Type")) {
 						CharsetInfo.rV(value);
 						if (bodyText != null) {
 							bodyText.p(CharsetInfo.C());
 						}
-					} else if (BufferUtil.FQ(lastHeaderName, "Subject") || BufferUtil.FQ(lastHeaderName, "From") || BufferUtil.FQ(lastHeaderName, "Reply-To")) {
+					} else if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "Subject") || BufferUtil.EqualsIgnoreCase(lastHeaderName, "From") || BufferUtil.EqualsIgnoreCase(lastHeaderName, "Reply-To")) {
 						value = CharsetInfo.I(value);
 					}
-					if (BufferUtil.FQ(lastHeaderName, "from")) {
+					if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "from")) {
 						from += value;
-					} else if (BufferUtil.FQ(lastHeaderName, "reply-to")) {
+					} else if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "reply-to")) {
 						replyTo += value;
-					} else if (BufferUtil.FQ(lastHeaderName, "newsgroups")) {
+					} else if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "newsgroups")) {
 						newsgroups += value;
-					} else if (BufferUtil.FQ(lastHeaderName, "references")) {
+					} else if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "references")) {
 						references += value;
-					} else if (BufferUtil.FQ(lastHeaderName, "organization")) {
+					} else if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "organization")) {
 						organization += value;
-					} else if (BufferUtil.FQ(lastHeaderName, "subject")) {
+					} else if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "subject")) {
 						subject += value;
-					} else if (BufferUtil.FQ(lastHeaderName, "message-id")) {
+					} else if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "message-id")) {
 						messageIdHeader += value;
-					} else if (BufferUtil.FQ(lastHeaderName, "date")) {
+					} else if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "date")) {
 						dateHeader += value;
 					}
 				}
@@ -930,7 +930,7 @@ internal sealed class NntpConnection : IReplyProvider {
 					receiveState = 0;
 					return;
 				} else {
-					data = BufferUtil.V(data, 1, data.Length - 1);
+					data = BufferUtil.CopyRange(data, 1, data.Length - 1);
 				}
 			}
 			

@@ -33,7 +33,7 @@ internal sealed class NumberedFileReader : MessageStream {
 			string number = "" + fileIndex;
 			for (; size > number.Length; number = "0" + number) {
 			}
-			fileName = BufferUtil.D(fileName, 0, start) + number + BufferUtil.z(fileName, start + size);
+			fileName = BufferUtil.Substring(fileName, 0, start) + number + BufferUtil.Substring(fileName, start + size);
 			fileIndex++;
 		}
 		

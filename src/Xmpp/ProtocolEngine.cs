@@ -49,7 +49,7 @@ namespace Xmpp {
     public void OO(bool value) { includeHeaders = value; }
     public new string C() { return localFile; }
     public string PH() { return mailServer; }
-    public void S(string value) { mailServer = BufferUtil.p(value); }
+    public void S(string value) { mailServer = BufferUtil.NotNull(value); }
     public int PA() { return mailPort; }
     public void J(int value) { mailPort = value; }
     public int PU() { return maxLines; }
@@ -57,9 +57,9 @@ namespace Xmpp {
     public int Pn() { return messageNumber; }
     public void b(int value) { messageNumber = value; }
     public string PB() { return password; }
-    public new void Q(string value) { password = BufferUtil.p(value); }
+    public new void Q(string value) { password = BufferUtil.NotNull(value); }
     public string PM() { return user; }
-    public void T(string value) { user = BufferUtil.p(value); }
+    public void T(string value) { user = BufferUtil.NotNull(value); }
     public string d() { return GetLocalHost(); }
     public void Z(string value) { SetLocalHost(value); }
     public new void es(bool value) { if (value) x(); else T(); }
@@ -192,7 +192,7 @@ namespace Xmpp {
     private byte[] NextLine() {
       byte[] line = ReadLine();
       if (line.Length == 0 || line[0] != '.') return line;
-      return line.Length == 1 ? null : BufferUtil.V(line, 1, line.Length - 1);
+      return line.Length == 1 ? null : BufferUtil.CopyRange(line, 1, line.Length - 1);
     }
 
     private void List(string command, bool uids) {

@@ -221,8 +221,8 @@ namespace Xmpp {
 				// DeviceInfo travels as text. Reading encodes the raw bytes, and writing decodes
 				// the text back into bytes, using the same helper pair and mode in both
 				// directions.
-				if (q.R()) return deviceInfo == null ? "" : BufferUtil.eJ(BufferUtil.e(8, deviceInfo));
-				deviceInfo = BufferUtil.V(8, BufferUtil.eA(q.I()));
+				if (q.R()) return deviceInfo == null ? "" : BufferUtil.ToText(BufferUtil.Encode(8, deviceInfo));
+				deviceInfo = BufferUtil.Decode(8, BufferUtil.ToBytes(q.I()));
 			}
 			else return base.GetConfigValue(q);
 			return "";

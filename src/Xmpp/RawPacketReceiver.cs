@@ -161,7 +161,7 @@ namespace Xmpp
    {
     throw new ProtocolException(650, "Can't read packet.");
    }
-   IPAddress ipAddr = new IPAddress(BufferUtil.V(_ReceiveBuffer, p, 4));
+   IPAddress ipAddr = new IPAddress(BufferUtil.CopyRange(_ReceiveBuffer, p, 4));
    return ipAddr.ToString();
   }
 

@@ -51,7 +51,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     base.Dispose(disposing);
   }
   public void SetRawData(string value) {
-    data = BufferUtil.eA(value);
+    data = BufferUtil.ToBytes(value);
     this.ParseDocument();
   }
   public string GetDocument() {
@@ -60,7 +60,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
         BuildDocument();
       }
       catch(EngineException ex) {
-        data = BufferUtil.eA(ex.f());
+        data = BufferUtil.ToBytes(ex.f());
       }
     }
     return CharsetInfo.w(data);
@@ -223,8 +223,8 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       index = 0;
     }
     else if(index > 0) {
-      parts[0] = BufferUtil.D(path, 0, index);
-      path = BufferUtil.z(path, index + 1);
+      parts[0] = BufferUtil.Substring(path, 0, index);
+      path = BufferUtil.Substring(path, index + 1);
     }
     index = path.IndexOf("@");
     if(index < 0) {
@@ -232,8 +232,8 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       parts[2] = "";
     }
     else {
-      parts[1] = BufferUtil.D(path, 0, index);
-      parts[2] = BufferUtil.z(path, index + 1);
+      parts[1] = BufferUtil.Substring(path, 0, index);
+      parts[2] = BufferUtil.Substring(path, index + 1);
     }
 
     return parts;
@@ -287,7 +287,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
   }
   public void LoadAtom(string url) {
     LoadFromString(url);
-    if(checkContentType && BufferUtil.FQ(FV(), "application/atom+xml")) {
+    if(checkContentType && BufferUtil.EqualsIgnoreCase(FV(), "application/atom+xml")) {
       throw new EngineException(230,"Cannot parse Atom data.");
     }
     this.ParseDocument();
@@ -299,8 +299,8 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     this.ParseDocument();
     for(XmlElement part = document.avq == null ? null : document.avq.FirstChild();part != null;part = part.NextSibling()) {
       for(XmlElement child = part.FirstChild();child != null;child = child.NextSibling()) {
-        if(BufferUtil.FQ(part.GetQualifiedName(),"head")) ReportPair(child.GetQualifiedName(),child.GetContent());
-        else if(BufferUtil.FQ(part.GetQualifiedName(),"body")) ReadOutline(child,0);
+        if(BufferUtil.EqualsIgnoreCase(part.GetQualifiedName(),"head")) ReportPair(child.GetQualifiedName(),child.GetContent());
+        else if(BufferUtil.EqualsIgnoreCase(part.GetQualifiedName(),"body")) ReadOutline(child,0);
       }
     }
   }
@@ -414,7 +414,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     }
   }
   private FeedNode GetNode(string name) {
-    if(BufferUtil.FQ(name,"channel")) {
+    if(BufferUtil.EqualsIgnoreCase(name,"channel")) {
       return channel;
     }
     else if(name.ToLower().StartsWith("item")) {
@@ -424,7 +424,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
         else index = name.IndexOf("]",4);
       }
       if(index > -1) {
-        index = Int32.Parse(BufferUtil.D(name, 5, index)) - 1;
+        index = Int32.Parse(BufferUtil.Substring(name, 5, index)) - 1;
       }
       else {
         throw new EngineException(232,"Invalid array index.");
@@ -476,7 +476,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     channel.WriteCloseTag(builder);
     builder.Kr("</rss>");
 
-    data = BufferUtil.eA(builder.h());
+    data = BufferUtil.ToBytes(builder.h());
     dirty = false;
   }
   private void ParseDocument() {
@@ -486,7 +486,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     int encodingStart = text.IndexOf("encoding=\"");
     encodingStart = encodingStart > 0 ? encodingStart + 10 : encodingStart;
     if(declStart >= 0 && encodingStart > 0 && encodingStart < text.IndexOf(">",declStart)) {
-      string encoding = BufferUtil.D(text, encodingStart, text.IndexOf("\"",encodingStart));
+      string encoding = BufferUtil.Substring(text, encodingStart, text.IndexOf("\"",encodingStart));
       CharsetInfo.SetCharset(encoding);
 
       // chop off the data portion with un-supported encoding (if necc)
@@ -501,7 +501,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
 
     if(text != null && text.Length > 0) {
       if(text.StartsWith("ȹƇƑ")) {
-        text = BufferUtil.z(text, "ȹƇƑ".Length);
+        text = BufferUtil.Substring(text, "ȹƇƑ".Length);
       }
       document.R(text);
       this.rssVersion = 3;
@@ -524,17 +524,17 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     for(XmlElement child = element.FirstChild();child != null;child = child.NextSibling()) {
       string name = child.GetQualifiedName();
       FeedNode node = null;
-      if(BufferUtil.FQ(name,"channel")) {
+      if(BufferUtil.EqualsIgnoreCase(name,"channel")) {
         channel.LoadFrom(document,child,false);
         ReadElements(channel,child);
       }
-      else if(BufferUtil.FQ(name,"image")) {
+      else if(BufferUtil.EqualsIgnoreCase(name,"image")) {
         ReadElements(channel,child);
       }
-      else if(BufferUtil.FQ(name,"textInput")) {
+      else if(BufferUtil.EqualsIgnoreCase(name,"textInput")) {
         ReadElements(channel,child);
       }
-      else if(BufferUtil.FQ(name,"item")) {
+      else if(BufferUtil.EqualsIgnoreCase(name,"item")) {
         node = new RssItem(document,child,false);
         if(maxItems == -1 || items.Size() < maxItems) {
           items.Add(node);

@@ -86,7 +86,7 @@ namespace Xmpp
         {
             // A name such as "enclosure@url" splits into element and attribute; with no "@" only
             // the element part is used.
-            string[] subNames = BufferUtil.x(n, "@");
+            string[] subNames = BufferUtil.Split(n, "@");
             FeedNode subNode = FindChild(subNames[0]);
             // A missing element gives an empty string, while a missing attribute on a present
             // element gives null from GetAttribute.
@@ -103,7 +103,7 @@ namespace Xmpp
         /// </summary>
         public void SetValueAt(string n, string v)
         {
-            string[] subNames = BufferUtil.x(n, "@");
+            string[] subNames = BufferUtil.Split(n, "@");
             FeedNode subNode = FindChild(subNames[0]);
             // Setting a value on a missing element first creates and appends it, so each setter
             // also adds structure.
@@ -214,7 +214,7 @@ namespace Xmpp
                 }
                 else if (n.StartsWith(m.GetName()) && n.EndsWith("]"))
                 {
-                    return ChildAt(i + int.Parse(BufferUtil.D(n, n.IndexOf("[") + 1, (n.Length - 1))));
+                    return ChildAt(i + int.Parse(BufferUtil.Substring(n, n.IndexOf("[") + 1, (n.Length - 1))));
                 }
             }
             return null;

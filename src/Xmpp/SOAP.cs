@@ -40,7 +40,7 @@ namespace Xmpp {
     }
 
     public string GetResponseString() {
-      return BufferUtil.eJ(Fa());
+      return BufferUtil.ToText(Fa());
     }
 
     protected internal override string GetConfigValue(ClientOptions c) {
@@ -200,11 +200,11 @@ namespace Xmpp {
 
     public string GetResponseBodyText() {
       byte[] content = aO();
-      return BufferUtil.eJ(content.Length != 0 ? content : Fa());
+      return BufferUtil.ToText(content.Length != 0 ? content : Fa());
     }
 
     public void SetRequestText(string responsePacket) {
-      yW((object)responsePacket != null ? BufferUtil.eA(responsePacket) : IEngineAccess.X);
+      yW((object)responsePacket != null ? BufferUtil.ToBytes(responsePacket) : IEngineAccess.X);
     }
 
     public int GetOutputMode() {
@@ -421,7 +421,7 @@ namespace Xmpp {
       string envelopeNamespace = GetEnvelopeNamespace();
       for (int i = 0; i < GetHeaders().Size(); i++) {
         NamespaceBinding ns = (NamespaceBinding) GetHeaders().ItemAt(i);
-        if (BufferUtil.FQ(envelopeNamespace, ns.GetUri())) {
+        if (BufferUtil.EqualsIgnoreCase(envelopeNamespace, ns.GetUri())) {
           return ns.GetPrefix();
         }
       }
@@ -437,7 +437,7 @@ namespace Xmpp {
       }
 
       /* Set the HTTP content-type header */
-      if (BufferUtil.eK(FO())) yN(GetContentType());
+      if (BufferUtil.IsNullOrEmpty(FO())) yN(GetContentType());
 
       string prefix = FindEnvelopePrefix();
       string eNamespace = GetEnvelopeNamespace();

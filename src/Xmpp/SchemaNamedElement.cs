@@ -67,7 +67,7 @@ namespace Xmpp
 		// "Order".
 		if (!DataServiceClient.IsNullOrEmpty(aValue) && !DataServiceClient.IsNullOrEmpty(namespaceName) && aValue.StartsWith(namespaceName + ".")) 
 		{
-		  aValue = BufferUtil.z(aValue, namespaceName.Length + 1);
+		  aValue = BufferUtil.Substring(aValue, namespaceName.Length + 1);
 		}   
 		  
 		return aValue;

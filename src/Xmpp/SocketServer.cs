@@ -263,7 +263,7 @@ protected internal override string GetConfigValue(ClientOptions optvar)
         } else {
           // RecordLength settings need a non-empty connection ID and are applied per connection; a
           // read for a missing connection returns an empty string.
-          init = !optvar.Q("RecordLength") || BufferUtil.eK(optvar.h());
+          init = !optvar.Q("RecordLength") || BufferUtil.IsNullOrEmpty(optvar.h());
           if (!init) {
             ClientConnection tmp = this.FindConnection(optvar.h());
             init = !optvar.R();
@@ -286,11 +286,11 @@ protected internal override string GetConfigValue(ClientOptions optvar)
 protected internal void RunConnectionWorker(object param)
 {
   try {
-    bool init = BufferUtil.eK(((ConfigurableBase)this).x());
+    bool init = BufferUtil.IsNullOrEmpty(((ConfigurableBase)this).x());
     if (!init) {
       System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(((ConfigurableBase)this).x());
     }
-    init = BufferUtil.eK(((ConfigurableBase)this).h());
+    init = BufferUtil.IsNullOrEmpty(((ConfigurableBase)this).h());
     if (!init) {
       System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(((ConfigurableBase)this).h());
     }

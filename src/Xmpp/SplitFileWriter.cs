@@ -44,7 +44,7 @@ internal sealed class SplitFileWriter : MessageStream {
 			string number = "" + fileIndex;
 			for (; size > number.Length; number = "0" + number) {
 			}
-			fileName = BufferUtil.D(fileName, 0, start) + number + BufferUtil.z(fileName, start + size);
+			fileName = BufferUtil.Substring(fileName, 0, start) + number + BufferUtil.Substring(fileName, start + size);
 			fileIndex++;
 		}
 		
@@ -64,7 +64,7 @@ internal sealed class SplitFileWriter : MessageStream {
 	}
 	
 	public override void Write(string text) {
-		Write(BufferUtil.x().GetBytes(text));
+		Write(BufferUtil.TextEncoding().GetBytes(text));
 	}
 	
 	public override void Write(long value) {

@@ -79,12 +79,12 @@ namespace Xmpp {
         if(!b()) {
           C(true);
         }
-        O(BufferUtil.FO(packet, CharsetInfo.N()));
+        O(BufferUtil.ToBytes(packet, CharsetInfo.N()));
       }
 	}
 
     public override void ParseResponse(byte[] data, string remote, int remotePort) {
-      PatternMatch packet = _ParsePacket.Match(BufferUtil.Fa(data, CharsetInfo.C()));
+      PatternMatch packet = _ParsePacket.Match(BufferUtil.ToText(data, CharsetInfo.C()));
       if(packet.A()) {
         int value = int.Parse(packet.w(1));
         int facilityIndex = (value >> 3) & 0x1F;

@@ -25,14 +25,14 @@ namespace Xmpp
         if (end==-1)  end = text.Length;
 
         // When no separator is left, the last part runs to the end of the text.
-        return BufferUtil.D(text,start,end);
+        return BufferUtil.Substring(text,start,end);
       }
       else
         return "";
     }
     // returns everything after the last part read
     internal string Remainder() {
-      if ((end+1)<text.Length) return BufferUtil.z(text,end+1);
+      if ((end+1)<text.Length) return BufferUtil.Substring(text,end+1);
       else return "";
     }
   }

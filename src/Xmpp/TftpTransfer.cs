@@ -117,7 +117,7 @@ namespace Xmpp
     }
     // Set the path of the local file used for the transfer
     public void SetLocalFilePath(string path)  {
-      localFile = BufferUtil.p(path);
+      localFile = BufferUtil.NotNull(path);
       if (localFile.Length!=0) {
         downloadStream=null;
         uploadStream=null;
@@ -449,7 +449,7 @@ namespace Xmpp
     private void AddOption(string name,int value)  {
       byte[] bytes;
 
-      bytes = BufferUtil.eA(name);
+      bytes = BufferUtil.ToBytes(name);
 
       // copy the option name to the end of the packet
       TimeHelper.SafeCopy(bytes,0,sendBuffer,this.sendLength,bytes.Length);
@@ -460,7 +460,7 @@ namespace Xmpp
       sendBuffer[this.sendLength++] = 0x00;
 
       // the option value is sent as text
-      bytes = BufferUtil.eA("" + value);
+      bytes = BufferUtil.ToBytes("" + value);
 
       TimeHelper.SafeCopy(bytes,0,sendBuffer,this.sendLength,bytes.Length);
 
@@ -481,7 +481,7 @@ namespace Xmpp
       sendBuffer[this.sendLength++] = opcode;
 
       // copy the remote file name to the packet buffer
-      name = BufferUtil.eA(remoteFile);
+      name = BufferUtil.ToBytes(remoteFile);
 
       TimeHelper.SafeCopy(name,0,sendBuffer,this.sendLength,name.Length);
 
@@ -493,7 +493,7 @@ namespace Xmpp
       // determine the transfer mode
       mode = GetTransferMode()==1 ? "netascii" : "octet";
 
-      modeBytes = BufferUtil.eA(mode);
+      modeBytes = BufferUtil.ToBytes(mode);
 
       TimeHelper.SafeCopy(modeBytes,0,sendBuffer,this.sendLength,modeBytes.Length);
 
@@ -513,13 +513,13 @@ namespace Xmpp
       SendWithRetry(expectResponse);
 
       if (receivedOpcode==OpError) {
-        int errorCode = BufferUtil.t(receiveBuffer,2,2);
+        int errorCode = BufferUtil.ReadInt(receiveBuffer,2,2);
         string message;
 
         message = "Server error. [" + errorCode + "] ";
 
         // The trailing zero byte of the error text is left out of the message.
-        message = message + BufferUtil.Y(receiveBuffer,4,receivedLength-4-1) + ".";
+        message = message + BufferUtil.ToText(receiveBuffer,4,receivedLength-4-1) + ".";
 
         throw new EngineException(124,message);
       }
@@ -547,11 +547,11 @@ namespace Xmpp
       if (!waitForReply)  return;
 
       if (receivedOpcode==OpError) {
-        int errorCode = BufferUtil.t(receiveBuffer,2,2);
+        int errorCode = BufferUtil.ReadInt(receiveBuffer,2,2);
         string message;
 
         message = "Server error. [" + errorCode + "] ";
-        message = message + BufferUtil.Y(receiveBuffer,4,receivedLength-4) + ".";
+        message = message + BufferUtil.ToText(receiveBuffer,4,receivedLength-4) + ".";
 
         throw new EngineException(124,message);
       }
@@ -634,19 +634,19 @@ namespace Xmpp
 
       TimeHelper.SafeCopy(packet,0,receiveBuffer,0,receivedLength);
 
-      receivedOpcode = BufferUtil.t(receiveBuffer,0,2);
+      receivedOpcode = BufferUtil.ReadInt(receiveBuffer,0,2);
 
       // A reply counts as the awaited one if it is an error, an option acknowledgement, or carries
       // the expected block number.
-      responseReceived = ((receivedOpcode==OpError || blockNumber==BufferUtil.t(receiveBuffer,2,2)) || receivedOpcode==OpOptionAck);
+      responseReceived = ((receivedOpcode==OpError || blockNumber==BufferUtil.ReadInt(receiveBuffer,2,2)) || receivedOpcode==OpOptionAck);
 
       if (512!=GetBlockSize()) {
         if (receivedOpcode==OpOptionAck) {
           // The option acknowledgement is expected to start with blksize at offset 2, its value
           // starting at offset 10 after the name's zero byte.
-          string test = BufferUtil.Y(receiveBuffer,2,7);
+          string test = BufferUtil.ToText(receiveBuffer,2,7);
 
-          if (!BufferUtil.FQ(test,"blksize")) {
+          if (!BufferUtil.EqualsIgnoreCase(test,"blksize")) {
             FireError(131,"Unknown blocksize ack package.");
             return;
           }
@@ -663,7 +663,7 @@ namespace Xmpp
           }
 
           try {
-            test = BufferUtil.Y(buffer,0,length);
+            test = BufferUtil.ToText(buffer,0,length);
 
             int size = Int32.Parse(test);
 

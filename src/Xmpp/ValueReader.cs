@@ -45,13 +45,13 @@ namespace Xmpp {
             // literal string with length in brackets
 
             close = text.IndexOf('}', position);
-            count = ImapEngine.yw (BufferUtil.D (text, start + 1, close));
+            count = ImapEngine.yw (BufferUtil.Substring (text, start + 1, close));
             // This skips the closing brace, the CRLF and count literal characters. For example,
             // with close at 2 and a count of 5, position becomes 10.
             position = close + 1 + "\r\n".Length + count;
             end = position;
             if (position < length && text[position] == ' ') position++;
-            return BufferUtil.D (text, close + 1 + "\r\n".Length, end);
+            return BufferUtil.Substring (text, close + 1 + "\r\n".Length, end);
         }
         else if (ch == '"') {
 
@@ -82,7 +82,7 @@ namespace Xmpp {
                 break;
                 case '{':
                 close = text.IndexOf('}', position);
-                count = ImapEngine.yw (BufferUtil.D (text, position, close));
+                count = ImapEngine.yw (BufferUtil.Substring (text, position, close));
                 position = close + 1 + "\r\n".Length + count;
                 break;
                 case '(':
@@ -97,7 +97,7 @@ namespace Xmpp {
             end = position;
             if (position < length && text[position] == ' ') position++;
             // The list token keeps its parentheses.
-            return BufferUtil.D (text, start, end);
+            return BufferUtil.Substring (text, start, end);
         }
         
         // normal tokenizing
@@ -105,7 +105,7 @@ namespace Xmpp {
         position = text.IndexOf(' ', position) + 1;
         // If IndexOf finds no space it returns -1, so the token runs to the end.
         if (position == 0) position = length + 1;
-        return BufferUtil.D (text, start, position - 1);
+        return BufferUtil.Substring (text, start, position - 1);
       }
       catch (System.Exception) {
         // Any indexing failure ends tokenizing, so HasMore then returns false.
@@ -123,7 +123,7 @@ namespace Xmpp {
         // Searches back from the last quote for an unescaped opening quote.
         int n = text.LastIndexOf ('"', m - 1);
         while (text[n-1] == '\\') n = text.LastIndexOf ('"', n - 1);
-        return BufferUtil.D (text, n + 1, m);
+        return BufferUtil.Substring (text, n + 1, m);
       }
       catch (System.Exception) {
         return "";

@@ -40,19 +40,19 @@ namespace Xmpp {
     protected internal virtual void WriteSoapActionHeader(TextBuilder headers) {}
 
     public string S() { return url; }
-    public void ya(string value) { url = BufferUtil.p(value); }
+    public void ya(string value) { url = BufferUtil.NotNull(value); }
     public string FO() { return contentType; }
-    public void yN(string value) { contentType = BufferUtil.p(value); }
+    public void yN(string value) { contentType = BufferUtil.NotNull(value); }
     public byte[] Fa() { return postData; }
     public void yW(byte[] value) { postData = value == null ? X : value; }
     public string Fh() { return otherHeaders; }
-    public void KM(string value) { otherHeaders = BufferUtil.M(value); }
-    public void Ke(string value) { verb = BufferUtil.p(value); }
-    public void T(string value) { attachedFile = BufferUtil.p(value); }
+    public void KM(string value) { otherHeaders = BufferUtil.HeaderLine(value); }
+    public void Ke(string value) { verb = BufferUtil.NotNull(value); }
+    public void T(string value) { attachedFile = BufferUtil.NotNull(value); }
     public string GetUser() { return user; }
-    public void yZ(string value) { user = BufferUtil.p(value); }
+    public void yZ(string value) { user = BufferUtil.NotNull(value); }
     public string GetPassword() { return password; }
-    public void KB(string value) { password = BufferUtil.p(value); }
+    public void KB(string value) { password = BufferUtil.NotNull(value); }
     /// <summary>Whether a redirect is followed before the Redirect hook may change it.</summary>
     public int GetFollowRedirects() { return follow; }
     public void SetFollowRedirects(int value) { follow = value; }
@@ -125,7 +125,7 @@ namespace Xmpp {
         foreach (HeaderEntry h in nn) {
           if (h.Matches("Location")) location = h.y();
           if (h.Matches("WWW-Authenticate") && h.y().StartsWith("Digest")) challenge = h.y();
-          if (h.Matches("Connection")) close = BufferUtil.FQ(h.y(), "close");
+          if (h.Matches("Connection")) close = BufferUtil.EqualsIgnoreCase(h.y(), "close");
         }
         if (close || !keepAlive) a(false, false);
         if (code == 401 && authScheme == 1 && digest == null && challenge != null && user.Length > 0) {
@@ -156,7 +156,7 @@ namespace Xmpp {
     }
 
     private void Request(string method, Uri target, bool send, string digest) {
-      if (NA() && (!BufferUtil.FQ(Nw(), target.Host) || Nr() != target.Port)) a(false, false);
+      if (NA() && (!BufferUtil.EqualsIgnoreCase(Nw(), target.Host) || Nr() != target.Port)) a(false, false);
       if (!NA()) {
         ef(target.Host);
         eb(target.Port);
@@ -185,7 +185,7 @@ namespace Xmpp {
         if (!keepAlive) head.Kr("Connection: close\r\n");
         WriteSoapActionHeader(head);
         head.Kr(otherHeaders).Kr("\r\n");
-        ne = BufferUtil.eA(head.h());
+        ne = BufferUtil.ToBytes(head.h());
         nf.b();
         w(ne, 0, ne.Length);
         if (!send || length == 0) return;
@@ -200,7 +200,7 @@ namespace Xmpp {
           w(chunk, 0, n);
           nf.R(chunk, 0, n);
           sent += n;
-          OnTransfer(0, sent, BufferUtil.V(chunk, 0, n));
+          OnTransfer(0, sent, BufferUtil.CopyRange(chunk, 0, n));
         }
         OnEndTransfer(0);
       } finally {
@@ -258,7 +258,7 @@ namespace Xmpp {
         nn.Add(new HeaderEntry(name, value));
         headerText += line + "\r\n";
         OnHeader(name, value);
-        if (BufferUtil.FQ(name, "Set-Cookie")) SetCookie(value);
+        if (BufferUtil.EqualsIgnoreCase(name, "Set-Cookie")) SetCookie(value);
       }
     }
 
@@ -271,10 +271,10 @@ namespace Xmpp {
         string p = parts[i].Trim();
         int pe = p.IndexOf('=');
         string k = pe < 0 ? p : p.Substring(0, pe), v = pe < 0 ? "" : p.Substring(pe + 1);
-        if (BufferUtil.FQ(k, "expires")) expires = v;
-        else if (BufferUtil.FQ(k, "domain")) domain = v;
-        else if (BufferUtil.FQ(k, "path")) path = v;
-        else if (BufferUtil.FQ(k, "secure")) secure = true;
+        if (BufferUtil.EqualsIgnoreCase(k, "expires")) expires = v;
+        else if (BufferUtil.EqualsIgnoreCase(k, "domain")) domain = v;
+        else if (BufferUtil.EqualsIgnoreCase(k, "path")) path = v;
+        else if (BufferUtil.EqualsIgnoreCase(k, "secure")) secure = true;
       }
       OnSetCookie(eq < 0 ? parts[0].Trim() : parts[0].Substring(0, eq).Trim(), eq < 0 ? "" : parts[0].Substring(eq + 1), expires, domain, path, secure);
     }
@@ -290,7 +290,7 @@ namespace Xmpp {
             break;
           }
           n = (int) Math.Min(inbuf.Length - inpos, count < 0 ? int.MaxValue : count);
-          piece = BufferUtil.V(inbuf.GetBuffer(), inpos, n);
+          piece = BufferUtil.CopyRange(inbuf.GetBuffer(), inpos, n);
           inpos += n;
         }
         if (count > 0) count -= n;

@@ -73,7 +73,7 @@ namespace Xmpp {
 
         public void SetBaseUrl(string value)
         {
-            baseUrl = BufferUtil.M(value);
+            baseUrl = BufferUtil.HeaderLine(value);
         }
 
         protected internal void SendText(string text)
@@ -122,7 +122,7 @@ namespace Xmpp {
 
         public void SetUserName(string value)
         {
-            userName = BufferUtil.p(value);
+            userName = BufferUtil.NotNull(value);
         }
 
         public string GetPassword()
@@ -132,7 +132,7 @@ namespace Xmpp {
 
         public void SetPassword(string value)
         {
-            password = BufferUtil.p(value);
+            password = BufferUtil.NotNull(value);
         }
 
         public string GetIfCondition()
@@ -144,7 +144,7 @@ namespace Xmpp {
         {
             lock (fc)
             {
-                ifCondition = BufferUtil.p(value);
+                ifCondition = BufferUtil.NotNull(value);
             }
         }
 
@@ -227,7 +227,7 @@ namespace Xmpp {
             // from Parse.
             if (lockTimeout.ToLower().StartsWith("second-"))
             {
-                return (int)Int64.Parse(BufferUtil.z(lockTimeout, "second-".Length));
+                return (int)Int64.Parse(BufferUtil.Substring(lockTimeout, "second-".Length));
             }
             else
             {
@@ -363,7 +363,7 @@ namespace Xmpp {
         {
             for (int i = 0; i < properties.Size(); i++)
             {
-                if (BufferUtil.FQ(name, GetProperty(i).GetName()))
+                if (BufferUtil.EqualsIgnoreCase(name, GetProperty(i).GetName()))
                 {
                     return i;
                 }
@@ -375,7 +375,7 @@ namespace Xmpp {
         {
             for (int i = 0; i < properties.Size(); i++)
             {
-                if (BufferUtil.FQ("", GetProperty(i).GetName()))
+                if (BufferUtil.EqualsIgnoreCase("", GetProperty(i).GetName()))
                 {
                     return i;
                 }
@@ -393,7 +393,7 @@ namespace Xmpp {
                 // empty content.
                 for (candidate = 0; candidate < properties.Size(); candidate++)
                 {
-                    if (!BufferUtil.FQ("", GetProperty(candidate).GetName()))
+                    if (!BufferUtil.EqualsIgnoreCase("", GetProperty(candidate).GetName()))
                     {
                         continue;
                     }
@@ -478,7 +478,7 @@ namespace Xmpp {
             // the If header, which refreshes that lock.
             if (lockToken.Length == 0)
             {
-                yW(BufferUtil.eA(BuildLockBody()));
+                yW(BufferUtil.ToBytes(BuildLockBody()));
             }
             try
             {
@@ -751,7 +751,7 @@ namespace Xmpp {
             // cleared after the request.
             if (requestBody.Length > 0)
             {
-                yW(BufferUtil.eA(requestBody));
+                yW(BufferUtil.ToBytes(requestBody));
             }
             PrepareRequest();
             Ke(method);
@@ -915,7 +915,7 @@ namespace Xmpp {
             yN("text/xml; charset=\"utf-8\"");
             Ke(method);
             ya(url);
-            yW(BufferUtil.eA(body));
+            yW(BufferUtil.ToBytes(body));
             // Parsing is enabled only during this request and reset in finally, so bodies from
             // other methods are never fed to the multistatus parser.
             parseMode = 1;
@@ -978,7 +978,7 @@ namespace Xmpp {
                     {
                         try
                         {
-                            String text = BufferUtil.eJ(data);
+                            String text = BufferUtil.ToText(data);
                             multiStatusParser.R(text);
                         }
                         catch (EngineException exception)

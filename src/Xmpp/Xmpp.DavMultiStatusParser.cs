@@ -225,7 +225,7 @@ namespace Xmpp {
             attributes += attribute.GetPrefix() + ":" + attribute.GetName() + "=\"" + attribute.GetValue() + "\"";
           }
           elementAttributes.Clear();
-          string prefix = qualifiedName.IndexOf(":") >= 0 ? BufferUtil.D(qualifiedName, 0, qualifiedName.IndexOf(":")) : "";
+          string prefix = qualifiedName.IndexOf(":") >= 0 ? BufferUtil.Substring(qualifiedName, 0, qualifiedName.IndexOf(":")) : "";
           property.SetValue(attributes);
           property.SetName(localName);
           property.SetXmlNamespace(LookupNamespace(prefix));
@@ -233,7 +233,7 @@ namespace Xmpp {
           int start = xml.IndexOf(">") + 1;
           int end = xml.LastIndexOf("<");
           if (start > 0 && end > start) {
-            property.SetContent(BufferUtil.D(xml, start, end));
+            property.SetContent(BufferUtil.Substring(xml, start, end));
           }
           propertyXml = null;
         }
@@ -262,7 +262,7 @@ namespace Xmpp {
       }
       else if (name.StartsWith("#")) {
         try {
-          char c = (char)int.Parse(BufferUtil.z(name, 1));
+          char c = (char)int.Parse(BufferUtil.Substring(name, 1));
           result.Kr(c);
         }
         catch (Exception) {
@@ -301,7 +301,7 @@ namespace Xmpp {
       try {
         tokens.NextToken();
         string code = tokens.NextToken();
-        return BufferUtil.z(statusLine, statusLine.IndexOf(code) + code.Length + 1);
+        return BufferUtil.Substring(statusLine, statusLine.IndexOf(code) + code.Length + 1);
       } catch (Exception) {
         return "OK";
       }

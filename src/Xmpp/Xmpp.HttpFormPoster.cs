@@ -50,9 +50,9 @@ namespace Xmpp {
       TextBuilder query = new TextBuilder();
       for (int i = 0; i < GetFormVarCount(); i++) {
         NamedFormField field = GetFormVar(i);
-        query.Kr(BufferUtil.N(3, field.HH()));
+        query.Kr(BufferUtil.EncodeText(3, field.HH()));
         query.Kr('=');
-        query.Kr(BufferUtil.N(3, field.GetFieldValue()));
+        query.Kr(BufferUtil.EncodeText(3, field.GetFieldValue()));
         if (i < GetFormVarCount() - 1) {
           query.Kr('&');
         }
@@ -98,7 +98,7 @@ namespace Xmpp {
         }
         switch (encoding) {
           case 0:
-            yW(BufferUtil.eA(BuildQuery()));
+            yW(BufferUtil.ToBytes(BuildQuery()));
             yS(2);
             break;
           case 1:
@@ -106,7 +106,7 @@ namespace Xmpp {
             ObjectList parts = mimeBuilder.gX();
             for (int i = 0; i < GetFormVarCount(); i++) {
               NamedFormField field = GetFormVar(i);
-              field.BI(BufferUtil.eA(field.GetFieldValue()));
+              field.BI(BufferUtil.ToBytes(field.GetFieldValue()));
               field.A(0);
               field.f("Content-Disposition: form-data; name=\"" + field.HH() + "\"\r\n");
               parts.Add(field);

@@ -183,7 +183,7 @@ namespace Xmpp {
             ObjectList parts = bodyBuilder.gX();
             for (int i = 0; i < formVarCount; i++) {
               NamedFormField field = GetFormVar(i);
-              field.BI(BufferUtil.eA(field.GetFieldValue()));
+              field.BI(BufferUtil.ToBytes(field.GetFieldValue()));
               if (field.IsQuoted()) {
                 ((MimeEntity)field).e("");
               }
@@ -207,7 +207,7 @@ namespace Xmpp {
             }
             if (formVarCount + fileCount > 0) {
               tempFile = FileHandle.CreateTemp("ipw", "tmp");
-              bodyBuilder.z(BufferUtil.eA(tempFile.GetFullName()));
+              bodyBuilder.z(BufferUtil.ToBytes(tempFile.GetFullName()));
               bodyBuilder.tS(3);
               yN("multipart/form-data; boundary=\"" + bodyBuilder.h() + "\"");
               base.T(tempFile.GetFullName());

@@ -46,7 +46,7 @@ namespace Xmpp {
           lock (fc) {
             a(true, true);
           }
-          eD(BufferUtil.eA("domain " + domain + "\r\n"));
+          eD(BufferUtil.ToBytes("domain " + domain + "\r\n"));
           while (server.Length == 0) {
             this.r();
             int start = it.ToLower().IndexOf("whois server:");
@@ -68,7 +68,7 @@ namespace Xmpp {
               }
               catch (Exception) {
               }
-              server = BufferUtil.D(it, start, end);
+              server = BufferUtil.Substring(it, start, end);
             }
           }
           lock (fc) {
@@ -78,7 +78,7 @@ namespace Xmpp {
         result.b(0);
         ef(server);
         this.w();
-        eD(BufferUtil.eA(domain + "\r\n"));
+        eD(BufferUtil.ToBytes(domain + "\r\n"));
         try {
           while (NA() || Lines.Count > 0) {
             this.r();

@@ -10,11 +10,11 @@ namespace Xmpp
 
   internal sealed class DocumentFileWriter
   {
-    public void SaveToFile( XmlDoc document,  string path) {MessageStream stream = null; try {stream = (MessageStream) FileHandle.OpenStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);WriteSignature(stream);XmlElement root = document.avq;WriteElement(stream, root);} catch (Exception e) {throw new EngineException(e);} finally {if (stream != null) {try {stream.Close();} catch (IOException) {}}}}private void WriteSignature(MessageStream stream) {byte[]  signature; byte[] bytes = new byte[] { 7, 2 }; signature = bytes; stream.Write(signature, 0, signature.Length);}private void WriteElement(MessageStream stream,  XmlElement element) {WriteString(stream, element.GetQualifiedName());WriteString(stream, element.GetNamespace());WriteString(stream, element.content.h());WriteInt(stream, element.attributes.Size());int index = 0;while (index < element.attributes.Size() ) {NamedXmlAttribute attribute = (NamedXmlAttribute) element.attributes.ItemAt(index);WriteAttribute(stream, attribute);index++;}WriteInt(stream, element.CountChildren());XmlElement child = element.FirstChild();while (child != null ) {WriteElement(stream, child);child = child.NextSibling();}}private void WriteAttribute(MessageStream stream,  NamedXmlAttribute attribute) {string prefix = attribute.GetPrefix();if (! (((object) prefix==(object) null) || (prefix.Length <= 0)))WriteString(stream, prefix + ":" + attribute.GetName()); else WriteString(stream, attribute.GetName());WriteString(stream, attribute.GetNamespace());WriteString(stream, attribute.GetValue());}private void WriteString(MessageStream stream,  string value) {if (((object) (value) == (object) null) || (value.Length == 0)) {WriteInt(stream, 0);} else {byte[]  bytes;bytes = BufferUtil.eA(value);WriteInt(stream, bytes.Length);stream.Write(bytes, 0, bytes.Length);}}private void WriteInt(MessageStream stream, int value) {byte[]  bytes;bytes = BufferUtil.ee(value);stream.Write(bytes, 0, bytes.Length);}
+    public void SaveToFile( XmlDoc document,  string path) {MessageStream stream = null; try {stream = (MessageStream) FileHandle.OpenStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);WriteSignature(stream);XmlElement root = document.avq;WriteElement(stream, root);} catch (Exception e) {throw new EngineException(e);} finally {if (stream != null) {try {stream.Close();} catch (IOException) {}}}}private void WriteSignature(MessageStream stream) {byte[]  signature; byte[] bytes = new byte[] { 7, 2 }; signature = bytes; stream.Write(signature, 0, signature.Length);}private void WriteElement(MessageStream stream,  XmlElement element) {WriteString(stream, element.GetQualifiedName());WriteString(stream, element.GetNamespace());WriteString(stream, element.content.h());WriteInt(stream, element.attributes.Size());int index = 0;while (index < element.attributes.Size() ) {NamedXmlAttribute attribute = (NamedXmlAttribute) element.attributes.ItemAt(index);WriteAttribute(stream, attribute);index++;}WriteInt(stream, element.CountChildren());XmlElement child = element.FirstChild();while (child != null ) {WriteElement(stream, child);child = child.NextSibling();}}private void WriteAttribute(MessageStream stream,  NamedXmlAttribute attribute) {string prefix = attribute.GetPrefix();if (! (((object) prefix==(object) null) || (prefix.Length <= 0)))WriteString(stream, prefix + ":" + attribute.GetName()); else WriteString(stream, attribute.GetName());WriteString(stream, attribute.GetNamespace());WriteString(stream, attribute.GetValue());}private void WriteString(MessageStream stream,  string value) {if (((object) (value) == (object) null) || (value.Length == 0)) {WriteInt(stream, 0);} else {byte[]  bytes;bytes = BufferUtil.ToBytes(value);WriteInt(stream, bytes.Length);stream.Write(bytes, 0, bytes.Length);}}private void WriteInt(MessageStream stream, int value) {byte[]  bytes;bytes = BufferUtil.IntBytes(value);stream.Write(bytes, 0, bytes.Length);}
   }
   internal sealed class DocumentReader
   {
-    public void LoadFromFile( XmlDoc document,  string path) {MessageStream stream = null; try {stream = (MessageStream) FileHandle.OpenStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);} catch (Exception e) {throw new EngineException(e);}ReadDocument(document, stream, true);}public void ReadDocument( XmlDoc document,  MessageStream stream, bool closeStream) {try {CheckSignature(stream);document.Reset();document.uM(true);document.avq = ReadElement(stream, document, null);} catch (Exception e) {throw new EngineException(e);} finally {if (!(!closeStream || (stream == null))) {try {stream.Close();} catch (IOException) {}}}}private void CheckSignature(MessageStream stream) {byte[] signature = new byte[2];int count = stream.Read(signature, 0, signature.Length);bool valid = count == signature.Length;if (!valid) throw new EngineException(204, "Invalid signature found in file");valid = (signature[0] == 7) && (signature[1] == 2);if (!valid) throw new EngineException(204, "Invalid signature found in file");}private XmlElement ReadElement(MessageStream stream,  XmlDoc document, XmlElement parent) {string qualifiedName = this.ReadString(stream);string namespaceUri = this.ReadString(stream);QualifiedName2 name = ResolveName(document, qualifiedName, namespaceUri);string text = this.ReadString(stream);ObjectList attributes = ReadAttributes(stream, document);XmlElement element = new XmlElement(parent, name, attributes, this.namespaces, 0, 0);element.content.Kr(text);int childCount = ReadInt(stream);int index = 0;while (index < childCount ) {XmlElement child = ReadElement(stream, document, element);element.AppendChild(child);index++;}return element;}private ObjectList ReadAttributes(MessageStream stream,  XmlDoc document) {int count = ReadInt(stream);ObjectList attributes = new ObjectList(count);int index = 0;while (index < count ) {attributes.Add(ReadAttribute(stream, document));index++;}return attributes;}private NamedXmlAttribute ReadAttribute(MessageStream stream,  XmlDoc document) {string qualifiedName = this.ReadString(stream);string namespaceUri = this.ReadString(stream);QualifiedName2 name = ResolveName(document, qualifiedName, namespaceUri);string value = this.ReadString(stream);return new NamedXmlAttribute(name.LocalName, name.Namespace, name.Prefix, value);}private string ReadString(MessageStream stream) {int length = ReadInt(stream);if (length == 0) return "";byte[] bytes = new byte[length];length = stream.Read(bytes, 0, length);return BufferUtil.Y(bytes, 0, length);}private QualifiedName2 ResolveName(XmlDoc document,  string qualifiedName,  string namespaceUri) {string localName = qualifiedName;int colon = qualifiedName.IndexOf(':');string prefix = "";if (colon > 0) {prefix = BufferUtil.D(qualifiedName, 0, colon);localName = BufferUtil.z(qualifiedName, colon + 1);}RegisterNamespace(prefix, namespaceUri);return document.d(qualifiedName, prefix, localName, namespaceUri);}private void RegisterNamespace(string prefix,  string namespaceUri) {int index = 0;while (index < this.namespaces.Size() ) {NamespaceBinding binding = (NamespaceBinding) this.namespaces.ItemAt(index);bool different = !prefix.Equals(binding.GetPrefix()) || !namespaceUri.Equals(binding.GetUri());if (!different) return;index++;}this.namespaces.Add(new NamespaceBinding(namespaceUri, prefix));}private int ReadInt(MessageStream stream) {stream.Read(this.intBuffer, 0, 4);return BufferUtil.t(this.intBuffer, 0, 4);}private byte[] intBuffer = new byte[4];private ObjectList namespaces = new ObjectList();}internal sealed class XmlElement : SettingsBase
+    public void LoadFromFile( XmlDoc document,  string path) {MessageStream stream = null; try {stream = (MessageStream) FileHandle.OpenStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);} catch (Exception e) {throw new EngineException(e);}ReadDocument(document, stream, true);}public void ReadDocument( XmlDoc document,  MessageStream stream, bool closeStream) {try {CheckSignature(stream);document.Reset();document.uM(true);document.avq = ReadElement(stream, document, null);} catch (Exception e) {throw new EngineException(e);} finally {if (!(!closeStream || (stream == null))) {try {stream.Close();} catch (IOException) {}}}}private void CheckSignature(MessageStream stream) {byte[] signature = new byte[2];int count = stream.Read(signature, 0, signature.Length);bool valid = count == signature.Length;if (!valid) throw new EngineException(204, "Invalid signature found in file");valid = (signature[0] == 7) && (signature[1] == 2);if (!valid) throw new EngineException(204, "Invalid signature found in file");}private XmlElement ReadElement(MessageStream stream,  XmlDoc document, XmlElement parent) {string qualifiedName = this.ReadString(stream);string namespaceUri = this.ReadString(stream);QualifiedName2 name = ResolveName(document, qualifiedName, namespaceUri);string text = this.ReadString(stream);ObjectList attributes = ReadAttributes(stream, document);XmlElement element = new XmlElement(parent, name, attributes, this.namespaces, 0, 0);element.content.Kr(text);int childCount = ReadInt(stream);int index = 0;while (index < childCount ) {XmlElement child = ReadElement(stream, document, element);element.AppendChild(child);index++;}return element;}private ObjectList ReadAttributes(MessageStream stream,  XmlDoc document) {int count = ReadInt(stream);ObjectList attributes = new ObjectList(count);int index = 0;while (index < count ) {attributes.Add(ReadAttribute(stream, document));index++;}return attributes;}private NamedXmlAttribute ReadAttribute(MessageStream stream,  XmlDoc document) {string qualifiedName = this.ReadString(stream);string namespaceUri = this.ReadString(stream);QualifiedName2 name = ResolveName(document, qualifiedName, namespaceUri);string value = this.ReadString(stream);return new NamedXmlAttribute(name.LocalName, name.Namespace, name.Prefix, value);}private string ReadString(MessageStream stream) {int length = ReadInt(stream);if (length == 0) return "";byte[] bytes = new byte[length];length = stream.Read(bytes, 0, length);return BufferUtil.ToText(bytes, 0, length);}private QualifiedName2 ResolveName(XmlDoc document,  string qualifiedName,  string namespaceUri) {string localName = qualifiedName;int colon = qualifiedName.IndexOf(':');string prefix = "";if (colon > 0) {prefix = BufferUtil.Substring(qualifiedName, 0, colon);localName = BufferUtil.Substring(qualifiedName, colon + 1);}RegisterNamespace(prefix, namespaceUri);return document.d(qualifiedName, prefix, localName, namespaceUri);}private void RegisterNamespace(string prefix,  string namespaceUri) {int index = 0;while (index < this.namespaces.Size() ) {NamespaceBinding binding = (NamespaceBinding) this.namespaces.ItemAt(index);bool different = !prefix.Equals(binding.GetPrefix()) || !namespaceUri.Equals(binding.GetUri());if (!different) return;index++;}this.namespaces.Add(new NamespaceBinding(namespaceUri, prefix));}private int ReadInt(MessageStream stream) {stream.Read(this.intBuffer, 0, 4);return BufferUtil.ReadInt(this.intBuffer, 0, 4);}private byte[] intBuffer = new byte[4];private ObjectList namespaces = new ObjectList();}internal sealed class XmlElement : SettingsBase
   {
     private XmlElement parent;
     private XmlElement previousSibling;
@@ -145,20 +145,20 @@ namespace Xmpp
         //node number, if specified
         if ((pos = step.IndexOf("[")) > -1) {
           end = step.IndexOf("]", pos);
-          predicate = BufferUtil.D(step, pos + 1, end).Trim();
-          step = BufferUtil.D(step, 0, pos).Trim();
+          predicate = BufferUtil.Substring(step, pos + 1, end).Trim();
+          step = BufferUtil.Substring(step, 0, pos).Trim();
         }
 
         //namespace prefix, if specified
         if ((pos = step.IndexOf(":")) != -1) {
-          uri = this.LookupNamespace(BufferUtil.D(step, 0, pos).Trim());
+          uri = this.LookupNamespace(BufferUtil.Substring(step, 0, pos).Trim());
           if (uri.Length == 0) {
             return (XmlElement) null;
           }
           if (!uri.EndsWith("/")) {
             uri += "/";
           }
-          step = uri + BufferUtil.z(step, pos + 1).Trim();
+          step = uri + BufferUtil.Substring(step, pos + 1).Trim();
         }
 
         //if name given, check this node's name
@@ -192,13 +192,13 @@ namespace Xmpp
             attrName = "";
             attrValue = "";
             if ((pos = predicate.IndexOf("=", 1)) > 1) {
-              attrName = BufferUtil.D(predicate, 1, pos).Trim();
+              attrName = BufferUtil.Substring(predicate, 1, pos).Trim();
               pos++;
               end = predicate.Length - 1;
               if (((openQuote = predicate[end]) == '"') || (openQuote == '\'')) while (predicate[pos] == openQuote) pos++;
               if (((closeQuote = predicate[end]) == '"') || (closeQuote == '\'')) while (predicate[end] == closeQuote) end--;
-              attrValue = BufferUtil.D(predicate, pos, end + 1).Trim();
-            } else attrName = BufferUtil.z(predicate, 1).Trim();
+              attrValue = BufferUtil.Substring(predicate, pos, end + 1).Trim();
+            } else attrName = BufferUtil.Substring(predicate, 1).Trim();
 
             if (matchSelf) {
               node=this;
@@ -216,7 +216,7 @@ namespace Xmpp
           else if (predicate.StartsWith("last()")) {
             end = 0;
             if ((pos = predicate.IndexOf("-")) > -1) {
-              offsetText = BufferUtil.z(predicate, pos + 1).Trim();
+              offsetText = BufferUtil.Substring(predicate, pos + 1).Trim();
               if (IsNumeric(offsetText))
 			    end = ParseNumber(offsetText);
               else return (XmlElement) null;
@@ -279,8 +279,8 @@ namespace Xmpp
       string prefix = "";
       int colon = attrName.IndexOf(":");
       if (colon >= 0) {
-        prefix = BufferUtil.D(attrName, 0, colon);
-        attrName = BufferUtil.z(attrName, colon + 1);
+        prefix = BufferUtil.Substring(attrName, 0, colon);
+        attrName = BufferUtil.Substring(attrName, colon + 1);
       }
 
       int index = 0;
@@ -457,7 +457,7 @@ namespace Xmpp
       return MemberwiseClone();
     }
     public bool MatchesUri( string value) {
-      return BufferUtil.FQ(this.uri, value);
+      return BufferUtil.EqualsIgnoreCase(this.uri, value);
     }
   }
   internal sealed class QualifiedName2
@@ -518,7 +518,7 @@ namespace Xmpp
       this.SetPrefix(this.Prefix);
     }
     public bool MatchesName( string value) {
-      return (BufferUtil.FQ(this.FullName, value) || BufferUtil.FQ(this.LocalName, value) || BufferUtil.FQ(value, this.BuildPath()));
+      return (BufferUtil.EqualsIgnoreCase(this.FullName, value) || BufferUtil.EqualsIgnoreCase(this.LocalName, value) || BufferUtil.EqualsIgnoreCase(value, this.BuildPath()));
     }
   }
   internal sealed class XmlTextWriter : ITimeoutProvider
@@ -717,8 +717,8 @@ namespace Xmpp
       bool valid = false;
       int colon = name.IndexOf(':');
       if (colon > 0) {
-        prefix[0] = BufferUtil.D(name, 0, colon);
-        localName[0] = BufferUtil.z(name, colon + 1);
+        prefix[0] = BufferUtil.Substring(name, 0, colon);
+        localName[0] = BufferUtil.Substring(name, colon + 1);
         valid = this.IsValidName(prefix[0]);
         valid = valid && this.IsValidName(localName[0]);
       }else if (colon < 0) {

@@ -74,9 +74,9 @@ namespace Xmpp {
             string domain = "";
             if (serviceDomain.Length > 0) {
                 domain = serviceDomain;
-            } else if (!BufferUtil.FQ(serverOverride, ServerHostName())) {
+            } else if (!BufferUtil.EqualsIgnoreCase(serverOverride, ServerHostName())) {
                 domain = serverOverride;
-            } else if (!BufferUtil.FQ(this.serverName, DefaultServerName())) {
+            } else if (!BufferUtil.EqualsIgnoreCase(this.serverName, DefaultServerName())) {
                 domain = this.serverName;
             }
             if (domain.Length > 0) {
@@ -193,7 +193,7 @@ namespace Xmpp {
             if (authMethods == AllAuthMethods) {
                 return "*";
             }
-            return BufferUtil.Fd(authMethods, ",");
+            return BufferUtil.Join(authMethods, ",");
         }
 
         public void SetAuthMethodList(string value) {
@@ -205,7 +205,7 @@ namespace Xmpp {
         }
 
         public string DefaultAuthMethodList() {
-            return BufferUtil.Fd(defaultAuthMethods, ",");
+            return BufferUtil.Join(defaultAuthMethods, ",");
         }
 
         public void SetDefaultAuthMethods(string value) {
@@ -216,12 +216,12 @@ namespace Xmpp {
             if (methods.Equals("*")) {
                 return AllAuthMethods;
             }
-            string[] requested = BufferUtil.Q(methods, ",", true, false);
+            string[] requested = BufferUtil.Split(methods, ",", true, false);
             ObjectList supported = new ObjectList();
             for (int index = 0; index < requested.Length; index++) {
                 string method = requested[index];
                 for (int known = 0; known < AllAuthMethods.Length; known++) {
-                    if (BufferUtil.FQ(method, AllAuthMethods[known])) {
+                    if (BufferUtil.EqualsIgnoreCase(method, AllAuthMethods[known])) {
                         supported.Add(AllAuthMethods[known]);
                     }
                 }
@@ -237,7 +237,7 @@ namespace Xmpp {
             ef(host);  // hostname
 
             // talk.google.com and talkx.l.google.com map to the gmail.com domain
-            if (BufferUtil.FQ(host, "talk.google.com") || BufferUtil.FQ(host, "talkx.l.google.com")) {
+            if (BufferUtil.EqualsIgnoreCase(host, "talk.google.com") || BufferUtil.EqualsIgnoreCase(host, "talkx.l.google.com")) {
                 SetServerName("gmail.com");
                 serverNameAutoSet = true;
             }
@@ -417,7 +417,7 @@ namespace Xmpp {
                 sendSubscriptionResponse = option.p();
             } else if (option.Q("FireAsMessage")) {
                 if (option.R()) {
-                    return ((fireAsMessageCodes.Length > 0)? BufferUtil.D(fireAsMessageCodes, 1, fireAsMessageCodes.Length - 1) : fireAsMessageCodes);
+                    return ((fireAsMessageCodes.Length > 0)? BufferUtil.Substring(fireAsMessageCodes, 1, fireAsMessageCodes.Length - 1) : fireAsMessageCodes);
                 }
                 fireAsMessageCodes = "," + option.I() + ",";
             } else if (option.Q("FacebookAccessToken") || option.Q("AccessToken")) {
@@ -631,7 +631,7 @@ namespace Xmpp {
 				for (int index = 1; index <= count; index++) {
 					stanzaDoc.uA("/iq/query/[" + index + "]");
 					string name = stanzaDoc.OJ();
-					if (!BufferUtil.FQ(name, "instructions") && !IsElement("x", "jabber:x:data")) {
+					if (!BufferUtil.EqualsIgnoreCase(name, "instructions") && !IsElement("x", "jabber:x:data")) {
 						SyncHelper.Put(registrationFields, name, new StringPair(name, stanzaDoc.OT()));
 					}
 				}
@@ -756,15 +756,15 @@ namespace Xmpp {
 
 		private void AuthenticateSasl(string method) {
 			OnTrace(2, "Authenticating using " + method + ".");
-			if (BufferUtil.FQ(method, "SASL/PLAIN")) {
+			if (BufferUtil.EqualsIgnoreCase(method, "SASL/PLAIN")) {
 				SaslPlainAuth plain = new SaslPlainAuth();
-				string credential = BufferUtil.N(1, 
+				string credential = BufferUtil.EncodeText(1, 
 				             plain.BuildCredential(LoginIdentity(), Password(), authorizationIdentity));
 				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='PLAIN'>" + 
 				  credential + 
 				  "</auth>", SaslResultElements, SaslResultNamespaces, false);
 			}
-			else if (BufferUtil.FQ(method, "SASL/DIGEST-MD5")) {
+			else if (BufferUtil.EqualsIgnoreCase(method, "SASL/DIGEST-MD5")) {
 				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='DIGEST-MD5'/>", 
 				  "challenge", 
 				  "urn:ietf:params:xml:ns:xmpp-sasl", 
@@ -783,7 +783,7 @@ namespace Xmpp {
 					rspAuth = digest.GetRspAuth();
 					SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'/>", SaslResultElements, SaslResultNamespaces, false);
 				}
-			 } else if (BufferUtil.FQ(method, "SASL/NTLM")) {
+			 } else if (BufferUtil.EqualsIgnoreCase(method, "SASL/NTLM")) {
 			 	SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='NTLM'/>", 
 				  "challenge", 
 				  "urn:ietf:params:xml:ns:xmpp-sasl", 
@@ -796,7 +796,7 @@ namespace Xmpp {
 					SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>" + token + "</response>", 
 					  NtlmResponseElements, NtlmResponseNamespaces, false);
 				}
-			 } else if (BufferUtil.FQ(method, "SASL/GSSAPI")) {
+			 } else if (BufferUtil.EqualsIgnoreCase(method, "SASL/GSSAPI")) {
 			 	string target = base.V();
 				if (target == null || target.Length == 0) target = "XMPP/" + Nw();
 				string token = S("Kerberos", UserName(), Password(), target, "");
@@ -815,33 +815,33 @@ namespace Xmpp {
 						  GssapiResponseElements, GssapiResponseNamespaces, false);
 					}
 				}
-			 } else if (BufferUtil.FQ(method, "SASL/X-FACEBOOK-PLATFORM")) {
+			 } else if (BufferUtil.EqualsIgnoreCase(method, "SASL/X-FACEBOOK-PLATFORM")) {
 				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='X-FACEBOOK-PLATFORM'/>", 
 				  "challenge", 
 				  "urn:ietf:params:xml:ns:xmpp-sasl", 
 				  false);
 				CalWriter writer = new CalWriter();
-				writer.S(BufferUtil.O(1, stanzaDoc.OT()));
+				writer.S(BufferUtil.DecodeText(1, stanzaDoc.OT()));
 				writer.n('&');
 				writer.g('&');
 				writer.d("access_token=");
-				writer.d(BufferUtil.N(3, accessToken));
+				writer.d(BufferUtil.EncodeText(3, accessToken));
 				writer.g('&');
 				writer.d("api_key=");
-				writer.d(BufferUtil.N(3, clientId));
+				writer.d(BufferUtil.EncodeText(3, clientId));
 
 				SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>" + 
-				  BufferUtil.N(1, writer.h()) + 
+				  BufferUtil.EncodeText(1, writer.h()) + 
 				  "</response>", 
 				  SaslResultElements, SaslResultNamespaces, false);
-			} else if (BufferUtil.FQ(method, "SASL/X-MESSENGER-OAUTH2")) {
+			} else if (BufferUtil.EqualsIgnoreCase(method, "SASL/X-MESSENGER-OAUTH2")) {
 				SendAndWait("<auth xmlns=\"urn:ietf:params:xml:ns:xmpp-sasl\" mechanism=\"X-MESSENGER-OAUTH2\">" + 
 				  accessToken + 
 				  "</auth>", 
 				  SaslResultElements, SaslResultNamespaces, false);
-			} else if (BufferUtil.FQ(method, "SASL/EXTERNAL")) {
+			} else if (BufferUtil.EqualsIgnoreCase(method, "SASL/EXTERNAL")) {
 				SendAndWait("<auth xmlns='urn:ietf:params:xml:ns:xmpp-sasl' mechanism='EXTERNAL'>" + 
-				  BufferUtil.N(1, LoginIdentity()) + 
+				  BufferUtil.EncodeText(1, LoginIdentity()) + 
 				  "</auth>", 
 				  SaslResultElements, SaslResultNamespaces, false);
 			}
@@ -864,18 +864,18 @@ namespace Xmpp {
 			// authentication methods in order of our preference
 			for (int preferred = 0; preferred < authMethods.Length; preferred++) {
 				for (int offered = 0; offered < serverAuthMethods.Size(); offered++) {
-					if (BufferUtil.FQ(authMethods[preferred], (string)serverAuthMethods.GetItem(offered))) {
-						if (BufferUtil.FQ(authMethods[preferred], "SASL/DIGEST-MD5") || // These are the ones that we currently support
-							BufferUtil.FQ(authMethods[preferred], "SASL/PLAIN") ||
-							BufferUtil.FQ(authMethods[preferred], "SASL/NTLM") ||
-							BufferUtil.FQ(authMethods[preferred], "SASL/GSSAPI") ||
-							BufferUtil.FQ(authMethods[preferred], "SASL/X-FACEBOOK-PLATFORM") ||
-							BufferUtil.FQ(authMethods[preferred], "SASL/X-MESSENGER-OAUTH2") ||
-							BufferUtil.FQ(authMethods[preferred], "SASL/EXTERNAL"))
+					if (BufferUtil.EqualsIgnoreCase(authMethods[preferred], (string)serverAuthMethods.GetItem(offered))) {
+						if (BufferUtil.EqualsIgnoreCase(authMethods[preferred], "SASL/DIGEST-MD5") || // These are the ones that we currently support
+							BufferUtil.EqualsIgnoreCase(authMethods[preferred], "SASL/PLAIN") ||
+							BufferUtil.EqualsIgnoreCase(authMethods[preferred], "SASL/NTLM") ||
+							BufferUtil.EqualsIgnoreCase(authMethods[preferred], "SASL/GSSAPI") ||
+							BufferUtil.EqualsIgnoreCase(authMethods[preferred], "SASL/X-FACEBOOK-PLATFORM") ||
+							BufferUtil.EqualsIgnoreCase(authMethods[preferred], "SASL/X-MESSENGER-OAUTH2") ||
+							BufferUtil.EqualsIgnoreCase(authMethods[preferred], "SASL/EXTERNAL"))
 						{
 							AuthenticateSasl(authMethods[preferred]);
-						} else if (BufferUtil.FQ(authMethods[preferred], "AuthIQ/Digest") || BufferUtil.FQ(authMethods[preferred], "AuthIQ/Plaintext")) {
-							AuthenticateIq(BufferUtil.FQ(authMethods[preferred], "AuthIQ/Digest"), BufferUtil.FQ(authMethods[preferred], "AuthIQ/Plaintext"));
+						} else if (BufferUtil.EqualsIgnoreCase(authMethods[preferred], "AuthIQ/Digest") || BufferUtil.EqualsIgnoreCase(authMethods[preferred], "AuthIQ/Plaintext")) {
+							AuthenticateIq(BufferUtil.EqualsIgnoreCase(authMethods[preferred], "AuthIQ/Digest"), BufferUtil.EqualsIgnoreCase(authMethods[preferred], "AuthIQ/Plaintext"));
 						}
 						return;
 					}
@@ -885,9 +885,9 @@ namespace Xmpp {
 			bool useDigest = false;
 			bool usePlaintext = false;
 			for (int index = 0; index < authMethods.Length; index++) {
-				if (BufferUtil.FQ(authMethods[index], "AuthIQ/Digest")) {
+				if (BufferUtil.EqualsIgnoreCase(authMethods[index], "AuthIQ/Digest")) {
 					useDigest = true;
-				} else if (BufferUtil.FQ(authMethods[index], "AuthIQ/Plaintext")) {
+				} else if (BufferUtil.EqualsIgnoreCase(authMethods[index], "AuthIQ/Plaintext")) {
 					usePlaintext = true;
 				}
 			}
@@ -901,7 +901,7 @@ namespace Xmpp {
         private void NegotiateCompression() {
 			//access compression methods in order of our preference
 			for (int index = 0; index < compressionMethods.Size(); index++) {
-				if (BufferUtil.FQ("zlib", (string)compressionMethods.GetItem(index))) {
+				if (BufferUtil.EqualsIgnoreCase("zlib", (string)compressionMethods.GetItem(index))) {
 					SendRequest("<compress xmlns='http://jabber.org/protocol/compress'><method>zlib</method></compress>");
 					compressor = new ZlibCompressor();
 					ResetState();
@@ -1059,8 +1059,8 @@ namespace Xmpp {
 				buddy.Jid = target;
 				buddy.Description = name;
 			}
-			string[] currentGroups = BufferUtil.x(buddy.GetStatus(), ",");
-			string[] addedGroups = BufferUtil.x(groups, ",");
+			string[] currentGroups = BufferUtil.Split(buddy.GetStatus(), ",");
+			string[] addedGroups = BufferUtil.Split(groups, ",");
 			ObjectList merged = new ObjectList();
 			for (int index = 0; index < currentGroups.Length; index++) {
 				if (merged.IndexOf(currentGroups[index]) < 0) {
@@ -1072,7 +1072,7 @@ namespace Xmpp {
 					merged.Add(addedGroups[index]);
 				}
 			}
-			buddy.Status = BufferUtil.Fd((string[])merged.ToArray(typeof(string)), ",");
+			buddy.Status = BufferUtil.Join((string[])merged.ToArray(typeof(string)), ",");
 			SendRosterItem(buddy);
 		}
 
@@ -1092,8 +1092,8 @@ namespace Xmpp {
 				SendRequest(request);
 			}
 			else {
-				string[] currentGroups = BufferUtil.x(buddy.GetStatus(), ",");
-				string[] removedGroups = BufferUtil.x(groups, ",");
+				string[] currentGroups = BufferUtil.Split(buddy.GetStatus(), ",");
+				string[] removedGroups = BufferUtil.Split(groups, ",");
 				ObjectList remaining = new ObjectList();
 				for (int index = 0; index < currentGroups.Length; index++) {
 					if (remaining.IndexOf(currentGroups[index]) < 0) {
@@ -1103,7 +1103,7 @@ namespace Xmpp {
 				for (int index = 0; index < removedGroups.Length; index++) {
 					remaining.Remove(removedGroups[index]);
 				}
-				buddy.Status = BufferUtil.Fd((string[])remaining.ToArray(typeof(string)), ",");
+				buddy.Status = BufferUtil.Join((string[])remaining.ToArray(typeof(string)), ",");
 				SendRosterItem(buddy);
 			}
 		}
@@ -1222,23 +1222,23 @@ namespace Xmpp {
 			stanzaDoc.uA("/");
 			if (IsElement("iq")) {
 				string type = stanzaDoc.N("type");
-				if (BufferUtil.FQ(type, "result")) {
+				if (BufferUtil.EqualsIgnoreCase(type, "result")) {
 					return;
 				}
-				else if (BufferUtil.FQ(type, "error")) {
+				else if (BufferUtil.EqualsIgnoreCase(type, "error")) {
 					ThrowStanzaError();
 				}
 			}
 		}
 
 		private string NextId() {
-			byte[] counter = BufferUtil.ee(++iqCounter);
-			return lastId = BufferUtil.eJ(BufferUtil.e(8, counter));
+			byte[] counter = BufferUtil.IntBytes(++iqCounter);
+			return lastId = BufferUtil.ToText(BufferUtil.Encode(8, counter));
 		}
 
 		private string NextMessageId() {
-			byte[] counter = BufferUtil.ee(++messageCounter);
-			return lastId = BufferUtil.eJ(BufferUtil.e(8, counter));
+			byte[] counter = BufferUtil.IntBytes(++messageCounter);
+			return lastId = BufferUtil.ToText(BufferUtil.Encode(8, counter));
 		}
 		
 		private void SendAndWait(string data, string element, string ns, bool ignoreDisconnect) {
@@ -1429,10 +1429,10 @@ namespace Xmpp {
 			string from = stanzaDoc.N("from");
 			string to = stanzaDoc.N("to");
 			string type = stanzaDoc.N("type");
-			if (BufferUtil.FQ(type, "error")) {
+			if (BufferUtil.EqualsIgnoreCase(type, "error")) {
 				HandleStanzaError(false);
 			}
-			else if (sendSubscriptionResponse && BufferUtil.FQ(type, "subscribe")) {
+			else if (sendSubscriptionResponse && BufferUtil.EqualsIgnoreCase(type, "subscribe")) {
 				bool[] accept = new bool[1];
 				NotifySubscriptionRequest(from, accept);
 				if (accept[0]) {
@@ -1449,10 +1449,10 @@ namespace Xmpp {
 				for (int index = 1; index <= count; index++) {
 					stanzaDoc.uA("[" + index + "]");
 					string name = stanzaDoc.OJ();
-					if (BufferUtil.FQ(name, "show")) {
+					if (BufferUtil.EqualsIgnoreCase(name, "show")) {
 						string show = stanzaDoc.OT();
 						for (int value = 0; value < ShowValues.Length; value++) {
-							if (BufferUtil.FQ(show, ShowValues[value])) {
+							if (BufferUtil.EqualsIgnoreCase(show, ShowValues[value])) {
 								code = value;
 								if (status.Length == 0) {
 									status = PresenceDescriptions[value];
@@ -1460,7 +1460,7 @@ namespace Xmpp {
 							}
 						}
 					}
-					else if (BufferUtil.FQ(name, "status")) {
+					else if (BufferUtil.EqualsIgnoreCase(name, "status")) {
 						status = stanzaDoc.OT();
 					}
 					stanzaDoc.uA("..");
@@ -1479,7 +1479,7 @@ namespace Xmpp {
 			string type = stanzaDoc.N("type");
 			int typeIndex = 0;
 			for (int index = 0; index < MessageTypes.Length; index++) {
-				 if (BufferUtil.FQ(type, MessageTypes[index])) {
+				 if (BufferUtil.EqualsIgnoreCase(type, MessageTypes[index])) {
 				 	typeIndex = index;
 					break;
 				}
@@ -1506,16 +1506,16 @@ namespace Xmpp {
 				for (int index = 1; index <= count; index++) {
 					stanzaDoc.uA("/message/[" + index + "]");
 					string name = stanzaDoc.OJ();
-					if (BufferUtil.FQ(name, "body")) {
+					if (BufferUtil.EqualsIgnoreCase(name, "body")) {
 						messageBody = stanzaDoc.OT();
 					}
-					else if (BufferUtil.FQ(name, "thread")) {
+					else if (BufferUtil.EqualsIgnoreCase(name, "thread")) {
 						messageThread = stanzaDoc.OT();
 					}
-					else if (BufferUtil.FQ(name, "html")) {
+					else if (BufferUtil.EqualsIgnoreCase(name, "html")) {
 						messageHtml = stanzaDoc.ON();
 					}
-					else if (BufferUtil.FQ(name, "subject")) {
+					else if (BufferUtil.EqualsIgnoreCase(name, "subject")) {
 						messageSubject = stanzaDoc.OT();
 					} else if (deliveryReceipts && IsElement("received", "urn:xmpp:receipts")) {
 						deliveryReceiptId = stanzaDoc.N("id");
@@ -1550,7 +1550,7 @@ namespace Xmpp {
 			bool[] handled = new bool[1];
 			NotifyIq(it, id, from, type, handled);
 			if (!handled[0]) {
-				if (BufferUtil.FQ(type, "error")) {
+				if (BufferUtil.EqualsIgnoreCase(type, "error")) {
 					EndTransfer(FindTransfer(id, false, -1), from, false, false, false);
 					ThrowStanzaError();
 				}
@@ -1594,7 +1594,7 @@ namespace Xmpp {
 					}
 				}
 				catch (Exception) {
-					if (BufferUtil.FQ(type, "set") && id.Length > 0) {
+					if (BufferUtil.EqualsIgnoreCase(type, "set") && id.Length > 0) {
 						string response = "<iq from='" + 
 						               FullJid() + 
 						               "' to='" + 
@@ -1606,7 +1606,7 @@ namespace Xmpp {
 					}
 					return;
 				}
-				if (BufferUtil.FQ(type, "result")) {
+				if (BufferUtil.EqualsIgnoreCase(type, "result")) {
 					if (!replied) {
 						 FileTransfer transfer = FindTransfer(id, false, 0);
 						 if (transfer != null) {
@@ -1614,7 +1614,7 @@ namespace Xmpp {
 						 }
 					}
 				}
-				else if (!replied && BufferUtil.FQ(type, "set") && id.Length > 0) {
+				else if (!replied && BufferUtil.EqualsIgnoreCase(type, "set") && id.Length > 0) {
 					string response = "<iq from='" + 
 					             FullJid() + 
 					             "' to='" +
@@ -1647,7 +1647,7 @@ namespace Xmpp {
 					            transfer.Tag + 
 					            "' type='set'>" +
 					            "<data xmlns='http://jabber.org/protocol/ibb' sid='" + transfer.Comment + "' seq='" + transfer.ChunkCount + "'>" + 
-					            BufferUtil.eJ(BufferUtil.e(1, BufferUtil.V(buffer, 0, count))) + 
+					            BufferUtil.ToText(BufferUtil.Encode(1, BufferUtil.CopyRange(buffer, 0, count))) + 
 					            "</data>" + 
 					            "</iq>";
 					transfer.ChunkCount++;
@@ -1683,7 +1683,7 @@ namespace Xmpp {
 					}
 				}
 				else if (IsElement("data")) {
-					byte[] data = BufferUtil.l(stanzaDoc.OT());
+					byte[] data = BufferUtil.FromBase64(stanzaDoc.OT());
 					bool[] cancel = new bool[1];
 					NotifyTransfer(transfer.BlockSize, transfer.Comment, transfer.FileName, transfer.BytesTransferred + data.Length, transfer.GetPercent(transfer.BytesTransferred + data.Length), transfer.Output == null ? data : IEngineAccess.X, cancel);
 					if (cancel[0]) {
@@ -1777,7 +1777,7 @@ namespace Xmpp {
 			}
 			FileTransfer transfer = null;
 			string response = "";
-			if (BufferUtil.FQ(type, "set")) {
+			if (BufferUtil.EqualsIgnoreCase(type, "set")) {
 				transfer = new FileTransfer(1);
 				transfer.Comment = stanzaDoc.N("id");
 				if (!stanzaDoc.uc("/iq/si/file")) {
@@ -1786,7 +1786,7 @@ namespace Xmpp {
 					transfer.FileName = stanzaDoc.N("name");
 					transfer.LastModified = stanzaDoc.N("date");
 					transfer.Tag = id;
-					((PercentCalculator)transfer).Total = BufferUtil.eW(stanzaDoc.N("size"));
+					((PercentCalculator)transfer).Total = BufferUtil.ParseLong(stanzaDoc.N("size"));
 					if (!stanzaDoc.uc("/iq/si/feature/x/field")) {
 						FireError(611, "XMPP file transfer protocol error: Miss field element.");
 						SendIqError(id, from, "");
@@ -1823,7 +1823,7 @@ namespace Xmpp {
 					}
 				}
 			}
-			else if (BufferUtil.FQ(type, "result")) {
+			else if (BufferUtil.EqualsIgnoreCase(type, "result")) {
                 transfer = FindTransfer(id, false, 0);
 				if (transfer == null) {
 					FireError(612, "XMPP file transfer protocol error: Unknown file transfer session.");
@@ -1861,7 +1861,7 @@ namespace Xmpp {
 		}
 
 		private void HandleDiscoInfo(string id, string type, string from) {
-			if (BufferUtil.FQ(type, "get")) {
+			if (BufferUtil.EqualsIgnoreCase(type, "get")) {
 				string response = "<iq type='result' id='" + EscapeXml(id) + "' to='" + (from.Length > 0 ? EscapeXml(from) : ServerHostName()) + "' from='" + FullJid() + "'><query xmlns='http://jabber.org/protocol/disco#info'><feature var='http://jabber.org/protocol/disco#info'/><feature var='http://jabber.org/protocol/si/profile/file-transfer'/><feature var='http://jabber.org/protocol/ibb'/><feature var='urn:xmpp:jingle:1'/>";
 				if (deliveryReceipts) {
 					response += "<feature var='urn:xmpp:receipts'/>";
@@ -1873,15 +1873,15 @@ namespace Xmpp {
 
 		private void HandleRoster(string type) {
 			int count = stanzaDoc.b().Size();
-			if (BufferUtil.FQ(type, "result")) {
+			if (BufferUtil.EqualsIgnoreCase(type, "result")) {
 				buddies.Clear();
 			}
 			for (int index = 0; index < count; index++) {
 				PresenceInfo item = ParseRosterItem(index);
-				if (BufferUtil.FQ(type, "result")) {
+				if (BufferUtil.EqualsIgnoreCase(type, "result")) {
 					buddies.Add(item);
 				}
-				else if (BufferUtil.FQ(type, "set")) {
+				else if (BufferUtil.EqualsIgnoreCase(type, "set")) {
 					UpdateBuddy(item);
 				}
 			}
@@ -1901,7 +1901,7 @@ namespace Xmpp {
 			item.Show = stanzaDoc.N("nickname");
 			string subscription = stanzaDoc.N("subscription");
 			for (int type = 0; type < SubscriptionTypes.Length; type++) {
-				if (BufferUtil.FQ(subscription, SubscriptionTypes[type])) {
+				if (BufferUtil.EqualsIgnoreCase(subscription, SubscriptionTypes[type])) {
 					item.Priority = type;
 				}
 			}
@@ -1944,10 +1944,10 @@ namespace Xmpp {
 		}
 
 		private string ComputeDigest() {
-			byte[] data = BufferUtil.eA(streamId + password);
-			data = BufferUtil.e(7, data);
-			data = BufferUtil.e(8, data);
-			return BufferUtil.eJ(data);
+			byte[] data = BufferUtil.ToBytes(streamId + password);
+			data = BufferUtil.Encode(7, data);
+			data = BufferUtil.Encode(8, data);
+			return BufferUtil.ToText(data);
 		}
 
 		public override void OnData(byte[] data, bool urgent) {
@@ -1993,8 +1993,8 @@ namespace Xmpp {
 			if (awaitingResponse) {
 				if ((expectedElements != null && expectedElements.Length > 0) || (expectedNamespaces != null && expectedNamespaces.Length > 0)) {
 					for (int index = 0; index < expectedNamespaces.Length && !matched; index++) {
-						if (BufferUtil.FQ(ns, expectedNamespaces[index])) {
-							matched = BufferUtil.FQ(name, expectedElements[index]);
+						if (BufferUtil.EqualsIgnoreCase(ns, expectedNamespaces[index])) {
+							matched = BufferUtil.EqualsIgnoreCase(name, expectedElements[index]);
 						}
 					}
 				}
@@ -2003,7 +2003,7 @@ namespace Xmpp {
 					if (IsElement("iq")) {
 						string id = stanzaDoc.N("id");
 						string type = stanzaDoc.N("type");
-						matched = BufferUtil.FQ(id, lastId) && BufferUtil.FQ(type, "result");
+						matched = BufferUtil.EqualsIgnoreCase(id, lastId) && BufferUtil.EqualsIgnoreCase(type, "result");
 					}
 					else {
 						matched = true;
@@ -2011,22 +2011,22 @@ namespace Xmpp {
 				}
 			}
 			try {
-				if (BufferUtil.FQ(name, "stream:features")) {
+				if (BufferUtil.EqualsIgnoreCase(name, "stream:features")) {
 					ParseFeatures();
 				}
-				else if (BufferUtil.FQ(name, "presence")) {
+				else if (BufferUtil.EqualsIgnoreCase(name, "presence")) {
 					HandlePresence();
 				}
-				else if (BufferUtil.FQ(name, "message")) {
+				else if (BufferUtil.EqualsIgnoreCase(name, "message")) {
 					HandleMessage();
 				}
-				else if (BufferUtil.FQ(name, "iq")) {
+				else if (BufferUtil.EqualsIgnoreCase(name, "iq")) {
 					HandleIq();
 				}
-				else if (BufferUtil.FQ(name, "stream:error") && matched) {
+				else if (BufferUtil.EqualsIgnoreCase(name, "stream:error") && matched) {
 					HandleStreamError(false);
 				}
-				else if (BufferUtil.FQ(rootName, "stream:stream")) {
+				else if (BufferUtil.EqualsIgnoreCase(rootName, "stream:stream")) {
 					string message = "XML data is invalid: encountered unknown root element tag \"" + stanzaDoc.OJ() + "\".";
 					d(new EngineException(603, message));
 				}			
@@ -2254,23 +2254,23 @@ namespace Xmpp {
         }
 
 		public void FireEvalEntity(string entity, string[] value) {
-			if (BufferUtil.FQ(entity, "lt")) {
+			if (BufferUtil.EqualsIgnoreCase(entity, "lt")) {
 				value[0] = "" + 
                            '\u0001';
 			}
-			else if (BufferUtil.FQ(entity, "gt")) {
+			else if (BufferUtil.EqualsIgnoreCase(entity, "gt")) {
 				value[0] = "" + 
                            '\u0002';
 			}
-			else if (BufferUtil.FQ(entity, "amp")) {
+			else if (BufferUtil.EqualsIgnoreCase(entity, "amp")) {
 				value[0] = "" + 
                            '\u0003';
 			}
-			else if (BufferUtil.FQ(entity, "nbsp")) {
+			else if (BufferUtil.EqualsIgnoreCase(entity, "nbsp")) {
 				value[0] = "" + 
                            '\u0004';
 			}
-			else if (BufferUtil.FQ(entity, "quot")) {
+			else if (BufferUtil.EqualsIgnoreCase(entity, "quot")) {
 				value[0] = "" + 
                            '\u0005';
 			}
@@ -2278,7 +2278,7 @@ namespace Xmpp {
 
         public void FireStartElement(string ns, string element, string qualifiedName, bool isEmpty) {
             AppendText(htmlBuilder, "<" + qualifiedName);
-            if (BufferUtil.FQ(qualifiedName, "PRE")) inPre = true;
+            if (BufferUtil.EqualsIgnoreCase(qualifiedName, "PRE")) inPre = true;
             for (int index = 0; index < htmlDoc.D.Size(); index++) {
                 NamedXmlAttribute attribute = (NamedXmlAttribute)htmlDoc.D.GetItem(index);
                 string name = attribute.GetName();
@@ -2314,39 +2314,39 @@ namespace Xmpp {
                 }
             }
             AppendText(htmlBuilder, ">");
-            if (BufferUtil.FQ(qualifiedName, "P")) {
+            if (BufferUtil.EqualsIgnoreCase(qualifiedName, "P")) {
                 AppendText(plainTextBuilder, "\r\n\r\n");
             }
-            else if (BufferUtil.FQ(qualifiedName, "BR") ||
-                     BufferUtil.FQ(qualifiedName, "LI") ||
-                     BufferUtil.FQ(qualifiedName, "DT") ||
-                     BufferUtil.FQ(qualifiedName, "DD") ||
-                     BufferUtil.FQ(qualifiedName, "UL") ||
-                     BufferUtil.FQ(qualifiedName, "H1") ||
-                     BufferUtil.FQ(qualifiedName, "H2") ||
-                     BufferUtil.FQ(qualifiedName, "H3") ||
-                     BufferUtil.FQ(qualifiedName, "H4") ||
-                     BufferUtil.FQ(qualifiedName, "H5") ||
-                     BufferUtil.FQ(qualifiedName, "H6") ||
-                     BufferUtil.FQ(qualifiedName, "H7") ||
-                     BufferUtil.FQ(qualifiedName, "H8") ||
-                     BufferUtil.FQ(qualifiedName, "H9") ||
-                     BufferUtil.FQ(qualifiedName, "DIV") ||
-                     BufferUtil.FQ(qualifiedName, "OL") ||
-                     BufferUtil.FQ(qualifiedName, "TR")) {
+            else if (BufferUtil.EqualsIgnoreCase(qualifiedName, "BR") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "LI") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "DT") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "DD") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "UL") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "H1") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "H2") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "H3") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "H4") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "H5") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "H6") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "H7") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "H8") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "H9") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "DIV") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "OL") ||
+                     BufferUtil.EqualsIgnoreCase(qualifiedName, "TR")) {
                 AppendText(plainTextBuilder, "\r\n");
             }
-            if (BufferUtil.FQ(qualifiedName, "TD") ||
-                BufferUtil.FQ(qualifiedName, "TH") ||
-                BufferUtil.FQ(qualifiedName, "LI") ||
-                BufferUtil.FQ(qualifiedName, "DT") ||
-                BufferUtil.FQ(qualifiedName, "DD")) {
+            if (BufferUtil.EqualsIgnoreCase(qualifiedName, "TD") ||
+                BufferUtil.EqualsIgnoreCase(qualifiedName, "TH") ||
+                BufferUtil.EqualsIgnoreCase(qualifiedName, "LI") ||
+                BufferUtil.EqualsIgnoreCase(qualifiedName, "DT") ||
+                BufferUtil.EqualsIgnoreCase(qualifiedName, "DD")) {
                 AppendText(plainTextBuilder, "  ");
             }
         }
 
 		public void FireEndElement(string ns, string element, string qualifiedName, bool isEmpty) { 
-			if (BufferUtil.FQ(qualifiedName, "PRE")) inPre = false;
+			if (BufferUtil.EqualsIgnoreCase(qualifiedName, "PRE")) inPre = false;
 			AppendText(htmlBuilder, "</" + qualifiedName + ">");
 		}
 
@@ -2371,7 +2371,7 @@ namespace Xmpp {
     #region Private Fields
 
         private static string StreamEnd = "</stream:stream>";
-        private static byte[] StreamEndBytes = BufferUtil.eA(StreamEnd);
+        private static byte[] StreamEndBytes = BufferUtil.ToBytes(StreamEnd);
 
         private XmppStreamHandler outgoingValidator = null;
         private XmppStreamHandler incomingParser = null;

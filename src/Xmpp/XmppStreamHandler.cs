@@ -33,7 +33,7 @@ public override void OnStartElement(string uri, string localName, string qName, 
 		string message;
 		if (client != null) {
 			if (depth == 0) {
-				if (!BufferUtil.FQ(localName, "stream") || !BufferUtil.FQ(uri, "http://etherx.jabber.org/streams")) {
+				if (!BufferUtil.EqualsIgnoreCase(localName, "stream") || !BufferUtil.EqualsIgnoreCase(uri, "http://etherx.jabber.org/streams")) {
 					message = "XML data is invalid: expected \"stream\" open tag but found \"" + localName + "\".";
 					d(new EngineException(603, message));
 				}
@@ -47,7 +47,7 @@ public override void OnEndElement(string uri, string localName, string qName, bo
 		if (client != null) {
 			depth--;
 			if (depth == 0) {
-				if (!BufferUtil.FQ(localName, "stream") || !BufferUtil.FQ(uri, "http://etherx.jabber.org/streams")) {
+				if (!BufferUtil.EqualsIgnoreCase(localName, "stream") || !BufferUtil.EqualsIgnoreCase(uri, "http://etherx.jabber.org/streams")) {
 					message = "XML data is invalid: expected \"stream\" close tag but found \"" + localName + "\".";
 					d(new EngineException(603, message));
 				}

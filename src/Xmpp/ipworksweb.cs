@@ -465,8 +465,8 @@ namespace Xmpp
 				}
 				else
 				{
-					this.Keys.Add(BufferUtil.D(token, 0, separator).Trim());
-					this.Values.Add(BufferUtil.z(token, separator + 1).Trim());
+					this.Keys.Add(BufferUtil.Substring(token, 0, separator).Trim());
+					this.Values.Add(BufferUtil.Substring(token, separator + 1).Trim());
 				}
 			}
 		}

@@ -799,7 +799,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
   /// </summary>
   public void SetDefaultEOL(byte[] value, int offset, int length )
   {
-    try { obj.SetReceiveBuffer(BufferUtil.V(value, offset, length)); }
+    try { obj.SetReceiveBuffer(BufferUtil.CopyRange(value, offset, length)); }
     catch(EngineException e) { throw new IPWorksIpdaemonException(e); }
   }
 

@@ -667,7 +667,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void SetDataToSend(Byte[] value, int offset, int length) {
 			try {
-				obj.eD(BufferUtil.V(value, offset, length));
+				obj.eD(BufferUtil.CopyRange(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -728,7 +728,7 @@ namespace nsoftware.IPWorks
     }
     public void SetEOL(Byte[] value, int offset, int length) {
 			try {
-				obj.eY(BufferUtil.V(value, offset, length));
+				obj.eY(BufferUtil.CopyRange(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);

@@ -392,7 +392,7 @@ namespace nsoftware.IPWorks {
     /// </summary>
     public void SetDataToSend(byte[] value, int offset, int length) {
         try {
-        obj.SetDataToSend(BufferUtil.V(value, offset, length));
+        obj.SetDataToSend(BufferUtil.CopyRange(value, offset, length));
         }
         catch (EngineException e) {
             throw new IPWorksMcastException(e);

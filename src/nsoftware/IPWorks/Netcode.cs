@@ -315,7 +315,7 @@ public String DecodedData {
 public void SetDecodedData(byte[] value, int offset, int length) {
  try {
   // Only the range given by offset and length is passed to the engine, not the whole array.
-  obj.y((byte[]) BufferUtil.V(value, offset, length));
+  obj.y((byte[]) BufferUtil.CopyRange(value, offset, length));
  } catch (EngineException e) {
   throw new IPWorksNetcodeException(e);
  }
@@ -397,7 +397,7 @@ public String EncodedData {
 ///</summary>
 public void SetEncodedData(byte[] value, int offset, int length) {
  try {
-  obj.k((byte[]) BufferUtil.V(value, offset, length));
+  obj.k((byte[]) BufferUtil.CopyRange(value, offset, length));
  } catch (EngineException e) {
   throw new IPWorksNetcodeException(e);
  }

@@ -863,7 +863,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   public void SetMessage(byte[] value, int offset, int length) {
     try {
       // Only length bytes starting at offset are copied into the engine.
-      obj.SetMessage(BufferUtil.V(value, offset, length));
+      obj.SetMessage(BufferUtil.CopyRange(value, offset, length));
     }
     catch(EngineException ex) {
       throw new IPWorksSmtpException(ex);

@@ -859,7 +859,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void SetDataToSend(byte[] value, int offset, int length) {
 			try {
-				obj.eD(BufferUtil.V(value, offset, length));
+				obj.eD(BufferUtil.CopyRange(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -978,7 +978,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void SetDoSubOption(byte[] value, int offset, int length) {
 			try {
-				obj.SendSubOption(BufferUtil.V(value, offset, length));
+				obj.SendSubOption(BufferUtil.CopyRange(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1253,7 +1253,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void SetUrgentData(byte[] value, int offset, int length) {
 			try {
-				obj.WriteAllBytes(BufferUtil.V(value, offset, length));
+				obj.WriteAllBytes(BufferUtil.CopyRange(value, offset, length));
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);

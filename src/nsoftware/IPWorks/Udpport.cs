@@ -393,7 +393,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
   /// </summary>
   public void SetDataToSend(byte[] value, int offset, int length) {
     try {
-      obj.SetDataToSend(BufferUtil.V(value, offset, length));
+      obj.SetDataToSend(BufferUtil.CopyRange(value, offset, length));
     }
     catch(EngineException ipwe) {
       throw new IPWorksUdpportException(ipwe);
