@@ -368,7 +368,7 @@ namespace Xmpp {
 			BuildContent();
 
 			try {
-				MessageStream stream = (MessageStream)(System.IO.Stream)new DelegatingStream(new FileWriteStream(path));
+				MessageStream stream = (MessageStream)new DelegatingStream(new FileWriteStream(path));
 				stream.Write(GetContent());
 				stream.Close();
 			}

@@ -111,7 +111,7 @@ namespace Xmpp {
     public override void OnHeader(string Field, string Value)
     {
       // Headers are raised only when there is a listener and the engine's o member is null.
-      if (!(calendarEvents == null || ((IEngineAccess)this).o != null)) calendarEvents.FireHeader(Field, Value);
+      if (!(calendarEvents == null || this.o != null)) calendarEvents.FireHeader(Field, Value);
     }
   
     public override void OnRedirect(string Location, bool [] Accept)
@@ -137,7 +137,7 @@ namespace Xmpp {
     public override void OnSetCookie(string Name, string Value, string Expires, string Domain, string Path, bool Secure)
     {
       // Same condition as OnHeader: cookies reach the listener only when o is null.
-      if (!(calendarEvents == null || ((IEngineAccess)this).o != null)) calendarEvents.FireSetCookie(Name, Value, Expires, Domain, Path, Secure);
+      if (!(calendarEvents == null || this.o != null)) calendarEvents.FireSetCookie(Name, Value, Expires, Domain, Path, Secure);
     }
   
     public override void OnDisconnected(int StatusCode, string Description)
@@ -156,7 +156,7 @@ namespace Xmpp {
     private void AttachLockMirror()
     {
       if (lockMirror == null) lockMirror = new ValueMirror();
-      if ((object)lockMirror.GetTarget() != (object)this) lockMirror.Attach(this);
+      if (lockMirror.GetTarget() != this) lockMirror.Attach(this);
     }
 
     public ValueMirror GetLockMirror() {return lockMirror;}
@@ -418,7 +418,7 @@ namespace Xmpp {
       customProperties = new ObjectList();
     // Duplicate names are kept, and each one is written as a separate line on output. Adding a
     // property also clears the cached text.
-    customProperties.Add((Object)new ParameterPair(Name, Value));
+    customProperties.Add(new ParameterPair(Name, Value));
 }
     public void Initialize() {
     ResetState();
@@ -703,9 +703,9 @@ namespace Xmpp {
       index = index + 1;
     }
     bool found = hasDav;
-    if (!found) namespaceDeclarations.Add((Object)new NamespaceBinding("DAV:", "D"));
+    if (!found) namespaceDeclarations.Add(new NamespaceBinding("DAV:", "D"));
     found = hasCalDav;
-    if (!found) namespaceDeclarations.Add((Object)new NamespaceBinding("urn:ietf:params:xml:ns:caldav", "C"));
+    if (!found) namespaceDeclarations.Add(new NamespaceBinding("urn:ietf:params:xml:ns:caldav", "C"));
 }
     private string BuildCalendar() {
     return BuildCalendar(false);
@@ -917,12 +917,12 @@ namespace Xmpp {
       if (doc.OJ().Equals("VALARM")) {
         AlarmComponent alarm = new AlarmComponent();
         alarm.B(doc, childPath);
-        alarms.AddItem((object)alarm);
+        alarms.AddItem(alarm);
       }
       else if (doc.OJ().Equals("FREEBUSY")) {
         string period = doc.OT();
         string fbType = doc.N("FBTYPE");
-        freeBusy.AddItem((object)new StringPair2(fbType, period));
+        freeBusy.AddItem(new StringPair2(fbType, period));
         FireFreeBusy(fbType, period);
         // eG runs after each FreeBusy event is raised.
         eG();
@@ -1050,13 +1050,13 @@ namespace Xmpp {
     this.savedFreeBusy = new ObjectList();
     savedCustomProperties = new ObjectList();
     for (int i = 0; alarms != null && i < alarms.Size(); i++) {
-      savedAlarms.AddItem((object)AlarmComponent.V(alarms.ItemAt(i)));
+      savedAlarms.AddItem(AlarmComponent.V(alarms.ItemAt(i)));
     }
     for (int i = 0; freeBusy != null && i < freeBusy.Size(); i++) {
-      this.savedFreeBusy.AddItem((object)StringPair2.FromObject(freeBusy.ItemAt(i)));
+      this.savedFreeBusy.AddItem(StringPair2.FromObject(freeBusy.ItemAt(i)));
     }
     for (int i = 0; customProperties != null && i < customProperties.Size(); i++) {
-      savedCustomProperties.AddItem((object)ParameterPair.h(customProperties.ItemAt(i)));
+      savedCustomProperties.AddItem(ParameterPair.h(customProperties.ItemAt(i)));
     }
     savedTimeZones = VTimeZone.FromObject(timeZones);
     savedRecurrence = PostalAddress.FromObject(recurrence);
@@ -1124,7 +1124,7 @@ namespace Xmpp {
       ClearEventState();
       return false;
     }
-    if (!PostalAddress.ValuesEqual((object)recurrence, (object)savedRecurrence)) {
+    if (!PostalAddress.ValuesEqual(recurrence, savedRecurrence)) {
       ClearEventState();
       return false;
     }

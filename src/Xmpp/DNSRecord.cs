@@ -315,7 +315,7 @@ namespace Xmpp
 						if (_n == 1) break;
 						
 						buffer.b();
-						byte holder = (byte)0x80;
+						byte holder = 0x80;
 						for (int i=0; offset<dataOffset+recordLength && offset<data.Length; ) 
 						{
 							for (int x=0; x<8; x++, i++) 
@@ -455,7 +455,7 @@ namespace Xmpp
 
 				if (output.R() > 0)
 				{
-					output.l((byte)46);
+					output.l(46);
 				}
 				output.R(data, i + 1, i + 1 + data[i]);
 				if (!recurse)

@@ -882,7 +882,7 @@ namespace Xmpp
 			  for (int k = 1; reader.uc(schemaPath + "/EntitySet[" + k + "]"); k++)
 			  {
 				EntitySet lEntity = new EntitySet(lNamespace, reader);
-				RaiseEntity(((SchemaNamedElement)lEntity).GetName());
+				RaiseEntity(lEntity.GetName());
 				entitySets.Add(lEntity);
 			  }
 		    }

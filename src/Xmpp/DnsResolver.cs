@@ -216,18 +216,18 @@ namespace Xmpp
 				query.l((byte)((base.CurrentRequestId & 0x00FF)));
 
 				query.l((byte)(recursionDesired ? 1 : 0));
-				query.l((byte)(0));
-				query.l((byte)(0));
-				query.l((byte)(1));
+				query.l(0);
+				query.l(0);
+				query.l(1);
 
-				query.l((byte)(0));
-				query.l((byte)(0));
+				query.l(0);
+				query.l(0);
 
-				query.l((byte)(0));
-				query.l((byte)(0));
+				query.l(0);
+				query.l(0);
 
-				query.l((byte)(0));
-				query.l((byte)(0));
+				query.l(0);
+				query.l(0);
 
 				int current = 0;
 				byte[] question_b = BufferUtil.ToBytes(question);
@@ -248,20 +248,20 @@ namespace Xmpp
 						break;
 
 				}
-				query.l((byte)(0));
+				query.l(0);
 
-				query.l((byte)(0));
+				query.l(0);
 				query.l((byte)q);
 
-				query.l((byte)(0));
-				query.l((byte)(1));
+				query.l(0);
+				query.l(1);
 
 				base.CurrentRequestId ++;
 				base.CurrentRequestId &= 0x7FFF;
 
 				Z();
 
-				((ITimeoutProvider)tcpConnection).Z();
+				tcpConnection.Z();
 				SendPacket(query.y());
 
 				if (this.q() > 0)
@@ -555,7 +555,7 @@ namespace Xmpp
 						return (end >= 0 ? end : length);
 
 					if (buffer.R() > 0)
-						buffer.l((byte)46);
+						buffer.l(46);
 					buffer.R(packet_b, start+1, start+1+labelLength);
 					start = start + 1 + labelLength;
 				}

@@ -94,7 +94,7 @@ namespace Xmpp {
           Q();
         }
       }
-      ((IEngineAccess) this).A();
+      this.A();
     }
 
     public virtual void Close() { a(false, false); }

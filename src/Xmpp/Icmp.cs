@@ -280,7 +280,7 @@ namespace Xmpp {
                 lock(fc) {
                     System.Threading.ThreadPool.QueueUserWorkItem(sendCallback, ip);
                     while (ip.IsDone == false) eG();
-                    ((IEngineAccess)this).A();
+                    this.A();
                 }
             }
             else this.SendEchoWorker(ip);
@@ -288,7 +288,7 @@ namespace Xmpp {
                 NSSystem.FreeHLocal(ref ip.ReplyBuffer);
                 throw ip.Error;
             }
-            long iptr = (Int64)ip.ReplyBuffer.ToInt64();
+            long iptr = ip.ReplyBuffer.ToInt64();
             int size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(icmp_echo_reply));
             for (int i = 0; i < ip.ReplyCount; i++) {
                 icmp_echo_reply reply = (icmp_echo_reply)Marshal.PtrToStructure((System.IntPtr)iptr, typeof(icmp_echo_reply));
@@ -309,9 +309,9 @@ namespace Xmpp {
                         replyType = 11;
                         break;
                 }
-                byte[] dataBytes = NSSystem.PtrToByteArray(reply.Data, (int) reply.DataSize);
+                byte[] dataBytes = NSSystem.PtrToByteArray(reply.Data, reply.DataSize);
                 r(dataBytes.Length);
-                RaiseDataIn(replyType, 0, dataBytes, false, new IPAddress((long)(uint)reply.Address).ToString());
+                RaiseDataIn(replyType, 0, dataBytes, false, new IPAddress((uint)reply.Address).ToString());
                 iptr += size;
             }
             NSSystem.FreeHLocal(ref ip.ReplyBuffer);

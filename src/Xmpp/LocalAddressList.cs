@@ -27,8 +27,8 @@ internal static ArrayList GetLocalAddresses(bool ipv6) {
 		byte[] data = new byte[2048];
 		GCHandle dataHandle = GCHandle.Alloc(data, GCHandleType.Pinned);
 		socket.IOControl(1207959574, new byte[] { }, data);
-		System.Runtime.InteropServices.Marshal.Copy(data, 0, buffer, (int) data.Length);
-		int count = (int) System.Runtime.InteropServices.Marshal.ReadInt32(buffer, 0);
+		System.Runtime.InteropServices.Marshal.Copy(data, 0, buffer, data.Length);
+		int count = System.Runtime.InteropServices.Marshal.ReadInt32(buffer, 0);
 		int index = 0;
 		int offset = System.IntPtr.Size;
 		while (index < count) {
@@ -37,15 +37,15 @@ internal static ArrayList GetLocalAddresses(bool ipv6) {
 			if (ipv6 == true) {
 				byte[] bytes = new byte[16];
 				for (int i = 0; i < bytes.Length; i++) {
-					bytes[i] = (byte) System.Runtime.InteropServices.Marshal.ReadByte(addrinfoPointer, 8 + i);
+					bytes[i] = System.Runtime.InteropServices.Marshal.ReadByte(addrinfoPointer, 8 + i);
 				}
 				ipAddr = new IPAddress(bytes);
-				ipAddr.ScopeId = (long) System.Runtime.InteropServices.Marshal.ReadInt32(addrinfoPointer, 24);
+				ipAddr.ScopeId = System.Runtime.InteropServices.Marshal.ReadInt32(addrinfoPointer, 24);
 			}
 			else {
 				byte[] bytes = new byte[4];
 				for (int i = 0; i < bytes.Length; i++) {
-					bytes[i] = (byte) System.Runtime.InteropServices.Marshal.ReadByte(addrinfoPointer, 4 + i);
+					bytes[i] = System.Runtime.InteropServices.Marshal.ReadByte(addrinfoPointer, 4 + i);
 				}
 				ipAddr = new IPAddress(bytes);
 			}

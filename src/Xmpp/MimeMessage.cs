@@ -446,7 +446,7 @@ namespace   Xmpp
 		 * Public constructor for creating a file field.
 		*/ 
 		public FormDataPart (string name, string filename)
-		: this(name, filename, ((MessageStream)(null)), null)
+		: this(name, filename, null, null)
 		{
 			;
 		}	
@@ -457,7 +457,7 @@ namespace   Xmpp
 		}
 		
 		public FormDataPart (string name, byte[] data)
-		: this(name, "", ((MessageStream)(null)), data)
+		: this(name, "", null, data)
 		{
 		}
 		

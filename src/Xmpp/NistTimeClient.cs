@@ -10,25 +10,25 @@ namespace Xmpp
 	{
 		
 		
-		protected internal int ProtocolType = (int)(0);
+		protected internal int ProtocolType = 0;
 		
 		
-		private int _mode = (int)(0);
+		private int _mode = 0;
 		
 		
-		private string _lastPrimaryTime = ((string)(""));
+		private string _lastPrimaryTime = "";
 		
 		
-		private string _lastAlternateTime = ((string)(""));
+		private string _lastAlternateTime = "";
 		
 		
-		private int _timeoutPort = (int)(37);
+		private int _timeoutPort = 37;
 		
 		
-		private string _timeoutServer = ((string)("clock.nist.gov"));
+		private string _timeoutServer = "clock.nist.gov";
 		
 		
-		private bool _returnSecondsFraction = (bool)(false);
+		private bool _returnSecondsFraction = false;
 		
 		
 		private IErrorEvents _errorEvents = null;
@@ -50,7 +50,7 @@ namespace Xmpp
 		public void SetSystemClock()
 		{
 			
-			Start((int)(2));
+			Start(2);
 		}
 		
 		
@@ -58,7 +58,7 @@ namespace Xmpp
 		public void GetTime()
 		{
 			
-			Start((int)(1));
+			Start(1);
 		}
 		
 		
@@ -66,18 +66,18 @@ namespace Xmpp
 		protected internal override string GetConfigValue(ClientOptions m)
 		{
 			
-			bool aa = (bool)(!m.Q("ReturnSecondsFraction"));
+			bool aa = !m.Q("ReturnSecondsFraction");
 			if (!aa)
 			{
 				
-				aa = (bool)(!m.R());
+				aa = !m.R();
 				if (!aa)
 				{
 					
 					return ("" + _returnSecondsFraction);
 				}
 				
-				_returnSecondsFraction = (bool)(m.p());
+				_returnSecondsFraction = m.p();
 			}
 			else
 			{
@@ -114,7 +114,7 @@ namespace Xmpp
 		public bool IsIdle()
 		{
 			
-			return (bool)(_mode == (int)(0));
+			return _mode == 0;
 		}
 		
 		
@@ -130,7 +130,7 @@ namespace Xmpp
 			
 			ByteBuffer aa;
 			int ab;
-			bool ad = (bool)(m == (int)(0));
+			bool ad = m == 0;
 			if (ad)
 			{
 				
@@ -142,7 +142,7 @@ namespace Xmpp
 				lock (fc)
 				{
 					
-					ad = (bool)(_mode != (int)(0));
+					ad = _mode != 0;
 					if (ad)
 					{
 						
@@ -159,12 +159,12 @@ namespace Xmpp
 				try
 				{
 					
-					ad = (bool)(ProtocolType == (int)(1));
+					ad = ProtocolType == 1;
 					if (ad)
 					{
 						
-						aa.l((byte)(0x1b));
-						for (ab = 1; (bool)(ab < (int)(48)); ab = (int)(ab + 1)) aa.l((byte)(0x00));
+						aa.l(0x1b);
+						for (ab = 1; ab < 48; ab = ab + 1) aa.l(0x00);
 					}
 					else
 					{
@@ -177,14 +177,14 @@ namespace Xmpp
 					lock (fc)
 					{
 						
-						while (_lastPrimaryTime.Length == (int)(0)) eG();
+						while (_lastPrimaryTime.Length == 0) eG();
 						A();
 					}
 				}
 				finally
 				{
 					
-					_mode = (int)(0);
+					_mode = 0;
 					C(false);
 				}
 			}
@@ -194,21 +194,21 @@ namespace Xmpp
 		public string GetLocalTime()
 		{
 			
-			return (string)(_lastAlternateTime);
+			return _lastAlternateTime;
 		}
 		
 		
 		public string GetTimeText()
 		{
 			
-			return (string)(_lastPrimaryTime);
+			return _lastPrimaryTime;
 		}
 		
 		
 		public int GetPort()
 		{
 			
-			return (int)(_timeoutPort);
+			return _timeoutPort;
 		}
 		
 		
@@ -222,7 +222,7 @@ namespace Xmpp
 		public string GetHost()
 		{
 			
-			return (string)(_timeoutServer);
+			return _timeoutServer;
 		}
 		
 		
@@ -236,14 +236,14 @@ namespace Xmpp
 		public int GetProtocol()
 		{
 			
-			return (int)(ProtocolType);
+			return ProtocolType;
 		}
 		
 		
 		public void SetProtocol(int m)
 		{
 			
-			bool aa = (bool)(m < (int)(0) || m > (int)(1));
+			bool aa = m < 0 || m > 1;
 			if (aa)
 			{
 				
@@ -252,16 +252,16 @@ namespace Xmpp
 			
 			ProtocolType = m;
 			
-			aa = (bool)(m == (int)(1));
+			aa = m == 1;
 			if (aa)
 			{
 				
-				SetPort((int)(123));
+				SetPort(123);
 			}
 			else
 			{
 				
-				SetPort((int)(37));
+				SetPort(37);
 			}
 		}
 		
@@ -288,8 +288,8 @@ namespace Xmpp
 			catch (EngineException)
 			{
 			}
-			int ae = (int)(0);
-			int af = (int)(-1);
+			int ae = 0;
+			int af = -1;
 			long ai;
 			long @as;
 			double ay;
@@ -297,33 +297,33 @@ namespace Xmpp
 			System.DateTime bb;
 			System.DateTime bd;
 			string bk;
-			bool bm = (bool)(ProtocolType == (int)(1));
+			bool bm = ProtocolType == 1;
 			if (bm)
 			{
 				
-				ae = (int)(40);
-				af = (int)(44);
+				ae = 40;
+				af = 44;
 			}
 			
-			ai = (long)((BufferUtil.ReadInt(m, ae, (int)(4)) & 4294967295L));
+			ai = (BufferUtil.ReadInt(m, ae, 4) & 4294967295L);
 			@as = 0L;
-			bm = (bool)(af > (int)(0) && m.Length >= af + (int)(4));
+			bm = af > 0 && m.Length >= af + 4;
 			if (bm)
 			{
 				
-				@as = (long)((BufferUtil.ReadInt(m, af, (int)(4)) & 4294967295L));
+				@as = (BufferUtil.ReadInt(m, af, 4) & 4294967295L);
 				ay = (double)(@as / (double)(4294967296.0));
 				@as = (long)(((ay + (double)(.00005)) * (double)(10000.0)));
 			}
 			
 			ba = new System.Globalization.CultureInfo("en-US", false);
-			bb = new System.DateTime((int)(1900), (int)(1), (int)(1), (int)(0), (int)(0), (int)(0), (int)(0), ba.Calendar);
-			bb = bb.AddMilliseconds((double)(ai * 1000L));
+			bb = new System.DateTime(1900, 1, 1, 0, 0, 0, 0, ba.Calendar);
+			bb = bb.AddMilliseconds(ai * 1000L);
 			bd = bb.ToLocalTime();
 			try
 			{
 				
-				bm = (bool)(_mode == (int)(2));
+				bm = _mode == 2;
 				if (bm)
 				{
 					
@@ -338,7 +338,7 @@ namespace Xmpp
 			
 			_lastPrimaryTime = bb.ToString("MM/dd/yyyy HH:mm:ss");
 			
-			bm = (bool)(_returnSecondsFraction);
+			bm = _returnSecondsFraction;
 			if (bm)
 			{
 				

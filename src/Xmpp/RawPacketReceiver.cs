@@ -112,7 +112,7 @@ namespace Xmpp
     _FireIPAddress(addresses[i].ToString());
    }
 
-   ((ClientState)this).A();
+   this.A();
   }
 
   protected override SocketType GetSocketType()

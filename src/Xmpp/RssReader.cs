@@ -71,7 +71,7 @@ namespace Xmpp
             int count = 0;
             for (int i = 0; i < this.Size(); i++)
             {
-                FeedNode element = (FeedNode)this.ChildAt(i);
+                FeedNode element = this.ChildAt(i);
                 if (element.GetName().Equals(n))
                     count++;
             }

@@ -400,11 +400,11 @@ namespace Xmpp {
       } finally {
         lock(fc) {
           this._CurrentOperation = 0;
-          if(((IEngineAccess)this).o != null) {
-            if(((IEngineAccess)this).o.e() == 201) {
+          if(this.o != null) {
+            if(this.o.e() == 201) {
               a(false, false);
             }
-            ((IEngineAccess)this).A();
+            this.A();
           }
         }
       }
@@ -628,22 +628,22 @@ namespace Xmpp {
     }
 
     public override void OnConnected(int iConnectionId, string sDescription) {
-      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireConnected(iConnectionId, sDescription);
+      if (asyncobj != null) asyncobj.FireConnected(iConnectionId, sDescription);
     }
 
     public override void OnConnectionStatus(string sLocalHost, int iLocalPort, string sRemoteHost, string sRemoteHostIP) {
-      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireConnectionStatus(sLocalHost, iLocalPort, sRemoteHost);
+      if (asyncobj != null) asyncobj.FireConnectionStatus(sLocalHost, iLocalPort, sRemoteHost);
     }
 
     
     public override void OnRedirect(string location, bool[] accept) {
-      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireRedirect(location, accept);
+      if (asyncobj != null) asyncobj.FireRedirect(location, accept);
     }
 
     public override void OnDisconnected(int iConnectionId, string sDescription) {
       base.OnDisconnected(iConnectionId, sDescription);
       if (asyncobj != null) {
-        ((IHttpDownloadEvents)asyncobj).FireDisconnected(iConnectionId, sDescription);
+        asyncobj.FireDisconnected(iConnectionId, sDescription);
       }
     }
 
@@ -652,33 +652,33 @@ namespace Xmpp {
     }
 
     public override void OnHeader(string field, string value) {
-      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireHeader(field, value);
+      if (asyncobj != null) asyncobj.FireHeader(field, value);
     }
 
     public override void OnSetCookie(string cookie, string value, string name, string domain, string expires, bool secure) {
-      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireSetCookie(cookie, value, name, domain, expires, secure);
+      if (asyncobj != null) asyncobj.FireSetCookie(cookie, value, name, domain, expires, secure);
     }
 
     public override void OnStartTransfer(int direction) {
       if (direction == 1) {
-        if(asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireStartTransfer(direction);
+        if(asyncobj != null) asyncobj.FireStartTransfer(direction);
       }
     }
 
     public override void OnTransfer(int direction, long progress, byte[] bytes) {
       if (direction == 1) {
-        if(asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireTransfer(direction, progress, je[direction].M(progress));
+        if(asyncobj != null) asyncobj.FireTransfer(direction, progress, je[direction].M(progress));
       }
     }
 
     public override void OnEndTransfer(int direction) {
       if (direction == 1) {
-        if(asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireEndTransfer(direction);
+        if(asyncobj != null) asyncobj.FireEndTransfer(direction);
       }
     }
 
     public override void FireError(int errorCode, string description) {
-      if (asyncobj != null) ((IHttpDownloadEvents)asyncobj).FireError(errorCode, description);
+      if (asyncobj != null) asyncobj.FireError(errorCode, description);
     }
   }
 

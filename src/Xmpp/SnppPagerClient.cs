@@ -226,11 +226,11 @@ namespace Xmpp {
 			finally {
 				lock (fc) {
 					try {
-						if (((IEngineAccess) this).o != null) {
+						if (this.o != null) {
 							// On status 201 the call a(false, false) is tried and any
 							// EngineException from it is ignored, so it cannot hide the action's
 							// own exception.
-							if (((IEngineAccess) this).o.e() == 201) {
+							if (this.o.e() == 201) {
 								try {
 									a(false, false);
 								}
@@ -238,7 +238,7 @@ namespace Xmpp {
 								}
 							}
 
-							((IEngineAccess) this).A();
+							this.A();
 						}
 					}
 					finally {

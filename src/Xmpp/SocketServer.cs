@@ -55,7 +55,7 @@ public void DisconnectClient(object connectionID)
 
 public void CloseByKey(string connectionID)
 {
-  this.FindConnection((object)connectionID).Interrupt();
+  this.FindConnection(connectionID).Interrupt();
 }
 
 public void Stop()
@@ -82,12 +82,12 @@ public void CloseAllConnections()
   {
     // Connections are pumped until every one is queued for removal or has gone, before each is
     // closed and then pumped until the table is empty.
-    while (this.PendingRemovals.Size() < HostInfo.R((IDictionary) this.Connections))
+    while (this.PendingRemovals.Size() < HostInfo.R(Connections))
       this.eG();
     // A clone is iterated because closing a connection removes it from Connections during the
     // loop.
     Hashtable hashtable = (Hashtable) this.Connections.Clone();
-    IEnumerator enumerator = HostInfo.T((IDictionary) hashtable);
+    IEnumerator enumerator = HostInfo.T(hashtable);
     while (enumerator.MoveNext())
     {
       object key = enumerator.Current;
@@ -97,7 +97,7 @@ public void CloseAllConnections()
         if (this.Connections.ContainsKey(key))
           this.FindConnection(key).a(false, false);
     }
-    while (HostInfo.R((IDictionary) this.Connections) > 0)
+    while (HostInfo.R(Connections) > 0)
       this.eG();
     this.PendingRemovals.Clear();
   }
@@ -268,9 +268,9 @@ protected internal override string GetConfigValue(ClientOptions optvar)
             ClientConnection tmp = this.FindConnection(optvar.h());
             init = !optvar.R();
             if (!init) {
-              return tmp == null ? "" : ((ClientState)tmp).Config(optvar.Q());
+              return tmp == null ? "" : tmp.Config(optvar.Q());
             }
-            ((ClientState)tmp).Config(optvar.Q() + "=" + optvar.I());
+            tmp.Config(optvar.Q() + "=" + optvar.I());
           } else {
             return base.GetConfigValue(optvar);
           }
@@ -286,19 +286,19 @@ protected internal override string GetConfigValue(ClientOptions optvar)
 protected internal void RunConnectionWorker(object param)
 {
   try {
-    bool init = BufferUtil.IsNullOrEmpty(((ConfigurableBase)this).x());
+    bool init = BufferUtil.IsNullOrEmpty(this.x());
     if (!init) {
-      System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(((ConfigurableBase)this).x());
+      System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(this.x());
     }
-    init = BufferUtil.IsNullOrEmpty(((ConfigurableBase)this).h());
+    init = BufferUtil.IsNullOrEmpty(this.h());
     if (!init) {
-      System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(((ConfigurableBase)this).h());
+      System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(this.h());
     }
   } catch { }
   ClientConnection conn = (ClientConnection) param;
   // The per-connection worker starts the connection under its own lock, after applying the owner's
   // culture settings to the pool thread.
-  lock (((ClientState)conn).GetSyncRoot()) {
+  lock (conn.GetSyncRoot()) {
     conn.a(true, false);
   }
 }
@@ -329,12 +329,12 @@ protected internal override bool AcceptSocket(System.Net.Sockets.Socket s)
     backConn.x(base.f());
     backConn.eU(this.Ni());
     backConn.E(this.M());
-    backConn.Q(((ClientState)this).GetCharset());
-    backConn.N(((ConfigurableBase)this).h());
-    backConn.g(((ConfigurableBase)this).x());
+    backConn.Q(this.GetCharset());
+    backConn.N(this.h());
+    backConn.g(this.x());
     backConn.b(this.l());
     HostInfo.B(this.Connections, aKey, backConn);
-    ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.RunConnectionWorker), (object) backConn);
+    ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(this.RunConnectionWorker), backConn);
   }
   return cancel[0];
 }
@@ -342,14 +342,14 @@ protected internal override bool AcceptSocket(System.Net.Sockets.Socket s)
 protected internal ClientConnection CreateConnection(System.Net.Sockets.Socket ds, string cKey)
 {
   ClientConnection conn = new ClientConnection(this, ds, this.fc, cKey);
-  return (ClientConnection) conn;
+  return conn;
 }
 
 protected internal ClientConnection FindConnection(object cKey)
 {
   object conn = null;
   lock (this.fc)
-    conn = HostInfo.O((IDictionary) this.Connections, cKey);
+    conn = HostInfo.O(Connections, cKey);
   if (conn == null)
     throw new ProtocolException(126, "Invalid connectionID.");
   return (ClientConnection) conn;
@@ -974,7 +974,7 @@ return 0;
 if (BytesInWindow<0L) {
 BytesInWindow=0;
 }
-return (long)(((double) BytesInWindow)/((now-windowStart)/1000d));
+return (long)(BytesInWindow / ((now-windowStart)/1000d));
 }
 }
 

@@ -98,7 +98,7 @@ internal sealed class SplitFileWriter : MessageStream {
 				if (maxFileSize > 0) {
 					// Limits the chunk to the room left in the current part, so a write that
 					// crosses a boundary is split between two files.
-					chunk = (int) System.Math.Min((long) count, maxFileSize - bytesWritten);
+					chunk = (int) System.Math.Min(count, maxFileSize - bytesWritten);
 				}
 				InnerStream.Write(buffer, offset, chunk);
 				offset += chunk;

@@ -53,19 +53,19 @@ namespace Xmpp {
     }
 
     public void SendDo(int b) {
-      SendTelnetCommand((byte)253, (byte)b);
+      SendTelnetCommand(253, (byte)b);
     }
     
     public void SendDont(int b) {
-      SendTelnetCommand((byte)254, (byte)b);
+      SendTelnetCommand(254, (byte)b);
     }
 
     public void SendWill(int b) {
-      SendTelnetCommand((byte)251, (byte)b);
+      SendTelnetCommand(251, (byte)b);
     }
 
     public void SendWont(int b) {
-      SendTelnetCommand((byte)252, (byte)b);
+      SendTelnetCommand(252, (byte)b);
     }
 
     public void SendSubOption(byte[] content) {
@@ -177,74 +177,74 @@ namespace Xmpp {
 
     public void OnCommand(int command) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireCommand(command);
+        asyncobj.FireCommand(command);
       }
     }
 
     public override void OnConnected(int iConnectionId, string sDescription) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireConnected(iConnectionId, sDescription);
+        asyncobj.FireConnected(iConnectionId, sDescription);
       }
     }
 
     public override void OnConnectionStatus(string sLocalHost, int iLocalPort, string sRemoteHost, string sRemoteHostIP) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireConnectionStatus(sLocalHost, iLocalPort, sRemoteHost);
+        asyncobj.FireConnectionStatus(sLocalHost, iLocalPort, sRemoteHost);
       }
     }
 
     public override void OnDisconnected(int iConnectionId, string sDescription) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireDisconnected(iConnectionId, sDescription);
+        asyncobj.FireDisconnected(iConnectionId, sDescription);
       }
     }
 
     public void OnDataIn(byte[] data) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireDataIn(data);
+        asyncobj.FireDataIn(data);
       }
     }
 
     public void OnDo(int option) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireDo(option);
+        asyncobj.FireDo(option);
       }
     }
 
     public void OnDont(int option) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireDont(option);
+        asyncobj.FireDont(option);
       }
     }
 
     public override void FireError(int errorCode, string description) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireError(errorCode, description);
+        asyncobj.FireError(errorCode, description);
       }
     }
 
     public override void OnReadyToSend() {
       base.OnReadyToSend();
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireReadyToSend();
+        asyncobj.FireReadyToSend();
       }
     }
 
     public void OnSubOption(byte[] data) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireSubOption(data);
+        asyncobj.FireSubOption(data);
       }
     }
 
     public void OnWill(int option) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireWill(option);
+        asyncobj.FireWill(option);
       }
     }
 
     public void OnWont(int option) {
       if(asyncobj != null) {
-        ((ITelnetEvents)asyncobj).FireWont(option);
+        asyncobj.FireWont(option);
       }
     }
   }

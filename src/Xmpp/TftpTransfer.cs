@@ -440,7 +440,7 @@ namespace Xmpp
           // reset the action for a new call
           currentAction = 0;
 
-          ((IEngineAccess)this).A();
+          this.A();
         }
         }
       }
@@ -579,7 +579,7 @@ namespace Xmpp
         finaltime = TimeHelper.GetUnixTimeMillis() + timeoutSeconds*1000;
 
         while (!responseReceived) {
-          ((IEngineAccess)this).A();
+          this.A();
 
           lock (fc) {
             WaitForResponse(timeoutSeconds*1000+1);

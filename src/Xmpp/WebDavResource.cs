@@ -603,14 +603,14 @@ namespace Xmpp {
                 // The If condition is applied only for the duration of this PUT and is cleared in
                 // finally, so it does not leak into later requests.
                 PrepareRequest();
-                ((IReplyProvider)this).x(ifCondition);
+                this.x(ifCondition);
                 KM(CreateRequestBuilder().h());
                 ya(url);
                 yS(1);
             }
             finally
             {
-                ((IReplyProvider)this).x("");
+                this.x("");
             }
         }
 
@@ -1021,7 +1021,7 @@ namespace Xmpp {
         public override void OnHeader(string field, string value)
         {
             // Header and cookie events are suppressed while o is set.
-            if (events != null && ((IEngineAccess)this).o == null)
+            if (events != null && this.o == null)
             {
                 events.FireHeader(field, value);
             }
@@ -1069,7 +1069,7 @@ namespace Xmpp {
 
         public override void OnSetCookie(string name, string value, string expires, string domain, string path, bool secure)
         {
-            if (events != null && ((IEngineAccess)this).o == null)
+            if (events != null && this.o == null)
             {
                 events.FireSetCookie(name, value, expires, domain, path, secure);
             }

@@ -45,7 +45,7 @@ namespace Xmpp {
         /// Boxes Entry, so plain IEnumerator readers also get converted values.
         /// </summary>
         public object Current {
-            get { return (object) Entry; }
+            get { return Entry; }
         }
     }
 }

@@ -205,11 +205,11 @@ namespace Xmpp {
     }
 
     public override void OnHeader(string field, string value) {
-      if (events != null && ((IEngineAccess)this).o == null) events.FireHeader(field, value);
+      if (events != null && this.o == null) events.FireHeader(field, value);
     }
 
     public override void OnSetCookie(string name, string value, string expires, string domain, string path, bool secure) {
-      if (events != null && ((IEngineAccess)this).o == null) events.FireSetCookie(name, value, expires, domain, path, secure);
+      if (events != null && this.o == null) events.FireSetCookie(name, value, expires, domain, path, secure);
     }
 
     public override void OnStartTransfer(int direction) {

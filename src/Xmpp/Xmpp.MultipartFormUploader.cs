@@ -50,7 +50,7 @@ namespace Xmpp {
 
     public void AddFile(string name, string fileName)
     {
-      files.Add(new FormDataPart(name, fileName, (MessageStream)null, (byte[])null));
+      files.Add(new FormDataPart(name, fileName, null, null));
     }
 
     public void AddFormVar(string name, string value)
@@ -185,7 +185,7 @@ namespace Xmpp {
               NamedFormField field = GetFormVar(i);
               field.BI(BufferUtil.ToBytes(field.GetFieldValue()));
               if (field.IsQuoted()) {
-                ((MimeEntity)field).e("");
+                field.e("");
               }
               field.A(0);
               field.C("");
@@ -227,20 +227,20 @@ namespace Xmpp {
         }
         lock (fc) {
           try {
-            if (((IEngineAccess)this).o != null) {
-              if (((IEngineAccess)this).o.e() == 201) {
+            if (this.o != null) {
+              if (this.o.e() == 201) {
                 try {
                   a(false, false);
                 }
                 catch (EngineException) {
                 }
               }
-              ((IEngineAccess)this).A();
+              this.A();
             }
           }
           finally {
             busyAction = 0;
-            ((IReplyProvider)this).Q();
+            this.Q();
           }
         }
       }
@@ -279,11 +279,11 @@ namespace Xmpp {
     }
 
     public override void OnHeader(string field, string value) {
-      if (events != null && ((IEngineAccess)this).o == null) events.FireHeader(field, value);
+      if (events != null && this.o == null) events.FireHeader(field, value);
     }
 
     public override void OnSetCookie(string name, string value, string expires, string domain, string path, bool secure) {
-      if (events != null && ((IEngineAccess)this).o == null) events.FireSetCookie(name, value, expires, domain, path, secure);
+      if (events != null && this.o == null) events.FireSetCookie(name, value, expires, domain, path, secure);
     }
 
     public override void OnStartTransfer(int direction) {

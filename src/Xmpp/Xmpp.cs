@@ -10,7 +10,7 @@ namespace Xmpp
 
   internal sealed class DocumentFileWriter
   {
-    public void SaveToFile( XmlDoc document,  string path) {MessageStream stream = null; try {stream = (MessageStream) FileHandle.OpenStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);WriteSignature(stream);XmlElement root = document.avq;WriteElement(stream, root);} catch (Exception e) {throw new EngineException(e);} finally {if (stream != null) {try {stream.Close();} catch (IOException) {}}}}private void WriteSignature(MessageStream stream) {byte[]  signature; byte[] bytes = new byte[] { 7, 2 }; signature = bytes; stream.Write(signature, 0, signature.Length);}private void WriteElement(MessageStream stream,  XmlElement element) {WriteString(stream, element.GetQualifiedName());WriteString(stream, element.GetNamespace());WriteString(stream, element.content.h());WriteInt(stream, element.attributes.Size());int index = 0;while (index < element.attributes.Size() ) {NamedXmlAttribute attribute = (NamedXmlAttribute) element.attributes.ItemAt(index);WriteAttribute(stream, attribute);index++;}WriteInt(stream, element.CountChildren());XmlElement child = element.FirstChild();while (child != null ) {WriteElement(stream, child);child = child.NextSibling();}}private void WriteAttribute(MessageStream stream,  NamedXmlAttribute attribute) {string prefix = attribute.GetPrefix();if (! (((object) prefix==(object) null) || (prefix.Length <= 0)))WriteString(stream, prefix + ":" + attribute.GetName()); else WriteString(stream, attribute.GetName());WriteString(stream, attribute.GetNamespace());WriteString(stream, attribute.GetValue());}private void WriteString(MessageStream stream,  string value) {if (((object) (value) == (object) null) || (value.Length == 0)) {WriteInt(stream, 0);} else {byte[]  bytes;bytes = BufferUtil.ToBytes(value);WriteInt(stream, bytes.Length);stream.Write(bytes, 0, bytes.Length);}}private void WriteInt(MessageStream stream, int value) {byte[]  bytes;bytes = BufferUtil.IntBytes(value);stream.Write(bytes, 0, bytes.Length);}
+    public void SaveToFile( XmlDoc document,  string path) {MessageStream stream = null; try {stream = (MessageStream) FileHandle.OpenStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);WriteSignature(stream);XmlElement root = document.avq;WriteElement(stream, root);} catch (Exception e) {throw new EngineException(e);} finally {if (stream != null) {try {stream.Close();} catch (IOException) {}}}}private void WriteSignature(MessageStream stream) {byte[]  signature; byte[] bytes = new byte[] { 7, 2 }; signature = bytes; stream.Write(signature, 0, signature.Length);}private void WriteElement(MessageStream stream,  XmlElement element) {WriteString(stream, element.GetQualifiedName());WriteString(stream, element.GetNamespace());WriteString(stream, element.content.h());WriteInt(stream, element.attributes.Size());int index = 0;while (index < element.attributes.Size() ) {NamedXmlAttribute attribute = (NamedXmlAttribute) element.attributes.ItemAt(index);WriteAttribute(stream, attribute);index++;}WriteInt(stream, element.CountChildren());XmlElement child = element.FirstChild();while (child != null ) {WriteElement(stream, child);child = child.NextSibling();}}private void WriteAttribute(MessageStream stream,  NamedXmlAttribute attribute) {string prefix = attribute.GetPrefix();if (! ((prefix == (object) null) || (prefix.Length <= 0)))WriteString(stream, prefix + ":" + attribute.GetName()); else WriteString(stream, attribute.GetName());WriteString(stream, attribute.GetNamespace());WriteString(stream, attribute.GetValue());}private void WriteString(MessageStream stream,  string value) {if ((value == (object) null) || (value.Length == 0)) {WriteInt(stream, 0);} else {byte[]  bytes;bytes = BufferUtil.ToBytes(value);WriteInt(stream, bytes.Length);stream.Write(bytes, 0, bytes.Length);}}private void WriteInt(MessageStream stream, int value) {byte[]  bytes;bytes = BufferUtil.IntBytes(value);stream.Write(bytes, 0, bytes.Length);}
   }
   internal sealed class DocumentReader
   {
@@ -153,7 +153,7 @@ namespace Xmpp
         if ((pos = step.IndexOf(":")) != -1) {
           uri = this.LookupNamespace(BufferUtil.Substring(step, 0, pos).Trim());
           if (uri.Length == 0) {
-            return (XmlElement) null;
+            return null;
           }
           if (!uri.EndsWith("/")) {
             uri += "/";
@@ -163,7 +163,7 @@ namespace Xmpp
 
         //if name given, check this node's name
         if ((step.Length > 0) && (matchSelf) && !(MatchesName(step))) {
-          return (XmlElement) null;
+          return null;
         }
 
         //node number, if specified
@@ -172,11 +172,11 @@ namespace Xmpp
           if (IsNumeric(predicate)) {
             pos = ParseNumber(predicate);
             if ((pos < 1) || (pos > childCount ))
-			  return (XmlElement) null;
+			  return null;
 
             if (matchSelf) {
 			  if (pos != 1)
-			    return (XmlElement) null;
+			    return null;
 			}
             else {
               node=firstChild;
@@ -202,7 +202,7 @@ namespace Xmpp
 
             if (matchSelf) {
               node=this;
-              if ((!node.HasAttributeWithValue(attrName, attrValue)) ) return (XmlElement) null;
+              if ((!node.HasAttributeWithValue(attrName, attrValue)) ) return null;
             }else {
               node=firstChild;
               while (node != null ) {
@@ -219,7 +219,7 @@ namespace Xmpp
               offsetText = BufferUtil.Substring(predicate, pos + 1).Trim();
               if (IsNumeric(offsetText))
 			    end = ParseNumber(offsetText);
-              else return (XmlElement) null;
+              else return null;
             }
 
             node = this.lastChild;
@@ -234,7 +234,7 @@ namespace Xmpp
           }
 
           //bad syntax
-          else return (XmlElement) null;
+          else return null;
         }else {
           if (matchSelf == false) {
             node=firstChild;
@@ -271,7 +271,7 @@ namespace Xmpp
     private static int ParseNumber( string value) {
       int result = 0;
       for (int index=0 ; index < value.Length ; index++)
-        result = (result * 10) + ((int) (value[index]) - 48);
+        result = (result * 10) + (value[index] - 48);
       return result;
     }
     
@@ -542,7 +542,7 @@ namespace Xmpp
     
     public XmlTextWriter (object owner, object container) : base(container) {
       if (owner is IFailureEvents)this.failureEvents = (IFailureEvents) owner;
-      ((IEngineAccess) this).Q("utf-8");
+      this.Q("utf-8");
     }
     public string GetFilePath() {
 	  return this.filePath;
@@ -667,19 +667,19 @@ namespace Xmpp
       }
     }
     public void WriteString( string text) {
-      if (!((object) text==(object) null || text.Length <= 0)) {
+      if (!(text == (object) null || text.Length <= 0)) {
         this.PrepareWrite(4);
         this.WriteText(text, true);
       }
     }
     public void WriteRawText( string text) {
-      if (!((object) text==(object) null || text.Length <= 0)) {
+      if (!(text == (object) null || text.Length <= 0)) {
         this.PrepareWrite(8);
         this.WriteText(text, false);
       }
     }
     public void WriteComment( string text) {
-      if (!((object) text==(object) null || text.Length <= 0)) {
+      if (!(text == (object) null || text.Length <= 0)) {
         this.PrepareWrite(5);
         this.WriteRaw("<!-- ");
         this.WriteText(text, true);
@@ -687,7 +687,7 @@ namespace Xmpp
       }
     }
     public void WriteCData( string text) {
-      if (!((object) text==(object) null || text.Length <= 0)) {
+      if (!(text == (object) null || text.Length <= 0)) {
         this.PrepareWrite(6);
         this.WriteText("<![CDATA[" + text + "]]>", false);
       }
@@ -709,7 +709,7 @@ namespace Xmpp
     
     //other methods
     private bool IsNullOrEmpty( string value) {
-      return ((object) value==(object) null) || value.Length == 0;
+      return (value == (object) null) || value.Length == 0;
     }
     private void SplitName( string name,  string[] prefix,  string[] localName) {
       prefix[0] = "";
@@ -773,7 +773,7 @@ namespace Xmpp
       if (this.activeStream == null) {
         if (filePath.Length > 0) {
           try {
-            this.activeStream = (MessageStream) (Stream) new DelegatingStream(new FileWriteStream(filePath));
+            this.activeStream = (MessageStream)new DelegatingStream(new FileWriteStream(filePath));
             this.closeActiveStream = true;
             this.hasOutput = false;
           }catch (IOException) {
@@ -911,7 +911,7 @@ namespace Xmpp
       this.WriteText(text, false);
     }
     private void WriteText( string text,  bool escape) {
-      if (!((object) text==(object) null || text.Length <= 0)) {
+      if (!(text == (object) null || text.Length <= 0)) {
         string output = escape?this.Escape(text):text;
         this.WriteBytes(CharsetInfo.e(output));
       }

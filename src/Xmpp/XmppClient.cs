@@ -456,7 +456,7 @@ namespace Xmpp {
             jid.Domain = "";
             ChangeUserName(user);
             SetPassword(pass);
-            ((ITimeoutProvider)this).Z();
+            this.Z();
             try {
                 Connect();
             }
@@ -548,13 +548,13 @@ namespace Xmpp {
 			lock (fc) {
 				if (streamOpen && NA()) {
 					try {
-						((ITimeoutProvider)this).Z();
+						this.Z();
 						CancelTransfers();
 						SetAvailable(false);
 						CloseStreams();
 					}
 					finally {
-						((ISyncRootSetter)this).a(false, false);
+						this.a(false, false);
 						while (NA()){
 							eG();
 						}
@@ -601,7 +601,7 @@ namespace Xmpp {
 				bool wasDisconnected = !NA();
 				if (wasDisconnected) {
 					ResetState();
-					((ITimeoutProvider)this).Z();
+					this.Z();
 					SetServerHost(server);
 					a(true, true);
 					OpenStreams();
@@ -651,7 +651,7 @@ namespace Xmpp {
 				bool wasDisconnected = !NA();
 				if (wasDisconnected) {
 					ResetState();
-					((ITimeoutProvider)this).Z();
+					this.Z();
 					SetServerHost(server);
 					a(true, true);
 					OpenStreams();
@@ -1153,7 +1153,7 @@ namespace Xmpp {
 			accept[0] = true;
 			string[] fileName = new string[1];
 			fileName[0] = transfer.FileName;
-			NotifyStartTransfer(transfer.BlockSize, transfer.Comment, to, fileName, transfer.LastModified, ((PercentCalculator)transfer).Total, accept);
+			NotifyStartTransfer(transfer.BlockSize, transfer.Comment, to, fileName, transfer.LastModified, transfer.Total, accept);
 			transfer.FileName = fileName[0];
 			if (!(accept[0] && transfer.FileName != null && transfer.FileName.Length > 0)) {
 				EndTransfer(transfer, null, false, false);
@@ -1167,7 +1167,7 @@ namespace Xmpp {
 				if (transfer.LastModified != null && transfer.LastModified.Length > 0) {
 					fileElement = fileElement + " date='" + transfer.LastModified + "'";
 				}
-				fileElement = fileElement + " size='" + ((PercentCalculator)transfer).Total + "'/>";
+				fileElement = fileElement + " size='" + transfer.Total + "'/>";
 				string request = "<iq type='set'" + 
 							 " id='" + transfer.Tag + "'" +
 							 toAttribute +
@@ -1215,7 +1215,7 @@ namespace Xmpp {
 			expectedElements = elements;
 			expectedNamespaces = namespaces;
 			awaitingResponse = true;
-			((ITimeoutProvider)this).Z();
+			this.Z();
 		}
 		
 		private void CheckIqError() {
@@ -1276,7 +1276,7 @@ namespace Xmpp {
 		}
 
 		private void Send(string data) {
-            ((IEngineAccess)this).A();
+            this.A();
 			lock (fc) {
 				try	{
 					outgoingValidator.R(data);
@@ -1320,9 +1320,9 @@ namespace Xmpp {
 				stanzaDoc.uA("..");
 			}
 			d(new EngineException(code, message));
-			J(((IEngineAccess)this).o);
+			J(this.o);
 			if (reset) {
-				((IEngineAccess)this).A();
+				this.A();
 			}
 		}
 
@@ -1750,7 +1750,7 @@ namespace Xmpp {
 					}
 				}
 				finally	{
-					NotifyEndTransfer(transfer.BlockSize, transfer.Comment, transfer.FileName, success && !(transfer.BytesTransferred < ((PercentCalculator)transfer).Total));
+					NotifyEndTransfer(transfer.BlockSize, transfer.Comment, transfer.FileName, success && !(transfer.BytesTransferred < transfer.Total));
 					lock (fc) {
 						if (transfers.Contains(transfer)) {
 							transfers.RemoveItem(transfer);
@@ -1786,7 +1786,7 @@ namespace Xmpp {
 					transfer.FileName = stanzaDoc.N("name");
 					transfer.LastModified = stanzaDoc.N("date");
 					transfer.Tag = id;
-					((PercentCalculator)transfer).Total = BufferUtil.ParseLong(stanzaDoc.N("size"));
+					transfer.Total = BufferUtil.ParseLong(stanzaDoc.N("size"));
 					if (!stanzaDoc.uc("/iq/si/feature/x/field")) {
 						FireError(611, "XMPP file transfer protocol error: Miss field element.");
 						SendIqError(id, from, "");
@@ -1800,7 +1800,7 @@ namespace Xmpp {
 						fileName[0] = transfer.FileName;
 						bool[] accept = new bool[1];
 						accept[0] = true;
-						NotifyStartTransfer(transfer.BlockSize, transfer.Comment, from, fileName, transfer.LastModified, ((PercentCalculator)transfer).Total, accept);
+						NotifyStartTransfer(transfer.BlockSize, transfer.Comment, from, fileName, transfer.LastModified, transfer.Total, accept);
 						transfer.FileName = fileName[0];
 						if (!(accept[0] && transfer.FileName != null && transfer.FileName.Length > 0)) {
 							SendIqError(id, from, "not-acceptable");

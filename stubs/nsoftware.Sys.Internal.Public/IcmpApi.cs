@@ -47,7 +47,7 @@ namespace nsoftware.Sys.Internal.Public {
       PingReply r;
       try {
         using (Ping ping = new Ping()) {
-          r = ping.Send(new IPAddress((long)(uint)destAddress), timeout, payload, new PingOptions(options.Ttl, (options.Flags & 2) != 0));
+          r = ping.Send(new IPAddress((uint)destAddress), timeout, payload, new PingOptions(options.Ttl, (options.Flags & 2) != 0));
         }
       } catch (Exception) {
         return NSSystem.Fail(11050);

@@ -23,28 +23,28 @@ namespace nsoftware.IPWorks {
 
     public void Add(CalTimezone value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-      m_List.Add(UnwrapHelper((CalTimezone)value));
+      m_List.Add(UnwrapHelper(value));
     }
 
     public bool Contains(CalTimezone value) {
-      return m_List.Contains(UnwrapHelper((CalTimezone)value));
+      return m_List.Contains(UnwrapHelper(value));
     }
 
     public int IndexOf(CalTimezone value) {
-      return m_List.IndexOf(UnwrapHelper((CalTimezone)value));
+      return m_List.IndexOf(UnwrapHelper(value));
     }
 
     public void Insert(int index, CalTimezone value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-      m_List.Insert(index, UnwrapHelper((CalTimezone)value));
+      m_List.Insert(index, UnwrapHelper(value));
     }
 
     public bool Remove(CalTimezone value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
       // Membership is tested before removing because IList.Remove returns nothing; the result is
       // true only if an equal element was present.
-      bool ret = m_List.Contains(UnwrapHelper((CalTimezone)value));
-      m_List.Remove(UnwrapHelper((CalTimezone)value));
+      bool ret = m_List.Contains(UnwrapHelper(value));
+      m_List.Remove(UnwrapHelper(value));
       return ret;
     }
 
@@ -173,7 +173,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-        m_List[index] = UnwrapHelper((CalTimezone)value);
+        m_List[index] = UnwrapHelper(value);
       }
     }
 

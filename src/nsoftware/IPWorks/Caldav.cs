@@ -150,7 +150,7 @@ namespace nsoftware.IPWorks {
     public void FireConnected(int statusCode, string description) {
       if (OnConnected != null) {
         CaldavConnectedEventArgs e = new CaldavConnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -164,7 +164,7 @@ namespace nsoftware.IPWorks {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if (OnConnectionStatus != null) {
         CaldavConnectionStatusEventArgs e = new CaldavConnectionStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -179,7 +179,7 @@ namespace nsoftware.IPWorks {
     public void FireDisconnected(int statusCode, string description) {
       if (OnDisconnected != null) {
         CaldavDisconnectedEventArgs e = new CaldavDisconnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -193,7 +193,7 @@ namespace nsoftware.IPWorks {
     public void FireEndTransfer(int direction) {
       if (OnEndTransfer != null) {
         CaldavEndTransferEventArgs e = new CaldavEndTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnEndTransfer(this, e);
@@ -206,7 +206,7 @@ namespace nsoftware.IPWorks {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         CaldavErrorEventArgs e = new CaldavErrorEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -220,7 +220,7 @@ namespace nsoftware.IPWorks {
     public void FireEventDetails(string resourceURI, string responseStatus, string eTag, string calendarData) {
       if (OnEventDetails != null) {
         CaldavEventDetailsEventArgs e = new CaldavEventDetailsEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ResourceURI = resourceURI;
         e._ResponseStatus = responseStatus;
         e._ETag = eTag;
@@ -236,7 +236,7 @@ namespace nsoftware.IPWorks {
     public void FireFreeBusy(string busyType, string busyRange) {
       if (OnFreeBusy != null) {
         CaldavFreeBusyEventArgs e = new CaldavFreeBusyEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._BusyType = busyType;
         e._BusyRange = busyRange;
         try {
@@ -250,7 +250,7 @@ namespace nsoftware.IPWorks {
     public void FireHeader(string field, string value) {
       if (OnHeader != null) {
         CaldavHeaderEventArgs e = new CaldavHeaderEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Field = field;
         e._Value = value;
         try {
@@ -264,7 +264,7 @@ namespace nsoftware.IPWorks {
     public void FireRedirect(string location, bool[] accept) {
       if (OnRedirect != null) {
         CaldavRedirectEventArgs e = new CaldavRedirectEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Location = location;
         e._Accept = accept[0];
         try {
@@ -279,7 +279,7 @@ namespace nsoftware.IPWorks {
     public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) {
       if (OnSetCookie != null) {
         CaldavSetCookieEventArgs e = new CaldavSetCookieEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Name = name;
         e._Value = value;
         e._Expires = expires;
@@ -297,7 +297,7 @@ namespace nsoftware.IPWorks {
     public void FireStartTransfer(int direction) {
       if (OnStartTransfer != null) {
         CaldavStartTransferEventArgs e = new CaldavStartTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnStartTransfer(this, e);
@@ -310,7 +310,7 @@ namespace nsoftware.IPWorks {
     public void FireStatus(string HTTPVersion, int statusCode, string description) {
       if (OnStatus != null) {
         CaldavStatusEventArgs e = new CaldavStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._HTTPVersion = HTTPVersion;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -325,7 +325,7 @@ namespace nsoftware.IPWorks {
     public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
       if (OnTransfer != null) {
         CaldavTransferEventArgs e = new CaldavTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         e._BytesTransferred = bytesTransferred;
         e._PercentDone = percentDone;
@@ -668,7 +668,7 @@ namespace nsoftware.IPWorks {
     }
     [Description("The contents of the last response from the server.")]
     public string TransferredData {
-      get { try { return TextDecoder.Decode(obj.aO(), ((IEngineAccess)obj).GetCharset()); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return TextDecoder.Decode(obj.aO(), obj.GetCharset()); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The contents of the last response from the server.")]
     public byte[] TransferredDataB {
@@ -718,7 +718,7 @@ namespace nsoftware.IPWorks {
         LicenseHelper.L(98, typeof(Caldav), rtk);
         rtk_pass = true;
       }
-      try { return ((IEngineAccess)obj).Config(configurationString); } catch (EngineException e) { throw new IPWorksCaldavException(e); }
+      try { return obj.Config(configurationString); } catch (EngineException e) { throw new IPWorksCaldavException(e); }
     }
     [Description("Creates a calendar collection (MKCALENDAR).")]
     public void CreateCalendar(string resourceURI) {

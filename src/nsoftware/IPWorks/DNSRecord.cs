@@ -224,7 +224,7 @@ namespace nsoftware.IPWorks {
      public void Dispose() {
        // Disposes the engine record only if it supports IDisposable; setting obj to null
        // afterwards makes every later property access throw.
-       if (obj != null && obj is IDisposable) {((IDisposable)obj).Dispose();}
+       if (obj != null && obj is IDisposable) { obj.Dispose();}
        obj = null;
      }
 
@@ -238,7 +238,7 @@ namespace nsoftware.IPWorks {
       // Designer serialization support; falls back to no properties when the engine record does
       // not implement ISerializableProps.
       if (obj is ISerializableProps) {
-        return ((ISerializableProps)obj).GetDescriptiveProps();
+        return obj.GetDescriptiveProps();
       } else return new string[]{};
     }
 
@@ -246,7 +246,7 @@ namespace nsoftware.IPWorks {
     public bool GetShouldSerialize() {
       // Returns false when the engine record cannot report serialization state.
       if (obj is ISerializableProps) {
-        return ((ISerializableProps)obj).GetShouldSerialize();
+        return obj.GetShouldSerialize();
       } else return false;
     }
  }

@@ -21,28 +21,28 @@ namespace nsoftware.IPWorks {
 
     public void Add(DNSRecord value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-      m_List.Add(UnwrapHelper((DNSRecord)value));
+      m_List.Add(UnwrapHelper(value));
     }
 
     public bool Contains(DNSRecord value) {
-      return m_List.Contains(UnwrapHelper((DNSRecord)value));
+      return m_List.Contains(UnwrapHelper(value));
     }
 
     public int IndexOf(DNSRecord value) {
-      return m_List.IndexOf(UnwrapHelper((DNSRecord)value));
+      return m_List.IndexOf(UnwrapHelper(value));
     }
 
     public void Insert(int index, DNSRecord value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-      m_List.Insert(index, UnwrapHelper((DNSRecord)value));
+      m_List.Insert(index, UnwrapHelper(value));
     }
 
     public bool Remove(DNSRecord value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
       // Checks membership first because IList.Remove gives no result; returns true only if an
       // equal item was found.
-      bool ret = m_List.Contains(UnwrapHelper((DNSRecord)value));
-      m_List.Remove(UnwrapHelper((DNSRecord)value));
+      bool ret = m_List.Contains(UnwrapHelper(value));
+      m_List.Remove(UnwrapHelper(value));
       return ret;
     }
 
@@ -168,7 +168,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-        m_List[index] = UnwrapHelper((DNSRecord)value);
+        m_List[index] = UnwrapHelper(value);
       }
     }
 

@@ -210,8 +210,8 @@ namespace nsoftware.IPWorks {
     public object SyncRoot
     {
       // The lock object is kept in the resolver, not in the syncObj field.
-      get { return ((global::Xmpp.IEngineAccess)this.obj).GetSyncRoot(); }
-      set { ((global::Xmpp.IEngineAccess)this.obj).SetSyncRoot(value); }
+      get { return obj.GetSyncRoot(); }
+      set { obj.SetSyncRoot(value); }
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -219,7 +219,7 @@ namespace nsoftware.IPWorks {
       // When no handler is attached, no event data is built and the error is dropped here.
       if(OnError != null) {
         DnsErrorEventArgs e = new DnsErrorEventArgs();
-        e.Charset = ((global::Xmpp.IEngineAccess)this.obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -237,7 +237,7 @@ namespace nsoftware.IPWorks {
     public void FireResponse(int requestId, string domain, int statusCode, string description, bool authoritative) {
       if(OnResponse != null) {
         DnsResponseEventArgs e = new DnsResponseEventArgs();
-        e.Charset = ((global::Xmpp.IEngineAccess)this.obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._RequestId = requestId;
         e._Domain = domain;
         e._StatusCode = statusCode;
@@ -331,7 +331,7 @@ namespace nsoftware.IPWorks {
     public string DNSServer {
       get {
         try {
-          return ((global::Xmpp.DnsClient)obj).GetDnsServer();
+          return obj.GetDnsServer();
         }
         catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
@@ -490,7 +490,7 @@ namespace nsoftware.IPWorks {
     public int RequestId {
       get {
         try {
-          return ((global::Xmpp.DnsClient)obj).GetRequestId();
+          return obj.GetRequestId();
         }
         catch (global::Xmpp.EngineException e) {
           throw new IPWorksDnsException(e);
@@ -590,7 +590,7 @@ namespace nsoftware.IPWorks {
         return global::Xmpp.NodeIdProvider.GetNodeId();
       }
       try {
-        return ((global::Xmpp.IEngineAccess)obj).Config(configurationString);
+        return obj.Config(configurationString);
       }
       catch (global::Xmpp.EngineException e) {
         throw new IPWorksDnsException(e);

@@ -21,28 +21,28 @@ namespace nsoftware.IPWorks {
 
     public void Add(FileAttachment value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-      m_List.Add(UnwrapHelper((FileAttachment)value));
+      m_List.Add(UnwrapHelper(value));
     }
 
     public bool Contains(FileAttachment value) {
-      return m_List.Contains(UnwrapHelper((FileAttachment)value));
+      return m_List.Contains(UnwrapHelper(value));
     }
 
     public int IndexOf(FileAttachment value) {
-      return m_List.IndexOf(UnwrapHelper((FileAttachment)value));
+      return m_List.IndexOf(UnwrapHelper(value));
     }
 
     public void Insert(int index, FileAttachment value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-      m_List.Insert(index, UnwrapHelper((FileAttachment)value));
+      m_List.Insert(index, UnwrapHelper(value));
     }
 
     public bool Remove(FileAttachment value) {
       if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
       // Checks membership beforehand because IList.Remove gives no result; true only if an equal
       // item was present.
-      bool ret = m_List.Contains(UnwrapHelper((FileAttachment)value));
-      m_List.Remove(UnwrapHelper((FileAttachment)value));
+      bool ret = m_List.Contains(UnwrapHelper(value));
+      m_List.Remove(UnwrapHelper(value));
       return ret;
     }
 
@@ -166,7 +166,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         if (readOnly) throw new NotSupportedException("Operation prohibited: list is read-only.");
-        m_List[index] = UnwrapHelper((FileAttachment)value);
+        m_List[index] = UnwrapHelper(value);
       }
     }
 

@@ -260,8 +260,8 @@ namespace nsoftware.IPWorks {
 		public object SyncRoot { 
 			// The lock object lives in the engine, so both the getter and the setter go to the
 			// engine rather than to the syncObj field kept here.
-			get { return ((global::Xmpp.IEngineAccess)(obj)).GetSyncRoot(); } 
-			set { ((global::Xmpp.ISyncRootSetter)obj).SetSyncRoot(value); }
+			get { return obj.GetSyncRoot(); } 
+			set { obj.SetSyncRoot(value); }
 		}
     
 		/// <summary>
@@ -277,7 +277,7 @@ namespace nsoftware.IPWorks {
 				FilemailerConnectionStatusEventArgs e = new FilemailerConnectionStatusEventArgs();
 				// Each event's args carry the engine's current charset, so handlers decode text
 				// the same way the engine does.
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -303,7 +303,7 @@ namespace nsoftware.IPWorks {
 		public void FireEndTransfer(int direction) {
 			if (OnEndTransfer != null) {
 				FilemailerEndTransferEventArgs e = new FilemailerEndTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 				try {
 					OnEndTransfer(this, e);
@@ -327,7 +327,7 @@ namespace nsoftware.IPWorks {
 		public void FireError(int errorCode, string description) {
 			if (OnError != null) {
 				FilemailerErrorEventArgs e = new FilemailerErrorEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -348,7 +348,7 @@ namespace nsoftware.IPWorks {
 		public void FirePITrail(int direction, string message) {
 			if (OnPITrail != null) {
 				FilemailerPITrailEventArgs e = new FilemailerPITrailEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 				e._Message = message;
 				try {
@@ -373,7 +373,7 @@ namespace nsoftware.IPWorks {
 		public void FireStartTransfer(int direction) {
 			if (OnStartTransfer != null) {
 				FilemailerStartTransferEventArgs e = new FilemailerStartTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 				try {
 					OnStartTransfer(this, e);
@@ -397,7 +397,7 @@ namespace nsoftware.IPWorks {
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone) {
 			if (OnTransfer != null) {
 				FilemailerTransferEventArgs e = new FilemailerTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)(obj)).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -746,7 +746,7 @@ namespace nsoftware.IPWorks {
 		public string LastReply { 
 			get {
 				try {
-					return ((global::Xmpp.IReplyProvider)(obj)).GetLastReply();
+					return obj.GetLastReply();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1153,7 +1153,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// The timeout is read through a separate engine interface but set through W,
 					// the same call the constructor uses for the default of 60.
-					return ((global::Xmpp.ITimeoutProvider)(obj)).q();
+					return obj.q();
 				}
 				catch(global::Xmpp.EngineException ex) {
 					throw new IPWorksFilemailerException(ex);
@@ -1233,7 +1233,7 @@ namespace nsoftware.IPWorks {
 			try {
 				// Any other setting string goes to the engine, which both reads and writes
 				// configuration values through it.
-				return ((global::Xmpp.IEngineAccess)(obj)).Config(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
@@ -1250,7 +1250,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				((global::Xmpp.IConnectionControl)(obj)).Connect();
+				obj.Connect();
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
@@ -1267,7 +1267,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				((global::Xmpp.IConnectionControl)(obj)).Disconnect();
+				obj.Disconnect();
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);
@@ -1355,7 +1355,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				((global::Xmpp.IConnectionControl)(obj)).ResetHeaders();
+				obj.ResetHeaders();
 			}
 			catch(global::Xmpp.EngineException ex) {
 				throw new IPWorksFilemailerException(ex);

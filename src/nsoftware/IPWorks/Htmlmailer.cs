@@ -17,7 +17,7 @@ namespace nsoftware.IPWorks
     private HtmlmailerEngine obj;
     private object syncObj;    
 
-    public Htmlmailer () : this((IContainer)null, (string)null)
+    public Htmlmailer () : this(null, null)
     {
     }
 
@@ -25,7 +25,7 @@ namespace nsoftware.IPWorks
     {
     }
 
-    public Htmlmailer (IContainer container):this(container, (string)null)
+    public Htmlmailer (IContainer container):this(container, null)
     {
     }
 
@@ -180,7 +180,7 @@ namespace nsoftware.IPWorks
         HtmlmailerConnectionStatusEventArgs e = new HtmlmailerConnectionStatusEventArgs();
         // The engine's current charset is copied into the args so handlers decode the string
         // fields the same way the engine does.
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionEvent = connectionEvent; e._StatusCode = statusCode; e._Description = description;
         try
         {
@@ -219,7 +219,7 @@ namespace nsoftware.IPWorks
       if (OnEndTransfer != null)
       {
         HtmlmailerEndTransferEventArgs e = new HtmlmailerEndTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction; 
         try
         {
@@ -257,7 +257,7 @@ namespace nsoftware.IPWorks
       if (OnError != null)
       {
         HtmlmailerErrorEventArgs e = new HtmlmailerErrorEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode; e._Description = description;
         try
         {
@@ -290,7 +290,7 @@ namespace nsoftware.IPWorks
       if (OnPITrail != null)
       {
         HtmlmailerPITrailEventArgs e = new HtmlmailerPITrailEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction; e._Message = message;
         try
         {
@@ -327,7 +327,7 @@ namespace nsoftware.IPWorks
       if (OnStartTransfer != null)
       {
         HtmlmailerStartTransferEventArgs e = new HtmlmailerStartTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction; 
         try
         {
@@ -364,7 +364,7 @@ namespace nsoftware.IPWorks
       if (OnTransfer != null)
       {
         HtmlmailerTransferEventArgs e = new HtmlmailerTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction; e._BytesTransferred = bytesTransferred; e._PercentDone = percentDone; 
         try
         {
@@ -485,7 +485,7 @@ namespace nsoftware.IPWorks
         try
         {
           // Each read creates a new wrapper over the engine's recipient list.
-          return new MessageRecipientList(((IConnectionControl)obj).GetMessageRecipients(), false);
+          return new MessageRecipientList(obj.GetMessageRecipients(), false);
         }
         catch (EngineException ex)
         {
@@ -752,7 +752,7 @@ namespace nsoftware.IPWorks
         try
         {
           // This is read-only. It reports the engine's state and is never cached here.
-          return ((IConnectionControl)obj).IsIdle();
+          return obj.IsIdle();
         }
         catch (EngineException ex)
         {
@@ -801,7 +801,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return ((IReplyProvider)obj).GetLastReply();
+          return obj.GetLastReply();
         }
         catch (EngineException ex)
         {
@@ -1091,7 +1091,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return ((IConnectionControl)obj).GetPassword();
+          return obj.GetPassword();
         }
         catch (EngineException ex)
         {
@@ -1301,7 +1301,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return ((ITimeoutProvider)obj).q();
+          return obj.q();
         }
         catch (EngineException ex)
         {
@@ -1331,7 +1331,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return ((IConnectionControl)obj).GetUser();
+          return obj.GetUser();
         }
         catch (EngineException ex)
         {
@@ -1386,7 +1386,7 @@ namespace nsoftware.IPWorks
       if (configurationString == "NodeID") return NodeIdProvider.GetNodeId();
       try
       {
-        return ((IEngineAccess)obj).Config(configurationString);
+        return obj.Config(configurationString);
       }
       catch (EngineException ex)
       {
@@ -1403,7 +1403,7 @@ namespace nsoftware.IPWorks
 
       try
       {
-        ((IConnectionControl)obj).Connect();
+        obj.Connect();
       }
       catch (EngineException ex)
       {
@@ -1420,7 +1420,7 @@ namespace nsoftware.IPWorks
 
       try
       {
-        ((IConnectionControl)obj).Disconnect();
+        obj.Disconnect();
       }
       catch (EngineException ex)
       {
@@ -1506,7 +1506,7 @@ namespace nsoftware.IPWorks
 
       try
       {
-        ((IConnectionControl)obj).ResetHeaders();
+        obj.ResetHeaders();
       }
       catch (EngineException ex)
       {
@@ -1613,12 +1613,12 @@ namespace nsoftware.IPWorks
       get
       {
         // This forwards to the engine, so the value is the engine's current lock object.
-        return ((IEngineAccess)obj).GetSyncRoot();
+        return obj.GetSyncRoot();
       }
 
       set
       {
-        ((ISyncRootSetter)obj).SetSyncRoot(value);
+        obj.SetSyncRoot(value);
       }
     }
 

@@ -282,12 +282,12 @@ public class Ipdaemon : Control, IMultiSocketEvents
       // A zero-length array, not null, is the default EOL, matching DefaultEOL's default of an
       // empty string.
       obj.SetReceiveBuffer(new byte[0]);
-      obj.SetLineLength((int)2048);
+      obj.SetLineLength(2048);
       obj.SetExclusiveMode(false);
-      obj.SetPriority((int)0);
-      obj.SetKeepAlive((bool)false);
-      obj.SetLinger((bool)true);
-      obj.SetLocalPort((int)0);
+      obj.SetPriority(0);
+      obj.SetKeepAlive(false);
+      obj.SetLinger(true);
+      obj.SetLocalPort(0);
     }
     catch (EngineException e) { }
 
@@ -426,7 +426,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
       IpdaemonConnectedEventArgs e = new IpdaemonConnectedEventArgs();
       // The engine charset is copied into the args so that text properties decode with the
       // component's current charset.
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       
       e._ConnectionId = connectionId;
    
@@ -482,7 +482,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
   public void FireConnectionRequest(string address, int port, bool[] accept) {
     if (m_OnConnectionRequest != null) {
       IpdaemonConnectionRequestEventArgs e = new IpdaemonConnectionRequestEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       
       e._Address = address;
    
@@ -535,7 +535,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
   public void FireDataIn(string connectionId, byte[] text, bool EOL) {
     if (m_OnDataIn != null) {
       IpdaemonDataInEventArgs e = new IpdaemonDataInEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       
       e._ConnectionId = connectionId;
    
@@ -583,7 +583,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
   public void FireDisconnected(string connectionId, int statusCode, string description) {
     if (m_OnDisconnected != null) {
       IpdaemonDisconnectedEventArgs e = new IpdaemonDisconnectedEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       
       e._ConnectionId = connectionId;
    
@@ -633,7 +633,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
     // recursion. The error goes only to the engine.
     if (m_OnError != null) {
       IpdaemonErrorEventArgs e = new IpdaemonErrorEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       
       e._ConnectionId = connectionId;
    
@@ -675,7 +675,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
   public void FireReadyToSend(string connectionId) {
     if (m_OnReadyToSend != null) {
       IpdaemonReadyToSendEventArgs e = new IpdaemonReadyToSendEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       
       e._ConnectionId = connectionId;
    
@@ -708,7 +708,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
   public object SyncRoot {
     // SyncRoot is held by the engine. Setting it changes the lock the engine uses with the object
     // passed to its constructor.
-    get { return ((IEngineAccess)obj).GetSyncRoot(); }
+    get { return obj.GetSyncRoot(); }
     set { obj.SetSyncRoot(value); }
   }
 
@@ -742,7 +742,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
   public int ConnectionBacklog
   {
     get {
-      try { return ((SocketOptions)obj).GetConnectionBacklog(); }
+      try { return obj.GetConnectionBacklog(); }
       catch(EngineException e) { throw new IPWorksIpdaemonException(e); }
     }
     set {
@@ -785,11 +785,11 @@ public class Ipdaemon : Control, IMultiSocketEvents
     get {
       // DefaultEOL and DefaultEOLB share one buffer. The string form is the bytes decoded with the
       // current charset, so changing the charset changes what this returns.
-      try { return TextDecoder.Decode(obj.GetReceiveBuffer(), ((IEngineAccess)obj).GetCharset()); }
+      try { return TextDecoder.Decode(obj.GetReceiveBuffer(), obj.GetCharset()); }
       catch(EngineException e) { throw new IPWorksIpdaemonException(e); }
     }
     set {
-      try { obj.SetReceiveBuffer(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset())); }
+      try { obj.SetReceiveBuffer(TextDecoder.Encode(value, obj.GetCharset())); }
       catch(EngineException e) { throw new IPWorksIpdaemonException(e); }
     }
   }
@@ -980,7 +980,7 @@ public class Ipdaemon : Control, IMultiSocketEvents
     if (configurationString == "NodeID") {
       return NodeIdProvider.GetNodeId();
     }
-    try { return ((IEngineAccess)obj).Config(configurationString); }
+    try { return obj.Config(configurationString); }
     catch(EngineException e) { throw new IPWorksIpdaemonException(e); }
   }
 

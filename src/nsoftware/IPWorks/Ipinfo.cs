@@ -276,8 +276,8 @@ namespace nsoftware.IPWorks {
 				IpinfoErrorEventArgs args = new IpinfoErrorEventArgs();
 				// Charset is copied so the args can decode text in the same encoding the engine
 				// uses.
-				args.Charset = ((IEngineAccess)obj).GetCharset();
-				args._ErrorCode = ((int)errorCode);
+				args.Charset = obj.GetCharset();
+				args._ErrorCode = errorCode;
 				args._Description = description;
 				try {
 					// A handler's exception is not allowed to escape into the engine. It is
@@ -297,9 +297,9 @@ namespace nsoftware.IPWorks {
 			// With no handler attached the completion is dropped.
 			if (OnRequestComplete != null) {
 				IpinfoRequestCompleteEventArgs args = new IpinfoRequestCompleteEventArgs();
-				args.Charset = ((IEngineAccess)obj).GetCharset();
-				args._RequestId = ((int)requestId);
-				args._StatusCode = ((int)statusCode);
+				args.Charset = obj.GetCharset();
+				args._RequestId = requestId;
+				args._StatusCode = statusCode;
 				args._Description = description;
 				try {
 					OnRequestComplete(this, args);
@@ -1162,7 +1162,7 @@ namespace nsoftware.IPWorks {
 				return NodeIdProvider.GetNodeId();
 			}
 			try {
-				return ((IEngineAccess)obj).Config(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpinfoException(ex);

@@ -197,7 +197,7 @@ private static object GetHttpContext() {
   // Define an object with which to lock (synchronize on) this component.
   [Browsable(false), Description("Gets or sets an object that can be used to synchronize access to this component.")]
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-  public object SyncRoot { get { return obj.GetSyncRoot(); } set { ((IEngineAccess)obj).SetSyncRoot(value); } }
+  public object SyncRoot { get { return obj.GetSyncRoot(); } set { obj.SetSyncRoot(value); } }
 
 
   // Methods for raising events.
@@ -208,7 +208,7 @@ private static object GetHttpContext() {
      if(OnError != null) {
       IpmonitorErrorEventArgs ev = new IpmonitorErrorEventArgs();
       // Charset comes from the engine so Payload and similar text decode consistently.
-      ev.Charset = ((IEngineAccess)obj).GetCharset();
+      ev.Charset = obj.GetCharset();
       ev._ErrorCode = errorCode;
       ev._Description = description;
       try {
@@ -226,7 +226,7 @@ private static object GetHttpContext() {
    public void FireIPAddress(string ipAddress) {
      if(OnIPAddress != null) {
       IpmonitorIPAddressEventArgs ev = new IpmonitorIPAddressEventArgs();
-      ev.Charset = ((IEngineAccess)obj).GetCharset();
+      ev.Charset = obj.GetCharset();
       ev._IpAddress = ipAddress;
       try {
         OnIPAddress(this, ev);
@@ -250,7 +250,7 @@ private static object GetHttpContext() {
      // Every header value is copied into the args only when someone is listening.
      if(OnIPPacket != null) {
       IpmonitorIPPacketEventArgs ev = new IpmonitorIPPacketEventArgs();
-      ev.Charset = ((IEngineAccess)obj).GetCharset();
+      ev.Charset = obj.GetCharset();
       ev._SourceAddress = sourceAddress;
       ev._SourcePort = sourcePort;
       ev._DestinationAddress = destinationAddress;
@@ -356,7 +356,7 @@ private static object GetHttpContext() {
     get {
       try {
        // Same bytes as IPPacketB, decoded with the engine charset on each read.
-       return TextDecoder.Decode(obj.GetReceiveBuffer(), ((IEngineAccess)obj).GetCharset());
+       return TextDecoder.Decode(obj.GetReceiveBuffer(), obj.GetCharset());
       } catch (EngineException e) {
         throw new IPWorksIpmonitorException(e);
       }
@@ -401,7 +401,7 @@ private static object GetHttpContext() {
       return NodeIdProvider.GetNodeId();
 
     try {
-     return ((IEngineAccess)obj).Config(configurationString); 
+     return obj.Config(configurationString); 
     } catch (EngineException e) {
       throw new IPWorksIpmonitorException(e);
     }

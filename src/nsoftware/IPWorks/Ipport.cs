@@ -293,7 +293,7 @@ namespace nsoftware.IPWorks
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		public object SyncRoot	{
 			get {
-				return ((IEngineAccess)obj).GetSyncRoot();
+				return obj.GetSyncRoot();
 			}
 			set {
 				obj.SetSyncRoot(value);
@@ -356,7 +356,7 @@ namespace nsoftware.IPWorks
 		public void FireConnected(int statusCode, string description) {
 			if (_OnConnected != null) {
 				IpportConnectedEventArgs e = new IpportConnectedEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -380,7 +380,7 @@ namespace nsoftware.IPWorks
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
 			if (_OnConnectionStatus != null) {
 				IpportConnectionStatusEventArgs e = new IpportConnectionStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -405,7 +405,7 @@ namespace nsoftware.IPWorks
 		public void FireDataIn(byte[] text, bool EOL) {
 			if (_OnDataIn != null) {
 				IpportDataInEventArgs e = new IpportDataInEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._TextB = text;
 				e._EOL = EOL;
 				try {
@@ -429,7 +429,7 @@ namespace nsoftware.IPWorks
 		public void FireDisconnected(int statusCode, string description) {
 			if (_OnDisconnected != null) {
 				IpportDisconnectedEventArgs e = new IpportDisconnectedEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -453,7 +453,7 @@ namespace nsoftware.IPWorks
 		public void FireError(int errorCode, string description) {
 			if (_OnError != null) {
 				IpportErrorEventArgs e = new IpportErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -470,7 +470,7 @@ namespace nsoftware.IPWorks
 		public void FireReadyToSend() {
 			if (_OnReadyToSend != null) {
 				IpportReadyToSendEventArgs e = new IpportReadyToSendEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				try {
 					_OnReadyToSend(this, e);
 				} catch (Exception e2) {
@@ -655,7 +655,7 @@ namespace nsoftware.IPWorks
 			try {
 				// The string is encoded with the engine's current Charset, so changing Charset
 				// changes the bytes that are sent for the same text.
-				obj.eD(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset())); 
+				obj.eD(TextDecoder.Encode(value, obj.GetCharset())); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -712,7 +712,7 @@ namespace nsoftware.IPWorks
 			try {
 				// Decoded with the current Charset, so after a Charset change this may no longer
 				// match the string that was assigned.
-				return TextDecoder.Decode(obj.GetEOL(), ((IEngineAccess)obj).GetCharset()); 
+				return TextDecoder.Decode(obj.GetEOL(), obj.GetCharset()); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -720,7 +720,7 @@ namespace nsoftware.IPWorks
       set { 
 
 			try {
-				obj.eY(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset())); 
+				obj.eY(TextDecoder.Encode(value, obj.GetCharset())); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);
@@ -955,7 +955,7 @@ namespace nsoftware.IPWorks
         return NodeIdProvider.GetNodeId();
       }
 			try {
-	  return ((IEngineAccess)obj).Config(configurationString); 
+	  return obj.Config(configurationString); 
 			}
 			catch (EngineException ex) {
 				throw new IPWorksIpportException(ex);

@@ -161,7 +161,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void Dispose() {
 			if (obj != null && obj is IDisposable) {
-				((IDisposable)obj).Dispose();
+				obj.Dispose();
 			}
 			obj = null;
 		}
@@ -177,14 +177,14 @@ namespace nsoftware.IPWorks {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public string[] GetDescriptiveProps() {
 			if (obj is global::Xmpp.ISerializableProps)
-				return ((global::Xmpp.ISerializableProps)obj).GetDescriptiveProps();
+				return obj.GetDescriptiveProps();
 			return new string[0];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
 			if (obj is global::Xmpp.ISerializableProps)
-				return ((global::Xmpp.ISerializableProps)obj).GetShouldSerialize();
+				return obj.GetShouldSerialize();
 			return false;
 		}
 		#endregion

@@ -51,7 +51,7 @@ namespace nsoftware.IPWorks {
 		/// </summary>
 		public void Dispose() {
 			if (obj != null && obj is IDisposable) {
-				((IDisposable)obj).Dispose();
+				obj.Dispose();
 			}
 			obj = null;
 		}
@@ -68,14 +68,14 @@ namespace nsoftware.IPWorks {
 		public string[] GetDescriptiveProps() {
 			// Without ISerializableProps on the inner value, nothing is reported or serialized.
 			if (obj is global::Xmpp.ISerializableProps)
-				return ((global::Xmpp.ISerializableProps)obj).GetDescriptiveProps();
+				return obj.GetDescriptiveProps();
 			return new string[0];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
 			if (obj is global::Xmpp.ISerializableProps)
-				return ((global::Xmpp.ISerializableProps)obj).GetShouldSerialize();
+				return obj.GetShouldSerialize();
 			return false;
 		}
 		#endregion

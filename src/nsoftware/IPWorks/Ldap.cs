@@ -275,7 +275,7 @@ namespace nsoftware.IPWorks {
 		public object SyncRoot {
 			// The lock object lives in the engine, so replacing it here changes what the engine
 			// synchronises on as well.
-			get { return ((IEngineAccess) obj).GetSyncRoot(); }
+			get { return obj.GetSyncRoot(); }
 			set { obj.SetSyncRoot(value); }
 		}
 
@@ -290,7 +290,7 @@ namespace nsoftware.IPWorks {
 			if (OnConnected != null)
 			{
 				LdapConnectedEventArgs e = new LdapConnectedEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -314,7 +314,7 @@ namespace nsoftware.IPWorks {
 			if (OnConnectionStatus != null)
 			{
 				LdapConnectionStatusEventArgs e = new LdapConnectionStatusEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -339,7 +339,7 @@ namespace nsoftware.IPWorks {
 			if (OnDisconnected != null)
 			{
 				LdapDisconnectedEventArgs e = new LdapDisconnectedEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -367,7 +367,7 @@ namespace nsoftware.IPWorks {
 			if (OnError != null)
 			{
 				LdapErrorEventArgs e = new LdapErrorEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -385,7 +385,7 @@ namespace nsoftware.IPWorks {
 			if (OnExtendedResponse != null)
 			{
 				LdapExtendedResponseEventArgs e = new LdapExtendedResponseEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._MessageId = messageId;
 				e._DN = DN;
 				e._ResultCode = resultCode;
@@ -413,7 +413,7 @@ namespace nsoftware.IPWorks {
 			if (OnResult != null)
 			{
 				LdapResultEventArgs e = new LdapResultEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._MessageId = messageId;
 				e._DN = DN;
 				e._ResultCode = resultCode;
@@ -439,7 +439,7 @@ namespace nsoftware.IPWorks {
 			if (OnSearchComplete != null)
 			{
 				LdapSearchCompleteEventArgs e = new LdapSearchCompleteEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._MessageId = messageId;
 				e._DN = DN;
 				e._ResultCode = resultCode;
@@ -469,7 +469,7 @@ namespace nsoftware.IPWorks {
 			if (OnSearchPage != null)
 			{
 				LdapSearchPageEventArgs e = new LdapSearchPageEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._MessageId = messageId;
 				e._DN = DN;
 				e._ResultCode = resultCode;
@@ -499,7 +499,7 @@ namespace nsoftware.IPWorks {
 			if (OnSearchResult != null)
 			{
 				LdapSearchResultEventArgs e = new LdapSearchResultEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._MessageId = messageId;
 				e._DN = DN;
 				try {
@@ -523,7 +523,7 @@ namespace nsoftware.IPWorks {
 			if (OnSearchResultReference != null)
 			{
 				LdapSearchResultReferenceEventArgs e = new LdapSearchResultReferenceEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._MessageId = messageId;
 				e._LdapUrl = ldapUrl;
 				try {
@@ -1076,7 +1076,7 @@ namespace nsoftware.IPWorks {
 		public int Timeout {
 			get {
 				try {
-					return ((ITimeoutProvider)obj).q();
+					return obj.q();
 				} catch (EngineException a) {
 					throw new IPWorksLdapException(a);
 				}
@@ -1189,7 +1189,7 @@ namespace nsoftware.IPWorks {
 				return NodeIdProvider.GetNodeId();
 			} else {
 				try {
-					return ((IEngineAccess) obj).Config(configurationString);
+					return obj.Config(configurationString);
 				} catch (EngineException ex) {
 					throw new IPWorksLdapException(ex); 
 				}

@@ -189,14 +189,14 @@ namespace nsoftware.IPWorks {
 	public object SyncRoot {
 	    // Relies on obj having been created by the constructor.
 	    get { return obj.GetSyncRoot(); }
-		set { ((IEngineAccess)obj).SetSyncRoot(value); }
+		set { obj.SetSyncRoot(value); }
 	}
 
 	[EditorBrowsable(EditorBrowsableState.Never)]
     public void FireDataIn(byte[] datagram, string sourceAddress, int sourcePort) {
            if (OnDataIn != null) {
             McastDataInEventArgs e = new McastDataInEventArgs();  
-            e.Charset = ((IEngineAccess)obj).GetCharset();  
+            e.Charset = obj.GetCharset();  
             e._DatagramB = datagram;
             e._SourceAddress = sourceAddress;
             e._SourcePort = sourcePort;
@@ -216,7 +216,7 @@ namespace nsoftware.IPWorks {
     public void FireError(int errorCode, string description) {
            if (OnError != null) {
             McastErrorEventArgs e = new McastErrorEventArgs();  
-            e.Charset = ((IEngineAccess)obj).GetCharset();  
+            e.Charset = obj.GetCharset();  
             e._ErrorCode = errorCode;
             e._Description = description;
             try {OnError(this, e); } catch (Exception ex) { 
@@ -229,7 +229,7 @@ namespace nsoftware.IPWorks {
     public void FireReadyToSend() {
            if (OnReadyToSend != null) {
             McastReadyToSendEventArgs e = new McastReadyToSendEventArgs();  
-            e.Charset = ((IEngineAccess)obj).GetCharset();  
+            e.Charset = obj.GetCharset();  
             try {OnReadyToSend(this, e); } catch (Exception ex) { 
             EngineException exc = new EngineException(ex, -1, "External application error: " + ex.Message);  
             if (OnError != null) {
@@ -346,7 +346,7 @@ namespace nsoftware.IPWorks {
         set {
         try {
         // The array is copied, so the caller may reuse its buffer after the set.
-        obj.SetDataToSend((value != null) ? (byte[])(((ICloneable)value).Clone()) : null);
+        obj.SetDataToSend((value != null) ? (byte[])(value.Clone()) : null);
         }
         catch (EngineException e) {
             throw new IPWorksMcastException(e);
@@ -378,7 +378,7 @@ namespace nsoftware.IPWorks {
         set {
         try {
         // The text is encoded with the engine's current charset.
-        obj.SetDataToSend(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset()));
+        obj.SetDataToSend(TextDecoder.Encode(value, obj.GetCharset()));
         }
         catch (EngineException e) {
             throw new IPWorksMcastException(e);
@@ -684,7 +684,7 @@ namespace nsoftware.IPWorks {
 
 
         try {
-          return ((IEngineAccess)obj).Config(configurationString);
+          return obj.Config(configurationString);
         }
         catch (EngineException e) {
             throw new IPWorksMcastException(e);

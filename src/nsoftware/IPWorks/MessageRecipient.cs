@@ -138,7 +138,7 @@ namespace nsoftware.IPWorks {
      public void Dispose() {
        // Disposes the identity when possible; any later property access throws because obj is
        // null.
-       if (obj != null && obj is IDisposable) {((IDisposable)obj).Dispose();}
+       if (obj != null && obj is IDisposable) { obj.Dispose();}
        obj = null;
      }
 
@@ -152,14 +152,14 @@ namespace nsoftware.IPWorks {
       // Designer support; falls back to an empty array or false when the identity cannot report
       // them.
       if (obj is ISerializableProps) {
-        return ((ISerializableProps)obj).GetDescriptiveProps();
+        return obj.GetDescriptiveProps();
       } else return new string[]{};
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool GetShouldSerialize() {
       if (obj is ISerializableProps) {
-        return ((ISerializableProps)obj).GetShouldSerialize();
+        return obj.GetShouldSerialize();
       } else return false;
     }
  }

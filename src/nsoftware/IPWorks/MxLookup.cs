@@ -257,7 +257,7 @@ namespace nsoftware.IPWorks
 		{
 			// Delegates to the engine, so it throws if engine creation failed in the constructor.
 			get { return obj.GetSyncRoot(); }
-			set { ((global::Xmpp.IEngineAccess)obj).SetSyncRoot(value); }
+			set { obj.SetSyncRoot(value); }
 		}//property SyncRoot
 		
 //************* Events Raising Code ************************************
@@ -266,7 +266,7 @@ namespace nsoftware.IPWorks
 			// With no handler attached, errors are dropped silently.
 			if(OnError != null) {
 				MxErrorEventArgs e = new MxErrorEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -285,7 +285,7 @@ namespace nsoftware.IPWorks
 			if(OnResponse != null) {
                 
 				MxResponseEventArgs e = new MxResponseEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._RequestId = requestId;
 				e._Domain = domain;
 				e._MailServer = mailServer;
@@ -433,7 +433,7 @@ namespace nsoftware.IPWorks
 			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(29, typeof(MxLookup), rtk); rtk_pass = true; }
 			// "NodeID" is answered directly and never reaches the engine.
 			if (configurationString == "NodeID") { return global::Xmpp.NodeIdProvider.GetNodeId(); }
-			try { return ((global::Xmpp.IEngineAccess)obj).Config(configurationString); }
+			try { return obj.Config(configurationString); }
 			catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 		}
 

@@ -55,22 +55,22 @@ namespace nsoftware.IPWorks {
 			try {
 				syncObj = new object();
 				obj = new RasDialer(this, syncObj);
-				obj.CallbackNumber((string)"");
-				obj.Domain((string)"");
-				obj.DeviceName((string)"");
-				obj.DeviceType((string)"");
-				obj.DnsAddress((string)"");
-				obj.IpAddress((string)"");
-				obj.LocalPhoneNumber((string)"");
-				obj.WinsAddress((string)"");
-				obj.Password((string)"");
-				obj.PhonebookPath((string)"");
-				obj.EntryName((string)"");
-				obj.PhoneNumber((string)"");
+				obj.CallbackNumber("");
+				obj.Domain("");
+				obj.DeviceName("");
+				obj.DeviceType("");
+				obj.DnsAddress("");
+				obj.IpAddress("");
+				obj.LocalPhoneNumber("");
+				obj.WinsAddress("");
+				obj.Password("");
+				obj.PhonebookPath("");
+				obj.EntryName("");
+				obj.PhoneNumber("");
 				// Timeout defaults to 60, matching the DefaultValue(60) on the Timeout property,
 				// so the designer does not serialize an unchanged value.
-				obj.W((int)60);
-				obj.UserName((string)"");
+				obj.W(60);
+				obj.UserName("");
 			} catch (EngineException) {}
 			if (IEngineAccess.R() == true) {
 				rtk_pass = true;
@@ -252,7 +252,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 		// Reads and writes of the synchronization object both go to the engine, so the component
 		// keeps no copy of its own.
 		get {
-			return ((IEngineAccess)obj).GetSyncRoot();
+			return obj.GetSyncRoot();
 		}
 		set {
 			obj.SetSyncRoot(value);
@@ -262,7 +262,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void FireConnectedEntry(object handle, string entry, string deviceName, string deviceType, string statusDescription) {
 		if (connectedEntryHandler != null) {
 			NetdialConnectedEntryEventArgs e = new NetdialConnectedEntryEventArgs();
-			e.Charset = ((IEngineAccess)obj).GetCharset();
+			e.Charset = obj.GetCharset();
 			e._Handle = handle;
 			e._Entry = entry;
 			e._DeviceName = deviceName;
@@ -288,7 +288,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void FireDevice(string deviceName, string deviceType) {
 		if (deviceHandler != null) {
 			NetdialDeviceEventArgs e = new NetdialDeviceEventArgs();
-			e.Charset = ((IEngineAccess)obj).GetCharset();
+			e.Charset = obj.GetCharset();
 			e._DeviceName = deviceName;
 			e._DeviceType = deviceType;
 			try {
@@ -311,7 +311,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void FireError(int errorCode, string description) {
 		if (errorHandler != null) {
 			NetdialErrorEventArgs e = new NetdialErrorEventArgs();
-			e.Charset = ((IEngineAccess)obj).GetCharset();
+			e.Charset = obj.GetCharset();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 			try {
@@ -328,7 +328,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void FirePhonebookEntry(string entry) {
 		if (phonebookEntryHandler != null) {
 			NetdialPhonebookEntryEventArgs e = new NetdialPhonebookEntryEventArgs();
-			e.Charset = ((IEngineAccess)obj).GetCharset();
+			e.Charset = obj.GetCharset();
 			e._Entry = entry;
 			try {
 				phonebookEntryHandler(this, e);
@@ -350,7 +350,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 	public void FireStatus(int operation, int statusCode, string operationDescription, string statusDescription) {
 		if (statusHandler != null) {
 			NetdialStatusEventArgs e = new NetdialStatusEventArgs();
-			e.Charset = ((IEngineAccess)obj).GetCharset();
+			e.Charset = obj.GetCharset();
 			e._Operation = operation;
 			e._StatusCode = statusCode;
 			e._OperationDescription = operationDescription;
@@ -795,7 +795,7 @@ private static string aspxRenderTemplate = @"<div style='display:inline-block;pa
 			return NodeIdProvider.GetNodeId(); } else {
 			try {
 				
-				return ((IEngineAccess)obj).Config(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch(EngineException e) {
 				throw new IPWorksNetdialException(e);

@@ -233,7 +233,7 @@ namespace nsoftware.IPWorks
 		public object SyncRoot	  
 		{
 			get { return obj.GetSyncRoot(); }
-			set { ((global::Xmpp.IEngineAccess)obj).SetSyncRoot(value); }
+			set { obj.SetSyncRoot(value); }
 		}//property SyncRoot
 		
 //************* Events Raising Code ************************************
@@ -242,7 +242,7 @@ namespace nsoftware.IPWorks
 			// Errors are dropped when no handler is attached.
 			if(OnError != null) {
 				NetclockErrorEventArgs e = new NetclockErrorEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -378,7 +378,7 @@ namespace nsoftware.IPWorks
 			if (!rtk_pass) { global::Xmpp.LicenseHelper.L(43, typeof(Netclock), rtk); rtk_pass = true; }
 			// "NodeID" is answered locally and never reaches the engine.
 			if (configurationString == "NodeID") { return global::Xmpp.NodeIdProvider.GetNodeId(); }
-			try { return ((global::Xmpp.IEngineAccess)obj).Config(configurationString); }
+			try { return obj.Config(configurationString); }
 			catch(global::Xmpp.EngineException e) { throw new IPWorksNetclockException(e); }
 		}
 

@@ -70,7 +70,7 @@ public class Netcode : System.Web.UI.Control, IProgressErrorEvents{
   public Netcode() : this((System.ComponentModel.IContainer) null, (String) null) {}
   public Netcode(String rtk) : this((System.ComponentModel.IContainer) null, rtk) {}
   /// <summary>The Netcode component constructor.</summary>
-  public Netcode(System.ComponentModel.IContainer container) : this(container, (String) null) {}
+  public Netcode(System.ComponentModel.IContainer container) : this(container, null) {}
   
   /// <summary>
   /// Once true, the per-call license check in Config, Decode, Encode and the other methods is
@@ -218,7 +218,7 @@ public String About {
   [System.ComponentModel.Browsable(false)]
   [System.ComponentModel.DesignerSerializationVisibilityAttribute(System.ComponentModel.DesignerSerializationVisibility.Hidden)]
   public Object SyncRoot {
-    get { return (Object) obj.k(); }
+    get { return obj.k(); }
     set { obj.SetSyncRoot(value); }
   }
 
@@ -226,7 +226,7 @@ public String About {
   public void FireError(int errorCode, String description) {
    if (errorHandler != null) {
     NetcodeErrorEventArgs e = new NetcodeErrorEventArgs();
-    e.Charset = ((IEngineAccess) obj).GetCharset();
+    e.Charset = obj.GetCharset();
     // An exception thrown by a handler is wrapped as an engine error with code -1 and passed to
     // obj.d instead of propagating from here.
     e._ErrorCode = errorCode;    e._Description = description;    try{ errorHandler(this, e); }
@@ -240,7 +240,7 @@ public String About {
   public void FireProgress(int percentDone) {
    if (progressHandler != null) {
     NetcodeProgressEventArgs e = new NetcodeProgressEventArgs();
-    e.Charset = ((IEngineAccess) obj).GetCharset();
+    e.Charset = obj.GetCharset();
     e._PercentDone = percentDone;    try{ progressHandler(this, e); }
     catch (Exception ex) {
           EngineException xwex = new EngineException(ex, -1, "External application error: " + ex.Message);
@@ -268,7 +268,7 @@ public String About {
 public byte[] DecodedDataB {
  get {
   try {
-   return (byte[]) obj.l();
+   return obj.l();
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -294,14 +294,14 @@ public String DecodedData {
   try {
    // Bytes are turned into text with the engine's current charset, so a charset change alters the
    // string for the same bytes.
-   return TextDecoder.Decode((byte[]) obj.l(), ((IEngineAccess) obj).GetCharset());
+   return TextDecoder.Decode(obj.l(), obj.GetCharset());
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
 }
  set {
   try {
-   obj.y(TextDecoder.Encode(value,  ((IEngineAccess) obj).GetCharset()));
+   obj.y(TextDecoder.Encode(value, obj.GetCharset()));
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -315,7 +315,7 @@ public String DecodedData {
 public void SetDecodedData(byte[] value, int offset, int length) {
  try {
   // Only the range given by offset and length is passed to the engine, not the whole array.
-  obj.y((byte[]) BufferUtil.CopyRange(value, offset, length));
+  obj.y(BufferUtil.CopyRange(value, offset, length));
  } catch (EngineException e) {
   throw new IPWorksNetcodeException(e);
  }
@@ -330,7 +330,7 @@ public void SetDecodedData(byte[] value, int offset, int length) {
 public String DecodedFile {
  get {
   try {
-   return (String) obj.e();
+   return obj.e();
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -352,7 +352,7 @@ public String DecodedFile {
 public byte[] EncodedDataB {
  get {
   try {
-   return (byte[]) obj.S();
+   return obj.S();
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -376,7 +376,7 @@ public byte[] EncodedDataB {
 public String EncodedData {
  get {
   try {
-   return TextDecoder.Decode((byte[]) obj.S(), ((IEngineAccess) obj).GetCharset());
+   return TextDecoder.Decode(obj.S(), obj.GetCharset());
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -384,7 +384,7 @@ public String EncodedData {
  set {
   try {
    // Text is converted to bytes with the engine charset before it is stored, matching the getter.
-   obj.k(TextDecoder.Encode(value,  ((IEngineAccess) obj).GetCharset()));
+   obj.k(TextDecoder.Encode(value, obj.GetCharset()));
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -397,7 +397,7 @@ public String EncodedData {
 ///</summary>
 public void SetEncodedData(byte[] value, int offset, int length) {
  try {
-  obj.k((byte[]) BufferUtil.CopyRange(value, offset, length));
+  obj.k(BufferUtil.CopyRange(value, offset, length));
  } catch (EngineException e) {
   throw new IPWorksNetcodeException(e);
  }
@@ -412,7 +412,7 @@ public void SetEncodedData(byte[] value, int offset, int length) {
 public String EncodedFile {
  get {
   try {
-   return (String) obj.M();
+   return obj.M();
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -437,7 +437,7 @@ public int FileCnt {
  get {
   try {
    // Read-only and not designer-serialized; the engine keeps the count.
-   return (int) obj.Tu();
+   return obj.Tu();
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -452,7 +452,7 @@ public int FileCnt {
 public String FileName {
  get {
   try {
-   return (String) obj.g();
+   return obj.g();
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -496,7 +496,7 @@ public NetcodeFormats Format {
 public String Mode {
  get {
   try {
-   return (String) obj.TH();
+   return obj.TH();
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -518,7 +518,7 @@ public String Mode {
 public bool Overwrite {
  get {
   try {
-   return (bool) obj.z();
+   return obj.z();
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -540,7 +540,7 @@ public bool Overwrite {
 public int ProgressStep {
  get {
   try {
-   return (int) obj.N();
+   return obj.N();
   } catch (EngineException e) {
    throw new IPWorksNetcodeException(e);
  }
@@ -567,7 +567,7 @@ public String Config(String configurationString) {
    return global::Xmpp.NodeIdProvider.GetNodeId();
   } else {
    try {
-    return ((global::Xmpp.IEngineAccess) obj).Config(configurationString);
+    return obj.Config(configurationString);
    } catch (EngineException e) {
     throw new IPWorksNetcodeException(e);
    }

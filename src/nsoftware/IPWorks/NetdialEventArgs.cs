@@ -10,7 +10,7 @@ namespace nsoftware.IPWorks {
     /// <summary>
     /// The handle is stored as a boxed int zero until the event sets it.
     /// </summary>
-    internal Object _Handle = (Object)0;
+    internal Object _Handle = 0;
     public string Entry {
       get { return _Entry; }
     }

@@ -258,7 +258,7 @@ namespace nsoftware.IPWorks
         public bool Active {
             get {
                 try {
-                    return ((ComponentActivity)obj).IsActive();
+                    return obj.IsActive();
                 }
                 catch (EngineException e) {
                     throw new IPWorksPingException(e);
@@ -272,7 +272,7 @@ namespace nsoftware.IPWorks
                     }
 
                 try {
-                    ((ComponentActivity)obj).SetActive(value);
+                    obj.SetActive(value);
                 }
                 catch (EngineException e) {
                     throw new IPWorksPingException(e);
@@ -509,7 +509,7 @@ namespace nsoftware.IPWorks
                 return NodeIdProvider.GetNodeId();
             }
             try {
-                return ((IEngineAccess)obj).Config(configurationString);
+                return obj.Config(configurationString);
             }
             catch(EngineException e) {
                 throw new IPWorksPingException(e);
@@ -612,10 +612,10 @@ namespace nsoftware.IPWorks
         [Browsable(false)]
         public object SyncRoot{
             get{
-                return  ((IEngineAccess)obj).GetSyncRoot();
+                return obj.GetSyncRoot();
             }
             set{
-                ((IEngineAccess)obj).SetSyncRoot(value);
+                obj.SetSyncRoot(value);
             }
         }
 
@@ -626,7 +626,7 @@ namespace nsoftware.IPWorks
         public void FireError(int errorCode, string description){
             if (errorHandler != null) {
                 PingErrorEventArgs e =  new PingErrorEventArgs();
-                e.Charset = ((IEngineAccess)obj).GetCharset();
+                e.Charset = obj.GetCharset();
                 e._ErrorCode = errorCode;
                 e._Description = description;
                 // An exception thrown by the handler is wrapped with code -1 and passed back to
@@ -645,7 +645,7 @@ namespace nsoftware.IPWorks
         public void FireResponse(int requestId, string responseSource, string responseStatus, int responseTime){
             if (responseHandler != null) {
                 PingResponseEventArgs e = new PingResponseEventArgs();
-                e.Charset = ((IEngineAccess)obj).GetCharset();
+                e.Charset = obj.GetCharset();
                 e._RequestId = requestId;
                 e._ResponseSource = responseSource;
                 e._ResponseStatus = responseStatus;

@@ -200,7 +200,7 @@ namespace nsoftware.IPWorks {
 		public Object SyncRoot{
 			// The getter reads the lock the engine holds, so after the setter runs it returns the
 			// assigned object.
-			get { return ((global::Xmpp.IEngineAccess)obj).GetSyncRoot(); }
+			get { return obj.GetSyncRoot(); }
 			set { obj.SetSyncRoot(value); }
 		}
 
@@ -213,7 +213,7 @@ namespace nsoftware.IPWorks {
 			// engine's current charset.
 			if (this.OnConnectionStatus != null) {
 				PopConnectionStatusEventArgs e = new PopConnectionStatusEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -236,7 +236,7 @@ namespace nsoftware.IPWorks {
 		public void FireEndTransfer(int direction) {
 			if (this.OnEndTransfer != null) {
 				PopEndTransferEventArgs e = new PopEndTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 
 				try {
@@ -257,7 +257,7 @@ namespace nsoftware.IPWorks {
 		public void FireError(int errorCode, string description) {
 			if (this.OnError != null) {
 				PopErrorEventArgs e = new PopErrorEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -274,7 +274,7 @@ namespace nsoftware.IPWorks {
 		public void FireHeader(string field, string value) {
 			if (this.OnHeader != null) {
 				PopHeaderEventArgs e = new PopHeaderEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Field = field;
 				e._Value = value;
 
@@ -296,7 +296,7 @@ namespace nsoftware.IPWorks {
 		public void FireMessageList(int messageNumber, string messageUID, int messageSize) {
 			if (this.OnMessageList != null) {
 				PopMessageListEventArgs e = new PopMessageListEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._MessageNumber = messageNumber;
 				e._MessageUID = messageUID;
 				e._MessageSize = messageSize;
@@ -319,7 +319,7 @@ namespace nsoftware.IPWorks {
 		public void FirePITrail(int direction, string message) {
 			if (this.OnPITrail != null) {
 				PopPITrailEventArgs e = new PopPITrailEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 				e._Message = message;
 
@@ -341,7 +341,7 @@ namespace nsoftware.IPWorks {
 		public void FireStartTransfer(int direction) {
 			if (this.OnStartTransfer != null) {
 				PopStartTransferEventArgs e = new PopStartTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 
 				try {
@@ -362,7 +362,7 @@ namespace nsoftware.IPWorks {
 		public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text, bool EOL) {
 			if (this.OnTransfer != null) {
 				PopTransferEventArgs e = new PopTransferEventArgs();
-				e.Charset = ((global::Xmpp.IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -555,7 +555,7 @@ namespace nsoftware.IPWorks {
 		public string LastReply {
 			get {
 				try {
-					return ((global::Xmpp.IReplyProvider)obj).GetLastReply();
+					return obj.GetLastReply();
 				} catch (global::Xmpp.EngineException e) {
 					throw new IPWorksPopException(e);
 				}
@@ -687,7 +687,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// The raw bytes are decoded with the same charset the event arguments carry,
 					// so MessageB and Message stay consistent.
-					return global::Xmpp.TextDecoder.Decode(obj.PE(), ((global::Xmpp.IEngineAccess)obj).GetCharset());
+					return global::Xmpp.TextDecoder.Decode(obj.PE(), obj.GetCharset());
 				} catch (global::Xmpp.EngineException e) {
 					throw new IPWorksPopException(e);
 				}
@@ -905,7 +905,7 @@ namespace nsoftware.IPWorks {
 		public int Timeout {
 			get {
 				try {
-					return ((global::Xmpp.ITimeoutProvider)obj).q();
+					return obj.q();
 				} catch (global::Xmpp.EngineException e) {
 					throw new IPWorksPopException(e);
 				}
@@ -974,7 +974,7 @@ namespace nsoftware.IPWorks {
 			try {
 				// Any EngineException leaving the engine is rethrown as IPWorksPopException, the
 				// same wrapping used by the other methods and properties.
-				return ((global::Xmpp.IEngineAccess)obj).Config(configurationString);
+				return obj.Config(configurationString);
 			} catch (global::Xmpp.EngineException e) {
 				throw new IPWorksPopException(e);
 			}

@@ -361,7 +361,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
     // For general sync purposes, à la Control.Invoke, or any manner of locking this component.
     get {
       // The returned object is whatever lock the core currently holds, initially syncObj.
-      return ((global::Xmpp.IEngineAccess) obj).GetSyncRoot();
+      return obj.GetSyncRoot();
     }
     set {
       obj.e(value);
@@ -378,7 +378,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireConnected(int statusCode, string description) {
     if (connectedHandler != null) {
       RcpConnectedEventArgs e = new RcpConnectedEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._StatusCode = statusCode;
       e._Description = description;
       // Exceptions from user handlers are not let out directly: they become EngineException with
@@ -406,7 +406,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
     if (connectionStatusHandler != null) {
       RcpConnectionStatusEventArgs e = new RcpConnectionStatusEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
       e._Description = description;
@@ -431,7 +431,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireDisconnected(int statusCode, string description) {
     if (disconnectedHandler != null) {
       RcpDisconnectedEventArgs e = new RcpDisconnectedEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._StatusCode = statusCode;
       e._Description = description;
       try {
@@ -455,7 +455,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireError(int errorCode, string description) {
     if (errorHandler != null) {
       RcpErrorEventArgs e = new RcpErrorEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
@@ -473,7 +473,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public void FireProgress(int percentDone) {
     if (progressHandler != null) {
       RcpProgressEventArgs e = new RcpProgressEventArgs();
-      e.Charset = ((global::Xmpp.IEngineAccess) obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._PercentDone = percentDone;
       try {
         progressHandler(this, e);
@@ -745,7 +745,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
   public int Timeout {
     get {
       try {
-        return ((global::Xmpp.ITimeoutProvider) obj).q();
+        return obj.q();
       } catch (global::Xmpp.EngineException e) {
         throw new IPWorksRcpException(e);
       }
@@ -794,7 +794,7 @@ public class Rcp : System.Web.UI.Control, global::Xmpp.IProgressEvents {
     }
     try {
       // Any other configuration string, including one that sets a value, is handled by the core.
-      return ((global::Xmpp.IEngineAccess) obj).Config(configurationString);
+      return obj.Config(configurationString);
     } catch (global::Xmpp.EngineException e) {
       throw new IPWorksRcpException(e);
     }

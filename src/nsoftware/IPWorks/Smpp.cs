@@ -72,13 +72,13 @@ namespace nsoftware.IPWorks {
       catch { return null; }
     }
 
-    public Smpp() : this((IContainer) null, (string) null)
+    public Smpp() : this(null, null)
     {
     }
     public Smpp(string rtk) : this((IContainer) null, rtk)
     {
     }
-    public Smpp(IContainer container) : this(container, (string) null)
+    public Smpp(IContainer container) : this(container, null)
     {
     }
     /// <summary>
@@ -233,7 +233,7 @@ namespace nsoftware.IPWorks {
     public Object SyncRoot {
       // The sync root is owned by the engine. The object created in the constructor is only the
       // initial value, and assigning a new one replaces what the engine locks on.
-      get {return ((IEngineAccess) obj).GetSyncRoot(); }
+      get {return obj.GetSyncRoot(); }
       set { obj.SetSyncRoot( value); }
     }
     [EditorBrowsable(EditorBrowsableState.Never)]
@@ -242,7 +242,7 @@ namespace nsoftware.IPWorks {
         SmppConnectedEventArgs e = new SmppConnectedEventArgs();
         // Each event args object captures the engine's current charset, so string accessors on the
         // args decode with the encoding in effect when the event fired.
-        e.Charset = ((IEngineAccess) obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -264,7 +264,7 @@ namespace nsoftware.IPWorks {
     public void FireConnectionStatus(String connectionEvent, int statusCode, String description) {
       if (OnConnectionStatus != null) {
         SmppConnectionStatusEventArgs e = new SmppConnectionStatusEventArgs();
-        e.Charset = ((IEngineAccess) obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -287,7 +287,7 @@ namespace nsoftware.IPWorks {
     public void FireDisconnected(int statusCode, String description) {
       if (OnDisconnected != null) {
         SmppDisconnectedEventArgs e = new SmppDisconnectedEventArgs();
-        e.Charset = ((IEngineAccess) obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -309,7 +309,7 @@ namespace nsoftware.IPWorks {
     public void FireError(int errorCode, String description) {
       if (OnError != null) {
         SmppErrorEventArgs e = new SmppErrorEventArgs();
-        e.Charset = ((IEngineAccess) obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -325,7 +325,7 @@ namespace nsoftware.IPWorks {
     public void FireMessageIn(String sourceAddress, String scheduleDeliveryTime, String validityPeriod, String message, int messagePart, int messagePartCount, int messagePartReference, String destinationAddress, int[] responseErrorCode) {
       if (OnMessageIn != null) {
         SmppMessageInEventArgs e = new SmppMessageInEventArgs();
-        e.Charset = ((IEngineAccess) obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._SourceAddress = sourceAddress;
         e._ScheduleDeliveryTime = scheduleDeliveryTime;
         e._ValidityPeriod = validityPeriod;
@@ -360,7 +360,7 @@ namespace nsoftware.IPWorks {
     public void FireMessageStatus(String messageId, int messageState, int messageError, String finalDate) {
       if (OnMessageStatus != null) {
         SmppMessageStatusEventArgs e = new SmppMessageStatusEventArgs();
-        e.Charset = ((IEngineAccess) obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._MessageId = messageId;
         e._MessageState = messageState;
         e._MessageError = messageError;
@@ -384,7 +384,7 @@ namespace nsoftware.IPWorks {
     public void FirePITrail(int direction, byte[] PDU, int commandLength, int commandId, String commandDescription, String commandStatus, int sequenceNumber) {
       if (OnPITrail != null) {
         SmppPITrailEventArgs e = new SmppPITrailEventArgs();
-        e.Charset = ((IEngineAccess) obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         // The PDU array is passed by reference, not copied. A handler that changes it changes the
         // engine's buffer.
@@ -413,7 +413,7 @@ namespace nsoftware.IPWorks {
     public void FireReadyToSend() {
       if (OnReadyToSend != null) {
         SmppReadyToSendEventArgs e = new SmppReadyToSendEventArgs();
-        e.Charset = ((IEngineAccess) obj).GetCharset();
+        e.Charset = obj.GetCharset();
         try {
           OnReadyToSend(this, e);
         }catch (Exception E) {
@@ -882,7 +882,7 @@ namespace nsoftware.IPWorks {
       // engine's Config.
       if (configurationString == "NodeID") { return NodeIdProvider.GetNodeId(); }
       try {
-        return ((IEngineAccess) obj).Config( configurationString);
+        return obj.Config( configurationString);
       }catch (EngineException __ex__) {
         throw new IPWorksSmppException(__ex__);
       }

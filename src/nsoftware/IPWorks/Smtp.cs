@@ -166,8 +166,8 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   { 
     // SyncRoot is held by the engine, not by syncObj in this class. Setting it replaces the
     // engine's lock object.
-    get { return ((IEngineAccess)obj).GetSyncRoot(); } 
-    set { ((ISyncRootSetter)obj).SetSyncRoot(value); } 
+    get { return obj.GetSyncRoot(); } 
+    set { obj.SetSyncRoot(value); } 
   } 
 
   // function to allow events to be called from derived classes
@@ -175,7 +175,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
     if (OnConnectionStatus != null) {
       SmtpConnectionStatusEventArgs e = new SmtpConnectionStatusEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
       e._Description = description;
@@ -199,7 +199,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   public void FireEndTransfer(int direction) {
     if (OnEndTransfer != null) {
       SmtpEndTransferEventArgs e = new SmtpEndTransferEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._Direction = direction;
       try {
         OnEndTransfer(this, e);
@@ -221,7 +221,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   public void FireError(int errorCode, string description) {
     if (OnError != null) {
       SmtpErrorEventArgs e = new SmtpErrorEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
@@ -239,7 +239,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   public void FireExpand(string address) {
     if (OnExpand != null) {
       SmtpExpandEventArgs e = new SmtpExpandEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._Address = address;
       try {
         OnExpand(this, e);
@@ -261,7 +261,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   public void FirePITrail(int direction, string message) {
     if (OnPITrail != null) {
       SmtpPITrailEventArgs e = new SmtpPITrailEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._Direction = direction;
       e._Message = message;
       try {
@@ -284,7 +284,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   public void FireStartTransfer(int direction) {
     if (OnStartTransfer != null) {
       SmtpStartTransferEventArgs e = new SmtpStartTransferEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._Direction = direction;
       try {
         OnStartTransfer(this, e);
@@ -306,7 +306,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   public void FireTransfer(int direction, long bytesTransferred, int percentDone) {
     if (OnTransfer != null) {
       SmtpTransferEventArgs e = new SmtpTransferEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._Direction = direction;
       e._BytesTransferred = bytesTransferred;
       e._PercentDone = percentDone;
@@ -725,7 +725,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
   {
     get {
       try {
-        return ((IReplyProvider)obj).GetLastReply();
+        return obj.GetLastReply();
       }
       catch(EngineException ex) {
         throw new IPWorksSmtpException(ex);
@@ -845,7 +845,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
         // Message and MessageB share one engine buffer. The text view is decoded with the charset
         // current at read time, so changing the charset between a set and a get can change the
         // text.
-        return TextDecoder.Decode(obj.GetMessage(), ((IEngineAccess)obj).GetCharset());
+        return TextDecoder.Decode(obj.GetMessage(), obj.GetCharset());
       }
       catch(EngineException ex) {
         throw new IPWorksSmtpException(ex);
@@ -853,7 +853,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
     }
     set {
       try {
-        obj.SetMessage(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset()));
+        obj.SetMessage(TextDecoder.Encode(value, obj.GetCharset()));
       }
       catch(EngineException ex) {
         throw new IPWorksSmtpException(ex);
@@ -1191,7 +1191,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
       try {
         // The getter reads through ITimeoutProvider while the setter calls the engine directly.
         // Both act on the same engine object.
-        return ((ITimeoutProvider)obj).q();
+        return obj.q();
       }
       catch(EngineException ex) {
         throw new IPWorksSmtpException(ex);
@@ -1253,7 +1253,7 @@ public class Smtp : System.Web.UI.Control, IDirectoryEvents {
 	    return NodeIdProvider.GetNodeId();
 	}
     try {
-      return ((IEngineAccess)obj).Config(configurationString);
+      return obj.Config(configurationString);
     }
     catch(EngineException ex) {
       throw new IPWorksSmtpException(ex);

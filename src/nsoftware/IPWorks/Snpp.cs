@@ -249,7 +249,7 @@ namespace nsoftware.IPWorks {
     public object SyncRoot {
       // Reads the sync root through the engine's interface; setting it replaces what callers lock
       // on.
-      get { return ((IEngineAccess)obj).GetSyncRoot(); }
+      get { return obj.GetSyncRoot(); }
       set { obj.SetSyncRoot(value); }
     }
 
@@ -262,7 +262,7 @@ namespace nsoftware.IPWorks {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
 	  if(OnConnectionStatus != null) {
         SnppConnectionStatusEventArgs e = new SnppConnectionStatusEventArgs();
-			e.Charset = ((IEngineAccess)obj).GetCharset();
+			e.Charset = obj.GetCharset();
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
       e._Description = description;
@@ -294,7 +294,7 @@ namespace nsoftware.IPWorks {
 	  // With no handler attached, errors reported here are dropped.
 	  if(OnError != null) {
       SnppErrorEventArgs e = new SnppErrorEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._ErrorCode = errorCode;
     e._Description = description;
       // A throwing error handler is not re-sent to OnError, which avoids recursion; the engine
@@ -317,7 +317,7 @@ namespace nsoftware.IPWorks {
     public void FirePITrail(int direction, string message) {
 	  if(OnPITrail != null) {
         SnppPITrailEventArgs e = new SnppPITrailEventArgs();
-			e.Charset = ((IEngineAccess)obj).GetCharset();
+			e.Charset = obj.GetCharset();
         e._Direction = direction;
         e._Message = message;
         // Same handling as FireConnectionStatus: report to OnError, then to the engine.
@@ -657,7 +657,7 @@ namespace nsoftware.IPWorks {
     public int Timeout {
       get {
         try {
-          return ((ITimeoutProvider)obj).q();
+          return obj.q();
         } catch (EngineException ex) {
            throw new IPWorksSnppException(ex);
         }
@@ -686,7 +686,7 @@ namespace nsoftware.IPWorks {
 	  // "NodeID" is answered locally without consulting the engine.
 	  if (configurationString == "NodeID") return(NodeIdProvider.GetNodeId());
       try {
-        return ((IEngineAccess)obj).Config(configurationString);
+        return obj.Config(configurationString);
       } catch (EngineException ex) {
         throw new IPWorksSnppException(ex);
       }

@@ -143,7 +143,7 @@ namespace nsoftware.IPWorks {
     public void FireConnected(int statusCode, string description) {
       if (OnConnected != null) {
         SoapConnectedEventArgs e = new SoapConnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -157,7 +157,7 @@ namespace nsoftware.IPWorks {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if (OnConnectionStatus != null) {
         SoapConnectionStatusEventArgs e = new SoapConnectionStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -172,7 +172,7 @@ namespace nsoftware.IPWorks {
     public void FireDisconnected(int statusCode, string description) {
       if (OnDisconnected != null) {
         SoapDisconnectedEventArgs e = new SoapDisconnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -186,7 +186,7 @@ namespace nsoftware.IPWorks {
     public void FireEndTransfer(int direction) {
       if (OnEndTransfer != null) {
         SoapEndTransferEventArgs e = new SoapEndTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnEndTransfer(this, e);
@@ -199,7 +199,7 @@ namespace nsoftware.IPWorks {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         SoapErrorEventArgs e = new SoapErrorEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -213,7 +213,7 @@ namespace nsoftware.IPWorks {
     public void FireHeader(string field, string value) {
       if (OnHeader != null) {
         SoapHeaderEventArgs e = new SoapHeaderEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Field = field;
         e._Value = value;
         try {
@@ -227,7 +227,7 @@ namespace nsoftware.IPWorks {
     public void FireRedirect(string location, bool[] accept) {
       if (OnRedirect != null) {
         SoapRedirectEventArgs e = new SoapRedirectEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Location = location;
         e._Accept = accept[0];
         try {
@@ -242,7 +242,7 @@ namespace nsoftware.IPWorks {
     public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) {
       if (OnSetCookie != null) {
         SoapSetCookieEventArgs e = new SoapSetCookieEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Name = name;
         e._Value = value;
         e._Expires = expires;
@@ -260,7 +260,7 @@ namespace nsoftware.IPWorks {
     public void FireStartTransfer(int direction) {
       if (OnStartTransfer != null) {
         SoapStartTransferEventArgs e = new SoapStartTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnStartTransfer(this, e);
@@ -273,7 +273,7 @@ namespace nsoftware.IPWorks {
     public void FireStatus(string HTTPVersion, int statusCode, string description) {
       if (OnStatus != null) {
         SoapStatusEventArgs e = new SoapStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._HTTPVersion = HTTPVersion;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -288,7 +288,7 @@ namespace nsoftware.IPWorks {
     public void FireTransfer(int direction, long bytesTransferred, int percentDone) {
       if (OnTransfer != null) {
         SoapTransferEventArgs e = new SoapTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         e._BytesTransferred = bytesTransferred;
         e._PercentDone = percentDone;
@@ -920,7 +920,7 @@ namespace nsoftware.IPWorks {
         rtk_pass = true;
       }
       try {
-        return ((IEngineAccess)obj).Config(configurationString);
+        return obj.Config(configurationString);
       } catch (EngineException e) {
         throw new IPWorksSoapException(e);
       }

@@ -322,14 +322,14 @@ namespace nsoftware.IPWorks {
             // Reads and writes pass straight to the engine. Engine errors are not wrapped here,
             // unlike the other properties.
             get { return obj.GetSyncRoot(); }
-            set { ((IEngineAccess)obj).SetSyncRoot(value);  }
+            set { obj.SetSyncRoot(value);  }
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void FireError (int errorCode, string description) {
             if (null != OnError) {
                 SyslogErrorEventArgs e = new SyslogErrorEventArgs();
-                e.Charset = ((IEngineAccess)obj).GetCharset();
+                e.Charset = obj.GetCharset();
                 e._ErrorCode = errorCode;
                 e._Description = description;
                 try {
@@ -338,7 +338,7 @@ namespace nsoftware.IPWorks {
                 catch (Exception exc_event) {
                     // Error code -1 marks a failure inside application handler code rather than in
                     // the engine.
-                    EngineException exs = new EngineException ((Exception)exc_event, -1, "External application error: " + exc_event.Message);
+                    EngineException exs = new EngineException (exc_event, -1, "External application error: " + exc_event.Message);
                     obj.d(exs);
                 }
             }
@@ -347,7 +347,7 @@ namespace nsoftware.IPWorks {
         public void FirePacketIn (int facilityCode, string facility, int severityCode, string severity, string timestamp, string hostname, string message, bool conforms, byte[] packet, string sourceAddress, int sourcePort) {
             if (null != OnPacketIn) {
                 SyslogPacketInEventArgs e = new SyslogPacketInEventArgs();
-                e.Charset = ((IEngineAccess)obj).GetCharset();
+                e.Charset = obj.GetCharset();
                 e._FacilityCode = facilityCode;
                 e._Facility = facility;
                 e._SeverityCode = severityCode;
@@ -366,7 +366,7 @@ namespace nsoftware.IPWorks {
                     // An exception from an OnPacketIn handler is first raised through OnError,
                     // then reported to the engine. If OnError itself throws here, that exception
                     // is not caught.
-                    EngineException exs = new EngineException ((Exception)exc_event, -1, "External application error: " + exc_event.Message);
+                    EngineException exs = new EngineException (exc_event, -1, "External application error: " + exc_event.Message);
                     if (null != OnError) {
                         // These arguments get no Charset, unlike those built in FireError.
                         SyslogErrorEventArgs errArgs = new SyslogErrorEventArgs();
@@ -513,7 +513,7 @@ namespace nsoftware.IPWorks {
                 return NodeIdProvider.GetNodeId();
 
             try {
-                return ((IEngineAccess)obj).Config(configurationString);
+                return obj.Config(configurationString);
             }
             catch (EngineException e) {
                 throw new IPWorksSyslogException(e);

@@ -321,10 +321,10 @@ namespace nsoftware.IPWorks {
 			get {
 				// Both get and set go to the engine, so a lock object set here replaces the one
 				// created in the constructor.
-				return ((IEngineAccess)obj).GetSyncRoot();
+				return obj.GetSyncRoot();
 			}
 			set {
-				((ISyncRootSetter)obj).SetSyncRoot(value);
+				obj.SetSyncRoot(value);
 			}
 		}
 		
@@ -347,7 +347,7 @@ namespace nsoftware.IPWorks {
 				return NodeIdProvider.GetNodeId();
 			}
 			try {
-				return ((IEngineAccess)obj).Config(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -365,7 +365,7 @@ namespace nsoftware.IPWorks {
 			// PostError, instead of escaping into the engine's call.
 			if (OnCommand != null) {
 				TelnetCommandEventArgs e = new TelnetCommandEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._CommandCode = commandCode;
 				try {
 						OnCommand(this, e);
@@ -388,7 +388,7 @@ namespace nsoftware.IPWorks {
 		public void FireConnected(int statusCode, string description) {
 			if (OnConnected != null) {
 				TelnetConnectedEventArgs e = new TelnetConnectedEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -412,7 +412,7 @@ namespace nsoftware.IPWorks {
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
 			if (OnConnectionStatus != null) {
 				TelnetConnectionStatusEventArgs e = new TelnetConnectionStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -437,7 +437,7 @@ namespace nsoftware.IPWorks {
 		public void FireDataIn(byte[] text) {
 			if (OnDataIn != null) {
 				TelnetDataInEventArgs e = new TelnetDataInEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				// The received array is passed to the handler as is, not cloned, whereas the send
 				// setters clone what they are given.
 				e._TextB = text;
@@ -462,7 +462,7 @@ namespace nsoftware.IPWorks {
 		public void FireDisconnected(int statusCode, string description) {
 			if (OnDisconnected != null) {
 				TelnetDisconnectedEventArgs e = new TelnetDisconnectedEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try {
@@ -486,7 +486,7 @@ namespace nsoftware.IPWorks {
 		public void FireDo(int optionCode) {
 			if (OnDo != null) {
 				TelnetDoEventArgs e = new TelnetDoEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._OptionCode = optionCode;
 				try {
 						OnDo(this, e);
@@ -509,7 +509,7 @@ namespace nsoftware.IPWorks {
 		public void FireDont(int optionCode) {
 			if (OnDont != null) {
 				TelnetDontEventArgs e = new TelnetDontEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._OptionCode = optionCode;
 				try {
 						OnDont(this, e);
@@ -534,7 +534,7 @@ namespace nsoftware.IPWorks {
 			// again, so an error handler cannot call itself in a loop.
 			if (OnError != null) {
 				TelnetErrorEventArgs e = new TelnetErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -552,7 +552,7 @@ namespace nsoftware.IPWorks {
 		public void FireReadyToSend() {
 			if (OnReadyToSend != null) {
 				TelnetReadyToSendEventArgs e = new TelnetReadyToSendEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				try {
 						OnReadyToSend(this, e);
 				} catch (System.Exception ex) {
@@ -574,7 +574,7 @@ namespace nsoftware.IPWorks {
 		public void FireSubOption(byte[] subOption) {
 			if (OnSubOption != null) {
 				TelnetSubOptionEventArgs e = new TelnetSubOptionEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._SubOptionB = subOption;
 				try {
 						OnSubOption(this, e);
@@ -597,7 +597,7 @@ namespace nsoftware.IPWorks {
 		public void FireWill(int optionCode) {
 			if (OnWill != null) {
 				TelnetWillEventArgs e = new TelnetWillEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._OptionCode = optionCode;
 				try {
 						OnWill(this, e);
@@ -620,7 +620,7 @@ namespace nsoftware.IPWorks {
 		public void FireWont(int optionCode) {
 			if (OnWont != null) {
 				TelnetWontEventArgs e = new TelnetWontEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._OptionCode = optionCode;
 				try {
 						OnWont(this, e);
@@ -846,7 +846,7 @@ namespace nsoftware.IPWorks {
 					// Text is encoded with the engine's current charset, the same charset the
 					// event args use to decode, so text sent and text received go through one
 					// encoding.
-					obj.eD(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset()));
+					obj.eD(TextDecoder.Encode(value, obj.GetCharset()));
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -965,7 +965,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// The string is encoded with the engine's charset before it is sent as a
 					// suboption.
-					obj.SendSubOption(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset()));
+					obj.SendSubOption(TextDecoder.Encode(value, obj.GetCharset()));
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1154,7 +1154,7 @@ namespace nsoftware.IPWorks {
 				try {
 					// The timeout is read through ITimeoutProvider but written directly on the
 					// engine.
-					return ((ITimeoutProvider)obj).q();
+					return obj.q();
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1240,7 +1240,7 @@ namespace nsoftware.IPWorks {
 			}
 			set {
 				try {
-					obj.WriteAllBytes(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset()));
+					obj.WriteAllBytes(TextDecoder.Encode(value, obj.GetCharset()));
 				}
 				catch (EngineException ex) {
 					throw new nsoftware.IPWorks.IPWorksTelnetException(ex);
@@ -1339,7 +1339,7 @@ namespace nsoftware.IPWorks {
 				rtk_pass = true;
 			}
 			try {
-				((ISyncRootSetter)obj).Disconnect();
+				obj.Disconnect();
 			}
 			catch (EngineException ex) {
 				throw new nsoftware.IPWorks.IPWorksTelnetException(ex);

@@ -231,7 +231,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
       return obj.GetSyncRoot();
     }
     set {
-      ((IEngineAccess)obj).SetSyncRoot(value);
+      obj.SetSyncRoot(value);
     }
   }
 
@@ -240,7 +240,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     // With no handler attached, no event args are built and the datagram is dropped.
     if (on_data_in != null) {
       UdpportDataInEventArgs e = new UdpportDataInEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._DatagramB = datagram;
       e._SourceAddress = sourceAddress;
       e._SourcePort = sourcePort;
@@ -265,7 +265,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
   public void FireError(int errorCode, string description) {
     if (on_error != null) {
       UdpportErrorEventArgs e = new UdpportErrorEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
@@ -283,7 +283,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
   public void FireReadyToSend() {
     if (on_ready_to_send != null) {
       UdpportReadyToSendEventArgs e = new UdpportReadyToSendEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       try {
         on_ready_to_send(this, e);
       } catch (Exception ex) {
@@ -380,7 +380,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     set {
       try {
         // The text is encoded to bytes with the engine's current charset before it is queued.
-        obj.SetDataToSend(TextDecoder.Encode(value, ((IEngineAccess)obj).GetCharset()));
+        obj.SetDataToSend(TextDecoder.Encode(value, obj.GetCharset()));
       }
       catch(EngineException ipwe) {
         throw new IPWorksUdpportException(ipwe);
@@ -542,7 +542,7 @@ public class Udpport : System.Web.UI.Control, IStreamEvents {
     // "NodeID" is answered locally and never reaches the engine's config handler.
     if (configurationString == "NodeID") { return NodeIdProvider.GetNodeId(); }
     try {
-      return ((IEngineAccess)obj).Config(configurationString);
+      return obj.Config(configurationString);
     }
     catch(EngineException ipwe) {
       throw new IPWorksUdpportException(ipwe);

@@ -289,7 +289,7 @@ namespace nsoftware.IPWorks
     /// </summary>
     public void Dispose()
     {
-      if (obj != null && obj is IDisposable) ((IDisposable)obj).Dispose();
+      if (obj != null && obj is IDisposable) obj.Dispose();
       obj = null;
     }
 
@@ -303,14 +303,14 @@ namespace nsoftware.IPWorks
     public String[] GetDescriptiveProps()
     {
       // Returns an empty array when the inner object does not implement ISerializableProps.
-      if (obj is ISerializableProps) return ((ISerializableProps)obj).GetDescriptiveProps(); else return new String[0];
+      if (obj is ISerializableProps) return obj.GetDescriptiveProps(); else return new String[0];
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool GetShouldSerialize()
     {
       // Falls back to false when the inner object does not implement ISerializableProps.
-      if (obj is ISerializableProps) return ((ISerializableProps)obj).GetShouldSerialize(); else return false;
+      if (obj is ISerializableProps) return obj.GetShouldSerialize(); else return false;
     }
   }
 
@@ -768,7 +768,7 @@ namespace nsoftware.IPWorks
 
     public void Dispose()
     {
-      if (obj != null && obj is IDisposable) ((IDisposable)obj).Dispose();
+      if (obj != null && obj is IDisposable) obj.Dispose();
       obj = null;
     }
 
@@ -780,13 +780,13 @@ namespace nsoftware.IPWorks
     [EditorBrowsable(EditorBrowsableState.Never)]
     public String[] GetDescriptiveProps()
     {
-      if (obj is ISerializableProps) return ((ISerializableProps)obj).GetDescriptiveProps(); else return new String[0];
+      if (obj is ISerializableProps) return obj.GetDescriptiveProps(); else return new String[0];
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool GetShouldSerialize()
     {
-      if (obj is ISerializableProps) return ((ISerializableProps)obj).GetShouldSerialize(); else return false;
+      if (obj is ISerializableProps) return obj.GetShouldSerialize(); else return false;
     }
   }
 
@@ -1151,7 +1151,7 @@ namespace nsoftware.IPWorks
 
     public void Dispose()
     {
-      if (obj != null && obj is IDisposable) ((IDisposable)obj).Dispose();
+      if (obj != null && obj is IDisposable) obj.Dispose();
       obj = null;
     }
 
@@ -1163,13 +1163,13 @@ namespace nsoftware.IPWorks
     [EditorBrowsable(EditorBrowsableState.Never)]
     public String[] GetDescriptiveProps()
     {
-      if (obj is ISerializableProps) return ((ISerializableProps)obj).GetDescriptiveProps(); else return new String[0];
+      if (obj is ISerializableProps) return obj.GetDescriptiveProps(); else return new String[0];
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool GetShouldSerialize()
     {
-      if (obj is ISerializableProps) return ((ISerializableProps)obj).GetShouldSerialize(); else return false;
+      if (obj is ISerializableProps) return obj.GetShouldSerialize(); else return false;
     }
   }
 
@@ -1679,7 +1679,7 @@ namespace nsoftware.IPWorks
 
     public void Dispose()
     {
-      if (obj != null && obj is IDisposable) ((IDisposable)obj).Dispose();
+      if (obj != null && obj is IDisposable) obj.Dispose();
       obj = null;
     }
 
@@ -1691,13 +1691,13 @@ namespace nsoftware.IPWorks
     [EditorBrowsable(EditorBrowsableState.Never)]
     public String[] GetDescriptiveProps()
     {
-      if (obj is ISerializableProps) return ((ISerializableProps)obj).GetDescriptiveProps(); else return new String[0];
+      if (obj is ISerializableProps) return obj.GetDescriptiveProps(); else return new String[0];
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool GetShouldSerialize()
     {
-      if (obj is ISerializableProps) return ((ISerializableProps)obj).GetShouldSerialize(); else return false;
+      if (obj is ISerializableProps) return obj.GetShouldSerialize(); else return false;
     }
   }
 }

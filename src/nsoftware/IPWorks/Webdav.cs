@@ -150,7 +150,7 @@ namespace nsoftware.IPWorks {
     public void FireConnected(int statusCode, string description) {
       if (OnConnected != null) {
         WebdavConnectedEventArgs e = new WebdavConnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -164,7 +164,7 @@ namespace nsoftware.IPWorks {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if (OnConnectionStatus != null) {
         WebdavConnectionStatusEventArgs e = new WebdavConnectionStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -179,7 +179,7 @@ namespace nsoftware.IPWorks {
     public void FireDirList(string resourceURI, string displayName, string contentLanguage, string contentLength, string contentType, string lastModified) {
       if (OnDirList != null) {
         WebdavDirListEventArgs e = new WebdavDirListEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ResourceURI = resourceURI;
         e._DisplayName = displayName;
         e._ContentLanguage = contentLanguage;
@@ -197,7 +197,7 @@ namespace nsoftware.IPWorks {
     public void FireDisconnected(int statusCode, string description) {
       if (OnDisconnected != null) {
         WebdavDisconnectedEventArgs e = new WebdavDisconnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -211,7 +211,7 @@ namespace nsoftware.IPWorks {
     public void FireEndTransfer(int direction) {
       if (OnEndTransfer != null) {
         WebdavEndTransferEventArgs e = new WebdavEndTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnEndTransfer(this, e);
@@ -224,7 +224,7 @@ namespace nsoftware.IPWorks {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         WebdavErrorEventArgs e = new WebdavErrorEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -238,7 +238,7 @@ namespace nsoftware.IPWorks {
     public void FireHeader(string field, string value) {
       if (OnHeader != null) {
         WebdavHeaderEventArgs e = new WebdavHeaderEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Field = field;
         e._Value = value;
         try {
@@ -252,7 +252,7 @@ namespace nsoftware.IPWorks {
     public void FireRedirect(string location, bool[] accept) {
       if (OnRedirect != null) {
         WebdavRedirectEventArgs e = new WebdavRedirectEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Location = location;
         e._Accept = accept[0];
         try {
@@ -267,7 +267,7 @@ namespace nsoftware.IPWorks {
     public void FireResourceProperties(string resourceURI, string resourceProperties) {
       if (OnResourceProperties != null) {
         WebdavResourcePropertiesEventArgs e = new WebdavResourcePropertiesEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ResourceURI = resourceURI;
         e._ResourceProperties = resourceProperties;
         try {
@@ -281,7 +281,7 @@ namespace nsoftware.IPWorks {
     public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) {
       if (OnSetCookie != null) {
         WebdavSetCookieEventArgs e = new WebdavSetCookieEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Name = name;
         e._Value = value;
         e._Expires = expires;
@@ -299,7 +299,7 @@ namespace nsoftware.IPWorks {
     public void FireStartTransfer(int direction) {
       if (OnStartTransfer != null) {
         WebdavStartTransferEventArgs e = new WebdavStartTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnStartTransfer(this, e);
@@ -312,7 +312,7 @@ namespace nsoftware.IPWorks {
     public void FireStatus(string HTTPVersion, int statusCode, string description) {
       if (OnStatus != null) {
         WebdavStatusEventArgs e = new WebdavStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._HTTPVersion = HTTPVersion;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -327,7 +327,7 @@ namespace nsoftware.IPWorks {
     public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
       if (OnTransfer != null) {
         WebdavTransferEventArgs e = new WebdavTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         e._BytesTransferred = bytesTransferred;
         e._PercentDone = percentDone;
@@ -449,7 +449,7 @@ namespace nsoftware.IPWorks {
     }
     [Description("The contents of the last response from the server.")]
     public string TransferredData {
-      get { try { return TextDecoder.Decode(obj.aO(), ((IEngineAccess)obj).GetCharset()); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
+      get { try { return TextDecoder.Decode(obj.aO(), obj.GetCharset()); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
     }
     [Description("The contents of the last response from the server.")]
     public byte[] TransferredDataB {
@@ -487,7 +487,7 @@ namespace nsoftware.IPWorks {
         LicenseHelper.L(57, typeof(Webdav), rtk);
         rtk_pass = true;
       }
-      try { return ((IEngineAccess)obj).Config(configurationString); } catch (EngineException e) { throw new IPWorksWebdavException(e); }
+      try { return obj.Config(configurationString); } catch (EngineException e) { throw new IPWorksWebdavException(e); }
     }
     [Description("Copy a resource.")]
     public void CopyResource(string sourceResourceURI, string destinationResourceURI) {

@@ -321,7 +321,7 @@ namespace nsoftware.IPWorks {
     public void FireConnected(int statusCode, string description) {
       if (OnConnected != null) {
         WebformConnectedEventArgs e = new WebformConnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -335,7 +335,7 @@ namespace nsoftware.IPWorks {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if (OnConnectionStatus != null) {
         WebformConnectionStatusEventArgs e = new WebformConnectionStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -350,7 +350,7 @@ namespace nsoftware.IPWorks {
     public void FireDisconnected(int statusCode, string description) {
       if (OnDisconnected != null) {
         WebformDisconnectedEventArgs e = new WebformDisconnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -364,7 +364,7 @@ namespace nsoftware.IPWorks {
     public void FireEndTransfer(int direction) {
       if (OnEndTransfer != null) {
         WebformEndTransferEventArgs e = new WebformEndTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnEndTransfer(this, e);
@@ -377,7 +377,7 @@ namespace nsoftware.IPWorks {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         WebformErrorEventArgs e = new WebformErrorEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -391,7 +391,7 @@ namespace nsoftware.IPWorks {
     public void FireHeader(string field, string value) {
       if (OnHeader != null) {
         WebformHeaderEventArgs e = new WebformHeaderEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Field = field;
         e._Value = value;
         try {
@@ -405,7 +405,7 @@ namespace nsoftware.IPWorks {
     public void FireRedirect(string location, bool[] accept) {
       if (OnRedirect != null) {
         WebformRedirectEventArgs e = new WebformRedirectEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Location = location;
         e._Accept = accept[0];
         try {
@@ -420,7 +420,7 @@ namespace nsoftware.IPWorks {
     public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) {
       if (OnSetCookie != null) {
         WebformSetCookieEventArgs e = new WebformSetCookieEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Name = name;
         e._Value = value;
         e._Expires = expires;
@@ -438,7 +438,7 @@ namespace nsoftware.IPWorks {
     public void FireStartTransfer(int direction) {
       if (OnStartTransfer != null) {
         WebformStartTransferEventArgs e = new WebformStartTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnStartTransfer(this, e);
@@ -451,7 +451,7 @@ namespace nsoftware.IPWorks {
     public void FireStatus(string HTTPVersion, int statusCode, string description) {
       if (OnStatus != null) {
         WebformStatusEventArgs e = new WebformStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._HTTPVersion = HTTPVersion;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -466,7 +466,7 @@ namespace nsoftware.IPWorks {
     public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
       if (OnTransfer != null) {
         WebformTransferEventArgs e = new WebformTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         e._BytesTransferred = bytesTransferred;
         e._PercentDone = percentDone;
@@ -686,7 +686,7 @@ namespace nsoftware.IPWorks {
     public string TransferredData {
       get {
         try {
-          return TextDecoder.Decode(obj.aO(), ((IEngineAccess)obj).GetCharset());
+          return TextDecoder.Decode(obj.aO(), obj.GetCharset());
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }
@@ -782,7 +782,7 @@ namespace nsoftware.IPWorks {
         rtk_pass = true;
       }
       try {
-        return ((IEngineAccess)obj).Config(configurationString);
+        return obj.Config(configurationString);
       } catch (EngineException e) {
         throw new IPWorksWebformException(e);
       }

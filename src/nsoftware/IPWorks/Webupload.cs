@@ -302,7 +302,7 @@ namespace nsoftware.IPWorks {
     public void FireConnected(int statusCode, string description) {
       if (OnConnected != null) {
         WebuploadConnectedEventArgs e = new WebuploadConnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -316,7 +316,7 @@ namespace nsoftware.IPWorks {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if (OnConnectionStatus != null) {
         WebuploadConnectionStatusEventArgs e = new WebuploadConnectionStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -331,7 +331,7 @@ namespace nsoftware.IPWorks {
     public void FireDisconnected(int statusCode, string description) {
       if (OnDisconnected != null) {
         WebuploadDisconnectedEventArgs e = new WebuploadDisconnectedEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -345,7 +345,7 @@ namespace nsoftware.IPWorks {
     public void FireEndTransfer(int direction) {
       if (OnEndTransfer != null) {
         WebuploadEndTransferEventArgs e = new WebuploadEndTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnEndTransfer(this, e);
@@ -358,7 +358,7 @@ namespace nsoftware.IPWorks {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         WebuploadErrorEventArgs e = new WebuploadErrorEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -372,7 +372,7 @@ namespace nsoftware.IPWorks {
     public void FireHeader(string field, string value) {
       if (OnHeader != null) {
         WebuploadHeaderEventArgs e = new WebuploadHeaderEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Field = field;
         e._Value = value;
         try {
@@ -386,7 +386,7 @@ namespace nsoftware.IPWorks {
     public void FireRedirect(string location, bool[] accept) {
       if (OnRedirect != null) {
         WebuploadRedirectEventArgs e = new WebuploadRedirectEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Location = location;
         e._Accept = accept[0];
         try {
@@ -401,7 +401,7 @@ namespace nsoftware.IPWorks {
     public void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure) {
       if (OnSetCookie != null) {
         WebuploadSetCookieEventArgs e = new WebuploadSetCookieEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Name = name;
         e._Value = value;
         e._Expires = expires;
@@ -419,7 +419,7 @@ namespace nsoftware.IPWorks {
     public void FireStartTransfer(int direction) {
       if (OnStartTransfer != null) {
         WebuploadStartTransferEventArgs e = new WebuploadStartTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         try {
           OnStartTransfer(this, e);
@@ -432,7 +432,7 @@ namespace nsoftware.IPWorks {
     public void FireStatus(string HTTPVersion, int statusCode, string description) {
       if (OnStatus != null) {
         WebuploadStatusEventArgs e = new WebuploadStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._HTTPVersion = HTTPVersion;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -447,7 +447,7 @@ namespace nsoftware.IPWorks {
     public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
       if (OnTransfer != null) {
         WebuploadTransferEventArgs e = new WebuploadTransferEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._Direction = direction;
         e._BytesTransferred = bytesTransferred;
         e._PercentDone = percentDone;
@@ -463,7 +463,7 @@ namespace nsoftware.IPWorks {
     public void FireUploadProgress(int percentDone) {
       if (OnUploadProgress != null) {
         WebuploadUploadProgressEventArgs e = new WebuploadUploadProgressEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
         e._PercentDone = percentDone;
         try {
           OnUploadProgress(this, e);
@@ -673,7 +673,7 @@ namespace nsoftware.IPWorks {
     public string TransferredData {
       get {
         try {
-          return TextDecoder.Decode(obj.aO(), ((IEngineAccess)obj).GetCharset());
+          return TextDecoder.Decode(obj.aO(), obj.GetCharset());
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
@@ -780,7 +780,7 @@ namespace nsoftware.IPWorks {
         rtk_pass = true;
       }
       try {
-        return ((IEngineAccess)obj).Config(configurationString);
+        return obj.Config(configurationString);
       } catch (EngineException e) {
         throw new IPWorksWebuploadException(e);
       }

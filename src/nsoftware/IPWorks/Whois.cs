@@ -245,7 +245,7 @@ namespace nsoftware.IPWorks
 		public delegate void OnErrorHandler(object sender, WhoisErrorEventArgs e);
 
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden), Description("Gets or sets an object that can be used to synchronize access to this component.")]
-		public object SyncRoot { get { return ((IEngineAccess) obj).GetSyncRoot(); } set { obj.SetSyncRoot(value); } }
+		public object SyncRoot { get { return obj.GetSyncRoot(); } set { obj.SetSyncRoot(value); } }
 
 		/// <summary>
 		/// Called by the engine. A handler's exception is wrapped with code -1 and sent to OnError,
@@ -253,20 +253,20 @@ namespace nsoftware.IPWorks
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireConnected(int statusCode, string description)
-		{if (connectedHandlers != null){WhoisConnectedEventArgs e = new WhoisConnectedEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._StatusCode = statusCode;e._Description = description;try {connectedHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.e();ee._Description = x.f();errorHandlers(this, ee);}obj.d(x);}}}
+		{if (connectedHandlers != null){WhoisConnectedEventArgs e = new WhoisConnectedEventArgs();e.Charset = obj.GetCharset();e._StatusCode = statusCode;e._Description = description;try {connectedHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.e();ee._Description = x.f();errorHandlers(this, ee);}obj.d(x);}}}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description)
-		{if (connectionStatusHandlers != null){WhoisConnectionStatusEventArgs e = new WhoisConnectionStatusEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._ConnectionEvent = connectionEvent;e._StatusCode = statusCode;e._Description = description;try {connectionStatusHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.e();ee._Description = x.f();errorHandlers(this, ee);}obj.d(x);}}}
+		{if (connectionStatusHandlers != null){WhoisConnectionStatusEventArgs e = new WhoisConnectionStatusEventArgs();e.Charset = obj.GetCharset();e._ConnectionEvent = connectionEvent;e._StatusCode = statusCode;e._Description = description;try {connectionStatusHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.e();ee._Description = x.f();errorHandlers(this, ee);}obj.d(x);}}}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireDisconnected(int statusCode, string description)
-		{if (disconnectedHandlers != null){WhoisDisconnectedEventArgs e = new WhoisDisconnectedEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._StatusCode = statusCode;e._Description = description;try {disconnectedHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.e();ee._Description = x.f();errorHandlers(this, ee);}obj.d(x);}}}
+		{if (disconnectedHandlers != null){WhoisDisconnectedEventArgs e = new WhoisDisconnectedEventArgs();e.Charset = obj.GetCharset();e._StatusCode = statusCode;e._Description = description;try {disconnectedHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);if (errorHandlers != null){WhoisErrorEventArgs ee = new WhoisErrorEventArgs();ee._ErrorCode = x.e();ee._Description = x.f();errorHandlers(this, ee);}obj.d(x);}}}
 		/// <summary>
 		/// An exception from an OnError handler is not sent back to OnError, which avoids
 		/// recursion; it goes only to ReportError.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void FireError(int errorCode, string description)
-		{if (errorHandlers != null){WhoisErrorEventArgs e = new WhoisErrorEventArgs();e.Charset = ((IEngineAccess) obj).GetCharset();e._ErrorCode = errorCode;e._Description = description;try {errorHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);obj.d(x);}}}
+		{if (errorHandlers != null){WhoisErrorEventArgs e = new WhoisErrorEventArgs();e.Charset = obj.GetCharset();e._ErrorCode = errorCode;e._Description = description;try {errorHandlers(this, e);}catch(Exception exc){EngineException x = new EngineException(exc, -1, "External application error: " + exc.Message);obj.d(x);}}}
 
 		[Category("Whois"), Browsable(true), Description("A set of properties related to firewall access."),DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		public Firewall Firewall
@@ -301,7 +301,7 @@ namespace nsoftware.IPWorks
 
 		[Category("Whois"), Browsable(true), Description("A timeout for the component."),DefaultValue(60)]
 		public int Timeout
-		{ get { try{return ((ITimeoutProvider) obj).q();}catch(EngineException e){throw new IPWorksWhoisException(e);}} set {try{obj.W(value);}catch(EngineException e){throw new IPWorksWhoisException(e);}} }
+		{ get { try{return obj.q();}catch(EngineException e){throw new IPWorksWhoisException(e);}} set {try{obj.W(value);}catch(EngineException e){throw new IPWorksWhoisException(e);}} }
 
 		/// <summary>
 		/// Every public method first checks the runtime key once, if the constructor did not; after

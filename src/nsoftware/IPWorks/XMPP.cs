@@ -230,8 +230,8 @@ namespace nsoftware.IPWorks {
       // SyncRoot reads and writes the lock object held by the engine. Replacing it changes what
       // engine callbacks lock on, so it should be set before connecting, not while events are
       // running.
-      get { return ((IEngineAccess)obj).GetSyncRoot(); }
-      set { ((ISyncRootSetter)obj).SetSyncRoot(value); }
+      get { return obj.GetSyncRoot(); }
+      set { obj.SetSyncRoot(value); }
     }
 
     #endregion
@@ -257,7 +257,7 @@ namespace nsoftware.IPWorks {
 
       // Charset is copied from the engine on every event, so the event args can decode text the
       // same way the engine does.
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._BuddyIdx = buddyIdx;
       
@@ -296,7 +296,7 @@ namespace nsoftware.IPWorks {
       if (OnConnected == null) return;
       XmppConnectedEventArgs e = new XmppConnectedEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._StatusCode = statusCode;
       e._Description = description;
@@ -331,7 +331,7 @@ namespace nsoftware.IPWorks {
       if (OnConnectionStatus == null) return;
       XmppConnectionStatusEventArgs e = new XmppConnectionStatusEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
@@ -367,7 +367,7 @@ namespace nsoftware.IPWorks {
       if (OnDisconnected == null) return;
       XmppDisconnectedEventArgs e = new XmppDisconnectedEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._StatusCode = statusCode;
       e._Description = description;
@@ -402,7 +402,7 @@ namespace nsoftware.IPWorks {
       if (OnEndTransfer == null) return;
       XmppEndTransferEventArgs e = new XmppEndTransferEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._Direction = direction;
       e._FileId = fileId;
@@ -439,7 +439,7 @@ namespace nsoftware.IPWorks {
       if (OnError == null) return;
       XmppErrorEventArgs e = new XmppErrorEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._ErrorCode = errorCode;
       e._Description = description;
@@ -468,7 +468,7 @@ namespace nsoftware.IPWorks {
       if (OnIQ == null) return;
       XmppIQEventArgs e = new XmppIQEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._Iq = iq;
       e._Id = id;
@@ -512,7 +512,7 @@ namespace nsoftware.IPWorks {
       if (OnMessageIn == null) return;
       XmppMessageInEventArgs e = new XmppMessageInEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._MessageId = messageId;
       e._From = from;
@@ -555,7 +555,7 @@ namespace nsoftware.IPWorks {
       if (OnPITrail == null) return;
       XmppPITrailEventArgs e = new XmppPITrailEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._Direction = direction;
       e._Pi = pi;
@@ -590,7 +590,7 @@ namespace nsoftware.IPWorks {
       if (OnPresence == null) return;
       XmppPresenceEventArgs e = new XmppPresenceEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._User = user;
       e._Domain = domain;
@@ -628,7 +628,7 @@ namespace nsoftware.IPWorks {
       if (OnReadyToSend == null) return;
       XmppReadyToSendEventArgs e = new XmppReadyToSendEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       
       
@@ -661,7 +661,7 @@ namespace nsoftware.IPWorks {
       if (OnStartTransfer == null) return;
       XmppStartTransferEventArgs e = new XmppStartTransferEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._Direction = direction;
       e._FileId = fileId;
@@ -710,7 +710,7 @@ namespace nsoftware.IPWorks {
       if (OnSubscriptionRequest == null) return;
       XmppSubscriptionRequestEventArgs e = new XmppSubscriptionRequestEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._From = from;
       e._Domain = domain;
@@ -750,7 +750,7 @@ namespace nsoftware.IPWorks {
       if (OnSync == null) return;
       XmppSyncEventArgs e = new XmppSyncEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       
       
@@ -783,7 +783,7 @@ namespace nsoftware.IPWorks {
       if (OnTransfer == null) return;
       XmppTransferEventArgs e = new XmppTransferEventArgs();
 
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
 
       e._Direction = direction;
       e._FileId = fileId;
@@ -1377,7 +1377,7 @@ namespace nsoftware.IPWorks {
         try {
           // The value is read through ITimeoutProvider but written through W, and the constructor
           // sets the default of 60 through W as well.
-          return ((ITimeoutProvider)obj).q();
+          return obj.q();
         }
         catch(EngineException ex) {
           throw new nsoftware.IPWorks.IPWorksXmppException(ex);
@@ -1519,7 +1519,7 @@ namespace nsoftware.IPWorks {
       try {
         // Every other configuration string goes to the engine unchanged, along with any
         // "name=value" assignment.
-        return ((IEngineAccess)obj).Config(configurationString);
+        return obj.Config(configurationString);
       }
       catch(EngineException ex) {
         throw new nsoftware.IPWorks.IPWorksXmppException(ex);

@@ -123,7 +123,7 @@ namespace nsoftware.IPWorks {
 			// The wrapped object is released and cleared, so any later property call or Clone
 			// fails with a null reference.
 			if (obj != null && obj is IDisposable) {
-				((IDisposable)obj).Dispose();
+				obj.Dispose();
 			}
 			obj = null;
 		}
@@ -142,7 +142,7 @@ namespace nsoftware.IPWorks {
 			// Reports no properties and no serialization when the wrapped object does not
 			// implement ISerializableProps.
 			if (obj is ISerializableProps) {
-				return ((ISerializableProps) obj).GetDescriptiveProps();
+				return obj.GetDescriptiveProps();
 			}
 			return new string[0];
 		}
@@ -150,7 +150,7 @@ namespace nsoftware.IPWorks {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
 			if (obj is ISerializableProps) {
-				return ((ISerializableProps) obj).GetShouldSerialize();
+				return obj.GetShouldSerialize();
 			}
 			return false;
 		}

@@ -84,7 +84,7 @@ namespace nsoftware.IPWorks {
 		public void Dispose() {
 			// Releases and clears the pair; later access throws a null reference.
 			if (obj != null && obj is IDisposable) {
-				((IDisposable)obj).Dispose();
+				obj.Dispose();
 			}
 			obj = null;
 		}
@@ -102,7 +102,7 @@ namespace nsoftware.IPWorks {
 		public string[] GetDescriptiveProps() {
 			// With no ISerializableProps on the pair, returns no properties and no serialization.
 			if (obj is ISerializableProps) {
-				return ((ISerializableProps) obj).GetDescriptiveProps();
+				return obj.GetDescriptiveProps();
 			}
 			return new string[0];
 		}
@@ -110,7 +110,7 @@ namespace nsoftware.IPWorks {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public bool GetShouldSerialize() {
 			if (obj is ISerializableProps) {
-				return ((ISerializableProps) obj).GetShouldSerialize();
+				return obj.GetShouldSerialize();
 			}
 			return false;
 		}

@@ -911,7 +911,7 @@ using global::Xmpp;
         return NodeIdProvider.GetNodeId();
 
       try {
-        return ((IEngineAccess)this.obj).Config(configurationString);
+        return obj.Config(configurationString);
       }
       catch (EngineException ex) {
         throw new IPWorksXmlpException(ex);

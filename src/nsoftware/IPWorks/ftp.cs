@@ -242,7 +242,7 @@ namespace nsoftware.IPWorks {
 				FtpConnectionStatusEventArgs e = new FtpConnectionStatusEventArgs();
 				// Charset is copied from the engine so the event args decode text the same way the
 				// engine does.
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -273,7 +273,7 @@ namespace nsoftware.IPWorks {
 			if (OnDirList != null)
 			{
 				FtpDirListEventArgs e = new FtpDirListEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._DirEntry = dirEntry;
 				e._FileName = fileName;
 				e._IsDir = isDir;
@@ -306,7 +306,7 @@ namespace nsoftware.IPWorks {
 			if (OnEndTransfer != null)
 			{
 				FtpEndTransferEventArgs e = new FtpEndTransferEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 
 			   	try {
@@ -335,7 +335,7 @@ namespace nsoftware.IPWorks {
 			if (OnError != null)
 			{
 				FtpErrorEventArgs e = new FtpErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -358,7 +358,7 @@ namespace nsoftware.IPWorks {
 			if (OnPITrail != null)
 			{
 				FtpPITrailEventArgs e = new FtpPITrailEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 				e._Message = message;
 
@@ -388,7 +388,7 @@ namespace nsoftware.IPWorks {
 			if (OnStartTransfer != null)
 			{
 				FtpStartTransferEventArgs e = new FtpStartTransferEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 
 			   	try {
@@ -417,7 +417,7 @@ namespace nsoftware.IPWorks {
 			if (OnTransfer != null)
 			{
 				FtpTransferEventArgs e = new FtpTransferEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -668,7 +668,7 @@ namespace nsoftware.IPWorks {
 				try	{
 					// Read through the IReplyProvider interface rather than directly from
 					// FtpEngine.
-					return ((IReplyProvider)obj).getLocalFile();
+					return obj.getLocalFile();
 				}
 				catch (EngineException ex) {
 					throw new IPWorksFtpException(ex);
@@ -989,7 +989,7 @@ namespace nsoftware.IPWorks {
 		public object SyncRoot {
 				// The lock object comes from the engine. The constructor creates syncObj and
 				// passes it to the engine, but replacing SyncRoot replaces only the engine's copy.
-				get { return ((IEngineAccess)obj).GetSyncRoot(); }
+				get { return obj.GetSyncRoot(); }
 				set { obj.SetSync(value); }
 		}
 		/// <summary>
@@ -1036,7 +1036,7 @@ namespace nsoftware.IPWorks {
 				return NodeIdProvider.GetNodeId();
 			}
 			try	{
-				return ((IEngineAccess)obj).Config(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch (EngineException ex) {
 				throw new IPWorksFtpException(ex);

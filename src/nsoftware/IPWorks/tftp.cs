@@ -54,13 +54,13 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   #endregion
 
   #region Constructors
-  public Tftp() : this((IContainer)null, (String)null) {
+  public Tftp() : this(null, null) {
   }
 
   public Tftp(String rtk) : this((IContainer)null, rtk) {
   }
 
-  public Tftp(IContainer container) : this(container, (String)null) {
+  public Tftp(IContainer container) : this(container, null) {
   }
 
   private bool rtk_pass = false;
@@ -210,7 +210,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
       return obj.GetSyncRoot();
     }
     set {
-      ((IEngineAccess)obj).SetSyncRoot(value);
+      obj.SetSyncRoot(value);
     }
   }
   #endregion
@@ -220,7 +220,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public void FireEndTransfer(int direction) {
     if (OnEndTransfer != null) {
       TftpEndTransferEventArgs e = new TftpEndTransferEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._Direction = direction;
 
       try {
@@ -244,7 +244,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public void FireError(int errorCode, String description) {
     if (OnError != null) {
       TftpErrorEventArgs e = new TftpErrorEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._ErrorCode = errorCode;
       e._Description = description;
 
@@ -261,7 +261,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public void FireStartTransfer(int direction) {
     if (OnStartTransfer != null) {
       TftpStartTransferEventArgs e = new TftpStartTransferEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._Direction = direction;
 
       try {
@@ -284,7 +284,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
   public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) {
     if (OnTransfer != null) {
       TftpTransferEventArgs e = new TftpTransferEventArgs();
-      e.Charset = ((IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._Direction = direction;
       e._BytesTransferred = bytesTransferred;
       e._PercentDone = percentDone;
@@ -555,7 +555,7 @@ public class Tftp : System.Web.UI.Control, ITransferEvents {
       return NodeIdProvider.GetNodeId();
     }
     try {
-      return ((IEngineAccess)this.obj).Config(configurationString);
+      return obj.Config(configurationString);
     }
     catch(EngineException e) {
       throw new IPWorksTftpException(e);
