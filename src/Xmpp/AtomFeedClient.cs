@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Xmpp {
 	internal sealed class AtomFeedClient : WebDavBase {
@@ -180,11 +181,11 @@ namespace Xmpp {
 		}
 
 		private void ApplyHeaders() {
-			TextBuilder headers = new TextBuilder(baseUri);
+			StringBuilder headers = new StringBuilder(baseUri);
 			if (slug.Length > 0) {
-				headers.Kr("Slug: " + slug + "\r\n");
+				headers.Append("Slug: " + slug + "\r\n");
 			}
-			KM(headers.h());
+			KM(headers.ToString());
 		}
 
 		public String GetPropertyValue(String path) {

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Xmpp {
   /// <summary>
@@ -287,7 +288,7 @@ namespace Xmpp {
     // The content type is set before the body is chosen, because PutCalendar always uploads
     // iCalendar text.
     yN("text/calendar");
-    SendText(CreateRequestBuilder().h());
+    SendText(CreateRequestBuilder().ToString());
     // The cached text is reused only when nothing tracked has changed since it was saved;
     // otherwise the calendar is rebuilt from the fields, without METHOD.
     if (IsEventStateCurrent())
@@ -319,7 +320,7 @@ namespace Xmpp {
     // The verb override is cleared in finally, so a failed OPTIONS request does not leave later
     // requests using OPTIONS.
     Ke("OPTIONS");
-    SendText(CreateRequestBuilder().h());
+    SendText(CreateRequestBuilder().ToString());
     try {
       yS(1);
     }
@@ -1002,15 +1003,15 @@ namespace Xmpp {
     private string ConvertToXml(string text) {
     CalWriter xml = new CalWriter();
     ObjectList lines = new ObjectList();
-    TextBuilder normalized = new TextBuilder();
+    StringBuilder normalized = new StringBuilder();
     for (int i = 0; i < text.Length; i++) {
       // Line endings are normalised to CRLF first: a lone LF gets a CR before it, and a lone CR
       // gets an LF after it. The line parser expects CRLF.
-      if (i > 0 && text[i] == '\n' && text[i - 1] != '\r') normalized.Kr('\r');
-      normalized.Kr(text[i]);
-      if (text[i] == '\r' && (i == text.Length - 1 || text[i + 1] != '\n')) normalized.Kr('\n');
+      if (i > 0 && text[i] == '\n' && text[i - 1] != '\r') normalized.Append('\r');
+      normalized.Append(text[i]);
+      if (text[i] == '\r' && (i == text.Length - 1 || text[i + 1] != '\n')) normalized.Append('\n');
     }
-    HeaderLineParser.ParseLines(lines, normalized.h());
+    HeaderLineParser.ParseLines(lines, normalized.ToString());
     for (int i = 0; i < lines.Size(); i++) {
       HeaderEntry entry = (HeaderEntry)lines.GetItem(i);
       if (entry.Matches("BEGIN")) xml.d("<" + entry.y() + ">\r\n");
@@ -1131,33 +1132,33 @@ namespace Xmpp {
     return true;
 }
     private static string EscapeXml(string text) {
-    TextBuilder escaped = new TextBuilder();
+    StringBuilder escaped = new StringBuilder();
     char current;
     int index = 0;
     for (; index < text.Length; index++) {
       current = text[index];
       switch(current) {
         case '<':
-          escaped.Kr("&lt;");
+          escaped.Append("&lt;");
           break;
         case '>':
-          escaped.Kr("&gt;");
+          escaped.Append("&gt;");
           break;
         case '\'':
-          escaped.Kr("&apos;");
+          escaped.Append("&apos;");
           break;
         case '"':
-          escaped.Kr("&quot;");
+          escaped.Append("&quot;");
           break;
         case '&':
-          escaped.Kr("&amp;");
+          escaped.Append("&amp;");
           break;
         default:
-          escaped.Kr(current);
+          escaped.Append(current);
           break;
       }
     }
-    return escaped.h();
+    return escaped.ToString();
 }
     internal static void WriteStartElement(CalWriter writer, string prefix, string name) {
     WriteStartElement(writer, prefix, name, "");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text.RegularExpressions;
+using System.Text;
 
 namespace Xmpp {
   /// <summary>
@@ -72,17 +73,17 @@ namespace Xmpp {
     // the first line is never folded right after the header name
     internal static string y(string line, int width) {
       if (width <= 0) return line;
-      TextBuilder result = new TextBuilder();
+      StringBuilder result = new StringBuilder();
       int min = line.IndexOf(' ') + 1;
       while (line.Length > width) {
         int p = line.LastIndexOf(' ', width);
         if (p < min) p = line.IndexOf(' ', min);
         if (p <= 0) break;
         min = 1;
-        result.Kr(line.Substring(0, p)).Kr("\r\n");
+        result.Append(line.Substring(0, p)).Append("\r\n");
         line = line.Substring(p);
       }
-      return result.Kr(line).h();
+      return result.Append(line).ToString();
     }
   }
 }

@@ -3,6 +3,7 @@ namespace Xmpp
 	using System;
 	using Microsoft.Win32;
 	using System.Threading;
+	using System.Text;
 
 	internal class DnsClient : DnsClientBase
 	{
@@ -263,7 +264,7 @@ namespace Xmpp
 			return errorMessage;
 		}
 
-		private int ReadName(byte[] query, int start, TextBuilder buffer)
+		private int ReadName(byte[] query, int start, StringBuilder buffer)
 		{
 			if (start >= query.Length)
 			{
@@ -287,9 +288,9 @@ namespace Xmpp
 				{
 					if (start + 1 + query[start] > query.Length)
 						return ((end > 0) ? end : query.Length);
-					if (buffer.V() > 0)
-						buffer.Kr('.');
-					buffer.Kr(BufferUtil.ToText(query, start + 1, query[start]));
+					if (buffer.Length > 0)
+						buffer.Append('.');
+					buffer.Append(BufferUtil.ToText(query, start + 1, query[start]));
 					start += query[start] + 1;
 				}
 				if (start >= query.Length)
@@ -300,7 +301,7 @@ namespace Xmpp
 		
 		public override void ParseResponse(byte[] response, string remoteHost, int remotePort)
 		{
-			TextBuilder name = new TextBuilder();
+			StringBuilder name = new StringBuilder();
 			if (response.Length < 12)
 			{
 				return;
@@ -334,7 +335,7 @@ namespace Xmpp
 						break;
 				}
 				start = ReadName(response, start, name);
-				RaiseResponse(id, name.h(), "", 0, 0, rcode, errorMessage, containsSrv);
+				RaiseResponse(id, name.ToString(), "", 0, 0, rcode, errorMessage, containsSrv);
 			}
 			else
 			{
@@ -346,7 +347,7 @@ namespace Xmpp
 				{
 					errorMessage = "No mail servers were found.";
 					ReadName(response, start, name);
-					RaiseResponse(id, name.h(), "", 0, 0, 100, errorMessage, containsSrv);
+					RaiseResponse(id, name.ToString(), "", 0, 0, 100, errorMessage, containsSrv);
 				}
 				else
 				{
@@ -360,7 +361,7 @@ namespace Xmpp
 
 					for (int i = 0; i < answerCount; i++)
 					{
-						TextBuilder recordName = new TextBuilder();
+						StringBuilder recordName = new StringBuilder();
 						start = ReadName(response, start, recordName);
 						int type = BufferUtil.ReadInt(response, start, 2);
 						start += 2;
@@ -373,15 +374,15 @@ namespace Xmpp
 						if ((type == 15) && (rrClass == 1))	// MX record
 						{
 							int preference = BufferUtil.ReadInt(response, start, 2);
-							TextBuilder mailServer = new TextBuilder();
+							StringBuilder mailServer = new StringBuilder();
 							ReadName(response, start + 2, mailServer);
 
 							if (preference < minPref)
 							{
 								minPref = preference;
-								toAnswer = mailServer.h();
+								toAnswer = mailServer.ToString();
 							}
-							RaiseResponse(id, name.h(), mailServer.h(), preference, timeLeft, rcode, "OK", containsSrv);
+							RaiseResponse(id, name.ToString(), mailServer.ToString(), preference, timeLeft, rcode, "OK", containsSrv);
 						}
 						start += rdlength;
 					}

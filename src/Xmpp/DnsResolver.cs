@@ -1,6 +1,7 @@
 namespace Xmpp
 {
 	using System;
+	using System.Text;
 
 	internal sealed class DnsResolver : DnsClient
 	{
@@ -16,7 +17,7 @@ namespace Xmpp
 		private ObjectList[] records = new ObjectList[3];
 		private bool processing = false;
 		private bool logEnabled = false;
-		private TextBuilder protocolLog = new TextBuilder();
+		private StringBuilder protocolLog = new StringBuilder();
 
 		private TcpMessageHandler tcpHandler = null;
 		private ISyncRootSetter tcpConnection = null;
@@ -64,7 +65,7 @@ namespace Xmpp
 
 			if (logEnabled)
 			{
-				protocolLog.b(0);
+				protocolLog.Length = 0;
 			}
 		}
 
@@ -584,7 +585,7 @@ namespace Xmpp
 			{
 				if (value.R())
 				{
-					return protocolLog.h();
+					return protocolLog.ToString();
 				}
 				logEnabled = value.p();
 			}
@@ -606,7 +607,7 @@ namespace Xmpp
 		{
 			if (logEnabled)
 			{
-				protocolLog.Kr(msg);
+				protocolLog.Append(msg);
 			}
 			return this;
 		}

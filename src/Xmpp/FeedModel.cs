@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Xmpp {
 	internal sealed class EntryList : ObjectList, System.ICloneable {
@@ -624,7 +625,7 @@ namespace Xmpp {
 
 		private static String Escape(String text, bool isAttributeValue) {
 
-			TextBuilder builder = new TextBuilder();
+			StringBuilder builder = new StringBuilder();
 
 			int index = 0;
 			for (; index < text.Length; index++) {
@@ -632,27 +633,27 @@ namespace Xmpp {
 
 				switch(c) {
 				case '<':
-				    builder.Kr("&lt;");
+				    builder.Append("&lt;");
 				    break;
 				case '>':
-				    builder.Kr("&gt;");
+				    builder.Append("&gt;");
 				    break;
 				case '&':
-				    builder.Kr("&amp;");
+				    builder.Append("&amp;");
 				    break;
 				case '"':
 				    if(isAttributeValue)
-				    	builder.Kr("&quot;");
+				    	builder.Append("&quot;");
 				    else
-				    	builder.Kr(c);
+				    	builder.Append(c);
 				    break;
 				default:
-				    builder.Kr(c);
+				    builder.Append(c);
 				    break;
 				}
 			}
 
-			return builder.h();
+			return builder.ToString();
 		}
 		
 		private String TypeName(int type) {

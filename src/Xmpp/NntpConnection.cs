@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Xmpp {
 /// <summary>
@@ -29,7 +30,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	private string organization = "";
 	private string extraHeaders = "";
 	private string rawCommand = "";
-	TextBuilder articleText = null;
+	StringBuilder articleText = null;
 	ByteBuffer bodyText = null;
 	private string userName = "";
 	private string password = "";
@@ -322,25 +323,25 @@ internal sealed class NntpConnection : IReplyProvider {
 		
 		SendCommand("POST");
 		
-		TextBuilder headers = new TextBuilder();
-		headers.Kr(CharsetInfo.T("From: ", from, wrapWidth) + "\r\n");
-		headers.Kr(CharsetInfo.T("Subject: ", subject, wrapWidth) + "\r\n");
-		headers.Kr(CharsetInfo.y("Newsgroups: " + groups, wrapWidth) + "\r\n");
+		StringBuilder headers = new StringBuilder();
+		headers.Append(CharsetInfo.T("From: ", from, wrapWidth) + "\r\n");
+		headers.Append(CharsetInfo.T("Subject: ", subject, wrapWidth) + "\r\n");
+		headers.Append(CharsetInfo.y("Newsgroups: " + groups, wrapWidth) + "\r\n");
 		if (CharsetInfo.N().Length > 0) {
 			contentTypeIndex = extraHeaders.ToLower().IndexOf("content-type:");
 			// A Content-Type line is added only when the extra headers have none starting a line;
 			// a match in the middle of a line does not count.
 			if (contentTypeIndex == -1 || (contentTypeIndex > 0 && (extraHeaders.LastIndexOf("\r\n", contentTypeIndex) + 2) != contentTypeIndex)) {
-				headers.Kr(CharsetInfo.y("Content-Type: text/plain; charset=" + CharsetInfo.N(), wrapWidth) + "\r\n");
+				headers.Append(CharsetInfo.y("Content-Type: text/plain; charset=" + CharsetInfo.N(), wrapWidth) + "\r\n");
 			}
 		}
-		if (replyTo.Length > 0) headers.Kr(CharsetInfo.T("Reply-To: ", replyTo, wrapWidth) + "\r\n");
-		if (references.Length > 0) headers.Kr(CharsetInfo.y("References: " + references, wrapWidth) + "\r\n");
-		if (organization.Length > 0) headers.Kr(CharsetInfo.T("Organization: ", organization, wrapWidth) + "\r\n");
-		if (extraHeaders.Length > 0) headers.Kr(extraHeaders);
-		headers.Kr("\r\n");
+		if (replyTo.Length > 0) headers.Append(CharsetInfo.T("Reply-To: ", replyTo, wrapWidth) + "\r\n");
+		if (references.Length > 0) headers.Append(CharsetInfo.y("References: " + references, wrapWidth) + "\r\n");
+		if (organization.Length > 0) headers.Append(CharsetInfo.T("Organization: ", organization, wrapWidth) + "\r\n");
+		if (extraHeaders.Length > 0) headers.Append(extraHeaders);
+		headers.Append("\r\n");
 		
-		w(headers.h());
+		w(headers.ToString());
 		// bodySize is the length of the attached stream, sent after any BodyText.
 		long bodySize = b();
 		long totalSize = bodySize;
@@ -393,7 +394,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	private void PrepareArticleBuffers() {
 		ClearArticleFields();
 		if (base.L != 0) {
-			articleText = new TextBuilder();
+			articleText = new StringBuilder();
 			bodyText = new ByteBuffer();
 		}
 	}
@@ -681,7 +682,7 @@ internal sealed class NntpConnection : IReplyProvider {
 	}
 	
 	public string GetArticleText() {
-		return articleText == null ? "" : articleText.h();
+		return articleText == null ? "" : articleText.ToString();
 	}
 	
 	public string GetBodyText() {
@@ -878,9 +879,9 @@ internal sealed class NntpConnection : IReplyProvider {
 					}
 					if (articleText != null) {
 						if (name.Length > 0) {
-							articleText.Kr(name).Kr(":");
+							articleText.Append(name).Append(":");
 						}
-						articleText.Kr(" ").Kr(value).Kr("\r\n");
+						articleText.Append(" ").Append(value).Append("\r\n");
 					}
 					if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "Content-Type")) {
 						CharsetInfo.rV(value);

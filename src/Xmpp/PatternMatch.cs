@@ -1,4 +1,5 @@
 using System.Text.RegularExpressions;
+using System.Text;
 
 namespace Xmpp {
   /// <summary>
@@ -24,13 +25,13 @@ namespace Xmpp {
 
     // the input with every match replaced by n; $1 and the like refer to the match's groups
     internal string l(string n) {
-      TextBuilder result = new TextBuilder();
+      StringBuilder result = new StringBuilder();
       int p = 0;
       foreach (Match m in matches) {
-        result.Kr(input.Substring(p, m.Index - p)).Kr(m.Result(n));
+        result.Append(input.Substring(p, m.Index - p)).Append(m.Result(n));
         p = m.Index + m.Length;
       }
-      return result.Kr(input.Substring(p)).h();
+      return result.Append(input.Substring(p)).ToString();
     }
   }
 }

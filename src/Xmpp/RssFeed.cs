@@ -5,6 +5,7 @@ using System.Collections;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using nsoftware.IPWorks;
+using System.Text;
 
 
 namespace Xmpp{
@@ -439,29 +440,29 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     if(channel.GetLast().Equals("")) {
       channel.FindChild("IP*Works! Version 7.0 RSS Component");
     }
-    TextBuilder builder = new TextBuilder();
+    StringBuilder builder = new StringBuilder();
     if(xmlProlog != null && xmlProlog.Length > 0) {
-      builder.Kr(xmlProlog);
+      builder.Append(xmlProlog);
       if(!xmlProlog.EndsWith("\r\n")) {
-        builder.Kr("\r\n");
+        builder.Append("\r\n");
       }
     }
     else {
-      builder.Kr("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
+      builder.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
     }
-    builder.Kr("<rss " + version);
+    builder.Append("<rss " + version);
     for(int i = 0;i < rootAttributes.Size();i++) {
       NamespaceBinding binding = GetRootAttribute(i);
-      builder.Kr(" xmlns");
+      builder.Append(" xmlns");
       if(binding.GetPrefix().Length > 0) {
-        builder.Kr(":");
-        builder.Kr(binding.GetPrefix());
+        builder.Append(":");
+        builder.Append(binding.GetPrefix());
       }
-      builder.Kr("=\"");
-      builder.Kr(binding.GetUri());
-      builder.Kr("\"");
+      builder.Append("=\"");
+      builder.Append(binding.GetUri());
+      builder.Append("\"");
     }
-    builder.Kr(">\r\n");
+    builder.Append(">\r\n");
     channel.WriteOpenTag(builder);
     channel.WriteContent(builder);
     channel.WriteImage(builder);
@@ -471,12 +472,12 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
         ((FeedNode)items.GetItem(i)).SetIndent(GetValueFormat());
         ((FeedNode)items.GetItem(i)).WriteTo(builder);
       }
-      else builder.Kr(this.GetItemAt(i).GetXml());
+      else builder.Append(this.GetItemAt(i).GetXml());
     }
     channel.WriteCloseTag(builder);
-    builder.Kr("</rss>");
+    builder.Append("</rss>");
 
-    data = BufferUtil.ToBytes(builder.h());
+    data = BufferUtil.ToBytes(builder.ToString());
     dirty = false;
   }
   private void ParseDocument() {

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Xmpp
 {
@@ -45,8 +46,8 @@ namespace Xmpp
                 // holds the own text plus every child's raw markup without growing.
                 capacity = (n2.endPosition - n2.startPosition); //use the actual value length
             }
-            TextBuilder builder = new TextBuilder(capacity);
-            builder.Kr(n2.content.h());
+            StringBuilder builder = new StringBuilder(capacity);
+            builder.Append(n2.content.ToString());
             if (rT)
             {
                 // With rT set, each child is appended as its raw source text, taken by its line
@@ -54,11 +55,11 @@ namespace Xmpp
                 n2 = n.FirstChild();
                 while (n2 != null)
                 {
-                    builder.Kr(e.M(n2.lineNumber, n2.columnNumber));
+                    builder.Append(e.M(n2.lineNumber, n2.columnNumber));
                     n2 = n2.NextSibling();
                 }
             }
-            value = builder.h();
+            value = builder.ToString();
         }
 
         /// <summary>
@@ -224,21 +225,21 @@ namespace Xmpp
         /// WriteOpenTag adds a buffer representation of its name, attributes, and value. Its children are added after this,
         /// if applicable.
         /// </summary>
-        public void WriteOpenTag(TextBuilder sb)
+        public void WriteOpenTag(StringBuilder sb)
         {
             //skip image and textInput children, since we handle them specially
             if (name.StartsWith("image/") || name.ToLower().StartsWith("textinput/")) return;
 
-            sb.Kr("<" + name);
+            sb.Append("<" + name);
 
             WriteAttributes(sb);
 
             // Text keeps the close tag on the same line; a node with only children breaks the line
             // first; an empty node self-closes.
             if (HasContent())
-                sb.Kr(value.Length > 0 ? ">" : ">\r\n"); //newline to children
+                sb.Append(value.Length > 0 ? ">" : ">\r\n"); //newline to children
             else
-                sb.Kr("/>\r\n");
+                sb.Append("/>\r\n");
         }
 
         /// <summary>
@@ -254,33 +255,33 @@ namespace Xmpp
         /// <summary>
         /// WriteAttributes writes the attributes of this element out.
         /// </summary>
-        public void WriteAttributes(TextBuilder sb)
+        public void WriteAttributes(StringBuilder sb)
         {
             for (int i = 0; i < (Attributes).Size(); i++)
             {
                 NamedXmlAttribute tempa = (NamedXmlAttribute)Attributes.GetItem(i);
-                sb.Kr(" ");
+                sb.Append(" ");
                 if (tempa.Prefix.Length > 0)
-                    sb.Kr(tempa.Prefix + ":");
+                    sb.Append(tempa.Prefix + ":");
                 // Only the attribute value is escaped, with quotes included; the prefix and name
                 // go out as stored.
-                sb.Kr(tempa.Name + "=\"" + HttpEncode(tempa.Value, true) + "\"");
+                sb.Append(tempa.Name + "=\"" + HttpEncode(tempa.Value, true) + "\"");
             }
         }
 
         /// <summary>
         /// WriteCloseTag adds a closing tag for this element.
         /// </summary>
-        public void WriteCloseTag(TextBuilder sb)
+        public void WriteCloseTag(StringBuilder sb)
         {
             if (name.StartsWith("image/") || name.ToLower().StartsWith("textinput/")) return;
 
             //close the tag
             if (HasContent())
-                sb.Kr("</" + name + ">\r\n");
+                sb.Append("</" + name + ">\r\n");
         }
 
-        public virtual void WriteContent(TextBuilder sb)
+        public virtual void WriteContent(StringBuilder sb)
         {
             //skip image and textInput children, since we handle them specially
             if (name.StartsWith("image/") || name.ToLower().StartsWith("textinput/")) return;
@@ -290,7 +291,7 @@ namespace Xmpp
             {
                 // At indent 0 the text is escaped; at any other indent it is written as is,
                 // because raw-loaded values already hold markup.
-                sb.Kr(this.Indent == 0 ? HttpEncode(value, false) : value);
+                sb.Append(this.Indent == 0 ? HttpEncode(value, false) : value);
                 for (int i = 0; i < Size(); i++)
                 {
                     // Children take the parent's indent, so one escaping mode holds for the whole
@@ -308,7 +309,7 @@ namespace Xmpp
 
         private static string HttpEncode(string data, bool isAttribute)
         {
-            TextBuilder stringBuilder0 = new TextBuilder();
+            StringBuilder stringBuilder0 = new StringBuilder();
             for (int index = 0; index < data.Length; ++index)
             {
                 char ch = data[index];
@@ -320,36 +321,36 @@ namespace Xmpp
                     case '\n':
                     case '\r':
                     case ' ':
-                        stringBuilder0.Kr(ch);
+                        stringBuilder0.Append(ch);
                         break;
                     case '"':
                         if (isAttribute)
-                            stringBuilder0.Kr("&quot;");
+                            stringBuilder0.Append("&quot;");
                         else
-                            stringBuilder0.Kr(ch);
+                            stringBuilder0.Append(ch);
                         break;
                     case '&':
-                        stringBuilder0.Kr("&amp;");
+                        stringBuilder0.Append("&amp;");
                         break;
                     case '<':
-                        stringBuilder0.Kr("&lt;");
+                        stringBuilder0.Append("&lt;");
                         break;
                     case '>':
-                        stringBuilder0.Kr("&gt;");
+                        stringBuilder0.Append("&gt;");
                         break;
                     default:
-                        stringBuilder0.Kr(ch);
+                        stringBuilder0.Append(ch);
                         break;
                 }
             }
-            return stringBuilder0.h();
+            return stringBuilder0.ToString();
         }
 
         /// <summary>
         /// Traverses itself adding its children into the given buffer.
         /// </summary>
         /// <param name="htmlOutput">The buffer that receives the markup.</param>
-        public void WriteTo(TextBuilder htmlOutput)
+        public void WriteTo(StringBuilder htmlOutput)
         {
             this.WriteOpenTag(htmlOutput);
 
@@ -630,34 +631,34 @@ namespace Xmpp
             SetValueAt("webMaster", s);
         }
 
-        public void WriteImage(TextBuilder sb)
+        public void WriteImage(StringBuilder sb)
         {
             // The image block is written only when title, url and link are all non-empty; the
             // optional fields follow only when set. Values are not escaped here.
             if (GetImageTitle().Length == 0 || GetImageUrl().Length == 0 || GetImageLink().Length == 0) 
                 return;
-            sb.Kr ("<image>\r\n<title>" + GetImageTitle() + "</title>\r\n");
-            sb.Kr("<url>" + GetImageUrl() + "</url>\r\n");
-            sb.Kr("<link>" + GetImageLink() + "</link>\r\n");
+            sb.Append ("<image>\r\n<title>" + GetImageTitle() + "</title>\r\n");
+            sb.Append("<url>" + GetImageUrl() + "</url>\r\n");
+            sb.Append("<link>" + GetImageLink() + "</link>\r\n");
             if (GetImageDescription().Length > 0)
-                sb.Kr("<description>" + GetImageDescription() + "</description>\r\n");
+                sb.Append("<description>" + GetImageDescription() + "</description>\r\n");
             if (GetImageHeight().Length > 0)
-                sb.Kr("<height>" + GetImageHeight() + "</height>\r\n");
+                sb.Append("<height>" + GetImageHeight() + "</height>\r\n");
             if (GetImageWidth().Length > 0)
-                sb.Kr("<width>" + GetImageWidth() + "</width>\r\n");
-            sb.Kr ("</image>\r\n");
+                sb.Append("<width>" + GetImageWidth() + "</width>\r\n");
+            sb.Append ("</image>\r\n");
         }
 
-        public void WriteTextInput(TextBuilder sb)
+        public void WriteTextInput(StringBuilder sb)
         {
             // All four textinput fields must be non-empty, or nothing is written.
             if (GetTextInputDescription().Length == 0 || GetTextInputLink().Length == 0 || 
                 GetTextInputName().Length == 0 || GetTextInputTitle().Length == 0)
                 return;
-            sb.Kr("<textinput>\r\n<description>" + GetTextInputDescription() + "</description>\r\n");
-            sb.Kr("<link>" + GetTextInputLink() + "</link>\r\n");
-            sb.Kr("<name>" + GetTextInputName() + "</name>\r\n");
-            sb.Kr("<title>" + GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
+            sb.Append("<textinput>\r\n<description>" + GetTextInputDescription() + "</description>\r\n");
+            sb.Append("<link>" + GetTextInputLink() + "</link>\r\n");
+            sb.Append("<name>" + GetTextInputName() + "</name>\r\n");
+            sb.Append("<title>" + GetTextInputTitle() + "</title>\r\n</textinput>\r\n");
         }
 
         public override object Clone()
@@ -704,18 +705,18 @@ namespace Xmpp
         {
             // The wrapper repeats the element's namespace bindings, so the cached raw XML still
             // parses on its own.
-            TextBuilder item = new TextBuilder("<item");
+            StringBuilder item = new StringBuilder("<item");
             ObjectList nsList = n.namespaces;
             for (int i = 0; i < nsList.Size(); i++)
             {
                 NamespaceBinding ns = (NamespaceBinding)nsList.GetItem(i);
                 if (ns.GetPrefix().Length > 0)
-                    item.Kr(" xmlns:" + ns.GetPrefix() + "=\"" + ns.GetUri() + "\"");
+                    item.Append(" xmlns:" + ns.GetPrefix() + "=\"" + ns.GetUri() + "\"");
                 else
-                    item.Kr(" xmlns=\"" + ns.GetUri() + "\"");
+                    item.Append(" xmlns=\"" + ns.GetUri() + "\"");
             }
-            item.Kr(">" + p.M(n.lineNumber, n.columnNumber) + "</item>");
-            rawXml = item.h();
+            item.Append(">" + p.M(n.lineNumber, n.columnNumber) + "</item>");
+            rawXml = item.ToString();
         }
 
         /// <summary>
@@ -727,9 +728,9 @@ namespace Xmpp
             // back unchanged.
             if (Modified)
             {
-                TextBuilder stringBuilder = new TextBuilder();
+                StringBuilder stringBuilder = new StringBuilder();
                 WriteTo(stringBuilder);
-                rawXml = stringBuilder.h();
+                rawXml = stringBuilder.ToString();
             }
             return rawXml;
         }
@@ -932,12 +933,12 @@ namespace Xmpp
             theItem.SetTrailer(trailer);
             return theItem;
         }
-        public override void WriteContent(TextBuilder sb)
+        public override void WriteContent(StringBuilder sb)
         {
             base.WriteContent(sb);
             // The trailer comes after the children and before the close tag, on a line of its own.
             if (trailer.Length > 0)
-                sb.Kr(trailer + "\r\n");
+                sb.Append(trailer + "\r\n");
         }
 
         private string rawXml = "";

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Xmpp {
   internal sealed class SoapClient : WebDavBase {
@@ -299,38 +300,38 @@ namespace Xmpp {
     }
 
     private static string EscapeXml(string s, bool displayQuotes) {
-      TextBuilder sb = new TextBuilder();
+      StringBuilder sb = new StringBuilder();
       for (int i = 0; i < s.Length; i++) {
         char c = s[i];
         switch (c) {
           case '&':
-            sb.Kr("&amp;");
+            sb.Append("&amp;");
             break;
           case '<':
-            sb.Kr("&lt;");
+            sb.Append("&lt;");
             break;
           case '>':
-            sb.Kr("&gt;");
+            sb.Append("&gt;");
             break;
           case '"':
             if (displayQuotes) {
-              sb.Kr("&quot;");
+              sb.Append("&quot;");
             } else {
-              sb.Kr(c);
+              sb.Append(c);
             }
             break;
           case '\t':
           case '\n':
           case '\r':
           case ' ':
-            sb.Kr(c);
+            sb.Append(c);
             break;
           default:
-            sb.Kr(c);
+            sb.Append(c);
             break;
         }
       }
-      return sb.h();
+      return sb.ToString();
     }
 
     private void ExecuteOperation(int soapRPCMethod) {
@@ -410,10 +411,10 @@ namespace Xmpp {
       }
     }
 
-    protected internal override void WriteSoapActionHeader(TextBuilder aSB) {
+    protected internal override void WriteSoapActionHeader(StringBuilder aSB) {
       /* Set SOAPAction header if SOAP 1.1 is in use */
       if (GetSoapVersion() == 0 /* SOAPVersions.SOAP1_1 */) {
-        aSB.Kr("SOAPAction: " + _MethodURI + "\r\n");
+        aSB.Append("SOAPAction: " + _MethodURI + "\r\n");
       }
     }
 
@@ -553,17 +554,17 @@ namespace Xmpp {
       int nodeCount = sender.b().Size();
       for (int i = 1; i <= nodeCount; i++) {
         sender.uA("/Envelope/Body/[1]/[" + i + "]");
-        TextBuilder attributeText = new TextBuilder();
+        StringBuilder attributeText = new StringBuilder();
       
         bool first = true;
         for (int j = 0; j < sender.D.Size(); j++) {
           NamedXmlAttribute ns = (NamedXmlAttribute) sender.D.GetItem(j);
-          if (!first) attributeText.Kr(' ');
-          attributeText.Kr(ns.GetName()).Kr("=\"").Kr(ns.GetValue()).Kr("\"");
+          if (!first) attributeText.Append(' ');
+          attributeText.Append(ns.GetName()).Append("=\"").Append(ns.GetValue()).Append("\"");
           first = false;
         }
 
-        _SOAPParams.Add(new SoapParameter(sender.OJ(), sender.OT(), attributeText.h()));
+        _SOAPParams.Add(new SoapParameter(sender.OJ(), sender.OT(), attributeText.ToString()));
       }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Xmpp
 {
@@ -55,22 +56,22 @@ namespace Xmpp
       }
     }
     public static string JoinEntries(ObjectList list,int kind)  {
-      TextBuilder builder = new TextBuilder();
+      StringBuilder builder = new StringBuilder();
 
       for (int i = 0;i<list.Size();i++) {
         Identity entry = (Identity) list.GetItem(i);
 
         if (entry.GetKind()==kind) {
           // Entries are joined with ", "; for example two entries give "a, b".
-          if (builder.V()>0) {
-            builder.Kr(", ");
+          if (builder.Length>0) {
+            builder.Append(", ");
           }
 
-          builder.Kr(entry.ToDisplayString());
+          builder.Append(entry.ToDisplayString());
         }
       }
 
-      return builder.h();
+      return builder.ToString();
     }
     private int state = 0;
     private int position = 0;

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 
 namespace Xmpp {
   // internal string tokenizer class
@@ -35,7 +36,7 @@ namespace Xmpp {
         int count;
         char ch;
         int close;
-        TextBuilder builder;
+        StringBuilder builder;
         int depth;
         int start = position;
         // pass whitespace
@@ -57,11 +58,11 @@ namespace Xmpp {
 
             // String tokenizing (with quotes)
 
-            builder = new TextBuilder();
+            builder = new StringBuilder();
             // ReadQuoted returns the index of the closing quote, and adding 2 steps past it and
             // the separator after it.
             position = ReadQuoted (text, position, builder) + 2;
-            return builder.h();
+            return builder.ToString();
         }
         else if (ch == '(') {
 
@@ -133,7 +134,7 @@ namespace Xmpp {
     // scan a string all the way to its closing quote
     // return the position of the end quote
 
-    internal static int ReadQuoted (string value, int m, TextBuilder builder) {
+    internal static int ReadQuoted (string value, int m, StringBuilder builder) {
       while (m < value.Length) {
         char ch = value[m];
         if (ch == '\"')
@@ -144,10 +145,10 @@ namespace Xmpp {
           char c2 = value[m];
           // Only \" and \\ are unescaped, and other escapes keep their backslash.
           if (c2 != '\"' && c2 != '\\')
-            builder.Kr(ch);
+            builder.Append(ch);
           ch = c2;
         }
-        builder.Kr(ch);
+        builder.Append(ch);
         m++;
       }
       return m;
@@ -156,7 +157,7 @@ namespace Xmpp {
     // convert this data to a string
 
     internal static string Quote (string p, bool q) {
-        TextBuilder v = new TextBuilder();
+        StringBuilder v = new StringBuilder();
         int r = 0;
         while (r < p.Length) {
         char s = p[r];
@@ -166,12 +167,12 @@ namespace Xmpp {
               r++;
               continue;
             }
-            v.Kr ('\\');
+            v.Append ('\\');
         }
-          v.Kr (s);
+          v.Append (s);
         r++;
       }
-      return '"' + v.h() + '"';
+      return '"' + v.ToString() + '"';
     }
     // returns true if there are more tokens to tokenize
 

@@ -37,7 +37,7 @@ namespace Xmpp {
     public virtual void OnRedirect(string location, bool[] accept) {}
     public virtual void OnSetCookie(string name, string value, string expires, string domain, string path, bool secure) {}
     /// <summary>Adds headers of the subclass to the request being built.</summary>
-    protected internal virtual void WriteSoapActionHeader(TextBuilder headers) {}
+    protected internal virtual void WriteSoapActionHeader(StringBuilder headers) {}
 
     public string S() { return url; }
     public void ya(string value) { url = BufferUtil.NotNull(value); }
@@ -173,19 +173,19 @@ namespace Xmpp {
       }
       try {
         long length = input != null ? input.Length - input.Position : data.Length;
-        TextBuilder head = new TextBuilder(method + " " + target.PathAndQuery + " HTTP/1.1\r\nHost: " + target.Authority + "\r\n");
-        if (digest != null) head.Kr("Authorization: Digest " + digest + "\r\n");
+        StringBuilder head = new StringBuilder(method + " " + target.PathAndQuery + " HTTP/1.1\r\nHost: " + target.Authority + "\r\n");
+        if (digest != null) head.Append("Authorization: Digest " + digest + "\r\n");
         else if (user.Length > 0 && authScheme == 0)
-          head.Kr("Authorization: Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password)) + "\r\n");
-        if (cookies.Length > 0) head.Kr("Cookie: " + cookies + "\r\n");
+          head.Append("Authorization: Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password)) + "\r\n");
+        if (cookies.Length > 0) head.Append("Cookie: " + cookies + "\r\n");
         if (send) {
-          if (contentType.Length > 0) head.Kr("Content-Type: " + contentType + "\r\n");
-          head.Kr("Content-Length: " + length + "\r\n");
+          if (contentType.Length > 0) head.Append("Content-Type: " + contentType + "\r\n");
+          head.Append("Content-Length: " + length + "\r\n");
         }
-        if (!keepAlive) head.Kr("Connection: close\r\n");
+        if (!keepAlive) head.Append("Connection: close\r\n");
         WriteSoapActionHeader(head);
-        head.Kr(otherHeaders).Kr("\r\n");
-        ne = BufferUtil.ToBytes(head.h());
+        head.Append(otherHeaders).Append("\r\n");
+        ne = BufferUtil.ToBytes(head.ToString());
         nf.b();
         w(ne, 0, ne.Length);
         if (!send || length == 0) return;

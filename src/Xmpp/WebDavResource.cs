@@ -1,5 +1,6 @@
 namespace Xmpp {
     using System;
+    using System.Text;
     internal class WebDavResource : WebDavBase {
         private string baseUrl = "";
 
@@ -96,7 +97,7 @@ namespace Xmpp {
             return depth;
         }
 
-        private void AppendDepthHeader(TextBuilder builder)
+        private void AppendDepthHeader(StringBuilder builder)
         {
             switch (depth)
             {
@@ -104,13 +105,13 @@ namespace Xmpp {
                 // sends "Depth: 1", 3 sends "Depth: infinity". Any other value also sends no
                 // header.
                 case 1:
-                    builder.Kr("Depth: 0\r\n");
+                    builder.Append("Depth: 0\r\n");
                     break;
                 case 2:
-                    builder.Kr("Depth: 1\r\n");
+                    builder.Append("Depth: 1\r\n");
                     break;
                 case 3:
-                    builder.Kr("Depth: infinity\r\n");
+                    builder.Append("Depth: infinity\r\n");
                     break;
             }
         }
@@ -261,20 +262,20 @@ namespace Xmpp {
 
         protected internal string BuildNamespaceDeclarations()
         {
-            TextBuilder builder = new TextBuilder();
+            StringBuilder builder = new StringBuilder();
             EnsureDavNamespace();
             try
             {
                 for (int i = 0; i < namespaceDeclarations.Size(); i++)
                 {
                     NamespaceBinding binding = (NamespaceBinding)namespaceDeclarations.GetItem(i);
-                    builder.Kr(" " + binding.ToString());
+                    builder.Append(" " + binding.ToString());
                 }
             }
             catch (EngineException)
             {
             }
-            return builder.h();
+            return builder.ToString();
         }
 
         public DavProperty GetProperty(int index)
@@ -460,20 +461,20 @@ namespace Xmpp {
         ///	existing) resources.  </summary>
         public void LockResource(string url)
         {
-            TextBuilder headers = CreateRequestBuilder();
+            StringBuilder headers = CreateRequestBuilder();
             AppendDepthHeader(headers);
             if (lockTimeout.Length > 0)
             {
-                headers.Kr("Timeout: ").Kr(lockTimeout).Kr("\r\n");
+                headers.Append("Timeout: ").Append(lockTimeout).Append("\r\n");
             }
             if (lockToken.Length > 0)
             {
-                headers.Kr("If: (<").Kr(lockToken).Kr(">)\r\n");
+                headers.Append("If: (<").Append(lockToken).Append(">)\r\n");
             }
             PrepareRequest();
             ya(url);
             Ke("LOCK");
-            KM(headers.h());
+            KM(headers.ToString());
             // A body is sent only for a new lock. When a token is held, the request carries only
             // the If header, which refreshes that lock.
             if (lockToken.Length == 0)
@@ -553,13 +554,13 @@ namespace Xmpp {
         ///	resources.  </summary>
         public void UnlockResource(string url)
         {
-            TextBuilder headers = CreateRequestBuilder();
+            StringBuilder headers = CreateRequestBuilder();
             if (lockToken.Length > 0)
             {
-                headers.Kr("Lock-Token: <").Kr(lockToken).Kr(">\r\n");
+                headers.Append("Lock-Token: <").Append(lockToken).Append(">\r\n");
             }
             PrepareRequest();
-            KM(headers.h());
+            KM(headers.ToString());
             ya(url);
             Ke("UNLOCK");
             try
@@ -577,7 +578,7 @@ namespace Xmpp {
         public void CreateCollection(string url)
         {
             PrepareRequest();
-            KM(CreateRequestBuilder().h());
+            KM(CreateRequestBuilder().ToString());
             ya(url);
             Ke("MKCOL");
             try
@@ -604,7 +605,7 @@ namespace Xmpp {
                 // finally, so it does not leak into later requests.
                 PrepareRequest();
                 this.x(ifCondition);
-                KM(CreateRequestBuilder().h());
+                KM(CreateRequestBuilder().ToString());
                 ya(url);
                 yS(1);
             }
@@ -618,7 +619,7 @@ namespace Xmpp {
         {
             PrepareRequest();
             yW(data);
-            KM(CreateRequestBuilder().h());
+            KM(CreateRequestBuilder().ToString());
             try
             {
                 base.oL(url);
@@ -639,7 +640,7 @@ namespace Xmpp {
             {
                 PrepareRequest();
                 T(ifCondition);
-                KM(CreateRequestBuilder().h());
+                KM(CreateRequestBuilder().ToString());
                 base.oi(url);
             }
             finally
@@ -666,7 +667,7 @@ namespace Xmpp {
         public void DeleteResource(string url)
         {
             PrepareRequest();
-            KM(CreateRequestBuilder().h());
+            KM(CreateRequestBuilder().ToString());
             ya(url);
             Ke("DELETE");
             try
@@ -721,31 +722,31 @@ namespace Xmpp {
             suppressBody = false;
         }
 
-        protected internal TextBuilder CreateRequestBuilder()
+        protected internal StringBuilder CreateRequestBuilder()
         {
-            TextBuilder builder = new TextBuilder(baseUrl);
+            StringBuilder builder = new StringBuilder(baseUrl);
             // Cache-Control: no-cache is added only when Gi() on the settings is non-empty.
             if (FF().Gi().Length > 0)
             {
-                builder.Kr("Cache-Control: no-cache\r\n");
+                builder.Append("Cache-Control: no-cache\r\n");
             }
             return builder;
         }
 
         private void SendCopyOrMove(string method, string source, string destination)
         {
-            TextBuilder headers = CreateRequestBuilder();
-            headers.Kr("Destination: ").Kr(destination).Kr("\r\n");
+            StringBuilder headers = CreateRequestBuilder();
+            headers.Append("Destination: ").Append(destination).Append("\r\n");
             AppendDepthHeader(headers);
             // The Overwrite header is sent only when the flag is true. When false no header is
             // sent, so the server applies its own default.
             if (overwrite)
             {
-                headers.Kr("Overwrite: ").Kr("T").Kr("\r\n");
+                headers.Append("Overwrite: ").Append("T").Append("\r\n");
             }
             if (lockToken.Length > 0)
             {
-                headers.Kr("If: (<").Kr(lockToken).Kr(">)\r\n");
+                headers.Append("If: (<").Append(lockToken).Append(">)\r\n");
             }
             // The stored request body is set as post data before PrepareRequest runs. It is not
             // cleared after the request.
@@ -756,7 +757,7 @@ namespace Xmpp {
             PrepareRequest();
             Ke(method);
             ya(source);
-            KM(headers.h());
+            KM(headers.ToString());
             try
             {
                 yS(2);
@@ -775,10 +776,10 @@ namespace Xmpp {
 
         private string BuildLockBody()
         {
-            TextBuilder builder = new TextBuilder();
+            StringBuilder builder = new StringBuilder();
             string prefix = GetNamespacePrefix();
             string element;
-            builder.Kr("<?xml version=\"1.0\" encoding=\"utf-8\"?>").Kr("<" + prefix + "lockinfo" + BuildNamespaceDeclarations() + ">");
+            builder.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>").Append("<" + prefix + "lockinfo" + BuildNamespaceDeclarations() + ">");
             if (lockScope.Length > 0)
             {
                 element = lockScope;
@@ -788,7 +789,7 @@ namespace Xmpp {
                 {
                     element = prefix + element;
                 }
-                builder.Kr("<" + prefix + "lockscope>").Kr("<").Kr(element).Kr("/>").Kr("</" + prefix + "lockscope>");
+                builder.Append("<" + prefix + "lockscope>").Append("<").Append(element).Append("/>").Append("</" + prefix + "lockscope>");
             }
             if (lockType.Length > 0)
             {
@@ -797,11 +798,11 @@ namespace Xmpp {
                 {
                     element = prefix + element;
                 }
-                builder.Kr("<" + prefix + "locktype>").Kr("<").Kr(element).Kr("/>").Kr("</" + prefix + "locktype>");
+                builder.Append("<" + prefix + "locktype>").Append("<").Append(element).Append("/>").Append("</" + prefix + "locktype>");
             }
-            builder.Kr("<" + prefix + "owner>").Kr("<" + prefix + "href>").Kr(lockOwner).Kr("</" + prefix + "href>").Kr("</" + prefix + "owner>");
-            builder.Kr("</" + prefix + "lockinfo>");
-            return builder.h();
+            builder.Append("<" + prefix + "owner>").Append("<" + prefix + "href>").Append(lockOwner).Append("</" + prefix + "href>").Append("</" + prefix + "owner>");
+            builder.Append("</" + prefix + "lockinfo>");
+            return builder.ToString();
         }
 
         /// <summary>
@@ -824,29 +825,29 @@ namespace Xmpp {
 
         private string BuildPropFindBody()
         {
-            TextBuilder builder = new TextBuilder();
-            builder.Kr("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+            StringBuilder builder = new StringBuilder();
+            builder.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
             string prefix = GetNamespacePrefix();
-            builder.Kr("<" + prefix + "propfind" + BuildNamespaceDeclarations() + ">");
+            builder.Append("<" + prefix + "propfind" + BuildNamespaceDeclarations() + ">");
             if (properties.Size() == 0)
             {
-                builder.Kr("<" + prefix + "allprop/>");
+                builder.Append("<" + prefix + "allprop/>");
             }
             else
             {
-                builder.Kr("<" + prefix + "prop>");
+                builder.Append("<" + prefix + "prop>");
                 for (int i = 0; i < properties.Size(); i++)
                 {
                     DavProperty property = GetProperty(i);
                     // A property in a custom namespace uses that namespace's declared prefix. If
                     // the namespace was never declared, it falls back to no prefix rather than the
                     // DAV prefix.
-                    builder.Kr("<").Kr(property.GetXmlNamespace().Length > 0 ? PrefixForNamespace(property.GetXmlNamespace()) : prefix).Kr(property.GetName() + "/>");
+                    builder.Append("<").Append(property.GetXmlNamespace().Length > 0 ? PrefixForNamespace(property.GetXmlNamespace()) : prefix).Append(property.GetName() + "/>");
                 }
-                builder.Kr("</" + prefix + "prop>");
+                builder.Append("</" + prefix + "prop>");
             }
-            builder.Kr("</" + prefix + "propfind>");
-            return builder.h();
+            builder.Append("</" + prefix + "propfind>");
+            return builder.ToString();
         }
 
         private string PrefixForNamespace(string uri)
@@ -864,9 +865,9 @@ namespace Xmpp {
 
         private string BuildPropertyUpdateBody()
         {
-            TextBuilder builder = new TextBuilder();
+            StringBuilder builder = new StringBuilder();
             string prefix = GetNamespacePrefix();
-            builder.Kr("<?xml version=\"1.0\" encoding=\"utf-8\"?>").Kr("<" + prefix + "propertyupdate" + BuildNamespaceDeclarations() + ">");
+            builder.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>").Append("<" + prefix + "propertyupdate" + BuildNamespaceDeclarations() + ">");
             bool hasOperation = false;
             for (int i = 0; i < properties.Size(); i++)
             {
@@ -882,36 +883,36 @@ namespace Xmpp {
                     hasOperation = true;
                 }
                 DavProperty property = GetProperty(i);
-                builder.Kr("<" + prefix + patchOperations[operation] + ">")
-                .Kr("<" + prefix + "prop>")
-                .Kr("<").Kr(property.GetXmlNamespace().Length > 0 ? PrefixForNamespace(property.GetXmlNamespace()) : prefix).Kr(property.GetName());
+                builder.Append("<" + prefix + patchOperations[operation] + ">")
+                .Append("<" + prefix + "prop>")
+                .Append("<").Append(property.GetXmlNamespace().Length > 0 ? PrefixForNamespace(property.GetXmlNamespace()) : prefix).Append(property.GetName());
                 // A non-empty value is written as element content without XML escaping. An empty
                 // value produces a self-closing element, which is the usual form for remove.
                 if (property.GetContent().Length > 0)
                 {
-                    builder.Kr(">" + property.GetContent() + "</").Kr(property.GetXmlNamespace().Length > 0 ? PrefixForNamespace(property.GetXmlNamespace()) : prefix).Kr(property.GetName() + ">");
+                    builder.Append(">" + property.GetContent() + "</").Append(property.GetXmlNamespace().Length > 0 ? PrefixForNamespace(property.GetXmlNamespace()) : prefix).Append(property.GetName() + ">");
                 }
                 else
                 {
-                    builder.Kr("/>");
+                    builder.Append("/>");
                 }
-                builder.Kr("</" + prefix + "prop>").Kr("</" + prefix + patchOperations[operation] + ">");
+                builder.Append("</" + prefix + "prop>").Append("</" + prefix + patchOperations[operation] + ">");
             }
             // Throwing here means no request is sent when every property has operation 0.
             if (!hasOperation)
             {
                 throw new EngineException(477, "PatchProperties cannot be performed when no property operations are specified.");
             }
-            builder.Kr("</" + prefix + "propertyupdate>");
-            return builder.h();
+            builder.Append("</" + prefix + "propertyupdate>");
+            return builder.ToString();
         }
 
         protected internal void SendDavRequest(string url, string method, string body)
         {
             PrepareRequest();
-            TextBuilder headers = CreateRequestBuilder();
+            StringBuilder headers = CreateRequestBuilder();
             AppendDepthHeader(headers);
-            KM(headers.h());
+            KM(headers.ToString());
             yN("text/xml; charset=\"utf-8\"");
             Ke(method);
             ya(url);

@@ -184,7 +184,7 @@ namespace Xmpp {
     private void AddContent(string data) {
       if (buildDom && open.Count > 0) {
         XmlElement e = (XmlElement) Top()[4];
-        if (e != null) e.content.Kr(data);
+        if (e != null) e.content.Append(data);
       }
     }
 
@@ -220,9 +220,9 @@ namespace Xmpp {
         int semi = data.IndexOf(';', amp);
         if (semi < 0) break;
         result.Append(data, pos, amp - pos);
-        TextBuilder value = new TextBuilder();
+        StringBuilder value = new StringBuilder();
         ResolveEntity(data.Substring(amp + 1, semi - amp - 1), value);
-        result.Append(value.h());
+        result.Append(value.ToString());
         pos = semi + 1;
         amp = data.IndexOf('&', pos);
       }
@@ -384,7 +384,7 @@ namespace Xmpp {
       if (events != null) events.FireEndPrefixMapping(prefix);
     }
     /// <summary>Puts the value of entity name into result; the owner may change it.</summary>
-    public virtual void ResolveEntity(string name, TextBuilder result) {
+    public virtual void ResolveEntity(string name, StringBuilder result) {
       string value = null;
       if (name == "lt") value = "<";
       else if (name == "gt") value = ">";
@@ -402,7 +402,7 @@ namespace Xmpp {
         events.FireEvalEntity(name, v);
         if (v[0] != null && v[0].Length > 0) value = v[0];
       }
-      result.Kr(value == null ? "&" + name + ";" : value);
+      result.Append(value == null ? "&" + name + ";" : value);
     }
 
     // ---- DOM and XPath ----

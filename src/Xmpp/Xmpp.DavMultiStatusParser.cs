@@ -1,20 +1,21 @@
 namespace Xmpp {
   using System;
+  using System.Text;
   internal sealed class DavMultiStatusParser : XmlDoc {
     private WebDavResource resource;
     private int depth;
-    private TextBuilder currentText;
-    private TextBuilder propertyXml;
+    private StringBuilder currentText;
+    private StringBuilder propertyXml;
     private ByteBuffer responseXml;
 
-    private TextBuilder href = new TextBuilder();
-    private TextBuilder status = new TextBuilder();
-    private TextBuilder responseDescription = new TextBuilder();
-    private TextBuilder displayName = new TextBuilder();
-    private TextBuilder contentLanguage = new TextBuilder();
-    private TextBuilder contentLength = new TextBuilder();
-    private TextBuilder contentType = new TextBuilder();
-    private TextBuilder lastModified = new TextBuilder();
+    private StringBuilder href = new StringBuilder();
+    private StringBuilder status = new StringBuilder();
+    private StringBuilder responseDescription = new StringBuilder();
+    private StringBuilder displayName = new StringBuilder();
+    private StringBuilder contentLanguage = new StringBuilder();
+    private StringBuilder contentLength = new StringBuilder();
+    private StringBuilder contentType = new StringBuilder();
+    private StringBuilder lastModified = new StringBuilder();
     private int state = 0;
     private int firstPropertyIndex = -1;
 
@@ -29,17 +30,17 @@ namespace Xmpp {
     }
 
     protected internal override void OnChar(char c) {
-      if (propertyXml != null) propertyXml.Kr(c);
+      if (propertyXml != null) propertyXml.Append(c);
       if (responseXml != null) responseXml.h(c);
       base.OnChar(c);
     }
 
     private string BuildAttributes() {
-      TextBuilder result = new TextBuilder();
+      StringBuilder result = new StringBuilder();
       for (int i = 0; i < nsPrefixes.Size(); i++) {
         try {
           string prefix = (string)nsPrefixes.GetItem(i);
-          result.Kr(prefix.Length > 0 ? " xmlns:" : " xmlns").Kr(prefix).Kr("=\"").Kr((string)nsUris.GetItem(i)).Kr("\"");
+          result.Append(prefix.Length > 0 ? " xmlns:" : " xmlns").Append(prefix).Append("=\"").Append((string)nsUris.GetItem(i)).Append("\"");
         }
         catch (Exception) {
         }
@@ -47,14 +48,14 @@ namespace Xmpp {
       for (int i = 0; i < base.D.Size(); i++) {
         NamedXmlAttribute attribute = (NamedXmlAttribute)base.D.GetItem(i);
         try {
-          result.Kr(" ").Kr(attribute.GetName()).Kr("=\"").Kr(attribute.GetValue()).Kr("\"");
+          result.Append(" ").Append(attribute.GetName()).Append("=\"").Append(attribute.GetValue()).Append("\"");
         }
         catch (EngineException ex) {
           J(ex);
         }
       }
       elementAttributes = (ObjectList)base.D.Clone();
-      return result.h();
+      return result.ToString();
     }
 
     public override void OnStartElement(string ns, string localName, string qualifiedName, bool isEmpty)
@@ -78,7 +79,7 @@ namespace Xmpp {
             state = 2;
             resource.ClearProperties();
             responseXml = new ByteBuffer();
-            href = new TextBuilder();
+            href = new StringBuilder();
             responseXml.I("<").I(qualifiedName).I(BuildAttributes()).I(">");
             return;
           }
@@ -91,7 +92,7 @@ namespace Xmpp {
           else if (name.Equals("DAV:propstat")) {
             state = 3;
             firstPropertyIndex = resource.PropertyCount();
-            status = new TextBuilder();
+            status = new StringBuilder();
             return;
           }
           depth++;
@@ -121,12 +122,12 @@ namespace Xmpp {
               || name.Equals("DAV:getcontentlength")
               || name.Equals("DAV:getcontenttype")
               || name.Equals("DAV:getlastmodified")) {
-            currentText = new TextBuilder();
+            currentText = new StringBuilder();
           }
         }
         else {
-          propertyXml = new TextBuilder();
-          propertyXml.Kr("<").Kr(qualifiedName).Kr(BuildAttributes()).Kr(isEmpty ? "/>" : ">");
+          propertyXml = new StringBuilder();
+          propertyXml.Append("<").Append(qualifiedName).Append(BuildAttributes()).Append(isEmpty ? "/>" : ">");
         }
       }
       depth++;
@@ -145,7 +146,7 @@ namespace Xmpp {
         case 2:
           state = 1;
           if (!resource.suppressBody) {
-            resource.OnResourceProperties(href.h(), responseXml.k());
+            resource.OnResourceProperties(href.ToString(), responseXml.k());
           }
           href = null;
           responseXml = null;
@@ -153,16 +154,16 @@ namespace Xmpp {
         case 3:
           state = 2;
           if (resource.suppressBody) {
-            resource.OnDirectoryEntry(href.h(), displayName.h(), contentLanguage.h(), contentLength.h(), contentType.h(), lastModified.h());
+            resource.OnDirectoryEntry(href.ToString(), displayName.ToString(), contentLanguage.ToString(), contentLength.ToString(), contentType.ToString(), lastModified.ToString());
           }
           else {
             try {
-              string code = GetStatusCode(status.h());
-              string text = GetStatusText(status.h());
-              if (!code.Equals("200") && responseDescription.V() > 0) {
-                text = text + ": " + responseDescription.h();
+              string code = GetStatusCode(status.ToString());
+              string text = GetStatusText(status.ToString());
+              if (!code.Equals("200") && responseDescription.Length > 0) {
+                text = text + ": " + responseDescription.ToString();
               }
-              if (firstPropertyIndex > -1 && status.V() > 0) {
+              if (firstPropertyIndex > -1 && status.Length > 0) {
                 for (int i = firstPropertyIndex; i < resource.PropertyCount(); i++) {
                   resource.GetProperty(i).SetLanguage(text);
                 }
@@ -171,14 +172,14 @@ namespace Xmpp {
             catch (EngineException) {
             }
           }
-          displayName = new TextBuilder();
-          contentLanguage = new TextBuilder();
-          contentLength = new TextBuilder();
-          contentType = new TextBuilder();
-          lastModified = new TextBuilder();
+          displayName = new StringBuilder();
+          contentLanguage = new StringBuilder();
+          contentLength = new StringBuilder();
+          contentType = new StringBuilder();
+          lastModified = new StringBuilder();
           firstPropertyIndex = -1;
-          status = new TextBuilder();
-          responseDescription = new TextBuilder();
+          status = new StringBuilder();
+          responseDescription = new StringBuilder();
           return;
         case 4:
           break;
@@ -229,7 +230,7 @@ namespace Xmpp {
           property.SetValue(attributes);
           property.SetName(localName);
           property.SetXmlNamespace(LookupNamespace(prefix));
-          string xml = propertyXml.h();
+          string xml = propertyXml.ToString();
           int start = xml.IndexOf(">") + 1;
           int end = xml.LastIndexOf("<");
           if (start > 0 && end > start) {
@@ -242,34 +243,34 @@ namespace Xmpp {
       }
     }
 
-    public override void ResolveEntity(string name, TextBuilder result)
+    public override void ResolveEntity(string name, StringBuilder result)
     {
-      result.b(0);
+      result.Length = 0;
       if (name.Equals("lt")) {
-        result.Kr("<");
+        result.Append("<");
       }
       else if (name.Equals("gt")) {
-        result.Kr(">");
+        result.Append(">");
       }
       else if (name.Equals("amp")) {
-        result.Kr("&");
+        result.Append("&");
       }
       else if (name.Equals("apos")) {
-        result.Kr("'");
+        result.Append("'");
       }
       else if (name.Equals("quot")) {
-        result.Kr("\"");
+        result.Append("\"");
       }
       else if (name.StartsWith("#")) {
         try {
           char c = (char)int.Parse(BufferUtil.Substring(name, 1));
-          result.Kr(c);
+          result.Append(c);
         }
         catch (Exception) {
         }
       }
-      if (result.V() == 0) {
-        result.Kr("&" + name + ";");
+      if (result.Length == 0) {
+        result.Append("&" + name + ";");
       }
     }
 
@@ -341,13 +342,13 @@ namespace Xmpp {
     public override void OnCharacters(string text)
     {
       if (currentText != null) {
-        currentText.Kr(text);
+        currentText.Append(text);
       }
     }
 
     public override void OnEntityData(string type, string text) {
       if (currentText != null && type.Equals("CDATA")) {
-        currentText.Kr(text);
+        currentText.Append(text);
       }
     }
   }

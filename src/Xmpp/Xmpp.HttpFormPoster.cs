@@ -1,3 +1,4 @@
+using System.Text;
 namespace Xmpp {
   internal sealed class HttpFormPoster : WebDavBase {
     private int busyAction = 0;
@@ -47,17 +48,17 @@ namespace Xmpp {
 
     private string BuildQuery()
     {
-      TextBuilder query = new TextBuilder();
+      StringBuilder query = new StringBuilder();
       for (int i = 0; i < GetFormVarCount(); i++) {
         NamedFormField field = GetFormVar(i);
-        query.Kr(BufferUtil.EncodeText(3, field.HH()));
-        query.Kr('=');
-        query.Kr(BufferUtil.EncodeText(3, field.GetFieldValue()));
+        query.Append(BufferUtil.EncodeText(3, field.HH()));
+        query.Append('=');
+        query.Append(BufferUtil.EncodeText(3, field.GetFieldValue()));
         if (i < GetFormVarCount() - 1) {
-          query.Kr('&');
+          query.Append('&');
         }
       }
-      return query.h();
+      return query.ToString();
     }
 
     public void StartPost(int action)

@@ -1,5 +1,6 @@
 namespace Xmpp {
   using System;
+  using System.Text;
 
 internal sealed class NamedXmlAttribute : SettingsBase {
 
@@ -69,13 +70,13 @@ internal sealed class NamedXmlAttribute : SettingsBase {
     }
 
     public override string ToString() {
-      TextBuilder result = new TextBuilder();
+      StringBuilder result = new StringBuilder();
       if (this.Prefix.Length > 0) {
-        result.Kr(this.Prefix + ":");
+        result.Append(this.Prefix + ":");
       }
       char quote = this.Value.IndexOf("\"") >= 0 ? '\'' : '"';
-      result.Kr(Name + "=" + quote + this.Value + quote);
-      return result.h();
+      result.Append(Name + "=" + quote + this.Value + quote);
+      return result.ToString();
     }
 
     public override object Clone() {

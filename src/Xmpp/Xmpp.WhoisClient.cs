@@ -1,10 +1,11 @@
 namespace Xmpp {
   using System;
+  using System.Text;
   internal sealed class WhoisClient : IReplyProvider {
     private int state = 0;
     private string server = "";
     private string defaultServer = "whois.internic.net";
-    private TextBuilder result = new TextBuilder();
+    private StringBuilder result = new StringBuilder();
 
     private IConnectionErrorEvents events = null;
 
@@ -75,14 +76,14 @@ namespace Xmpp {
             a(false, true);
           }
         }
-        result.b(0);
+        result.Length = 0;
         ef(server);
         this.w();
         eD(BufferUtil.ToBytes(domain + "\r\n"));
         try {
           while (NA() || Lines.Count > 0) {
             this.r();
-            result.Kr(it).Kr("\r\n");
+            result.Append(it).Append("\r\n");
           }
         }
         catch (EngineException ex) {
@@ -109,7 +110,7 @@ namespace Xmpp {
 
     public string GetResult()
     {
-      return result.h();
+      return result.ToString();
     }
 
     public string GetServer()

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections;
+using System.Text;
 
 namespace Xmpp {
 
@@ -256,13 +257,13 @@ namespace Xmpp {
         }
 
         public string OutgoingBuffer() {
-            return outgoingBuffer.h();
+            return outgoingBuffer.ToString();
         }
 
         public void SetOutgoingBuffer(string value) {
             lock (fc) {
-                outgoingBuffer.b(0);
-                outgoingBuffer.Kr((value == null)? "": value);
+                outgoingBuffer.Length = 0;
+                outgoingBuffer.Append((value == null)? "": value);
             }
         }
 
@@ -310,13 +311,13 @@ namespace Xmpp {
 
         public void SetHtmlBody(string value) {
             if (parseHtml) {
-                htmlBuilder = new TextBuilder();
-                plainTextBuilder = new TextBuilder();
+                htmlBuilder = new StringBuilder();
+                plainTextBuilder = new StringBuilder();
 
                 htmlDoc.R(value);
 
-                htmlBody = htmlBuilder.h();
-                body = plainTextBuilder.h();
+                htmlBody = htmlBuilder.ToString();
+                body = plainTextBuilder.ToString();
             }
             else {
                 htmlBody = value;
@@ -664,18 +665,18 @@ namespace Xmpp {
 				if (passwordField.GetValue().Length == 0) {
 					passwordField.SetValue(password);
 				}
-				TextBuilder fields = new TextBuilder();
+				StringBuilder fields = new StringBuilder();
 
 				System.Collections.IEnumerator keys = SyncHelper.T(registrationFields);
 				while (keys.MoveNext()) {
 					StringPair field = (StringPair)SyncHelper.O(registrationFields, keys.Current);
 					if (field.Value.Length > 0) {
-                        fields.Kr("<" + field.Name + ">" + field.Value + "</" + field.Name + ">");
+                        fields.Append("<" + field.Name + ">" + field.Value + "</" + field.Name + ">");
 					}
 				}
 				string request = "<iq type='set' to='" + ServerHostName() + "' id='" + NextId() + "'>" + 
 							"<query xmlns='jabber:iq:register'>" + 
-							fields.h() + 
+							fields.ToString() + 
 							"</query></iq>";
 				try {
 					SendAndWait(request, "iq", "", false);
@@ -725,33 +726,33 @@ namespace Xmpp {
 			}
 			int fieldCount = stanzaDoc.b().Size();
 
-			TextBuilder request = new TextBuilder();
-			request.Kr("<iq type='set' id='" + NextId() + "'>");
-			request.Kr("<query xmlns='jabber:iq:auth'>");
+			StringBuilder request = new StringBuilder();
+			request.Append("<iq type='set' id='" + NextId() + "'>");
+			request.Append("<query xmlns='jabber:iq:auth'>");
 			for (int index = 1; index <= fieldCount; index++) {
 				stanzaDoc.uA("[" + index + "]");
 				if (IsElement("resource")) {
 					if (Resource().Length > 0) {
-						request.Kr("<resource>" + Resource() + "</resource>");
+						request.Append("<resource>" + Resource() + "</resource>");
 					}
 					else {
-						request.Kr("<resource/>");
+						request.Append("<resource/>");
 					}
 				} else if (IsElement("username")) {
-					request.Kr("<username>" + UserName() + "</username>");
+					request.Append("<username>" + UserName() + "</username>");
 				} else if (IsElement("digest") && allowDigest) {
-					request.Kr("<digest>" + ComputeDigest() + "</digest>");
+					request.Append("<digest>" + ComputeDigest() + "</digest>");
 				} else if (IsElement("password") && !allowDigest) {
-					request.Kr("<password>" + Password() + "</password>");
+					request.Append("<password>" + Password() + "</password>");
 				} else if (stanzaDoc.OT().Length > 0) {
 					string name = stanzaDoc.OJ();
-					request.Kr("<" + name + ">" + stanzaDoc.OT() + "</" + name + ">");
+					request.Append("<" + name + ">" + stanzaDoc.OT() + "</" + name + ">");
 				}
 				stanzaDoc.uA("..");
 			}
-			request.Kr("</query>");
-			request.Kr("</iq>");
-			SendRequest(request.h());
+			request.Append("</query>");
+			request.Append("</iq>");
+			SendRequest(request.ToString());
 		}
 
 		private void AuthenticateSasl(string method) {
@@ -977,11 +978,11 @@ namespace Xmpp {
 							  subjectElement + 
 							  bodyElement + 
 							  htmlBody + 
-							  outgoingBuffer.h() + 
+							  outgoingBuffer.ToString() + 
 							  receiptElement + 
 							  "</message>";
 				thread = (subject = (htmlBody = (body = "")));
-				outgoingBuffer.b(0);
+				outgoingBuffer.Length = 0;
 				if (wasDisconnected) {
 					Connect();
 				}
@@ -1017,13 +1018,13 @@ namespace Xmpp {
 		}
 
 		public void SendRosterItem(PresenceInfo item) {
-			TextBuilder groups = new TextBuilder();
+			StringBuilder groups = new StringBuilder();
 			if (item.Status.Length > 0) {
 				StringTokenizer tokenizer = new StringTokenizer(item.Status, ",");
 				while (tokenizer.HasMoreTokens()) {
 					string group = tokenizer.NextToken();
 					if (escapeNameAndGroup) group = EscapeXml(group);
-					groups.Kr("<group>" + group + "</group>");
+					groups.Append("<group>" + group + "</group>");
 				}
 			}
 			string request = "<iq from='" + FullJid() + "' " +
@@ -1034,7 +1035,7 @@ namespace Xmpp {
 						(item.Description.Length > 0 ? " name='" + (escapeNameAndGroup ? EscapeXml(item.Description) : item.Description) + "'" : "") +
 						(item.Show.Length > 0 ? " nickname='" + (escapeNameAndGroup ? EscapeXml(item.Show) : item.Show) + "'" : "") +
 						">" +
-						groups.h() +
+						groups.ToString() +
 						"</item>" +
 						"</query>" +
 						"</iq>";
@@ -1501,7 +1502,7 @@ namespace Xmpp {
 				string messageThread = "";
 				string messageBody = "";
 				string messageHtml = "";
-				TextBuilder other = new TextBuilder();
+				StringBuilder other = new StringBuilder();
 				int count = stanzaDoc.b().Size();
 				for (int index = 1; index <= count; index++) {
 					stanzaDoc.uA("/message/[" + index + "]");
@@ -1527,12 +1528,12 @@ namespace Xmpp {
 					else if (IsElement("delay", "urn:xmpp:delay")) {
 						delayStamp = stanzaDoc.N("stamp");
 					} else {
-						other.Kr(stanzaDoc.ON());
+						other.Append(stanzaDoc.ON());
 					}
 				}
 				lock(fc){
 					lastMessageXml = it;
-					NotifyMessage(id, from, typeIndex, messageSubject, messageThread, messageBody, messageHtml, other.h());
+					NotifyMessage(id, from, typeIndex, messageSubject, messageThread, messageBody, messageHtml, other.ToString());
 					lastMessageXml = "";
 					deliveryReceiptId = "";
 					delayStamp = "";
@@ -2147,37 +2148,37 @@ namespace Xmpp {
 		}
 
 		private string EscapeXml(string text) {
-			TextBuilder escaped = new TextBuilder();
+			StringBuilder escaped = new StringBuilder();
 			for (int index = 0; index < text.Length; index++) {
 				char c = text[index];
 				switch (c) {
 					case '<':
-						escaped.Kr("&lt;");
+						escaped.Append("&lt;");
 						break;
 					case '>':
-						escaped.Kr("&gt;");
+						escaped.Append("&gt;");
 						break;
 					case '\'':
-						escaped.Kr("&apos;");
+						escaped.Append("&apos;");
 						break;
 					case '"':
-						escaped.Kr("&quot;");
+						escaped.Append("&quot;");
 						break;
 					case '&':
-						escaped.Kr("&amp;");
+						escaped.Append("&amp;");
 						break;
 					default:
-						escaped.Kr(c);
+						escaped.Append(c);
 						break;
 				}
 			}
-			return escaped.h();
+			return escaped.ToString();
 		}
 
-		private static void AppendText(TextBuilder builder, string text)
-			{ if (builder != null) { builder.Kr(text); } }
-		private static void AppendChar(TextBuilder builder, char c)
-			{ if (builder != null) { builder.Kr(c); } }
+		private static void AppendText(StringBuilder builder, string text)
+			{ if (builder != null) { builder.Append(text); } }
+		private static void AppendChar(StringBuilder builder, char c)
+			{ if (builder != null) { builder.Append(c); } }
 
 		public void FireCharacters(byte[] text) {
 			bool lastWasSpace = false;
@@ -2437,7 +2438,7 @@ namespace Xmpp {
         private System.Collections.Hashtable registrationFields = new System.Collections.Hashtable();
         private ObjectList buddies = new ObjectList();
 
-        private TextBuilder outgoingBuffer = new TextBuilder();
+        private StringBuilder outgoingBuffer = new StringBuilder();
         private string thread = "";
         private string subject = "";
         private string body = "";
@@ -2446,8 +2447,8 @@ namespace Xmpp {
         private string delayStamp = "";
 
         private static string[] MessageTypes = new string[]{"normal", "chat", "groupchat", "headline", "error"};
-        private TextBuilder plainTextBuilder = null;
-        private TextBuilder htmlBuilder = null;
+        private StringBuilder plainTextBuilder = null;
+        private StringBuilder htmlBuilder = null;
         private bool parseHtml = false;
         private bool inPre = false;  // inside a PRE element
 

@@ -1,18 +1,19 @@
+using System.Text;
 namespace Xmpp {
 internal sealed class XmppStreamHandler : XmlDoc {
 	private XmppClient client = null;
 	private int depth = 0;
-	private TextBuilder buffer = null;
+	private StringBuilder buffer = null;
 	public XmppStreamHandler(XmppClient client, object context) : base(null, context) {
 		uK(false);
 		this.client = client;
 		if (client != null) {
-			buffer = new TextBuilder();
+			buffer = new StringBuilder();
 		}
 	}
 protected internal override void OnChar(char ch) {
 		if (buffer != null) {
-			buffer.Kr(ch);
+			buffer.Append(ch);
 		}
 		base.OnChar(ch);
 		this.A();
@@ -20,13 +21,13 @@ protected internal override void OnChar(char ch) {
 public override void Reset() {
 		depth = 0;
 		if (buffer != null) {
-			buffer.b(0);
+			buffer.Length = 0;
 		}
 		base.Reset();
 	}
 private string TakeText() {
-		string text = buffer.h();
-		buffer.b(0);
+		string text = buffer.ToString();
+		buffer.Length = 0;
 		return text;
 	}
 public override void OnStartElement(string uri, string localName, string qName, bool flag) {
