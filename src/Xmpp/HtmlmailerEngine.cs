@@ -87,12 +87,12 @@ namespace Xmpp {
     private static MimeEntity Multi(string subtype, ObjectList parts) {
       if (parts.Count == 1) return (MimeEntity) parts[0];
       MimeBuilder b = new MimeBuilder(null, null);
-      b.gX().AddRange(parts);
-      b.A();
+      b.GetParts().AddRange(parts);
+      b.Build();
       MimeEntity m = new MimeEntity();
       m.e("multipart/" + subtype);
-      m.W.Add("boundary=\"" + b.h() + "\"");
-      m.BI(b.z());
+      m.W.Add("boundary=\"" + b.GetBoundary() + "\"");
+      m.BI(b.GetResult());
       return m;
     }
 

@@ -4,8 +4,9 @@ using System.Text;
 
 namespace Xmpp {
   /// <summary>
-  /// Builds a multipart body from the entities in gX(), in memory (tS(4), read with z()) or into
-  /// the file named by z(path) (tS(3)). Entity 0 of a mail message is its text.
+  /// Builds a multipart body from the entities in GetParts(), in memory (RunAction(4), read with
+  /// GetResult()) or into the file named by SetOutputFile(path) (RunAction(3)). Entity 0 of a mail
+  /// message is its text.
   /// </summary>
   internal class MimeBuilder : IDisposable {
     private ObjectList parts = new ObjectList();
@@ -17,40 +18,40 @@ namespace Xmpp {
 
     public MimeBuilder(object owner, object syncRoot) {}
 
-    public ObjectList gX() { return parts; }
+    public ObjectList GetParts() { return parts; }
 
     /// <summary>Longest line the transport takes (SMTP: 1000); base64 lines stay within 76 characters
     /// and this. 0 or less writes base64 unbroken.</summary>
-    public void k(int value) { lineLength = value; }
+    public void SetLineLength(int value) { lineLength = value; }
     /// <summary>Whether parts get a Content-Transfer-Encoding line.</summary>
-    public void tE(bool value) { writeEncoding = value; }
+    public void SetWriteEncoding(bool value) { writeEncoding = value; }
 
     /// <summary>Keeps only the first count entities.</summary>
-    public void tk(int count) {
+    public void KeepParts(int count) {
       while (parts.Size() > count) parts.RemoveAt(parts.Size() - 1);
     }
 
     private MimeEntity Part(int i) { return (MimeEntity) parts.ItemAt(i); }
-    public void k(int i, int encoding) { Part(i).A(encoding); }
-    public void M(int i, string type) { Part(i).e(type); }
+    public void SetPartEncoding(int i, int encoding) { Part(i).A(encoding); }
+    public void SetPartContentType(int i, string type) { Part(i).e(type); }
     /// <summary>Sets the Content-Type parameters of entity i.</summary>
-    public void D(int i, string parameters) { Part(i).W.Clear(); Part(i).W.Add(parameters); }
-    public void O(int i, byte[] data) { Part(i).BI(data); }
-    public byte[] tR(int i) { byte[] d = Part(i).content; return d == null ? new byte[0] : d; }
+    public void SetPartParameters(int i, string parameters) { Part(i).W.Clear(); Part(i).W.Add(parameters); }
+    public void SetPartData(int i, byte[] data) { Part(i).BI(data); }
+    public byte[] GetPartData(int i) { byte[] d = Part(i).content; return d == null ? new byte[0] : d; }
 
-    public string h() { return boundary; }
-    public void z(byte[] path) { outFile = Encoding.UTF8.GetString(path); }
-    public byte[] z() { return result; }
+    public string GetBoundary() { return boundary; }
+    public void SetOutputFile(byte[] path) { outFile = Encoding.UTF8.GetString(path); }
+    public byte[] GetResult() { return result; }
 
     /// <summary>The message header lines of the built multipart body.</summary>
-    public string gg() {
+    public string GetHeaders() {
       return "MIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"" + boundary + "\"\r\n";
     }
 
-    public void A() { tS(4); }
+    public void Build() { RunAction(4); }
 
-    /// <summary>3 builds into the file set by z(path), 4 builds in memory, 5 clears the entities.</summary>
-    public void tS(int action) {
+    /// <summary>3 builds into the file set by SetOutputFile, 4 builds in memory, 5 clears the entities.</summary>
+    public void RunAction(int action) {
       if (action == 5) { parts.Clear(); result = new byte[0]; return; }
       boundary = "boundary." + Guid.NewGuid().ToString("N");
       Stream output = action == 3 ? (Stream) new FileStream(outFile, FileMode.Create, FileAccess.Write) : new MemoryStream();

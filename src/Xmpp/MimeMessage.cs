@@ -35,10 +35,10 @@ namespace   Xmpp
             }
             
             builder = new MimeBuilder(null, connObj);
-            builder.k(1000);
+            builder.SetLineLength(1000);
             // An EngineException while adding the first entity is ignored. SetTextBody and
             // GetBodyText address the entity at index 0.
-            try {builder.gX().Add(new MimeEntity());} catch (EngineException) {}
+            try {builder.GetParts().Add(new MimeEntity());} catch (EngineException) {}
 
         } // MimeMessage
         
@@ -178,8 +178,8 @@ namespace   Xmpp
             {
             throw new EngineException(166, "Busy performing current action.");
             }
-            builder.tk(1);
-            ObjectList attachments = builder.gX();
+            builder.KeepParts(1);
+            ObjectList attachments = builder.GetParts();
             
             for (int i_ = 0; i_ < GetPartCount(); i_++)
             {
@@ -200,18 +200,18 @@ namespace   Xmpp
             // passed on by path instead of being held in memory. IsReady always returns true, so
             // this branch is the one taken.
             tempFile = FileHandle.CreateTemp("ipw", "tmp");
-            builder.z(BufferUtil.ToBytes(tempFile.GetPath()));
-            builder.tS(3);
-            mimeHeader = builder.gg();
+            builder.SetOutputFile(BufferUtil.ToBytes(tempFile.GetPath()));
+            builder.RunAction(3);
+            mimeHeader = builder.GetHeaders();
             // This preamble sits before the first boundary; the text after mimeHeader is what
             // receivers that read MIME skip.
             SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n");
             base.T(tempFile.GetPath());
             } else 
             {
-            builder.A();
-            mimeHeader = builder.gg();
-            SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n" + BufferUtil.ToText(builder.z(), CharsetInfo.N()));
+            builder.Build();
+            mimeHeader = builder.GetHeaders();
+            SetMessageText("\r\nThis is a message encoded in MIME format.\r\n\r\n" + BufferUtil.ToText(builder.GetResult(), CharsetInfo.N()));
             }
             } else 
             {
@@ -330,7 +330,7 @@ namespace   Xmpp
         {
             try 
             {
-            return BufferUtil.ToText(builder.tR(0), CharsetInfo.N());
+            return BufferUtil.ToText(builder.GetPartData(0), CharsetInfo.N());
             } catch (EngineException) 
             {
             // An EngineException while reading the body reads back as an empty string.
@@ -352,19 +352,19 @@ namespace   Xmpp
             // ignored. Other charsets use textEncoding.
             if(BufferUtil.EqualsIgnoreCase(localCharset,CharsetInfo.N())) 
             {
-            builder.k(0,0);
-            builder.D(0,"charset=\"" + CharsetInfo.N() + "\"");
+            builder.SetPartEncoding(0,0);
+            builder.SetPartParameters(0,"charset=\"" + CharsetInfo.N() + "\"");
             } else if(CharsetInfo.N().Length>0) 
             {
-            builder.D(0,"charset=\"" + CharsetInfo.N() + "\"");
-            builder.k(0,textEncoding);
+            builder.SetPartParameters(0,"charset=\"" + CharsetInfo.N() + "\"");
+            builder.SetPartEncoding(0,textEncoding);
             } else 
             {
-            builder.k(0,textEncoding);         
+            builder.SetPartEncoding(0,textEncoding);         
             }
-            builder.M(0,"text/plain");
+            builder.SetPartContentType(0,"text/plain");
             // Null text stores IEngineAccess.X rather than encoding a null string.
-            builder.O(0,text == null? IEngineAccess.X : CharsetInfo.e(text));
+            builder.SetPartData(0,text == null? IEngineAccess.X : CharsetInfo.e(text));
 
 
         }

@@ -12,7 +12,7 @@ namespace Xmpp {
         events = (IHttpEvents)owner;
       }
       mimeBuilder = new MimeBuilder(null, syncRoot);
-      mimeBuilder.k(-1);
+      mimeBuilder.SetLineLength(-1);
     }
 
     public override void Dispose(bool disposing) {
@@ -92,7 +92,7 @@ namespace Xmpp {
       try {
         if (action == 2) {
           formVars.Clear();
-          mimeBuilder.tS(5);
+          mimeBuilder.RunAction(5);
           yS(4);
           SetEncoding(0);
           return;
@@ -103,8 +103,8 @@ namespace Xmpp {
             yS(2);
             break;
           case 1:
-            mimeBuilder.tS(5);
-            ObjectList parts = mimeBuilder.gX();
+            mimeBuilder.RunAction(5);
+            ObjectList parts = mimeBuilder.GetParts();
             for (int i = 0; i < GetFormVarCount(); i++) {
               NamedFormField field = GetFormVar(i);
               field.BI(BufferUtil.ToBytes(field.GetFieldValue()));
@@ -112,9 +112,9 @@ namespace Xmpp {
               field.f("Content-Disposition: form-data; name=\"" + field.HH() + "\"\r\n");
               parts.Add(field);
             }
-            mimeBuilder.tS(4);
-            yN("multipart/form-data; boundary=\"" + mimeBuilder.h() + "\"");
-            yW(mimeBuilder.z());
+            mimeBuilder.RunAction(4);
+            yN("multipart/form-data; boundary=\"" + mimeBuilder.GetBoundary() + "\"");
+            yW(mimeBuilder.GetResult());
             yS(2);
             break;
           case 2:

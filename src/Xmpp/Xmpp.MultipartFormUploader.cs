@@ -14,8 +14,8 @@ namespace Xmpp {
         events = (IUploadEvents)owner;
       }
       bodyBuilder = new MimeBuilder(null, syncRoot);
-      bodyBuilder.tE(false);
-      bodyBuilder.k(-1);
+      bodyBuilder.SetWriteEncoding(false);
+      bodyBuilder.SetLineLength(-1);
     }
 
     public override void Dispose(bool disposing) {
@@ -177,10 +177,10 @@ namespace Xmpp {
             yS(4);
             break;
           case 1:
-            bodyBuilder.tS(5);
+            bodyBuilder.RunAction(5);
             int formVarCount = GetFormVarCount();
             int fileCount = GetFileCount();
-            ObjectList parts = bodyBuilder.gX();
+            ObjectList parts = bodyBuilder.GetParts();
             for (int i = 0; i < formVarCount; i++) {
               NamedFormField field = GetFormVar(i);
               field.BI(BufferUtil.ToBytes(field.GetFieldValue()));
@@ -207,9 +207,9 @@ namespace Xmpp {
             }
             if (formVarCount + fileCount > 0) {
               tempFile = FileHandle.CreateTemp("ipw", "tmp");
-              bodyBuilder.z(BufferUtil.ToBytes(tempFile.GetFullName()));
-              bodyBuilder.tS(3);
-              yN("multipart/form-data; boundary=\"" + bodyBuilder.h() + "\"");
+              bodyBuilder.SetOutputFile(BufferUtil.ToBytes(tempFile.GetFullName()));
+              bodyBuilder.RunAction(3);
+              yN("multipart/form-data; boundary=\"" + bodyBuilder.GetBoundary() + "\"");
               base.T(tempFile.GetFullName());
             }
             yS(2);
