@@ -609,14 +609,14 @@ namespace   Xmpp
 		}
 
 
-		public string GetContentName() {
+		public string GetFormVarContentType() {
 			return e();
 		} 
 
-		public void SetFileName(string b) {
+		public void SetFormVarContentType(string b) {
 			this.quoted = BufferUtil.IsNullOrEmpty(b);
 			base.e(b);
-			// Setting a file name clears W each time.
+			// Setting a content type clears W each time.
 			W.Clear();
 		}
 		

@@ -31,9 +31,9 @@ namespace Xmpp {
       if (option.Q("FormVarContentType")) {
         index = option.C();
         if (option.R()) {
-          return GetFormVar(index).GetContentName();
+          return GetFormVar(index).GetFormVarContentType();
         }
-        GetFormVar(index).SetFileName(option.I());
+        GetFormVar(index).SetFormVarContentType(option.I());
       }
       else if (option.Q("FileVarContentTransferEncoding")) {
         index = option.C();
