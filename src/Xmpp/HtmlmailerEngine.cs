@@ -70,16 +70,16 @@ namespace Xmpp {
       mixed.AddRange(attachments);
       MimeEntity top = Multi("mixed", mixed);
       mimeHeader = "MIME-Version: 1.0\r\n" + top.Headers(true);
-      SetMessage(top.w() == 1 ? MimeBuilder.QuotedPrintable(top.Data()) : top.Data());
+      SetMessage(top.GetEncoding() == 1 ? MimeBuilder.QuotedPrintable(top.Data()) : top.Data());
     }
 
     private static MimeEntity TextPart(string subtype, string value) {
       Encoding enc = TextDecoder.Get(CharsetInfo.N());
       MimeEntity p = new MimeEntity();
-      p.e("text/" + subtype);
+      p.SetContentType("text/" + subtype);
       p.W.Add("charset=\"" + enc.WebName + "\"");
-      p.A(1);
-      p.BI(enc.GetBytes(value));
+      p.SetEncoding(1);
+      p.SetContentBytes(enc.GetBytes(value));
       return p;
     }
 
@@ -90,9 +90,9 @@ namespace Xmpp {
       b.GetParts().AddRange(parts);
       b.Build();
       MimeEntity m = new MimeEntity();
-      m.e("multipart/" + subtype);
+      m.SetContentType("multipart/" + subtype);
       m.W.Add("boundary=\"" + b.GetBoundary() + "\"");
-      m.BI(b.GetResult());
+      m.SetContentBytes(b.GetResult());
       return m;
     }
 
@@ -116,8 +116,8 @@ namespace Xmpp {
         if (image == null) {
           image = new MimePart(path);
           string ext = Path.GetExtension(path).TrimStart('.').ToLower();
-          image.e("image/" + (ext == "jpg" ? "jpeg" : ext == "svg" ? "svg+xml" : ext == "tif" ? "tiff" : ext));
-          image.U("inline");
+          image.SetContentType("image/" + (ext == "jpg" ? "jpeg" : ext == "svg" ? "svg+xml" : ext == "tif" ? "tiff" : ext));
+          image.SetDisposition("inline");
           image.C("ipw" + Guid.NewGuid().ToString("N"));
           images.Add(image);
         }

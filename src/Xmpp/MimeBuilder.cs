@@ -32,11 +32,11 @@ namespace Xmpp {
     }
 
     private MimeEntity Part(int i) { return (MimeEntity) parts.ItemAt(i); }
-    public void SetPartEncoding(int i, int encoding) { Part(i).A(encoding); }
-    public void SetPartContentType(int i, string type) { Part(i).e(type); }
+    public void SetPartEncoding(int i, int encoding) { Part(i).SetEncoding(encoding); }
+    public void SetPartContentType(int i, string type) { Part(i).SetContentType(type); }
     /// <summary>Sets the Content-Type parameters of entity i.</summary>
     public void SetPartParameters(int i, string parameters) { Part(i).W.Clear(); Part(i).W.Add(parameters); }
-    public void SetPartData(int i, byte[] data) { Part(i).BI(data); }
+    public void SetPartData(int i, byte[] data) { Part(i).SetContentBytes(data); }
     public byte[] GetPartData(int i) { byte[] d = Part(i).content; return d == null ? new byte[0] : d; }
 
     public string GetBoundary() { return boundary; }
@@ -59,7 +59,7 @@ namespace Xmpp {
         for (int i = 0; i < parts.Size(); i++) {
           MimeEntity p = Part(i);
           Write(output, "--" + boundary + "\r\n" + p.Headers(writeEncoding) + "\r\n");
-          byte[] data = Encode(p.Data(), p.w());
+          byte[] data = Encode(p.Data(), p.GetEncoding());
           output.Write(data, 0, data.Length);
           Write(output, "\r\n");
         }

@@ -4,8 +4,8 @@ using System.IO;
 
 namespace Xmpp {
   /// <summary>
-  /// One body part of a MIME message or form: its headers and its content, held as bytes (BI),
-  /// a stream (Bg) or a file (SetFile). MimeBuilder writes it.
+  /// One body part of a MIME message or form: its headers and its content, held as bytes
+  /// (SetContentBytes), a stream (SetStream) or a file (SetFile). MimeBuilder writes it.
   /// </summary>
   internal class MimeEntity : SettingsBase {
     private string name = "", fileName = "", file = "", contentType = "", disposition = "", headers = "", contentId = "";
@@ -15,7 +15,7 @@ namespace Xmpp {
     // Content-Type parameters, such as charset="utf-8".
     internal List<string> W = new List<string>();
 
-    /// <summary>The Content-Transfer-Encoding of the encoding code w(); empty writes no header.</summary>
+    /// <summary>The Content-Transfer-Encoding of the encoding code GetEncoding(); empty writes no header.</summary>
     protected internal virtual string GetTransferEncoding() {
       switch (encoding) {
         case 1: return "quoted-printable";
@@ -27,27 +27,27 @@ namespace Xmpp {
     }
 
     // The name parameter (form field name, attachment name).
-    public string HH() { return name; }
-    public void oE(string value) { name = value == null ? "" : value; }
+    public string GetName() { return name; }
+    public void SetName(string value) { name = value == null ? "" : value; }
     // The file name given to the receiver.
-    public void h(string value) { fileName = value == null ? "" : value; }
+    public void SetAttachmentFileName(string value) { fileName = value == null ? "" : value; }
     // The file the content is read from.
     public string GetFile() { return file; }
     public void SetFile(string value) { file = value == null ? "" : value; }
-    public string e() { return contentType; }
-    public void e(string value) { contentType = value == null ? "" : value; }
-    public void U(string value) { disposition = value == null ? "" : value; }
+    public string GetContentType() { return contentType; }
+    public void SetContentType(string value) { contentType = value == null ? "" : value; }
+    public void SetDisposition(string value) { disposition = value == null ? "" : value; }
     // Encoding code: 0 7bit, 1 quoted-printable, 2 base64, 3 8bit, 4 binary.
-    public int w() { return encoding; }
-    public void A(int value) { encoding = value; }
+    public int GetEncoding() { return encoding; }
+    public void SetEncoding(int value) { encoding = value; }
     // Part headers set by the caller; they replace the Content-Disposition line.
-    public string Ht() { return headers; }
-    public void f(string value) { headers = value == null ? "" : value; }
+    public string GetPartHeaders() { return headers; }
+    public void SetPartHeaders(string value) { headers = value == null ? "" : value; }
     public string C() { return contentId; }
     public void C(string value) { contentId = value == null ? "" : value; }
-    public void BI(byte[] value) { content = value; }
-    public MessageStream Ha() { return stream; }
-    public void Bg(MessageStream value) { stream = value; }
+    public void SetContentBytes(byte[] value) { content = value; }
+    public MessageStream GetStream() { return stream; }
+    public void SetStream(MessageStream value) { stream = value; }
 
     internal string FileName() {
       return fileName.Length > 0 || file.Length == 0 ? fileName : Path.GetFileName(file);
@@ -109,10 +109,10 @@ namespace Xmpp {
     /// <summary>Content from file or stream; encoding is a Content-Transfer-Encoding name (base64 when empty).</summary>
     public MimePart(string file, string name, MessageStream stream, string encoding) {
       SetFile(file);
-      oE(name);
-      Bg(stream);
+      SetName(name);
+      SetStream(stream);
       int code = Array.IndexOf(new string[] { "7bit", "quoted-printable", "base64", "8bit", "binary" }, (encoding == null ? "" : encoding).ToLower());
-      A(code < 0 ? 2 : code);
+      SetEncoding(code < 0 ? 2 : code);
     }
   }
 }

@@ -85,20 +85,20 @@ namespace   Xmpp
             attachmentIndex = parameter.C();
             if (parameter.R()) 
             {
-            return ((MimePart)(parts.ItemAt(attachmentIndex))).e();
+            return ((MimePart)(parts.ItemAt(attachmentIndex))).GetContentType();
             } else 
             {
-            ((MimePart)(parts.ItemAt(attachmentIndex))).e(parameter.I());
+            ((MimePart)(parts.ItemAt(attachmentIndex))).SetContentType(parameter.I());
             }
             } else if (parameter.Q("AttachmentEncoding")) 
             {
             attachmentIndex = parameter.C();
             if (parameter.R()) 
             {
-            return "" + (((MimePart)(parts.ItemAt(attachmentIndex))).w());
+            return "" + (((MimePart)(parts.ItemAt(attachmentIndex))).GetEncoding());
             } else 
             {
-            ((MimePart)(parts.ItemAt(attachmentIndex))).A(parameter.D());
+            ((MimePart)(parts.ItemAt(attachmentIndex))).SetEncoding(parameter.D());
             }
             } else 
             {
@@ -186,9 +186,9 @@ namespace   Xmpp
             MimePart attachment = (MimePart)(parts.ItemAt(i_));
             if (overrideFilename) 
             {
-            // When overrideFilename is set, each part's h value is replaced from its HH value
+            // When overrideFilename is set, each part's attachment file name is replaced by its name
             // before it is added to the builder.
-            attachment.h(attachment.HH());
+            attachment.SetAttachmentFileName(attachment.GetName());
             }
             attachments.Add(attachment);
             }
@@ -473,7 +473,7 @@ namespace   Xmpp
 			
 			// Set the name
 			if (name.Length > 0){
-			oE(name);
+			SetName(name);
 			}
 			// Set the contents of the attachment
 			if (data != null && data.Length > 0) {
@@ -483,7 +483,7 @@ namespace   Xmpp
 			}
 			
 			// Set the content disposition of the attachment
-			this.U("form-data");
+			this.SetDisposition("form-data");
 		}
 
 		protected internal override string GetTransferEncoding() {
@@ -491,12 +491,12 @@ namespace   Xmpp
 		}
 		
 		public string GetHeaders() {
-			return this.Ht();
+			return this.GetPartHeaders();
 		}
 
 		public MessageStream GetInputStream() {
 			if (byteContent == null) {
-				return Ha();
+				return GetStream();
 			}
 			{
 				return null;
@@ -509,13 +509,13 @@ namespace   Xmpp
 			// Only the final file name from the path is passed to h, while SetFile receives the full
 			// argument.
 			FileHandle f = new FileHandle(arg);
-			h(f.GetName());
-			this.U("form-data");
+			SetAttachmentFileName(f.GetName());
+			this.SetDisposition("form-data");
 		}
 
 		public void SetInputStream(MessageStream arg) 
 		{
-			Bg(arg);
+			SetStream(arg);
 		}
 
 		public void SetContent(byte[] arg)
@@ -531,7 +531,7 @@ namespace   Xmpp
 			
 			if (data != null && len > 0) {
 				byteContent = new ByteStreamContent(data, index, len);
-				Bg(byteContent);
+				SetStream(byteContent);
 			}
 		}
 		#endregion
@@ -585,9 +585,9 @@ namespace   Xmpp
 		private bool quoted = false;
 		
 		public NamedFormField (string name, string value) {
-			oE(name);
+			SetName(name);
 			SetFieldValue(value);
-			this.U("form-data");
+			this.SetDisposition("form-data");
 		}
 
 		protected internal override string GetTransferEncoding() {
@@ -610,12 +610,12 @@ namespace   Xmpp
 
 
 		public string GetFormVarContentType() {
-			return e();
+			return GetContentType();
 		} 
 
 		public void SetFormVarContentType(string b) {
 			this.quoted = BufferUtil.IsNullOrEmpty(b);
-			base.e(b);
+			base.SetContentType(b);
 			// Setting a content type clears W each time.
 			W.Clear();
 		}

@@ -51,7 +51,7 @@ namespace Xmpp {
       StringBuilder query = new StringBuilder();
       for (int i = 0; i < GetFormVarCount(); i++) {
         NamedFormField field = GetFormVar(i);
-        query.Append(BufferUtil.EncodeText(3, field.HH()));
+        query.Append(BufferUtil.EncodeText(3, field.GetName()));
         query.Append('=');
         query.Append(BufferUtil.EncodeText(3, field.GetFieldValue()));
         if (i < GetFormVarCount() - 1) {
@@ -107,9 +107,9 @@ namespace Xmpp {
             ObjectList parts = mimeBuilder.GetParts();
             for (int i = 0; i < GetFormVarCount(); i++) {
               NamedFormField field = GetFormVar(i);
-              field.BI(BufferUtil.ToBytes(field.GetFieldValue()));
-              field.A(0);
-              field.f("Content-Disposition: form-data; name=\"" + field.HH() + "\"\r\n");
+              field.SetContentBytes(BufferUtil.ToBytes(field.GetFieldValue()));
+              field.SetEncoding(0);
+              field.SetPartHeaders("Content-Disposition: form-data; name=\"" + field.GetName() + "\"\r\n");
               parts.Add(field);
             }
             mimeBuilder.RunAction(4);

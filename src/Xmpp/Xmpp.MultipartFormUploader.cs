@@ -183,21 +183,21 @@ namespace Xmpp {
             ObjectList parts = bodyBuilder.GetParts();
             for (int i = 0; i < formVarCount; i++) {
               NamedFormField field = GetFormVar(i);
-              field.BI(BufferUtil.ToBytes(field.GetFieldValue()));
+              field.SetContentBytes(BufferUtil.ToBytes(field.GetFieldValue()));
               if (field.IsQuoted()) {
-                field.e("");
+                field.SetContentType("");
               }
-              field.A(0);
+              field.SetEncoding(0);
               field.C("");
               parts.Add(field);
             }
             for (int i = 0; i < fileCount; i++) {
               FormDataPart file = GetFile(i);
-              if (file.e().Length == 0) {
-                file.e("application/octet-stream");
+              if (file.GetContentType().Length == 0) {
+                file.SetContentType("application/octet-stream");
               }
               if (file.GetContentId().Length == 0) {
-                file.A(4);
+                file.SetEncoding(4);
                 file.C("");
               }
               else {

@@ -87,7 +87,7 @@ namespace nsoftware.IPWorks {
     public Stream InputStream {
       get {
         try {
-          return (Stream)obj.Ha();
+          return (Stream)obj.GetStream();
         }catch(EngineException e) {
           throw new IPWorksException(e);
         }
@@ -95,7 +95,7 @@ namespace nsoftware.IPWorks {
       set {
         try {
           // Any Stream converts to the engine's MessageStream, as in the constructors.
-          obj.Bg((MessageStream)value);
+          obj.SetStream((MessageStream)value);
         }catch(EngineException e) {
           throw new IPWorksException(e);
         }
@@ -110,14 +110,14 @@ namespace nsoftware.IPWorks {
     public string Name {
       get {
         try {
-          return obj.HH();
+          return obj.GetName();
         }catch(EngineException e) {
           throw new IPWorksException(e);
         }
       }
       set {
         try {
-          obj.oE(value);
+          obj.SetName(value);
         }catch(EngineException e) {
           throw new IPWorksException(e);
         }

@@ -16,11 +16,11 @@ namespace nsoftware.IPWorks {
     internal HTMLImage(MimePart obj) { this.obj = obj; }
     public string File { get { return obj.GetFile(); } }
     public string Id { get { return obj.C(); } }
-    public string ImageType { get { return obj.e(); } }
+    public string ImageType { get { return obj.GetContentType(); } }
     public object Clone() {
       MimePart p = new MimePart(obj.GetFile());
-      p.e(obj.e());
-      p.U("inline");
+      p.SetContentType(obj.GetContentType());
+      p.SetDisposition("inline");
       p.C(obj.C());
       return new HTMLImage(p);
     }

@@ -1098,7 +1098,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return(obj.HH());
+          return(obj.GetName());
         }
         catch(EngineException e)
         {
@@ -1109,7 +1109,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          obj.oE(value);
+          obj.SetName(value);
         }
         catch(EngineException e)
         {
@@ -1500,7 +1500,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return(obj.e());
+          return(obj.GetContentType());
         }
         catch(EngineException e)
         {
@@ -1511,7 +1511,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          obj.e(value);
+          obj.SetContentType(value);
         }
         catch(EngineException e)
         {
@@ -1656,7 +1656,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          return(obj.HH());
+          return(obj.GetName());
         }
         catch(EngineException e)
         {
@@ -1667,7 +1667,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          obj.oE(value);
+          obj.SetName(value);
         }
         catch(EngineException e)
         {
