@@ -21,7 +21,7 @@ namespace Xmpp {
 			if (owner is IHttpRequestEvents)
 				events = (IHttpRequestEvents) owner;
 
-			KC(0);
+			SetMaxBodyLength(0);
 
 			ReadDocument = new XmlDoc(this, context);
 			WriteDocument = new XmlDoc(this, context);
@@ -175,8 +175,8 @@ namespace Xmpp {
 
 		public void PublishEntry(String url) {
 			ApplyHeaders();
-			yN(this.contentType);
-			yW(IEngineAccess.X);
+			SetRequestContentType(this.contentType);
+			SetPostData(IEngineAccess.X);
 			J(url);
 		}
 
@@ -185,7 +185,7 @@ namespace Xmpp {
 			if (slug.Length > 0) {
 				headers.Append("Slug: " + slug + "\r\n");
 			}
-			KM(headers.ToString());
+			SetOtherHeaders(headers.ToString());
 		}
 
 		public String GetPropertyValue(String path) {
@@ -250,15 +250,15 @@ namespace Xmpp {
 
 		public void ParseEntryContent(String url) {
 			ApplyHeaders();
-			yN(this.contentType);
-			os(url);
-			content = aO();
+			SetRequestContentType(this.contentType);
+			SendGet(url);
+			content = GetResponseBody();
 
 			for (int i = 0; i < nn.Size(); i++) {
 				HeaderEntry header = (HeaderEntry) nn.GetItem(i);
 				if (header != null && BufferUtil.EqualsIgnoreCase(header.GetName(), "content-type")) {
 					if (BufferUtil.EqualsIgnoreCase(header.y(), "application/atom+xml")) {
-						ParseContent(aO());
+						ParseContent(GetResponseBody());
 					}
 				}
 			}
@@ -266,30 +266,30 @@ namespace Xmpp {
 
 		private void SetContentTypeFromFile() {
 			if (this.contentType.Length > 0) {
-				yN(this.contentType);
+				SetRequestContentType(this.contentType);
 			}
 			else if (filePath.Length > 0 && new FileHandle(filePath).Exists()) {
 				String extension = BufferUtil.Substring(filePath, filePath.LastIndexOf('.') + 1).ToLower();
 				if (extension.Equals("htm"))
-					yN("text/html");
+					SetRequestContentType("text/html");
 				else if (extension.Equals("txt"))
-					yN("text/plain");
+					SetRequestContentType("text/plain");
 				else if (extension.Equals("jpg"))
-					yN("image/jpg");
+					SetRequestContentType("image/jpg");
 				else if (extension.Equals("gif"))
-					yN("image/gif");
+					SetRequestContentType("image/gif");
 				else if (extension.Equals("bmp"))
-					yN("image/bmp");
+					SetRequestContentType("image/bmp");
 				else if (extension.Equals("png"))
-					yN("image/png");
+					SetRequestContentType("image/png");
 				else if (extension.Equals("exe"))
-					yN("application/stream");
+					SetRequestContentType("application/stream");
 			}
 			else if (filePath.Length > 0)
-				yN(this.contentType);
+				SetRequestContentType(this.contentType);
 			else{
 				//default type
-				yN("application/atom+xml");
+				SetRequestContentType("application/atom+xml");
 			}
 		}
 
@@ -303,8 +303,8 @@ namespace Xmpp {
 				}
 
 				T(filePath);
-				yW(IEngineAccess.X);
-				oL(url);
+				SetPostData(IEngineAccess.X);
+				SendPost(url);
 				T("");
 			}
 			else {
@@ -312,17 +312,17 @@ namespace Xmpp {
 				entry.I((ObjectList) namespaces.Clone());
 				ByteBuffer buffer = new ByteBuffer();
 				entry.IS(buffer);
-				yW(buffer.y());
-				oL(url);
+				SetPostData(buffer.y());
+				SendPost(url);
 
-				WriteDocument.R(CharsetInfo.w(aO()));
+				WriteDocument.R(CharsetInfo.w(GetResponseBody()));
 
 				this.entry = new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS());
 				entries.Clear();
 				entries.Add(new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS()));
 			}
 
-			this.content = aO();
+			this.content = GetResponseBody();
 		}
 
 		public void PublishStream(String url) {
@@ -335,23 +335,23 @@ namespace Xmpp {
 				}
 
 				T(filePath);
-				yW(IEngineAccess.X);
-				oi(url);
+				SetPostData(IEngineAccess.X);
+				SendPut(url);
 				T("");
 			} else {
 				EnsureAtomNamespace();
 				entry.I((ObjectList) namespaces.Clone());
 				ByteBuffer buffer = new ByteBuffer();
 				entry.IS(buffer);
-				yW(buffer.y());
-				oi(url);
-				WriteDocument.R(CharsetInfo.w(aO()));
+				SetPostData(buffer.y());
+				SendPut(url);
+				WriteDocument.R(CharsetInfo.w(GetResponseBody()));
 				this.entry = new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS());
 				entries.Clear();
 				entries.Add(new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS()));
 			}
 
-			this.content = aO();
+			this.content = GetResponseBody();
 		}
 
 		public void SetFeedProperty(String name, String value) {
@@ -403,9 +403,9 @@ namespace Xmpp {
 
 		public void PublishText(String url) {
 			ApplyHeaders();
-			yN(this.contentType);
-			os(url);
-			content = aO();
+			SetRequestContentType(this.contentType);
+			SendGet(url);
+			content = GetResponseBody();
 			ParseContent(content);
 		}
 

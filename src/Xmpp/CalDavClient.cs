@@ -287,16 +287,16 @@ namespace Xmpp {
     PrepareRequest();
     // The content type is set before the body is chosen, because PutCalendar always uploads
     // iCalendar text.
-    yN("text/calendar");
+    SetRequestContentType("text/calendar");
     SendText(CreateRequestBuilder().ToString());
     // The cached text is reused only when nothing tracked has changed since it was saved;
     // otherwise the calendar is rebuilt from the fields, without METHOD.
     if (IsEventStateCurrent())
-      yW(BufferUtil.ToBytes(eventText));
+      SetPostData(BufferUtil.ToBytes(eventText));
     else
-      yW(BufferUtil.ToBytes(BuildCalendar()));
-    ya(DestURL);
-    yS(5);
+      SetPostData(BufferUtil.ToBytes(BuildCalendar()));
+    SetUrl(DestURL);
+    DoRequest(5);
     // The ETag is read from the PUT response headers, so the caller can use it to detect later
     // changes.
     UpdateEtag();
@@ -306,26 +306,26 @@ namespace Xmpp {
     // end up empty instead of keeping their old values.
     ResetEvent();
     this.PutResource(ResourceURL);
-    this.calendarData = BufferUtil.ToText(aO());
+    this.calendarData = BufferUtil.ToText(GetResponseBody());
     // Mode 1 walks every component under VCALENDAR and raises EventDetails for each one.
     ParseCalendar(this.calendarData, 1);
     // The raw text is snapshotted after parsing, so the saved lists match what the parse just
     // filled and an unchanged PUT resends the server's text as received.
-    SaveEventState(BufferUtil.ToText(aO()));
+    SaveEventState(BufferUtil.ToText(GetResponseBody()));
 }
     public void Options(string DestURL) {AttachLockMirror();
     ResetEvent();
     PrepareRequest();
-    ya(DestURL);
+    SetUrl(DestURL);
     // The verb override is cleared in finally, so a failed OPTIONS request does not leave later
     // requests using OPTIONS.
-    Ke("OPTIONS");
+    SetVerb("OPTIONS");
     SendText(CreateRequestBuilder().ToString());
     try {
-      yS(1);
+      DoRequest(1);
     }
     finally {
-      Ke("");
+      SetVerb("");
     }
 }
     public void CalendarQuery(string URL) {AttachLockMirror();
@@ -341,14 +341,14 @@ namespace Xmpp {
       throw new EngineException(704, "You must set a ReportFilter.StartDate before requesting a Free/Busy report.");
     }
     SendDavRequest(URL, "REPORT", BuildFreeBusyQueryBody());
-    this.calendarData = BufferUtil.ToText(aO());
+    this.calendarData = BufferUtil.ToText(GetResponseBody());
     // Mode 0 parses only the first VEVENT, VTODO, VJOURNAL or VFREEBUSY, which fills freeBusy and
     // raises FreeBusy for each period.
     this.ParseCalendar(this.calendarData);
     UpdateEtag();
     // One EventDetails is raised for the whole reply, using the request URL and the response
     // status line.
-    FireEventDetails(base.S(), Fj(), GetEtag(), this.calendarData);
+    FireEventDetails(base.S(), GetStatusLine(), GetEtag(), this.calendarData);
 }
     public void SetSetProperty(string Name, string Value) {AttachLockMirror();
     E(Name, Value);
@@ -359,11 +359,11 @@ namespace Xmpp {
     /// <summary>
     /// The XML content type is set before the request header check and the send.
     /// </summary>
-    public void PostXmlRequest(string DestURL) {yN("text/xml; charset=\"utf-8\"");
+    public void PostXmlRequest(string DestURL) {SetRequestContentType("text/xml; charset=\"utf-8\"");
     AttachLockMirror();
     UnlockResource(DestURL);
 }
-    public void PostXmlResponse(string DestURL) {yN("text/xml; charset=\"utf-8\"");
+    public void PostXmlResponse(string DestURL) {SetRequestContentType("text/xml; charset=\"utf-8\"");
     AttachLockMirror();
     LockResource(DestURL);
 }
@@ -423,7 +423,7 @@ namespace Xmpp {
 }
     public void Initialize() {
     ResetState();
-    yo(true);
+    SetHttpKeepAlive(true);
     ResetResponseState();
     ResetEvent();
     reportFilter = new EventRecord();
@@ -446,7 +446,7 @@ namespace Xmpp {
     this.expandRecurringEvents = false;
     if (calendarBuilder == null) calendarBuilder = new CalWriter();
     calendarBuilder.x();
-    KC(0L);
+    SetMaxBodyLength(0L);
 }
     /// <summary>
     /// Clears only what a server reply fills in. Event fields survive, so MkCalendar and
@@ -722,7 +722,7 @@ namespace Xmpp {
     if (recurrence == null) recurrence = new PostalAddress();
     // The content type is set to text/calendar as a side effect, even when the result is only
     // returned by ExportCalendar.
-    yN("text/calendar");
+    SetRequestContentType("text/calendar");
     WriteProperty(writer, "BEGIN", "VCALENDAR");
     WriteProperty(writer, "PRODID", GetProductId());
     WriteProperty(writer, "VERSION", version);
@@ -839,7 +839,7 @@ namespace Xmpp {
     private void ParseCalendarQueryResponse() {
     // An empty body raises error 701 instead of throwing, so the call returns normally and no
     // EventDetails is raised.
-    if (aO().Length == 0) {
+    if (GetResponseBody().Length == 0) {
       FireError(701, "Calendar is empty.");
       return;
     }
@@ -847,7 +847,7 @@ namespace Xmpp {
     XmlDoc doc = new XmlDoc(calendarEvents, new object());
     doc.uM(true);
     doc.uK(true);
-    doc.R(BufferUtil.ToText(aO()));
+    doc.R(BufferUtil.ToText(GetResponseBody()));
     doc.uA("/");
     if (doc.OJ().IndexOf("multistatus") == -1) throw new EngineException(700, "Unrecognized response.");
     int responseCount = doc.OP();
@@ -974,7 +974,7 @@ namespace Xmpp {
       // is kept.
       string previousEtag = GetEtag();
       UpdateEtag();
-      string itemStatus = this.GetStatusCode().Length > 0 ? this.GetStatusCode() : Fj();
+      string itemStatus = this.GetStatusCode().Length > 0 ? this.GetStatusCode() : GetStatusLine();
       string itemEtag = GetEtag().Length > 0 ? GetEtag() : previousEtag;
       string itemData = this.calendarData;
       string defaultHref = statusPath.Length > 0 ? statusPath : base.S();
@@ -1232,11 +1232,11 @@ namespace Xmpp {
       isOther = !option.Q("FullResponse");
       if (!isOther){
         string[] parts = new string[5];
-        parts[0] = Fj();
+        parts[0] = GetStatusLine();
         parts[1] = "\r\n";
-        parts[2] = aV();
+        parts[2] = GetResponseHeaders();
         parts[3] = "\r\n";
-        parts[4] = BufferUtil.ToText(aO());
+        parts[4] = BufferUtil.ToText(GetResponseBody());
         return parts[0] + parts[1] + parts[2] + parts[3] + parts[4];
       }
       else {
@@ -1299,9 +1299,9 @@ namespace Xmpp {
                   if (!isOther){
                     isOther = !option.R();
                     if (!isOther)
-                      return "" + FP();
+                      return "" + GetAuthScheme();
                     else {
-                      KK(option.D());
+                      SetAuthScheme(option.D());
                       return "";
                     }
                   }

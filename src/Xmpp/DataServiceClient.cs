@@ -669,25 +669,25 @@ namespace Xmpp
 		// If-Match does not leak into the next request.
 		SetFollowRedirects(1);
 	
-		ya(aURL);
-	    yW(aRequest);
+		SetUrl(aURL);
+	    SetPostData(aRequest);
 	
-		if (GetRequestUri().Length > 0) KM(Fh() + GetRequestUri());
+		if (GetRequestUri().Length > 0) SetOtherHeaders(GetOtherHeaders() + GetRequestUri());
 	
 		// The transport error is held back so the response body can still be read and used as the
 		// error text.
 		try
 		{
-		  yS(aAction);
+		  DoRequest(aAction);
 		}
 		catch (EngineException ex)
 		{
 		  lEx = ex;
 		}
 	
-	    KM("");
-	    Ke("");
-		byte[] lResponseBytes = aO();
+	    SetOtherHeaders("");
+	    SetVerb("");
+		byte[] lResponseBytes = GetResponseBody();
 	    String lParseXml = "";
 	    
 	    // A leading UTF-8 byte order mark is skipped before decoding so the XML parser sees the
@@ -705,7 +705,7 @@ namespace Xmpp
 		{
 		  // The original exception is rethrown when there is no body, or when the error code is
 		  // 151 with a 4xx status; otherwise the body is reported as error 902.
-		  if (!(!IsNullOrEmpty(lParseXml) && (lEx.e() != 151 || !yF(Fj()).StartsWith("4"))))
+		  if (!(!IsNullOrEmpty(lParseXml) && (lEx.e() != 151 || !StatusCodeOf(GetStatusLine()).StartsWith("4"))))
 	        throw lEx;
 	
 	      throw new EngineException(902, lParseXml);
@@ -1059,7 +1059,7 @@ namespace Xmpp
 		String url = this.serviceRootUri;
 		url = AppendPath(url, resourcePath, IsEncodeResourcePaths());
 		url = AppendQuery(url, customQueryOptions);
-	    yN("application/atom+xml");
+	    SetRequestContentType("application/atom+xml");
 		SendRequestBytes(2, url, entry.WriteEntry(reader.OX(), false));
 	  }
 	
@@ -1092,12 +1092,12 @@ namespace Xmpp
 		{
 		  // MERGE is sent as a PUT-type action with the method name overridden; unknown verbs keep
 		  // action type 1 with the method overridden.
-		  Ke(action);
+		  SetVerb(action);
 		  actionType = 5;
 		}
 		else
 		{
-		  Ke(action);
+		  SetVerb(action);
 		}
 		SendRequest(actionType, url, request);
 	  }
@@ -1109,7 +1109,7 @@ namespace Xmpp
 		bool hasETag = IsNullOrEmpty(GetCurrentEntryETag()) || HasHeader("If-Match");
 		if (!hasETag)
 		{
-		  KM("If-Match:" + GetCurrentEntryETag() + "\r\n" + Fh());
+		  SetOtherHeaders("If-Match:" + GetCurrentEntryETag() + "\r\n" + GetOtherHeaders());
 		}
 	
 		String url = this.serviceRootUri;
@@ -1126,7 +1126,7 @@ namespace Xmpp
 	
 	  private bool HasHeader(String aHeaderName)
 	  { 
-		String s = Fh() + otherHeaders;
+		String s = GetOtherHeaders() + otherHeaders;
 		if (IsNullOrEmpty(s)) return false;
 		s = s.ToLower();
 		// Substring match on the lowercased header text, so any occurrence of the name counts.
@@ -1243,13 +1243,13 @@ namespace Xmpp
 		bool hasETag = IsNullOrEmpty(GetCurrentEntryETag()) || HasHeader("If-Match");
 		if (!hasETag)
 		{
-		  KM("If-Match:" + GetCurrentEntryETag() + "\r\n" + Fh());
+		  SetOtherHeaders("If-Match:" + GetCurrentEntryETag() + "\r\n" + GetOtherHeaders());
 		}
 	
 		String url = this.serviceRootUri;
 		url = AppendPath(url, resourcePath, IsEncodeResourcePaths());
 		url = AppendQuery(url, customQueryOptions);
-	    yN("application/atom+xml");
+	    SetRequestContentType("application/atom+xml");
 		SendRequestBytes(5, url, entry.WriteEntry(reader.OX(), false));
 	  }
 	
@@ -1289,11 +1289,11 @@ namespace Xmpp
 		String url = this.serviceRootUri;
 		url = AppendPath(url, resourcePath, IsEncodeResourcePaths());
 		url = AppendQuery(url, customQueryOptions);
-	    yN("application/xml");
+	    SetRequestContentType("application/xml");
 		bool hasETag = IsNullOrEmpty(GetCurrentEntryETag()) || HasHeader("If-Match");
 		if (!hasETag)
 		{
-		  KM("If-Match:" + GetCurrentEntryETag() + "\r\n" + Fh());
+		  SetOtherHeaders("If-Match:" + GetCurrentEntryETag() + "\r\n" + GetOtherHeaders());
 		}
 		SendRequestBytes(5, url, lXmlWriter.GetBufferedBytes());
 	    // The local copy changes only after the PUT returned without throwing.
@@ -1315,7 +1315,7 @@ namespace Xmpp
 	  {
 		if (aKeyword.Q("TransferredHeaders"))
 		{
-		  if (aKeyword.R()) return aV();
+		  if (aKeyword.R()) return GetResponseHeaders();
 		}
 		else if (aKeyword.Q("ReadFile") && !aKeyword.R())
 		{

@@ -35,7 +35,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       events = (IOpmlHttpEvents)owner;
     }
 
-    KC(0L);
+    SetMaxBodyLength(0L);
     document = new XmlDoc(this,context);
     CharsetInfo.SetCharset("UTF-8");
     this.configTable = new ConfigTable(this,context);
@@ -278,17 +278,17 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     dirty = true;
   }
   public void LoadFromString(string url) {
-    os(url);
-    data = BufferUtil.Copy(aO());
+    SendGet(url);
+    data = BufferUtil.Copy(GetResponseBody());
   }
   public void ReplaceDocument(string url) {
-    yW(CharsetInfo.e(GetDocument()));
-    base.oi(url);
-    data = BufferUtil.Copy(aO());
+    SetPostData(CharsetInfo.e(GetDocument()));
+    base.SendPut(url);
+    data = BufferUtil.Copy(GetResponseBody());
   }
   public void LoadAtom(string url) {
     LoadFromString(url);
-    if(checkContentType && BufferUtil.EqualsIgnoreCase(FV(), "application/atom+xml")) {
+    if(checkContentType && BufferUtil.EqualsIgnoreCase(GetResponseContentType(), "application/atom+xml")) {
       throw new EngineException(230,"Cannot parse Atom data.");
     }
     this.ParseDocument();

@@ -24,7 +24,7 @@ namespace Xmpp {
       if(asyncobj is IHttpDownloadEvents) {
         this.asyncobj = (IHttpDownloadEvents)asyncobj;
       }
-      KC(0);
+      SetMaxBodyLength(0);
       this.sender = new XmlDoc(null, callbackobj);
 
       try {
@@ -41,7 +41,7 @@ namespace Xmpp {
     }
 
     public string GetResponseString() {
-      return BufferUtil.ToText(Fa());
+      return BufferUtil.ToText(GetPostData());
     }
 
     protected internal override string GetConfigValue(ClientOptions c) {
@@ -200,12 +200,12 @@ namespace Xmpp {
     }
 
     public string GetResponseBodyText() {
-      byte[] content = aO();
-      return BufferUtil.ToText(content.Length != 0 ? content : Fa());
+      byte[] content = GetResponseBody();
+      return BufferUtil.ToText(content.Length != 0 ? content : GetPostData());
     }
 
     public void SetRequestText(string responsePacket) {
-      yW((object)responsePacket != null ? BufferUtil.ToBytes(responsePacket) : IEngineAccess.X);
+      SetPostData((object)responsePacket != null ? BufferUtil.ToBytes(responsePacket) : IEngineAccess.X);
     }
 
     public int GetOutputMode() {
@@ -353,11 +353,11 @@ namespace Xmpp {
           case 1: /* RPC */
             BuildSoapEnvelope();
             try {
-              yS(2 /* SOAP Namespace */);
+              DoRequest(2 /* SOAP Namespace */);
             } catch(EngineException e) {
               if (e.e() == 151 /* Input Data Error */) {
-                if (FV().IndexOf("xml") >= 0) {
-                  yW(aO());
+                if (GetResponseContentType().IndexOf("xml") >= 0) {
+                  SetPostData(GetResponseBody());
                   ParseResponseParameters();
                 }
               }
@@ -369,34 +369,34 @@ namespace Xmpp {
             }
             break;
           case 2: /* Marshal */
-            yW(IEngineAccess.X);
+            SetPostData(IEngineAccess.X);
             sender.Reset();
             SetParamCount(0);
-            yS(4 /* Marshal Namespace */);
+            DoRequest(4 /* Marshal Namespace */);
             break;
           case 3: /* Send */
             BuildSoapEnvelope();
             break;
           case 4: /* Handle Response */
             try {
-              yS(2  /* SOAP Namespace */);
+              DoRequest(2  /* SOAP Namespace */);
             } catch(EngineException e) {
               if (e.e() == 151 /* Input Data Error */) {
-                if (FV().IndexOf("xml") >= 0) {
-                  yW(aO());
+                if (GetResponseContentType().IndexOf("xml") >= 0) {
+                  SetPostData(GetResponseBody());
                   ParseResponseParameters();
                 }
               }
               throw e;
             }
-            yW(IEngineAccess.X);
+            SetPostData(IEngineAccess.X);
             break;
           case 5: /* SOAP Fault */
             ParseResponseParameters();
             break;
         }
       } catch (EngineException e) {
-        yW(IEngineAccess.X);
+        SetPostData(IEngineAccess.X);
         d(e);
       } finally {
         lock(fc) {
@@ -438,7 +438,7 @@ namespace Xmpp {
       }
 
       /* Set the HTTP content-type header */
-      if (BufferUtil.IsNullOrEmpty(FO())) yN(GetContentType());
+      if (BufferUtil.IsNullOrEmpty(GetRequestContentType())) SetRequestContentType(GetContentType());
 
       string prefix = FindEnvelopePrefix();
       string eNamespace = GetEnvelopeNamespace();
@@ -535,7 +535,7 @@ namespace Xmpp {
 
       sbSOAPPacket.I(_MethodName + "></" + prefix + ":Body>");
       sbSOAPPacket.I("</" + prefix + ":Envelope>");
-      yW(sbSOAPPacket.y());
+      SetPostData(sbSOAPPacket.y());
     }
 
     protected internal void StoreResponseBody() {

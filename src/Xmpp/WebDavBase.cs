@@ -5,10 +5,10 @@ using System.Text;
 
 namespace Xmpp {
   /// <summary>
-  /// HTTP/1.1 client over the TCP client: yS(action) sends the request (1 GET, 2 POST, 3 HEAD,
-  /// 5 PUT, 6 DELETE; Ke overrides the verb; 4 resets) and reads the status line, headers and
-  /// body (chunked, Content-Length or up to close), firing the hooks below as it goes. A status
-  /// other than 2xx fails with error 151 once the body has been read.
+  /// HTTP/1.1 client over the TCP client: DoRequest(action) sends the request (1 GET, 2 POST,
+  /// 3 HEAD, 5 PUT, 6 DELETE; SetVerb overrides the verb; 4 resets) and reads the status line,
+  /// headers and body (chunked, Content-Length or up to close), firing the hooks below as it goes.
+  /// A status other than 2xx fails with error 151 once the body has been read.
   /// </summary>
   internal class WebDavBase : IReplyProvider {
     private string url = "", contentType = "", otherHeaders = "", verb = "", attachedFile = "";
@@ -40,14 +40,14 @@ namespace Xmpp {
     protected internal virtual void WriteSoapActionHeader(StringBuilder headers) {}
 
     public string S() { return url; }
-    public void ya(string value) { url = BufferUtil.NotNull(value); }
-    public string FO() { return contentType; }
-    public void yN(string value) { contentType = BufferUtil.NotNull(value); }
-    public byte[] Fa() { return postData; }
-    public void yW(byte[] value) { postData = value == null ? X : value; }
-    public string Fh() { return otherHeaders; }
-    public void KM(string value) { otherHeaders = BufferUtil.HeaderLine(value); }
-    public void Ke(string value) { verb = BufferUtil.NotNull(value); }
+    public void SetUrl(string value) { url = BufferUtil.NotNull(value); }
+    public string GetRequestContentType() { return contentType; }
+    public void SetRequestContentType(string value) { contentType = BufferUtil.NotNull(value); }
+    public byte[] GetPostData() { return postData; }
+    public void SetPostData(byte[] value) { postData = value == null ? X : value; }
+    public string GetOtherHeaders() { return otherHeaders; }
+    public void SetOtherHeaders(string value) { otherHeaders = BufferUtil.HeaderLine(value); }
+    public void SetVerb(string value) { verb = BufferUtil.NotNull(value); }
     public void T(string value) { attachedFile = BufferUtil.NotNull(value); }
     public string GetUser() { return user; }
     public void yZ(string value) { user = BufferUtil.NotNull(value); }
@@ -56,17 +56,17 @@ namespace Xmpp {
     /// <summary>Whether a redirect is followed before the Redirect hook may change it.</summary>
     public int GetFollowRedirects() { return follow; }
     public void SetFollowRedirects(int value) { follow = value; }
-    public int FP() { return authScheme; }
-    public void KK(int value) { authScheme = value; }
-    /// <summary>Most bytes of a response body kept in aO(); 0 keeps all.</summary>
-    public void KC(long value) { limit = value; }
-    public ConnectionSettings FF() { return settings; }
-    public void yU(ConnectionSettings value) { settings = value; }
-    /// <summary>Download stream: the response body is written to it instead of aO().</summary>
+    public int GetAuthScheme() { return authScheme; }
+    public void SetAuthScheme(int value) { authScheme = value; }
+    /// <summary>Most bytes of a response body kept in GetResponseBody(); 0 keeps all.</summary>
+    public void SetMaxBodyLength(long value) { limit = value; }
+    public ConnectionSettings GetConnectionSettings() { return settings; }
+    public void SetConnectionSettings(ConnectionSettings value) { settings = value; }
+    /// <summary>Download stream: the response body is written to it instead of GetResponseBody().</summary>
     public void e(MessageStream value) { download = value; }
     public void I(MessageStream value) { ix = value; }
     /// <summary>Whether the connection stays open between requests.</summary>
-    public void yo(bool value) { keepAlive = value; }
+    public void SetHttpKeepAlive(bool value) { keepAlive = value; }
 
     /// <summary>Clears the request of the last call (URL, verb, headers, body, file, credentials, settings).</summary>
     public new void l() {
@@ -82,27 +82,27 @@ namespace Xmpp {
     }
 
     /// <summary>Body, status line, header block and Content-Type of the last response.</summary>
-    public byte[] aO() { return body.ToArray(); }
-    public string Fj() { return statusLine; }
-    public string aV() { return headerText; }
-    public string FV() { return responseType; }
+    public byte[] GetResponseBody() { return body.ToArray(); }
+    public string GetStatusLine() { return statusLine; }
+    public string GetResponseHeaders() { return headerText; }
+    public string GetResponseContentType() { return responseType; }
 
     /// <summary>The status code of a status line, e.g. "200".</summary>
-    internal static string yF(string line) {
+    internal static string StatusCodeOf(string line) {
       string[] parts = line.Split(' ');
       return parts.Length > 1 ? parts[1] : "";
     }
 
-    public void os(string url) { ya(url); yS(1); }
-    public void oL(string url) { ya(url); yS(2); }
-    public void oi(string url) { ya(url); yS(5); }
-    public void J(string url) { ya(url); yS(6); }
+    public void SendGet(string url) { SetUrl(url); DoRequest(1); }
+    public void SendPost(string url) { SetUrl(url); DoRequest(2); }
+    public void SendPut(string url) { SetUrl(url); DoRequest(5); }
+    public void J(string url) { SetUrl(url); DoRequest(6); }
 
     public override void OnData(byte[] data, bool endOfLine) {
       inbuf.Write(data, 0, data.Length);
     }
 
-    public void yS(int action) {
+    public void DoRequest(int action) {
       if (action == 4) {
         url = contentType = otherHeaders = verb = attachedFile = user = password = cookies = "";
         postData = X;

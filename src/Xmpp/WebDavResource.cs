@@ -59,7 +59,7 @@ namespace Xmpp {
             catch (EngineException)
             {
             }
-            KC(0L);
+            SetMaxBodyLength(0L);
             multiStatusParser = new DavMultiStatusParser(this, context);
         }
 
@@ -79,7 +79,7 @@ namespace Xmpp {
 
         protected internal void SendText(string text)
         {
-            KM(text);
+            SetOtherHeaders(text);
         }
 
         public string GetBaseUrl()
@@ -472,30 +472,30 @@ namespace Xmpp {
                 headers.Append("If: (<").Append(lockToken).Append(">)\r\n");
             }
             PrepareRequest();
-            ya(url);
-            Ke("LOCK");
-            KM(headers.ToString());
+            SetUrl(url);
+            SetVerb("LOCK");
+            SetOtherHeaders(headers.ToString());
             // A body is sent only for a new lock. When a token is held, the request carries only
             // the If header, which refreshes that lock.
             if (lockToken.Length == 0)
             {
-                yW(BufferUtil.ToBytes(BuildLockBody()));
+                SetPostData(BufferUtil.ToBytes(BuildLockBody()));
             }
             try
             {
-                yS(2);
+                DoRequest(2);
             }
             finally
             {
-                Ke("");
-                yW(IEngineAccess.X);
+                SetVerb("");
+                SetPostData(IEngineAccess.X);
             }
             // Only a 200 or 201 status is parsed. Any other status raises 9999, including other
             // 2xx codes.
-            if (yF(Fj()).Equals("200") || yF(Fj()).Equals("201"))
+            if (StatusCodeOf(GetStatusLine()).Equals("200") || StatusCodeOf(GetStatusLine()).Equals("201"))
             {
                 XmlDoc doc = new XmlDoc(null, fc);
-                doc.g(CharsetInfo.w(aO()), true);
+                doc.g(CharsetInfo.w(GetResponseBody()), true);
                 if (doc.uL("/prop/lockdiscovery/activelock/locktype/[1]"))
                 {
                     doc.uA("/prop/lockdiscovery/activelock/locktype/[1]");
@@ -546,7 +546,7 @@ namespace Xmpp {
             }
             else
             {
-                throw new EngineException(9999, "Unknown server response: " + Fj() + ".");
+                throw new EngineException(9999, "Unknown server response: " + GetStatusLine() + ".");
             }
         }
 
@@ -560,16 +560,16 @@ namespace Xmpp {
                 headers.Append("Lock-Token: <").Append(lockToken).Append(">\r\n");
             }
             PrepareRequest();
-            KM(headers.ToString());
-            ya(url);
-            Ke("UNLOCK");
+            SetOtherHeaders(headers.ToString());
+            SetUrl(url);
+            SetVerb("UNLOCK");
             try
             {
-                yS(2);
+                DoRequest(2);
             }
             finally
             {
-                Ke("");
+                SetVerb("");
             }
         }
 
@@ -578,22 +578,22 @@ namespace Xmpp {
         public void CreateCollection(string url)
         {
             PrepareRequest();
-            KM(CreateRequestBuilder().ToString());
-            ya(url);
-            Ke("MKCOL");
+            SetOtherHeaders(CreateRequestBuilder().ToString());
+            SetUrl(url);
+            SetVerb("MKCOL");
             try
             {
-                yS(2);
+                DoRequest(2);
             }
             finally
             {
-                Ke("");
+                SetVerb("");
             }
             // A 207 Multi-Status from MKCOL, DELETE, COPY or MOVE means part of the operation
             // failed, so it is raised as error 471.
-            if (yF(Fj()).Equals("207"))
+            if (StatusCodeOf(GetStatusLine()).Equals("207"))
             {
-                throw new EngineException(471, "Server error: " + Fj());
+                throw new EngineException(471, "Server error: " + GetStatusLine());
             }
         }
 
@@ -605,9 +605,9 @@ namespace Xmpp {
                 // finally, so it does not leak into later requests.
                 PrepareRequest();
                 this.x(ifCondition);
-                KM(CreateRequestBuilder().ToString());
-                ya(url);
-                yS(1);
+                SetOtherHeaders(CreateRequestBuilder().ToString());
+                SetUrl(url);
+                DoRequest(1);
             }
             finally
             {
@@ -618,15 +618,15 @@ namespace Xmpp {
         public void PutData(string url, byte[] data)
         {
             PrepareRequest();
-            yW(data);
-            KM(CreateRequestBuilder().ToString());
+            SetPostData(data);
+            SetOtherHeaders(CreateRequestBuilder().ToString());
             try
             {
-                base.oL(url);
+                base.SendPost(url);
             }
             finally
             {
-                yW(IEngineAccess.X);
+                SetPostData(IEngineAccess.X);
             }
         }
 
@@ -640,8 +640,8 @@ namespace Xmpp {
             {
                 PrepareRequest();
                 T(ifCondition);
-                KM(CreateRequestBuilder().ToString());
-                base.oi(url);
+                SetOtherHeaders(CreateRequestBuilder().ToString());
+                base.SendPut(url);
             }
             finally
             {
@@ -667,20 +667,20 @@ namespace Xmpp {
         public void DeleteResource(string url)
         {
             PrepareRequest();
-            KM(CreateRequestBuilder().ToString());
-            ya(url);
-            Ke("DELETE");
+            SetOtherHeaders(CreateRequestBuilder().ToString());
+            SetUrl(url);
+            SetVerb("DELETE");
             try
             {
-                yS(2);
+                DoRequest(2);
             }
             finally
             {
-                Ke("");
+                SetVerb("");
             }
-            if (yF(Fj()).Equals("207"))
+            if (StatusCodeOf(GetStatusLine()).Equals("207"))
             {
-                throw new EngineException(471, "Server error: " + Fj());
+                throw new EngineException(471, "Server error: " + GetStatusLine());
             }
         }
 
@@ -726,7 +726,7 @@ namespace Xmpp {
         {
             StringBuilder builder = new StringBuilder(baseUrl);
             // Cache-Control: no-cache is added only when Gi() on the settings is non-empty.
-            if (FF().Gi().Length > 0)
+            if (GetConnectionSettings().Gi().Length > 0)
             {
                 builder.Append("Cache-Control: no-cache\r\n");
             }
@@ -752,23 +752,23 @@ namespace Xmpp {
             // cleared after the request.
             if (requestBody.Length > 0)
             {
-                yW(BufferUtil.ToBytes(requestBody));
+                SetPostData(BufferUtil.ToBytes(requestBody));
             }
             PrepareRequest();
-            Ke(method);
-            ya(source);
-            KM(headers.ToString());
+            SetVerb(method);
+            SetUrl(source);
+            SetOtherHeaders(headers.ToString());
             try
             {
-                yS(2);
+                DoRequest(2);
             }
             finally
             {
-                Ke("");
+                SetVerb("");
             }
-            if (yF(Fj()).Equals("207"))
+            if (StatusCodeOf(GetStatusLine()).Equals("207"))
             {
-                throw new EngineException(471, "Server error: " + Fj());
+                throw new EngineException(471, "Server error: " + GetStatusLine());
             }
         }
 
@@ -912,11 +912,11 @@ namespace Xmpp {
             PrepareRequest();
             StringBuilder headers = CreateRequestBuilder();
             AppendDepthHeader(headers);
-            KM(headers.ToString());
-            yN("text/xml; charset=\"utf-8\"");
-            Ke(method);
-            ya(url);
-            yW(BufferUtil.ToBytes(body));
+            SetOtherHeaders(headers.ToString());
+            SetRequestContentType("text/xml; charset=\"utf-8\"");
+            SetVerb(method);
+            SetUrl(url);
+            SetPostData(BufferUtil.ToBytes(body));
             // Parsing is enabled only during this request and reset in finally, so bodies from
             // other methods are never fed to the multistatus parser.
             parseMode = 1;
@@ -928,12 +928,12 @@ namespace Xmpp {
             multiStatusParser.Reset();
             try
             {
-                yS(2);
+                DoRequest(2);
             }
             finally
             {
-                yW(IEngineAccess.X);
-                Ke("");
+                SetPostData(IEngineAccess.X);
+                SetVerb("");
                 parseMode = 0;
             }
         }
@@ -950,7 +950,7 @@ namespace Xmpp {
             {
                 // If cloning fails, the settings are left as the reset produced them rather than
                 // aborting the request.
-                settings = (ConnectionSettings)FF().Clone();
+                settings = (ConnectionSettings)GetConnectionSettings().Clone();
             }
             catch (Exception)
             {
@@ -961,7 +961,7 @@ namespace Xmpp {
             KB(password);
             if (settings != null)
             {
-                yU(settings);
+                SetConnectionSettings(settings);
             }
         }
 
@@ -975,7 +975,7 @@ namespace Xmpp {
                     // Only received data for a PROPFIND or PROPPATCH with a 2xx status is parsed.
                     // Parse errors are reported through J rather than stopping the transfer.
                     // Nothing is parsed unless an events sink exists.
-                    if (direction == 1 && parseMode == 1 && yF(Fj()).StartsWith("2"))
+                    if (direction == 1 && parseMode == 1 && StatusCodeOf(GetStatusLine()).StartsWith("2"))
                     {
                         try
                         {

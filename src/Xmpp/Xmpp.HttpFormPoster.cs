@@ -42,7 +42,7 @@ namespace Xmpp {
 
     public void SendMultipartTo(string url)
     {
-      ya(url);
+      SetUrl(url);
       StartPost(1);
     }
 
@@ -93,14 +93,14 @@ namespace Xmpp {
         if (action == 2) {
           formVars.Clear();
           mimeBuilder.RunAction(5);
-          yS(4);
+          DoRequest(4);
           SetEncoding(0);
           return;
         }
         switch (encoding) {
           case 0:
-            yW(BufferUtil.ToBytes(BuildQuery()));
-            yS(2);
+            SetPostData(BufferUtil.ToBytes(BuildQuery()));
+            DoRequest(2);
             break;
           case 1:
             mimeBuilder.RunAction(5);
@@ -113,13 +113,13 @@ namespace Xmpp {
               parts.Add(field);
             }
             mimeBuilder.RunAction(4);
-            yN("multipart/form-data; boundary=\"" + mimeBuilder.GetBoundary() + "\"");
-            yW(mimeBuilder.GetResult());
-            yS(2);
+            SetRequestContentType("multipart/form-data; boundary=\"" + mimeBuilder.GetBoundary() + "\"");
+            SetPostData(mimeBuilder.GetResult());
+            DoRequest(2);
             break;
           case 2:
-            ya(base.S() + "?" + BuildQuery());
-            yS(1);
+            SetUrl(base.S() + "?" + BuildQuery());
+            DoRequest(1);
             break;
         }
       }
@@ -135,13 +135,13 @@ namespace Xmpp {
       encoding = value;
       switch (encoding) {
         case 0:
-          yN("application/x-www-form-urlencoded");
+          SetRequestContentType("application/x-www-form-urlencoded");
           break;
         case 1:
-          yN("multipart/form-data");
+          SetRequestContentType("multipart/form-data");
           break;
         case 2:
-          yN("");
+          SetRequestContentType("");
           break;
       }
     }

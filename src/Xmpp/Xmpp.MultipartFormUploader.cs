@@ -75,7 +75,7 @@ namespace Xmpp {
 
     public void SendMultipartTo(string url)
     {
-      ya(url);
+      SetUrl(url);
       Transmit(1);
     }
 
@@ -174,7 +174,7 @@ namespace Xmpp {
           case 2:
             SetFormVarCount(0);
             SetFileCount(0);
-            yS(4);
+            DoRequest(4);
             break;
           case 1:
             bodyBuilder.RunAction(5);
@@ -209,10 +209,10 @@ namespace Xmpp {
               tempFile = FileHandle.CreateTemp("ipw", "tmp");
               bodyBuilder.SetOutputFile(BufferUtil.ToBytes(tempFile.GetFullName()));
               bodyBuilder.RunAction(3);
-              yN("multipart/form-data; boundary=\"" + bodyBuilder.GetBoundary() + "\"");
+              SetRequestContentType("multipart/form-data; boundary=\"" + bodyBuilder.GetBoundary() + "\"");
               base.T(tempFile.GetFullName());
             }
-            yS(2);
+            DoRequest(2);
             break;
         }
       }

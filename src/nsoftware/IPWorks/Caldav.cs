@@ -354,8 +354,8 @@ namespace nsoftware.IPWorks {
     [Description("The authentication scheme to use when server authentication is required.")]
     [DefaultValue(CaldavAuthSchemes.authBasic)]
     public CaldavAuthSchemes AuthScheme {
-      get { try { return (CaldavAuthSchemes)obj.FP(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
-      set { try { obj.KK((int)value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return (CaldavAuthSchemes)obj.GetAuthScheme(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      set { try { obj.SetAuthScheme((int)value); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The categories of the event.")]
     [DefaultValue("")]
@@ -641,7 +641,7 @@ namespace nsoftware.IPWorks {
     }
     [Description("The first line of the last server response.")]
     public string StatusLine {
-      get { try { return obj.Fj(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return obj.GetStatusLine(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The summary of the event.")]
     [DefaultValue("")]
@@ -668,15 +668,15 @@ namespace nsoftware.IPWorks {
     }
     [Description("The contents of the last response from the server.")]
     public string TransferredData {
-      get { try { return TextDecoder.Decode(obj.aO(), obj.GetCharset()); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return TextDecoder.Decode(obj.GetResponseBody(), obj.GetCharset()); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The contents of the last response from the server.")]
     public byte[] TransferredDataB {
-      get { try { return obj.aO(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return obj.GetResponseBody(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("The full set of headers as received from the server.")]
     public string TransferredHeaders {
-      get { try { return obj.aV(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
+      get { try { return obj.GetResponseHeaders(); } catch (EngineException e) { throw new IPWorksCaldavException(e); } }
     }
     [Description("Whether the event blocks time (TRANSP).")]
     [DefaultValue("")]

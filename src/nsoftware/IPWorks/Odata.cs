@@ -287,7 +287,7 @@ namespace nsoftware.IPWorks {
     }
 
     [DefaultValue(OdataAuthSchemes.authBasic)]
-    public OdataAuthSchemes AuthScheme { get { return (OdataAuthSchemes) obj.FP(); } set { obj.KK((int) value); } }
+    public OdataAuthSchemes AuthScheme { get { return (OdataAuthSchemes) obj.GetAuthScheme(); } set { obj.SetAuthScheme((int) value); } }
     [DefaultValue("")]
     public string User { get { return obj.GetUser(); } set { obj.yZ(value); } }
     [DefaultValue("")]

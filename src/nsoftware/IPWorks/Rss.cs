@@ -308,8 +308,8 @@ namespace nsoftware.IPWorks {
     /// <summary>Headers added to each request.</summary>
     [DefaultValue("")]
     public string OtherHeaders {
-      get { return obj.Fh(); }
-      set { obj.KM(value); }
+      get { return obj.GetOtherHeaders(); }
+      set { obj.SetOtherHeaders(value); }
     }
 
     /// <summary>The feed as XML: rebuilt from the properties when changed; setting it parses it.</summary>

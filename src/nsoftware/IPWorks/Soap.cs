@@ -312,14 +312,14 @@ namespace nsoftware.IPWorks {
     public SoapAuthSchemes AuthScheme {
       get {
         try {
-          return (SoapAuthSchemes)obj.FP();
+          return (SoapAuthSchemes)obj.GetAuthScheme();
         } catch (EngineException e) {
           throw new IPWorksSoapException(e);
         }
       }
       set {
         try {
-          obj.KK((int)value);
+          obj.SetAuthScheme((int)value);
         } catch (EngineException e) {
           throw new IPWorksSoapException(e);
         }
@@ -350,14 +350,14 @@ namespace nsoftware.IPWorks {
     public string ContentType {
       get {
         try {
-          return obj.FO();
+          return obj.GetRequestContentType();
         } catch (EngineException e) {
           throw new IPWorksSoapException(e);
         }
       }
       set {
         try {
-          obj.yN(value);
+          obj.SetRequestContentType(value);
         } catch (EngineException e) {
           throw new IPWorksSoapException(e);
         }
@@ -500,14 +500,14 @@ namespace nsoftware.IPWorks {
     public string OtherHeaders {
       get {
         try {
-          return obj.Fh();
+          return obj.GetOtherHeaders();
         } catch (EngineException e) {
           throw new IPWorksSoapException(e);
         }
       }
       set {
         try {
-          obj.KM(value);
+          obj.SetOtherHeaders(value);
         } catch (EngineException e) {
           throw new IPWorksSoapException(e);
         }
@@ -638,7 +638,7 @@ namespace nsoftware.IPWorks {
     public string StatusLine {
       get {
         try {
-          return obj.Fj();
+          return obj.GetStatusLine();
         } catch (EngineException e) {
           throw new IPWorksSoapException(e);
         }
@@ -669,7 +669,7 @@ namespace nsoftware.IPWorks {
     public string TransferredHeaders {
       get {
         try {
-          return obj.aV();
+          return obj.GetResponseHeaders();
         } catch (EngineException e) {
           throw new IPWorksSoapException(e);
         }
@@ -688,7 +688,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-          obj.ya(value);
+          obj.SetUrl(value);
         } catch (EngineException e) {
           throw new IPWorksSoapException(e);
         }

@@ -346,8 +346,8 @@ namespace nsoftware.IPWorks {
     [Description("The authentication scheme to use when server authentication is required.")]
     [DefaultValue(WebdavAuthSchemes.authBasic)]
     public WebdavAuthSchemes AuthScheme {
-      get { try { return (WebdavAuthSchemes)obj.FP(); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
-      set { try { obj.KK((int)value); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
+      get { try { return (WebdavAuthSchemes)obj.GetAuthScheme(); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
+      set { try { obj.SetAuthScheme((int)value); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
     }
     [Description("Shows whether the component is connected.")]
     public bool Connected {
@@ -439,7 +439,7 @@ namespace nsoftware.IPWorks {
     }
     [Description("The first line of the last server response.")]
     public string StatusLine {
-      get { try { return obj.Fj(); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
+      get { try { return obj.GetStatusLine(); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
     }
     [Description("A timeout for the component.")]
     [DefaultValue(60)]
@@ -449,15 +449,15 @@ namespace nsoftware.IPWorks {
     }
     [Description("The contents of the last response from the server.")]
     public string TransferredData {
-      get { try { return TextDecoder.Decode(obj.aO(), obj.GetCharset()); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
+      get { try { return TextDecoder.Decode(obj.GetResponseBody(), obj.GetCharset()); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
     }
     [Description("The contents of the last response from the server.")]
     public byte[] TransferredDataB {
-      get { try { return obj.aO(); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
+      get { try { return obj.GetResponseBody(); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
     }
     [Description("The full set of headers as received from the server.")]
     public string TransferredHeaders {
-      get { try { return obj.aV(); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
+      get { try { return obj.GetResponseHeaders(); } catch (EngineException e) { throw new IPWorksWebdavException(e); } }
     }
     [Description("A user name if authentication is to be used.")]
     [DefaultValue("")]

@@ -491,14 +491,14 @@ namespace nsoftware.IPWorks {
     public WebformAuthSchemes AuthScheme {
       get {
         try {
-          return (WebformAuthSchemes)obj.FP();
+          return (WebformAuthSchemes)obj.GetAuthScheme();
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }
       }
       set {
         try {
-          obj.KK((int)value);
+          obj.SetAuthScheme((int)value);
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }
@@ -617,14 +617,14 @@ namespace nsoftware.IPWorks {
     public string OtherHeaders {
       get {
         try {
-          return obj.Fh();
+          return obj.GetOtherHeaders();
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }
       }
       set {
         try {
-          obj.KM(value);
+          obj.SetOtherHeaders(value);
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }
@@ -655,7 +655,7 @@ namespace nsoftware.IPWorks {
     public string StatusLine {
       get {
         try {
-          return obj.Fj();
+          return obj.GetStatusLine();
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }
@@ -686,7 +686,7 @@ namespace nsoftware.IPWorks {
     public string TransferredData {
       get {
         try {
-          return TextDecoder.Decode(obj.aO(), obj.GetCharset());
+          return TextDecoder.Decode(obj.GetResponseBody(), obj.GetCharset());
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }
@@ -698,7 +698,7 @@ namespace nsoftware.IPWorks {
     public byte[] TransferredDataB {
       get {
         try {
-          return obj.aO();
+          return obj.GetResponseBody();
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }
@@ -710,7 +710,7 @@ namespace nsoftware.IPWorks {
     public string TransferredHeaders {
       get {
         try {
-          return obj.aV();
+          return obj.GetResponseHeaders();
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }
@@ -729,7 +729,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-          obj.ya(value);
+          obj.SetUrl(value);
         } catch (EngineException e) {
           throw new IPWorksWebformException(e);
         }

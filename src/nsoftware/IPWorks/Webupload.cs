@@ -485,14 +485,14 @@ namespace nsoftware.IPWorks {
     public WebuploadAuthSchemes AuthScheme {
       get {
         try {
-          return (WebuploadAuthSchemes)obj.FP();
+          return (WebuploadAuthSchemes)obj.GetAuthScheme();
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
       }
       set {
         try {
-          obj.KK((int)value);
+          obj.SetAuthScheme((int)value);
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
@@ -604,14 +604,14 @@ namespace nsoftware.IPWorks {
     public string OtherHeaders {
       get {
         try {
-          return obj.Fh();
+          return obj.GetOtherHeaders();
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
       }
       set {
         try {
-          obj.KM(value);
+          obj.SetOtherHeaders(value);
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
@@ -642,7 +642,7 @@ namespace nsoftware.IPWorks {
     public string StatusLine {
       get {
         try {
-          return obj.Fj();
+          return obj.GetStatusLine();
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
@@ -673,7 +673,7 @@ namespace nsoftware.IPWorks {
     public string TransferredData {
       get {
         try {
-          return TextDecoder.Decode(obj.aO(), obj.GetCharset());
+          return TextDecoder.Decode(obj.GetResponseBody(), obj.GetCharset());
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
@@ -685,7 +685,7 @@ namespace nsoftware.IPWorks {
     public byte[] TransferredDataB {
       get {
         try {
-          return obj.aO();
+          return obj.GetResponseBody();
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
@@ -697,7 +697,7 @@ namespace nsoftware.IPWorks {
     public string TransferredHeaders {
       get {
         try {
-          return obj.aV();
+          return obj.GetResponseHeaders();
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
@@ -716,7 +716,7 @@ namespace nsoftware.IPWorks {
       }
       set {
         try {
-          obj.ya(value);
+          obj.SetUrl(value);
         } catch (EngineException e) {
           throw new IPWorksWebuploadException(e);
         }
