@@ -43,7 +43,7 @@ namespace Xmpp
 		{
 			ByteBuffer buffer = new ByteBuffer();
 			IS(buffer);
-			return buffer.k();
+			return buffer.GetText();
 		}
 		public String GetEditLink()
 		{

@@ -312,7 +312,7 @@ namespace Xmpp {
 				entry.I((ObjectList) namespaces.Clone());
 				ByteBuffer buffer = new ByteBuffer();
 				entry.IS(buffer);
-				SetPostData(buffer.y());
+				SetPostData(buffer.ToArray());
 				SendPost(url);
 
 				WriteDocument.R(CharsetInfo.w(GetResponseBody()));
@@ -343,7 +343,7 @@ namespace Xmpp {
 				entry.I((ObjectList) namespaces.Clone());
 				ByteBuffer buffer = new ByteBuffer();
 				entry.IS(buffer);
-				SetPostData(buffer.y());
+				SetPostData(buffer.ToArray());
 				SendPut(url);
 				WriteDocument.R(CharsetInfo.w(GetResponseBody()));
 				this.entry = new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS());
@@ -413,7 +413,7 @@ namespace Xmpp {
 			// takes feed element as input
 			ResetState();
 			content = data;
-			if(ByteBuffer.C(data, Utf8Bom))
+			if(ByteBuffer.StartsWith(data, Utf8Bom))
 				LoadFromXml(CharsetInfo.v(data, Utf8Bom.Length, data.Length - Utf8Bom.Length));
 			else
 				LoadFromXml(CharsetInfo.w(data));
@@ -462,24 +462,24 @@ namespace Xmpp {
 
 		private void BuildContent() {
 			ByteBuffer buffer = new ByteBuffer();
-			buffer.U("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<feed");
+			buffer.SetText("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n<feed");
 			EnsureAtomNamespace();
 			for(int i = 0; i < this.namespaces.Size(); i++) {
 				NamespaceBinding binding = (NamespaceBinding) this.namespaces.ItemAt(i);
-				buffer.I(" xmlns");
+				buffer.AppendText(" xmlns");
 				if(binding.GetPrefix().Length > 0 && !binding.GetPrefix().Equals(XmlnsPrefix)) {
-					buffer.I(":");
-					buffer.I(binding.GetPrefix());
+					buffer.AppendText(":");
+					buffer.AppendText(binding.GetPrefix());
 				}
-				buffer.I("=\"");
-				buffer.I(binding.GetUri());
-				buffer.I("\"");
+				buffer.AppendText("=\"");
+				buffer.AppendText(binding.GetUri());
+				buffer.AppendText("\"");
 			}
-			buffer.I(">");
+			buffer.AppendText(">");
 			feed.WriteTo(buffer);
-			buffer.I("\r\n</feed>");
+			buffer.AppendText("\r\n</feed>");
 
-			content = buffer.y();
+			content = buffer.ToArray();
 			SetDirty(false);
 		}
 

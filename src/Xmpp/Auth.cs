@@ -163,14 +163,14 @@ namespace Xmpp
         if (0 < qop.Length && !cnonce.StartsWith("*"))
         {
           ByteBuffer buffer = new ByteBuffer();
-          buffer.p(charset);
-          buffer.I(qop);
-          buffer.I(algorithm);
-          buffer.I(realm);
-          buffer.I(nonce);
-          buffer.I(opaque);
-          buffer.S(TimeHelper.GetUnixTimeMillis());
-          SetServerNonce(EncodeToText(1, Digest(6, buffer.y()), charset));
+          buffer.SetCharset(charset);
+          buffer.AppendText(qop);
+          buffer.AppendText(algorithm);
+          buffer.AppendText(realm);
+          buffer.AppendText(nonce);
+          buffer.AppendText(opaque);
+          buffer.AppendNumber(TimeHelper.GetUnixTimeMillis());
+          SetServerNonce(EncodeToText(1, Digest(6, buffer.ToArray()), charset));
         }
       }
       else if (step == 2)
@@ -198,74 +198,74 @@ namespace Xmpp
         mode = 6;
       }
       ByteBuffer buffer = new ByteBuffer();
-      buffer.p(charset);
-      buffer.I(user);
-      buffer.f(separator);
-      buffer.I(realm);
-      buffer.f(separator);
-      buffer.I(password);
+      buffer.SetCharset(charset);
+      buffer.AppendText(user);
+      buffer.Append(separator);
+      buffer.AppendText(realm);
+      buffer.Append(separator);
+      buffer.AppendText(password);
       if (BufferUtil.EqualsIgnoreCase(algorithm, "md5-sess"))
       {
         // For md5-sess, A1 is H(user:realm:password):nonce:cnonce, followed by :authzid when one
         // is given.
-        buffer.w (Digest (mode, buffer.y()));
-        buffer.f(separator);
-        buffer.I(nonce);
-        buffer.f(separator);
-        buffer.I(clientNonce);
+        buffer.SetBytes (Digest (mode, buffer.ToArray()));
+        buffer.Append(separator);
+        buffer.AppendText(nonce);
+        buffer.Append(separator);
+        buffer.AppendText(clientNonce);
 
         if (null != authzid && 0 < authzid.Length)
         {
-          buffer.f(separator);
-          buffer.I(authzid);
+          buffer.Append(separator);
+          buffer.AppendText(authzid);
         }
       }
-      byte[] a1 = buffer.y();
-      buffer.U(method);
-      buffer.f(separator);
-      buffer.I(digestUri);
+      byte[] a1 = buffer.ToArray();
+      buffer.SetText(method);
+      buffer.Append(separator);
+      buffer.AppendText(digestUri);
       // For auth-int and auth-conf, A2 adds the entity hash, which stays fixed at the all-zero
       // value.
       if (BufferUtil.EqualsIgnoreCase(qop, "auth-int") || BufferUtil.EqualsIgnoreCase(qop, "auth-conf"))
       {
-        buffer.f(separator);
-        buffer.I(entityHash);
+        buffer.Append(separator);
+        buffer.AppendText(entityHash);
       }
-      byte[] a2 = buffer.y();
+      byte[] a2 = buffer.ToArray();
       // response = H(hex(H(A1)):nonce:nc:cnonce:qop:hex(H(A2))), in hex.
-      buffer.w(EncodeHex(Digest(mode, a1)));
-      buffer.f(separator);
-      buffer.I(nonce);
-      buffer.f(separator);
-      buffer.f(count);
-      buffer.f(separator);
-      buffer.I(clientNonce);
-      buffer.f(separator);
-      buffer.I(qop);
-      buffer.f(separator);
-      buffer.f(EncodeHex(Digest(mode, a2)));
-      byte[] response = EncodeHex(Digest(mode, buffer.y()));
-      buffer.U("username=\"" + user + "\"");
-      buffer.I(",realm=\"" + realm + "\"");
-      buffer.I(",nonce=\"" + nonce + "\"");
-      buffer.I(",cnonce=\"" + clientNonce + "\"");
-      buffer.I(",nc=").f(count);
+      buffer.SetBytes(EncodeHex(Digest(mode, a1)));
+      buffer.Append(separator);
+      buffer.AppendText(nonce);
+      buffer.Append(separator);
+      buffer.Append(count);
+      buffer.Append(separator);
+      buffer.AppendText(clientNonce);
+      buffer.Append(separator);
+      buffer.AppendText(qop);
+      buffer.Append(separator);
+      buffer.Append(EncodeHex(Digest(mode, a2)));
+      byte[] response = EncodeHex(Digest(mode, buffer.ToArray()));
+      buffer.SetText("username=\"" + user + "\"");
+      buffer.AppendText(",realm=\"" + realm + "\"");
+      buffer.AppendText(",nonce=\"" + nonce + "\"");
+      buffer.AppendText(",cnonce=\"" + clientNonce + "\"");
+      buffer.AppendText(",nc=").Append(count);
 
       if (0 < qop.Length)
       {
-        buffer.I(",qop=" + qop);
+        buffer.AppendText(",qop=" + qop);
       }
       if (0 < digestUri.Length)
       {
-        buffer.I(",digest-uri=\"" + digestUri + "\"");
+        buffer.AppendText(",digest-uri=\"" + digestUri + "\"");
       }
-      buffer.I(",response=").f(response);
-      buffer.I(",charset=" + charset);
+      buffer.AppendText(",response=").Append(response);
+      buffer.AppendText(",charset=" + charset);
       if (-1 != WrapWidth)
       {
-        buffer.w (Encode(WrapWidth, buffer.y()));
+        buffer.SetBytes (Encode(WrapWidth, buffer.ToArray()));
       }
-      string result = buffer.k();
+      string result = buffer.GetText();
       return result;
     }
   }

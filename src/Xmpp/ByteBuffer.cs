@@ -2,8 +2,8 @@ namespace Xmpp {
 using System;
 
 /// <summary>
-/// A growable byte buffer. Strings are added and read back in the charset set by p (UTF-8 until
-/// then).
+/// A growable byte buffer. Strings are added and read back in the charset set by SetCharset
+/// (UTF-8 until then).
 /// </summary>
 internal sealed class ByteBuffer {
 	private byte[] data = new byte[64];
@@ -11,7 +11,7 @@ internal sealed class ByteBuffer {
 	private string charset = "";
 
 	// Whether data starts with prefix.
-	internal static bool C(byte[] data, byte[] prefix) {
+	internal static bool StartsWith(byte[] data, byte[] prefix) {
 		if (data.Length < prefix.Length) return false;
 		for (int i = 0; i < prefix.Length; i++) {
 			if (data[i] != prefix[i]) return false;
@@ -19,33 +19,33 @@ internal sealed class ByteBuffer {
 		return true;
 	}
 
-	internal void p(string name) {
+	internal void SetCharset(string name) {
 		charset = name;
 	}
 
-	internal int R() {
+	internal int GetLength() {
 		return count;
 	}
 
-	internal void b() {
+	internal void Clear() {
 		count = 0;
 	}
 
-	internal byte[] y() {
+	internal byte[] ToArray() {
 		return BufferUtil.CopyRange(data, 0, count);
 	}
 
 	// The bytes from start up to, not including, end.
-	internal byte[] w(int start, int end) {
+	internal byte[] GetRange(int start, int end) {
 		return BufferUtil.CopyRange(data, start, end - start);
 	}
 
-	internal string k() {
-		return BufferUtil.ToText(y(), charset);
+	internal string GetText() {
+		return BufferUtil.ToText(ToArray(), charset);
 	}
 
 	// Adds the bytes of src from start up to, not including, end.
-	internal ByteBuffer R(byte[] src, int start, int end) {
+	internal ByteBuffer AppendRange(byte[] src, int start, int end) {
 		int length = end - start;
 		if (count + length > data.Length) Array.Resize(ref data, Math.Max(2 * data.Length, count + length));
 		Array.Copy(src, start, data, count, length);
@@ -53,39 +53,39 @@ internal sealed class ByteBuffer {
 		return this;
 	}
 
-	internal ByteBuffer f(byte[] src) {
-		return R(src, 0, src.Length);
+	internal ByteBuffer Append(byte[] src) {
+		return AppendRange(src, 0, src.Length);
 	}
 
-	internal ByteBuffer l(byte value) {
-		return R(new byte[] { value }, 0, 1);
+	internal ByteBuffer AppendByte(byte value) {
+		return AppendRange(new byte[] { value }, 0, 1);
 	}
 
-	internal ByteBuffer I(string s) {
-		return f(BufferUtil.ToBytes(s, charset));
+	internal ByteBuffer AppendText(string s) {
+		return Append(BufferUtil.ToBytes(s, charset));
 	}
 
-	internal void h(char c) {
-		I(c.ToString());
+	internal void AppendChar(char c) {
+		AppendText(c.ToString());
 	}
 
-	internal void S(long value) {
-		I(value.ToString());
+	internal void AppendNumber(long value) {
+		AppendText(value.ToString());
 	}
 
 	// Replaces the contents.
-	internal void w(byte[] src) {
-		b();
-		f(src);
+	internal void SetBytes(byte[] src) {
+		Clear();
+		Append(src);
 	}
 
-	internal void U(string s) {
-		b();
-		I(s);
+	internal void SetText(string s) {
+		Clear();
+		AppendText(s);
 	}
 
 	// The last index of pattern, or -1.
-	internal int dK(byte[] pattern) {
+	internal int LastIndexOf(byte[] pattern) {
 		for (int i = count - pattern.Length; i >= 0; i--) {
 			int j = 0;
 			while (j < pattern.Length && data[i + j] == pattern[j]) j++;

@@ -1226,7 +1226,7 @@ namespace Xmpp {
     protected internal override string GetConfigValue(ClientOptions option) {
     bool isOther = !option.Q("FullRequest");
     if (!isOther){
-      return BufferUtil.ToText(ne) + BufferUtil.ToText(nf.y());
+      return BufferUtil.ToText(ne) + BufferUtil.ToText(nf.ToArray());
     }
     else{
       isOther = !option.Q("FullResponse");

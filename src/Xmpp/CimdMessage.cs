@@ -156,9 +156,9 @@ namespace Xmpp {
 			// The first byte is dropped if it is ':' or TAB, so the separator after the parameter
 			// code is not part of the value.
 			byte b = base.V();
-			if (b != 58 /* ':' */ && b != 9 /* (char)9 */) sb.l(b);
-			while ((b = base.V()) != 9 /* (char)9 */) sb.l(b);
-			return sb.y();
+			if (b != 58 /* ':' */ && b != 9 /* (char)9 */) sb.AppendByte(b);
+			while ((b = base.V()) != 9 /* (char)9 */) sb.AppendByte(b);
+			return sb.ToArray();
 		}
 		public int ReadInt() {
 			return ParseNumber(ReadField());

@@ -118,7 +118,7 @@ namespace Xmpp
 			if (fieldIndex != n) 
 			{
 				fieldIndex = n;
-				this.buffer.b();
+				this.buffer.Clear();
 			}
 		}
 
@@ -162,18 +162,18 @@ namespace Xmpp
 
 		public byte[] FormatField(int _n) 
 		{
-			if (this.buffer.R() == 0 || this.bufferedField != _n) 
+			if (this.buffer.GetLength() == 0 || this.bufferedField != _n) 
 			{
-				this.buffer.b();
+				this.buffer.Clear();
 				this.bufferedField = _n;
 				int offset = dataOffset;
 				switch (recordType)
 				{
 					case 1: //A
-						this.buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
-						this.buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
-						this.buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
-						this.buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
+						this.buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).AppendByte((byte)'.');
+						this.buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).AppendByte((byte)'.');
+						this.buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).AppendByte((byte)'.');
+						this.buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
 						break;
 					case 2:  //NS
 					case 3:  //MD
@@ -194,35 +194,35 @@ namespace Xmpp
 
 						for (int _maxshorts=offset+16; offset<_maxshorts; offset+=2)
 						{
-							if ((offset == (_maxshorts - 4)) && (buffer.R() == 2))
+							if ((offset == (_maxshorts - 4)) && (buffer.GetLength() == 2))
 							{
-								buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
-								buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
-								buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
-								buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
+								buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).AppendByte((byte)'.');
+								buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).AppendByte((byte)'.');
+								buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).AppendByte((byte)'.');
+								buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
 							}
 							else
 							{
 							
-								if (BufferUtil.ReadInt(data, offset, 2) == 0 && (buffer.dK(_doubleholder) < 0 || buffer.dK(_doubleholder) == buffer.R() - 2))
+								if (BufferUtil.ReadInt(data, offset, 2) == 0 && (buffer.LastIndexOf(_doubleholder) < 0 || buffer.LastIndexOf(_doubleholder) == buffer.GetLength() - 2))
 								{
-									if (buffer.R() == 0)
+									if (buffer.GetLength() == 0)
 									{
-										buffer.f(_doubleholder);
+										buffer.Append(_doubleholder);
 									}
 									else
 									{
-										if (buffer.dK(_doubleholder) == (buffer.R() - 2))
+										if (buffer.LastIndexOf(_doubleholder) == (buffer.GetLength() - 2))
 										{
 											continue;
 										}
-										if (buffer.dK(_shorthold) == (buffer.R() - 1))
+										if (buffer.LastIndexOf(_shorthold) == (buffer.GetLength() - 1))
 										{
-											buffer.f(_shorthold);
+											buffer.Append(_shorthold);
 										}
 										else
 										{
-											buffer.f(_doubleholder);
+											buffer.Append(_doubleholder);
 										}
 									}
 								}
@@ -230,10 +230,10 @@ namespace Xmpp
 								{
 									int value = BufferUtil.ReadInt(data, offset, 2);
 									string hexrep = BufferUtil.ToHex(value);
-									buffer.I(hexrep);
+									buffer.AppendText(hexrep);
 									if (offset < (_maxshorts - 2))
 									{
-										buffer.f(_shorthold);
+										buffer.Append(_shorthold);
 									}
 								}
 							}
@@ -247,43 +247,43 @@ namespace Xmpp
 						offset = ReadDomainName(data, offset, buffer);
 						if (_n == 1) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						if (_n == 2) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						if (_n == 3) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						if (_n == 4) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						if (_n == 5) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 4)));
 						offset += 4;
 						break;
 					case 16: //TXT
-						buffer.b();
-						buffer.f(BufferUtil.CopyRange(data, offset+1, data[offset]&0xff));
+						buffer.Clear();
+						buffer.Append(BufferUtil.CopyRange(data, offset+1, data[offset]&0xff));
 						offset += data[offset] + 1;
 						break;
 					case 13: //HINFO
-						buffer.b();
-						buffer.f(BufferUtil.CopyRange(data, offset+1, data[offset]&0xff));
+						buffer.Clear();
+						buffer.Append(BufferUtil.CopyRange(data, offset+1, data[offset]&0xff));
 						offset += (data[offset] & 0xff) + 1;
 						if (_n == 0) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.CopyRange(data, offset+1, data[offset]&0xff));
+						buffer.Clear();
+						buffer.Append(BufferUtil.CopyRange(data, offset+1, data[offset]&0xff));
 						offset += (data[offset] & 0xff) + 1;
 						break;
 					case 14:
@@ -296,25 +296,25 @@ namespace Xmpp
 					case 15:
 					case 18:
 					case 21:
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 0) break;
 						
 						offset = ReadDomainName(data, offset, buffer);
 						break;
 					case 11:
-						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
-						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
-						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).l((byte)'.');
-						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
+						buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).AppendByte((byte)'.');
+						buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).AppendByte((byte)'.');
+						buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff))).AppendByte((byte)'.');
+						buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
 						if (_n == 0) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + (data[offset ++]&0xff)));
 						
 						if (_n == 1) break;
 						
-						buffer.b();
+						buffer.Clear();
 						byte holder = 0x80;
 						for (int i=0; offset<dataOffset+recordLength && offset<data.Length; ) 
 						{
@@ -322,37 +322,37 @@ namespace Xmpp
 							{
 								if ((data[offset]&(holder>>x)) != 0) 
 								{
-									if (buffer.R() > 0) buffer.l((byte)' ');
-									buffer.f(BufferUtil.ToBytes("" + i));
+									if (buffer.GetLength() > 0) buffer.AppendByte((byte)' ');
+									buffer.Append(BufferUtil.ToBytes("" + i));
 								}
 							}
 							offset++;
 						}
 						break;
 					case 33: //SRV
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 0) break;
 
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;						
 						if (_n == 1) break;
 
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;						
 						if (_n == 2) break;
 
 						offset = ReadDomainName(data, offset, buffer);
 						break;
 					case 35: //NAPTR
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 0) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 1) 
 							break;
@@ -369,33 +369,33 @@ namespace Xmpp
 						offset = ReadDomainName(data, offset, buffer);
 						break;
 					case 37: //CERT
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 0) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 2)));
 						offset += 2;
 						if (_n == 1) break;
 						
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 1)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ReadInt(data, offset, 1)));
 						offset += 1;
 						if (_n == 2) break;
 						
-						buffer.b();
-						buffer.R(data, offset, offset+this.recordLength-5);
+						buffer.Clear();
+						buffer.AppendRange(data, offset, offset+this.recordLength-5);
 						break;
 					case 38: //A6
 						int _prefixlen = BufferUtil.ReadInt(data, offset, 1);
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + _prefixlen));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + _prefixlen));
 						if (_n == 0) break;
 						
 						offset ++;
 						int _suffixlen = (128-_prefixlen+7)/8;
-						buffer.b();
-						buffer.f(BufferUtil.ToBytes("" + BufferUtil.ToText(data, offset, _suffixlen)));
+						buffer.Clear();
+						buffer.Append(BufferUtil.ToBytes("" + BufferUtil.ToText(data, offset, _suffixlen)));
 						if (_n == 1) break;
 						
 						offset += _suffixlen;
@@ -406,7 +406,7 @@ namespace Xmpp
 						throw new EngineException(223, _errmsg);
 				}
 			}
-			return buffer.y();
+			return buffer.ToArray();
 		}
 
 		public String GetDisplayValue() 
@@ -420,14 +420,14 @@ namespace Xmpp
 		// A character-string (RFC 1035): a length byte and that many bytes; returns the offset past it.
 		private static int ReadCharacterString(byte[] data, int i, ByteBuffer output)
 		{
-			output.b();
-			output.f(BufferUtil.CopyRange(data, i + 1, data[i] & 0xff));
+			output.Clear();
+			output.Append(BufferUtil.CopyRange(data, i + 1, data[i] & 0xff));
 			return i + (data[i] & 0xff) + 1;
 		}
 
 		private static int ReadDomainName(byte[] data, int i, ByteBuffer output) 
 		{
-			output.b();
+			output.Clear();
 			return ReadDomainName(data, i, output, true);
 		}
 
@@ -453,11 +453,11 @@ namespace Xmpp
 					continue;
 				}
 
-				if (output.R() > 0)
+				if (output.GetLength() > 0)
 				{
-					output.l(46);
+					output.AppendByte(46);
 				}
-				output.R(data, i + 1, i + 1 + data[i]);
+				output.AppendRange(data, i + 1, i + 1 + data[i]);
 				if (!recurse)
 					return (_end >= 0) ? _end : i + 1 + data[i];
 				i = i + 1 + data[i];

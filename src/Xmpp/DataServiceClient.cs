@@ -692,7 +692,7 @@ namespace Xmpp
 	    
 	    // A leading UTF-8 byte order mark is skipped before decoding so the XML parser sees the
 	    // root element first.
-	    if (ByteBuffer.C(lResponseBytes, utf8Bom))
+	    if (ByteBuffer.StartsWith(lResponseBytes, utf8Bom))
 	    {
 	      lParseXml = CharsetInfo.v(lResponseBytes, utf8Bom.Length, lResponseBytes.Length - utf8Bom.Length);
 		}
@@ -1331,7 +1331,7 @@ namespace Xmpp
 		      // Reads the file in 16 KB chunks and parses it exactly like a server response.
 		      while ((i = lStream.Read(buffer, 0, buffer.Length)) > 0)
 		      {
-	            tmpStr.R(buffer, 0, i);
+	            tmpStr.AppendRange(buffer, 0, i);
 		      }
 		    }
 		    catch (IOException)
@@ -1353,7 +1353,7 @@ namespace Xmpp
 		    }
 		  }
 		    
-		  ParseResponse(tmpStr.k());
+		  ParseResponse(tmpStr.GetText());
 		}
 		else if (aKeyword.Q("NameAndEmailFormat"))
 		{

@@ -213,22 +213,22 @@ namespace Xmpp
 
 				ByteBuffer query = new ByteBuffer();
 
-				query.l((byte)((base.CurrentRequestId & 0xFF00) >> 8));
-				query.l((byte)((base.CurrentRequestId & 0x00FF)));
+				query.AppendByte((byte)((base.CurrentRequestId & 0xFF00) >> 8));
+				query.AppendByte((byte)((base.CurrentRequestId & 0x00FF)));
 
-				query.l((byte)(recursionDesired ? 1 : 0));
-				query.l(0);
-				query.l(0);
-				query.l(1);
+				query.AppendByte((byte)(recursionDesired ? 1 : 0));
+				query.AppendByte(0);
+				query.AppendByte(0);
+				query.AppendByte(1);
 
-				query.l(0);
-				query.l(0);
+				query.AppendByte(0);
+				query.AppendByte(0);
 
-				query.l(0);
-				query.l(0);
+				query.AppendByte(0);
+				query.AppendByte(0);
 
-				query.l(0);
-				query.l(0);
+				query.AppendByte(0);
+				query.AppendByte(0);
 
 				int current = 0;
 				byte[] question_b = BufferUtil.ToBytes(question);
@@ -238,9 +238,9 @@ namespace Xmpp
 					while (current < question_b.Length && question_b[current] != '.')
 						current++;
 
-					query.l((byte)(current-temp));
+					query.AppendByte((byte)(current-temp));
 
-					query.R(question_b, temp, current);
+					query.AppendRange(question_b, temp, current);
 
 					if (current < question_b.Length)
 						current++;
@@ -249,13 +249,13 @@ namespace Xmpp
 						break;
 
 				}
-				query.l(0);
+				query.AppendByte(0);
 
-				query.l(0);
-				query.l((byte)q);
+				query.AppendByte(0);
+				query.AppendByte((byte)q);
 
-				query.l(0);
-				query.l(1);
+				query.AppendByte(0);
+				query.AppendByte(1);
 
 				base.CurrentRequestId ++;
 				base.CurrentRequestId &= 0x7FFF;
@@ -263,7 +263,7 @@ namespace Xmpp
 				Z();
 
 				tcpConnection.Z();
-				SendPacket(query.y());
+				SendPacket(query.ToArray());
 
 				if (this.q() > 0)
 				{
@@ -407,7 +407,7 @@ namespace Xmpp
 
 				int[] headers = new int[3] {ancount, authoritative, additional};
 
-				packet.w(response);
+				packet.SetBytes(response);
 
 				for (int i = 0; i < qdcount; i++)
 				{
@@ -419,7 +419,7 @@ namespace Xmpp
 					{
 						Log("\tQUESTIONS:").Log("\r\n");
 					}
-					Log("\t\t").Log(iter.k()).Log(", type = ").Log(GetRecordTypeName(qtype));
+					Log("\t\t").Log(iter.GetText()).Log(", type = ").Log(GetRecordTypeName(qtype));
 					Log(", class = ").Log(GetClassName(qclass));
 					Log("\r\n");
 				}
@@ -456,7 +456,7 @@ namespace Xmpp
 					else if (i < ancount + authoritative + additional)
 						num = 2;
 
-					records[num].Add(new DnsRecord(response, loc, rdlength, name.k(), ttl, rrtype));
+					records[num].Add(new DnsRecord(response, loc, rdlength, name.GetText(), ttl, rrtype));
 					loc += rdlength;
 				}
 
@@ -484,7 +484,7 @@ namespace Xmpp
 					}
 				}
 				processing = true;
-				NotifyResponse(id, iter.k(), status, statusText, (aa_flag != 0));
+				NotifyResponse(id, iter.GetText(), status, statusText, (aa_flag != 0));
 			}
 			finally
 			{
@@ -519,17 +519,17 @@ namespace Xmpp
 
 		private int ReadName(ByteBuffer packet, int start, ByteBuffer buffer)
 		{
-			buffer.b();
+			buffer.Clear();
 			return ReadNameParts(packet, start, buffer);
 		}
 
 		private int ReadNameParts(ByteBuffer packet, int start, ByteBuffer buffer)
 		{	
-			int length = packet.R();
+			int length = packet.GetLength();
 			if (start >= length)
 				return length;
 			
-			byte[] packet_b = packet.y();
+			byte[] packet_b = packet.ToArray();
 			int end = -1;
 			int steps = 0;
 			while (true)
@@ -555,9 +555,9 @@ namespace Xmpp
 					if (start + 1 + labelLength > length)
 						return (end >= 0 ? end : length);
 
-					if (buffer.R() > 0)
-						buffer.l(46);
-					buffer.R(packet_b, start+1, start+1+labelLength);
+					if (buffer.GetLength() > 0)
+						buffer.AppendByte(46);
+					buffer.AppendRange(packet_b, start+1, start+1+labelLength);
 					start = start + 1 + labelLength;
 				}
 			}

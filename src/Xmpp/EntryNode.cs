@@ -116,7 +116,7 @@ namespace Xmpp {
         foreach (NamespaceBinding d in namespaces) seen |= Prefix(d) == Prefix(n);
         if (!seen) declared.Add(n);
       }
-      buffer.I("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
+      buffer.AppendText("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
       Write(element, buffer, declared);
     }
 
@@ -124,20 +124,20 @@ namespace Xmpp {
     private static string Prefix(NamespaceBinding n) { return n.GetPrefix() == "xmlns" ? "" : n.GetPrefix(); }
 
     private static void Write(XmlElement e, ByteBuffer buffer, ObjectList declared) {
-      buffer.I("<" + e.GetQualifiedName());
+      buffer.AppendText("<" + e.GetQualifiedName());
       foreach (NamespaceBinding n in declared) {
-        buffer.I(" xmlns" + (Prefix(n).Length > 0 ? ":" + Prefix(n) : "") + "=\"" + Escape(n.GetUri()) + "\"");
+        buffer.AppendText(" xmlns" + (Prefix(n).Length > 0 ? ":" + Prefix(n) : "") + "=\"" + Escape(n.GetUri()) + "\"");
       }
       foreach (NamedXmlAttribute a in e.attributes)
-        buffer.I(" " + (a.GetPrefix().Length > 0 ? a.GetPrefix() + ":" : "") + a.GetName() + "=\"" + Escape(a.GetValue()) + "\"");
+        buffer.AppendText(" " + (a.GetPrefix().Length > 0 ? a.GetPrefix() + ":" : "") + a.GetName() + "=\"" + Escape(a.GetValue()) + "\"");
       if (e.GetContent().Length == 0 && e.FirstChild() == null) {
-        buffer.I("/>");
+        buffer.AppendText("/>");
         return;
       }
-      buffer.I(">" + Escape(e.GetContent()));
+      buffer.AppendText(">" + Escape(e.GetContent()));
       for (XmlElement child = e.FirstChild(); child != null; child = child.NextSibling())
         Write(child, buffer, child.namespaces);
-      buffer.I("</" + e.GetQualifiedName() + ">");
+      buffer.AppendText("</" + e.GetQualifiedName() + ">");
     }
 
     private static string Escape(string s) {

@@ -568,28 +568,28 @@ namespace Xmpp {
 				}
 
 				// open the element
-				buffer.I("\r\n" + indent + "<" + child.GetQualifiedName());
+				buffer.AppendText("\r\n" + indent + "<" + child.GetQualifiedName());
 
                 for (int n = 0; n < child.attributes.Size(); n++) {
                     NamedXmlAttribute attribute = (NamedXmlAttribute)child.attributes.GetItem(n);
                     String name = attribute.GetPrefix().Length > 0 ? attribute.GetPrefix() + ":" + attribute.GetName() : attribute.GetName();
-                    buffer.I(" " + name + "=\"" + Escape(attribute.GetValue(), true) + "\"");
+                    buffer.AppendText(" " + name + "=\"" + Escape(attribute.GetValue(), true) + "\"");
                 }
 
 				// an element without children and text is written as an empty element
 				if (child.GetChildCount() == 0 && child.GetContent().Length == 0) {
-					buffer.I("/>");
+					buffer.AppendText("/>");
 				}
 				else {
-					buffer.I(">");
+					buffer.AppendText(">");
 
 					if (child.GetChildCount() > 0) {
 						WriteElements(child, buffer, indent + "\t", entriesPass); // recursive
-						buffer.I("\r\n" + indent + "</" + child.GetQualifiedName() + ">");
+						buffer.AppendText("\r\n" + indent + "</" + child.GetQualifiedName() + ">");
 					} else if (child.GetContent().Length > 0) {
 						// the data is then in {text,html,xhtml}
 						this.WriteContent(child, buffer);
-						buffer.I("</" + child.GetQualifiedName() + ">");
+						buffer.AppendText("</" + child.GetQualifiedName() + ">");
 					}
 				}
 			}
@@ -599,7 +599,7 @@ namespace Xmpp {
 		private void WriteContent(XmlElement element, ByteBuffer buffer) {
 			// without a type attribute the content is written as text
 			if(FindAttribute(element.attributes, "type") == null) {
-				buffer.I(Escape(element.GetContent(), false));
+				buffer.AppendText(Escape(element.GetContent(), false));
 				return;
 			}
 
@@ -609,16 +609,16 @@ namespace Xmpp {
 			switch(this.ParseType(type)) {
 			case 0: // text
 			case 1: // html
-				buffer.I(Escape(element.GetContent(), false));
+				buffer.AppendText(Escape(element.GetContent(), false));
 				break;
 			case 2: // xhtml
 				String text = element.GetContent();
 				if (text.IndexOf("div") < 0 || text.IndexOf(">") < text.IndexOf("div"))
 					text = "<div xmlns=\"http://www.w3.org/1999/xhtml\">" + text + "</div>";
-				buffer.I(text);
+				buffer.AppendText(text);
 				break;
 			default:
-				buffer.I(Escape(element.GetContent(), false));
+				buffer.AppendText(Escape(element.GetContent(), false));
 				break;
 			}
 		}

@@ -139,10 +139,10 @@ internal sealed class FilterParser {
           case 163:
             type = 164;
             substring = new FilterNode();
-            substring.d(buffer.y(), 128);
+            substring.d(buffer.ToArray(), 128);
             break;
           case 164: //Have the starting bytes. Have got the next star.
-            byte[] middle = buffer.y();
+            byte[] middle = buffer.ToArray();
             if (middle.Length > 0) {
               substring.d(middle, 129); //SubString.
             }
@@ -158,7 +158,7 @@ internal sealed class FilterParser {
             node.d(attribute, type);
             return node;
           case 164: //Have starting bytes. Substring.
-            byte[] last = buffer.y();
+            byte[] last = buffer.ToArray();
             if (last.Length > 0) {
               substring.d(last, 130); //Substring.
             }
@@ -169,7 +169,7 @@ internal sealed class FilterParser {
           case 166: //Less.
           case 168: //Approx.
           case 163: //Equality
-            node.N(buffer.y());
+            node.N(buffer.ToArray());
             break;
           }
           node.y(type);
@@ -195,7 +195,7 @@ internal sealed class FilterParser {
               ch = data[position++];
           }
 
-          buffer.l(ch);
+          buffer.AppendByte(ch);
         }
       }
     }

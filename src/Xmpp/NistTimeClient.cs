@@ -163,17 +163,17 @@ namespace Xmpp
 					if (ad)
 					{
 						
-						aa.l(0x1b);
-						for (ab = 1; ab < 48; ab = ab + 1) aa.l(0x00);
+						aa.AppendByte(0x1b);
+						for (ab = 1; ab < 48; ab = ab + 1) aa.AppendByte(0x00);
 					}
 					else
 					{
 						
-						aa.f(BufferUtil.ToBytes("time?"));
+						aa.Append(BufferUtil.ToBytes("time?"));
 					}
 					
 					this.C(true);
-					O(aa.y());
+					O(aa.ToArray());
 					lock (fc)
 					{
 						

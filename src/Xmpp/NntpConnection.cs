@@ -239,7 +239,7 @@ internal sealed class NntpConnection : IReplyProvider {
 		}
 		
 		transferredBytes = 0;
-		lineBuffer.b();
+		lineBuffer.Clear();
 		// Under the sync root, so no line reaches OnData between the state change and the replay.
 		lock (fc) { receiveState = state; en(true); }
 		// Blocks, pumping input, until OnData sets receiveState back to 0 at the terminating "."
@@ -346,14 +346,14 @@ internal sealed class NntpConnection : IReplyProvider {
 		long bodySize = b();
 		long totalSize = bodySize;
 		if (bodyText != null) {
-			totalSize += bodyText.R();
+			totalSize += bodyText.GetLength();
 		}
 		if (totalSize != 0) {
 			je[0].u = totalSize;
 			jb = 0;
 			OnStartTransfer(0);
 			if (bodyText != null) {
-				j(BufferHelper.rr(bodyText).y(), 2);
+				j(BufferHelper.rr(bodyText).ToArray(), 2);
 			}
 			if (bodySize != 0) {
 				T(u, 2, 1, false);
@@ -686,15 +686,15 @@ internal sealed class NntpConnection : IReplyProvider {
 	}
 	
 	public string GetBodyText() {
-		return bodyText != null ? bodyText.k() : "";
+		return bodyText != null ? bodyText.GetText() : "";
 	}
 	
 	public void SetBodyText(string value) {
 		if ((object) value == null) {
 			bodyText = null;
 		} else {
-			bodyText = new ByteBuffer().f(CharsetInfo.e(value));
-			bodyText.p(CharsetInfo.N());
+			bodyText = new ByteBuffer().Append(CharsetInfo.e(value));
+			bodyText.SetCharset(CharsetInfo.N());
 		}
 	}
 	
@@ -886,7 +886,7 @@ internal sealed class NntpConnection : IReplyProvider {
 					if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "Content-Type")) {
 						CharsetInfo.rV(value);
 						if (bodyText != null) {
-							bodyText.p(CharsetInfo.C());
+							bodyText.SetCharset(CharsetInfo.C());
 						}
 					} else if (BufferUtil.EqualsIgnoreCase(lastHeaderName, "Subject") || BufferUtil.EqualsIgnoreCase(lastHeaderName, "From") || BufferUtil.EqualsIgnoreCase(lastHeaderName, "Reply-To")) {
 						value = CharsetInfo.I(value);
@@ -950,32 +950,32 @@ internal sealed class NntpConnection : IReplyProvider {
 			// BodyLineLimit 0 keeps every line; otherwise only the first N lines are stored,
 			// though every line is still passed on and counted.
 			if (bodyText != null && (bodyLineLimit == 0 || bodyLineCount <= bodyLineLimit)) {
-				bodyText.f(data);
-				if (endOfLine) bodyText.f(IEngineAccess.l);
+				bodyText.Append(data);
+				if (endOfLine) bodyText.Append(IEngineAccess.l);
 			}
 			
 			// The 2 counts the CRLF removed from each complete line.
 			transferredBytes += data.Length + (endOfLine ? 2 : 0);
 			RaiseTransfer(1, transferredBytes, data, endOfLine);
 			break;
-		default: lineBuffer.f(data);
+		default: lineBuffer.Append(data);
 			// An empty line or a lone "." ends the listing.
-			if (lineBuffer.R() == 0 || (lineBuffer.R() == 1 && lineBuffer.y()[0] == '.')) {
+			if (lineBuffer.GetLength() == 0 || (lineBuffer.GetLength() == 1 && lineBuffer.ToArray()[0] == '.')) {
 				receiveState = 0;
 			} else if (endOfLine) {
 				try {
 					switch (receiveState) {
-					case 4: ParseGroupLine(lineBuffer.k());
+					case 4: ParseGroupLine(lineBuffer.GetText());
 						break;
-					case 5: ParseOverviewLine(lineBuffer.k());
+					case 5: ParseOverviewLine(lineBuffer.GetText());
 						break;
-					case 6: ParseSearchLine(lineBuffer.k());
+					case 6: ParseSearchLine(lineBuffer.GetText());
 						break;
 					}
 				} catch (EngineException e) {
 					J(e);
 				}
-				lineBuffer.b();
+				lineBuffer.Clear();
 			}
 			break;
 		 }

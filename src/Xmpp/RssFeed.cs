@@ -367,7 +367,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
 
       int count;
       while((count = stream.Read(chunk,0,chunk.Length)) > 0) {
-        buffer.R(chunk,0,count);
+        buffer.AppendRange(chunk,0,count);
       }
     }
     catch(System.IO.IOException) {
@@ -386,7 +386,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       }
     }
 
-    this.data = buffer.y();
+    this.data = buffer.ToArray();
     this.ParseDocument();
   }
 

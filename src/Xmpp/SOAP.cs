@@ -444,46 +444,46 @@ namespace Xmpp {
       string eNamespace = GetEnvelopeNamespace();
       ByteBuffer sbSOAPPacket = new ByteBuffer();
 
-      sbSOAPPacket.p("UTF-8");
-      sbSOAPPacket.I("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
-      sbSOAPPacket.I("<" + prefix + ":Envelope xmlns:" + prefix + "=\"" + eNamespace + "\"");
+      sbSOAPPacket.SetCharset("UTF-8");
+      sbSOAPPacket.AppendText("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
+      sbSOAPPacket.AppendText("<" + prefix + ":Envelope xmlns:" + prefix + "=\"" + eNamespace + "\"");
       if ( !(_EncodingStyleNamespace.Length <= 0) ) {
-        sbSOAPPacket.I(" " + prefix + ":" + _EncodingStyleNamespacePrefix + "=\"" + _EncodingStyleNamespace + "\"");
+        sbSOAPPacket.AppendText(" " + prefix + ":" + _EncodingStyleNamespacePrefix + "=\"" + _EncodingStyleNamespace + "\"");
       }
 
       for (int i = 0; i < sender.OO(); i++) {
         NamespaceBinding ns = sender.uQ(i);
         if (!ns.MatchesUri(eNamespace)) {
-          sbSOAPPacket.I(" xmlns:" + ns.GetPrefix() + "=\"" + ns.GetUri() + "\"");
+          sbSOAPPacket.AppendText(" xmlns:" + ns.GetPrefix() + "=\"" + ns.GetUri() + "\"");
         }
       }
-      sbSOAPPacket.I(">");
+      sbSOAPPacket.AppendText(">");
 
       if ( !(_SOAPHeader.Length <= 0) ) {
-        sbSOAPPacket.I("<" + prefix + ":Header>" + _SOAPHeader + "</" + prefix + ":Header>");
+        sbSOAPPacket.AppendText("<" + prefix + ":Header>" + _SOAPHeader + "</" + prefix + ":Header>");
       }
-      sbSOAPPacket.I("<" + prefix + ":Body><");
+      sbSOAPPacket.AppendText("<" + prefix + ":Body><");
       if (_MethodNamespacePrefix.Length > 0) {
-        sbSOAPPacket.I(_MethodNamespacePrefix + ":");
+        sbSOAPPacket.AppendText(_MethodNamespacePrefix + ":");
       }
-      sbSOAPPacket.I(_MethodName);
+      sbSOAPPacket.AppendText(_MethodName);
       
       if ( !(_MethodNamespace.Length <= 0) ) {
-        sbSOAPPacket.I(" xmlns");
+        sbSOAPPacket.AppendText(" xmlns");
         if (_MethodNamespacePrefix.Length > 0) {
-          sbSOAPPacket.I(":" + _MethodNamespacePrefix);
+          sbSOAPPacket.AppendText(":" + _MethodNamespacePrefix);
         }
-        sbSOAPPacket.I("=\"" + _MethodNamespace + "\"");
+        sbSOAPPacket.AppendText("=\"" + _MethodNamespace + "\"");
       }
 
       if (!(_MethodAttributes == null) && _MethodAttributes.Length > 0) {
         if (!_MethodAttributes.StartsWith(" ")) {
-          sbSOAPPacket.I(" ");
+          sbSOAPPacket.AppendText(" ");
         }
-        sbSOAPPacket.I(_MethodAttributes);
+        sbSOAPPacket.AppendText(_MethodAttributes);
       }
 
-      sbSOAPPacket.I(">");
+      sbSOAPPacket.AppendText(">");
       for (int i = 0; i < _SOAPParams.Size(); i++) {
         SoapParameter parameter = (SoapParameter) _SOAPParams.GetItem(i);
         
@@ -506,36 +506,36 @@ namespace Xmpp {
           attrs = " " + attrs;
         }
 
-        sbSOAPPacket.I("<" + name + attrs + ">");
+        sbSOAPPacket.AppendText("<" + name + attrs + ">");
         int size = parameter.GetValueLength();
         if (size == 0) {
-          sbSOAPPacket.I("");
+          sbSOAPPacket.AppendText("");
         } else if (_MethodStyle == 0 /* SOAPMethodStyles.RPCEncoded */) {
           string str = parameter.GetValue();
           str = EscapeXml(str, false);
-          sbSOAPPacket.I(str);
+          sbSOAPPacket.AppendText(str);
         } else {
           int pos = 0, remaining = size;
           while (remaining > 0) {
             int fragment = remaining > 65536 ? 65536 : remaining;
-            sbSOAPPacket.f(parameter.GetValueChunk(pos, fragment));
+            sbSOAPPacket.Append(parameter.GetValueChunk(pos, fragment));
             remaining -= fragment;
             pos += fragment;
           }
         }
-        sbSOAPPacket.I("</" + name + ">");
+        sbSOAPPacket.AppendText("</" + name + ">");
       }
 
       if (_MethodNamespacePrefix.Length > 0) {
-        sbSOAPPacket.I("</" + _MethodNamespacePrefix + ":");
+        sbSOAPPacket.AppendText("</" + _MethodNamespacePrefix + ":");
       }
       else {
-        sbSOAPPacket.I("</");
+        sbSOAPPacket.AppendText("</");
       }
 
-      sbSOAPPacket.I(_MethodName + "></" + prefix + ":Body>");
-      sbSOAPPacket.I("</" + prefix + ":Envelope>");
-      SetPostData(sbSOAPPacket.y());
+      sbSOAPPacket.AppendText(_MethodName + "></" + prefix + ":Body>");
+      sbSOAPPacket.AppendText("</" + prefix + ":Envelope>");
+      SetPostData(sbSOAPPacket.ToArray());
     }
 
     protected internal void StoreResponseBody() {
@@ -697,8 +697,8 @@ namespace Xmpp {
 
     public SoapParameter(string aName, string aValue, string aXmlAttributes) {
       _Name = aName;
-      _Data.p( "UTF-8" );
-      _Data.U( aValue );
+      _Data.SetCharset( "UTF-8" );
+      _Data.SetText( aValue );
       _Attrs = aXmlAttributes;
     }
 
@@ -708,15 +708,15 @@ namespace Xmpp {
     }
 
     public string GetValue() {
-      return _Data.k();
+      return _Data.GetText();
     }
 
     public byte[] GetValueChunk(int position, int size) {
-      return _Data.w( position, position + size );
+      return _Data.GetRange( position, position + size );
     }
 
     public int GetValueLength() {
-      return _Data.R();
+      return _Data.GetLength();
     }
 
     public string GetAttrs() {
@@ -728,7 +728,7 @@ namespace Xmpp {
     }
 
     public void SetValue(string aValue) {
-      _Data.U( aValue );
+      _Data.SetText( aValue );
     }
 
     public void SetAttrs(string aXmlAttributes) {

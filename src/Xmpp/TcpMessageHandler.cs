@@ -24,11 +24,11 @@ namespace Xmpp
 			lengthBytesRead = 0;
 
 			ByteBuffer buffer = new ByteBuffer();
-			buffer.l(((byte) ((message.Length >> 8))));
-			buffer.l(((byte) (message.Length)));
-			buffer.f(message);
+			buffer.AppendByte(((byte) ((message.Length >> 8))));
+			buffer.AppendByte(((byte) (message.Length)));
+			buffer.Append(message);
 
-			connection.eD(buffer.y());
+			connection.eD(buffer.ToArray());
 		}
 
 		public void FireConnected(int connectionId, String description) {}

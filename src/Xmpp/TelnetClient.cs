@@ -85,9 +85,9 @@ namespace Xmpp {
     }
 
     private void FlushData() {
-      if(_readLineData.R() > 0) {
-        this.OnDataIn(_readLineData.y());
-        _readLineData.b();
+      if(_readLineData.GetLength() > 0) {
+        this.OnDataIn(_readLineData.ToArray());
+        _readLineData.Clear();
       }
     }
 
@@ -95,7 +95,7 @@ namespace Xmpp {
       int i = 0;
       while (i < aData.Length) {
         if(_SendBinary) {
-          _readLineData.R(aData, i, aData.Length);
+          _readLineData.AppendRange(aData, i, aData.Length);
           FlushData();
           return;
         }
@@ -106,12 +106,12 @@ namespace Xmpp {
             if(nb == 255) {
               _State = 2;
             } else  {
-              _readLineData.l(nb);
+              _readLineData.AppendByte(nb);
             }
             break;
           case 2: /* Telnet IAC Character */
             if(nb == 255) {
-              _readLineData.l(255);
+              _readLineData.AppendByte(255);
               _State = 1;
             } else {
               FlushData();
@@ -151,17 +151,17 @@ namespace Xmpp {
             if(nb == 255) {
               _State = 4;
             } else {
-              _readLineData.l(nb);
+              _readLineData.AppendByte(nb);
             }
             break;
           case 4: /* Telnet SubOption IAC Character */
             if(nb == 255) {
-              _readLineData.l(255);
+              _readLineData.AppendByte(255);
               _State = 3;
             } else if(nb == 240) {
-              if(_readLineData.R() > 0) {
-                OnSubOption(_readLineData.y());
-                _readLineData.b();
+              if(_readLineData.GetLength() > 0) {
+                OnSubOption(_readLineData.ToArray());
+                _readLineData.Clear();
               }
               _State = 1;
             } else {

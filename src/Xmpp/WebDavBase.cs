@@ -186,7 +186,7 @@ namespace Xmpp {
         WriteSoapActionHeader(head);
         head.Append(otherHeaders).Append("\r\n");
         ne = BufferUtil.ToBytes(head.ToString());
-        nf.b();
+        nf.Clear();
         w(ne, 0, ne.Length);
         if (!send || length == 0) return;
         je[0].u = length;
@@ -198,7 +198,7 @@ namespace Xmpp {
           if (n <= 0) break;
           if (input == null) Buffer.BlockCopy(data, (int) sent, chunk, 0, n);
           w(chunk, 0, n);
-          nf.R(chunk, 0, n);
+          nf.AppendRange(chunk, 0, n);
           sent += n;
           OnTransfer(0, sent, BufferUtil.CopyRange(chunk, 0, n));
         }

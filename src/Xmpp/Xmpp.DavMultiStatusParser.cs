@@ -31,7 +31,7 @@ namespace Xmpp {
 
     protected internal override void OnChar(char c) {
       if (propertyXml != null) propertyXml.Append(c);
-      if (responseXml != null) responseXml.h(c);
+      if (responseXml != null) responseXml.AppendChar(c);
       base.OnChar(c);
     }
 
@@ -80,7 +80,7 @@ namespace Xmpp {
             resource.ClearProperties();
             responseXml = new ByteBuffer();
             href = new StringBuilder();
-            responseXml.I("<").I(qualifiedName).I(BuildAttributes()).I(">");
+            responseXml.AppendText("<").AppendText(qualifiedName).AppendText(BuildAttributes()).AppendText(">");
             return;
           }
           depth++;
@@ -146,7 +146,7 @@ namespace Xmpp {
         case 2:
           state = 1;
           if (!resource.suppressBody) {
-            resource.OnResourceProperties(href.ToString(), responseXml.k());
+            resource.OnResourceProperties(href.ToString(), responseXml.GetText());
           }
           href = null;
           responseXml = null;

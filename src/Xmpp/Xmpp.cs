@@ -577,7 +577,7 @@ namespace Xmpp
       this.quoteChar = value;
 	}
     public byte[] GetBufferedBytes() {
-      return this.buffer.y();
+      return this.buffer.ToArray();
 	}
     
     protected internal override string GetConfigValue( ClientOptions option) {
@@ -599,7 +599,7 @@ namespace Xmpp
       try {
         this.CloseOutput();
       }catch (EngineException) {}
-      this.buffer.b();
+      this.buffer.Clear();
       this.elementStack.Clear();
       this.lastState = 0;
       this.depth = 0;
@@ -926,7 +926,7 @@ namespace Xmpp
           throw new EngineException(e);
         }
       }else
-        this.buffer.f(bytes);
+        this.buffer.Append(bytes);
     }
     private void CloseOutput() {
       if (!(

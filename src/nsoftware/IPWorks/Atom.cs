@@ -385,7 +385,7 @@ namespace nsoftware.IPWorks {
       get {
         ByteBuffer buffer = new ByteBuffer();
         obj.GetEntry().IS(buffer);
-        return buffer.k();
+        return buffer.GetText();
       }
       set {
         try { obj.GetEntry().SetXml(value); } catch (EngineException e) { throw new IPWorksAtomException(e); }
