@@ -156,11 +156,11 @@ namespace Xmpp {
 		}
 		
 		protected internal override String GetConfigValue(ClientOptions option) {
-			if(option.Q("MaxEntries")) {
-				if(option.R())
+			if(option.Is("MaxEntries")) {
+				if(option.IsQuery())
 					return "" + maxEntries;
 				else
-					maxEntries = option.D();
+					maxEntries = option.GetIntValue();
 			}
 			else {
 				return base.GetConfigValue(option);

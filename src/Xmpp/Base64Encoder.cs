@@ -78,9 +78,9 @@ namespace Xmpp {
     }
 
     protected internal override string GetConfigValue(ClientOptions option) {
-      if (option.Q("HMACKey")) {
-        if (option.R()) return hmacKey;
-        hmacKey = option.I();
+      if (option.Is("HMACKey")) {
+        if (option.IsQuery()) return hmacKey;
+        hmacKey = option.GetValue();
       } else
         return base.GetConfigValue(option);
       return "";

@@ -1224,12 +1224,12 @@ namespace Xmpp {
     /// and false means a write. Any name that is not listed falls through to the base class.
     /// </summary>
     protected internal override string GetConfigValue(ClientOptions option) {
-    bool isOther = !option.Q("FullRequest");
+    bool isOther = !option.Is("FullRequest");
     if (!isOther){
       return BufferUtil.ToText(ne) + BufferUtil.ToText(nf.ToArray());
     }
     else{
-      isOther = !option.Q("FullResponse");
+      isOther = !option.Is("FullResponse");
       if (!isOther){
         string[] parts = new string[5];
         parts[0] = GetStatusLine();
@@ -1240,90 +1240,90 @@ namespace Xmpp {
         return parts[0] + parts[1] + parts[2] + parts[3] + parts[4];
       }
       else {
-        isOther = !option.Q("Version");
+        isOther = !option.Is("Version");
         if (!isOther){
-          isOther = !option.R();
+          isOther = !option.IsQuery();
           if (!isOther)
             return version;
           else {
-            version = option.I();
+            version = option.GetValue();
             return "";
           }
         }
         else {
-          isOther = !option.Q("ServerVersion");
+          isOther = !option.Is("ServerVersion");
           if (!isOther){
-            isOther = !option.R();
+            isOther = !option.IsQuery();
             if (!isOther)
               return serverVersion;
             else {
-              serverVersion = option.I();
+              serverVersion = option.GetValue();
               return "";
             }
           }
           else {
-            isOther = !option.Q("ProductId");
+            isOther = !option.Is("ProductId");
             if (!isOther){
-              isOther = !option.R();
+              isOther = !option.IsQuery();
               if (!isOther)
                 return productId;
               else {
-                productId = option.I();
+                productId = option.GetValue();
                 return "";
               }
             }
             else {
-              isOther = !option.Q("ServerProductId");
+              isOther = !option.Is("ServerProductId");
               if (!isOther){
-                isOther = !option.R();
+                isOther = !option.IsQuery();
                 if (!isOther)
                   return serverProductId;
                 else {
-                  serverProductId = option.I();
+                  serverProductId = option.GetValue();
                   return "";
                 }
               }
               else {
-                isOther = !option.Q("DebugTrace");
+                isOther = !option.Is("DebugTrace");
                 if (!isOther){
-                  isOther = !option.R();
+                  isOther = !option.IsQuery();
                   if (!isOther)
                     return debugTrace? "True": "False";
                   else {
-                    debugTrace = option.p();
+                    debugTrace = option.GetBoolValue();
                     return "";
                   }
                 }
                 else {
-                  isOther = !option.Q("AuthScheme");
+                  isOther = !option.Is("AuthScheme");
                   if (!isOther){
-                    isOther = !option.R();
+                    isOther = !option.IsQuery();
                     if (!isOther)
                       return "" + GetAuthScheme();
                     else {
-                      SetAuthScheme(option.D());
+                      SetAuthScheme(option.GetIntValue());
                       return "";
                     }
                   }
                   else {
-                    isOther = !option.Q("ExpandRecurringEvents");
+                    isOther = !option.Is("ExpandRecurringEvents");
                     if (!isOther){
-                      isOther = !option.R();
+                      isOther = !option.IsQuery();
                       if (!isOther)
                         return this.expandRecurringEvents? "True": "False";
                       else {
-                        this.expandRecurringEvents = option.p();
+                        this.expandRecurringEvents = option.GetBoolValue();
                         return "";
                       }
                     }
                     else {
-                      isOther = !option.Q("DueDate");
+                      isOther = !option.Is("DueDate");
                       if (!isOther){
-                        isOther = !option.R();
+                        isOther = !option.IsQuery();
                         if (!isOther)
                           return GetDueDate();
                         else {
-                          SetDueDate(option.I());
+                          SetDueDate(option.GetValue());
                           return "";
                         }
                       }
@@ -1331,9 +1331,9 @@ namespace Xmpp {
                         // StartCalendar, BuildEvent and EndCalendar build multi-event text in
                         // calendarBuilder, one BuildEvent per event. Only EndCalendar returns the
                         // text.
-                        isOther = !option.Q("StartCalendar");
+                        isOther = !option.Is("StartCalendar");
                         if (!isOther){
-                          isOther = !option.R();
+                          isOther = !option.IsQuery();
                           if (!isOther){
                             calendarBuilder.x();
                             WriteCalendarHeader(calendarBuilder, false);
@@ -1341,9 +1341,9 @@ namespace Xmpp {
                           return "";
                         }
                         else {
-                          isOther = !option.Q("BuildEvent");
+                          isOther = !option.Is("BuildEvent");
                           if (!isOther){
-                            isOther = !option.R();
+                            isOther = !option.IsQuery();
                             if (!isOther){
                               // An event is appended without checking that StartCalendar ran
                               // first. It also throws for type 3.
@@ -1352,9 +1352,9 @@ namespace Xmpp {
                             return "";
                           }
                           else {
-                            isOther = !option.Q("EndCalendar");
+                            isOther = !option.Is("EndCalendar");
                             if (!isOther){
-                              isOther = !option.R();
+                              isOther = !option.IsQuery();
                               if (!isOther){
                                 this.WriteCalendarFooter(calendarBuilder);
                                 return calendarBuilder.h();
@@ -1364,14 +1364,14 @@ namespace Xmpp {
                               }
                             }
                             else {
-                              isOther = !option.Q("RecurrenceExceptionDatesAttrs");
+                              isOther = !option.Is("RecurrenceExceptionDatesAttrs");
                               if (!isOther){
-                                isOther = !option.R();
+                                isOther = !option.IsQuery();
                                 if (!isOther){
                                   return recurrence.GetPhone();
                                 }
                                 else {
-                                  recurrence.SetPhone(option.I());
+                                  recurrence.SetPhone(option.GetValue());
                                   return "";
                                 }
                               }

@@ -26,23 +26,23 @@ namespace Xmpp {
     }
 
     /// <summary>Whether the setting is the one named (case-insensitive).</summary>
-    public bool Q(string settingName) { return string.Equals(name, settingName, StringComparison.OrdinalIgnoreCase); }
+    public bool Is(string settingName) { return string.Equals(name, settingName, StringComparison.OrdinalIgnoreCase); }
 
     /// <summary>The setting name, without its index.</summary>
-    public string Q() { return name; }
+    public string GetName() { return name; }
 
     /// <summary>True for a query, false for an assignment.</summary>
-    public bool R() { return query; }
+    public bool IsQuery() { return query; }
 
-    public string I() { return value; }
-    public int D() { return int.Parse(value.Trim()); }
-    public bool p() {
+    public string GetValue() { return value; }
+    public int GetIntValue() { return int.Parse(value.Trim()); }
+    public bool GetBoolValue() {
       string v = value.Trim();
       return string.Equals(v, "True", StringComparison.OrdinalIgnoreCase) || v == "1";
     }
 
-    /// <summary>The index text between the brackets (h) and as a number, -1 when absent (C).</summary>
-    public string h() { return index; }
-    public int C() { return index.Length == 0 ? -1 : int.Parse(index); }
+    /// <summary>The index text between the brackets, and as a number, -1 when absent.</summary>
+    public string GetIndexText() { return index; }
+    public int GetIndex() { return index.Length == 0 ? -1 : int.Parse(index); }
   }
 }

@@ -9,11 +9,11 @@ namespace Xmpp {
 
     public void Set(string setting) {
       ClientOptions option = new ClientOptions(setting);
-      values[option.Q().ToLowerInvariant()] = option.I();
+      values[option.GetName().ToLowerInvariant()] = option.GetValue();
     }
 
     public string Get(string name) {
-      string value = (string) values[new ClientOptions(name).Q().ToLowerInvariant()];
+      string value = (string) values[new ClientOptions(name).GetName().ToLowerInvariant()];
       return value == null ? "" : value;
     }
 

@@ -26,7 +26,7 @@ namespace Xmpp {
     }
 
     protected internal virtual string GetConfigValue(ClientOptions option) {
-      if (option.Q("NodeID") && option.R()) return NodeIdProvider.GetNodeId();
+      if (option.Is("NodeID") && option.IsQuery()) return NodeIdProvider.GetNodeId();
       return "";
     }
 

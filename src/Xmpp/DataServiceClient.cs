@@ -1313,11 +1313,11 @@ namespace Xmpp
 	
 	  protected internal override string GetConfigValue(ClientOptions aKeyword)
 	  {
-		if (aKeyword.Q("TransferredHeaders"))
+		if (aKeyword.Is("TransferredHeaders"))
 		{
-		  if (aKeyword.R()) return GetResponseHeaders();
+		  if (aKeyword.IsQuery()) return GetResponseHeaders();
 		}
-		else if (aKeyword.Q("ReadFile") && !aKeyword.R())
+		else if (aKeyword.Is("ReadFile") && !aKeyword.IsQuery())
 		{
 	      ByteBuffer tmpStr = new ByteBuffer();
 		  MessageStream lStream = null;
@@ -1325,7 +1325,7 @@ namespace Xmpp
 		  {
 		    try
 		    {
-		      lStream = new ForwardingStream(new FileReadStream(aKeyword.I()));
+		      lStream = new ForwardingStream(new FileReadStream(aKeyword.GetValue()));
 		      byte[] buffer = new byte[16384];
 		      int i;
 		      // Reads the file in 16 KB chunks and parses it exactly like a server response.
@@ -1336,7 +1336,7 @@ namespace Xmpp
 		    }
 		    catch (IOException)
 		    {
-			  throw new EngineException(305, "Can't read file \"" + aKeyword.I() + "\".");
+			  throw new EngineException(305, "Can't read file \"" + aKeyword.GetValue() + "\".");
 		    }
 		  }
 		  finally
@@ -1355,24 +1355,24 @@ namespace Xmpp
 		    
 		  ParseResponse(tmpStr.GetText());
 		}
-		else if (aKeyword.Q("NameAndEmailFormat"))
+		else if (aKeyword.Is("NameAndEmailFormat"))
 		{
-		  if (aKeyword.R()) return "" + GetNameAndEmailFormat();
-		  SetNameAndEmailFormat(aKeyword.D());
+		  if (aKeyword.IsQuery()) return "" + GetNameAndEmailFormat();
+		  SetNameAndEmailFormat(aKeyword.GetIntValue());
 		}
-		else if (aKeyword.Q("Category"))
+		else if (aKeyword.Is("Category"))
 		{
-		  if (aKeyword.R()) return CurrentEntry().GetCategory();
-		  CurrentEntry().SetCategory(aKeyword.I());
+		  if (aKeyword.IsQuery()) return CurrentEntry().GetCategory();
+		  CurrentEntry().SetCategory(aKeyword.GetValue());
 		}
-		else if (aKeyword.Q("GenerateEntryXML") && aKeyword.R())
+		else if (aKeyword.Is("GenerateEntryXML") && aKeyword.IsQuery())
 		{
 	      return BufferUtil.ToText(CurrentEntry().WriteEntry(reader.OX(), true));
 		}
-		else if (aKeyword.Q("EncodeResourcePath"))
+		else if (aKeyword.Is("EncodeResourcePath"))
 		{
-		  if (aKeyword.R()) return "" + IsEncodeResourcePaths();
-		  SetEncodeResourcePaths(aKeyword.p());
+		  if (aKeyword.IsQuery()) return "" + IsEncodeResourcePaths();
+		  SetEncodeResourcePaths(aKeyword.GetBoolValue());
 		}
 		else
 		{

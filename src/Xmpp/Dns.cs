@@ -79,9 +79,9 @@ namespace Xmpp
     #region Implementation
     protected internal override string GetConfigValue(ClientOptions setting)
     {
-      if (setting.Q("MaxRequests"))
+      if (setting.Is("MaxRequests"))
       {
-        if (setting.R())
+        if (setting.IsQuery())
         {
           // Concatenating with an empty string turns the integer into its decimal text, for
           // example 1000 becomes "1000".
@@ -89,53 +89,53 @@ namespace Xmpp
         }
         else
         {
-          SetMaxRequests(setting.D());
+          SetMaxRequests(setting.GetIntValue());
         }
       }
-      else if (setting.Q("UseOldAPI"))
+      else if (setting.Is("UseOldAPI"))
       {
-        if (setting.R())
+        if (setting.IsQuery())
         {
           return string.Concat("", _UseOldAPI);
         }
         else
         {
-          _UseOldAPI = setting.p();
+          _UseOldAPI = setting.GetBoolValue();
           // The adapter list depends on which API is used, so it is reloaded as soon as the
           // setting changes.
           RefreshAdapters();
         }
       }
-      else if (setting.Q("ARPAddress"))
+      else if (setting.Is("ARPAddress"))
       {
-        if (setting.R())
+        if (setting.IsQuery())
         {
           return _ARPAddress;
         }
         else
         {
-          _ARPAddress = setting.I();
+          _ARPAddress = setting.GetValue();
         }
       }
-      else if (setting.Q("FlushDNS"))
+      else if (setting.Is("FlushDNS"))
       {
         // SideEffect: program will flush the DNS cache.
         return string.Concat("", nsoftware.Sys.Internal.Public.CDNSAPIDLL.DnsFlushResolverCache());
       }
-      else if (setting.Q("DisplayDNS") && setting.R())
+      else if (setting.Is("DisplayDNS") && setting.IsQuery())
       {
         // SideEffect: will return list of hosts currently in DNS cache.
         return nsoftware.Sys.Internal.Public.CDNSAPIDLL.DnsGetCacheDataTable();
       }
-      else if (setting.Q("AdapterDadState") && setting.R())
+      else if (setting.Is("AdapterDadState") && setting.IsQuery())
       {
         return GetCurrentAdapter().dadState;
       }
-      else if (setting.Q("AdapterIPv6DadState") && setting.R())
+      else if (setting.Is("AdapterIPv6DadState") && setting.IsQuery())
       {
         return GetCurrentAdapter().ipV6DadState;
       }
-      else if (setting.Q("AdapterOtherDadStates") && setting.R())
+      else if (setting.Is("AdapterOtherDadStates") && setting.IsQuery())
       {
         return GetCurrentAdapter().otherDadStates;
       }

@@ -581,21 +581,21 @@ namespace Xmpp
 
 		protected internal override string GetConfigValue(ClientOptions value)
 		{
-			if (value.Q("DNSProtocolLog"))
+			if (value.Is("DNSProtocolLog"))
 			{
-				if (value.R())
+				if (value.IsQuery())
 				{
 					return protocolLog.ToString();
 				}
-				logEnabled = value.p();
+				logEnabled = value.GetBoolValue();
 			}
-			else if (value.Q("ConnectionMode"))
+			else if (value.Is("ConnectionMode"))
 			{
-				if (value.R())
+				if (value.IsQuery())
 				{
 					return "" + connectionMode;
 				}
-				connectionMode = value.D();
+				connectionMode = value.GetIntValue();
 			}
 			else
 				return base.GetConfigValue(value);

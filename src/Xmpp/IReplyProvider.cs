@@ -28,9 +28,9 @@ namespace Xmpp {
     public IReplyProvider(object owner, object syncRoot) : base(owner, syncRoot) {}
 
     protected internal override string GetConfigValue(ClientOptions option) {
-      if (!option.Q("CloseStreamAfterTransfer")) return base.GetConfigValue(option);
-      if (option.R()) return "" + hx;
-      hx = option.p();
+      if (!option.Is("CloseStreamAfterTransfer")) return base.GetConfigValue(option);
+      if (option.IsQuery()) return "" + hx;
+      hx = option.GetBoolValue();
       return "";
     }
 

@@ -95,27 +95,27 @@ namespace Xmpp {
     /*      METHODS       */
 
         protected internal override string GetConfigValue(ClientOptions setting) {
-            if (setting.Q("")) {
-                    if (setting.R()) return "" + this.GetUseIcmpDll();
-                    this.SetUseIcmpDll(setting.p());
-            } else if(setting.Q("")) {
-                    if (setting.R()) return "" + this.GetUseIphlpDll();
-                    this.SetUseIphlpDll(setting.p());
-            } else if(setting.Q("IcmpDllTimeout") || setting.Q("IphlpDllTimeout")) {
-                    if (setting.R()) return "" + this.q();
-                    this.W(setting.D());
-            } else if(setting.Q("MaxMessageSize")) {
-                    if (setting.R()) return "" + this.GetMaxMessageSize();
-                    this.SetMaxMessageSize(setting.D());
-            } else if(setting.Q("MulticastTTL")) {
-                    if (setting.R()) return "" + this.GetMulticastTtl();
-                    this.SetMulticastTtl(setting.D());
-            } else if(setting.Q("UseThreads")) {
-                    if (setting.R()) return "" + this.useThreads;
-                    this.useThreads = setting.p();
-            } else if(setting.Q("ReceiveAll")) {
-                if (setting.R()) return "" + this.GetReceiveAll();
-                this.SetReceiveAll(setting.p());
+            if (setting.Is("")) {
+                    if (setting.IsQuery()) return "" + this.GetUseIcmpDll();
+                    this.SetUseIcmpDll(setting.GetBoolValue());
+            } else if(setting.Is("")) {
+                    if (setting.IsQuery()) return "" + this.GetUseIphlpDll();
+                    this.SetUseIphlpDll(setting.GetBoolValue());
+            } else if(setting.Is("IcmpDllTimeout") || setting.Is("IphlpDllTimeout")) {
+                    if (setting.IsQuery()) return "" + this.q();
+                    this.W(setting.GetIntValue());
+            } else if(setting.Is("MaxMessageSize")) {
+                    if (setting.IsQuery()) return "" + this.GetMaxMessageSize();
+                    this.SetMaxMessageSize(setting.GetIntValue());
+            } else if(setting.Is("MulticastTTL")) {
+                    if (setting.IsQuery()) return "" + this.GetMulticastTtl();
+                    this.SetMulticastTtl(setting.GetIntValue());
+            } else if(setting.Is("UseThreads")) {
+                    if (setting.IsQuery()) return "" + this.useThreads;
+                    this.useThreads = setting.GetBoolValue();
+            } else if(setting.Is("ReceiveAll")) {
+                if (setting.IsQuery()) return "" + this.GetReceiveAll();
+                this.SetReceiveAll(setting.GetBoolValue());
             } else return base.GetConfigValue(setting);
             return "";
         }

@@ -61,44 +61,44 @@ namespace   Xmpp
         protected internal override string GetConfigValue(ClientOptions parameter) 
         {
             int attachmentIndex;
-            if (parameter.Q("MessageTextEncoding")) 
+            if (parameter.Is("MessageTextEncoding")) 
             {
-            if (parameter.R()) 
+            if (parameter.IsQuery()) 
             {
             return "" + (textEncoding);
             } else 
             {
-            textEncoding = parameter.D();
+            textEncoding = parameter.GetIntValue();
             }
-            } else if (parameter.Q("OverrideFilename")) 
+            } else if (parameter.Is("OverrideFilename")) 
             {
-            if (parameter.R()) 
+            if (parameter.IsQuery()) 
             {
             return "" + (GetOverrideFilename());
             } else 
             {
-            SetOverrideFilename(parameter.p());
+            SetOverrideFilename(parameter.GetBoolValue());
             }
-            } else if (parameter.Q("AttachmentType")) 
+            } else if (parameter.Is("AttachmentType")) 
             {
             // The attachment index comes from the parameter and is not range-checked here.
-            attachmentIndex = parameter.C();
-            if (parameter.R()) 
+            attachmentIndex = parameter.GetIndex();
+            if (parameter.IsQuery()) 
             {
             return ((MimePart)(parts.ItemAt(attachmentIndex))).GetContentType();
             } else 
             {
-            ((MimePart)(parts.ItemAt(attachmentIndex))).SetContentType(parameter.I());
+            ((MimePart)(parts.ItemAt(attachmentIndex))).SetContentType(parameter.GetValue());
             }
-            } else if (parameter.Q("AttachmentEncoding")) 
+            } else if (parameter.Is("AttachmentEncoding")) 
             {
-            attachmentIndex = parameter.C();
-            if (parameter.R()) 
+            attachmentIndex = parameter.GetIndex();
+            if (parameter.IsQuery()) 
             {
             return "" + (((MimePart)(parts.ItemAt(attachmentIndex))).GetEncoding());
             } else 
             {
-            ((MimePart)(parts.ItemAt(attachmentIndex))).SetEncoding(parameter.D());
+            ((MimePart)(parts.ItemAt(attachmentIndex))).SetEncoding(parameter.GetIntValue());
             }
             } else 
             {

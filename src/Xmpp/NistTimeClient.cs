@@ -66,18 +66,18 @@ namespace Xmpp
 		protected internal override string GetConfigValue(ClientOptions m)
 		{
 			
-			bool aa = !m.Q("ReturnSecondsFraction");
+			bool aa = !m.Is("ReturnSecondsFraction");
 			if (!aa)
 			{
 				
-				aa = !m.R();
+				aa = !m.IsQuery();
 				if (!aa)
 				{
 					
 					return ("" + _returnSecondsFraction);
 				}
 				
-				_returnSecondsFraction = m.p();
+				_returnSecondsFraction = m.GetBoolValue();
 			}
 			else
 			{

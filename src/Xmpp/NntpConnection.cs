@@ -78,47 +78,47 @@ internal sealed class NntpConnection : IReplyProvider {
 	}
 
 	override protected internal string GetConfigValue(ClientOptions option) {
-		if (option.Q("MaxHeaderLength")) {
-			if (option.R()) {
+		if (option.Is("MaxHeaderLength")) {
+			if (option.IsQuery()) {
 				return "" + GetWrapWidth();
 			} else {
-				SetWrapWidth(option.D());
+				SetWrapWidth(option.GetIntValue());
 			}
-		} else if (option.Q("ArticleInfoLimit")) {
-			if (option.R()) {
+		} else if (option.Is("ArticleInfoLimit")) {
+			if (option.IsQuery()) {
 				return "" + articleInfoLimit;
 			} else {
-				articleInfoLimit = option.D();
+				articleInfoLimit = option.GetIntValue();
 			}
-		} else if (option.Q("GroupInfoLimit")) {
-			if (option.R()) {
+		} else if (option.Is("GroupInfoLimit")) {
+			if (option.IsQuery()) {
 				return "" + groupInfoLimit;
 			} else {
-				groupInfoLimit = option.D();
+				groupInfoLimit = option.GetIntValue();
 			}
-		} else if (option.Q("HeaderLimit")) {
-			if (option.R()) {
+		} else if (option.Is("HeaderLimit")) {
+			if (option.IsQuery()) {
 				return "" + headerLimit;
 			} else {
-				headerLimit = option.D();
+				headerLimit = option.GetIntValue();
 			}
-		} else if (option.Q("ArticleCount")) {
+		} else if (option.Is("ArticleCount")) {
 			return "" + articleCount;
-		} else if (option.Q("FirstArticle")) {
+		} else if (option.Is("FirstArticle")) {
 			return "" + firstArticle;
-		} else if (option.Q("LastArticle")) {
+		} else if (option.Is("LastArticle")) {
 			return "" + lastArticle;
-		} else if (option.Q("GroupListFirstArticle")) {
+		} else if (option.Is("GroupListFirstArticle")) {
 			return "" + groupListFirst;
-		} else if (option.Q("GroupListLastArticle")) {
+		} else if (option.Is("GroupListLastArticle")) {
 			return "" + groupListLast;
-		} else if (option.Q("GroupOverviewArticleNumber")) {
+		} else if (option.Is("GroupOverviewArticleNumber")) {
 			return "" + overviewArticleNumber;
-		} else if (option.Q("GroupOverviewArticleSize")) {
+		} else if (option.Is("GroupOverviewArticleSize")) {
 			return "" + overviewArticleSize;
-		} else if (option.Q("GroupOverviewArticleLines")) {
+		} else if (option.Is("GroupOverviewArticleLines")) {
 			return "" + overviewArticleLines;
-		} else if (option.Q("GroupSearchArticleNumber")) {
+		} else if (option.Is("GroupSearchArticleNumber")) {
 			return "" + searchArticleNumber;
 		} else {
 			return base.GetConfigValue(option);

@@ -99,10 +99,10 @@ namespace Xmpp {
 		/// </summary>
 		private String OptionFlag(ClientOptions q, uint r) {
 			String retval = "";
-			if (q.R()) {
+			if (q.IsQuery()) {
 				retval = "" + ((dialOptions & r) == r);
 			}
-			else if (q.p()) {
+			else if (q.GetBoolValue()) {
 				dialOptions |= r;
 			}
 			else {
@@ -117,112 +117,112 @@ namespace Xmpp {
 		/// class.
 		/// </summary>
 		protected internal override String GetConfigValue(ClientOptions q) {
-			if (q.Q("InteractiveDial")) {
-				if (q.R()) {
+			if (q.Is("InteractiveDial")) {
+				if (q.IsQuery()) {
 					return "" + (interactiveDial ? "True" : "False");
 				}
-				interactiveDial = q.p();
+				interactiveDial = q.GetBoolValue();
 			}
-			else if (q.Q("VPNType")) {
-				if (q.R()) {
+			else if (q.Is("VPNType")) {
+				if (q.IsQuery()) {
 					return "" + (VpnType());
 				}
-				SetVpnType(q.D());
+				SetVpnType(q.GetIntValue());
 			}
-			else if (q.Q("AllowEntryOverride")) {
-				if (q.R()) {
+			else if (q.Is("AllowEntryOverride")) {
+				if (q.IsQuery()) {
 					return "" + (allowEntryOverride);
 				}
-				allowEntryOverride = q.p();
+				allowEntryOverride = q.GetBoolValue();
 			}
-			else if (q.Q("UseCountryAndAreaCodes")) {
+			else if (q.Is("UseCountryAndAreaCodes")) {
 				// The entry-backed settings report false or "" when there is no entry, and writes
 				// to them are then dropped.
 				if (entry == null) {
 					return "" + (false);
 				}
-				if (q.R()) {
+				if (q.IsQuery()) {
 					// Bit 1 of the entry's dwfOptions holds the country-and-area-code flag.
 					return "" + ((entry.dwfOptions & 1) != 0);
 				}
-				else if (q.p()) {
+				else if (q.GetBoolValue()) {
 					entry.dwfOptions |= 1;
 				}
 				else {
 					entry.dwfOptions &= ~1;
 				}
 			}
-			else if (q.Q("CountryCode")) {
+			else if (q.Is("CountryCode")) {
 				if (entry == null) {
 					return "";
 				}
-				if (q.R()) {
+				if (q.IsQuery()) {
 					return "" + (entry.dwCountryCode);
 				}
-				entry.dwCountryCode = q.D();
+				entry.dwCountryCode = q.GetIntValue();
 			}
-			else if (q.Q("AreaCode")) {
+			else if (q.Is("AreaCode")) {
 				if (entry == null) {
 					return "";
 				}
-				if (q.R()) {
+				if (q.IsQuery()) {
 					return "" + (entry.dwAreaCode);
 				}
-				entry.dwAreaCode = q.I();
+				entry.dwAreaCode = q.GetValue();
 			}
-			else if (q.Q("OverrideEntrySetting")) {
-				if (q.R()) {
+			else if (q.Is("OverrideEntrySetting")) {
+				if (q.IsQuery()) {
 					return "" + (overrideEntrySetting);
 				}
-				overrideEntrySetting = q.p();
+				overrideEntrySetting = q.GetBoolValue();
 			}
-			else if (q.Q("UseRemoteDefaultGateway")) {
-				if (q.R()) {
+			else if (q.Is("UseRemoteDefaultGateway")) {
+				if (q.IsQuery()) {
 					return "" + (useRemoteDefaultGateway);
 				}
-				useRemoteDefaultGateway = q.p();
+				useRemoteDefaultGateway = q.GetBoolValue();
 			}
-			else if (q.Q("UsePrefixSuffix")) {
+			else if (q.Is("UsePrefixSuffix")) {
 				return OptionFlag(q, 1u);
 			}
-			else if (q.Q("PausedStates")) {
+			else if (q.Is("PausedStates")) {
 				return OptionFlag(q, 2u);
 			}
-			else if (q.Q("IgnoreModemSpeaker")) {
+			else if (q.Is("IgnoreModemSpeaker")) {
 				return OptionFlag(q, 4u);
 			}
-			else if (q.Q("SetModemSpeaker")) {
+			else if (q.Is("SetModemSpeaker")) {
 				return OptionFlag(q, 8u);
 			}
-			else if (q.Q("IgnoreSoftwareCompression")) {
+			else if (q.Is("IgnoreSoftwareCompression")) {
 				return OptionFlag(q, 16u);
 			}
-			else if (q.Q("SetSoftwareCompression")) {
+			else if (q.Is("SetSoftwareCompression")) {
 				return OptionFlag(q, 32u);
 			}
-			else if (q.Q("PauseOnScript")) {
+			else if (q.Is("PauseOnScript")) {
 				return OptionFlag(q, 1024u);
 			}
-			else if (q.Q("UseCustomScripting")) {
+			else if (q.Is("UseCustomScripting")) {
 				return OptionFlag(q, 8192u);
 			}
-			else if (q.Q("Reset")) {
+			else if (q.Is("Reset")) {
 				Reset();
 			}
-			else if (q.Q("OutputDebug")) {
-				if (q.R()) return outputDebug ? "True" : "False";
-				outputDebug = q.p();
+			else if (q.Is("OutputDebug")) {
+				if (q.IsQuery()) return outputDebug ? "True" : "False";
+				outputDebug = q.GetBoolValue();
 			}
-			else if (q.Q("CreateEntryOptions")) {
-				if (q.R()) return "" + (EntryOptions());
-				createEntryOptions = q.D();
+			else if (q.Is("CreateEntryOptions")) {
+				if (q.IsQuery()) return "" + (EntryOptions());
+				createEntryOptions = q.GetIntValue();
 			}
-			else if (q.Q("DeviceInfo")) {
+			else if (q.Is("DeviceInfo")) {
 				// DeviceInfo travels as text. Reading encodes the raw bytes, and writing decodes
 				// the text back into bytes, using the same helper pair and mode in both
 				// directions.
-				if (q.R()) return deviceInfo == null ? "" : BufferUtil.ToText(BufferUtil.Encode(8, deviceInfo));
-				deviceInfo = BufferUtil.Decode(8, BufferUtil.ToBytes(q.I()));
+				if (q.IsQuery()) return deviceInfo == null ? "" : BufferUtil.ToText(BufferUtil.Encode(8, deviceInfo));
+				deviceInfo = BufferUtil.Decode(8, BufferUtil.ToBytes(q.GetValue()));
 			}
 			else return base.GetConfigValue(q);
 			return "";

@@ -34,15 +34,15 @@ namespace Xmpp
 
   protected internal override string GetConfigValue(ClientOptions setting)
   {
-   if (setting.Q("ReceiveAllMode"))
+   if (setting.Is("ReceiveAllMode"))
    {
-    if (setting.R())
+    if (setting.IsQuery())
     {// prop get
      return string.Concat("", GetReceiveAllModeValue());
     }
     else
     {// prop set
-     SetReceiveAllMode(setting.D());
+     SetReceiveAllMode(setting.GetIntValue());
     }
    }
    else

@@ -181,31 +181,31 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     SyncHelper.Put(ItemRules,"enclosure",new ElementRule(2,0));
   }
   protected internal override string GetConfigValue(ClientOptions option) {
-    if(option.Q("ValueFormat")) {
-      if(option.R()) return "" + GetValueFormat();
-      SetValueFormat(option.D());
+    if(option.Is("ValueFormat")) {
+      if(option.IsQuery()) return "" + GetValueFormat();
+      SetValueFormat(option.GetIntValue());
     }
-    else if(option.Q("GetPropertyCount")) {
-      return CountProperty(option.h());
+    else if(option.Is("GetPropertyCount")) {
+      return CountProperty(option.GetIndexText());
     }
-    else if(option.Q("MaxItems")) {
-      if(option.R()) return "" + maxItems;
-      maxItems = option.D();
+    else if(option.Is("MaxItems")) {
+      if(option.IsQuery()) return "" + maxItems;
+      maxItems = option.GetIntValue();
     }
-    else if(option.Q("XMLProlog")) {
-      if(option.R()) return xmlProlog;
-      xmlProlog = option.I();
+    else if(option.Is("XMLProlog")) {
+      if(option.IsQuery()) return xmlProlog;
+      xmlProlog = option.GetValue();
       dirty = true;
     }
-    else if(option.Q("ItemAdditionalData") && !option.R()) {
-      int index = option.C();
+    else if(option.Is("ItemAdditionalData") && !option.IsQuery()) {
+      int index = option.GetIndex();
       if(index >= 0 && index < items.Size()) {
-        ((RssItem)items.GetItem(index)).SetTrailer(option.I());
+        ((RssItem)items.GetItem(index)).SetTrailer(option.GetValue());
       }
     }
-    else if(option.Q("CheckContentType")) {
-      if(option.R()) return "" + checkContentType;
-      checkContentType = option.p();
+    else if(option.Is("CheckContentType")) {
+      if(option.IsQuery()) return "" + checkContentType;
+      checkContentType = option.GetBoolValue();
     }
     else return base.GetConfigValue(option);
 

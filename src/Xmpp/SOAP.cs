@@ -45,33 +45,33 @@ namespace Xmpp {
     }
 
     protected internal override string GetConfigValue(ClientOptions c) {
-      if(c.Q("IgnoreBadAttributePrefixes") || c.Q("IgnoreBadElementPrefixes") || c.Q("CacheContent") || c.Q("PreserveWhitespace")) {
+      if(c.Is("IgnoreBadAttributePrefixes") || c.Is("IgnoreBadElementPrefixes") || c.Is("CacheContent") || c.Is("PreserveWhitespace")) {
         return this.sender.c(c);
       }
 
-      if(c.Q("MethodNamespacePrefix")) {
-        if(c.R())
+      if(c.Is("MethodNamespacePrefix")) {
+        if(c.IsQuery())
           return _MethodNamespacePrefix;
-        _MethodNamespacePrefix = c.I();
-      } else if(c.Q("EncodingStyleNamespacePrefix")) {
-        if(c.R()) {
+        _MethodNamespacePrefix = c.GetValue();
+      } else if(c.Is("EncodingStyleNamespacePrefix")) {
+        if(c.IsQuery()) {
           return _EncodingStyleNamespacePrefix;
         }
-        _EncodingStyleNamespacePrefix = c.I();
-      } else if(c.Q("XSubTree") && c.R()) {
+        _EncodingStyleNamespacePrefix = c.GetValue();
+      } else if(c.Is("XSubTree") && c.IsQuery()) {
         return GetEnvelopeNamespacePrefix();
-      } else if(c.Q("RequestPacket") && c.R()) {
+      } else if(c.Is("RequestPacket") && c.IsQuery()) {
         return GetResponseString();
-      } else if(c.Q("MethodAttributes")) {
-        if(c.R()) {
+      } else if(c.Is("MethodAttributes")) {
+        if(c.IsQuery()) {
           return _MethodAttributes;
         }
-        _MethodAttributes = c.I();
-      } else if(c.Q("ParseResponse")) {
-        if(c.R()) {
+        _MethodAttributes = c.GetValue();
+      } else if(c.Is("ParseResponse")) {
+        if(c.IsQuery()) {
           return "" + AutoReadResponse;
         }
-        AutoReadResponse = c.p();
+        AutoReadResponse = c.GetBoolValue();
       } else {
         return base.GetConfigValue(c);
       }

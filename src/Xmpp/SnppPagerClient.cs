@@ -51,14 +51,14 @@ namespace Xmpp {
 		/// When the base does not handle a read, the setters return "".
 		/// </summary>
 		protected internal override string GetConfigValue(ClientOptions r) {
-			if (r.Q("SingleLineMessage")) {
-				if (r.R()) return singleLineMessage + "";
+			if (r.Is("SingleLineMessage")) {
+				if (r.IsQuery()) return singleLineMessage + "";
 
-				singleLineMessage = r.p();
+				singleLineMessage = r.GetBoolValue();
 			}
-			else if (r.Q("LoginId")) {
-				if (r.R()) return loginId;
-				loginId = r.I();
+			else if (r.Is("LoginId")) {
+				if (r.IsQuery()) return loginId;
+				loginId = r.GetValue();
 			}
 			else return base.GetConfigValue(r);
 

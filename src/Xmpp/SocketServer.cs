@@ -229,48 +229,48 @@ protected internal override bool HasCapacity()
 // protected methods.
 protected internal override string GetConfigValue(ClientOptions optvar)
 {
-  bool init = !optvar.Q("MaxConnections");
+  bool init = !optvar.Is("MaxConnections");
   if (!init) {
-    init = !optvar.R();
+    init = !optvar.IsQuery();
     if (!init) {
       return "" + this.GetMaxConnections();
     }
-    this.SetMaxConnections(optvar.D());
+    this.SetMaxConnections(optvar.GetIntValue());
   } else {
-    init = !optvar.Q("MaxLineLength") && !optvar.Q("DefaultMaxLineLength");
+    init = !optvar.Is("MaxLineLength") && !optvar.Is("DefaultMaxLineLength");
     if (!init) {
-      init = !optvar.R();
+      init = !optvar.IsQuery();
       if (!init) {
         return "" + this.GetLineLength();
       }
-      this.SetLineLength(optvar.D());
+      this.SetLineLength(optvar.GetIntValue());
     } else {
-      init = !optvar.Q("KeepAlive");
+      init = !optvar.Is("KeepAlive");
       if (!init) {
-        init = !optvar.R();
+        init = !optvar.IsQuery();
         if (!init) {
           return "" + this.GetKeepAlive();
         }
-        this.SetKeepAlive(optvar.p());
+        this.SetKeepAlive(optvar.GetBoolValue());
       } else {
-        init = !optvar.Q("Linger");
+        init = !optvar.Is("Linger");
         if (!init) {
-          init = !optvar.R();
+          init = !optvar.IsQuery();
           if (!init) {
             return "" + this.GetLinger();
           }
-          this.SetLinger(optvar.p());
+          this.SetLinger(optvar.GetBoolValue());
         } else {
           // RecordLength settings need a non-empty connection ID and are applied per connection; a
           // read for a missing connection returns an empty string.
-          init = !optvar.Q("RecordLength") || BufferUtil.IsNullOrEmpty(optvar.h());
+          init = !optvar.Is("RecordLength") || BufferUtil.IsNullOrEmpty(optvar.GetIndexText());
           if (!init) {
-            ClientConnection tmp = this.FindConnection(optvar.h());
-            init = !optvar.R();
+            ClientConnection tmp = this.FindConnection(optvar.GetIndexText());
+            init = !optvar.IsQuery();
             if (!init) {
-              return tmp == null ? "" : tmp.Config(optvar.Q());
+              return tmp == null ? "" : tmp.Config(optvar.GetName());
             }
-            tmp.Config(optvar.Q() + "=" + optvar.I());
+            tmp.Config(optvar.GetName() + "=" + optvar.GetValue());
           } else {
             return base.GetConfigValue(optvar);
           }

@@ -32,16 +32,16 @@ namespace Xmpp {
     }
 
     protected internal override string GetConfigValue(ClientOptions c) {
-      if(c.Q("UseHostname")) {
-        if(c.R()) {
+      if(c.Is("UseHostname")) {
+        if(c.IsQuery()) {
           return "" + _UseHostname;
         }
-        _UseHostname = c.p();
-      } else if(c.Q("UseLocalTime")) {
-        if(c.R()) {
+        _UseHostname = c.GetBoolValue();
+      } else if(c.Is("UseLocalTime")) {
+        if(c.IsQuery()) {
           return "" + _UseLocalTime;
         }
-        _UseLocalTime = c.p();
+        _UseLocalTime = c.GetBoolValue();
       } else {
         return base.GetConfigValue(c);
       }

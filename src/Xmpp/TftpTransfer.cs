@@ -67,44 +67,44 @@ namespace Xmpp
     }
     // reads or writes one of the transfer settings
     protected internal override string GetConfigValue(ClientOptions option)  {
-      if (option.Q("CloseStreamAfterTransfer")) {
-        if (option.R()) {
+      if (option.Is("CloseStreamAfterTransfer")) {
+        if (option.IsQuery()) {
           return "" + closeStreamAfterTransfer;
         }
         else {
-          closeStreamAfterTransfer = option.p();
+          closeStreamAfterTransfer = option.GetBoolValue();
         }
       }
-      else if (option.Q("TransferMode")) {
-        if (option.R()) {
+      else if (option.Is("TransferMode")) {
+        if (option.IsQuery()) {
           return "" + GetTransferMode();
         }
         else {
-          this.SetTransferMode(option.D());
+          this.SetTransferMode(option.GetIntValue());
         }
       }
-      else if (option.Q("BlockSize")) {
-        if (option.R()) {
+      else if (option.Is("BlockSize")) {
+        if (option.IsQuery()) {
           return "" + GetBlockSize();
         }
         else {
-          SetBlockSize(option.D());
+          SetBlockSize(option.GetIntValue());
         }
       }
-      else if (option.Q("RollOverNumber")) {
-        if (option.R()) {
+      else if (option.Is("RollOverNumber")) {
+        if (option.IsQuery()) {
           return "" + GetRollOverNumber();
         }
         else {
-          SetRollOverNumber(option.D());
+          SetRollOverNumber(option.GetIntValue());
         }
       }
-      else if (option.Q("SendRolloverOption")) {
-        if (option.R()) {
+      else if (option.Is("SendRolloverOption")) {
+        if (option.IsQuery()) {
           return "" + GetSendRolloverOption();
         }
         else {
-          SetSendRolloverOption(option.p());
+          SetSendRolloverOption(option.GetBoolValue());
         }
       }
       else return base.GetConfigValue(option);

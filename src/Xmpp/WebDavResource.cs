@@ -342,11 +342,11 @@ namespace Xmpp {
         {
             // MaxResources limits how many entries are stored in the directory list. -1 stores all
             // entries and 0 stores none, but the DirList event still fires for each entry.
-            if (option.Q("MaxResources"))
+            if (option.Is("MaxResources"))
             {
-                if (!option.R())
+                if (!option.IsQuery())
                 {
-                    maxResources = option.D();
+                    maxResources = option.GetIntValue();
                     return "";
                 }
                 else

@@ -54,11 +54,11 @@ namespace Xmpp {
 
     /// <summary>Configuration settings of the parser.</summary>
     public string c(ClientOptions option) {
-      bool value = option.p();
-      if (option.Q("IgnoreBadAttributePrefixes")) { if (option.R()) return "" + ignoreBadAttributePrefixes; ignoreBadAttributePrefixes = value; }
-      else if (option.Q("IgnoreBadElementPrefixes")) { if (option.R()) return "" + ignoreBadElementPrefixes; ignoreBadElementPrefixes = value; }
-      else if (option.Q("CacheContent")) { if (option.R()) return "" + cacheContent; cacheContent = value; }
-      else if (option.Q("PreserveWhitespace")) { if (option.R()) return "" + preserveWhitespace; preserveWhitespace = value; }
+      bool value = option.GetBoolValue();
+      if (option.Is("IgnoreBadAttributePrefixes")) { if (option.IsQuery()) return "" + ignoreBadAttributePrefixes; ignoreBadAttributePrefixes = value; }
+      else if (option.Is("IgnoreBadElementPrefixes")) { if (option.IsQuery()) return "" + ignoreBadElementPrefixes; ignoreBadElementPrefixes = value; }
+      else if (option.Is("CacheContent")) { if (option.IsQuery()) return "" + cacheContent; cacheContent = value; }
+      else if (option.Is("PreserveWhitespace")) { if (option.IsQuery()) return "" + preserveWhitespace; preserveWhitespace = value; }
       return "";
     }
     public override string Config(string setting) { return c(new ClientOptions(setting)); }

@@ -67,10 +67,10 @@ namespace Xmpp {
     }
 
     protected internal override string GetConfigValue(ClientOptions option) {
-      if (!option.Q("usePlatformURLEncoder")) {
+      if (!option.Is("usePlatformURLEncoder")) {
         return base.GetConfigValue(option);
       }
-      if (option.R()) {
+      if (option.IsQuery()) {
         return "false";
       }
       return "";

@@ -25,22 +25,22 @@ namespace Xmpp {
 
     protected internal override string GetConfigValue(ClientOptions option) {
       int index;
-      if (option.Q("DontFoldHeaders")) {
+      if (option.Is("DontFoldHeaders")) {
         return bodyBuilder.c(option);
       }
-      if (option.Q("FormVarContentType")) {
-        index = option.C();
-        if (option.R()) {
+      if (option.Is("FormVarContentType")) {
+        index = option.GetIndex();
+        if (option.IsQuery()) {
           return GetFormVar(index).GetFormVarContentType();
         }
-        GetFormVar(index).SetFormVarContentType(option.I());
+        GetFormVar(index).SetFormVarContentType(option.GetValue());
       }
-      else if (option.Q("FileVarContentTransferEncoding")) {
-        index = option.C();
-        if (option.R()) {
+      else if (option.Is("FileVarContentTransferEncoding")) {
+        index = option.GetIndex();
+        if (option.IsQuery()) {
           return GetFile(index).GetContentId();
         }
-        GetFile(index).SetContentId(option.I());
+        GetFile(index).SetContentId(option.GetValue());
       }
       else {
         return base.GetConfigValue(option);

@@ -581,14 +581,14 @@ namespace Xmpp
 	}
     
     protected internal override string GetConfigValue( ClientOptions option) {
-      if (option.Q("CloseStream")) {
-	    if (!option.R())
+      if (option.Is("CloseStream")) {
+	    if (!option.IsQuery())
 	      return "" + this.GetCloseStream();
-        this.SetCloseStream(option.p());
-      }else if (option.Q("QuoteChar")) {
-        if (!option.R())
+        this.SetCloseStream(option.GetBoolValue());
+      }else if (option.Is("QuoteChar")) {
+        if (!option.IsQuery())
 		  return "" + this.GetQuoteChar();
-        this.SetQuoteChar(option.I()[0]);
+        this.SetQuoteChar(option.GetValue()[0]);
       }else {
 		return base.GetConfigValue(option);
 	  }

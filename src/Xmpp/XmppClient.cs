@@ -377,75 +377,75 @@ namespace Xmpp {
         }
 
         protected internal override string GetConfigValue(ClientOptions option) {
-            if (option.Q("MessageXML")) {
-                if (option.R()) {
+            if (option.Is("MessageXML")) {
+                if (option.IsQuery()) {
                     return LastReceivedBody();
                 }
-            } else if (option.Q("ParseHTML")) {
-                if (option.R()) {
+            } else if (option.Is("ParseHTML")) {
+                if (option.IsQuery()) {
                     return "" + parseHtml;
                 }
-                parseHtml = option.p();
-            } else if (option.Q("AuthorizationIdentity")) {
-                if (option.R()) {
+                parseHtml = option.GetBoolValue();
+            } else if (option.Is("AuthorizationIdentity")) {
+                if (option.IsQuery()) {
                     return AuthorizationIdentity();
                 }
-                SetAuthorizationIdentity(option.I());
-            } else if (option.Q("DefaultAuthMethods")) {
-                if (option.R()) {
+                SetAuthorizationIdentity(option.GetValue());
+            } else if (option.Is("DefaultAuthMethods")) {
+                if (option.IsQuery()) {
                     return DefaultAuthMethodList();
                 }
-                SetDefaultAuthMethods(option.I());
-            } else if (option.Q("IgnorePresence")) {
-                if (option.R()) {
+                SetDefaultAuthMethods(option.GetValue());
+            } else if (option.Is("IgnorePresence")) {
+                if (option.IsQuery()) {
                     return "" + ignorePresence;
                 }
-                ignorePresence = option.p();
-            } else if (option.Q("RetrieveRoster")) {
-                if (option.R()) {
+                ignorePresence = option.GetBoolValue();
+            } else if (option.Is("RetrieveRoster")) {
+                if (option.IsQuery()) {
                     return "" + retrieveRoster;
                 }
-                retrieveRoster = option.p();
-            } else if (option.Q("UseCompression")) {
-                if (option.R()) {
+                retrieveRoster = option.GetBoolValue();
+            } else if (option.Is("UseCompression")) {
+                if (option.IsQuery()) {
                     return "" + useCompression;
                 }
-                useCompression = option.p();
-            } else if (option.Q("SendSubscriptionResponse")) {
-                if (option.R()) {
+                useCompression = option.GetBoolValue();
+            } else if (option.Is("SendSubscriptionResponse")) {
+                if (option.IsQuery()) {
                     return "" + sendSubscriptionResponse;
                 }
-                sendSubscriptionResponse = option.p();
-            } else if (option.Q("FireAsMessage")) {
-                if (option.R()) {
+                sendSubscriptionResponse = option.GetBoolValue();
+            } else if (option.Is("FireAsMessage")) {
+                if (option.IsQuery()) {
                     return ((fireAsMessageCodes.Length > 0)? BufferUtil.Substring(fireAsMessageCodes, 1, fireAsMessageCodes.Length - 1) : fireAsMessageCodes);
                 }
-                fireAsMessageCodes = "," + option.I() + ",";
-            } else if (option.Q("FacebookAccessToken") || option.Q("AccessToken")) {
-                if (option.R()) return accessToken;
-                accessToken = option.I();
-            } else if (option.Q("FacebookAppId") || option.Q("ClientId")) {
-                if (option.R()) return clientId;
-                clientId = option.I();
-            } else if (option.Q("EscapeNameAndGroup")) {
-                if (option.R()) return "" + escapeNameAndGroup;
-                escapeNameAndGroup = option.p();
-            } else if (option.Q("Overwrite")) {
-                if (option.R()) return "" + overwrite;
-                overwrite = option.p();
-            } else if (option.Q("BlockSize")) {
-                if (option.R()) return "" + blockSize;
-                blockSize = option.D();
-            } else if (option.Q("EnableMessageDeliveryReceipts")) {
-                if (option.R()) return "" + deliveryReceipts;
-                deliveryReceipts = option.p();
-            } else if (option.Q("MessageDeliveryReceiptId")) {
-                if (option.R()) return deliveryReceiptId;
-            } else if (option.Q("MessageId")) {
-                if (option.R()) return "" + messageCounter;
-                messageCounter = option.D();
-            } else if (option.Q("MessageDelayTimestamp")) {
-                if (option.R()) return DelayStamp();
+                fireAsMessageCodes = "," + option.GetValue() + ",";
+            } else if (option.Is("FacebookAccessToken") || option.Is("AccessToken")) {
+                if (option.IsQuery()) return accessToken;
+                accessToken = option.GetValue();
+            } else if (option.Is("FacebookAppId") || option.Is("ClientId")) {
+                if (option.IsQuery()) return clientId;
+                clientId = option.GetValue();
+            } else if (option.Is("EscapeNameAndGroup")) {
+                if (option.IsQuery()) return "" + escapeNameAndGroup;
+                escapeNameAndGroup = option.GetBoolValue();
+            } else if (option.Is("Overwrite")) {
+                if (option.IsQuery()) return "" + overwrite;
+                overwrite = option.GetBoolValue();
+            } else if (option.Is("BlockSize")) {
+                if (option.IsQuery()) return "" + blockSize;
+                blockSize = option.GetIntValue();
+            } else if (option.Is("EnableMessageDeliveryReceipts")) {
+                if (option.IsQuery()) return "" + deliveryReceipts;
+                deliveryReceipts = option.GetBoolValue();
+            } else if (option.Is("MessageDeliveryReceiptId")) {
+                if (option.IsQuery()) return deliveryReceiptId;
+            } else if (option.Is("MessageId")) {
+                if (option.IsQuery()) return "" + messageCounter;
+                messageCounter = option.GetIntValue();
+            } else if (option.Is("MessageDelayTimestamp")) {
+                if (option.IsQuery()) return DelayStamp();
             } else {
                 return base.GetConfigValue(option);
             }
