@@ -51,9 +51,9 @@ namespace Xmpp {
 			content = IEngineAccess.X;
 			namespaces.Clear();
 			ReadDocument.Reset();
-			ReadDocument.uM(true);
+			ReadDocument.SetBuildDom(true);
 			WriteDocument.Reset();
-			WriteDocument.uM(true);
+			WriteDocument.SetBuildDom(true);
 			ReadDocument.Config("http://www.w3.org/2005/Atom");
 			WriteDocument.Config("http://www.w3.org/2005/Atom");
 		}
@@ -189,8 +189,8 @@ namespace Xmpp {
 		}
 
 		public String GetPropertyValue(String path) {
-			if(ReadDocument.avq == null)
-				ReadDocument.avq = feed.GetRoot();
+			if(ReadDocument.RootElement == null)
+				ReadDocument.RootElement = feed.GetRoot();
 			
 			if(path.StartsWith("/")) {
 				if(!(path.StartsWith("/feed/") || path.StartsWith("/entry/"))) {
@@ -215,7 +215,7 @@ namespace Xmpp {
 			}
 			
 			try {
-				ReadDocument.uA(path);
+				ReadDocument.SetXPath(path);
 			}
 			catch(Exception) {
 				throw new EngineException(501, "Invalid property name");
@@ -231,9 +231,9 @@ namespace Xmpp {
 				}
 				value = attribute.GetValue();
 			}
-			else value = ReadDocument.OT();
+			else value = ReadDocument.GetElementText();
 
-			ReadDocument.uA("/");
+			ReadDocument.SetXPath("/");
 
 			return value;
 		}
@@ -317,9 +317,9 @@ namespace Xmpp {
 
 				WriteDocument.R(CharsetInfo.w(GetResponseBody()));
 
-				this.entry = new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS());
+				this.entry = new EntryNode(WriteDocument.RootElement, WriteDocument.RootElement.Parent(), -1, WriteDocument.GetAllText());
 				entries.Clear();
-				entries.Add(new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS()));
+				entries.Add(new EntryNode(WriteDocument.RootElement, WriteDocument.RootElement.Parent(), -1, WriteDocument.GetAllText()));
 			}
 
 			this.content = GetResponseBody();
@@ -346,9 +346,9 @@ namespace Xmpp {
 				SetPostData(buffer.ToArray());
 				SendPut(url);
 				WriteDocument.R(CharsetInfo.w(GetResponseBody()));
-				this.entry = new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS());
+				this.entry = new EntryNode(WriteDocument.RootElement, WriteDocument.RootElement.Parent(), -1, WriteDocument.GetAllText());
 				entries.Clear();
-				entries.Add(new EntryNode(WriteDocument.avq, WriteDocument.avq.Parent(), -1, WriteDocument.OS()));
+				entries.Add(new EntryNode(WriteDocument.RootElement, WriteDocument.RootElement.Parent(), -1, WriteDocument.GetAllText()));
 			}
 
 			this.content = GetResponseBody();
@@ -384,18 +384,18 @@ namespace Xmpp {
 			SetDirty(false);
 
 			ReadDocument.z(path);
-			ReadDocument.uA("/");
-			namespaces = ReadDocument.OX();
-			ReadDocument.uA("/feed");
-			feed.SetRoot(ReadDocument.avq);
+			ReadDocument.SetXPath("/");
+			namespaces = ReadDocument.GetNamespaces();
+			ReadDocument.SetXPath("/feed");
+			feed.SetRoot(ReadDocument.RootElement);
 
-			this.entries = new EntryList(ReadDocument.avq);
-			XmlElement element = ReadDocument.avq.FirstChild();
+			this.entries = new EntryList(ReadDocument.RootElement);
+			XmlElement element = ReadDocument.RootElement.FirstChild();
 			for (int i = 0; element != null; element = element.NextSibling(), i++) {
 				if (BufferUtil.EqualsIgnoreCase("entry", element.GetQualifiedName())) {
 					if (maxEntries != -1 && entries.Size() >= maxEntries)
 						break;
-					entries.AddWithoutSync(new EntryNode(element, ReadDocument.avq, i, ""));
+					entries.AddWithoutSync(new EntryNode(element, ReadDocument.RootElement, i, ""));
 				}
 			}
 			SetDirty(false);
@@ -422,29 +422,29 @@ namespace Xmpp {
 		private void LoadFromXml(String xml) {
 			SetDirty(false);
 			ReadDocument.R(xml);
-			ReadDocument.uA("/");
-			namespaces = ReadDocument.OX();
-			if (ReadDocument.OJ().Equals("entry")) {
-				ReadDocument.uA("/entry");
-				entries = new EntryList(ReadDocument.avq);
-				entries.AddWithoutSync(new EntryNode(ReadDocument.avq, ReadDocument.avq, 0, ""));
+			ReadDocument.SetXPath("/");
+			namespaces = ReadDocument.GetNamespaces();
+			if (ReadDocument.GetElementName().Equals("entry")) {
+				ReadDocument.SetXPath("/entry");
+				entries = new EntryList(ReadDocument.RootElement);
+				entries.AddWithoutSync(new EntryNode(ReadDocument.RootElement, ReadDocument.RootElement, 0, ""));
 			}
 			else {
 				try {
-					ReadDocument.uA("/feed");
+					ReadDocument.SetXPath("/feed");
 				}
 				catch(Exception) {
 					throw new EngineException("Invalid feed: feed element not found.");
 				}
-				feed.SetRoot(ReadDocument.avq);
+				feed.SetRoot(ReadDocument.RootElement);
 
-				this.entries = new EntryList(ReadDocument.avq);
-				XmlElement element = ReadDocument.avq.FirstChild();
+				this.entries = new EntryList(ReadDocument.RootElement);
+				XmlElement element = ReadDocument.RootElement.FirstChild();
 				for (int i = 0; element != null; element = element.NextSibling(), i++) {
 					if (BufferUtil.EqualsIgnoreCase("entry", element.GetQualifiedName())) {
 						if (maxEntries != -1 && entries.Size() >= maxEntries)
 							break;
-						entries.AddWithoutSync(new EntryNode(element, ReadDocument.avq, i, ""));
+						entries.AddWithoutSync(new EntryNode(element, ReadDocument.RootElement, i, ""));
 					}
 				}
 			}

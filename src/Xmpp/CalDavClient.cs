@@ -845,12 +845,12 @@ namespace Xmpp {
     }
     XPathReader reader = new XPathReader();
     XmlDoc doc = new XmlDoc(calendarEvents, new object());
-    doc.uM(true);
-    doc.uK(true);
+    doc.SetBuildDom(true);
+    doc.SetCacheContent(true);
     doc.R(BufferUtil.ToText(GetResponseBody()));
-    doc.uA("/");
-    if (doc.OJ().IndexOf("multistatus") == -1) throw new EngineException(700, "Unrecognized response.");
-    int responseCount = doc.OP();
+    doc.SetXPath("/");
+    if (doc.GetElementName().IndexOf("multistatus") == -1) throw new EngineException(700, "Unrecognized response.");
+    int responseCount = doc.GetChildCount();
     for (int i = 0; i < responseCount; i++) {
       // Each response starts from cleared fields, so nothing carries over from the previous item.
       ResetEvent();
@@ -877,8 +877,8 @@ namespace Xmpp {
     // The type is preset to VEVENT and all fields are cleared through setters. An unrecognised
     // component returns early and leaves most fields from the earlier call intact.
     this.SetEventType(0);
-    doc.uA(path);
-    string component = doc.OJ();
+    doc.SetXPath(path);
+    string component = doc.GetElementName();
     if (BufferUtil.EqualsIgnoreCase(component, "VEVENT")) this.SetEventType(0);
     else if (BufferUtil.EqualsIgnoreCase(component, "VTODO")) this.SetEventType(1);
     else if (BufferUtil.EqualsIgnoreCase(component, "VJOURNAL")) this.SetEventType(2);
@@ -908,34 +908,34 @@ namespace Xmpp {
     SetTransp(reader.P(doc, path, "/TRANSP"));
     SetUid(reader.P(doc, path, "/UID"));
     statusPath = reader.P(doc, path, "/URL");
-    doc.uA(path);
-    int childCount = doc.OP();
+    doc.SetXPath(path);
+    int childCount = doc.GetChildCount();
     // Child indexes here are 1-based, as in the path syntax "[i]". Repeated ATTENDEE and EXDATE
     // values are joined with commas, the same form the writer splits apart again.
     for (int i = 1; i <= childCount; i++) {
       string childPath = path + "/[" + i + "]";
-      doc.uA(childPath);
-      if (doc.OJ().Equals("VALARM")) {
+      doc.SetXPath(childPath);
+      if (doc.GetElementName().Equals("VALARM")) {
         AlarmComponent alarm = new AlarmComponent();
         alarm.B(doc, childPath);
         alarms.AddItem(alarm);
       }
-      else if (doc.OJ().Equals("FREEBUSY")) {
-        string period = doc.OT();
+      else if (doc.GetElementName().Equals("FREEBUSY")) {
+        string period = doc.GetElementText();
         string fbType = doc.N("FBTYPE");
         freeBusy.AddItem(new StringPair2(fbType, period));
         FireFreeBusy(fbType, period);
         // eG runs after each FreeBusy event is raised.
         eG();
       }
-      else if (doc.OJ().Equals("ATTENDEE") && doc.OT().Length > 0) {
+      else if (doc.GetElementName().Equals("ATTENDEE") && doc.GetElementText().Length > 0) {
         if (attendees.Length > 0) attendees += ",";
-        attendees += doc.OT();
+        attendees += doc.GetElementText();
       }
-      else if (doc.OJ().Equals("EXDATE") && doc.OT().Length > 0) {
+      else if (doc.GetElementName().Equals("EXDATE") && doc.GetElementText().Length > 0) {
         string exceptionDates = recurrence.GetCity();
         if (exceptionDates != null && exceptionDates.Length > 0) exceptionDates += ",";
-        exceptionDates += doc.OT();
+        exceptionDates += doc.GetElementText();
         recurrence.SetCity(exceptionDates);
       }
     }
@@ -949,10 +949,10 @@ namespace Xmpp {
       OnTransfer(0, 0L, BufferUtil.ToBytes(xml));
     }
     XmlDoc doc = new XmlDoc(calendarEvents, new object());
-    doc.uK(true);
-    doc.uM(true);
+    doc.SetCacheContent(true);
+    doc.SetBuildDom(true);
     // Property parameters become unquoted attributes (FBTYPE=BUSY), so the text is not validated.
-    doc.uo(false);
+    doc.SetValidate(false);
     doc.R(xml);
     timeZones.Parse(doc);
     XPathReader reader = new XPathReader();
@@ -962,10 +962,10 @@ namespace Xmpp {
     if (mode == 0) {
       this.SetEventType(0);
       string componentPath = "";
-      if (doc.uL("/VCALENDAR/VEVENT")) componentPath = "/VCALENDAR/VEVENT";
-      else if (doc.uL("/VCALENDAR/VTODO")) componentPath = "/VCALENDAR/VTODO";
-      else if (doc.uL("/VCALENDAR/VJOURNAL")) componentPath = "/VCALENDAR/VJOURNAL";
-      else if (doc.uL("/VCALENDAR/VFREEBUSY")) componentPath = "/VCALENDAR/VFREEBUSY";
+      if (doc.HasXPath("/VCALENDAR/VEVENT")) componentPath = "/VCALENDAR/VEVENT";
+      else if (doc.HasXPath("/VCALENDAR/VTODO")) componentPath = "/VCALENDAR/VTODO";
+      else if (doc.HasXPath("/VCALENDAR/VJOURNAL")) componentPath = "/VCALENDAR/VJOURNAL";
+      else if (doc.HasXPath("/VCALENDAR/VFREEBUSY")) componentPath = "/VCALENDAR/VFREEBUSY";
       else return;
       this.ParseEvent(doc, componentPath);
     }
@@ -978,16 +978,16 @@ namespace Xmpp {
       string itemEtag = GetEtag().Length > 0 ? GetEtag() : previousEtag;
       string itemData = this.calendarData;
       string defaultHref = statusPath.Length > 0 ? statusPath : base.S();
-      doc.uA("/VCALENDAR");
-      int childCount = doc.OP();
+      doc.SetXPath("/VCALENDAR");
+      int childCount = doc.GetChildCount();
       for (int i = 1; i <= childCount; i++) {
         string childPath = "/VCALENDAR/[" + i + "]";
-        doc.uA(childPath);
-        string component = doc.OJ();
+        doc.SetXPath(childPath);
+        string component = doc.GetElementName();
         if (BufferUtil.EqualsIgnoreCase(component, "VEVENT") || BufferUtil.EqualsIgnoreCase(component, "VTODO") || BufferUtil.EqualsIgnoreCase(component, "VJOURNAL") || BufferUtil.EqualsIgnoreCase(component, "VFREEBUSY")) {
           // When DebugTrace is on, the data passed to EventDetails is the component's own XML
           // instead of the whole calendar text.
-          if (debugTrace) itemData = doc.ON();
+          if (debugTrace) itemData = doc.GetElementXml();
           this.ParseEvent(doc, childPath);
           FireEventDetails(statusPath.Length > 0 ? statusPath : defaultHref, itemStatus, itemEtag, itemData);
           eG();

@@ -16,13 +16,13 @@ namespace Xmpp
 	  /// </summary>
 	  public ComplexType(String aNamespace, XmlDoc aDoc) : base(aNamespace, aDoc)
 	  {
-	    String lPath = aDoc.Ov();
-	    for (int i = 1; aDoc.uc(lPath + "/Property[" + i + "]"); i++)
+	    String lPath = aDoc.GetXPath();
+	    for (int i = 1; aDoc.TrySetXPath(lPath + "/Property[" + i + "]"); i++)
 		{
 		  properties.Add(new EdmProperty(GetNamespace(), aDoc));
 		}
 	
-	    aDoc.uA(lPath);
+	    aDoc.SetXPath(lPath);
 	  }
 	}
 }

@@ -529,42 +529,42 @@ namespace Xmpp
 	
 	  public String GetReaderNamespace() 
 	  {
-		return reader.OJ();
+		return reader.GetElementName();
 	  }
 	
 	  public String GetReaderName() 
 	  {
-		return reader.Oc();
+		return reader.GetElementNamespace();
 	  }
 	
 	  public String GetReaderPath() 
 	  {
-		return reader.Or();
+		return reader.GetParentXPath();
 	  }
 	
 	  public String GetReaderCurrentPath() 
 	  {
-		return reader.Ov();
+		return reader.GetXPath();
 	  }
 	
 	  public void NavigateReader(String aValue)
 	  {
-		reader.uA(aValue);
+		reader.SetXPath(aValue);
 	  }
 	
 	  public String GetReaderValue() 
 	  {
-		return reader.Od();
+		return reader.GetElementPrefix();
 	  }
 	
 	  public String GetReaderText() 
 	  {
-		return reader.ON();
+		return reader.GetElementXml();
 	  }
 	
 	  public String GetReaderContent() 
 	  {
-		return reader.OT();
+		return reader.GetElementText();
 	  }
 	
 	  private int GetNameAndEmailFormat() 
@@ -723,10 +723,10 @@ namespace Xmpp
 	  {
 		reader.Reset();
 		reader.T(false);
-		reader.uM(true);
+		reader.SetBuildDom(true);
 		reader.R(aContent);
-		reader.uA("/");
-		String lTopNodeName = reader.Om();
+		reader.SetXPath("/");
+		String lTopNodeName = reader.GetElementLocalName();
 	
 		if (EqualsIgnoreCase(lTopNodeName, "edmx"))
 		{
@@ -739,9 +739,9 @@ namespace Xmpp
 		  entries.Clear();
 	
 		  skipToken = "";
-		  reader.uA("/feed");
-		  GetDocument().SetRoot(reader.avq);
-	      XmlElement lNode = reader.avq.FirstChild();
+		  reader.SetXPath("/feed");
+		  GetDocument().SetRoot(reader.RootElement);
+	      XmlElement lNode = reader.RootElement.FirstChild();
 	
 		  for (int i = 0; lNode != null; i++, lNode = lNode.NextSibling())
 		  {
@@ -749,7 +749,7 @@ namespace Xmpp
 		    {
 		      // The XPath uses the 1-based position within entries, not the child index i, because
 		      // links and count nodes sit between entries.
-		      AtomEntry lEntry = new AtomEntry(lNode, reader.avq, i, "", "/feed/entry[" + (entries.Size() + 1) + "]");
+		      AtomEntry lEntry = new AtomEntry(lNode, reader.RootElement, i, "", "/feed/entry[" + (entries.Size() + 1) + "]");
 		      entries.Add(lEntry);
 			  RaiseEntryFor(lEntry);
 		      continue;
@@ -782,7 +782,7 @@ namespace Xmpp
 		      try
 		      {
 		        // A non-numeric count leaves totalCount at 0 rather than failing the whole feed.
-		        totalCount = BufferUtil.ParseInt(reader.OT());
+		        totalCount = BufferUtil.ParseInt(reader.GetElementText());
 		      }
 		      catch (Exception)
 		      {
@@ -799,8 +799,8 @@ namespace Xmpp
 		if (EqualsIgnoreCase(lTopNodeName, "entry"))
 		{
 		  entries.Clear();
-	      reader.uA("/entry");
-		  AtomEntry lEntry = new AtomEntry(reader.avq, reader.avq, 0, "", "/entry");
+	      reader.SetXPath("/entry");
+		  AtomEntry lEntry = new AtomEntry(reader.RootElement, reader.RootElement, 0, "", "/entry");
 		  String lEtag = reader.N("etag");
 		  // The etag attribute on the entry element wins; the response ETag header is the
 		  // fallback.
@@ -816,17 +816,17 @@ namespace Xmpp
 		if (EqualsIgnoreCase(lTopNodeName, "error"))
 	    {
 		  String lMsg = "";
-		  if (reader.uc("/error/code"))
+		  if (reader.TrySetXPath("/error/code"))
 		  {
-	        if (!IsNullOrEmpty(reader.OT())) lMsg += "Code: " + reader.OT();
+	        if (!IsNullOrEmpty(reader.GetElementText())) lMsg += "Code: " + reader.GetElementText();
 		  }
 	      
-		  if (reader.uc("/error/message"))
+		  if (reader.TrySetXPath("/error/message"))
 		  {
-	        if (!IsNullOrEmpty(reader.OT()))
+	        if (!IsNullOrEmpty(reader.GetElementText()))
 			{
 		      if (!IsNullOrEmpty(lMsg)) lMsg += ", ";
-		      lMsg += "Message: " + reader.OT();
+		      lMsg += "Message: " + reader.GetElementText();
 			}
 		  }
 	
@@ -867,34 +867,34 @@ namespace Xmpp
 		propertyIndex = 0;
 		entitySetIndex = 0;
 	
-		reader.uA("/Edmx/DataServices");
+		reader.SetXPath("/Edmx/DataServices");
 		// Paths are 1-based; the loop stops at the first Schema index that does not exist.
-		for (int i = 1; reader.uc("/Edmx/DataServices/Schema[" + i + "]"); i++)
+		for (int i = 1; reader.TrySetXPath("/Edmx/DataServices/Schema[" + i + "]"); i++)
 		{
 		  String lNamespace = reader.N("Namespace");
-		  int lCount = reader.OP();
+		  int lCount = reader.GetChildCount();
 		  for (int j = 1; j <= lCount; j++)
 		  {
 		    String schemaPath = "/Edmx/DataServices/Schema[" + i + "]/[" + j + "]";
-		    reader.uA(schemaPath);
-		    if (EqualsIgnoreCase(reader.Om(), "EntityContainer"))
+		    reader.SetXPath(schemaPath);
+		    if (EqualsIgnoreCase(reader.GetElementLocalName(), "EntityContainer"))
 		    {
-			  for (int k = 1; reader.uc(schemaPath + "/EntitySet[" + k + "]"); k++)
+			  for (int k = 1; reader.TrySetXPath(schemaPath + "/EntitySet[" + k + "]"); k++)
 			  {
 				EntitySet lEntity = new EntitySet(lNamespace, reader);
 				RaiseEntity(lEntity.GetName());
 				entitySets.Add(lEntity);
 			  }
 		    }
-			else if (EqualsIgnoreCase(reader.Om(), "EntityType"))
+			else if (EqualsIgnoreCase(reader.GetElementLocalName(), "EntityType"))
 			{
 		      entityTypes.Add(new EntityType(lNamespace, reader));
 			}
-			else if (EqualsIgnoreCase(reader.Om(), "ComplexType"))
+			else if (EqualsIgnoreCase(reader.GetElementLocalName(), "ComplexType"))
 			{
 		      complexTypes.Add(new ComplexType(lNamespace, reader));
 			}
-			else if (EqualsIgnoreCase(reader.Om(), "Association"))
+			else if (EqualsIgnoreCase(reader.GetElementLocalName(), "Association"))
 			{
 		      lAssociations.Add(new Association(lNamespace, reader));
 			}
@@ -1060,7 +1060,7 @@ namespace Xmpp
 		url = AppendPath(url, resourcePath, IsEncodeResourcePaths());
 		url = AppendQuery(url, customQueryOptions);
 	    SetRequestContentType("application/atom+xml");
-		SendRequestBytes(2, url, entry.WriteEntry(reader.OX(), false));
+		SendRequestBytes(2, url, entry.WriteEntry(reader.GetNamespaces(), false));
 	  }
 	
 	  public void SendWithMethod(String action, String url, String request)
@@ -1250,7 +1250,7 @@ namespace Xmpp
 		url = AppendPath(url, resourcePath, IsEncodeResourcePaths());
 		url = AppendQuery(url, customQueryOptions);
 	    SetRequestContentType("application/atom+xml");
-		SendRequestBytes(5, url, entry.WriteEntry(reader.OX(), false));
+		SendRequestBytes(5, url, entry.WriteEntry(reader.GetNamespaces(), false));
 	  }
 	
 	  /// <summary>
@@ -1258,15 +1258,15 @@ namespace Xmpp
 	  /// </summary>
 	  public void SaveEntryXml(String aPropertyXPath, String aPropertyValue)
 	  {
-		reader.uA(aPropertyXPath);
+		reader.SetXPath(aPropertyXPath);
 		XmlElement lNode = reader.F;
 		XmlTextWriter lXmlWriter = new XmlTextWriter(null, fc);
 	    lXmlWriter.SetIndentString(" ");
 	    lXmlWriter.WriteStartDocument("1.0", true, true);
 	    lXmlWriter.WriteStartElement(lNode.GetQualifiedName(), lNode.GetNamespace());
-	    for (int i = 0; i < reader.OX().Size(); i++)
+	    for (int i = 0; i < reader.GetNamespaces().Size(); i++)
 	    {
-	      NamespaceBinding lSpc = (NamespaceBinding)reader.OX().ItemAt(i);
+	      NamespaceBinding lSpc = (NamespaceBinding)reader.GetNamespaces().ItemAt(i);
 	      String xmlns = "xmlns";
 	      if (!IsNullOrEmpty(lSpc.GetPrefix()))
 	      {
@@ -1304,7 +1304,7 @@ namespace Xmpp
 	
 	  public bool HasReaderAttribute(String aName)
 	  {
-		return reader.uL(aName);
+		return reader.HasXPath(aName);
 	  }
 	
 	  #endregion
@@ -1367,7 +1367,7 @@ namespace Xmpp
 		}
 		else if (aKeyword.Is("GenerateEntryXML") && aKeyword.IsQuery())
 		{
-	      return BufferUtil.ToText(CurrentEntry().WriteEntry(reader.OX(), true));
+	      return BufferUtil.ToText(CurrentEntry().WriteEntry(reader.GetNamespaces(), true));
 		}
 		else if (aKeyword.Is("EncodeResourcePath"))
 		{

@@ -15,12 +15,12 @@ namespace Xmpp
 		{
 			// The cursor position is saved here and restored at the end, because the TryXPath
 			// probes below move the shared document cursor that the caller keeps using.
-			String xpath = doc.Ov();
+			String xpath = doc.GetXPath();
 			int index = 1;
 			ObjectList keys = new ObjectList();
 			// PropertyRef indices are 1-based, and the loop stops at the first index that does not
 			// resolve, so a gap in the sequence ends the scan early.
-			for (; doc.uc(xpath + "/Key/PropertyRef[" + index + "]"); index++)
+			for (; doc.TrySetXPath(xpath + "/Key/PropertyRef[" + index + "]"); index++)
 			{
 				keys.Add(doc.N("Name"));
 			}
@@ -34,11 +34,11 @@ namespace Xmpp
 			}
 			// Each successful TryXPath leaves the cursor on the matched NavigationProperty, which
 			// is the element that the NavigationProperty constructor reads its attributes from.
-			for (index = 1; doc.uc(xpath + "/NavigationProperty[" + index + "]"); index++)
+			for (index = 1; doc.TrySetXPath(xpath + "/NavigationProperty[" + index + "]"); index++)
 			{
 				navigationProperties.Add(new NavigationProperty(this.GetNamespace(), doc));
 			}
-			doc.uA(xpath);
+			doc.SetXPath(xpath);
 		}
 	}
 	// Type that encapsulates an EntityType relationship element
@@ -48,14 +48,14 @@ namespace Xmpp
 		private AssociationEnd secondEnd = null;
 		public Association (String schemaNamespace, XmlDoc doc) : base (schemaNamespace, doc)
 		{
-			String xpath = doc.Ov();
+			String xpath = doc.GetXPath();
 			// Only the first two End children are read. A missing End still constructs an
 			// AssociationEnd from whatever the failed SetXPath leaves current.
-			doc.uA(xpath + "/End[1]");
+			doc.SetXPath(xpath + "/End[1]");
 			firstEnd = new AssociationEnd(this.GetNamespace(), doc);
-			doc.uA(xpath + "/End[2]");
+			doc.SetXPath(xpath + "/End[2]");
 			secondEnd = new AssociationEnd(this.GetNamespace(), doc);
-			doc.uA(xpath);
+			doc.SetXPath(xpath);
 		}
 		// Look for the association end with a given name and return it.
 		public AssociationEnd GetEnd(string name)
@@ -81,7 +81,7 @@ namespace Xmpp
 		public int OnDeleteAction()	{ return onDeleteAction; }
 		public AssociationEnd (String schemaNamespace, XmlDoc doc) : base (schemaNamespace, doc)
 		{
-			String xpath = doc.Ov();
+			String xpath = doc.GetXPath();
 			role = doc.N("Role");
 			type = doc.N("Type");
 			string multiplicityText = doc.N("Multiplicity");
@@ -101,7 +101,7 @@ namespace Xmpp
 			}
 			// OnDeleteAction is 1 only for an OnDelete element whose Action is "Cascade". Any
 			// other action, or no OnDelete element, leaves it at 0.
-			if (doc.uc(doc.Ov() + "/OnDelete"))
+			if (doc.TrySetXPath(doc.GetXPath() + "/OnDelete"))
 			{
 				string action = doc.N("Action");
 				if (DataServiceClient.EqualsIgnoreCase(action, "Cascade"))
@@ -113,7 +113,7 @@ namespace Xmpp
 					onDeleteAction = 0;
 				}
 			}
-			doc.uA(xpath);
+			doc.SetXPath(xpath);
 		}
 	}
 }

@@ -33,10 +33,10 @@ namespace Xmpp {
       if (parent != null) {
         int i = 0;
         while (parent.GetChildAt(i) != element) i++;
-        parent.InsertAfterIndex(doc.avq, i);
+        parent.InsertAfterIndex(doc.RootElement, i);
         parent.RemoveChild(element);
       }
-      element = doc.avq;
+      element = doc.RootElement;
       u = true;
     }
 

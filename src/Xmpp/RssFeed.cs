@@ -298,7 +298,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
   public void ReadOpml(string url) {
     LoadFromString(url);
     this.ParseDocument();
-    for(XmlElement part = document.avq == null ? null : document.avq.FirstChild();part != null;part = part.NextSibling()) {
+    for(XmlElement part = document.RootElement == null ? null : document.RootElement.FirstChild();part != null;part = part.NextSibling()) {
       for(XmlElement child = part.FirstChild();child != null;child = child.NextSibling()) {
         if(BufferUtil.EqualsIgnoreCase(part.GetQualifiedName(),"head")) ReportPair(child.GetQualifiedName(),child.GetContent());
         else if(BufferUtil.EqualsIgnoreCase(part.GetQualifiedName(),"body")) ReadOutline(child,0);
@@ -342,7 +342,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
     this.rootAttributes.Clear();
     // initialize them again
     document.Reset();
-    document.uM(true);
+    document.SetBuildDom(true);
     xmlProlog = "";
     dirty = false;
     this.SetValueFormat(0);
@@ -507,9 +507,9 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
       document.R(text);
       this.rssVersion = 3;
 
-      document.uA("/");
+      document.SetXPath("/");
       // store the headers.
-      this.rootAttributes = document.OX();
+      this.rootAttributes = document.GetNamespaces();
 
       string version = document.N("version");
       for(int i = 0;i < SupportedVersions.Length;i++) {
@@ -517,7 +517,7 @@ internal sealed class RssFeed : WebDavBase,IRecordSink,IXmlContentEvents {
           this.rssVersion = i;
         }
       }
-      this.ReadElements(null,document.avq);
+      this.ReadElements(null,document.RootElement);
     }
     dirty = false;
   }

@@ -748,7 +748,7 @@ namespace Xmpp
             XmlDoc helper = new XmlDoc(this, new object());
             helper.g(xml, true);
 
-            XmlElement itemNode = helper.avq;
+            XmlElement itemNode = helper.RootElement;
             // The top element's own text is loaded without the raw-text mode, and each child below
             // is then added with its raw markup kept as its value.
             this.LoadFrom(helper, itemNode, false);

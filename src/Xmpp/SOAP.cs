@@ -28,8 +28,8 @@ namespace Xmpp {
       this.sender = new XmlDoc(null, callbackobj);
 
       try {
-        this.sender.uo(true);
-        this.sender.uM(true);
+        this.sender.SetValidate(true);
+        this.sender.SetBuildDom(true);
         SetParamCount(0);
       } catch(EngineException) {}
       E(false);
@@ -111,7 +111,7 @@ namespace Xmpp {
     }
 
     public void AddHeader(string aName, string idref) {
-      sender.OX().Add(new NamespaceBinding(idref, aName));
+      sender.GetNamespaces().Add(new NamespaceBinding(idref, aName));
     }
 
     public void AddParameter(string aName, string aValue) {
@@ -151,11 +151,11 @@ namespace Xmpp {
     }
 
     public string GetEnvelopeNamespacePrefix() {
-      return sender.ON();
+      return sender.GetElementXml();
     }
 
     public ObjectList GetHeaders() {
-      return sender.OX();
+      return sender.GetNamespaces();
     }
 
     public ObjectList GetParameters() {
@@ -174,7 +174,7 @@ namespace Xmpp {
     }
 
     public bool HasOption(string prefix) {
-      return sender.uL(prefix);
+      return sender.HasXPath(prefix);
     }
 
     public string GetFirstParameterValue() {
@@ -223,37 +223,37 @@ namespace Xmpp {
     }
 
     public string GetResultElementName() {
-      return sender.OJ();
+      return sender.GetElementName();
     }
 
     public string GetResultNamespace() {
-      return sender.Oc();
+      return sender.GetElementNamespace();
     }
 
     public string GetResultEncodingStyle() {
-      return sender.Or();
+      return sender.GetParentXPath();
     }
 
     public string GetResultType() {
-      return sender.Ov();
+      return sender.GetXPath();
     }
 
     public void SelectEnvelopeNode(string aXSubTree) {
-      sender.uA(aXSubTree);
+      sender.SetXPath(aXSubTree);
     }
 
     public string GetResultPrefix() {
-      return sender.Od();
+      return sender.GetElementPrefix();
     }
 
     public string GetResponseContent() {
       string result = "";
       switch (_MethodStyle) {
       case 0 /* SOAPMethodStyles.RPCEncoded */:
-        result = EscapeXml(sender.OT(), false);
+        result = EscapeXml(sender.GetElementText(), false);
         break;
       case 1 /* SOAPMethodStyles.RPCLiteral */:
-        result = sender.OT();
+        result = sender.GetElementText();
         break;
       case 2 /* SOAPMethodStyles.DocLiteral */:
         result = BuildResultXml();
@@ -263,17 +263,17 @@ namespace Xmpp {
     }
 
     public string BuildResultXml() {
-      if (sender.OT().Length > 0) {
+      if (sender.GetElementText().Length > 0) {
         return 
           "<" 
-          + sender.OJ()
+          + sender.GetElementName()
           + ">"
-          + sender.OT()
+          + sender.GetElementText()
           + "</"
-          + sender.OJ()
+          + sender.GetElementName()
           + ">";
       } else {
-        return "<" + sender.OJ() + "/>";
+        return "<" + sender.GetElementName() + "/>";
       }
     }
 
@@ -451,8 +451,8 @@ namespace Xmpp {
         sbSOAPPacket.AppendText(" " + prefix + ":" + _EncodingStyleNamespacePrefix + "=\"" + _EncodingStyleNamespace + "\"");
       }
 
-      for (int i = 0; i < sender.OO(); i++) {
-        NamespaceBinding ns = sender.uQ(i);
+      for (int i = 0; i < sender.GetNamespaceCount(); i++) {
+        NamespaceBinding ns = sender.GetNamespaceAt(i);
         if (!ns.MatchesUri(eNamespace)) {
           sbSOAPPacket.AppendText(" xmlns:" + ns.GetPrefix() + "=\"" + ns.GetUri() + "\"");
         }
@@ -544,16 +544,16 @@ namespace Xmpp {
 
     protected internal void ParseResponseParameters() {
 		StoreResponseBody();
-      if(sender.uL("/Envelope/Body/Fault")) {
-        sender.uA("/Envelope/Body/Fault");
+      if(sender.HasXPath("/Envelope/Body/Fault")) {
+        sender.SetXPath("/Envelope/Body/Fault");
         throw new EngineException(173, "SOAP Fault. See the FaultCode or FaultString property for details.");
       }
 
       SetParamCount(0);
-      sender.uA("/Envelope/Body/[1]");
+      sender.SetXPath("/Envelope/Body/[1]");
       int nodeCount = sender.b().Size();
       for (int i = 1; i <= nodeCount; i++) {
-        sender.uA("/Envelope/Body/[1]/[" + i + "]");
+        sender.SetXPath("/Envelope/Body/[1]/[" + i + "]");
         StringBuilder attributeText = new StringBuilder();
       
         bool first = true;
@@ -564,7 +564,7 @@ namespace Xmpp {
           first = false;
         }
 
-        _SOAPParams.Add(new SoapParameter(sender.OJ(), sender.OT(), attributeText.ToString()));
+        _SOAPParams.Add(new SoapParameter(sender.GetElementName(), sender.GetElementText(), attributeText.ToString()));
       }
     }
 
@@ -573,19 +573,19 @@ namespace Xmpp {
       switch(GetSoapVersion()) {
         case 1:
           /* Faultcode is actually faultcode -> faultvalue */
-          if(sender.uL("/Envelope/Body/Fault/Code/Value")) {
-            sender.uA("/Envelope/Body/Fault/Code/Value");
-            result = sender.OT();
-            if(sender.uL("../Subcode/Value")) {
-              sender.uA("../Subcode/Value");
-              result += " " + sender.OT();
+          if(sender.HasXPath("/Envelope/Body/Fault/Code/Value")) {
+            sender.SetXPath("/Envelope/Body/Fault/Code/Value");
+            result = sender.GetElementText();
+            if(sender.HasXPath("../Subcode/Value")) {
+              sender.SetXPath("../Subcode/Value");
+              result += " " + sender.GetElementText();
             }
           }
         break;
         default:
-          if(sender.uL("/Envelope/Body/Fault/faultcode")) {
-            sender.uA("/Envelope/Body/Fault/faultcode");
-            result = sender.OT();
+          if(sender.HasXPath("/Envelope/Body/Fault/faultcode")) {
+            sender.SetXPath("/Envelope/Body/Fault/faultcode");
+            result = sender.GetElementText();
           }
         break;
       }
@@ -595,15 +595,15 @@ namespace Xmpp {
     public string GetFaultString() {
       switch(GetSoapVersion()) {
         case 1:
-          if(sender.uL("/Envelope/Body/Fault/Reason/Text")) {
-            sender.uA("/Envelope/Body/Fault/Reason/Text");
-            return sender.OT();
+          if(sender.HasXPath("/Envelope/Body/Fault/Reason/Text")) {
+            sender.SetXPath("/Envelope/Body/Fault/Reason/Text");
+            return sender.GetElementText();
           }
         break;
         default:
-          if(sender.uL("/Envelope/Body/Fault/faultstring")) {
-            sender.uA("/Envelope/Body/Fault/faultstring");
-            return sender.OT();
+          if(sender.HasXPath("/Envelope/Body/Fault/faultstring")) {
+            sender.SetXPath("/Envelope/Body/Fault/faultstring");
+            return sender.GetElementText();
           }
         break;
       }
@@ -613,15 +613,15 @@ namespace Xmpp {
     public string GetFaultActor() {
       switch(GetSoapVersion()) {
         case 1:
-          if(sender.uL("/Envelope/Body/Fault/Role")) {
-            sender.uA("/Envelope/Body/Fault/Role");
-            return sender.OT();
+          if(sender.HasXPath("/Envelope/Body/Fault/Role")) {
+            sender.SetXPath("/Envelope/Body/Fault/Role");
+            return sender.GetElementText();
           }
         break;
         default:
-          if(sender.uL("/Envelope/Body/Fault/faultactor")) {
-            sender.uA("/Envelope/Body/Fault/faultactor");
-            return sender.OT();
+          if(sender.HasXPath("/Envelope/Body/Fault/faultactor")) {
+            sender.SetXPath("/Envelope/Body/Fault/faultactor");
+            return sender.GetElementText();
           }
         break;
       }

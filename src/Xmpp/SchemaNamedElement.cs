@@ -15,16 +15,16 @@ namespace Xmpp
 	  {
 	    namespaceName = aNamespace;
 	    name = aDoc.N("Name");
-		String lPath = aDoc.Ov();
-		if (aDoc.uc(lPath + "/Documentation/Summary"))
+		String lPath = aDoc.GetXPath();
+		if (aDoc.TrySetXPath(lPath + "/Documentation/Summary"))
 		{
-		  summary = aDoc.OT();
+		  summary = aDoc.GetElementText();
 		}
-		if (aDoc.uc(lPath + "/Documentation/LongDescription"))
+		if (aDoc.TrySetXPath(lPath + "/Documentation/LongDescription"))
 		{
-	      longDescription = aDoc.OT();
+	      longDescription = aDoc.GetElementText();
 		}
-	    aDoc.uA(lPath);
+	    aDoc.SetXPath(lPath);
 	  }
 	
 	  private String namespaceName = "";

@@ -496,37 +496,37 @@ namespace Xmpp {
             {
                 XmlDoc doc = new XmlDoc(null, fc);
                 doc.g(CharsetInfo.w(GetResponseBody()), true);
-                if (doc.uL("/prop/lockdiscovery/activelock/locktype/[1]"))
+                if (doc.HasXPath("/prop/lockdiscovery/activelock/locktype/[1]"))
                 {
-                    doc.uA("/prop/lockdiscovery/activelock/locktype/[1]");
-                    lockType = doc.Om();
+                    doc.SetXPath("/prop/lockdiscovery/activelock/locktype/[1]");
+                    lockType = doc.GetElementLocalName();
                 }
                 else
                 {
                     lockType = "";
                 }
-                if (doc.uL("/prop/lockdiscovery/activelock/lockscope/[1]"))
+                if (doc.HasXPath("/prop/lockdiscovery/activelock/lockscope/[1]"))
                 {
-                    doc.uA("/prop/lockdiscovery/activelock/lockscope/[1]");
-                    lockScope = doc.Om();
+                    doc.SetXPath("/prop/lockdiscovery/activelock/lockscope/[1]");
+                    lockScope = doc.GetElementLocalName();
                 }
                 else
                 {
                     lockScope = "";
                 }
-                if (doc.uL("/prop/lockdiscovery/activelock/owner/href"))
+                if (doc.HasXPath("/prop/lockdiscovery/activelock/owner/href"))
                 {
-                    doc.uA("/prop/lockdiscovery/activelock/owner/href");
-                    lockOwner = doc.OT();
+                    doc.SetXPath("/prop/lockdiscovery/activelock/owner/href");
+                    lockOwner = doc.GetElementText();
                 }
                 else
                 {
                     lockOwner = "";
                 }
-                if (doc.uL("/prop/lockdiscovery/activelock/timeout"))
+                if (doc.HasXPath("/prop/lockdiscovery/activelock/timeout"))
                 {
-                    doc.uA("/prop/lockdiscovery/activelock/timeout");
-                    lockTimeout = doc.OT();
+                    doc.SetXPath("/prop/lockdiscovery/activelock/timeout");
+                    lockTimeout = doc.GetElementText();
                 }
                 else
                 {
@@ -534,10 +534,10 @@ namespace Xmpp {
                 }
                 // A 200 response without a lock token is an error. By then the type, scope, owner
                 // and timeout have already been overwritten from the response.
-                if (doc.uL("/prop/lockdiscovery/activelock/locktoken/href"))
+                if (doc.HasXPath("/prop/lockdiscovery/activelock/locktoken/href"))
                 {
-                    doc.uA("/prop/lockdiscovery/activelock/locktoken/href");
-                    lockToken = doc.OT();
+                    doc.SetXPath("/prop/lockdiscovery/activelock/locktoken/href");
+                    lockToken = doc.GetElementText();
                 }
                 else
                 {

@@ -5,9 +5,9 @@ namespace Xmpp {
   /// </summary>
   internal sealed class XPathReader {
     public string ReadValue(XmlDoc doc, string path) {
-      if (!doc.uL(path)) return "";
-      doc.uA(path);
-      return doc.OT();
+      if (!doc.HasXPath(path)) return "";
+      doc.SetXPath(path);
+      return doc.GetElementText();
     }
 
     public string P(XmlDoc doc, string path, string child) {

@@ -5,7 +5,8 @@ namespace Xmpp {
   /// <summary>
   /// XML engine: an incremental SAX-style parser fed with text (R), which raises events to the
   /// owner (IXmlContentEvents) through virtual hooks, optionally builds a DOM of XmlElement nodes
-  /// and lets callers walk it with a simple XPath (uA/uc/uL and the O* getters).
+  /// and lets callers walk it with a simple XPath (SetXPath, TrySetXPath, HasXPath and the getters
+  /// of the current element).
   /// Positions kept on each element are offsets into the cached input: startPosition at '&lt;' of
   /// the start tag, lineNumber just after it, columnNumber at '&lt;' of the end tag and
   /// endPosition just after it, so M(lineNumber, columnNumber) is the element's raw inner text.
@@ -33,24 +34,24 @@ namespace Xmpp {
     }
 
     // ---- options ----
-    public bool Oy() { return buildDom; }
-    public void uM(bool value) { buildDom = value; }
-    public bool OU() { return flushOnEol; }
-    public void ud(bool value) { flushOnEol = value; }
-    public bool Oa() { return validate; }
-    public void uo(bool value) { validate = value; }
-    public string Ow() { return extraNameChars; }
-    public void uX(string value) { extraNameChars = value == null ? "" : value; }
-    public string Ol() { return extraSpaceChars; }
-    public void uT(string value) { extraSpaceChars = value == null ? "" : value; }
-    /// <summary>CacheContent: keep the input text for M and ON.</summary>
-    public void uK(bool value) { cacheContent = value; }
+    public bool GetBuildDom() { return buildDom; }
+    public void SetBuildDom(bool value) { buildDom = value; }
+    public bool GetFlushOnEol() { return flushOnEol; }
+    public void SetFlushOnEol(bool value) { flushOnEol = value; }
+    public bool GetValidate() { return validate; }
+    public void SetValidate(bool value) { validate = value; }
+    public string GetExtraNameChars() { return extraNameChars; }
+    public void SetExtraNameChars(string value) { extraNameChars = value == null ? "" : value; }
+    public string GetExtraSpaceChars() { return extraSpaceChars; }
+    public void SetExtraSpaceChars(string value) { extraSpaceChars = value == null ? "" : value; }
+    /// <summary>CacheContent: keep the input text for M and GetElementXml.</summary>
+    public void SetCacheContent(bool value) { cacheContent = value; }
     /// <summary>PreserveWhitespace: report white space only text as characters.</summary>
     public void T(bool value) { preserveWhitespace = value; }
     /// <summary>Strict element prefixes: f(false) lets an undeclared prefix pass, as the XMPP
     /// stanzas cut out of a stream (stream:features, stream:error) need.</summary>
     public void f(bool value) { ignoreBadElementPrefixes = !value; }
-    public int OG() { return offset; }
+    public int GetOffset() { return offset; }
 
     /// <summary>Configuration settings of the parser.</summary>
     public string c(ClientOptions option) {
@@ -407,7 +408,7 @@ namespace Xmpp {
 
     // ---- DOM and XPath ----
     /// <summary>The document element.</summary>
-    public XmlElement avq {
+    public XmlElement RootElement {
       get { return root; }
       set { root = current = value; attributes = value == null ? new ObjectList() : value.attributes; }
     }
@@ -430,23 +431,23 @@ namespace Xmpp {
     }
 
     /// <summary>Sets XPath; throws if it points at no element.</summary>
-    public void uA(string path) {
+    public void SetXPath(string path) {
       XmlElement element = Resolve(path);
       if (element == null && !(path == null || path.Length == 0 || path == "/")) throw new EngineException(203, "XPath does not exist: " + path + ".");
       current = element;
       attributes = element == null ? new ObjectList() : element.attributes;
     }
     /// <summary>Whether path points at an element; XPath does not move.</summary>
-    public bool uL(string path) { return Resolve(path) != null; }
+    public bool HasXPath(string path) { return Resolve(path) != null; }
     /// <summary>Sets XPath if path exists.</summary>
-    public bool uc(string path) {
-      if (!uL(path)) return false;
-      uA(path);
+    public bool TrySetXPath(string path) {
+      if (!HasXPath(path)) return false;
+      SetXPath(path);
       return true;
     }
 
     /// <summary>The XPath of the current element, with child indexes.</summary>
-    public string Ov() { return PathOf(current); }
+    public string GetXPath() { return PathOf(current); }
     private string PathOf(XmlElement e) {
       if (e == null) return "";
       XmlElement parent = e.Parent();
@@ -456,14 +457,14 @@ namespace Xmpp {
         if (s.MatchesName(e.GetQualifiedName())) index++;
       return PathOf(parent) + "/" + e.GetQualifiedName() + "[" + index + "]";
     }
-    public string OJ() { return current == null ? "" : current.GetQualifiedName(); }
-    public string Om() { return current == null ? "" : current.GetLocalName(); }
-    public string Od() { return current == null ? "" : current.GetPrefix(); }
-    public string Oc() { return current == null ? "" : current.GetNamespace(); }
-    public string Or() { return current == null ? "" : PathOf(current.Parent()); }
-    public string OT() { return current == null ? "" : current.GetContent(); }
+    public string GetElementName() { return current == null ? "" : current.GetQualifiedName(); }
+    public string GetElementLocalName() { return current == null ? "" : current.GetLocalName(); }
+    public string GetElementPrefix() { return current == null ? "" : current.GetPrefix(); }
+    public string GetElementNamespace() { return current == null ? "" : current.GetNamespace(); }
+    public string GetParentXPath() { return current == null ? "" : PathOf(current.Parent()); }
+    public string GetElementText() { return current == null ? "" : current.GetContent(); }
     /// <summary>The text of the current element and of all its descendants.</summary>
-    public string OS() {
+    public string GetAllText() {
       StringBuilder result = new StringBuilder();
       AllText(current, result);
       return result.ToString();
@@ -473,12 +474,12 @@ namespace Xmpp {
       result.Append(e.GetContent());
       for (XmlElement child = e.FirstChild(); child != null; child = child.NextSibling()) AllText(child, result);
     }
-    public int OP() { return current == null ? 0 : current.GetChildCount(); }
+    public int GetChildCount() { return current == null ? 0 : current.GetChildCount(); }
     public ObjectList b() { return current == null ? new ObjectList() : current.GetChildren(); }
     /// <summary>The namespaces declared on the current element, or in scope while parsing.</summary>
-    public ObjectList OX() { return current == null || open.Count > 0 ? namespaces : current.namespaces; }
-    public int OO() { return OX().Size(); }
-    public NamespaceBinding uQ(int index) { return (NamespaceBinding) OX().ItemAt(index); }
+    public ObjectList GetNamespaces() { return current == null || open.Count > 0 ? namespaces : current.namespaces; }
+    public int GetNamespaceCount() { return GetNamespaces().Size(); }
+    public NamespaceBinding GetNamespaceAt(int index) { return (NamespaceBinding) GetNamespaces().ItemAt(index); }
 
     /// <summary>Value of attribute name ("prefix:name" or "name") of the current element, or "".</summary>
     public string N(string name) {
@@ -502,7 +503,7 @@ namespace Xmpp {
     }
 
     /// <summary>The current element as XML: its source text, or rebuilt when not cached.</summary>
-    public string ON() {
+    public string GetElementXml() {
       if (current == null) return "";
       if (current.endPosition > current.startPosition && current.endPosition <= source.Length)
         return M(current.startPosition, current.endPosition);
@@ -524,7 +525,7 @@ namespace Xmpp {
     }
 
     /// <summary>SaveDOM / LoadDOM.</summary>
-    public void uP(string fileName) { new DocumentFileWriter().SaveToFile(this, fileName); }
-    public void uW(string fileName) { new DocumentReader().LoadFromFile(this, fileName); }
+    public void SaveDom(string fileName) { new DocumentFileWriter().SaveToFile(this, fileName); }
+    public void LoadDom(string fileName) { new DocumentReader().LoadFromFile(this, fileName); }
   }
 }

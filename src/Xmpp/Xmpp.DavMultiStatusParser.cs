@@ -25,8 +25,8 @@ namespace Xmpp {
 
     internal DavMultiStatusParser(WebDavResource owner, object syncRoot) : base(null, syncRoot) {
       resource = owner;
-      uM(false);
-      uo(true);
+      SetBuildDom(false);
+      SetValidate(true);
     }
 
     protected internal override void OnChar(char c) {

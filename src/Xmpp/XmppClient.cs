@@ -478,15 +478,15 @@ namespace Xmpp {
 
         private void ResetState() {
             incomingParser.Reset();
-            incomingParser.uM(false);
-            incomingParser.uo(true);
+            incomingParser.SetBuildDom(false);
+            incomingParser.SetValidate(true);
             outgoingValidator.Reset();
-            outgoingValidator.uM(false);
-            outgoingValidator.uo(true);
+            outgoingValidator.SetBuildDom(false);
+            outgoingValidator.SetValidate(true);
 
             stanzaDoc.Reset();
-            stanzaDoc.uK(true);
-            stanzaDoc.uM(true);
+            stanzaDoc.SetCacheContent(true);
+            stanzaDoc.SetBuildDom(true);
 
             streamId = "";
             streamVersion = 0;
@@ -586,8 +586,8 @@ namespace Xmpp {
 
 		public void CloseStreams() {
 			if (streamOpen) {
-				outgoingValidator.uo(false);
-				incomingParser.uo(false);
+				outgoingValidator.SetValidate(false);
+				incomingParser.SetValidate(false);
 				Send(StreamEnd);
 				streamOpen = false;
 				if (compressor != null) {
@@ -626,14 +626,14 @@ namespace Xmpp {
 		private void ParseRegistrationFields() {
 			try {
 				registrationFields.Clear();
-				stanzaDoc.uA("/iq/query");
+				stanzaDoc.SetXPath("/iq/query");
 
 				int count = stanzaDoc.b().Size();
 				for (int index = 1; index <= count; index++) {
-					stanzaDoc.uA("/iq/query/[" + index + "]");
-					string name = stanzaDoc.OJ();
+					stanzaDoc.SetXPath("/iq/query/[" + index + "]");
+					string name = stanzaDoc.GetElementName();
 					if (!BufferUtil.EqualsIgnoreCase(name, "instructions") && !IsElement("x", "jabber:x:data")) {
-						SyncHelper.Put(registrationFields, name, new StringPair(name, stanzaDoc.OT()));
+						SyncHelper.Put(registrationFields, name, new StringPair(name, stanzaDoc.GetElementText()));
 					}
 				}
 			}
@@ -709,9 +709,9 @@ namespace Xmpp {
 						"</iq>";
 			SendRequest(query);
 
-			stanzaDoc.uA("/iq/query/");
-			bool hasDigest = stanzaDoc.uL("digest");
-			bool hasPassword = stanzaDoc.uL("password");
+			stanzaDoc.SetXPath("/iq/query/");
+			bool hasDigest = stanzaDoc.HasXPath("digest");
+			bool hasPassword = stanzaDoc.HasXPath("password");
 			if (!hasDigest && !hasPassword) {
 				string message = "Cannot authenticate using known IQ authentication methods.";
 				throw new EngineException(607, message);
@@ -730,7 +730,7 @@ namespace Xmpp {
 			request.Append("<iq type='set' id='" + NextId() + "'>");
 			request.Append("<query xmlns='jabber:iq:auth'>");
 			for (int index = 1; index <= fieldCount; index++) {
-				stanzaDoc.uA("[" + index + "]");
+				stanzaDoc.SetXPath("[" + index + "]");
 				if (IsElement("resource")) {
 					if (Resource().Length > 0) {
 						request.Append("<resource>" + Resource() + "</resource>");
@@ -744,11 +744,11 @@ namespace Xmpp {
 					request.Append("<digest>" + ComputeDigest() + "</digest>");
 				} else if (IsElement("password") && !allowDigest) {
 					request.Append("<password>" + Password() + "</password>");
-				} else if (stanzaDoc.OT().Length > 0) {
-					string name = stanzaDoc.OJ();
-					request.Append("<" + name + ">" + stanzaDoc.OT() + "</" + name + ">");
+				} else if (stanzaDoc.GetElementText().Length > 0) {
+					string name = stanzaDoc.GetElementName();
+					request.Append("<" + name + ">" + stanzaDoc.GetElementText() + "</" + name + ">");
 				}
-				stanzaDoc.uA("..");
+				stanzaDoc.SetXPath("..");
 			}
 			request.Append("</query>");
 			request.Append("</iq>");
@@ -773,14 +773,14 @@ namespace Xmpp {
 				DigestAuth digest = new DigestAuth();
 				digest.SetWrapWidth(1);
 				digest.SetDigestUri("xmpp/" + ServerHostName());
-				digest.ParseChallenge(stanzaDoc.OT());
+				digest.ParseChallenge(stanzaDoc.GetElementText());
 				string credential = digest.BuildCredential(UserName(), Password(), authorizationIdentity);
 				SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>" + 
 				  credential.Replace("\r\n", "") + 
 				  "</response>", 
 				  DigestResponseElements, DigestResponseNamespaces, false);
 				if (IsElement("challenge", "urn:ietf:params:xml:ns:xmpp-sasl")) {
-					digest.ParseChallenge(stanzaDoc.OT());
+					digest.ParseChallenge(stanzaDoc.GetElementText());
 					rspAuth = digest.GetRspAuth();
 					SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'/>", SaslResultElements, SaslResultNamespaces, false);
 				}
@@ -790,7 +790,7 @@ namespace Xmpp {
 				  "urn:ietf:params:xml:ns:xmpp-sasl", 
 				  false);
 				while (IsElement("challenge", "urn:ietf:params:xml:ns:xmpp-sasl")) {
-					string challenge = stanzaDoc.OT();
+					string challenge = stanzaDoc.GetElementText();
 					if (challenge.Equals("="))
 						challenge = "";
 					string token = S("NTLM", UserName(), Password(), ServerHostName(), challenge);
@@ -810,7 +810,7 @@ namespace Xmpp {
 					SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>=</response>", 
 					  GssapiResponseElements, GssapiResponseNamespaces, false);
 					if (IsElement("challenge", "urn:ietf:params:xml:ns:xmpp-sasl")) {
-						token = E(stanzaDoc.OT(), UserName());
+						token = E(stanzaDoc.GetElementText(), UserName());
 
 						SendAndWait("<response xmlns='urn:ietf:params:xml:ns:xmpp-sasl'>" + token + "</response>", 
 						  GssapiResponseElements, GssapiResponseNamespaces, false);
@@ -822,7 +822,7 @@ namespace Xmpp {
 				  "urn:ietf:params:xml:ns:xmpp-sasl", 
 				  false);
 				CalWriter writer = new CalWriter();
-				writer.S(BufferUtil.DecodeText(1, stanzaDoc.OT()));
+				writer.S(BufferUtil.DecodeText(1, stanzaDoc.GetElementText()));
 				writer.n('&');
 				writer.g('&');
 				writer.d("access_token=");
@@ -1220,7 +1220,7 @@ namespace Xmpp {
 		}
 		
 		private void CheckIqError() {
-			stanzaDoc.uA("/");
+			stanzaDoc.SetXPath("/");
 			if (IsElement("iq")) {
 				string type = stanzaDoc.N("type");
 				if (BufferUtil.EqualsIgnoreCase(type, "result")) {
@@ -1259,7 +1259,7 @@ namespace Xmpp {
 				}
 			}
 			if (!NA() && elements != StreamErrorElements && namespaces != StreamErrorNamespaces){ // server disconnected
-				stanzaDoc.uA("/");
+				stanzaDoc.SetXPath("/");
 				if (IsElement("stream:error")) HandleStreamError(true);
 				else CheckIqError();
 				if (ignoreDisconnect) {
@@ -1309,16 +1309,16 @@ namespace Xmpp {
 		private void HandleStreamError(bool reset) {
 			int code = 600;
 			string message = "XMPP protocol error.";
-			stanzaDoc.uA("/");
+			stanzaDoc.SetXPath("/");
 			if (stanzaDoc.b().Size() > 0) {
-				stanzaDoc.uA("[1]");
-				message = stanzaDoc.OJ();
-				stanzaDoc.uA("..");
+				stanzaDoc.SetXPath("[1]");
+				message = stanzaDoc.GetElementName();
+				stanzaDoc.SetXPath("..");
 			}
-			if (stanzaDoc.uL("str:text")) {
-				stanzaDoc.uA("str:text");
-				message = (message.Length > 0 ? message + ": " : "") + stanzaDoc.OT();
-				stanzaDoc.uA("..");
+			if (stanzaDoc.HasXPath("str:text")) {
+				stanzaDoc.SetXPath("str:text");
+				message = (message.Length > 0 ? message + ": " : "") + stanzaDoc.GetElementText();
+				stanzaDoc.SetXPath("..");
 			}
 			d(new EngineException(code, message));
 			J(this.o);
@@ -1335,20 +1335,20 @@ namespace Xmpp {
 			string message = "XMPP protocol error";
 			EngineException error = null;
 			try {
-				stanzaDoc.uA("error");
+				stanzaDoc.SetXPath("error");
 				string code = stanzaDoc.N("code");
 				string type = stanzaDoc.N("type");
 				if (code.Length > 0) {
 					message = message + " (" + code + ")";
 				}
-				else if (type.Equals("cancel") && stanzaDoc.OP() == 1) {
+				else if (type.Equals("cancel") && stanzaDoc.GetChildCount() == 1) {
 					XmlElement condition = (XmlElement)stanzaDoc.b().GetItem(0);
 					message = message + " (" + condition.GetQualifiedName() + ")";
 				}
-				if (stanzaDoc.uL("text")) {
-					stanzaDoc.uA("text");
+				if (stanzaDoc.HasXPath("text")) {
+					stanzaDoc.SetXPath("text");
 				}
-				string text = stanzaDoc.OT();
+				string text = stanzaDoc.GetElementText();
 				if (text.Length > 0) {
 					message = message + ": " + text;
 				}
@@ -1372,12 +1372,12 @@ namespace Xmpp {
 		private void ParseFeatures() {
 			if (streamVersion >= 1) {
 				for (int index = 1; index <= stanzaDoc.b().Size(); index++) {
-					stanzaDoc.uA("[" + index + "]");
+					stanzaDoc.SetXPath("[" + index + "]");
 					if (IsElement("mechanisms", "urn:ietf:params:xml:ns:xmpp-sasl")) {
 						for (int mechanism = 1; mechanism <= stanzaDoc.b().Size() && !skipMechanisms; mechanism++) {
-							stanzaDoc.uA("mechanism[" + mechanism + "]");
-							serverAuthMethods.Add("SASL/" + stanzaDoc.OT());
-							stanzaDoc.uA("..");
+							stanzaDoc.SetXPath("mechanism[" + mechanism + "]");
+							serverAuthMethods.Add("SASL/" + stanzaDoc.GetElementText());
+							stanzaDoc.SetXPath("..");
 						}
 					}
 					else if (IsElement("auth", "jabber:iq:auth")) {
@@ -1391,7 +1391,7 @@ namespace Xmpp {
 						sessionRequired = true;
 					}
 					else if (IsElement("starttls", "urn:ietf:params:xml:ns:xmpp-tls")) {
-						if (stanzaDoc.uL("required")) {
+						if (stanzaDoc.HasXPath("required")) {
 							if (!ih) {
 								throw new EngineException(605, "TLS required but component is operating in plaintext mode.");
 							}
@@ -1399,12 +1399,12 @@ namespace Xmpp {
 					}
 					else if (IsElement("compression", "http://jabber.org/features/compress")) {
 						for (int method = 1; method <= stanzaDoc.b().Size(); method++) {
-							stanzaDoc.uA("method[" + method + "]");
-							compressionMethods.Add(stanzaDoc.OT());
-							stanzaDoc.uA("..");
+							stanzaDoc.SetXPath("method[" + method + "]");
+							compressionMethods.Add(stanzaDoc.GetElementText());
+							stanzaDoc.SetXPath("..");
 						}
 					}
-					stanzaDoc.uA("..");
+					stanzaDoc.SetXPath("..");
 				}
 			}
 			featuresReceived = true;
@@ -1416,14 +1416,14 @@ namespace Xmpp {
 
 		private bool IsElement(string name, string ns) {
 			if (ns.Length > 0) {
-				if (!stanzaDoc.Oc().Equals(ns))
+				if (!stanzaDoc.GetElementNamespace().Equals(ns))
 					return false;
 			}
-			return stanzaDoc.OJ().Equals(name);
+			return stanzaDoc.GetElementName().Equals(name);
 		}
 
 		private bool IsNamespace(string ns) {
-			return stanzaDoc.Oc().Equals(ns);
+			return stanzaDoc.GetElementNamespace().Equals(ns);
 		}
 
 		private void HandlePresence() {
@@ -1448,10 +1448,10 @@ namespace Xmpp {
 				string status = "";
 				int count = stanzaDoc.b().Size();
 				for (int index = 1; index <= count; index++) {
-					stanzaDoc.uA("[" + index + "]");
-					string name = stanzaDoc.OJ();
+					stanzaDoc.SetXPath("[" + index + "]");
+					string name = stanzaDoc.GetElementName();
 					if (BufferUtil.EqualsIgnoreCase(name, "show")) {
-						string show = stanzaDoc.OT();
+						string show = stanzaDoc.GetElementText();
 						for (int value = 0; value < ShowValues.Length; value++) {
 							if (BufferUtil.EqualsIgnoreCase(show, ShowValues[value])) {
 								code = value;
@@ -1462,9 +1462,9 @@ namespace Xmpp {
 						}
 					}
 					else if (BufferUtil.EqualsIgnoreCase(name, "status")) {
-						status = stanzaDoc.OT();
+						status = stanzaDoc.GetElementText();
 					}
-					stanzaDoc.uA("..");
+					stanzaDoc.SetXPath("..");
 				}
 				if (status.Length == 0) {
 					status = PresenceDescriptions[code];
@@ -1487,13 +1487,13 @@ namespace Xmpp {
 			}
 			string errorCode = "";
 			if (typeIndex == 4) {
-				stanzaDoc.uA("error");
+				stanzaDoc.SetXPath("error");
 				int code = 700;
 				try {
 					code = int.Parse(stanzaDoc.N("code"));
 				}
 				catch (System.FormatException) {}
-				string description = stanzaDoc.OS();
+				string description = stanzaDoc.GetAllText();
 				FireError(code, description);
 				errorCode = "," + code + ",";
 			}
@@ -1505,19 +1505,19 @@ namespace Xmpp {
 				StringBuilder other = new StringBuilder();
 				int count = stanzaDoc.b().Size();
 				for (int index = 1; index <= count; index++) {
-					stanzaDoc.uA("/message/[" + index + "]");
-					string name = stanzaDoc.OJ();
+					stanzaDoc.SetXPath("/message/[" + index + "]");
+					string name = stanzaDoc.GetElementName();
 					if (BufferUtil.EqualsIgnoreCase(name, "body")) {
-						messageBody = stanzaDoc.OT();
+						messageBody = stanzaDoc.GetElementText();
 					}
 					else if (BufferUtil.EqualsIgnoreCase(name, "thread")) {
-						messageThread = stanzaDoc.OT();
+						messageThread = stanzaDoc.GetElementText();
 					}
 					else if (BufferUtil.EqualsIgnoreCase(name, "html")) {
-						messageHtml = stanzaDoc.ON();
+						messageHtml = stanzaDoc.GetElementXml();
 					}
 					else if (BufferUtil.EqualsIgnoreCase(name, "subject")) {
-						messageSubject = stanzaDoc.OT();
+						messageSubject = stanzaDoc.GetElementText();
 					} else if (deliveryReceipts && IsElement("received", "urn:xmpp:receipts")) {
 						deliveryReceiptId = stanzaDoc.N("id");
 					} else if (deliveryReceipts && IsElement("request", "urn:xmpp:receipts")) {
@@ -1528,7 +1528,7 @@ namespace Xmpp {
 					else if (IsElement("delay", "urn:xmpp:delay")) {
 						delayStamp = stanzaDoc.N("stamp");
 					} else {
-						other.Append(stanzaDoc.ON());
+						other.Append(stanzaDoc.GetElementXml());
 					}
 				}
 				lock(fc){
@@ -1558,7 +1558,7 @@ namespace Xmpp {
 				bool replied = false;
 				try	{
 					if (stanzaDoc.b().Size() > 0) {
-						stanzaDoc.uA("[1]");
+						stanzaDoc.SetXPath("[1]");
 						if (IsElement("query", "jabber:iq:roster")) {
 							HandleRoster(type);
 						}
@@ -1566,8 +1566,8 @@ namespace Xmpp {
 							ParseRegistrationFields();
 						}
 						else if (IsElement("bind", "urn:ietf:params:xml:ns:xmpp-bind")) {
-							stanzaDoc.uA("jid");
-							SetIdentity(stanzaDoc.OT(), "", "");
+							stanzaDoc.SetXPath("jid");
+							SetIdentity(stanzaDoc.GetElementText(), "", "");
 						}
 						else if (IsElement("query", "http://jabber.org/protocol/disco#info")) {
 							HandleDiscoInfo(id, type, from);
@@ -1684,7 +1684,7 @@ namespace Xmpp {
 					}
 				}
 				else if (IsElement("data")) {
-					byte[] data = BufferUtil.FromBase64(stanzaDoc.OT());
+					byte[] data = BufferUtil.FromBase64(stanzaDoc.GetElementText());
 					bool[] cancel = new bool[1];
 					NotifyTransfer(transfer.BlockSize, transfer.Comment, transfer.FileName, transfer.BytesTransferred + data.Length, transfer.GetPercent(transfer.BytesTransferred + data.Length), transfer.Output == null ? data : IEngineAccess.X, cancel);
 					if (cancel[0]) {
@@ -1781,18 +1781,18 @@ namespace Xmpp {
 			if (BufferUtil.EqualsIgnoreCase(type, "set")) {
 				transfer = new FileTransfer(1);
 				transfer.Comment = stanzaDoc.N("id");
-				if (!stanzaDoc.uc("/iq/si/file")) {
+				if (!stanzaDoc.TrySetXPath("/iq/si/file")) {
 					SendIqError(id, from, "");
 				} else {
 					transfer.FileName = stanzaDoc.N("name");
 					transfer.LastModified = stanzaDoc.N("date");
 					transfer.Tag = id;
 					transfer.Total = BufferUtil.ParseLong(stanzaDoc.N("size"));
-					if (!stanzaDoc.uc("/iq/si/feature/x/field")) {
+					if (!stanzaDoc.TrySetXPath("/iq/si/feature/x/field")) {
 						FireError(611, "XMPP file transfer protocol error: Miss field element.");
 						SendIqError(id, from, "");
 					}
-					else if (stanzaDoc.ON().IndexOf("http://jabber.org/protocol/ibb") < 0) {
+					else if (stanzaDoc.GetElementXml().IndexOf("http://jabber.org/protocol/ibb") < 0) {
 						FireError(611, "XMPP file transfer protocol error: Cannot found IBB protocol.");
 						SendIqError(id, from, "service-unavailable");
 					}
@@ -1831,8 +1831,8 @@ namespace Xmpp {
 					SendIqError(id, from, "item-not-found");
 				}
 				else {
-					if (!(stanzaDoc.uc("/iq/si/feature/x/field") &&
-						stanzaDoc.ON().IndexOf("http://jabber.org/protocol/ibb") >= 0)) {
+					if (!(stanzaDoc.TrySetXPath("/iq/si/feature/x/field") &&
+						stanzaDoc.GetElementXml().IndexOf("http://jabber.org/protocol/ibb") >= 0)) {
 						SendIqError(id, from, "service-unavailable");
 						FireError(611, "Unsupported file transfer protocol.");
 						EndTransfer(transfer, from, false, true);
@@ -1891,9 +1891,9 @@ namespace Xmpp {
 
 		private PresenceInfo ParseRosterItem(int index) {
 			PresenceInfo item = new PresenceInfo(this);
-			stanzaDoc.uA("[" + ++index + "]");
+			stanzaDoc.SetXPath("[" + ++index + "]");
 			if (!IsElement("item")) {
-				string message = "XML data is invalid: expected \"item\" tag but found \"" + stanzaDoc.OJ() + "\".";
+				string message = "XML data is invalid: expected \"item\" tag but found \"" + stanzaDoc.GetElementName() + "\".";
 				throw new EngineException(603, message);
 			}
 			item.Jid = ToJid(stanzaDoc.N("jid"));
@@ -1908,15 +1908,15 @@ namespace Xmpp {
 			}
 			int groupCount = stanzaDoc.b().Size();
 			for (int group = 1; group <= groupCount; group++) {
-				stanzaDoc.uA("[" + group + "]");
+				stanzaDoc.SetXPath("[" + group + "]");
 				if (!IsElement("group")) {
-					string message = "XML data is invalid: expected \"group\" tag but found \"" + stanzaDoc.OJ() + "\".";
+					string message = "XML data is invalid: expected \"group\" tag but found \"" + stanzaDoc.GetElementName() + "\".";
 					throw new EngineException(603, message);
 				}
-				item.Status = item.Status + (group > 1 ? "," : "") + stanzaDoc.OT();
-				stanzaDoc.uA("..");
+				item.Status = item.Status + (group > 1 ? "," : "") + stanzaDoc.GetElementText();
+				stanzaDoc.SetXPath("..");
 			}
-			stanzaDoc.uA("..");
+			stanzaDoc.SetXPath("..");
 			return item;
 		}
 
@@ -1987,9 +1987,9 @@ namespace Xmpp {
 			it = element;
 			OnTrace(1, element);
 			stanzaDoc.g(element, true);
-			string name = stanzaDoc.OJ();
-			string rootName = stanzaDoc.Od();
-			string ns = stanzaDoc.Oc();
+			string name = stanzaDoc.GetElementName();
+			string rootName = stanzaDoc.GetElementPrefix();
+			string ns = stanzaDoc.GetElementNamespace();
 			bool matched = false;
 			if (awaitingResponse) {
 				if ((expectedElements != null && expectedElements.Length > 0) || (expectedNamespaces != null && expectedNamespaces.Length > 0)) {
@@ -2000,7 +2000,7 @@ namespace Xmpp {
 					}
 				}
 				else {
-					stanzaDoc.uA("/");
+					stanzaDoc.SetXPath("/");
 					if (IsElement("iq")) {
 						string id = stanzaDoc.N("id");
 						string type = stanzaDoc.N("type");
@@ -2028,7 +2028,7 @@ namespace Xmpp {
 					HandleStreamError(false);
 				}
 				else if (BufferUtil.EqualsIgnoreCase(rootName, "stream:stream")) {
-					string message = "XML data is invalid: encountered unknown root element tag \"" + stanzaDoc.OJ() + "\".";
+					string message = "XML data is invalid: encountered unknown root element tag \"" + stanzaDoc.GetElementName() + "\".";
 					d(new EngineException(603, message));
 				}			
 			}

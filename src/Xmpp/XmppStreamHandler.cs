@@ -5,7 +5,7 @@ internal sealed class XmppStreamHandler : XmlDoc {
 	private int depth = 0;
 	private StringBuilder buffer = null;
 	public XmppStreamHandler(XmppClient client, object context) : base(null, context) {
-		uK(false);
+		SetCacheContent(false);
 		this.client = client;
 		if (client != null) {
 			buffer = new StringBuilder();

@@ -567,13 +567,13 @@ namespace Xmpp
 			XPathReader reader = new XPathReader();
 			// Without a VTIMEZONE element, every field keeps its previous value; Reset first if a
 			// clean result is needed.
-			if (!document.uL("/VCALENDAR/VTIMEZONE"))
+			if (!document.HasXPath("/VCALENDAR/VTIMEZONE"))
 			{
 				return;
 			}
-			document.uA("/VCALENDAR/VTIMEZONE");
+			document.SetXPath("/VCALENDAR/VTIMEZONE");
 			// Keeps the whole element text so that equality also compares the raw source.
-			this.rawText = document.ON();
+			this.rawText = document.GetElementXml();
 			this.tzId = reader.ReadValue(document, "/VCALENDAR/VTIMEZONE/TZID");
 			this.lastModified = reader.ReadValue(document, "/VCALENDAR/VTIMEZONE/LAST-MODIFIED");
 			this.url = reader.ReadValue(document, "/VCALENDAR/VTIMEZONE/URL");

@@ -50,10 +50,10 @@ using global::Xmpp;
       try {
         syncObj = new object();
         obj = new XmlDoc(this, syncObj);
-        this.obj.uM(true);
-        this.obj.ud(true);
-        this.obj.uo(true);
-        this.obj.uA("");
+        this.obj.SetBuildDom(true);
+        this.obj.SetFlushOnEol(true);
+        this.obj.SetValidate(true);
+        this.obj.SetXPath("");
       } catch (EngineException) {}
 
       // When IEngineAccess.R() is true, all license checks are skipped and the methods below never
@@ -579,7 +579,7 @@ using global::Xmpp;
       // as IPWorksException here, while the scalar properties below throw IPWorksXmlpException.
       get {
         try {
-          return new XMLNamespaceList(this.obj.OX(), true);
+          return new XMLNamespaceList(this.obj.GetNamespaces(), true);
         }
         catch (EngineException ex) {
           throw new IPWorksException(ex);
@@ -623,7 +623,7 @@ using global::Xmpp;
     public bool BuildDOM {
       get {
         try {
-          return this.obj.Oy();
+          return this.obj.GetBuildDom();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -631,7 +631,7 @@ using global::Xmpp;
       }
       set {
         try {
-          this.obj.uM(value);
+          this.obj.SetBuildDom(value);
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -647,7 +647,7 @@ using global::Xmpp;
     public string ExtraNameChars {
       get {
         try {
-          return this.obj.Ow();
+          return this.obj.GetExtraNameChars();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -655,7 +655,7 @@ using global::Xmpp;
       }
       set {
         try {
-          this.obj.uX(value);
+          this.obj.SetExtraNameChars(value);
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -671,7 +671,7 @@ using global::Xmpp;
     public string ExtraSpaceChars {
       get {
         try {
-          return this.obj.Ol();
+          return this.obj.GetExtraSpaceChars();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -679,7 +679,7 @@ using global::Xmpp;
       }
       set {
         try {
-          this.obj.uT(value);
+          this.obj.SetExtraSpaceChars(value);
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -694,7 +694,7 @@ using global::Xmpp;
     public bool FlushOnEOL {
       get {
         try {
-          return this.obj.OU();
+          return this.obj.GetFlushOnEol();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -702,7 +702,7 @@ using global::Xmpp;
       }
       set {
         try {
-          this.obj.ud(value);
+          this.obj.SetFlushOnEol(value);
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -722,7 +722,7 @@ using global::Xmpp;
     public int Offset {
       get {
         try {
-          return this.obj.OG();
+          return this.obj.GetOffset();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -737,7 +737,7 @@ using global::Xmpp;
     public bool Validate {
       get {
         try {
-          return this.obj.Oa();
+          return this.obj.GetValidate();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -745,7 +745,7 @@ using global::Xmpp;
       }
       set {
         try {
-          this.obj.uo(value);
+          this.obj.SetValidate(value);
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -762,7 +762,7 @@ using global::Xmpp;
     public string XElement {
       get {
         try {
-          return this.obj.OJ();
+          return this.obj.GetElementName();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -779,7 +779,7 @@ using global::Xmpp;
     public string XNamespace {
       get {
         try {
-          return this.obj.Oc();
+          return this.obj.GetElementNamespace();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -796,7 +796,7 @@ using global::Xmpp;
     public string XParent {
       get {
         try {
-          return this.obj.Or();
+          return this.obj.GetParentXPath();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -815,7 +815,7 @@ using global::Xmpp;
     public string XPath {
       get {
         try {
-          return this.obj.Ov();
+          return this.obj.GetXPath();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -823,7 +823,7 @@ using global::Xmpp;
       }
       set {
         try {
-          this.obj.uA(value);
+          this.obj.SetXPath(value);
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -840,7 +840,7 @@ using global::Xmpp;
     public string XPrefix {
       get {
         try {
-          return this.obj.Od();
+          return this.obj.GetElementPrefix();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -857,7 +857,7 @@ using global::Xmpp;
     public string XSubTree {
       get {
         try {
-          return this.obj.ON();
+          return this.obj.GetElementXml();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -874,7 +874,7 @@ using global::Xmpp;
     public string XText {
       get {
         try {
-          return this.obj.OT();
+          return this.obj.GetElementText();
         }
         catch (EngineException ex) {
           throw new IPWorksXmlpException(ex);
@@ -945,7 +945,7 @@ using global::Xmpp;
         rtk_pass = true;
       }
       try {
-        return this.obj.uL(XPath);
+        return this.obj.HasXPath(XPath);
       }
       catch (EngineException ex) {
         throw new IPWorksXmlpException(ex);
@@ -979,7 +979,7 @@ using global::Xmpp;
         rtk_pass = true;
       }
       try {
-        this.obj.uW(fileName);
+        this.obj.LoadDom(fileName);
       }
       catch (EngineException ex) {
         throw new IPWorksXmlpException(ex);
@@ -1022,7 +1022,7 @@ using global::Xmpp;
         rtk_pass = true;
       }
       try {
-        this.obj.uP(fileName);
+        this.obj.SaveDom(fileName);
       }
       catch (EngineException ex) {
         throw new IPWorksXmlpException(ex);
