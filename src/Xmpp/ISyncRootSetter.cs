@@ -262,7 +262,7 @@ namespace Xmpp {
 
     private void Read(object param) {
       Socket s = (Socket) param;
-      byte[] buffer = new byte[Nc() > 0 ? Nc() : 16384];
+      byte[] buffer = new byte[GetInBufferSize() > 0 ? GetInBufferSize() : 16384];
       int code = 0;
       string description = "";
       try {

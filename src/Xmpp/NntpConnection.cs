@@ -60,7 +60,7 @@ internal sealed class NntpConnection : IReplyProvider {
 		}
 		
 		try {
-			oo(5000);
+			SetInBufferSize(5000);
 			// Port 563 is the NNTPS port and 119 plain NNTP.
 			eb(ih ? 563 : 119);
         } catch (EngineException) {

@@ -30,18 +30,18 @@ namespace Xmpp {
     public void SetKeepAlive(bool value) { keepAlive = value; }
     public bool GetLinger() { return linger; }
     public void SetLinger(bool value) { linger = value; }
-    public int Ns() { return lingerTime; }
-    public void em(int value) { lingerTime = value; }
-    public int NV() { return keepAliveTime; }
-    public void eP(int value) { keepAliveTime = value; }
-    public int Nm() { return keepAliveInterval; }
-    public void eV(int value) { keepAliveInterval = value; }
-    public bool Ni() { return noDelay; }
-    public void eU(bool value) { noDelay = value; }
-    public int Nc() { return inBufferSize; }
-    public void oo(int value) { inBufferSize = value; }
-    public int Nk() { return outBufferSize; }
-    public void om(int value) { outBufferSize = value; }
+    public int GetLingerTime() { return lingerTime; }
+    public void SetLingerTime(int value) { lingerTime = value; }
+    public int GetKeepAliveTime() { return keepAliveTime; }
+    public void SetKeepAliveTime(int value) { keepAliveTime = value; }
+    public int GetKeepAliveInterval() { return keepAliveInterval; }
+    public void SetKeepAliveInterval(int value) { keepAliveInterval = value; }
+    public bool GetNoDelay() { return noDelay; }
+    public void SetNoDelay(bool value) { noDelay = value; }
+    public int GetInBufferSize() { return inBufferSize; }
+    public void SetInBufferSize(int value) { inBufferSize = value; }
+    public int GetOutBufferSize() { return outBufferSize; }
+    public void SetOutBufferSize(int value) { outBufferSize = value; }
     // Options a server copies to the connections it accepts; their meaning is not known.
     private bool optionF, optionX, optionM, optionL;
     public bool f() { return optionF; }

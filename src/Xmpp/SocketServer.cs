@@ -25,8 +25,8 @@ public SocketServer(object obj, object param) : base(obj, param) {
   this.W(0);
   init = Defaults.W() < 6;
   if (!init) {
-    this.oo(16384);
-    this.om(16384);
+    this.SetInBufferSize(16384);
+    this.SetOutBufferSize(16384);
   }
   base.E = false;
   base.a = true;
@@ -320,14 +320,14 @@ protected internal override bool AcceptSocket(System.Net.Sockets.Socket s)
     backConn.D(this.GetExclusiveMode());
     backConn.er(this.GetLineLength());
     backConn.SetLinger(this.GetLinger());
-    backConn.em(this.Ns());
-    backConn.eP(this.NV());
-    backConn.eV(this.Nm());
+    backConn.SetLingerTime(this.GetLingerTime());
+    backConn.SetKeepAliveTime(this.GetKeepAliveTime());
+    backConn.SetKeepAliveInterval(this.GetKeepAliveInterval());
     backConn.SetKeepAlive(this.GetKeepAlive());
-    backConn.om(this.Nk());
-    backConn.oo(this.Nc());
+    backConn.SetOutBufferSize(this.GetOutBufferSize());
+    backConn.SetInBufferSize(this.GetInBufferSize());
     backConn.x(base.f());
-    backConn.eU(this.Ni());
+    backConn.SetNoDelay(this.GetNoDelay());
     backConn.E(this.M());
     backConn.Q(this.GetCharset());
     backConn.N(this.h());
