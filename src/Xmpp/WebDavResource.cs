@@ -372,18 +372,6 @@ namespace Xmpp {
             return -1;
         }
 
-        public int FindEmptyPropertyIndex()
-        {
-            for (int i = 0; i < properties.Size(); i++)
-            {
-                if (BufferUtil.EqualsIgnoreCase("", GetProperty(i).GetName()))
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
-
         public void SetProperty(string name, string value)
         {
             int index = this.FindPropertyIndex(name);
@@ -492,7 +480,8 @@ namespace Xmpp {
             }
             // Only a 200 or 201 status is parsed. Any other status raises 9999, including other
             // 2xx codes.
-            if (StatusCodeOf(GetStatusLine()).Equals("200") || StatusCodeOf(GetStatusLine()).Equals("201"))
+            string status = StatusCodeOf(GetStatusLine());
+            if (status == "200" || status == "201")
             {
                 XmlDoc doc = new XmlDoc(null, fc);
                 doc.g(CharsetInfo.w(GetResponseBody()), true);
