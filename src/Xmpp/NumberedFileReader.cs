@@ -58,7 +58,7 @@ internal sealed class NumberedFileReader : MessageStream {
 	}
 	
 	public override int ReadByte() {
-		if ((numbered) && (Available() == 0)) OpenNextFile(fileNamePattern);
+		if ((numbered) && (Available() == 0) && (stream != null)) OpenNextFile(fileNamePattern);
 		return stream == null ? -1 : stream.ReadByte();
 	}
 	

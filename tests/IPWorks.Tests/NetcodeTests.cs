@@ -68,6 +68,37 @@ namespace IPWorks.Tests {
     }
 
     [Fact]
+    public void DecodesNumberedPartsAndNeedsTheFirst() {
+      string dir = Path.Combine(Path.GetTempPath(), "netcode-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      byte[] data = new byte[3000];
+      new Random(5).NextBytes(data);
+      var nc = Licensed.Pass(new Netcode());
+      nc.Format = NetcodeFormats.fmtUUEncode;
+      nc.FileName = "whole.bin";
+      nc.DecodedDataB = data;
+      nc.Encode();
+      string text = Encoding.ASCII.GetString(nc.EncodedDataB);
+      int a = text.IndexOf("\r\n", text.Length / 3) + 2, b = text.IndexOf("\r\n", 2 * text.Length / 3) + 2;
+      File.WriteAllText(Path.Combine(dir, "p00.uue"), text.Substring(0, a));
+      File.WriteAllText(Path.Combine(dir, "p01.uue"), text.Substring(a, b - a));
+      File.WriteAllText(Path.Combine(dir, "p02.uue"), text.Substring(b));
+
+      nc.ResetData();
+      nc.EncodedFile = Path.Combine(dir, "p??.uue");
+      nc.Decode();
+      Assert.Equal(data, nc.DecodedDataB);
+      Assert.Equal(3, nc.FileCnt);
+      Assert.Equal("whole.bin", nc.FileName);
+
+      nc.EncodedFile = Path.Combine(dir, "q??.uue");
+      var ex = Assert.Throws<IPWorksNetcodeException>(() => nc.Decode());
+      Assert.Equal(4, ex.Code);
+      Assert.Contains("q00.uue\" does not exist.", ex.Message);
+      Directory.Delete(dir, true);
+    }
+
+    [Fact]
     public void EncodesAndDecodesStreamsWithProgress() {
       byte[] data = new byte[100000];
       new Random(3).NextBytes(data);
