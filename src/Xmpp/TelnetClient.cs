@@ -172,7 +172,8 @@ namespace Xmpp {
         }
         i++;
       }
-      FlushData();
+      // Sub-option bytes wait for the IAC SE that may come in a later read.
+      if(_State != 3 && _State != 4) FlushData();
     }
 
     public void OnCommand(int command) {

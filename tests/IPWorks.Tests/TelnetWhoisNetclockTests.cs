@@ -179,6 +179,21 @@ namespace IPWorks.Tests {
       }
     }
 
+    [Fact]
+    public void TelnetSubOptionSplitAcrossReadsIsOneEvent() {
+      var s = new Session(5);
+      using (Socket peer = Peer(s)) {
+        peer.Send(new byte[] { 255, 250, 24, 1 });   // IAC SB TTYPE SEND, then a pause
+        System.Threading.Thread.Sleep(500);
+        s.T.DoEvents();
+        peer.Send(new byte[] { 255, 240, (byte) 'o', (byte) 'k' });   // IAC SE, then text
+        s.ExpectText("ok");
+        s.Expect("SB 24 1");
+        Assert.Equal("ok", s.Text);
+        s.T.Disconnect();
+      }
+    }
+
     static Whois NewWhois(List<string> errors) {
       var w = Licensed.Pass(new Whois());
       w.ServerPort = WhoisPort;
