@@ -376,7 +376,15 @@ namespace Xmpp
 
         public override object Clone()
         {
-            return base.Clone();
+            // A node of the same name and value over the same children; the list base alone would
+            // copy the children into a plain ObjectList.
+            FeedNode copy = new FeedNode(name, value);
+            copy.AddRange(this);
+            copy.Attributes = (ObjectList) Attributes.Clone();
+            copy.Elements = (ObjectList) Elements.Clone();
+            copy.Modified = Modified;
+            copy.Indent = Indent;
+            return copy;
         }
 
         private string name = "";
@@ -663,9 +671,10 @@ namespace Xmpp
 
         public override object Clone()
         {
-            // The copy starts from a fresh channel, which already holds the default generator and
-            // docs children, and then the source's children are appended after them.
+            // The copy starts from a fresh channel, whose default children are dropped so that
+            // it holds the source's children alone.
             RssChannel theChannel = new RssChannel();
+            theChannel.Clear();
             for (int i = 0; i < Size(); i++)
             {
                 if (GetItem(i) is ICloneable)
@@ -920,9 +929,10 @@ namespace Xmpp
 
         public override object Clone()
         {
-            // The default item constructor adds empty title, description and link children, and
-            // the copied children go after them.
+            // The default item constructor adds empty title, description and link children; they
+            // are dropped so that the item holds the copied children alone.
             RssItem theItem = new RssItem();
+            theItem.Clear();
             for (int i = 0; i < base.Size(); i++)
             {
                 if (GetItem(i) is System.ICloneable)

@@ -116,6 +116,15 @@ namespace IPWorks.Tests {
     }
 
     [Fact]
+    public void RssItemCloneHoldsTheCopiedChildrenOnce() {
+      var copy = (RSSItem) BuildFeed().Items[1].Clone();
+      Assert.Equal("Older", copy.Title);
+      Assert.Equal("first added", copy.Description);
+      Assert.Equal("http://built.example/1", copy.Link);
+      Assert.Equal(1, copy.XML.Split(new[] { "<title>" }, StringSplitOptions.None).Length - 1);
+    }
+
+    [Fact]
     public void RssPutsAFeedAndGetsItBack() {
       string url = Server + Unique() + "/feed.xml";
       BuildFeed().Put(url);
