@@ -164,9 +164,8 @@ namespace Xmpp
 		}
 		public bool IsPrimitive()
 		{
-			// This returns true only when the type lacks the "Edm." prefix, for example for a
-			// complex type.
-			return !edmType.StartsWith("Edm.");
+			// True for the built-in types, whose names carry the "Edm." prefix.
+			return edmType.StartsWith("Edm.");
 		}
 		public EdmProperty(String schemaNamespace, XmlDoc doc) : base (schemaNamespace, doc)
 		{

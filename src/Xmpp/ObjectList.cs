@@ -33,7 +33,7 @@ namespace Xmpp {
 		}
 		
 		internal virtual void InsertItemAt(int index, object item) {
-			InsertAt(item, index);
+			Insert(index, item);
 		}
 		
 		internal virtual void SetItem(object item, int index) {

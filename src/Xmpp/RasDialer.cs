@@ -500,7 +500,7 @@ return 			FormatIpAddress(entry.ipaddrWins);
 								{
 									String err = DescribeError(connStatus.dwError);
 									String state = StateDescription(connStatus.RasConnState);
-									RaiseStatus((int) connStatus.RasConnState, connStatus.dwError, err, state);
+									RaiseStatus((int) connStatus.RasConnState, connStatus.dwError, state, err);
 								}
 							} while (!msgInvoked);
 							dialHandle = IntPtr.Zero;
@@ -770,7 +770,7 @@ return 			FormatIpAddress(entry.ipaddrWins);
 								{
 									String err = DescribeError(connStatus.dwError);
 									String state = StateDescription(connStatus.RasConnState);
-									RaiseStatus((int) connStatus.RasConnState, connStatus.dwError, err, state);
+									RaiseStatus((int) connStatus.RasConnState, connStatus.dwError, state, err);
 								}
 							} while (!msgInvoked);
 							connectionHandle = IntPtr.Zero;
@@ -971,8 +971,6 @@ return 			FormatIpAddress(entry.ipaddrWins);
 				if (message == WM_RASDIALEVENT) {
 					String state = StateDescription((RASCONNSTATE) nMsg);
 					String err = DescribeError(nError);
-					// The arguments are passed as err = state text and state = error text, which
-					// is the opposite order from the other RaiseStatus callers.
 					RaiseStatus(nMsg, nError, state, err);
 					
 					bool signal = false;
@@ -1724,9 +1722,9 @@ return 			FormatIpAddress(entry.ipaddrWins);
 			}
 		}
 		
-		public void RaiseStatus(int connState,  int errorCode, String err, String state) {
+		public void RaiseStatus(int connState,  int errorCode, String state, String err) {
 			if (events != null && o == null) {
-				events.FireStatus(connState, errorCode, err, state);
+				events.FireStatus(connState, errorCode, state, err);
 			}
 		}
 		

@@ -374,7 +374,7 @@ namespace nsoftware.IPWorks {
     [Browsable(false)] public string SchemaPropertyType { get { return P().GetEdmType(); } }
     [Browsable(false)] public bool SchemaPropertyNullable { get { return P().IsNullable(); } }
     /// <summary>Whether the type is not an "Edm." one, i.e. a complex type the SchemaTypeField properties describe.</summary>
-    [Browsable(false)] public bool SchemaPropertyIsComplexType { get { return P().IsPrimitive(); } }
+    [Browsable(false)] public bool SchemaPropertyIsComplexType { get { return !P().IsPrimitive(); } }
     /// <summary>The property element's attributes as name="value" pairs.</summary>
     [Browsable(false)] public string SchemaPropertyAttributes { get { return P().GetAttributeText(); } }
 
