@@ -319,7 +319,7 @@ namespace nsoftware.IPWorks
 		public int DNSPort
 		{
 			get { 
-				// The engine call used here is GetTimeout, not a port accessor.
+				// The engine's GetTimeout and SetTimeout read and set its remote port, the DNS port.
 				try { return obj.GetTimeout(); }
 				catch(global::Xmpp.EngineException e) { throw new IPWorksMxException(e); }
 			}

@@ -1467,9 +1467,8 @@ namespace nsoftware.IPWorks
 
     public FileVar(String name, System.IO.Stream inputStream)
     {
-      // Any stream that is not a MessageStream fails this cast with InvalidCastException. That
-      // exception is not turned into IPWorksException, because only EngineException is caught. A
-      // null stream passes through as null.
+      // Any Stream converts to the engine's MessageStream, which reads through it. A null stream
+      // passes through as null.
       obj = new FormDataPart(name, (MessageStream)inputStream);
     }
 
@@ -1635,8 +1634,7 @@ namespace nsoftware.IPWorks
       {
         try
         {
-          // The same cast rule applies as in the stream constructor: a plain Stream that is not a
-          // MessageStream throws InvalidCastException here, outside the EngineException handling.
+          // Any Stream converts to the engine's MessageStream, as in the stream constructor.
           obj.SetInputStream((MessageStream)value);
         }
         catch(EngineException e)

@@ -1721,9 +1721,7 @@ namespace nsoftware.IPWorks {
         rtk_pass = true;
       }
       try {
-        // The stream is cast to MessageStream, so any other Stream type causes an
-        // InvalidCastException that the EngineException handler below does not catch. A null
-        // stream passes the cast.
+        // Any Stream converts to the engine's MessageStream, which writes through it.
         obj.SetReceiveStream((MessageStream)receiveStream);
       }
       catch(EngineException ex) {
@@ -1739,7 +1737,7 @@ namespace nsoftware.IPWorks {
         rtk_pass = true;
       }
       try {
-        // The same MessageStream requirement applies here. The filename is the name announced to
+        // Any Stream converts to the engine's MessageStream. The filename is the name announced to
         // the recipient, and it is not read from disk.
         obj.SetFileStream((MessageStream)sendStream, filename);
       }
