@@ -686,18 +686,18 @@ return 			FormatIpAddress(entry.ipaddrWins);
 					case 6: {
 						RASENTRY rtE = new RASENTRY();
 						int cbRtE = rtE.dwSize;
-						// A probe for an existing entry. Success means the name is taken. "Not
-						// found" and "buffer too small" are both treated as absent or fine and let
-						// the add go on. Any other code is thrown.
+						// A probe for an existing entry. Success, or "buffer too small" (the entry
+						// holds more than the probe's buffer), means the name is taken. "Not found"
+						// lets the add go on. Any other code is thrown.
 						rasError = Ras.RasGetEntryProperties(PhonebookOrNull(), entryName, rtE, ref cbRtE, 0, 0);
-						if (rasError == 0)
+						if (rasError == 0 || rasError == ERROR_BUFFER_TOO_SMALL)
 						{
 							if (!(allowEntryOverride))
 							{
 								throw new ProtocolException(302, "Entry already exists.");
 							}
 						}
-						else if (!(rasError == ERROR_CANNOT_FIND_PHONEBOOK_ENTRY || rasError == ERROR_BUFFER_TOO_SMALL))
+						else if (!(rasError == ERROR_CANNOT_FIND_PHONEBOOK_ENTRY))
 						{
 							throw new ProtocolException(rasError, DescribeError(rasError));
 						}
