@@ -381,7 +381,8 @@ namespace Xmpp
     }
     
     public void InsertAt( XmlElement element,  int index) {
-      this.InsertAfterIndex(element, index);
+      element.parent = this;
+      this.InsertAfter(index > 0 ? this.GetChildAt(index - 1) : null, element);
     }
     
     public string GetContent() {
