@@ -118,6 +118,7 @@ namespace IPWorks.Tests {
       s.T.DataToSend = "twuser\r\n";
       s.ExpectText("Password:");
       s.T.Send(Encoding.ASCII.GetBytes("twpass\r\n"));
+      s.ExpectText("$ ");
       s.T.DataToSend = "echo tw9-$((6*7))\r\n";
       s.ExpectText("tw9-42");
       s.T.SetDataToSend(Encoding.ASCII.GetBytes("xxecho tw9-$((6*8))\r\nxx"), 2, 19);
